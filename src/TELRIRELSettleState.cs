@@ -1,0 +1,19 @@
+using UnityEngine;
+using Http = GameHTTP;
+using SimpleJSON;
+using Game;
+
+/// <summary>
+/// Has empty Start and Update methods, so it only exists as a component.
+/// </summary>
+public class TELRIRELSettleState : MonoBehaviour
+{
+	void Start () 
+	{
+	}
+
+	// Update is called once per frame
+	void Update () 
+	{
+	}
+}

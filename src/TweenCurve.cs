@@ -1,0 +1,11 @@
+using UnityEngine;
+using Holoville.HOTween;
+
+/// <summary>
+/// Holds animation curves assigned in the inspector for other scripts to read.
+/// </summary>
+public class TweenCurve : MonoBehaviour {
+
+	public AnimationCurve[] curve;
+
+}
