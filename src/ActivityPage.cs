@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Game;
-using DataTable;
 using Debug = UnityEngine.Debug;
-using Misc;
 using UnityEngine;
 
 /// <summary>
@@ -195,7 +193,7 @@ public class ActivityPage : UIPageManager.UIPage
             EnterLevelResult result;
             PlayerData.Instance.EnterLevelGroupCheck(tmpInfo, out result);
 
-            if (result != EnterLevelResult.Success)
+            if (result != EnterLevelResult.OK)
             {
                 GameAudioManager.PlaySound("Sound/UI/UI_lock");
                 var info = new UIMessageBoxInfo();

@@ -23,7 +23,7 @@ public class ActivityPageDataProvider : UIDataProvider
             levelGroup.Info = CommonData.Instance.LevelGroupTable.Data[activity.Info.m_Parameters[0]];
             // Any status other than Available (and not Closed) still lists the group, but as
             // Closed.
-            levelGroup.Status = (status == Game.Activity.StatusKind.Available) ? LevelStatus.Open : LevelStatus.Closed;
+            levelGroup.Status = (status == Game.Activity.StatusKind.Available) ? LevelStatus.Enabled : LevelStatus.Disabled;
             levelGroup.OpenActivityID = activity.Info.m_ID;
 
             foreach (var level in levelGroup.Info.m_Levels)
@@ -36,7 +36,7 @@ public class ActivityPageDataProvider : UIDataProvider
 
                 var Level = new Level();
                 Level.Info = level;
-                Level.Status   = (result == EnterLevelResult.kOK) ? LevelStatus.Open : LevelStatus.Closed;
+                Level.Status   = (result == EnterLevelResult.OK) ? LevelStatus.Enabled : LevelStatus.Disabled;
                 levelGroup.LevelList.Add(Level);
             }
             LevelGroups.Add(levelGroup);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
-using AppStore;
+using static AppStore;
 using Game;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using AppStore;
 
 /// <summary>
 /// Holds the one-shot callbacks that AndroidStoreManger clears right after invoking each one.

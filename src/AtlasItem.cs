@@ -1,5 +1,4 @@
 using Game;
-using NewResourceSolution;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

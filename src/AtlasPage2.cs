@@ -674,7 +674,7 @@ public class AtlasPage2 : UIPageManager.UIPage
             if (DicQuality.ContainsKey(cardInfoID))
             {
                 Card theCard = MainUIGeneral.GenerateDefaultCard(cardInfoID);
-                if (item.Info.Type == CardType.CT_NORMAL)
+                if (item.Info.Type == CardType.General)
                 {
                     if ((cardInUse != null) && (cardInUse.Count > 0))
                     {

@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using Game;
-using GameMessage;
-using GameMessage.Client;
-using GameMessage.Server;
-using Common.Utils;
 
 public class AutoSaleCardConfirm : UIPageControl
 {

@@ -324,7 +324,7 @@ public class BCGroupCardButton : MonoBehaviour
 		}
 	}
 
-	private void CheckBuy(bool ok, Norvetro.CJsonValue json, List<Card> cards)
+	private void CheckBuy(bool ok, CJsonValue json, List<Card> cards)
 	{
 		Main.Instance.topFrame.Refresh();
 

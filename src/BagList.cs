@@ -134,7 +134,7 @@ public class BagList : MonoBehaviour
         List<Card> cards = new List<Card>();
         foreach (Card card in GameApp.Instance.SelfData.CardAlbum.Values)
         {
-            if (card.Info.Type == CardType.Scene)
+            if (card.Info.Type == CardType.General)
             {
                 cards.Add(card);
             }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Game;
-using SimpleJson;
 
 /// <summary>
 /// Page that lists level groups for one of four tabs (normal, elite, activity, guild); m_iCamp 0..3
@@ -77,7 +76,7 @@ public class BattlePage : UIPageManager.UIPage {
 		// size.
 		List<Card> GeneralCard = new List<Card>();
 		foreach (Card card in GameApp.Instance.SelfData.CardAlbum.Values) {			
-			if(card.Info.Type == Card.CardType.General)
+			if(card.Info.Type == CardType.General)
 			{
 				GeneralCard.Add(card);
 			}		
@@ -245,7 +244,7 @@ public class BattlePage : UIPageManager.UIPage {
 			LevelGroupInfo levelGroupInfo = src.transform.parent.GetComponent<BattlePageItem>().LevelGroup.Info;
 			EnterLevelResult result;
 			PlayerData.Instance.EnterLevelGroupCheck(levelGroupInfo, out result);	
-			if (result != EnterLevelResult.Success) {
+			if (result != EnterLevelResult.OK) {
 				GameAudioManager.PlaySound("Sound/UI/UI_lock");
 				UIMessageBoxInfo msgbox = new UIMessageBoxInfo();
 				msgbox.title = CommonData.Instance.TranslatedString(5000031);
@@ -306,7 +305,7 @@ public class BattlePage : UIPageManager.UIPage {
 			LevelGroupInfo levelGroupInfo = src.transform.parent.GetComponent<BattlePageItemGuild>().LevelGroup.Info;
 			EnterLevelResult result;
 			PlayerData.Instance.EnterLevelGroupCheck(levelGroupInfo, out result);	
-			if (result != EnterLevelResult.Success) {
+			if (result != EnterLevelResult.OK) {
 
 				GameAudioManager.PlaySound("Sound/UI/UI_lock");
 				UIMessageBoxInfo msgbox = new UIMessageBoxInfo();
@@ -358,7 +357,7 @@ public class BattlePage : UIPageManager.UIPage {
 			LevelGroupInfo levelGroupInfo = src.transform.parent.GetComponent<BattlePageItem>().LevelGroup.Info;
 			EnterLevelResult result;
 			PlayerData.Instance.EnterLevelGroupCheck(levelGroupInfo, out result);	
-			if (result != EnterLevelResult.Success) {
+			if (result != EnterLevelResult.OK) {
 				GameAudioManager.PlaySound("Sound/UI/UI_lock");
 				UIMessageBoxInfo msgbox = new UIMessageBoxInfo();
 				msgbox.title = CommonData.Instance.TranslatedString(5000031);
@@ -749,7 +748,7 @@ public class BattlePage : UIPageManager.UIPage {
 		};
 		EnterLevelResult result;
 		PlayerData.Instance.EnterLevelGroupCheck(mainpage.Info, out result);	
-		if(result != EnterLevelResult.Success)
+		if(result != EnterLevelResult.OK)
 		{
 			GameObject Lock = NGUITools.AddChild(aniTop.GetComponent<UIGeneralTopTitle>().BtnObj[1], Resources.Load("UILocal/Prefabs/Lock_MainPage") as GameObject);
 			Lock.transform.localPosition = new Vector3(0, -11, 0);
@@ -957,7 +956,7 @@ public class BattlePage : UIPageManager.UIPage {
 		};
 		EnterLevelResult result;
 		PlayerData.Instance.EnterLevelGroupCheck(mainpage.Info, out result);	
-		if (result != EnterLevelResult.Success) {
+		if (result != EnterLevelResult.OK) {
 			GameAudioManager.PlaySound("Sound/UI/UI_lock");
 			UIMessageBoxInfo msgbox = new UIMessageBoxInfo();
 			msgbox.title = CommonData.Instance.TranslatedString(5000031);

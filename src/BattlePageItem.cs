@@ -278,7 +278,7 @@ public class BattlePageItem : MonoBehaviour
             bool isXiaoXiaoLeAvaliable = false;
             if (isXiaoXiaoLeLevel)
             {
-                result = EnterLevelResult.LevelClearRequired;
+                result = EnterLevelResult.LevelNotCompleted;
                 if (GameApp.Instance.MsgHandler.levelDataDic.ContainsKey(level.m_ID / 100))
                 {
                     List<LevelData> l = GameApp.Instance.MsgHandler.levelDataDic[level.m_ID / 100];

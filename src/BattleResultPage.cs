@@ -2082,7 +2082,7 @@ public class BattleResultPage : UIPageControl {
 	{
 		List<Game.Card> victimList = new List<Game.Card>();
 		foreach (Game.Card card in Game.GameApp.Instance.SelfData.CardAlbum.Values) {
-			if (card.Info.Type == Game.CardType.Magical) {
+			if (card.Info.Type == Game.CardType.General) {
 				victimList.Add(card);
 			}	
 		}

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Game;
-using Pvp;
+using static Pvp;
 
 public class BountyChallengeChoiceItem : MonoBehaviour
 {
@@ -71,7 +71,7 @@ public class BountyChallengeChoiceItem : MonoBehaviour
 				int[] skillExp = new int[]{data.SkillExp1,data.SkillExp2};
 				int[] skillLevel = new int[]{data.SkillLevel1,data.SkillLevel2,data.SkillLevel3,data.SkillLevel4,data.SkillLevel5,data.SkillLevel6,data.SkillLevel7,data.SkillLevel8,data.SkillLevel9,data.SkillLevel10};
 				Card tmp = MainUIGeneral.GenerateDefaultCard((int) data.InfoID, false);
-				if (tmp!=null && tmp.Info.Type==Card.CardType.Battle)
+				if (tmp!=null && tmp.Info.Type==CardType.General)
 				{
 					tmp.Level = data.Level;
 					tmp.Exp = data.Exp;			

@@ -1575,7 +1575,7 @@ public class BountyChallengePage : UIPageManager.UIPage , PvpMessagePage.Caller,
             LevelGroupInfo levelGroupInfo = target_btn.transform.parent.GetComponent<BattlePageItem>().LevelGroup.Info;
             EnterLevelResult result;
             PlayerData.Instance.EnterLevelGroupCheck(levelGroupInfo, out result);
-            if (result != EnterLevelResult.Succeed)
+            if (result != EnterLevelResult.OK)
             {
                 UIMessageBoxInfo uiMessageInfo = new UIMessageBoxInfo();
                 uiMessageInfo.title = CommonData.Instance.TranslatedString(5000031);
@@ -2595,7 +2595,7 @@ public class BountyChallengePage : UIPageManager.UIPage , PvpMessagePage.Caller,
     private Dictionary<string, CardEnable> GetCardEnableList(List<Game.Card> cardOnSelect, Dictionary<string, CardEnable> enableCardList)
     {
         Dictionary<string, CardEnable> resultList = new Dictionary<string, CardEnable>();
-        CardType type = (CardType)((_groupMemberIndex < MaxGeneralCard) ? (int)CardType.General : (int)CardType.Staff);
+        CardType type = (CardType)((_groupMemberIndex < MaxGeneralCard) ? (int)CardType.General : (int)CardType.Equipment);
         int maxLeading = MaxLeadingValue;
         int cost = 0;
 
@@ -2735,7 +2735,7 @@ public class BountyChallengePage : UIPageManager.UIPage , PvpMessagePage.Caller,
     private void _FormCardGroup(WebMsg msg)
     {
         FormCardGroupMsg fmsg = msg as FormCardGroupMsg;
-        if (fmsg.ErrorCode == SolraVia.Net.EC.Error.Code.OK)
+        if (fmsg.ErrorCode == ErrorCode.None)
         {
             if (CourseManager.IsTraining)
             {

@@ -479,7 +479,7 @@ public class BuffController : MonoBehaviour {
 
         // Only normal and first-skill attacks carry buff lists; any other skill type returns
         // without effect.
-        List<Game.SkillLvInfo.Function> skills = (charAnim.UsingSkillType() == Game.SkillType.Normal) ? charAttr._pSkills : (charAnim.UsingSkillType() == Game.SkillType.Skill1) ? charAttr._pSkills1 : null;
+        List<Game.SkillLvInfo.Function> skills = (charAnim.UsingSkillType() == Game.SkillType.Skill0) ? charAttr._pSkills : (charAnim.UsingSkillType() == Game.SkillType.Skill1) ? charAttr._pSkills1 : null;
         if (skills == null) { return; }
         if (data.IP1 == 0)
         {

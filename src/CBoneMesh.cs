@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.IO;
 using System.Collections.Generic;
-using UnityEditor;
 
 /// <summary>
 /// Collects the vertices of one bone's part and rebuilds its triangles in that part's own index

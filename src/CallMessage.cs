@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game;
-using DataTable;
 
 /// <summary>
 /// Summon confirmation popup showing one card and its silver coin cost.

@@ -1,8 +1,6 @@
 using Game;
 using System.Collections.Generic;
 using UnityEngine;
-using MiscUILibrary;
-using CustomEventListener;
 
 /// <summary>
 /// Card bag page. It lists every card from the player's deck groups in a CardSelector and opens the
@@ -289,7 +287,7 @@ public class CardBagManager : MonoBehaviour
     {
         // The page moves on only after a successful lock reply. On failure the player stays on the
         // selector.
-        if (msg.ErrorCode == WebMsgCode.webMsg_successful && _cardSelector != null)
+        if (msg.ErrorCode == ErrorCode.None && _cardSelector != null)
         {
             _cardSelector.LeaveFunction(OnCardSelectorLeaveToFeed);
         }

@@ -1,4 +1,3 @@
-using Network.ServerPackets.MultiplayerArena;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -323,7 +322,7 @@ public class CardButton : MonoBehaviour
         }
         else
         {
-            if (this.ButtonCard.Info.Type == Game.CardType.Common)
+            if (this.ButtonCard.Info.Type == Game.CardType.General)
             {
                 this.ButtonCard.BloodValue = FightingFormula.GetCardPower(this.ButtonCard, null, Game.GameApp.Instance.SelfData.MilitarySaintLevel).Hp;
                 this.ButtonCard.State = FightingFormula.GetCardPower(this.ButtonCard, null, Game.GameApp.Instance.SelfData.MilitarySaintLevel).Hp;
@@ -342,7 +341,7 @@ public class CardButton : MonoBehaviour
         // from its HP.
         if (Pvp.rule == Pvp.PvpRule.MoneyMoney)
         {
-            if (this.ButtonCard.Info.Type == Game.CardType.Common)
+            if (this.ButtonCard.Info.Type == Game.CardType.General)
             {
                 if (PvpRankBattle.DicMemberState.ContainsKey(this.ButtonCard.ID) && PvpRankBattle.DicMemberState[this.ButtonCard.ID].State == 1)
                 {
@@ -373,7 +372,7 @@ public class CardButton : MonoBehaviour
         }
         else
         {
-            if (this.ButtonCard.Info.Type == Game.CardType.Common)
+            if (this.ButtonCard.Info.Type == Game.CardType.General)
             {
                 // Common cards are shown defeated only when damaged and at zero or below.
                 if (this.ButtonCard.State < this.ButtonCard.MaxState)
@@ -1290,7 +1289,7 @@ public class CardButton : MonoBehaviour
             // bottom label.
             if (type == SortType.Rank || type == SortType.GotTime || type == SortType.Camp)
             {
-                if (card.Info.Type == Game.CardType.Common)
+                if (card.Info.Type == Game.CardType.General)
                 {
                     starIcon.SetActive(true);
                     if (card.Star < 10)
@@ -1351,7 +1350,7 @@ public class CardButton : MonoBehaviour
     /// </summary>
     public void ShowButtonRank(Game.Card card, int AddStart = 0)
     {
-        if (card.Info.Type == Game.CardType.Common)
+        if (card.Info.Type == Game.CardType.General)
         {
             starIcon.SetActive(true);
             if (card.Star < 10)
@@ -1415,7 +1414,7 @@ public class CardButton : MonoBehaviour
         {
             if (cardLV != null)
             {
-                if ((card.Info.Usage / 100 > 9000 && card.Info.Usage / 100 < 9011) || card.Info.Type == Game.CardType.Common)
+                if ((card.Info.Usage / 100 > 9000 && card.Info.Usage / 100 < 9011) || card.Info.Type == Game.CardType.General)
                 {
                     cardLV.enabled = true;
                     cardLV.text = CommonData.Instance.TranslatedString(5061113) + card.Level.ToString();
@@ -1432,7 +1431,7 @@ public class CardButton : MonoBehaviour
 
             if (cardLVBackGround != null)
             {
-                if ((card.Info.Usage / 100 > 9000 && card.Info.Usage / 100 < 9011) || card.Info.Type == Game.CardType.Common)
+                if ((card.Info.Usage / 100 > 9000 && card.Info.Usage / 100 < 9011) || card.Info.Type == Game.CardType.General)
                 {
                     cardLVBackGround.enabled = true;
                 }
@@ -1491,7 +1490,7 @@ public class CardButton : MonoBehaviour
             }
             if (campIcon != null && campIcon.GetComponent<UISprite>() != null)
             {
-                if (card.Info.Type == Game.CardType.Fragment || card.Info.Type == Game.CardType.Common)
+                if (card.Info.Type == Game.CardType.Fragment || card.Info.Type == Game.CardType.General)
                 {
                     campIcon.GetComponent<UISprite>().enabled = true;
                 
@@ -2171,7 +2170,7 @@ public class CardButton : MonoBehaviour
                                 cardInfoPage.OnCardInfoPageLeave = null;
                             };
 
-                            if (this.ButtonCard.Info.Type == Game.CardType.Common)
+                            if (this.ButtonCard.Info.Type == Game.CardType.General)
                             {
                                 if (!isGachaPage)
                                     cardInfoPage.DisplayCardInfoForEnemy(this.ButtonCard, AccountID);

@@ -286,7 +286,7 @@ public class CardRankUpManager : MonoBehaviour {
 				// Group slots 0 to 2 are cleared only for Equipment cards and slots 3 and up only
 				// for Talent cards. For example, an Equipment card at index 4 stays in its group.
 				if( ( tCardIndex < 3 && card.Info.Type == CardType.Equipment )
-				   || ( tCardIndex >= 3 && card.Info.Type == CardType.Talent ) ) {
+				   || ( tCardIndex >= 3 && card.Info.Type == CardType.General ) ) {
 					// Remove card data from corresponding group.
 					tGroup[tCardIndex] = string.Empty;
 					GameApp.Instance.SelfData.CardGroupList[i] = tGroup;
@@ -432,7 +432,7 @@ public class CardRankUpManager : MonoBehaviour {
     {
         // Reads CardOnRankUp and _cardOnRankUp, so the card must still be set when the animation
         // ends.
-        if (CardOnRankUp.Info.Type == CardType.Talent && isRankUp)
+        if (CardOnRankUp.Info.Type == CardType.General && isRankUp)
         {
             Card mBackCard = GameApp.Instance.SelfData.FindCard(_cardOnRankUp.ID);
             int[] mQualityAlumniStrs = new int[] {5000281,5000282,5000283,5000284};
@@ -484,12 +484,12 @@ public class CardRankUpManager : MonoBehaviour {
 	private void OnRankUpMsgRecive( WebMsg msg ) {
 		// Moving to the next step for the sent message depends only on the error code. Finishing
 		// the rank-up depends on m_Result.
-		if( (int)msg.ErrorCode == (int)ErrorCode.NOERR ){
+		if( (int)msg.ErrorCode == (int)ErrorCode.None ){
 			CourseManager.Instance.NextStepForSendMessage();
 		}
 		CardRankupMsg tMsg = msg as CardRankupMsg;
 
-		if( (int)tMsg.ErrorCode == (int)ErrorCode.NOERR ){
+		if( (int)tMsg.ErrorCode == (int)ErrorCode.None ){
 			// Once set, isRankUp is never reset in this class. OnAnimationFinish reads it to
 			// decide whether to show the quality message.
 			isRankUp = true;

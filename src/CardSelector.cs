@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Game;
-using GameMessages;
-using DataTable;
 using System.Text.RegularExpressions;
 
 /// <summary>

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ClientCommon;
 
 public class CardSystemPage : UIPageManager.UIPage
 {

@@ -898,7 +898,7 @@ public class CardTextureDisplay : UIPageControl
 		CardInfoLabel = n_sfx.transform.FindChild("CardInfoLabel").gameObject;
 		if(n_sfx.GetComponent<CardTextureObj>().Usage!=null && n_sfx.GetComponent<CardTextureObj>().TypeIcon!=null)
 		{
-			if(prop.card[index].Info.Type == Game.InfoType.Card) {
+			if(prop.card[index].Info.Type == Game.CardType.General) {
 				n_sfx.GetComponent<CardTextureObj>().IntroObj.SetActive(true);
 				n_sfx.GetComponent<CardTextureObj>().SkillIntro.SetActive(true);
 				UILabel UsageLabel=n_sfx.GetComponent<CardTextureObj>().Usage;
@@ -956,7 +956,7 @@ public class CardTextureDisplay : UIPageControl
 			// new card's stars.
 			n_sfx.GetComponent<CardTextureObj>().Rank.spriteName = StarSpriteName(prop.card[index].Star + rankUpCard.SurpassTimes);
 		}
-		else if(prop.card[index].Info.Type == Game.InfoType.Card) 
+		else if(prop.card[index].Info.Type == Game.CardType.General) 
 		{
 			n_sfx.GetComponent<CardTextureObj>().Rank.spriteName = StarSpriteName(prop.card[index].Star + prop.card[index].SurpassTimes);
 		} 
@@ -1020,7 +1020,7 @@ public class CardTextureDisplay : UIPageControl
 		CardInfoLabel = n_sfx.transform.FindChild("CardInfoLabel").gameObject;
 		if(n_sfx.GetComponent<CardTextureObj>().Usage!=null && n_sfx.GetComponent<CardTextureObj>().TypeIcon!=null)
 		{
-			if(prop.card[index].Info.Type == Game.InfoType.Card) {
+			if(prop.card[index].Info.Type == Game.CardType.General) {
 				n_sfx.GetComponent<CardTextureObj>().IntroObj.SetActive(true);
 				n_sfx.GetComponent<CardTextureObj>().SkillIntro.SetActive(true);
 				UILabel UsageLabel=n_sfx.GetComponent<CardTextureObj>().Usage;
@@ -1073,7 +1073,7 @@ public class CardTextureDisplay : UIPageControl
 		{
 			n_sfx.GetComponent<CardTextureObj>().Rank.spriteName = StarSpriteName(prop.card[index].Star);
 		}
-		else if(prop.card[index].Info.Type == Game.InfoType.Card) 
+		else if(prop.card[index].Info.Type == Game.CardType.General) 
 		{
 			n_sfx.GetComponent<CardTextureObj>().Rank.spriteName = StarSpriteName(prop.card[index].Star);
 		} 
@@ -1155,8 +1155,8 @@ public class CardTextureDisplay : UIPageControl
 		StartNormalDisplay(textureIndex);
 		// Both branches name the same method. Only the delay differs: 5 seconds for character
 		// cards (which show intro and skill panels) and 2 seconds for anything else.
-		Invoke((prop.card[textureIndex].Info.Type == Game.InfoType.Card)? "MultiTexturePlayFinish":"MultiTexturePlayFinish",
-			(prop.card[textureIndex].Info.Type == Game.InfoType.Card)? 5: 2 );
+		Invoke((prop.card[textureIndex].Info.Type == Game.CardType.General)? "MultiTexturePlayFinish":"MultiTexturePlayFinish",
+			(prop.card[textureIndex].Info.Type == Game.CardType.General)? 5: 2 );
 		// textureIndex is advanced after the card is shown, so MultiTexturePlayFinish sees the
 		// count of cards already displayed and stops once it reaches prop.card.Length.
 		textureIndex++;

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Game;
-using Debug = MyDebugClass;
 using Game.FightingRecord;
 using System.Linq;
-using Skill;
 
 [RequireComponent( typeof( CharacterController ) )] 
 

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-using MilaTraVersion;
 
-using TalvoTra.Utilities;
-using TalvoTra.UI;
 
 
 

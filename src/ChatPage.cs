@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Game;
-using TalvoTra.Utilities;
-using TalvoTra.UI;
 
 /// <summary>
 /// list of naming suffice: Btn, Editbox, Lst

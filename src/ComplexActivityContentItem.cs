@@ -3,9 +3,7 @@ using Game;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.Remoting.Contexts;
 using System.Timers;
-using UI;
 
 public class ComplexActivityContentItem : MonoBehaviour {
 	public GameObject CardButton;       //顯示獎勵獎牌的GameObject

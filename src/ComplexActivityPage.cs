@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Game;
-using Quest;
 using UnityEngine;
 
 public class ComplexActivityPage : UIPageManager.UIPage

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ModelAPI;
 
 /// <summary>
 /// Page where the player combines chips of one tier into one chip of the next tier. Counts are

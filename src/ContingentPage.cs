@@ -373,7 +373,7 @@ public class ContingentPage : UIPageManager.UIPage
                 if (getPower != newPower)
                 {
                     Debug.Log("flush power");
-                    GameApp.Instance.MsgHandler.Send("pvp/power", new zi<int>(newPower), null, true);
+                    GameApp.Instance.MsgHandler.Send("pvp/power", new { power = newPower }, null, true);
                 }
             }
             else
@@ -2600,7 +2600,7 @@ public class ContingentPage : UIPageManager.UIPage
         List<Card> HaveCardList = new List<Card>();
         foreach (var item in AllCardList)
         {
-            if (item.Info.Type == CardType.Normal)
+            if (item.Info.Type == CardType.General)
             {
                 HaveCardList.Add(item);
             }
@@ -2864,7 +2864,7 @@ public class ContingentPage : UIPageManager.UIPage
         List<Card> HaveCardList = new List<Card>();
         foreach (var item in AllCardList)
         {
-            if (item.Info.Type == CardType.Normal)
+            if (item.Info.Type == CardType.General)
             {
                 bool isInOpenedList = false;
                 for (int i = 0; i < UsedCardIDList.Count; ++i)

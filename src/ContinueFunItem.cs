@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Game.MessageBoxManage;
 using Game;
 /// <summary>
 /// Menu entry that hands its funType to a FightingContinue on the parent object when its button is

@@ -207,7 +207,7 @@ public class CreatPlayerManager : MonoBehaviour
         CreatePlayerMsg creatMsg = msg as CreatePlayerMsg;
         // ErrorCode OK can still carry a rejection in m_Error1; any other m_Error1 value shows no
         // box here.
-        if (msg.ErrorCode == ErrorCode.OK)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             if (creatMsg.m_Error1 == "player exist")
             {

@@ -206,7 +206,7 @@ public class DailyRewardContents : MonoBehaviour
                     rwcb.ShowCardButton(cardButtonProp);
                     rwcb.dontAddCardButtonEvent = true;
                     // The last special-type card in the list becomes the featured main gift.
-                    if (rwcb.ButtonCard.Info.Type == Language.LanguageCardInfo.Type_Sp)
+                    if (rwcb.ButtonCard.Info.Type == CardType.General)
                     {
                         mainGift = rwcb;
                     }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Json;
 
 /// <summary>
 /// Page for daily login rewards: builds the reward track, claims today's gift, runs paid make-up
@@ -474,7 +473,7 @@ public class DailyRewardPage : UIPageManager.UIPage
 		contents.SetActive(false);
 		Main.Instance.topFrame.modelCamera.enabled = false;
 
-		if(tmpCard.Info.Type == Game.CardType.Character)
+		if(tmpCard.Info.Type == Game.CardType.General)
 		{
 			if(null != aniTop)
 			{

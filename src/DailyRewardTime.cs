@@ -1,5 +1,4 @@
 using UnityEngine;
-using Json;
 using System;
 using System.Collections.Generic;
 

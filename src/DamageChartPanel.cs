@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using Game;
-using CommonNamespace;
 
 /// <summary>
 /// Requests the guild damage list for a level group, ranks members by total damage and builds one

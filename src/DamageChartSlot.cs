@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using Game;
-using CommonNamespace;
 
 /// <summary>
 /// One row of the chart, showing rank badge, leader card button, name, level, damage and reward.

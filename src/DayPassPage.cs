@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using Game;
 
 using GLib;
-using CommonNamespace;
-using DataBaseTable;
 
 /// <summary>
 /// Shown when the server day or the ranked-battle checkout passes. It refetches data through a

@@ -315,7 +315,7 @@ public class DropGuidePage : UIPageManager.UIPage
         List<Game.Card> normalList = new List<Game.Card>();
         foreach (Game.Card card in Game.GameApp.Instance.SelfData.CardAlbum.Values)
         {
-			if (card.Info.Type == Game.CardType.Normal)
+			if (card.Info.Type == Game.CardType.General)
 			{
 				normalList.Add(card);
 			}

@@ -2,12 +2,8 @@ using UnityEngine;
 using System;
 using System.Text;
 using System.Collections.Generic;
-using EvriMexAppStoreUtil;
-using Logic;
 using Game;
 using MiniJSON;
-using Smooth.Algorithms;
-using Smooth.Collections;
 using System.Collections;
 
 
@@ -605,7 +601,7 @@ public class EventGiftListPage : UIPageManager.UIPage,StoreGiftPageDisplay.iStor
 			EventDelegate.Add(item.MatBtn.Btn.onClick,
 			                  () =>
 			                  {
-				if (card.Info.Type == Game.CardType.Character)
+				if (card.Info.Type == Game.CardType.General)
 				{
 					UICardInfoPage page = PageManager.PushPage("UICardInfoPage") as UICardInfoPage;
 					page.AtlasCardInfo(card);

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using UnityEngine;
 using Game;
-using Utils;
 
 public class ExpeditionContingentPage : UIPageManager.UIPage
 {

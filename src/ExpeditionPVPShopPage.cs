@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Game;
-using Pvp;
+using static Pvp;
 
 public class ExpeditionPVPShopPage : UIPageManager.UIPage
 {
@@ -401,7 +401,7 @@ public class ExpeditionPVPShopPage : UIPageManager.UIPage
         List<Card> cardList = new List<Card>();
         foreach (Card card in GameApp.Instance.SelfData.CardAlbum.Values)
         {
-            if (card.Info.Type == CardType.Hero)
+            if (card.Info.Type == CardType.General)
             {
                 cardList.Add(card);
             }

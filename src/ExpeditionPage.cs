@@ -586,7 +586,7 @@ public class ExpeditionPage : UIPageManager.UIPage
 					bool flag = false;
 					foreach (Card current in cardAlbumList)
 					{
-						if (current.Info.Type == CardTypeVal.Leader)
+						if (current.Info.Type == CardType.General)
 						{
 							// A leader that is missing from the state map or still has a positive
 							// State counts as usable. Only when every leader is at State <= 0 is
@@ -1115,7 +1115,7 @@ public class ExpeditionPage : UIPageManager.UIPage
 
 	private int GetUpgradeHP(Card Data)
 	{
-		CardState cardState = MainUIGeneral.CaculateGroupCardUpgrade_1(Data, null, null);
+		CardDataUpgrade cardState = MainUIGeneral.CaculateGroupCardUpgrade_1(Data, null, null);
 		return cardState.m_HealthPoint;
 	}
 

@@ -397,7 +397,7 @@ public class FeedCardManager : MonoBehaviour
             properties.feedCardType = feedCardType;
 
             // Any other card type leaves NumberTab at its default.
-            if (IncreaseCard.Info.Type == CardType.Soldier)
+            if (IncreaseCard.Info.Type == CardType.General)
             {
                 properties.NumberTab = 1;
             }
@@ -421,7 +421,7 @@ public class FeedCardManager : MonoBehaviour
         {
             GameObject feedPage;
             // Soldier targets use the first prefab; every other type uses feedCardPagePref_1.
-            if (incressCard.Info.Type == CardType.Soldier)
+            if (incressCard.Info.Type == CardType.General)
             {
                 feedPage = NGUITools.AddChild(gameObject, feedCardPagePref);
             }
@@ -1024,7 +1024,7 @@ public class FeedCardManager : MonoBehaviour
     {
         // Only a successful reply advances the course step, but the page closes and the result is
         // read either way.
-        if (msg.ErrorCode == WebMsgErrorCode.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             CourseManager.Instance.NextStepForSendMessage();
         }
@@ -1051,7 +1051,7 @@ public class FeedCardManager : MonoBehaviour
         Main.Instance.HideBottomButtons(false);
 
         // Both branches show the same result page.
-        if (IncreaseCard.Info.Type == CardType.Soldier)
+        if (IncreaseCard.Info.Type == CardType.General)
         {
             FeedCaculatePage.Show_1(gameObject, new Vector3(0, 0, -2), IncreaseCard, basicExpGain, expRatio, skillLevelGain,basicSkExpGain, OnCountExpFinish);
         }

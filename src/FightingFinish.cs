@@ -907,7 +907,7 @@ public class FightingFinish : MonoBehaviour
             return;
         }
 
-        if (tmpCard.Info.Type == CardType.Card)
+        if (tmpCard.Info.Type == CardType.General)
         {
             UICardInfoPage cardinfo = Main.Instance.PageManager.PushPage("UICardInfoPage") as UICardInfoPage;
             cardinfo.DisplayCardInfoForEnemy(tmpCard, 0);

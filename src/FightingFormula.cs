@@ -400,7 +400,7 @@ public class FightingFormula
 		SkillLvInfo.Function skill = null;
 		// Only DoingSkill and Skill1 have skill lists. Any other skill type leaves skill null and
 		// falls back to the plain attack formula.
-		List<SkillLvInfo.Function> _skillList = skillType == SkillType.DoingSkill ? source_attr._pSkills : skillType == SkillType.Skill1 ? source_attr._pSkills1 : null;
+		List<SkillLvInfo.Function> _skillList = skillType == SkillType.Skill0 ? source_attr._pSkills : skillType == SkillType.Skill1 ? source_attr._pSkills1 : null;
 		if (_skillList != null)
 		{
 			for (int i = 0; i < _skillList.Count; i++)
@@ -747,7 +747,7 @@ public class FightingFormula
         float fAtkBuff = 1;
 
 		SkillLvInfo.Function skill = null;
-		List<SkillLvInfo.Function> _skillList = skillType == SkillType.DoingSkill ? source_attr._pSkills : skillType == SkillType.Skill1 ? source_attr._pSkills1 : null;
+		List<SkillLvInfo.Function> _skillList = skillType == SkillType.Skill0 ? source_attr._pSkills : skillType == SkillType.Skill1 ? source_attr._pSkills1 : null;
 		if (_skillList != null)
 		{
 			for (int i = 0; i < _skillList.Count; i++)
@@ -816,7 +816,7 @@ public class FightingFormula
         float fAtkBuff = 1;
 
 		SkillLvInfo.Function skill = null;
-		List<SkillLvInfo.Function> _skillList = skillType == SkillType.DoingSkill ? source_attr._pSkills : skillType == SkillType.Skill1 ? source_attr._pSkills1 : null;
+		List<SkillLvInfo.Function> _skillList = skillType == SkillType.Skill0 ? source_attr._pSkills : skillType == SkillType.Skill1 ? source_attr._pSkills1 : null;
 		if (_skillList != null)
 		{
 			for (int i = 0; i < _skillList.Count; i++)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-using Mabinogi.Array;
 using System.Collections.Generic;
 using System;
 
@@ -56,7 +55,7 @@ public class FightingPage : UIPageManager.UIPage
 		List<Game.Card> list = new List<Game.Card>();
 		foreach (Game.Card card in Game.GameApp.Instance.SelfData.CardAlbum.Values)
 		{
-			if(card.Info.Type == Mabinogi.Fsm.BaseAI.Type.Animal_best) 
+			if(card.Info.Type == Game.CardType.General) 
 			{
 				list.Add(card);
 				

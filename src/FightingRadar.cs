@@ -1,5 +1,4 @@
 using UnityEngine;
-using Game.Utility;
 
 public class FightingRadar : MonoBehaviour {
 	public GameObject	move_center;

@@ -76,7 +76,7 @@ public class FreeGameAnnouncement : UIPageManager.UIPage {
 			var platform = Game.GameApp.Instance.Platform;
 			// Sent as the device field; the NONE platform maps to "ALL", otherwise the enum name
 			// in upper case.
-			return platform == Game.PlatformKind.NONE ? "ALL" : platform.ToString().ToUpper();
+			return platform == Game.PlatformKind.None ? "ALL" : platform.ToString().ToUpper();
 		}
 	}
 

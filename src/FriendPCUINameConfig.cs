@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Game;
-using Iveely.Framework.Serialization;
 
 /// <summary>
 /// Settings panel with on/off choices for name labels over friends' characters and over non-player

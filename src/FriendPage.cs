@@ -1,10 +1,8 @@
 using Game;
-using Iveely.Framework.Serialization;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Utils;
 
 /// <summary>
 /// Friends menu page. It opens the friend list, friend search and friend requests, and opens an

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility;
 
 /// <summary>
 /// A friend list row. Its layout depends on type, and assigning ContactInfo redraws it.

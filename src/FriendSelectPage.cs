@@ -1,5 +1,3 @@
-using App;
-using Config;
 using Game;
 using Global;
 using System;

@@ -282,7 +282,7 @@ public class FriendSkillTable : GUtTable
             {
                 // Only CHARACTER cards are mapped, and the first album key found per rounded
                 // InfoID wins, so each rounded ID maps to one card.
-                if (GameApp.Instance.SelfData.CardAlbum[backgroundCardIDList[i]].Info.Type == ECardType.CHARACTER
+                if (GameApp.Instance.SelfData.CardAlbum[backgroundCardIDList[i]].Info.Type == CardType.General
                     && !infoidToID.ContainsKey(GameApp.Instance.SelfData.CardAlbum[backgroundCardIDList[i]].InfoID / 100 * 100))
                 {
                     infoidToID.Add(GameApp.Instance.SelfData.CardAlbum[backgroundCardIDList[i]].InfoID / 100 * 100, backgroundCardIDList[i]);

@@ -87,7 +87,7 @@ public class GachaPage : UIPageManager.UIPage, GachaProcessPage.GachaCaller
         List<Game.Card> myCardList = new List<Game.Card>();
         foreach (var item in Game.GameApp.Instance.SelfData.CardAlbum.Values)
         {
-            if (item.Info.Type == Game.CardType.Hero)
+            if (item.Info.Type == Game.CardType.General)
                 myCardList.Add(item);
         }
         topframe = Main.Instance.topFrame;

@@ -1,7 +1,6 @@
 #define UNITY_ANDROID
 
 using System;
-using Debug = ExDebug;
 using UnityEngine;
 using Game;
 

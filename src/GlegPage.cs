@@ -1,5 +1,4 @@
 using UnityEngine;
-using UIDefine;
 
 public class GlegPage : UIPageManager.UIPage {
     public AnimationClip[] contentsAni;

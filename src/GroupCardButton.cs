@@ -95,7 +95,7 @@ public class GroupCardButton : MonoBehaviour
         if (Main.Instance.CurrentLevel == null)
             return;
         //染色关卡判定
-        if (CommonData.Instance.LevelSetTable.Data.ContainsKey(Main.Instance.CurrentLevel.Info.m_ID) && card.Info.Type == CardType.Normal)
+        if (CommonData.Instance.LevelSetTable.Data.ContainsKey(Main.Instance.CurrentLevel.Info.m_ID) && card.Info.Type == CardType.General)
         {
             // Counts how many of the stage's column rules this character satisfies; it is reset
             // because the tile can be refilled for another card.

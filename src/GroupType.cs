@@ -94,7 +94,7 @@ public class GroupType : MonoBehaviour
             System.Collections.Generic.List<Game.Card> cardAlbum = MainUIGeneral.GetCardAlbumList();
             foreach (Game.Card card in cardAlbum)
             {
-                if (card.Info.Type == Game.CardType.Character && card.Info.Camp == type)
+                if (card.Info.Type == Game.CardType.General && card.Info.Camp == type)
                 {
                     isEnough = true;
                     break;

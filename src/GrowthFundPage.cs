@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Game;
-using Quest;
+using static Quest;
 
 /// <summary>
 /// Growth-fund page: a list of growth-fund activities on one side and the reward quests of the
@@ -380,7 +380,7 @@ public class GrowthFundPage : UIPageManager.UIPage
         if (tmpCard == null)
             return;
 
-        if (tmpCard.Info.Type == Game.CardType.Character) 
+        if (tmpCard.Info.Type == Game.CardType.General) 
         {
             UICardInfoPage cardInfoPage = manager.PushPage("UICardInfoPage") as UICardInfoPage;
 

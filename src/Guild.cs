@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using Game;
 using GLib;
-using Game.UI;
-using Game.UI.UserControl;
 
 //--------------------------------------------
 public class Guild

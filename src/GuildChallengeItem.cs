@@ -302,7 +302,7 @@ public class GuildChallengeItem : MonoBehaviour {
                         // Entry rules are checked on the client first, and a failure shows why
                         // instead of starting the battle.
                         PlayerData.Instance.EnterLevelGroupCheck(Main.Instance.CurrentLevelGroup.Info, out result);
-                        if (result != EnterLevelResult.Rule_Satisfy) {
+                        if (result != EnterLevelResult.OK) {
                             GameAudioManager.PlaySound("Sound/UI/UI_lock");
                             UIMessageBoxInfo info = new UIMessageBoxInfo();
                             info.title = CommonData.Instance.TranslatedString(5000031);

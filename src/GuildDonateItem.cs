@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Game;
-using Network;
 
 /// <summary>
 /// One guild feature row: it shows level, progress and effect, opens the tier popup, sends the

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Game;
 using UnityEngine;
-using Pvp;
+using static Pvp;
 
 public class GuildShopPage : UIPageManager.UIPage
 {
@@ -454,7 +454,7 @@ public class GuildShopPage : UIPageManager.UIPage
 		List<Card> list = new List<Card>();
 		foreach (Card card in GameApp.Instance.SelfData.CardAlbum.Values)
 		{
-			if (card.Info.Type == CardType.Final)
+			if (card.Info.Type == CardType.General)
 			{
 				list.Add(card);
 			}

@@ -147,7 +147,7 @@ public class HUDContinueGame : MonoBehaviour
     void _OnRecvRevive(WebMsg msg)
     {
         Game.PurchaseProductMsg s2c = (Game.PurchaseProductMsg)msg;
-        if (s2c.m_Result == Game.MsgResult.Success)
+        if (s2c.m_Result == Game.PurchaseProductResult.OK)
         {
             GameObject goMainController = GameObject.FindGameObjectWithTag("main_control");
             if (goMainController)

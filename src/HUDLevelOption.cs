@@ -48,7 +48,7 @@ public class HUDLevelOption : MonoBehaviour {
 			!_pMainController.BossCamMove &&
 		    _pMainController.IsMainPCAlive && 
 			!_pMainController.IsShowingControllerMenu && 
-			TELRIRELFightingState.Instance.flow <= TELRIRELFightingState.FightFlow.FINISH_CNT) 
+			TELRIRELFightingState.Instance.flow <= TELRIRELFightingState.Flow.Playing) 
 		{
 			// 確認是否有必要機強關卡
 			string tutorialString = string.Empty ;

@@ -137,7 +137,7 @@ public class HUDOptionDialog : MonoBehaviour {
 		// In ranked PvP the dialog closes itself once the fight state moves past Wave, so it
 		// cannot hold the match paused.
 		if( GameController.GetButtonDown( "Pause" , JoyNum.All ) || 
-		(PvpRankBattle.active == true && TELRIRELFightingState.Instance.flow > TELRIRELFightingState.FightingStates.Wave) )
+		(PvpRankBattle.active == true && TELRIRELFightingState.Instance.flow > TELRIRELFightingState.Flow.Playing) )
 		{
 			OnContinueClick();
 		}

@@ -56,7 +56,7 @@ public class HUDPvpOption : MonoBehaviour
 				if (_pMainController.GameState == (int)GameState.Playing
 					&& _pMainController.IsMainPCAlive
 					&& _pMainController.IsShowingControllerMenu == false
-					&& TELRIRELFightingState.Instance.flow <= TELRIRELFightingState.State.Playing)
+					&& TELRIRELFightingState.Instance.flow <= TELRIRELFightingState.Flow.Playing)
 				{
 					string isTutorial = _pMainController.IsTutorialMode ? "_Tutorial" : string.Empty;
 					GameObject uiObj = Instantiate(Resources.Load ("UILocal/HUD/HUD_OptionDialog" + isTutorial)) as GameObject;

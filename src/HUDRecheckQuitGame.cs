@@ -74,7 +74,7 @@ public class HUDRecheckQuitGame : MonoBehaviour
 		{
 			// In ranked battles the dialog closes itself once the fight moves past Playing,
 			// returning to the options dialog.
-			if (TELRIRELFightingState.Instance.flow > TELRIRELFightingState.State.Playing)
+			if (TELRIRELFightingState.Instance.flow > TELRIRELFightingState.Flow.Playing)
 			{
 				OnCancelClick ();
 			}

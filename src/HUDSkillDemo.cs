@@ -168,11 +168,11 @@ public class HUDSkillDemo : MonoBehaviour {
         // No second pause menu is opened while a pause or quit dialog already exists.
         if (GameObject.Find("HUD_OptionDialog") == null&&GameObject.Find("HUD_RecheckQuitGame") == null)
 		{
-			if (_pMainController != null && _pMainController.GameState == (int)GameState.RUNNING && !_pMainController.BossCamMove && 
+			if (_pMainController != null && _pMainController.GameState == (int)GameState.Playing && !_pMainController.BossCamMove && 
 				_pMainController.IsMainPCAlive && !_pMainController.IsShowingControllerMenu) 
 			{
 				// The pause menu is only offered in the early battle flow states, up to TWO.
-				if ((int)TELRIRELFightingState.Instance.flow <= (int)EBattleFlowState.TWO) {
+				if ((int)TELRIRELFightingState.Instance.flow <= (int)TELRIRELFightingState.Flow.Playing) {
 					// Tutorial mode loads a separate dialog prefab with a "_Tutorial" suffix.
 					string hud_prefix = _pMainController.IsTutorialMode ? "_Tutorial" : string.Empty;
 					GameObject optionDialog = Instantiate(Resources.Load("UILocal/HUD/HUD_OptionDialog" + hud_prefix)) as GameObject;

@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Game;
-using Quest;
-using Welrovo.GameData;
-using Welrovo.Util;
+using static Quest;
 
 public class IAPGiftBagPage : UIPageManager.UIPage
 {
@@ -427,7 +425,7 @@ public class IAPGiftBagPage : UIPageManager.UIPage
         // Hero cards open UICardInfoPage and hide this content. Fragment, item and equipment cards
         // open a detail box whose second action shows the content again. Other types only clear
         // tmpCard.
-        if (tmpCard.Info.Type == CardType.Hero)
+        if (tmpCard.Info.Type == CardType.General)
         {
             UICardInfoPage page = manager.PushPage("UICardInfoPage") as UICardInfoPage;
             page.AtlasCardInfo(tmpCard,false, false);

@@ -677,7 +677,7 @@ public class Influence : MonoBehaviour
     public void ApplySkillInfluence(SkillType skillType)
     {
         // NonnegativeSP maps to UseSkill0; every other skill type maps to UseSkill1.
-        int ctype = ((skillType == SkillType.NonnegativeSP) ? (int)CoditionType.UseSkill0 : (int)CoditionType.UseSkill1);
+        int ctype = ((skillType == SkillType.Skill0) ? (int)CoditionType.UseSkill0 : (int)CoditionType.UseSkill1);
         if (_pInfluences.ContainsKey(ctype) == true)
         {
             foreach (SkillLvInfo info in _pInfluences[ctype])

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Game;
-using NewResourceSolution;
-using Network;
-using Newbie;
-using Phoenix.Communication;
 using UnityEngine;
 
 public class IntegratePVPPage : UIPageManager.UIPage

@@ -1,4 +1,4 @@
-using Invite;
+using static Invite;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

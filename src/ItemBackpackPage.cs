@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Game;
-using Quest;
+using static Quest;
 using UnityEngine;
 using System.Collections.ObjectModel;
 
@@ -371,7 +371,7 @@ public class ItemBackpackPage : UIPageManager.UIPage
         List<Card> ListPlayCard = new List<Card>();
         for (int i = 0; i < CardPlayerAll.Count; i++)
         {
-            if (CardPlayerAll[i].Info.Type == CardType.CardType_Character)
+            if (CardPlayerAll[i].Info.Type == CardType.General)
             {
                 ListPlayCard.Add(CardPlayerAll[i]);
             }
@@ -1080,7 +1080,7 @@ public class ItemBackpackPage : UIPageManager.UIPage
             getCharacterCardList = new List<int>();
             foreach (Card currCard in exceptEquipmentCard)
             {
-                if (currCard.Info.Type == CardType.CardType_Character)
+                if (currCard.Info.Type == CardType.General)
                 {
                     getCharacterCardList.Add(currCard.InfoID);
                 }

@@ -2,7 +2,6 @@ using UnityEngine;
 using Game;
 using System;
 using System.Collections.Generic;
-using ZhuXian;
 using KingTable;
 
 /// <summary>

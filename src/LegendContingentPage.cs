@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Game;
-using JALVEDOR.Game.Event;
 
 public class LegendContingentPage : UIPageManager.UIPage
 {

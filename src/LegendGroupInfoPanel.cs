@@ -133,7 +133,7 @@ public class LegendGroupInfoPanel : MonoBehaviour
                 GameApp.Instance.SelfData.EnterLevelGroupCheck(LevelGroup.Info, out result);
                 // Locked if either check fails. A group with required level 10 stays locked for a
                 // level 12 player when the entry check gives anything but Success.
-                if (GameApp.Instance.SelfData.Level < CommonData.Instance.LevelGroupTable.Data[LevelGroupId].m_GroupOpenLevel || result != EnterLevelResult.Success)
+                if (GameApp.Instance.SelfData.Level < CommonData.Instance.LevelGroupTable.Data[LevelGroupId].m_GroupOpenLevel || result != EnterLevelResult.OK)
                 {
                     m_PassLevelList.Add(false);
                 }

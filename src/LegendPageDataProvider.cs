@@ -29,7 +29,7 @@ public class LegendPageDataProvider : UIDataProvider
             LevelGroup.Info = CommonData.Instance.LevelGroupTable.Data[activity.Info.m_Parameters[i]];
             // An activity that is not Available still lists its groups, but they are marked
             // Locked.
-            LevelGroup.Status = status == Activity.StatusKind.Available ? LevelStatus.Enabled : LevelStatus.Locked;
+            LevelGroup.Status = status == Activity.StatusKind.Available ? LevelStatus.Enabled : LevelStatus.Disabled;
             LevelGroup.OpenActivityID = activity.Info.m_ID;
             foreach (var levelInfo in LevelGroup.Info.m_Levels)
             {
@@ -40,7 +40,7 @@ public class LegendPageDataProvider : UIDataProvider
                     continue;
                 Game.Level level = new Game.Level();
                 level.Info = levelInfo;
-                level.Status = result == EnterLevelResult.Success ? LevelStatus.Enabled : LevelStatus.Locked;
+                level.Status = result == EnterLevelResult.OK ? LevelStatus.Enabled : LevelStatus.Disabled;
                 LevelGroup.LevelList.Add(level);
             }
             LevelGroupList.Add(LevelGroup);

@@ -475,7 +475,7 @@ public class LevelInfoPanel : MonoBehaviour {
 			GameApp.Instance.MsgHandler.GetActPlaymore(m_CurLevelGroupID,
 			                                           (msg) => {
 				GetActPlaymoreMsg newmsg =msg as GetActPlaymoreMsg;
-				if(newmsg.ErrorCode==GetActPlaymoreMsg.EC.EC_OK)
+				if(newmsg.ErrorCode==ErrorCode.None)
 				{
 					// On success the top frame is refreshed for the new gold and the attempts
 					// label is recomputed from current data.

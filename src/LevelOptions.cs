@@ -22,7 +22,7 @@ public class LevelOptions : MonoBehaviour {
 			{
 				EnterLevelResult result;
 				PlayerData.Instance.EnterLevelGroupCheck(levelGroup.Info, out result);
-				if(result== EnterLevelResult.EnterLevel_OK)
+				if(result== EnterLevelResult.OK)
 				{
 					Name.text = levelGroup.Info.Name;
 				}

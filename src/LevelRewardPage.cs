@@ -254,7 +254,7 @@ public class LevelRewardPage : UIPageManager.UIPage {
 		// The reward list is hidden while the card detail is open; backToGiftPage shows it again
 		// when the detail box closes.
 		contents.SetActive( false );
-		if( CardType.BT_CT_MONSTER == this.tmpCard.Info.Type ) {
+		if( CardType.General == this.tmpCard.Info.Type ) {
 			if( null != this.aniTop ) { aniTop.SetActive( false ); }
 			UICardInfoPage	uiCardInfoPage = this.manager.PushPage("UICardInfoPage") as UICardInfoPage;
 			uiCardInfoPage.AtlasCardInfo( this.tmpCard, false, false );

@@ -304,7 +304,7 @@ public class LocalNotificationManager
             List<Game.Activity> acts = Game.GameApp.Instance.ActivityData.GetTypeOfActivities(Game.ActivityType.LevelGroup);
             foreach (var item in acts)
             {
-                if (item.IsStartToday && item.CheckStatus == Game.ActivityStatusType.Available)
+                if (item.IsStartToday && item.CheckStatus == Game.Activity.StatusKind.Available)
                 {
                     // A start time already passed gives a negative delay, and that entry is still
                     // added.

@@ -413,7 +413,7 @@ public class LoginPage : UIPageManager.UIPage
             UpdatePage.Instance.ShowLoadingBox("login/login");
             WebService.CWebService.Request("login/login", string.Empty, new
             {
-                kind = (int)LoginKind.PelvoNo,
+                kind = (int)LoginKind.PelvoNoSDK,
                 username = pelvoNo.Username,
                 password = code,
                 extra = Game.GameApp.Instance.GetMachineID(),
@@ -1083,7 +1083,7 @@ public class LoginPage : UIPageManager.UIPage
         // The cast returns null for any other message type, and the next line would then throw.
         Game.GetPlayerMsg getPlayerMsg = msg as Game.GetPlayerMsg;
 
-        if (getPlayerMsg.ErrorCode != Protocol.ErrorCodeOrNull.SUCCESS)
+        if (getPlayerMsg.ErrorCode != ErrorCode.None)
         {
             UpdatePage.Instance.ShowLoginFailMsgBox(() => { OnLoggedIn(); }, () => { BackStartPage(); });
         }
@@ -1375,7 +1375,7 @@ public class LoginPage : UIPageManager.UIPage
     /// </summary>
     void OnTaskDone(Task task, WebMsg msg)
     {
-        task.Status = msg.ErrorCode != Protocol.ErrorCodeOrNull.SUCCESS ? Task.StatusKind.Failed : Task.StatusKind.Succeeded;
+        task.Status = msg.ErrorCode != ErrorCode.None ? Task.StatusKind.Failed : Task.StatusKind.Succeeded;
 
         bool error = false;
         int TaskListIndex = GetTaskListIndex(task);

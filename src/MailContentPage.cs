@@ -264,7 +264,7 @@ public class MailContentPage :  UIPageManager.UIPage
     {
         // Leaving a mail that carries any attachment kind deletes it. Only a mail whose attachment
         // kind is Null is kept in the inbox.
-        if (CurrentMail.m_Attachment.m_Type == (int)AttachmentKind.Null)
+        if (CurrentMail.m_Attachment.m_Type == (int)AttachmentKind.None)
             LeaveMailContentPage();
         else
             DeleteMailFunction();

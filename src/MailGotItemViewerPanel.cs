@@ -72,7 +72,7 @@ public class MailGotItemViewerPanel : MonoBehaviour {
                     {
                         continue;
                     }
-                    if(CommonData.Instance.CardInfoTable.Data[mailList[i].m_Attachment.m_ID].Type != (int)CardInfo.CardType.Character)
+                    if(CommonData.Instance.CardInfoTable.Data[mailList[i].m_Attachment.m_ID].Type != (int)CardType.General)
                     {
                         continue;
                     }

@@ -378,7 +378,7 @@ public class MailViewerPage : UIPageManager.UIPage
 		Card card = MainUIGeneral.GenerateDefaultCard(cardID);
 
 		//所有类型的卡片处理
-		if (card.Info.Type == Game.CardType.Card)
+		if (card.Info.Type == Game.CardType.General)
 		{
 			MailViewerPanel mailViewerPanel = widgetCollector.gameObject.GetComponent<MailViewerPanel>();
 
@@ -468,7 +468,7 @@ public class MailViewerPage : UIPageManager.UIPage
 		Card card = MainUIGeneral.GenerateDefaultCard(cardID);
 
 		//所有类型的卡片处理
-		if (card.Info.Type == Game.CardType.Card)
+		if (card.Info.Type == Game.CardType.General)
 		{
 			MailViewerPanel mailViewerPanel = widgetCollector.gameObject.GetComponent<MailViewerPanel>();
 

@@ -221,7 +221,7 @@ public class MainPage : UIPageManager.UIPage
         GameApp.Instance.MsgHandler.Listener.OnGetChat = delegate (WebMsg msg)
         {
             GetChatMsg chatMsg = msg as GetChatMsg;
-            if (ErrorCode.OK == chatMsg.ErrorCode)
+            if (ErrorCode.None == chatMsg.ErrorCode)
             {
                 if (0 < chatMsg.m_AllChatInfo.Count)
                 {

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Game;
-using CYRIRO;
-using CYRIRO.Message;
 
 public class MasteriesPage : UIPageManager.UIPage {
 	private UIPageManager manager;

@@ -805,9 +805,9 @@ public class MaterialGuide : MonoBehaviour
                 // prerequisite group is cleared, the player level is at least m_GroupOpenLevel,
                 // and the level check is Ok. OnBtnClicked repeats the same test before opening the
                 // raids page.
-                if (result1 == EnterLevelResult.Ok && GameApp.Instance.SelfData.IsLevelGroupClear(temp1.Info.m_GroupOpenTypeID) && temp1.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
+                if (result1 == EnterLevelResult.OK && GameApp.Instance.SelfData.IsLevelGroupClear(temp1.Info.m_GroupOpenTypeID) && temp1.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
                 {
-                    if (result2 == EnterLevelResult.Ok)
+                    if (result2 == EnterLevelResult.OK)
                     {
                         SetupBtn(LevelBtn1, DropList[0].m_ID, CommonData.Instance.LevelGroupTable.Data[DropList[0].LevelGroupID].Type, CommonData.Instance.LevelGroupTable.Data[DropList[0].LevelGroupID].Name, DropList[0].Name, "Btn1", true);
                     }
@@ -834,9 +834,9 @@ public class MaterialGuide : MonoBehaviour
                 EnterLevelResult result2;
                 PlayerData.Instance.EnterLevelCheck(DropList[0], out result2);
 
-                if (result1 == EnterLevelResult.Ok && GameApp.Instance.SelfData.IsLevelGroupClear(temp1.Info.m_GroupOpenTypeID) && temp1.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
+                if (result1 == EnterLevelResult.OK && GameApp.Instance.SelfData.IsLevelGroupClear(temp1.Info.m_GroupOpenTypeID) && temp1.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
                 {
-                    if (result2 == EnterLevelResult.Ok)
+                    if (result2 == EnterLevelResult.OK)
                     {
                         SetupBtn(LevelBtn1, DropList[0].m_ID, CommonData.Instance.LevelGroupTable.Data[DropList[0].LevelGroupID].Type, CommonData.Instance.LevelGroupTable.Data[DropList[0].LevelGroupID].Name, DropList[0].Name, "Btn1", true);
 
@@ -858,9 +858,9 @@ public class MaterialGuide : MonoBehaviour
                 EnterLevelResult result4;
                 PlayerData.Instance.EnterLevelCheck(DropList[1], out result4);
 
-                if (result3 == EnterLevelResult.Ok && GameApp.Instance.SelfData.IsLevelGroupClear(temp2.Info.m_GroupOpenTypeID) && temp2.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
+                if (result3 == EnterLevelResult.OK && GameApp.Instance.SelfData.IsLevelGroupClear(temp2.Info.m_GroupOpenTypeID) && temp2.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
                 {
-                    if (result4 == EnterLevelResult.Ok)
+                    if (result4 == EnterLevelResult.OK)
                     {
                         SetupBtn(LevelBtn2, DropList[1].m_ID, CommonData.Instance.LevelGroupTable.Data[DropList[1].LevelGroupID].Type, CommonData.Instance.LevelGroupTable.Data[DropList[1].LevelGroupID].Name, DropList[1].Name, "Btn2", true);
                     }
@@ -887,9 +887,9 @@ public class MaterialGuide : MonoBehaviour
                 EnterLevelResult result2;
                 PlayerData.Instance.EnterLevelCheck(DropList[0], out result2);
 
-                if (result1 == EnterLevelResult.Ok && GameApp.Instance.SelfData.IsLevelGroupClear(temp1.Info.m_GroupOpenTypeID) && temp1.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
+                if (result1 == EnterLevelResult.OK && GameApp.Instance.SelfData.IsLevelGroupClear(temp1.Info.m_GroupOpenTypeID) && temp1.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
                 {
-                    if (result2 == EnterLevelResult.Ok)
+                    if (result2 == EnterLevelResult.OK)
                     {
                         SetupBtn(LevelBtn1, DropList[0].m_ID, CommonData.Instance.LevelGroupTable.Data[DropList[0].LevelGroupID].Type, CommonData.Instance.LevelGroupTable.Data[DropList[0].LevelGroupID].Name, DropList[0].Name, "Btn1", true);
                     }
@@ -909,9 +909,9 @@ public class MaterialGuide : MonoBehaviour
                 EnterLevelResult result4;
                 PlayerData.Instance.EnterLevelCheck(DropList[1], out result4);
 
-                if (result3 == EnterLevelResult.Ok && GameApp.Instance.SelfData.IsLevelGroupClear(temp2.Info.m_GroupOpenTypeID) && temp2.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
+                if (result3 == EnterLevelResult.OK && GameApp.Instance.SelfData.IsLevelGroupClear(temp2.Info.m_GroupOpenTypeID) && temp2.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
                 {
-                    if (result4 == EnterLevelResult.Ok)
+                    if (result4 == EnterLevelResult.OK)
                     {
                         SetupBtn(LevelBtn2, DropList[1].m_ID, CommonData.Instance.LevelGroupTable.Data[DropList[1].LevelGroupID].Type, CommonData.Instance.LevelGroupTable.Data[DropList[1].LevelGroupID].Name, DropList[1].Name, "Btn2", true);
 
@@ -932,9 +932,9 @@ public class MaterialGuide : MonoBehaviour
                 EnterLevelResult result6;
                 PlayerData.Instance.EnterLevelCheck(DropList[2], out result6);
 
-                if (result5 == EnterLevelResult.Ok && GameApp.Instance.SelfData.IsLevelGroupClear(temp3.Info.m_GroupOpenTypeID) && temp3.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
+                if (result5 == EnterLevelResult.OK && GameApp.Instance.SelfData.IsLevelGroupClear(temp3.Info.m_GroupOpenTypeID) && temp3.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
                 {
-                    if (result6 == EnterLevelResult.Ok)
+                    if (result6 == EnterLevelResult.OK)
                     {
                         SetupBtn(LevelBtn3, DropList[2].m_ID, CommonData.Instance.LevelGroupTable.Data[DropList[2].LevelGroupID].Type, CommonData.Instance.LevelGroupTable.Data[DropList[2].LevelGroupID].Name, DropList[2].Name, "Btn3", true);
                     }
@@ -1088,7 +1088,7 @@ public class MaterialGuide : MonoBehaviour
             PlayerData.Instance.EnterLevelGroupCheck(levelGroup.Info, out difficultyLock);
             EnterLevelResult result;
             PlayerData.Instance.EnterLevelCheck(DropList[0], out result);
-            if (result == EnterLevelResult.Ok && difficultyLock == EnterLevelResult.Ok &&
+            if (result == EnterLevelResult.OK && difficultyLock == EnterLevelResult.OK &&
                 GameApp.Instance.SelfData.IsLevelGroupClear(levelGroup.Info.m_GroupOpenTypeID) && levelGroup.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
             {
 
@@ -1146,7 +1146,7 @@ public class MaterialGuide : MonoBehaviour
             PlayerData.Instance.EnterLevelCheck(DropList[1], out result);
 
 
-            if (result == EnterLevelResult.Ok && difficultyLock == EnterLevelResult.Ok &&
+            if (result == EnterLevelResult.OK && difficultyLock == EnterLevelResult.OK &&
                 GameApp.Instance.SelfData.IsLevelGroupClear(levelGroup.Info.m_GroupOpenTypeID) && levelGroup.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
             {
 
@@ -1203,7 +1203,7 @@ public class MaterialGuide : MonoBehaviour
             EnterLevelResult result;
             PlayerData.Instance.EnterLevelCheck(DropList[2], out result);
 
-            if (result == EnterLevelResult.Ok && difficultyLock == EnterLevelResult.Ok &&
+            if (result == EnterLevelResult.OK && difficultyLock == EnterLevelResult.OK &&
                 GameApp.Instance.SelfData.IsLevelGroupClear(levelGroup.Info.m_GroupOpenTypeID) && levelGroup.Info.m_GroupOpenLevel <= GameApp.Instance.SelfData.Level)
             {
 

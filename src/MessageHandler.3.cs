@@ -31,7 +31,7 @@ public partial class MessageHandler
         // This success, callback or HandleErrors split recurs in every handler below. With
         // HandleErrorByCallback set, failed replies go to the same listener, which must then check
         // ErrorCode itself.
-        if (get_escort_challenge_reward.ErrorCode == ErrorCode.Success)
+        if (get_escort_challenge_reward.ErrorCode == ErrorCode.None)
         {
             Listener.Onget_escort_challenge_reward(get_escort_challenge_reward);
             // A missing card list means no reward cards, not an error.
@@ -61,7 +61,7 @@ public partial class MessageHandler
     public void _Onget_escort_challenge_record(CWebServiceResult rslt)
     {
         Game.get_escort_challenge_record get_escort_challenge_record = _ProcessReceiveMsg(rslt) as Game.get_escort_challenge_record;
-        if (get_escort_challenge_record.ErrorCode == ErrorCode.Success)
+        if (get_escort_challenge_record.ErrorCode == ErrorCode.None)
         {
             Listener.Onget_escort_challenge_record(get_escort_challenge_record);
         }
@@ -82,7 +82,7 @@ public partial class MessageHandler
     public void _Onget_escort_attack_card_state(CWebServiceResult rslt)
     {
         Game.get_escort_attack_card_state get_escort_attack_card_state = _ProcessReceiveMsg(rslt) as Game.get_escort_attack_card_state;
-        if (get_escort_attack_card_state.ErrorCode == ErrorCode.Success)
+        if (get_escort_attack_card_state.ErrorCode == ErrorCode.None)
         {
             Listener.Onget_escort_attack_card_state(get_escort_attack_card_state);
         }
@@ -103,7 +103,7 @@ public partial class MessageHandler
     public void _Onget_escort_def_card_state(CWebServiceResult rslt)
     {
         Game.get_escort_def_card_state get_escort_def_card_state = _ProcessReceiveMsg(rslt) as Game.get_escort_def_card_state;
-        if (get_escort_def_card_state.ErrorCode == ErrorCode.Success)
+        if (get_escort_def_card_state.ErrorCode == ErrorCode.None)
         {
             Listener.Onget_escort_def_card_state(get_escort_def_card_state);
         }
@@ -124,7 +124,7 @@ public partial class MessageHandler
     public void _Onset_escort_buff(CWebServiceResult rslt)
     {
         Game.set_escort_buff set_escort_buff = _ProcessReceiveMsg(rslt) as Game.set_escort_buff;
-        if (set_escort_buff.ErrorCode == ErrorCode.Success)
+        if (set_escort_buff.ErrorCode == ErrorCode.None)
         {
             Listener.Onset_escort_buff(set_escort_buff);
         }
@@ -145,7 +145,7 @@ public partial class MessageHandler
     public void _Onget_escort_buff_record(CWebServiceResult rslt)
     {
         Game.get_escort_buff_record get_escort_buff_record = _ProcessReceiveMsg(rslt) as Game.get_escort_buff_record;
-        if (get_escort_buff_record.ErrorCode == ErrorCode.Success)
+        if (get_escort_buff_record.ErrorCode == ErrorCode.None)
         {
             Listener.Onget_escort_buff_record(get_escort_buff_record);
         }
@@ -180,7 +180,7 @@ public partial class MessageHandler
                     CommonData.Instance.GiftPackageEvent.UpdateTable(list);
                 }
             
-            if (msg.ErrorCode == ErrorCode.Success)
+            if (msg.ErrorCode == ErrorCode.None)
             {
                 callback(msg);
             }
@@ -200,7 +200,7 @@ public partial class MessageHandler
         {
             GetCardAlbumMsg msg = _ProcessReceiveMsg(rslt) as GetCardAlbumMsg;
 
-            if (msg.ErrorCode == ErrorCode.Success)
+            if (msg.ErrorCode == ErrorCode.None)
             {
                 // Album cards are merged into the local album on success, before the caller's
                 // callback runs.
@@ -227,7 +227,7 @@ public partial class MessageHandler
         {
             GetCardGroupMsg _msg = _ProcessReceiveMsg(rslt) as GetCardGroupMsg;
 
-            if (_msg.ErrorCode == ErrorCode.Success)
+            if (_msg.ErrorCode == ErrorCode.None)
             {
                 // The group list is replaced whole, not merged.
                 GameApp.Instance.SelfData.CardGroupList = _msg.m_CardGroupList;
@@ -253,7 +253,7 @@ public partial class MessageHandler
         {
             GetCardRecordsMsg _msg = _ProcessReceiveMsg(rslt) as GetCardRecordsMsg;
 
-            if (_msg.ErrorCode == ErrorCode.Success)
+            if (_msg.ErrorCode == ErrorCode.None)
             {
                 // Card records are replaced whole, not merged.
                 GameApp.Instance.SelfData.CardRecords = _msg.m_Records;
@@ -348,7 +348,7 @@ public partial class MessageHandler
     {
         var msg = _ProcessReceiveMsg(rslt) as FormCardGroupMsg;
 
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             Listener.OnFormCardGroup(msg);
             // A single-group request carries no m_GroupData, so only m_GroupID is reported as
@@ -378,7 +378,7 @@ public partial class MessageHandler
     {
         var msg = _ProcessReceiveMsg(rslt) as SellCardMsg;
 
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             // The sold cards are removed whole, whatever their amount. The sale price is added to
             // the local silver balance.
@@ -421,7 +421,7 @@ public partial class MessageHandler
     private void _OnSoldCardWithAmount(CWebServiceResult rslt)
     {
         var msg = _ProcessReceiveMsg(rslt) as SoldCardWithAmountMsg;
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             // m_Result can be false even when ErrorCode is Success. Local state is then left as it
             // was, but the frame refresh and the listener still run.
@@ -491,7 +491,7 @@ public partial class MessageHandler
     {
         var msg = _ProcessReceiveMsg(rslt) as FeedCardMsg;
 
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             // Fee fields are subtracted as the server reports them. A reply usually sets only one
             // of them, leaving the other at zero.
@@ -542,7 +542,7 @@ public partial class MessageHandler
     {
         var msg = _ProcessReceiveMsg(rslt) as UseCardMsg;
 
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             GameApp.Instance.SelfData.AddCard(msg.m_TargetCard);
             // The same stack rule as selling applies: reduce when more remain, otherwise remove
@@ -569,7 +569,7 @@ public partial class MessageHandler
     {
         var msg = _ProcessReceiveMsg(rslt) as UseCardMsg;
 
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             if (msg.m_Result)//使用成功
             {
@@ -629,7 +629,7 @@ public partial class MessageHandler
     public void _OnGetOpponentData(CWebServiceResult rslt)
     {
         var msg = _ProcessReceiveMsg(rslt) as GetOpponentGroupDataMsg;
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
         {
            
             Listener.OnopponentGroupData(msg);
@@ -647,7 +647,7 @@ public partial class MessageHandler
     public void _OnEquipCard(CWebServiceResult rslt)
     {
         var msg = _ProcessReceiveMsg(rslt) as EquipCardMsg;
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             Card targetCard=null;
             GameApp.Instance.SelfData.AddCard(msg.m_Card);
@@ -739,7 +739,7 @@ public partial class MessageHandler
     {
         var msg = _ProcessReceiveMsg(rslt) as CardWakeupMsg;
 
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             // As with selling, a Success reply with m_Result false changes nothing locally but
             // still reaches the listener.
@@ -813,7 +813,7 @@ public partial class MessageHandler
     {
         var msg = _ProcessReceiveMsg(rslt) as CardRankupMsg;
 
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             if (msg.m_Result)
             {
@@ -878,7 +878,7 @@ public partial class MessageHandler
     {
         var msg = _ProcessReceiveMsg(rslt) as RemoveNewCardState;
 
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
         {
         }
         else if (HandleErrorByCallback)
@@ -906,7 +906,7 @@ public partial class MessageHandler
         var msg = _ProcessReceiveMsg(rslt) as BuyGachaMsg;
         // The gacha timer display is refreshed on every reply, including failures.
         Main.Instance.RefreshGachaTime();
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             GameApp.Instance.SelfData.AddCards(msg.m_CardList);
             GameApp.Instance.SelfData.AddCards(msg.m_EquipCardList);
@@ -987,7 +987,7 @@ public partial class MessageHandler
         {
             NewbieGachaRecord _msg = _ProcessReceiveMsg(rslt) as NewbieGachaRecord;
 
-            if (_msg.ErrorCode == ErrorCode.Success)
+            if (_msg.ErrorCode == ErrorCode.None)
             {
                 // Both newbie flags are overwritten from the server, so a local flag set by
                 // BuyGacha is replaced by the server's value.
@@ -1020,7 +1020,7 @@ public partial class MessageHandler
     {
         var msg = _ProcessReceiveMsg(rslt) as SurpassCardMsg;
 
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             // The material is removed whole, whatever its amount, before the updated target card
             // is stored.

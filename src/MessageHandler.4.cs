@@ -23,7 +23,7 @@ public partial class MessageHandler
 		LockCardMsg msg = this._ProcessReceiveMsg(rslt) as LockCardMsg;
 		// Lock flags are applied only to cards still in the album; ids the client no longer holds
 		// are skipped. m_CardValueList is read by the same index as m_CardIDList.
-		if (msg.ErrorCode == SSMsgGeneral.SSErrorCode.SS_OK)
+		if (msg.ErrorCode == ErrorCode.None)
 		{
 			for (int i = 0; i < msg.m_CardIDList.Count; ++i)
 			{
@@ -629,7 +629,7 @@ public partial class MessageHandler
 		GetPersonalInboxMsg msg = new GetPersonalInboxMsg();
 		this._SendMsg(msg, (CWebServiceResult rslt) => {
 			GetPersonalInboxMsg ret = this._ProcessReceiveMsg(rslt) as GetPersonalInboxMsg;
-			if (ret.ErrorCode == SSMsgGeneral.SSErrorCode.SS_OK)
+			if (ret.ErrorCode == ErrorCode.None)
 			{
 				// The time of the last successful fetch is recorded with Unity's Time.time,
 				// seconds since startup.
@@ -668,7 +668,7 @@ public partial class MessageHandler
 	private void _OnReadMail(CWebServiceResult rslt)
 	{
 		ReadMailMsg msg = this._ProcessReceiveMsg(rslt) as ReadMailMsg;
-		if (msg.ErrorCode == SSMsgGeneral.SSErrorCode.SS_OK)
+		if (msg.ErrorCode == ErrorCode.None)
 		{
 			Mail m;
 			// The read time is only recorded for mails already in the local inbox.
@@ -708,7 +708,7 @@ public partial class MessageHandler
 	private void _OnDeleteMail(CWebServiceResult rslt)
 	{
 		DeleteMailMsg msg = this._ProcessReceiveMsg(rslt) as DeleteMailMsg;
-		if (msg.ErrorCode == SSMsgGeneral.SSErrorCode.SS_OK)
+		if (msg.ErrorCode == ErrorCode.None)
 		{
 			// Every id the server echoes back is removed; Remove ignores ids not present.
 			for (int i = 0; i < msg.m_MailIDList.Count; ++i)
@@ -740,7 +740,7 @@ public partial class MessageHandler
 	private void _OnGetAttachment(CWebServiceResult rslt)
 	{
 		GetAttachmentMsg msg = this._ProcessReceiveMsg(rslt) as GetAttachmentMsg;
-		if (msg.ErrorCode == SSMsgGeneral.SSErrorCode.SS_OK)
+		if (msg.ErrorCode == ErrorCode.None)
 		{
 			Mail m = null;
 			PlayerData data = GameApp.Instance.SelfData;
@@ -830,7 +830,7 @@ public partial class MessageHandler
 	/// </summary>
 	private void _OnGetAttachmentMsg(GetAttachmentMsg msg)
 	{
-		if (msg.ErrorCode == SSMsgGeneral.SSErrorCode.SS_OK)
+		if (msg.ErrorCode == ErrorCode.None)
 		{
 			Mail m = null;
 			PlayerData data = GameApp.Instance.SelfData;
@@ -921,7 +921,7 @@ public partial class MessageHandler
 	private void _OnSendMail(CWebServiceResult rslt)
 	{
 		SendMailMsg msg = this._ProcessReceiveMsg(rslt) as SendMailMsg;
-		if (msg.ErrorCode == SSMsgGeneral.SSErrorCode.SS_OK)
+		if (msg.ErrorCode == ErrorCode.None)
 		{
 			Listener.OnSendMail(msg);
 		}
@@ -968,7 +968,7 @@ public partial class MessageHandler
 		GetInstanceMsg msg = new GetInstanceMsg();
 		this._SendMsg(msg, (CWebServiceResult rslt) => {
 			GetInstanceMsg ret = this._ProcessReceiveMsg(rslt) as GetInstanceMsg;
-			if (ret.ErrorCode == SSMsgGeneral.SSErrorCode.SS_OK)
+			if (ret.ErrorCode == ErrorCode.None)
 			{
 				// The stored level progress is replaced as a whole by the server's value.
 				GameApp.Instance.SelfData.LevelInstance = ret.m_Level;
@@ -993,7 +993,7 @@ public partial class MessageHandler
 		GetLevelRecordsMsg msg = new GetLevelRecordsMsg();
 		this._SendMsg(msg, (CWebServiceResult rslt) => {
 			GetLevelRecordsMsg ret = this._ProcessReceiveMsg(rslt) as GetLevelRecordsMsg;
-			if (ret.ErrorCode == SSMsgGeneral.SSErrorCode.SS_OK)
+			if (ret.ErrorCode == ErrorCode.None)
 			{
 				// Level records are replaced as a whole, not merged.
 				GameApp.Instance.SelfData.LevelRecords = ret.m_Records;

@@ -1,5 +1,4 @@
 using MiniJSON;
-using Pvp;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -428,7 +427,7 @@ public partial class MessageHandler
         Game.ReplyInvitationMsg msg = _ProcessReceiveMsg(rslt) as Game.ReplyInvitationMsg;
         if (msg.ErrorCode == 0)
         {
-            if (msg.Result == Game.ReplyInvitationResult.Success)
+            if (msg.Result == Game.ReplyResult.Success)
             {
                 if (msg.Accept)
                 {

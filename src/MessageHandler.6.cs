@@ -1,16 +1,11 @@
-using Smart;
 using UnityEngine;
 using System.Collections;
 using Game;
-using FUJISAN.DataEye.CrossCutting;
 using System;
 using System.Collections.Generic;
 using GLib;
 using ExitGames.Client.Photon;
-using scm;
 using MiniJSON;
-using Purchaser;
-using Purchaser.PurchaserElements;
 using System.Linq;
 using WebService;
 
@@ -30,7 +25,7 @@ public partial class MessageHandler
 		GetOnlineGiftMsg msg = new GetOnlineGiftMsg();
 		this._SendMsg(msg, (WebService.CWebServiceResult rslt) => {
 			GetOnlineGiftMsg msgRslt = this._ProcessReceiveMsg(rslt) as GetOnlineGiftMsg;
-			if (msgRslt.ErrorCode== ErrorCode.Succeed)
+			if (msgRslt.ErrorCode== ErrorCode.None)
 			{
 				MessageHandler handler = GameApp.Instance.MsgHandler;
 				handler.sendResponse(true);
@@ -82,7 +77,7 @@ public partial class MessageHandler
 		GetOnlineGiftInfoMsg msg = new GetOnlineGiftInfoMsg();
 		this._SendMsg(msg, (WebService.CWebServiceResult rslt) => {
 				GetOnlineGiftInfoMsg msgRslt = this._ProcessReceiveMsg(rslt) as GetOnlineGiftInfoMsg;
-				if (msgRslt.ErrorCode== ErrorCode.Succeed)
+				if (msgRslt.ErrorCode== ErrorCode.None)
 				{
 					GameApp.Instance.ActivityData.OnlineGifts = msgRslt.m_GiftList;
 					GameApp.Instance.ActivityData.OnlieGiftPeriod = msgRslt.m_Period;
@@ -123,7 +118,7 @@ public partial class MessageHandler
 		SupplementOnlineGiftMsg msg = new SupplementOnlineGiftMsg();
 		this._SendMsg(msg, (WebService.CWebServiceResult rslt) => {
 				SupplementOnlineGiftMsg msgRslt = this._ProcessReceiveMsg(rslt) as SupplementOnlineGiftMsg;
-				if (msgRslt.ErrorCode== ErrorCode.Succeed)
+				if (msgRslt.ErrorCode== ErrorCode.None)
 				{
 				if(msgRslt.m_Msg == 0){
 					GameApp.Instance.SelfData.OnlineGiftTimeStamp = msgRslt.m_Timestamp;
@@ -168,7 +163,7 @@ public partial class MessageHandler
 		VipExtraOnlineGiftMsg msg = new VipExtraOnlineGiftMsg();
 		this._SendMsg(msg, (WebService.CWebServiceResult rslt) => {
 				VipExtraOnlineGiftMsg msgRslt = this._ProcessReceiveMsg(rslt) as VipExtraOnlineGiftMsg;
-				if (msgRslt.ErrorCode== ErrorCode.Succeed)
+				if (msgRslt.ErrorCode== ErrorCode.None)
 				{
 				if(msgRslt.m_Msg == 0) {
 					GameApp.Instance.SelfData.OnlineGiftTimeStamp = msgRslt.m_Timestamp;
@@ -236,7 +231,7 @@ public partial class MessageHandler
 			GetActivityRewardMsg msgRslt = this._ProcessReceiveMsg(rslt) as GetActivityRewardMsg;
 			// Unknown is treated like Succeed here, so the mails sent back are still merged into
 			// the inbox.
-			if (msgRslt.ErrorCode == ErrorCode.Succeed || msgRslt.ErrorCode == ErrorCode.Unknown)
+			if (msgRslt.ErrorCode == ErrorCode.None || msgRslt.ErrorCode == ErrorCode.Unknown)
 			{
 				Dictionary<int, Mail> mails = GameApp.Instance.SelfData.Inbox;
 				foreach (Mail m in msgRslt.m_List)
@@ -274,7 +269,7 @@ public partial class MessageHandler
 	private void _OnGetAppStoreProducts(WebService.CWebServiceResult rslt)
 	{
 		AppStoreProductsMsg msgRslt = this._ProcessReceiveMsg(rslt) as AppStoreProductsMsg;
-		if (msgRslt.ErrorCode == ErrorCode.Succeed)
+		if (msgRslt.ErrorCode == ErrorCode.None)
 		{
 			this.Listener.OnGetAppStoreProducts(msgRslt);
 		}
@@ -332,7 +327,7 @@ public partial class MessageHandler
 	private void _OnIAPVeirfy(WebService.CWebServiceResult rslt)
 	{
 		VerifyIAPMsg msgRslt = this._ProcessReceiveMsg(rslt) as VerifyIAPMsg;
-		if (msgRslt.ErrorCode == ErrorCode.Succeed)
+		if (msgRslt.ErrorCode == ErrorCode.None)
 		{
 			if (msgRslt.m_Success == true)
 			{
@@ -425,7 +420,7 @@ public partial class MessageHandler
 	public void OnVerifyIAP_GiftPackage(WebService.CWebServiceResult rslt)
 	{
 		VerifyIAPMsgForGiftPackage msgRslt = this._ProcessReceiveMsg(rslt) as VerifyIAPMsgForGiftPackage;
-		if (msgRslt.ErrorCode == ErrorCode.Succeed)
+		if (msgRslt.ErrorCode == ErrorCode.None)
 		{
 			if (msgRslt.m_Success == true)
 			{
@@ -603,7 +598,7 @@ public partial class MessageHandler
 	private void _OnVerifyFeedback(WebService.CWebServiceResult rslt)
 	{
 		VerifyFeedbackMsg msgRslt = this._ProcessReceiveMsg(rslt) as VerifyFeedbackMsg;
-		if (msgRslt.ErrorCode == ErrorCode.Succeed)
+		if (msgRslt.ErrorCode == ErrorCode.None)
 		{
 			// The listener runs before the gift package is applied, and the package is applied
 			// only when js is present.

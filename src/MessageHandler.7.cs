@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using UnityEngine;
 using Game;
 using WebService;
-using MsgPack;
 using Dbg = UnityEngine.Debug;
 
 public partial class MessageHandler {
@@ -273,7 +272,7 @@ public partial class MessageHandler {
 	private void _OnPurchaseProduct(CWebServiceResult rslt){
 		var msg = _ProcessReceiveMsg(rslt) as Game.PurchaseProductMsg;
 		
-		if (msg.ErrorCode == ErrorCode.ErrorNone) {
+		if (msg.ErrorCode == ErrorCode.None) {
 			if(msg.m_Result == PurchaseProductResult.OK){				
 	
 				// Gold is deducted before the per-type updates. A later exception inside a try
@@ -366,7 +365,7 @@ public partial class MessageHandler {
 	private void _OnGetItemListPurchaseMoney(CWebServiceResult rslt){
 		var msg = _ProcessReceiveMsg(rslt) as GetItemListPurchaseMoneyMsg;
 		
-		if (msg.ErrorCode == ErrorCode.ErrorNone) {
+		if (msg.ErrorCode == ErrorCode.None) {
 			Listener.OnGetItemListPurchaseMoney(msg);
 		} else if (HandleErrorByCallback) {
 			Listener.OnGetItemListPurchaseMoney(msg);
@@ -383,7 +382,7 @@ public partial class MessageHandler {
 	private void _OnPurchaseMoney(CWebServiceResult rslt){
 		var msg = _ProcessReceiveMsg(rslt) as PurchaseMoneyMsg;
 		
-		if (msg.ErrorCode == ErrorCode.ErrorNone) {
+		if (msg.ErrorCode == ErrorCode.None) {
 			Listener.OnPurchaseMoney(msg);
 		} else if (HandleErrorByCallback) {
 			Listener.OnPurchaseMoney(msg);
@@ -397,7 +396,7 @@ public partial class MessageHandler {
 		this._SendMsg(GetStoreEventMsg, 
 		              (CWebServiceResult rslt) => {
 			var msg = _ProcessReceiveMsg(rslt) as GetStoreEventsMsg;
-			if (msg.ErrorCode == ErrorCode.ErrorNone) {
+			if (msg.ErrorCode == ErrorCode.None) {
 				GameApp.Instance.ActivityData.StoreEvents = msg.m_Events;
 				callback(msg);
 			} else if (HandleErrorByCallback) {
@@ -439,7 +438,7 @@ public partial class MessageHandler {
 		this._SendMsg(GetPrepaidEventsMsg, 
 		              (CWebServiceResult rslt) => {
 			var msg = _ProcessReceiveMsg(rslt) as GetPrepaidEventsMsg;
-			if (msg.ErrorCode == ErrorCode.ErrorNone) {
+			if (msg.ErrorCode == ErrorCode.None) {
 				GameApp.Instance.ActivityData.PrepaidEvents = msg.m_Events;
 				callback(msg);
 			} else if (HandleErrorByCallback) {
@@ -455,7 +454,7 @@ public partial class MessageHandler {
 		this._SendMsg(GetPrepaidEventRecordMsg, 
 		              (CWebServiceResult rslt) => {
 			var msg = _ProcessReceiveMsg(rslt) as GetPrepaidEventRecordMsg;
-			if (msg.ErrorCode == ErrorCode.ErrorNone) {
+			if (msg.ErrorCode == ErrorCode.None) {
 					GameApp.Instance.SelfData.PrepaidEventRecords = msg.m_Records;
 				callback(msg);
 			} else if (HandleErrorByCallback) {
@@ -474,7 +473,7 @@ public partial class MessageHandler {
 		this._SendMsg(GetPrepaidGiftMsg, 
 		              (CWebServiceResult rslt) => {
 			var msg = _ProcessReceiveMsg(rslt) as GetPrepaidGiftMsg;
-			if (msg.ErrorCode == ErrorCode.ErrorNone) {
+			if (msg.ErrorCode == ErrorCode.None) {
 				// The returned record is stored only when it has an event id. The listener is
 				// still notified either way.
 				if(!string.IsNullOrEmpty(msg.m_Record.eventID))
@@ -492,7 +491,7 @@ public partial class MessageHandler {
 		this._SendMsg(GatewayFlush,
 					  (CWebServiceResult rslt) => {
 						var msg = _ProcessReceiveMsg(rslt) as GatewayFlushMsg;
-						if (msg.ErrorCode == ErrorCode.ErrorNone) {
+						if (msg.ErrorCode == ErrorCode.None) {
 							callback(msg);
 						} else if (HandleErrorByCallback) {
 							callback(msg);
@@ -507,7 +506,7 @@ public partial class MessageHandler {
 		this._SendMsg(GetActivateActivitiesMsg, 
 		              (CWebServiceResult rslt) => {
 			var msg = _ProcessReceiveMsg(rslt) as GetActivateActivitiesMsg;
-			if (msg.ErrorCode == ErrorCode.ErrorNone) {
+			if (msg.ErrorCode == ErrorCode.None) {
 
 
                     // The activity table, the quest map and the activity list are all cleared
@@ -575,7 +574,7 @@ public partial class MessageHandler {
 
 	private void _OnGetTimeZoneInfo(CWebServiceResult rslt) {
 		var msg = _ProcessReceiveMsg(rslt) as TimeZoneMsg;
-		if (msg.ErrorCode == ErrorCode.ErrorNone) {
+		if (msg.ErrorCode == ErrorCode.None) {
 			Listener.OnGetTimeZoneInfo(msg);
 		} else if (HandleErrorByCallback) {
 			Listener.OnGetTimeZoneInfo(msg);
@@ -591,7 +590,7 @@ public partial class MessageHandler {
 	}
 	public void _Onbuy_gifteventIAP(CWebServiceResult rslt){
 		var msg = _ProcessReceiveMsg(rslt) as buy_gifteventIAP;
-		if (msg.ErrorCode == ErrorCode.ErrorNone) {
+		if (msg.ErrorCode == ErrorCode.None) {
 			Listener.Onbuy_gifteventIAP(msg);
 		} else if (HandleErrorByCallback) {
 			Listener.Onbuy_gifteventIAP(msg);
@@ -608,7 +607,7 @@ public partial class MessageHandler {
 	private void _OnGetPromoCodeReward(CWebServiceResult rslt){
 		var msg = _ProcessReceiveMsg(rslt) as PromoCodeRedeemMsg;
 		
-		if (msg.ErrorCode == ErrorCode.ErrorNone) {
+		if (msg.ErrorCode == ErrorCode.None) {
 			Listener.OnRedeemReward(msg);
 		} else if (HandleErrorByCallback) {
 			Listener.OnRedeemReward(msg);
@@ -624,7 +623,7 @@ public partial class MessageHandler {
 	}
 	private void _OnGetPromoCode(CWebServiceResult rslt){
 		var msg = _ProcessReceiveMsg(rslt) as GetPromoCodeMsg;
-		if (msg.ErrorCode == ErrorCode.ErrorNone) {
+		if (msg.ErrorCode == ErrorCode.None) {
 			Listener.OnGetPromoCode(msg);
 		} else if (HandleErrorByCallback) {
 			Listener.OnGetPromoCode(msg);
@@ -640,7 +639,7 @@ public partial class MessageHandler {
 	private void _OnGetPromoReward(CWebServiceResult rslt){
 		var msg = _ProcessReceiveMsg(rslt) as GetPromoReward;
 		
-		if (msg.ErrorCode == ErrorCode.ErrorNone) {
+		if (msg.ErrorCode == ErrorCode.None) {
 			Listener.OnGetPromoReward(msg);
 		} else if (HandleErrorByCallback) {
 			Listener.OnGetPromoReward(msg);
@@ -654,7 +653,7 @@ public partial class MessageHandler {
 		this._SendMsg(GetSettingsMsg, 
 		              (CWebServiceResult rslt) => {
 			var msg = _ProcessReceiveMsg(rslt) as GetSettings;
-			if (msg.ErrorCode == ErrorCode.ErrorNone) {
+			if (msg.ErrorCode == ErrorCode.None) {
 				// The whole response JSON is kept as DBGameSettings, in addition to the individual
 				// fields copied below.
 				GameApp.Instance.SelfData.DBGameSettings= new CJsonValue(msg.resultJson);
@@ -685,7 +684,7 @@ public partial class MessageHandler {
 		this._SendMsg(msg, 
 		              (CWebServiceResult rslt) => {
 			var resultMsg = _ProcessReceiveMsg(rslt) as GetBulletinsMsg;
-			if (resultMsg.ErrorCode == ErrorCode.ErrorNone) {
+			if (resultMsg.ErrorCode == ErrorCode.None) {
 				GameApp.Instance.ActivityData.Bulletins = resultMsg.m_Bulletins;
 				callback(resultMsg);
 			} else if (HandleErrorByCallback) {
@@ -703,7 +702,7 @@ public partial class MessageHandler {
 
 	private void _OnGetBulletins(CWebServiceResult rslt) {
 		var msg = _ProcessReceiveMsg(rslt) as GetBulletinsMsg;
-		if (msg.ErrorCode == ErrorCode.ErrorNone) {
+		if (msg.ErrorCode == ErrorCode.None) {
 			Listener.OnGetBulletins(msg);
 		} else if (HandleErrorByCallback) {
 			Listener.OnGetBulletins(msg);
@@ -723,7 +722,7 @@ public partial class MessageHandler {
         this._SendMsg(msg,
                       (CWebServiceResult rslt) => {
                           var resultMsg = _ProcessReceiveMsg(rslt) as GetBulletinsMsg;
-                          if (resultMsg.ErrorCode == ErrorCode.ErrorNone) {
+                          if (resultMsg.ErrorCode == ErrorCode.None) {
                               GameApp.Instance.ActivityData.GameBulletins = resultMsg.m_Bulletins;
                               callback(resultMsg);
                           } else if (HandleErrorByCallback) {
@@ -740,7 +739,7 @@ public partial class MessageHandler {
 
     private void _OnGetGameBulletins(CWebServiceResult rslt) {
         var msg = _ProcessReceiveMsg(rslt) as GetBulletinsMsg;
-        if (msg.ErrorCode == ErrorCode.ErrorNone) {
+        if (msg.ErrorCode == ErrorCode.None) {
             Listener.OnGetGameBulletins(msg);
         } else if (HandleErrorByCallback) {
             Listener.OnGetGameBulletins(msg);
@@ -755,7 +754,7 @@ public partial class MessageHandler {
 		this._SendMsg(msg, 
 		              (CWebServiceResult rslt) => {
 			var resultMsg = _ProcessReceiveMsg(rslt) as Event_ACupOfCoffee;
-			if (resultMsg.ErrorCode == ErrorCode.ErrorNone) {
+			if (resultMsg.ErrorCode == ErrorCode.None) {
 				// Only the event's enabled flag is kept locally.
 				GameApp.Instance.Event_ACupOfCoffee = resultMsg.EventEnable;
 				
@@ -775,7 +774,7 @@ public partial class MessageHandler {
 	}
 	private void _OnReceive_ACupOfCoffee(CWebServiceResult rslt) {
 		var msg = _ProcessReceiveMsg(rslt) as Receive_ACupOfCoffee;
-		if (msg.ErrorCode == ErrorCode.ErrorNone) {
+		if (msg.ErrorCode == ErrorCode.None) {
 			Listener.OnReceive_ACupOfCoffee(msg);
 		} else if (HandleErrorByCallback) {
 			Listener.OnReceive_ACupOfCoffee(msg);
@@ -791,7 +790,7 @@ public partial class MessageHandler {
 	}
 	public void _OnContentGuildName(CWebServiceResult rslt){
 		var msg = _ProcessReceiveMsg(rslt) as ContentGuildName;
-		if (msg.ErrorCode == ErrorCode.ErrorNone) {
+		if (msg.ErrorCode == ErrorCode.None) {
 			Listener.OnContentGuildName(msg);
 		} else if (HandleErrorByCallback) {
 			Listener.OnContentGuildName(msg);
@@ -813,7 +812,7 @@ public partial class MessageHandler {
 	public void _OnCreateNewGuild(CWebServiceResult rslt){
 		var msg = _ProcessReceiveMsg(rslt) as CreateGuild;
 		UnityEngine.Debug.Log("msg_result:" + msg._result);
-		if (msg.ErrorCode == ErrorCode.ErrorNone && msg._result) {
+		if (msg.ErrorCode == ErrorCode.None && msg._result) {
 			GuildMemberState _masterstate = new GuildMemberState(GameApp.Instance.SelfData.Account,GameApp.Instance.SelfData.Name,msg._jsString.GetField("Name").str,GuildJob.Master);
 			// The guild id is read as a long from the "ID" field. Name and the three flag parts
 			// come from the server response, not from the values that were sent.

@@ -2,9 +2,6 @@ using UnityEngine;
 using System.IO.Compression;
 using System.Collections.Generic;
 using WebService;
-using DeviceConstant;
-using MHGameProcess;
-using Common.Utils;
 using Game;
 
 public partial class MessageHandler
@@ -21,7 +18,7 @@ public partial class MessageHandler
 		{
 				GetGuildData msg = _ProcessReceiveMsg (rslt) as GetGuildData;
 				Guild guild = new Guild (msg._jsString);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) {
+				if (msg.ErrorCode == ErrorCode.None) {
 						Listener.OnGetGuildData (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -50,7 +47,7 @@ public partial class MessageHandler
 				 Debug.Log ("msg._result:" + msg._result);
 				// A successful transport still carries a game-level _result flag, which must be
 				// checked separately.
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) {  
+				if (msg.ErrorCode == ErrorCode.None) {  
 						if (msg._result == true) { 
 								Listener.OnGetGuildInfo (msg); 
 						} else {
@@ -92,7 +89,7 @@ public partial class MessageHandler
 		{
 				GetGuildMemberAll msg = _ProcessReceiveMsg (rslt) as GetGuildMemberAll;
 				Debug.Log ("msg._result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						// Both branches notify the listener, so the listener itself has to check
 						// _result.
 						if (msg._result == true) {
@@ -130,7 +127,7 @@ public partial class MessageHandler
 		{
 				GetGuildDonateList msg = _ProcessReceiveMsg (rslt) as GetGuildDonateList;
 				Debug.Log ("msg._result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						// As with the member list, the listener gets the reply whatever _result is
 						// and must check it.
 						if (msg._result == true) {
@@ -172,7 +169,7 @@ public partial class MessageHandler
 		{ 
 				GetGuildDonate msg = _ProcessReceiveMsg (rslt) as GetGuildDonate; 
 				Debug.Log ("msg._result:" + msg._result); 
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnGetGuildDonate (msg); 
 				} else { 
 						if (HandleErrorByCallback) { 
@@ -198,7 +195,7 @@ public partial class MessageHandler
 		{
 				GuildLetBoss msg = _ProcessReceiveMsg (rslt) as GuildLetBoss;
 				Debug.Log ("msg._result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnLetBoss (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -224,7 +221,7 @@ public partial class MessageHandler
 		{
 				GuildRemoveBoss msg = _ProcessReceiveMsg (rslt) as GuildRemoveBoss;
 				Debug.Log ("msg._result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnRemoveBoss (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -248,7 +245,7 @@ public partial class MessageHandler
 		public void _OnGetProposeGuilds (CWebServiceResult rslt)
 		{				
 				GetProposeGuilds msg = _ProcessReceiveMsg (rslt) as GetProposeGuilds;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnGetProposeGuilds (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -273,7 +270,7 @@ public partial class MessageHandler
 		public void _OnSearchGuild (CWebServiceResult rslt)
 		{
 				SearchGuild msg = _ProcessReceiveMsg (rslt) as SearchGuild;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnSearchGuild (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -300,7 +297,7 @@ public partial class MessageHandler
 		public void _OnSetGuildFlage (CWebServiceResult rslt)
 		{
 				SetGuildFlage msg = _ProcessReceiveMsg (rslt) as SetGuildFlage;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnSetGuildFlage (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -331,7 +328,7 @@ public partial class MessageHandler
 		{
 				SetJob msg = _ProcessReceiveMsg (rslt) as SetJob;
 				Debug.Log ("msg._result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnSetJob (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -356,7 +353,7 @@ public partial class MessageHandler
 		public void _OnSetPublicMessage (CWebServiceResult rslt)
 		{
 				SetPublicMessage msg = _ProcessReceiveMsg (rslt) as SetPublicMessage;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnSetPublicMessage (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -381,7 +378,7 @@ public partial class MessageHandler
 		public void _OnSetPrivateMessage (CWebServiceResult rslt)
 		{
 				SetPrivateMessage msg = _ProcessReceiveMsg (rslt) as SetPrivateMessage;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnSetPrivateMessage (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -409,7 +406,7 @@ public partial class MessageHandler
 		public void _OnSetNewAddRestriction (CWebServiceResult rslt)
 		{
 				SetNewAddRestriction msg = _ProcessReceiveMsg (rslt) as SetNewAddRestriction;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnSetNewAddRestriction (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -433,7 +430,7 @@ public partial class MessageHandler
 		public void _OnAddMember (CWebServiceResult rslt)
 		{
 				AddMember msg = _ProcessReceiveMsg (rslt) as AddMember;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnAddMember (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -459,7 +456,7 @@ public partial class MessageHandler
 		public void _OnApplicationMember (CWebServiceResult rslt)
 		{
 				ApplicationMember msg = _ProcessReceiveMsg (rslt) as ApplicationMember;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnApplicationMember (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -484,7 +481,7 @@ public partial class MessageHandler
 		{
 				ApplicationMaster msg = _ProcessReceiveMsg (rslt) as ApplicationMaster;
 				Debug.Log ("msg result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnApplicationMaster (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -510,7 +507,7 @@ public partial class MessageHandler
 		{
 				DelMember msg = _ProcessReceiveMsg (rslt) as DelMember;
 				Debug.Log ("msg result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnDelMember (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -540,7 +537,7 @@ public partial class MessageHandler
 		{
 				ApplicationGift msg = _ProcessReceiveMsg (rslt) as ApplicationGift;
 				Debug.Log ("msg result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnApplicationGift (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -568,7 +565,7 @@ public partial class MessageHandler
 		public void _OnGuildLevelTimeCharged (CWebServiceResult rslt)
 		{
 				GuildLevelTimeCharged msg = _ProcessReceiveMsg (rslt) as GuildLevelTimeCharged;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnGuildLevelTimeCharged (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -592,7 +589,7 @@ public partial class MessageHandler
 		{
 				GetApplicationMember msg = _ProcessReceiveMsg (rslt) as GetApplicationMember;
 				Debug.Log ("msg result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnGetApplicationMember (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -619,7 +616,7 @@ public partial class MessageHandler
 		public void _OnAgreeApplicationMember (CWebServiceResult rslt)
 		{
 				AgreeApplicationMember msg = _ProcessReceiveMsg (rslt) as AgreeApplicationMember;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnAgreeApplicationMember (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -644,7 +641,7 @@ public partial class MessageHandler
 		{
 				GetApplicationGift msg = _ProcessReceiveMsg (rslt) as GetApplicationGift;
 				Debug.Log ("msg result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnGetApplicationGift (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -670,7 +667,7 @@ public partial class MessageHandler
 		{
 				GetApplicationGiftInfo msg = _ProcessReceiveMsg (rslt) as GetApplicationGiftInfo;
 				Debug.Log ("msg result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnGetApplicationGiftInfo (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -705,7 +702,7 @@ public partial class MessageHandler
 				Game.getGuildLevelDamageList msg = _ProcessReceiveMsg(rslt) as Game.getGuildLevelDamageList;
 				Debug.Log ("msg result:" + msg._result);
 				Debug.Log ("msg json:" + msg.resultJson);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS)
+				if (msg.ErrorCode == ErrorCode.None)
 				{ 
 						Listener.OngetGuildLevelDamageList(msg);
 				}
@@ -733,7 +730,7 @@ public partial class MessageHandler
 		public void _OnsetGuildLevelClear(CWebServiceResult rslt)
 		{
 				setGuildLevelClear msg = _ProcessReceiveMsg(rslt) as setGuildLevelClear;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS)
+				if (msg.ErrorCode == ErrorCode.None)
 				{ 
 						Listener.OnsetGuildLevelClear(msg);
 				}
@@ -764,7 +761,7 @@ public partial class MessageHandler
 		{
 				Game.StartLevelGroup msg = _ProcessReceiveMsg (rslt) as Game.StartLevelGroup;
 				Debug.Log ("msg result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnStartLevelGroup (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -790,7 +787,7 @@ public partial class MessageHandler
 		{
 				Game.ResetLevelGroup msg = _ProcessReceiveMsg (rslt) as Game.ResetLevelGroup;
 				Debug.Log ("msg result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						Listener.OnResetLevelGroup (msg);
 				} else {
 						if (HandleErrorByCallback) {
@@ -819,7 +816,7 @@ public partial class MessageHandler
 		{
 				Game.GetLevelGroupData msg = _ProcessReceiveMsg (rslt) as Game.GetLevelGroupData;
 				Debug.Log ("msg result:" + msg._result);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) {
+				if (msg.ErrorCode == ErrorCode.None) {
 						if (msg._result == true) {
 								// The caches are parsed before the listener runs, so the listener
 								// already sees the new challenge state.
@@ -963,7 +960,7 @@ public partial class MessageHandler
 				Game.LeaveGuild msg = _ProcessReceiveMsg(rslt) as Game.LeaveGuild;
 				Debug.Log ("msg result:" + msg._result);
 				Debug.Log ("msg json:" + msg.resultJson);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS)
+				if (msg.ErrorCode == ErrorCode.None)
 				{ 
 						Listener.OnLeaveGuild(msg);
 				}
@@ -999,7 +996,7 @@ public partial class MessageHandler
 				Debug.Log ("msg result:" + msg._result);
 				Debug.Log ("msg error:" + msg._error);
 				Debug.Log ("msg.ErrorCode:" + msg.ErrorCode);
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS)
+				if (msg.ErrorCode == ErrorCode.None)
 				{ 
 						Listener.OnPassGuildGift(msg);
 				}
@@ -1025,7 +1022,7 @@ public partial class MessageHandler
 		{
 				
 				Game.IsHaveGuild msg = _ProcessReceiveMsg(rslt) as Game.IsHaveGuild;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS)
+				if (msg.ErrorCode == ErrorCode.None)
 				{ 
 						Listener.OnIsHaveGuild(msg);
 				}
@@ -1052,7 +1049,7 @@ public partial class MessageHandler
 		public void _OnGetSystemUnlockReward (CWebServiceResult rslt)
 		{
 				GetSystemUnlockReward msg = _ProcessReceiveMsg (rslt) as GetSystemUnlockReward;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						// The listener is called before the cards are added to SelfData, so during
 						// the callback SelfData does not yet hold them. Moving AddCard above the
 						// listener changes what the listener sees.
@@ -1085,7 +1082,7 @@ public partial class MessageHandler
 		public void _OnBuySystemUnlockItem (CWebServiceResult rslt)
 		{
 				BuySystemUnlockItem msg = _ProcessReceiveMsg (rslt) as BuySystemUnlockItem;
-				if (msg.ErrorCode == ErrorCode.CE_SUCCESS) { 
+				if (msg.ErrorCode == ErrorCode.None) { 
 						// Here too the listener runs before the cards are added to SelfData.
 						Listener.OnBuySystemUnlockItem (msg);
 						foreach (var card in msg.cards) {
@@ -1118,7 +1115,7 @@ public partial class MessageHandler
     public void _OnRegisterFBID(WebService.CWebServiceResult rslt)
     {
 		RegisterFBID msg = _ProcessReceiveMsg(rslt) as RegisterFBID;
-		if (msg.ErrorCode == ErrorCode.CE_SUCCESS)
+		if (msg.ErrorCode == ErrorCode.None)
 		{
 			Listener.OnRegisterFBID(msg);
 		}
@@ -1151,7 +1148,7 @@ public partial class MessageHandler
     public void _OnCallFBFriend(WebService.CWebServiceResult rslt)
     {
 		CallFBFriend msg = _ProcessReceiveMsg(rslt) as CallFBFriend;
-		if (msg.ErrorCode == ErrorCode.CE_SUCCESS)
+		if (msg.ErrorCode == ErrorCode.None)
 		{
 			Listener.OnCallFBFriend(msg);
 		}

@@ -17,7 +17,7 @@ public partial class MessageHandler
         // failure the listener is still called if HandleErrorByCallback is set, otherwise the
         // error goes to HandleErrors.
         GetFBMainInviter msg = _ProcessReceiveMsg(rslt) as GetFBMainInviter;
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             Listener.OnGetFBMainInviter(msg);
         }
@@ -43,7 +43,7 @@ public partial class MessageHandler
     public void _OnGetFBInviter(CWebServiceResult rslt)
     {
         GetFBInviter msg = _ProcessReceiveMsg(rslt) as GetFBInviter;
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             Listener.OnGetFBInviter(msg);
         }
@@ -72,7 +72,7 @@ public partial class MessageHandler
     public void _OnSetFBRespondingInvitations(CWebServiceResult rslt)
     {
         SetFBRespondingInvitations msg = _ProcessReceiveMsg(rslt) as SetFBRespondingInvitations;
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             Listener.OnSetFBRespondingInvitations(msg);
         }
@@ -99,7 +99,7 @@ public partial class MessageHandler
     public void _OnGetFBInviteFriendState(CWebServiceResult rslt)
     {
         GetFBInviteFriendState msg = _ProcessReceiveMsg(rslt) as GetFBInviteFriendState;
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             Listener.OnGetFBInviteFriendState(msg);
         }
@@ -129,7 +129,7 @@ public partial class MessageHandler
 	public void _OnGetFBFriendInviteReward(CWebServiceResult rslt)
 	{
 		GetFBFriendInviteReward msg = _ProcessReceiveMsg(rslt) as GetFBFriendInviteReward;
-		if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+		if (msg.ErrorCode == ErrorCode.None)
 		{
 			Listener.OnGetFBFriendInviteReward(msg);
 		}
@@ -161,7 +161,7 @@ public partial class MessageHandler
     public void _OnSetGeneralShield(CWebServiceResult rslt)
     {
         SetGeneralShield msg = _ProcessReceiveMsg(rslt) as SetGeneralShield;
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             Listener.OnSetGeneralShield(msg);
         }
@@ -190,7 +190,7 @@ public partial class MessageHandler
     public void _OnUnloadGeneralShield(CWebServiceResult rslt)
     {
         UnloadGeneralShield msg = _ProcessReceiveMsg(rslt) as UnloadGeneralShield;
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             Listener.OnUnloadGeneralShield(msg);
         }
@@ -225,7 +225,7 @@ public partial class MessageHandler
         // updates even when the upgrade fails.
         Main.Instance.topFrame.Refresh();
         
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             Listener.OnUpShield(msg);
         }
@@ -260,7 +260,7 @@ public partial class MessageHandler
         // The refresh happens before the result branch, as in _OnUpShield.
         Main.Instance.topFrame.Refresh();
 
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             Listener.OnUpStarShield(msg);
         }
@@ -286,7 +286,7 @@ public partial class MessageHandler
     public void _OnGetJob(CWebServiceResult rslt)
     {
         GetJob msg = _ProcessReceiveMsg(rslt) as GetJob;
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             Listener.OnGetJob(msg);
         }
@@ -316,7 +316,7 @@ public partial class MessageHandler
         // the card.
         Main.Instance.topFrame.Refresh();
 
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             // A successful ad result may carry no card. The card is added to local data only when
             // one is present.
@@ -343,7 +343,7 @@ public partial class MessageHandler
         _SendMsg(msg, (CWebServiceResult rslt) =>
         {
             GetMarqueeIdMsg res = _ProcessReceiveMsg(rslt) as GetMarqueeIdMsg;
-            if (res.ErrorCode == ERROR_CODE.SUCCESS)
+            if (res.ErrorCode == ErrorCode.None)
             {
                 // The last marquee ID is stored before the callback runs, so GetMarquee sends it
                 // on the next call and receives only newer entries.
@@ -373,7 +373,7 @@ public partial class MessageHandler
         _SendMsg(msg, (CWebServiceResult rslt) =>
         {
             GetShareSnapShotMsg res = _ProcessReceiveMsg(rslt) as GetShareSnapShotMsg;
-            if (res.ErrorCode == ERROR_CODE.SUCCESS)
+            if (res.ErrorCode == ErrorCode.None)
             {
                 if (callback != null)
                 {
@@ -401,7 +401,7 @@ public partial class MessageHandler
         _SendMsg(msg, (CWebServiceResult rslt) =>
         {
             GetRedEnvelopesMsg res = _ProcessReceiveMsg(rslt) as GetRedEnvelopesMsg;
-            if (res.ErrorCode == ERROR_CODE.SUCCESS)
+            if (res.ErrorCode == ErrorCode.None)
             {
                 if (callback != null)
                 {
@@ -429,7 +429,7 @@ public partial class MessageHandler
         _SendMsg(msg, (CWebServiceResult rslt) =>
         {
             GetRedGoldMsg res = _ProcessReceiveMsg(rslt) as GetRedGoldMsg;
-            if (res.ErrorCode == ERROR_CODE.SUCCESS)
+            if (res.ErrorCode == ErrorCode.None)
             {
                 // The callback runs before the deadline, gold and top frame are updated, so it
                 // sees the values from before the reward.
@@ -464,7 +464,7 @@ public partial class MessageHandler
         _SendMsg(msg, (CWebServiceResult rslt) =>
         {
             GetMilkMsg res = _ProcessReceiveMsg(rslt) as GetMilkMsg;
-            if (res.ErrorCode == ERROR_CODE.SUCCESS)
+            if (res.ErrorCode == ErrorCode.None)
             {
                 // The milk deadline and attribute are both set with a fixed 10 before the callback
                 // runs.
@@ -505,7 +505,7 @@ public partial class MessageHandler
         _SendMsg(msg, (CWebServiceResult rslt) =>
         {
             GetActPlaymoreMsg res = _ProcessReceiveMsg(rslt) as GetActPlaymoreMsg;
-            if (res.ErrorCode == ERROR_CODE.SUCCESS)
+            if (res.ErrorCode == ErrorCode.None)
             {
                 // This records one more purchased challenge and one fewer pass for the group. The
                 // gold deducted is then looked up using the updated purchase count, so the first
@@ -542,7 +542,7 @@ public partial class MessageHandler
         _SendMsg(msg, (CWebServiceResult rslt) =>
         {
             GetActPlaymoreMsg res = _ProcessReceiveMsg(rslt) as GetActPlaymoreMsg;
-            if (res.ErrorCode == ERROR_CODE.SUCCESS)
+            if (res.ErrorCode == ErrorCode.None)
             {
                 GameApp.Instance.SelfData.buyPvpchallenge[groupId]++;
                 GameApp.Instance.SelfData.dailyActivityPassCount[groupId]--;
@@ -578,7 +578,7 @@ public partial class MessageHandler
         _SendMsg(msg, (CWebServiceResult rslt) =>
         {
             GetMarqueeMsg res = _ProcessReceiveMsg(rslt) as GetMarqueeMsg;
-            if (res.ErrorCode == ERROR_CODE.SUCCESS)
+            if (res.ErrorCode == ErrorCode.None)
             {
                 // MarqueeBox is created on first use. Later results are appended, never replaced,
                 // so entries build up across calls.
@@ -619,7 +619,7 @@ public partial class MessageHandler
     {
         GameApp.Instance.MsgHandler.Send(
             "card/get_stamina",
-            new atl<int>(id),
+            new { id = id },
             new Action<string>(
                 (json) =>
                 {
@@ -659,7 +659,7 @@ public partial class MessageHandler
     {
         GameApp.Instance.MsgHandler.Send(
             "card/get_vipexp",
-            new atl<int>(id),
+            new { id = id },
             new Action<string>(
                 (json) =>
                 {
@@ -705,7 +705,7 @@ public partial class MessageHandler
     void _OnGiftBagList(CWebServiceResult rslt)
     {
         GetGiftBagListMsg msg = _ProcessReceiveMsg(rslt) as GetGiftBagListMsg;
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             PlayerData pd = GameApp.Instance.SelfData;
             // Inventory is changed only when the server reports m_Result; otherwise the listener
@@ -838,7 +838,7 @@ public partial class MessageHandler
             GetFightingRecord res = _ProcessReceiveMsg(rslt) as GetFightingRecord;
             // Each branch returns right after the callback, so HandleErrors runs only when the
             // error code is not success and HandleErrorByCallback is off.
-            if (res.ErrorCode == ERROR_CODE.SUCCESS)
+            if (res.ErrorCode == ErrorCode.None)
             {
                 if (callback != null)
                 {
@@ -873,7 +873,7 @@ public partial class MessageHandler
     public void _OnGetKingBeFallData(CWebServiceResult rslt)
     {
         GetKingBeFallDataMsg ret = _ProcessReceiveMsg(rslt) as GetKingBeFallDataMsg;
-        if (ret.ErrorCode == ERROR_CODE.SUCCESS)
+        if (ret.ErrorCode == ErrorCode.None)
         {
             Listener.OnGetKingBeFallData(ret);
         }
@@ -998,7 +998,7 @@ public partial class MessageHandler
     public void OngetLuckyrouletteData(CWebServiceResult rslt)
     {
         GetLuckyRouletteDataMsg ret = _ProcessReceiveMsg(rslt) as GetLuckyRouletteDataMsg;
-        if (ret.ErrorCode == ERROR_CODE.SUCCESS)
+        if (ret.ErrorCode == ErrorCode.None)
         {
             Listener.Onget_luckyroulette_data(ret);
         }
@@ -1024,7 +1024,7 @@ public partial class MessageHandler
     public void OnGetLuckyrouletteReward(CWebServiceResult rslt)
     {
         GetLuckyRouletteRewardMsg ret = _ProcessReceiveMsg(rslt) as GetLuckyRouletteRewardMsg;
-        if (ret.ErrorCode == ERROR_CODE.SUCCESS)
+        if (ret.ErrorCode == ErrorCode.None)
         {
             Listener.Onget_luckyroulette_reward(ret);
         }
@@ -1049,7 +1049,7 @@ public partial class MessageHandler
     public void OnGetActivityLeaderboardData(CWebServiceResult rslt)
     {
         Game.GetActivityLeaderboardData ret = _ProcessReceiveMsg(rslt) as Game.GetActivityLeaderboardData;
-        if (ret.ErrorCode == ERROR_CODE.SUCCESS)
+        if (ret.ErrorCode == ErrorCode.None)
         {
             Listener.Onget_activity_leaderboard_data(ret);
         }
@@ -1073,7 +1073,7 @@ public partial class MessageHandler
 	private void _Oncross_pvp_get_data(CWebServiceResult rslt)
 	{
 		cross_pvp_get_data msg = _ProcessReceiveMsg(rslt) as cross_pvp_get_data;
-		if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+		if (msg.ErrorCode == ErrorCode.None)
         {
             Listener.OnCrossPvpGetData(msg);
         }
@@ -1102,7 +1102,7 @@ public partial class MessageHandler
 	private void _Oncross_pvp_save_group(CWebServiceResult rslt)
 	{
 		cross_pvp_save_group msg = _ProcessReceiveMsg(rslt) as cross_pvp_save_group;
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             Listener.OnCrossPvpSaveGroup(msg);
         }
@@ -1127,7 +1127,7 @@ public partial class MessageHandler
 	private void _Oncross_pvp_challenge(CWebServiceResult rslt)
 	{
 		cross_pvp_challenge msg = _ProcessReceiveMsg(rslt) as cross_pvp_challenge;
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             Listener.OnCrossPvpChallenge(msg);
         }
@@ -1153,7 +1153,7 @@ public partial class MessageHandler
 	private void _Oncross_pvp_result(CWebServiceResult rslt)
 	{
 		cross_pvp_result msg = _ProcessReceiveMsg(rslt) as cross_pvp_result;
-        if (msg.ErrorCode == ERROR_CODE.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
 		{
 			Listener.OnCrossPvpResult(msg);
 		}

@@ -204,7 +204,7 @@ public class MilkMessage : MonoBehaviour
                     {
                         var microMsg = msg as Game.GetMilkMsg;
 
-                        if (microMsg.ErrorCode == ErrorCode.NoneError)
+                        if (microMsg.ErrorCode == ErrorCode.None)
                         {
                             // The stock and deadline are re-read from player data rather than
                             // decremented here, so the panel matches the server's result.

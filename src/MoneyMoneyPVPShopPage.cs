@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Utage;
 using Game;
 using System;
 
@@ -384,7 +383,7 @@ public class MoneyMoneyPVPShopPage : UIPageManager.UIPage
         List<Card> sortList = new List<Card>();
         foreach (Card card in GameApp.Instance.SelfData.CardAlbum.Values)
         {
-            if (card.Info.Type == AppearanceType.Normal)//此時額外加入一個條件 卡片的種類如果是特別的 就不放入vector裡面計算
+            if (card.Info.Type == CardType.General)//此時額外加入一個條件 卡片的種類如果是特別的 就不放入vector裡面計算
                 sortList.Add(card);
         }
         RankBattleShop shop = obj.transform.parent.GetComponent<StoreIntegrateItemV2>().MoneyMoneyPVPShop;

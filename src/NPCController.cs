@@ -886,7 +886,7 @@ internal class NPCController : MonoBehaviour, ICharController
                 if (_pCharAnimetion.IsAttackSkill())
                 {
                     sp.hit = 1;
-                    sp.rate = (_pCharAnimetion.UsingSkillType() == SkillType.Normal) ? CommonData.Instance.GetSkillSPRate(charAttr._iSkillID) :
+                    sp.rate = (_pCharAnimetion.UsingSkillType() == SkillType.Skill0) ? CommonData.Instance.GetSkillSPRate(charAttr._iSkillID) :
                               (_pCharAnimetion.UsingSkillType() == SkillType.Skill1) ? CommonData.Instance.GetSkillSPRate(charAttr._iSkillID1) : 1.0f;
                     SendMessage("OnAddNPCSP_Skill", sp, SendMessageOptions.DontRequireReceiver);
                 }
@@ -1080,7 +1080,7 @@ internal class NPCController : MonoBehaviour, ICharController
                     if (_pCharAnimetion.IsAttackSkill())
                     {
                         sp.hit = 1;
-                        sp.rate = (_pCharAnimetion.UsingSkillType() == SkillType.Normal) ? CommonData.Instance.GetSkillSPRate(charAttr._iSkillID) :
+                        sp.rate = (_pCharAnimetion.UsingSkillType() == SkillType.Skill0) ? CommonData.Instance.GetSkillSPRate(charAttr._iSkillID) :
                                   (_pCharAnimetion.UsingSkillType() == SkillType.Skill1) ? CommonData.Instance.GetSkillSPRate(charAttr._iSkillID1) : 1.0f;
                         SendMessage("OnAddNPCSP_Skill", sp, SendMessageOptions.DontRequireReceiver);
                     }
@@ -1352,7 +1352,7 @@ internal class NPCController : MonoBehaviour, ICharController
 
         List<SkillLvInfo.Function> skills = null;
 
-        if (_pCharAnimetion.UsingSkillType() == SkillType.Normal)
+        if (_pCharAnimetion.UsingSkillType() == SkillType.Skill0)
         {
             skills = charAttr._pSkills;
         }
@@ -1489,7 +1489,7 @@ internal class NPCController : MonoBehaviour, ICharController
         float rate = 1.0f;
         List<SkillLvInfo.Function> skills = null;
 
-        if (_pCharAnimetion.UsingSkillType() == SkillType.Normal)
+        if (_pCharAnimetion.UsingSkillType() == SkillType.Skill0)
         {
             skills = charAttr._pSkills;
         }
@@ -1800,7 +1800,7 @@ internal class NPCController : MonoBehaviour, ICharController
         List<SkillLvInfo.Function> skills = null;
 
 
-        if (skillType == SkillType.Normal)
+        if (skillType == SkillType.Skill0)
         {
             skills = source_attr._pSkills;
         }
@@ -1864,7 +1864,7 @@ internal class NPCController : MonoBehaviour, ICharController
         List<SkillLvInfo.Function> skills = null;
 
 
-        if (skillType == SkillType.Normal)
+        if (skillType == SkillType.Skill0)
         {
             skills = source_attr._pSkills;
         }

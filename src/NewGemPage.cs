@@ -153,7 +153,7 @@ public class NewGemPage : UIPageManager.UIPage
                 {
                     Debug.Log("flush power");
 
-                    GameApp.Instance.MsgHandler.Send("pvp/power", new zi<int>(newPower), null);
+                    GameApp.Instance.MsgHandler.Send("pvp/power", new { power = newPower }, null);
                 }
             }
             else

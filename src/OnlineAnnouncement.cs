@@ -31,7 +31,7 @@ public class OnlineAnnouncement : UIPageManager.UIPage
 		get {
 			PlatformKind platform = Game.GameApp.Instance.Platform;
 			switch (platform) {
-			case PlatformKind.ALL:
+			case PlatformKind.None:
 				return "ALL";
 			default:
 				return platform.ToString().ToUpper();

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Quest;
+using static Quest;
 using Game;
 
 /// <summary>
@@ -284,7 +284,7 @@ public class OnlineTimesRewardPage : UIPageManager.UIPage
         contents.SetActive(false);
         // Creatures open a full info page; fragments, items and equipment use a message box, and
         // other types only hide contents.
-        if (tmpCard.Info.Type == CardType.Creature)
+        if (tmpCard.Info.Type == CardType.General)
         {
             if (null != aniTop)
             {

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Quest;
+using static Quest;
 using Game;
 
 /// <summary>

@@ -120,7 +120,7 @@ public class PacketFullDialog : MonoBehaviour {
 		// Cards whose type is TYPE_ENEMY are counted separately and left out of the held total.
 		foreach (Card car in GameApp.Instance.SelfData.CardAlbum.Values)
 		{
-			if (car.Info.Type == CardType.TYPE_ENEMY)
+			if (car.Info.Type == CardType.General)
 				cards.Add(car);
 		}
 		title.text = CommonData.Instance.TranslatedString (5000032);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Game.Util;
 
 /// <summary>
 /// Result of FindPath; OK means m_ResList holds at least start and end points.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Game;
-using Code;
 
 /// <summary>
 /// UI page for the travelling-merchant shop; builds its widgets under a single panel on Show and
@@ -440,7 +439,7 @@ public class PeddlerPage : UIPageManager.UIPage
 		List<Game.Card> cards = new List<Game.Card> ();
 		foreach (Game.Card card in GameApp.Instance.SelfData.CardAlbum.Values) 
 		{
-			if (card.Info.Type == Skill.Active) {
+			if (card.Info.Type == CardType.General) {
 				cards.Add (card);
 			}
 		}
@@ -690,9 +689,9 @@ public class PeddlerPage : UIPageManager.UIPage
 		MessageHandler handler = GameApp.Instance.MsgHandler;
 		handler.Listener.OnPurchaseProduct = delegate(WebMsg webMsg) {
 			PurchaseProductMsg msg = (PurchaseProductMsg)webMsg;
-			if(msg.ErrorCode == WebErrorCode.OK)
+			if(msg.ErrorCode == ErrorCode.None)
 			{
-				if (msg.m_Result == PurchaseProductResult.Sucessful)
+				if (msg.m_Result == PurchaseProductResult.OK)
 				{
 					// The response is acknowledged before the UI rebuilds.
 					handler.sendResponse(true);

@@ -56,11 +56,11 @@ public class PromoCodeRedeemedPage : UIPageManager.UIPage {
 		}
 		else{
 			Main.Instance.ShowUILoadingBox("promo/redeemReward");
-			WebParams<int, string, string> service = new WebParams<int, string, string>(
-				Game.GameApp.Instance.SelfData.ServerID,
-				Game.GameApp.Instance.SelfData.AccountID,
-				InputText.text
-			);
+			var service = new {
+				server_id = Game.GameApp.Instance.SelfData.ServerID,
+				account_id = Game.GameApp.Instance.SelfData.AccountID,
+				promotecode = InputText.text
+			};
 			// A fresh GUID is passed with each request; the loading box keyed by the service name
 			// is removed when the callback runs.
 			CWebService.Request("promo/redeemReward", System.Guid.NewGuid().ToString(), service, arg => {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game;
-using Game.UI;
 
 /// <summary>
 /// Holds the arena button's interface parts, assigned in the inspector.

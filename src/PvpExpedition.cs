@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Pvp;
 using Game;
 
 public class PvpExpedition : MonoBehaviour{

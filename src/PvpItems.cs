@@ -1,5 +1,5 @@
 using UnityEngine;
-using Pvp;
+using static Pvp;
 using Game;
 using System.Collections.Generic;
 

@@ -621,7 +621,7 @@ public class PvpPage : UIPageManager.UIPage, PvpMessagePage.Caller, PvpSelectPag
 		Dictionary<string, CardEnable> dic = new Dictionary<string, CardEnable> ();
 
 		// Slots below MaxGeneralCard (0 to 2) take general cards. Higher slots take SS cards.
-		CardType type = (CardType)(_groupMemberIndex < MaxGeneralCard ? (int)CardType.GeneralCard : (int)CardType.SSCard);
+		CardType type = (CardType)(_groupMemberIndex < MaxGeneralCard ? (int)CardType.General : (int)CardType.Equipment);
 
 		int groupLeadingMax = MaxLeadingValue;
 		int alreadyLeadingCount = 0;
@@ -779,7 +779,7 @@ public class PvpPage : UIPageManager.UIPage, PvpMessagePage.Caller, PvpSelectPag
 	private void _FormCardGroup(WebMsg msg)
 	{
 		FormCardGroupMsg m = msg as FormCardGroupMsg;
-		if(m.ErrorCode == ErrorCode.Success && CourseManager.IsTraining)CourseManager.Instance.NextStepForSendMessage();
+		if(m.ErrorCode == ErrorCode.None && CourseManager.IsTraining)CourseManager.Instance.NextStepForSendMessage();
 	}
 
 	void Awake()

@@ -2,21 +2,11 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
-using Failures;
 using BestHTTP;
-using Arpg.Build.Num;
-using TableData;
-using Arpg.LocalPush;
-using Arpg.Build.Num.ArpgNumObfuscate;
 using System.Linq;
 using MiniJSON;
 using Game;
-using N_Payment;
 using Game.FightingRecord;
-using StageBuffTable;
-using StageBuffTable.Columns;
-using LITJson;
 
 public class PvpRankBattle : Pvp
 {

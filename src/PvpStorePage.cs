@@ -466,7 +466,7 @@ public class PvpStorePage : UIPageManager.UIPage
         List<Card> havingcards = new List<Card>();
         foreach (Card card in GameApp.Instance.SelfData.CardAlbum.Values)
         {
-            if (card.Info.Type == (int)CardType.Character)
+            if (card.Info.Type == (int)CardType.General)
             {
                 havingcards.Add(card);
             }

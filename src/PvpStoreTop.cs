@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game;
-using Utility;
 
 /// <summary>
 /// Header component for the PvP store page; it only holds Inspector references to its widgets and

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Utility;
 using Game;
 
 /// <summary>
@@ -514,7 +513,7 @@ public class QuestItem : MonoBehaviour
         if (CommonData.Instance.QuestTable[questID].rewardType1 == Quest.Reward.Card)
         {
             Card card = MainUIGeneral.GenerateDefaultCard(CommonData.Instance.QuestTable[questID].rewardCardId1);
-            if (card.Info.Type == CardType.Pet)
+            if (card.Info.Type == CardType.General)
             {
                 characters.Add(card);
             }
@@ -523,7 +522,7 @@ public class QuestItem : MonoBehaviour
         if (CommonData.Instance.QuestTable[questID].rewardType2 == Quest.Reward.Card)
         {
             Card card = MainUIGeneral.GenerateDefaultCard(CommonData.Instance.QuestTable[questID].rewardCardId2);
-            if (card.Info.Type == CardType.Pet)
+            if (card.Info.Type == CardType.General)
             {
                 characters.Add(card);
             }
@@ -532,7 +531,7 @@ public class QuestItem : MonoBehaviour
         if (CommonData.Instance.QuestTable[questID].rewardType3 == Quest.Reward.Card)
         {
             Card card = MainUIGeneral.GenerateDefaultCard(CommonData.Instance.QuestTable[questID].rewardCardId3);
-            if (card.Info.Type == CardType.Pet)
+            if (card.Info.Type == CardType.General)
             {
                 characters.Add(card);
             }

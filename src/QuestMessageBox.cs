@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using Datas;
-using Process.Battle;
 using Game;
 
 /// <summary>

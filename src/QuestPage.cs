@@ -455,7 +455,7 @@ public class QuestPage : UIPageManager.UIPage
 			return;
 		
 		fix.SetActive(false);
-		if (tmpCard.Info.Type == CardType.Character)
+		if (tmpCard.Info.Type == CardType.General)
 		{
 			UICardInfoPage newPage = manager.PushPage("UICardInfoPage") as UICardInfoPage;
 			newPage.AtlasCardInfo(tmpCard,false,false);

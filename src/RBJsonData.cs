@@ -1,5 +1,4 @@
 using UnityEngine;
-using KubiJson;
 using Game;
 using System.Collections.Generic;
 

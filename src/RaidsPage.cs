@@ -704,7 +704,7 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
             List<Card> cardAlbum = new List<Card>();
             foreach (var item in GameApp.Instance.SelfData.CardAlbum.Values)
             {
-                if (item.Info.Type == CardType.Character)
+                if (item.Info.Type == CardType.General)
                 {
                     cardAlbum.Add(item);
                 }
@@ -1495,7 +1495,7 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
         List<Card> cardAlbum = new List<Card>();
         foreach (var item in GameApp.Instance.SelfData.CardAlbum.Values)
         {
-            if (item.Info.Type == CardType.Character)
+            if (item.Info.Type == CardType.General)
             {
                 cardAlbum.Add(item);
             }
@@ -1950,7 +1950,7 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
                     {
                         continue;
                     }
-                    if (PlayerCards[j].Info.Type != CardType.Character)
+                    if (PlayerCards[j].Info.Type != CardType.General)
                     {
                         continue;
                     }
@@ -2076,7 +2076,7 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
         }
         // Characters open the full card page. Fragments, items and equipment open a detail box,
         // and any other type does nothing.
-        if (tmpCard.Info.Type == CardType.Character)
+        if (tmpCard.Info.Type == CardType.General)
         {
 
             FakeHiding();
@@ -2257,7 +2257,7 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
                 List<Card> cardAlbum = new List<Card>();
                 foreach (var item in GameApp.Instance.SelfData.CardAlbum.Values)
                 {
-                    if (item.Info.Type == CardType.Character)
+                    if (item.Info.Type == CardType.General)
                     {
                         cardAlbum.Add(item);
                     }
@@ -2593,7 +2593,7 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
             if (PlayerCards[i] == null) { continue; }
             // Slots 0–2 must not hold equipment, and slots 3 and up must not hold characters.
             // Empty slots are allowed.
-            if ((i < 3 && PlayerCards[i].Info.Type == CardType.Equipment) || (i >= 3 && PlayerCards[i].Info.Type == CardType.Character))
+            if ((i < 3 && PlayerCards[i].Info.Type == CardType.Equipment) || (i >= 3 && PlayerCards[i].Info.Type == CardType.General))
             {
                 return false;
             }

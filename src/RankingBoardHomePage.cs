@@ -1,4 +1,3 @@
-using FastBuf;
 using Game;
 using System;
 using System.Collections;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Pvp;
+using static Pvp;
 using Random = UnityEngine.Random;
 /// <summary>
 /// One leaderboard row. The Show* methods prepare the row's layout for a board type and then fill

@@ -684,7 +684,7 @@ public class RealTimePvp : CDaemon<RealTimePvp> {
 			if (card != null) {
 				hudPlayerState.ShowCharState(true, ABAssetModel.MergePath("Texture/Icon/", card.Info.Appearance.HUDHeadIcon), card.Info.Camp, card.Info.QualityValue, index + 3);
 			} else {
-				hudPlayerState.ShowCharState(false, string.Empty, CardCampType.kMonster, 0, index + 3);
+				hudPlayerState.ShowCharState(false, string.Empty, Campaign.NOCAMP, 0, index + 3);
 			}
 		}
 

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Game;
-using Pvp;
+using static Pvp;
 
 public class RealTimeShopPage : UIPageManager.UIPage
 {
@@ -438,7 +438,7 @@ public class RealTimeShopPage : UIPageManager.UIPage
         // Collects the player's Wu-type cards. The list is not used further in this method.
         foreach (Card card in GameApp.Instance.SelfData.CardAlbum.Values)
         {
-            if (card.Info.Type == Game.CardType.Wu)
+            if (card.Info.Type == Game.CardType.General)
             {
                 cards.Add(card);
             }

@@ -3,12 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Core;
-using Message;
 using Game;
-using User;
-using Item;
-using Role;
 
 using Object = UnityEngine.Object;
 /// <summary>

@@ -524,7 +524,7 @@ public class RouletteShopPage : UIPageManager.UIPage
         List<Game.Card> allEmployee = new List<Game.Card>();
         foreach (Game.Card card in Game.GameApp.Instance.SelfData.CardAlbum.Values)
         {
-            if (card.Info.Type == Game.EmployeeType.Employee)
+            if (card.Info.Type == Game.CardType.General)
                 allEmployee.Add(card);
         }
 

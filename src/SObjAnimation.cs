@@ -210,7 +210,7 @@ public class SObjAnimation : AnimationHandler
 
 	private void OnHurtWithEvent(CHurtInfo hurt_info)
 	{
-		if (_bDead || hurt_info == null || hurt_info.m_HurtState == eCHURT_STATE.CHURT_NONE)
+		if (_bDead || hurt_info == null || hurt_info.m_HurtState == CHurtInfo.HurtState.NONE)
 		{
 			return;
 		}

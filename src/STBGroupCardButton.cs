@@ -1,7 +1,6 @@
 using UnityEngine;
 using Game;
 using System.Collections.Generic;
-using Protocol;
 
 /// <summary>
 /// Shows one card or fragment tile in the team list and handles taps: cards go to the page,

@@ -3,7 +3,6 @@ using System.Collections;
 
 // for test
 using System.Collections.Generic;
-using SHS;
 
 public class Scroller : MonoBehaviour
 {

@@ -313,7 +313,7 @@ public static bool portalLogin{
 	public void GetInviteCode(System.Action callback){
 		Debug.Log("=================== GetInviteCode =======================");
         UpdatePage.Instance.ShowLoadingBox("login/getInviteCode");
-		WebServiceArgs<string> ws =new WebServiceArgs<string>(Game.GameApp.Instance.SelfData.MyInviteCode);
+		var ws = new { CodeToGet = Game.GameApp.Instance.SelfData.MyInviteCode };
         WebService.CWebService.Request("login/getInviteCode", string.Empty, ws, (WebService.CWebServiceResult result) =>
 		                               {
 			// The loading box is removed before the reply is parsed, so it closes on every
@@ -361,7 +361,7 @@ public static bool portalLogin{
 		Debug.Log("code:"+code);
 		Debug.Log("MyInviteCode:"+Game.GameApp.Instance.SelfData.MyInviteCode);
 		UpdatePage.Instance.ShowLoadingBox("login/checkInviteCode");
-		WebServiceArgs<string, string, string> ws =new WebServiceArgs<string, string, string>(code,Game.GameApp.Instance.SelfData.MyInviteCode,Game.GameApp.Instance.SelfData.PortalAccount);
+		var ws = new { invite_code = code, target_code = Game.GameApp.Instance.SelfData.MyInviteCode, sid = Game.GameApp.Instance.SelfData.PortalAccount };
 		
 		WebService.CWebService.Request("login/checkInviteCode", string.Empty, ws, (WebService.CWebServiceResult result) =>
 		                               {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Game;
-using ServerProtocol;
 using System;
 /// <summary>
 /// Page listing the rewards for sharing. The list is built with its first four items sliding into
@@ -257,7 +256,7 @@ public class ShareToFBRewardPage : UIPageManager.UIPage {
 		if (tmpCard == null)
 			return;
 		contents.SetActive(false);
-		if (tmpCard.Info.Type == CardType.Chara) {
+		if (tmpCard.Info.Type == CardType.General) {
 			if (null != aniTop) {
 				aniTop.SetActive (false);
 			}

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>
 /// Holds scene references for the name labels and particle object.

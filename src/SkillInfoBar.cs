@@ -45,7 +45,7 @@ public class SkillInfoBar : MonoBehaviour
     public void ShowSkillInfomation(Game.Card card, int skillIndex)
     {
         int typeTitleID = 0;
-        SkillType skillType = SkillType.Active;
+        Game.SkillType skillType = Game.SkillType.Active;
         int skillLv = 0;
         Game.SkillLvInfo skillLvInfo = null;
 
@@ -62,7 +62,7 @@ public class SkillInfoBar : MonoBehaviour
                 if (card.Info.IsSkillBook)
                 {
                     //2.1 技能书
-                    skillType = SkillType.SkillBook;
+                    skillType = Game.SkillType.SkillBook;
                     // A skill book's level comes from its own card configuration per slot, not
                     // from the card's current skill level.
                     skillLv = card.Info.m_UpgradeSkillLevels[skillIndex];//技能书技能等级由技能书卡片配置决定
@@ -71,18 +71,18 @@ public class SkillInfoBar : MonoBehaviour
                 else
                 {
                     //2.2 装备
-                    skillType = SkillType.Passive;//装备触发属性格按被动技能处理
+                    skillType = Game.SkillType.Passive;//装备触发属性格按被动技能处理
                 }
             }
             else if (skillLvInfo != null)
             {
                 // 3. 普通类型的卡片
-                skillType = (SkillType)skillLvInfo.m_Type;
+                skillType = (Game.SkillType)skillLvInfo.m_Type;
             }
             else
             {
                 // 4. 没有配置技能
-                skillType = (SkillType)(skillIndex + 1);
+                skillType = (Game.SkillType)(skillIndex + 1);
             }
         }
 
@@ -104,7 +104,7 @@ public class SkillInfoBar : MonoBehaviour
                 string skillLvStr = card.IsSkillMaxLevel(skillIndex) ? CommonData.Instance.TranslatedString(5000215) : skillLv.ToString();//"MAX"
                 // Skill books, slot 0 and active skills show no level text; every other skill
                 // shows the "LV." prefix and either the number or the max-level string.
-                string lvLabelStr = card.Info.IsSkillBook || skillIndex == 0 || skillType == SkillType.Active ? string.Empty : lvStr + skillLvStr;
+                string lvLabelStr = card.Info.IsSkillBook || skillIndex == 0 || skillType == Game.SkillType.Active ? string.Empty : lvStr + skillLvStr;
                 skillLV.GetComponent<UILabel>().text = lvLabelStr;
             }
             if (skillDesc != null && skillDesc.GetComponent<UILabel>() != null)
@@ -141,7 +141,7 @@ public class SkillInfoBar : MonoBehaviour
     public void ShowFeedCardSkillInfomation(Game.Card card, int skillIndex)
     {
         int typeTitleID = 0;
-        SkillType skillType = SkillType.Active;
+        Game.SkillType skillType = Game.SkillType.Active;
         int skillLv = 0;
         Game.SkillLvInfo skillLvInfo = null;
 
@@ -156,7 +156,7 @@ public class SkillInfoBar : MonoBehaviour
                 if (card.Info.IsSkillBook)
                 {
                     //2.1 技能书
-                    skillType = SkillType.SkillBook;
+                    skillType = Game.SkillType.SkillBook;
                     // Material previews always show a skill book's upgrade skill at level 1,
                     // whatever the card's configured levels.
                     skillLv = 1;
@@ -165,18 +165,18 @@ public class SkillInfoBar : MonoBehaviour
                 else
                 {
                     //2.2 装备
-                    skillType = SkillType.Passive;//装备触发属性格按被动技能处理
+                    skillType = Game.SkillType.Passive;//装备触发属性格按被动技能处理
                 }
             }
             else if (skillLvInfo != null)
             {
                 // 3. 普通类型的卡片
-                skillType = (SkillType)skillLvInfo.m_Type;
+                skillType = (Game.SkillType)skillLvInfo.m_Type;
             }
             else
             {
                 // 4. 没有配置技能
-                skillType = (SkillType)(skillIndex + 1);
+                skillType = (Game.SkillType)(skillIndex + 1);
             }
         }
 

@@ -707,7 +707,7 @@ public class SpecialTimeBossMainPage : UIPageManager.UIPage {
 		GameApp.Instance.MsgHandler.GetKingPlaymore(SpecialTimeBossChoicePage.ShowLevelGroup, (msg) =>
 		{
 			Game.GetActPlaymoreMsg m = msg as Game.GetActPlaymoreMsg;
-			if (m.ErrorCode == ActPlaymoreErrorCode.OK)
+			if (m.ErrorCode == ErrorCode.None)
 			{
 				Main.Instance.topFrame.Refresh();
 				// On success, the remaining-tries label is refreshed from the updated pass data.

@@ -1,14 +1,10 @@
-using CP;
-using Daemon;
 using Game;
 using Global;
-using Hotfix_LT.UI;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
-using TNetSdk;
 using UnityEngine;
 using WebProtocol;
 using WebService;

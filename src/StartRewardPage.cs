@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Quest;
 using System;
 
 public class StartRewardPage : UIPageManager.UIPage

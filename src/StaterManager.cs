@@ -284,7 +284,7 @@ public class StaterManager : MonoBehaviour
         {
             foreach (Game.Card card in GameApp.Instance.SelfData.CardAlbum.Values)
             {
-                if (card.NewGot && card.Info.Type != CardType.Character)
+                if (card.NewGot && card.Info.Type != CardType.General)
                 {
 
                     return "1";
@@ -356,7 +356,7 @@ public class StaterManager : MonoBehaviour
             {
                 bool isAllMatireral = true;
                 List<Game.Card> CardInMaterialPN = new List<Game.Card>();
-                if (card.Info.Type == CardType.Character)
+                if (card.Info.Type == CardType.General)
                 {
                     CardInMaterialPN.Clear();
                     Game.RankupData rankUpData = CommonData.Instance.RankupDataTable.GetFirstRankupData(card.InfoID);
@@ -463,7 +463,7 @@ public class StaterManager : MonoBehaviour
                         m_PrecisionMatirial.Add(MainUIGeneral.GenerateDefaultCard(card.InfoID, false));
                     }
                 }
-                else if ((card.Info.Type != CardType.Character)
+                else if ((card.Info.Type != CardType.General)
                             && (card.Info.Usage != 900005)
                             && (card.Info.Usage != 900004))
                 {

@@ -1961,7 +1961,7 @@ public class StoreCoinSelectPage : UIPageManager.UIPage, StoreGiftPageDisplay.iS
         {
             return;
         }
-        if (tmpCard.Info.Type == Game.CardType.Character)
+        if (tmpCard.Info.Type == Game.CardType.General)
         {
             UICardInfoPage p = manager.PushPage("UICardInfoPage") as UICardInfoPage;
             p.AtlasCardInfo(tmpCard, false, false);

@@ -160,7 +160,7 @@ public class StoreGiftPage : UIPageManager.UIPage
 		// Hidden rather than destroyed, so backToGiftPage or the next Show can reactivate it.
 		fix.SetActive(false);
 		Debug.Log("Type: " +  tmpCard.Info.Type);
-		if(tmpCard.Info.Type == Game.CardType.Character)
+		if(tmpCard.Info.Type == Game.CardType.General)
 		{
 			UICardInfoPage page = manager.PushPage("UICardInfoPage") as UICardInfoPage;
 			page.AtlasCardInfo(tmpCard, false, false);

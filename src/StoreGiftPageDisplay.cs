@@ -106,7 +106,7 @@ public class StoreGiftPageDisplay : UIPageManager.UIPage {
         // the popup closes.
         fix.SetActive(false);
 
-        if (tmpCard.Info.Type == Game.CardType.Card)
+        if (tmpCard.Info.Type == Game.CardType.General)
         {
             UICardInfoPage icp = manager.PushPage("UICardInfoPage") as UICardInfoPage;
             icp.AtlasCardInfo(tmpCard, false);

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Pvp;
+using static Pvp;
 
 /// <summary>
 /// One shop row. Each shop property setter fills the shared labels for its own shop kind, and

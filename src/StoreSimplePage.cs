@@ -279,9 +279,9 @@ public class StoreSimplePage : UIPageManager.UIPage
 		
 		// Only a Success error code reaches the result checks. A result other than Ok, MaxCapacity
 		// or NotEnoughtCoin shows no dialog and leaves the page open.
-		if(purchaseProductMsg.ErrorCode == ResponseMsgCode.Success)
+		if(purchaseProductMsg.ErrorCode == ErrorCode.None)
 		{
-			if(purchaseProductMsg.m_Result == Game.PurchaseProductResult.Ok)
+			if(purchaseProductMsg.m_Result == Game.PurchaseProductResult.OK)
 			{
 				// send response to server
 				MessageHandler response = Game.GameApp.Instance.MsgHandler;
@@ -341,9 +341,9 @@ public class StoreSimplePage : UIPageManager.UIPage
 	{
 		Game.PurchaseProductMsg purchaseProductMsg = (Game.PurchaseProductMsg)msg;
 		
-		if(purchaseProductMsg.ErrorCode == ResponseMsgCode.Success)
+		if(purchaseProductMsg.ErrorCode == ErrorCode.None)
 		{
-			if(purchaseProductMsg.m_Result == Game.PurchaseProductResult.Ok)
+			if(purchaseProductMsg.m_Result == Game.PurchaseProductResult.OK)
 			{
 				// send response to server
 				MessageHandler response = Game.GameApp.Instance.MsgHandler;
@@ -436,9 +436,9 @@ public class StoreSimplePage : UIPageManager.UIPage
 	{
 		Game.PurchaseProductMsg purchaseProductMsg = (Game.PurchaseProductMsg)msg;
 		
-		if(purchaseProductMsg.ErrorCode == ResponseMsgCode.Success)
+		if(purchaseProductMsg.ErrorCode == ErrorCode.None)
 		{
-			if(purchaseProductMsg.m_Result == Game.PurchaseProductResult.Ok)
+			if(purchaseProductMsg.m_Result == Game.PurchaseProductResult.OK)
 			{
 				// send response to server
 				MessageHandler response = Game.GameApp.Instance.MsgHandler;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using CJson;
 using Game;
 
 public class SurpassPage : UIPageManager.UIPage
@@ -1388,7 +1387,7 @@ public class SurpassPage : UIPageManager.UIPage
 
     void OnSurpassCard(WebMsg msg)
     {
-        if (msg.ErrorCode == ErrorCode.SUCCESS)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             CourseManager.Instance.NextStepForSendMessage();
         }

@@ -650,7 +650,7 @@ public class SurpassUpStar : MonoBehaviour
         StartSfx.SetActive(false);
         CourseManager.Instance.NextStepForSendMessage();
         Game.CardRankupMsg Event = (Game.CardRankupMsg)msg;
-        if (Event.ErrorCode == WebErrorCode.SUCCESS)
+        if (Event.ErrorCode == ErrorCode.None)
         {
             for (int i = 0; i < SurpassData.Count;i++ )
             {

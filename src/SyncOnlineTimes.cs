@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using Debug = Game.DebugEx;
 
 /// <summary>
 /// Daemon that chains single-shot coroutines: each finishes by raising a flag, and Update starts

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using AppCB;
 using Game;
 
 public class SystemPage : UIPageManager.UIPage, AnnouncementPage.Caller

@@ -311,7 +311,7 @@ public class SystemUnlockInfoBox : MonoBehaviour
     private void OnBuyItem(WebMsg msg)
     {
         BuySystemUnlockItem result = msg as BuySystemUnlockItem;
-        if (result.ErrorCode == WebErrorType.Success)
+        if (result.ErrorCode == ErrorCode.None)
         {
             StoreItemList[result._idx].activityMask.enabled = true;
             // Clears only the bundle button; the card button from StoreItemInit keeps its buy
@@ -373,7 +373,7 @@ public class SystemUnlockInfoBox : MonoBehaviour
     private void OnGetReward(WebMsg msg)
     {
         GetSystemUnlockReward result = msg as GetSystemUnlockReward;
-        if (result.ErrorCode == WebErrorType.Success)
+        if (result.ErrorCode == ErrorCode.None)
         {
             if (result._result)
             {

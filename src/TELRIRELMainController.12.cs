@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Http = GameHTTP;
 using SimpleJSON;
 using Game;
 using Game.FightingRecord;

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using Game;
 using Game.FightingRecord;
-using Tutorial;
 
 public partial class TELRIRELMainController : MonoBehaviour
 {

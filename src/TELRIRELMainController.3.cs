@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Game;
 using Game.FightingRecord;
-using EllavexGame;
 using UnityEngine;
 
 public partial class TELRIRELMainController : MonoBehaviour

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Game;
-using Pathfinding;
 
 public partial class TELRIRELMainController : MonoBehaviour
 {

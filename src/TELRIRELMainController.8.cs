@@ -2,11 +2,9 @@ using UnityEngine;
 using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
-using FullInspector;
 using System;
 using System.Xml.Serialization;
 using Game;
-using DataTable;
 
 public partial class TELRIRELMainController : MonoBehaviour
 {

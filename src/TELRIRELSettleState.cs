@@ -1,5 +1,4 @@
 using UnityEngine;
-using Http = GameHTTP;
 using SimpleJSON;
 using Game;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Game;
-using Quest;
+using static Quest;
 
 public class TimeStartReward : MonoBehaviour{
 	private GameObject _giftSFX = null;

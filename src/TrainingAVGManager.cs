@@ -391,7 +391,7 @@ public class TrainingAVGManager : MonoBehaviour
 				// placement.
 				if(CommonData.Instance.AVGAngleTable.Data.ContainsKey(leftModelTid))
 				{
-					AvgAngle data = CommonData.Instance.AVGAngleTable.Data[leftModelTid];
+					AVGAngleEntry data = CommonData.Instance.AVGAngleTable.Data[leftModelTid];
 					pos = data.m_AVGAngleMsg.m_vPos;
 					rot = data.m_AVGAngleMsg.m_vRot;
 					scale = data.m_AVGAngleMsg.m_vScale;
@@ -446,7 +446,7 @@ public class TrainingAVGManager : MonoBehaviour
 				Vector3 scale               = new Vector3(1.8f, 1.8f, 1.8f);
 				if(CommonData.Instance.AVGAngleTable.Data.ContainsKey(rightModelTid))
 				{
-					AvgAngle data           = CommonData.Instance.AVGAngleTable.Data[rightModelTid];
+					AVGAngleEntry data           = CommonData.Instance.AVGAngleTable.Data[rightModelTid];
 					pos                     = data.m_AVGAngleMsg.m_vPos;
 					rot                     = data.m_AVGAngleMsg.m_vRot;
 					scale                   = data.m_AVGAngleMsg.m_vScale;

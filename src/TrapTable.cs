@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GLib.DataManage;
+using GLib;
 
 /// <summary>
 /// 范围攻击道具。

@@ -173,7 +173,7 @@ public class TreasureMessage : MonoBehaviour
         {
             return;
         }
-        if (tmpCard.Info.Type == Game.CardType.Fighter)
+        if (tmpCard.Info.Type == Game.CardType.General)
         {
             UICardInfoPage cardinfopage = Main.Instance.PageManager.PushPage("UICardInfoPage") as UICardInfoPage;
             cardinfopage.DisplayCardInfoForEnemy(tmpCard, 0);

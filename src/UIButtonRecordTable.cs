@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using IS大內傳;
 
 /// <summary>
 /// Eagerly created singleton that maps page and button enums to readable labels and records button

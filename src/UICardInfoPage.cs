@@ -258,9 +258,9 @@ public class UICardInfoPage : UIPageManager.UIPage
 
     private void OnGetSurpassEquipmentComplete(WebMsg msg)
     {
-        Game.ErrorCode error = msg.ErrorCode;
+        ErrorCode error = msg.ErrorCode;
         // On an error nothing is drawn, and the previous prefab, if any, stays visible.
-        if (error != Game.ErrorCode.OK)
+        if (error != ErrorCode.None)
         {
             RefreshOnBackShow = false;
             return;
@@ -315,8 +315,8 @@ public class UICardInfoPage : UIPageManager.UIPage
 
     private void OnGetSurpassExpeditionEquipmentComplete(WebMsg msg)
     {
-        Game.ErrorCode error = msg.ErrorCode;
-        if (error != Game.ErrorCode.OK)
+        ErrorCode error = msg.ErrorCode;
+        if (error != ErrorCode.None)
         {
             RefreshOnBackShow = false;
             return;

@@ -67,7 +67,7 @@ public class UICreatePlayerProcess : UIPageManager.UIPage
     {
         Game.CreatePlayerMsg cp = msg as Game.CreatePlayerMsg;
 
-        if (msg.ErrorCode == ErrorCodes.OK)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             // An OK error code can still carry a name rejection in m_Error1; any other m_Error1
             // value leaves this page showing with no message box.

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Game;
-using Common;
 
 public class UIMessageBox : UIPageControl
 {

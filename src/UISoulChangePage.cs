@@ -55,7 +55,7 @@ public class UISoulChangePage : MonoBehaviour {
         PlayerData data = GameApp.Instance.SelfData;
         foreach(KeyValuePair<string, Card> pair in data.CardAlbum){
             Card item = pair.Value;
-            if(item.Info.Type == Card.TYPE.ASSIST)//所有同伴
+            if(item.Info.Type == CardType.General)//所有同伴
             {
                 String name = item.Info.Name;
                 if (InfoCard == null)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using GameFramework;
 using Game;
 using System.Collections.Generic;
 
@@ -984,11 +983,11 @@ public class UIWakeUpPage : UIPageManager.UIPage
     void OnCardWakeupReceive(WebMsg msg)
     {
         // Advances the tutorial before the cast, on success only.
-        if (msg.ErrorCode == ErrorCode.Success)
+        if (msg.ErrorCode == ErrorCode.None)
             CourseManager.Instance.NextStepForSendMessage();
 
         CardWakeupMsg wakeUpMsg = (CardWakeupMsg)msg;
-        if (wakeUpMsg.ErrorCode == ErrorCode.Success)
+        if (wakeUpMsg.ErrorCode == ErrorCode.None)
         {
             // Takes the updated card from the album by ID, then loads the next wakeup row from the
             // new Wakeup value before redrawing.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game;
-using WebAPI;
 using System;
 using System.Collections.Generic;
 
@@ -254,7 +253,7 @@ public class UpdatePage : MonoBehaviour
     /// </summary>
     void _OnEnterLevel(WebMsg msg)
     {
-        if (msg.ErrorCode == WebMsg.ActionResult.ActionSucceed)
+        if (msg.ErrorCode == ErrorCode.None)
         {
             CourseManager.Step = CourseManager.StartStep;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using WebAPI;
 
 public class UpdatePageTopFrame : UIPageManager.UIPage
 {

@@ -745,7 +745,7 @@ public class VIPShopPage : UIPageManager.UIPage
 
         foreach(Card card in GameApp.Instance.SelfData.CardAlbum.Values)
         {
-            if(card.Info.Type==CARD.RoleType.Common)
+            if(card.Info.Type==CardType.General)
             {
                 peddlercard.Add(card);
             } 
@@ -1049,7 +1049,7 @@ public class VIPShopPage : UIPageManager.UIPage
 
 			if (msg.ErrorCode == 0)
 			{
-				if (msg.m_Result == Game.PurchaseProductResult.Success)
+				if (msg.m_Result == Game.PurchaseProductResult.OK)
 				{
 					handler.sendResponse(true);
 					if (vipShopPanel)

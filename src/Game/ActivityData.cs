@@ -222,7 +222,7 @@ namespace Game
 						group.Info = info;
 						// Children copy the group status, so a group and all its levels are open
 						// or closed together.
-						group.Status = act.IsAvailable ? LevelStatus.INVOCE : LevelStatus.NONE;
+						group.Status = act.IsAvailable ? LevelStatus.Enabled : LevelStatus.Disabled;
 						foreach (LevelInfo child in info.m_Levels) {
 							Level level = new Level ();
 							level.Info = child;

@@ -1,4 +1,3 @@
-using CString = CommonTools.CString;
 
 namespace Game
 {

@@ -95,7 +95,7 @@ namespace Game
             {
                 bool result = false;
                 serializer.Serialize("result", ref result);
-                m_Result = (result ? LeaveLevelResult.Success : LeaveLevelResult.Failed);
+                m_Result = (result ? LeaveLevelResult.OK : LeaveLevelResult.Failed);
 
                 // Level ID and status are reset first so a reply missing these fields yields zero
                 // rather than values from an earlier use of the message.

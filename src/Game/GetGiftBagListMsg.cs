@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using GLib;
-using DBDefine;
 namespace Game
 {
    /// <summary>

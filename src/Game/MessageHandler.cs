@@ -23,7 +23,7 @@ public partial class MessageHandler
         // HandleErrorByCallback is set. Otherwise the shared error handling deals with it and the
         // listener is never called.
         var result = this._ProcessReceiveMsg(rslt) as Game.cross_pvp_give_up;
-        if (result.ErrorCode == WebErrorCode.Success)
+        if (result.ErrorCode == ErrorCode.None)
         {
             Listener.OnCrossPvpGiveUp(result);
         }
@@ -47,7 +47,7 @@ public partial class MessageHandler
     private void _Oncross_pvp_leaderboard(CWebServiceResult rslt)
     {
         var result = this._ProcessReceiveMsg(rslt) as Game.cross_pvp_get_leaderboard_data;
-        if (result.ErrorCode == WebErrorCode.Success)
+        if (result.ErrorCode == ErrorCode.None)
         {
             // 返回数据
             Listener.OnCrossPvpLeaderboard(result);
@@ -74,7 +74,7 @@ public partial class MessageHandler
     private void _Oncross_pvp_get_daily_active_reward(CWebServiceResult rslt)
     {
         var result = this._ProcessReceiveMsg(rslt) as Game.cross_pvp_get_daily_active_reward;
-        if (result.ErrorCode == WebErrorCode.Success)
+        if (result.ErrorCode == ErrorCode.None)
         {
             // 返回数据
             Listener.OnCrossPvpGetDailyActiveReward(result);
@@ -100,7 +100,7 @@ public partial class MessageHandler
     private void _Oncross_pvp_buy_count(CWebServiceResult rslt)
     {
         var result = this._ProcessReceiveMsg(rslt) as Game.cross_pvp_buy_count;
-        if (result.ErrorCode == WebErrorCode.Success)
+        if (result.ErrorCode == ErrorCode.None)
         {
             Listener.OnCrossPvpBuyCount(result);
         }
@@ -158,7 +158,7 @@ public partial class MessageHandler
         _SendMsg(msg, (CWebServiceResult rslt) =>
         {
             var result = this._ProcessReceiveMsg(rslt) as GetOpenVersionMsg;
-            if (result.ErrorCode == WebErrorCode.Success)
+            if (result.ErrorCode == ErrorCode.None)
             {
                 // Every version field received as a positive number is stored one lower, and zero
                 // or a negative value is stored unchanged. For example, freeshop = 3 becomes 2, 1

@@ -3,7 +3,6 @@ using System;
 using GLib;
 using MiniJSON;
 using System.Collections.Generic;
-using QuestSetProto;
 
 namespace Game
 {

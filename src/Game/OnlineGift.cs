@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Mail;
+using static Game.Mail;
 
 namespace Game
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using GLib;
-using DateTimeHelper;
 
 namespace Game
 {

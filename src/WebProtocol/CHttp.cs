@@ -24,7 +24,7 @@ namespace WebProtocol {
 		/// Copies the string values into an object dictionary and then forwards the call.
 		/// </summary>
 		public static void Request<T> ( string url , Dictionary<string,string> data , string method , string userAgent , bool async , 
-			Action<CHttpImp> callback , object[] userData , params object[] options ) where T : CHttpImp , new () {
+			Action<CHttpImp> callback , object[] userData = null , params object[] options ) where T : CHttpImp , new () {
 			var _data = new Dictionary<string, object>();
 			foreach ( var item in data ) {
 				_data.Add(item.Key,item.Value);
@@ -33,12 +33,12 @@ namespace WebProtocol {
 		}
 		
 		public static void Request<T> ( string url , Dictionary<string,object> data , string method , string userAgent , bool async , 
-			Action<CHttpImp> callback , object[] userData , params object[] options ) where T : CHttpImp , new () {
+			Action<CHttpImp> callback , object[] userData = null , params object[] options ) where T : CHttpImp , new () {
 			Request(typeof(T), url, data, method, userAgent, async, callback, userData, options);
 		}
 
 		public static void Request ( Type httpImpType , string url , Dictionary<string,object> data , string method , string userAgent , bool async , 
-		                            Action<CHttpImp> callback , object[] userData , params object[] options ) {
+		                            Action<CHttpImp> callback , object[] userData = null , params object[] options ) {
 			
 			// The type must derive from CHttpImp and have a parameterless constructor. Otherwise
 			// httpImp is null and the next line throws.

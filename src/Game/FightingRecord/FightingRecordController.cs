@@ -2445,14 +2445,14 @@ public class FightingRecordController : MonoBehaviour
 
             GameApp.Instance.MsgHandler.Send(
                 "pvp/rank_battle_result",
-                new xs<long, int, int, int, string, int, JSONObject>(
-                (long)parms[0],
-                (int)parms[1],
-                (int)parms[2],
-                (int)parms[3],
-                Compressed_data,
-                (int)parms[4],
-                fighting_round_key),
+                new {
+                loseaccountid = (long)parms[0],
+                result = (int)parms[1],
+                killcount = (int)parms[2],
+                maxcombo = (int)parms[3],
+                frame_all = Compressed_data,
+                rank = (int)parms[4],
+                round_key = fighting_round_key },
                 (System.Action<string>)delegate(string json)
                 {
                     CJsonValue result = new CJsonValue(json);
@@ -2643,7 +2643,7 @@ public class FightingRecordController : MonoBehaviour
                         && !_mainController.BossCamMove
                         && _mainController.IsMainPCAlive
                         && !_mainController.IsShowingControllerMenu
-                        && (int)TELRIRELFightingState.Instance.flow <= (int)TELRIRELFighTingFlow.FlowState.Running)
+                        && (int)TELRIRELFightingState.Instance.flow <= (int)TELRIRELFightingState.Flow.Playing)
             {
                 string isTurtorial = (_mainController.IsTutorialMode) ? "_Tutorial" : string.Empty;
 

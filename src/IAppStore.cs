@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the in-app store component (AppStore).
+/// </summary>
+public interface IAppStore
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// An entry of BinaryHeap, ordered by fValue (smallest first).
+/// </summary>
+public interface IfValue
+{
+    int fValue { get; }
+}

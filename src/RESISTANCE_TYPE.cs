@@ -1,0 +1,7 @@
+/// <summary>
+/// Index of CharacterAttribute._iResistanceI.
+/// </summary>
+public enum RESISTANCE_TYPE
+{
+    STATE_POISON = 0,
+}

@@ -1,0 +1,98 @@
+// Stands in for the engine's legacy network values: NetworkPeerType, NetworkConnectionError, NetworkDisconnection, RPCMode, NetworkStateSynchronization, MasterServerEvent, NetworkPlayer, NetworkViewID, NetworkMessageInfo and HostData.
+namespace UnityEngine
+{
+	public enum NetworkPeerType
+	{
+		Disconnected = 0,
+		Server = 1,
+		Client = 2,
+		Connecting = 3,
+	}
+
+	public enum NetworkConnectionError
+	{
+		CreateSocketOrThreadFailure = -1,
+		NoError = 0,
+		ConnectionFailed = 15,
+		NATPunchthroughFailed = 73,
+	}
+
+	public enum NetworkDisconnection
+	{
+		LostConnection = 20,
+		Disconnected = 19,
+	}
+
+	public enum RPCMode
+	{
+		Server = 0,
+		Others = 1,
+		OthersBuffered = 5,
+		All = 2,
+		AllBuffered = 6,
+	}
+
+	public enum NetworkStateSynchronization
+	{
+		Off = 0,
+		ReliableDeltaCompressed = 1,
+		Unreliable = 2,
+	}
+
+	public enum MasterServerEvent
+	{
+		RegistrationFailedGameName = 0,
+		RegistrationFailedGameType = 1,
+		RegistrationFailedNoServer = 2,
+		RegistrationSucceeded = 3,
+		HostListReceived = 4,
+	}
+
+	/// <summary>A peer; without a connection only the local one (index 0, on this machine) exists.</summary>
+	public struct NetworkPlayer
+	{
+		internal int index;
+
+		public string ipAddress { get { return "127.0.0.1"; } }
+		public int port { get { return 0; } }
+		public string externalIP { get { return "UNASSIGNED_SYSTEM_ADDRESS"; } }
+		public int externalPort { get { return 65535; } }
+		public string guid { get { return index.ToString(); } }
+
+		public static bool operator ==(NetworkPlayer lhs, NetworkPlayer rhs) { return lhs.index == rhs.index; }
+		public static bool operator !=(NetworkPlayer lhs, NetworkPlayer rhs) { return lhs.index != rhs.index; }
+		public override bool Equals(object other) { return other is NetworkPlayer && ((NetworkPlayer)other).index == index; }
+		public override int GetHashCode() { return index; }
+		public override string ToString() { return index.ToString(); }
+	}
+
+	public struct NetworkViewID
+	{
+		internal int id;
+
+		public bool isMine { get { return true; } }
+		public NetworkPlayer owner { get { return Network.player; } }
+		public override string ToString() { return string.Format("AllocatedID: {0}", id); }
+	}
+
+	public struct NetworkMessageInfo
+	{
+		public double timestamp { get; set; }
+		public NetworkPlayer sender { get; set; }
+		public NetworkView networkView { get; set; }
+	}
+
+	public sealed class HostData
+	{
+		public bool useNat { get; set; }
+		public string gameType { get; set; }
+		public string gameName { get; set; }
+		public int connectedPlayers { get; set; }
+		public int playerLimit { get; set; }
+		public string[] ip { get; set; }
+		public int port { get; set; }
+		public bool passwordProtected { get; set; }
+		public string comment { get; set; }
+		public string guid { get; set; }
+	}
+}

@@ -1,0 +1,36 @@
+// Stands in for the engine's Texture and its modes (FilterMode, TextureWrapMode, TextureFormat): a size and settings kept.
+namespace UnityEngine
+{
+	public enum FilterMode
+	{
+		Point,
+		Bilinear,
+		Trilinear,
+	}
+
+	public enum TextureWrapMode
+	{
+		Repeat,
+		Clamp,
+	}
+
+	public enum TextureFormat
+	{
+		Alpha8 = 1,
+		ARGB4444 = 2,
+		RGB24 = 3,
+		RGBA32 = 4,
+		ARGB32 = 5,
+	}
+
+	public class Texture : Object
+	{
+		protected int texWidth, texHeight;
+
+		public int width { get { return texWidth; } }
+		public int height { get { return texHeight; } }
+		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+		public TextureWrapMode wrapMode { get; set; }
+		public int anisoLevel { get; set; } = 1;
+	}
+}
