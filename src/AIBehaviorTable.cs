@@ -288,6 +288,17 @@ public class AICondition
 public class AIBehaviorEntry : GUtEntry
 {
     /// <summary>
+    /// Values of m_iSkillID; 2 and 3 are the ones CheckCondition gates by useSkill and useFever.
+    /// </summary>
+    public enum eSkillType
+    {
+        eSkillType_Emo,
+        eSkillType_Attack,
+        eSkillType_Skill,
+        eSkillType_FSkill,
+    }
+
+    /// <summary>
     /// True when any condition is an accumulating code from 8 to 11.
     /// </summary>
     public bool IsEveryTime

@@ -23,6 +23,22 @@ public class AIStateEntry : GUtEntry
     public int m_iUIContentID;
     public int m_iDialogContentID;
 
+    /// <summary>
+    /// Values of m_iAttr, in the order _SetAttrState assigns them (ATKSPEED = 0 ... DAMAGE = 8).
+    /// </summary>
+    public enum eAttrType
+    {
+        eAttrType_Atk,
+        eAttrType_Mov,
+        eAttrType_Power,
+        eAttrType_Int,
+        eAttrType_ChangeAI,
+        eAttrType_SpawnEnemy,
+        eAttrType_Def,
+        eAttrType_Invincible,
+        eAttrType_DamageRate,
+    }
+
     public override void Serialize(string[] sRow)
     {
         // Fixed columns 0 to 8 parsed with int.Parse, so a blank or non-numeric cell throws

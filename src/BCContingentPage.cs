@@ -1575,7 +1575,7 @@ public class BCContingentPage : UIPageManager.UIPage
             Main.Instance.BtnClickCD();
             GameAudioManager.PlaySound(MainUIGeneral.SoundAgree);
             GameObject infoPage = NGUITools.AddChild(this.contents, Resources.Load("UILocal/Prefabs/PageQAInfo") as GameObject);
-            infoPage.GetComponent<PageQAInfo>().ShowInfo(CounterTable.CounterQAType.TEAMCARD, false);
+            infoPage.GetComponent<PageQAInfo>().ShowInfo(507014, false);
             // Pushed toward the camera at z -600 so it draws in front of the page content.
             infoPage.transform.localPosition = Vector3.back * 600;
         }

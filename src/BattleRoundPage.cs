@@ -763,7 +763,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
     }
     public void OnBackClicked()
     {
-        GameAudioManager.PlaySound(Game.MainUIGeneral.SoundCancel);
+        GameAudioManager.PlaySound(MainUIGeneral.SoundCancel);
         StartCoroutine(DelayTweenPos());
         Invoke("OnLeaveCompleted2", 0.3f);
     }
@@ -778,7 +778,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
     //提示資訊
     void OnQAInfoBtn()
     {
-        GameAudioManager.PlaySound(Game.MainUIGeneral.SoundAgree);
+        GameAudioManager.PlaySound(MainUIGeneral.SoundAgree);
         QAInfoPage = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/PageQAInfo") as GameObject);
         QAInfoPage.transform.localScale = Vector3.one * 0.01f;
         TweenScale.Begin(QAInfoPage, 0.2f, Vector3.one);
@@ -1485,7 +1485,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
             MainUIGeneral.AddCourseButton(battlePageItem.button.gameObject, "battlepage", "prePaidGiftBtn_" + i);
 			battlePageItem.GetComponentInChildren<UIButton>().onClick.Add(new EventDelegate(OnBtnClicked_1));
 
-            MainUIGeneral.AddUIButtonSoundPlayer(battlePageItem.button.gameObject, Game.MainUIGeneral.SoundAgree);
+            MainUIGeneral.AddUIButtonSoundPlayer(battlePageItem.button.gameObject, MainUIGeneral.SoundAgree);
             MainUIGeneral.AddDoubleClickPreventer(battlePageItem.button.gameObject);
 
             // During the tutorial, dragging and the scrollbar are disabled so the highlighted card
@@ -1509,7 +1509,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
             battlePageItemGuild.SetUp(levelgroup, i + 1);
             MainUIGeneral.AddCourseButton(battlePageItemGuild.button.gameObject, "battlepage", "prePaidGiftBtn_" + i);
             battlePageItemGuild.GetComponentInChildren<UIButton>().onClick.Add(new EventDelegate(OnBtnClickedForGuild));
-            MainUIGeneral.AddUIButtonSoundPlayer(battlePageItemGuild.button.gameObject, Game.MainUIGeneral.SoundAgree);
+            MainUIGeneral.AddUIButtonSoundPlayer(battlePageItemGuild.button.gameObject, MainUIGeneral.SoundAgree);
             MainUIGeneral.AddDoubleClickPreventer(battlePageItemGuild.button.gameObject);
 
             if (CourseManager.Step != string.Empty)
@@ -1583,7 +1583,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
         _uibutton.onClick.Clear();
         EventDelegate.Add(_uibutton.onClick, OnBtnNotOpen);
         MainUIGeneral.AddCourseButton(button, "BattleRoundPage", courseNumber);
-        MainUIGeneral.AddUIButtonSoundPlayer(button, Game.MainUIGeneral.SoundAgree);
+        MainUIGeneral.AddUIButtonSoundPlayer(button, MainUIGeneral.SoundAgree);
     }
 
 
@@ -1598,7 +1598,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
         _uibutton.onClick.Clear();
         EventDelegate.Add(_uibutton.onClick, OnBtnChangeLevel);
         MainUIGeneral.AddCourseButton(button, "BattleRoundPage", courseNumber);
-        MainUIGeneral.AddUIButtonSoundPlayer(button, Game.MainUIGeneral.SoundAgree);
+        MainUIGeneral.AddUIButtonSoundPlayer(button, MainUIGeneral.SoundAgree);
     }
 
     void OnBtnChangeLevel()
@@ -1623,7 +1623,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
 
                         UIMessageBoxInfo info = new UIMessageBoxInfo();
                         info.title = CommonData.Instance.TranslatedString(5000031);
-                        info.infomation = string.Format(Game.MainUIGeneral.FormatString(5000380), (BattleData[BattleLevelID + 1] as LevelGroup).Info.m_GroupOpenLevel);
+                        info.infomation = string.Format(MainUIGeneral.FormatString(5000380), (BattleData[BattleLevelID + 1] as LevelGroup).Info.m_GroupOpenLevel);
                         info.okString = CommonData.Instance.TranslatedString(5000014);
                         UIMessageBox.Show(info, panel.GetComponent<UIPanel>(), (System.Action)null);
                         return;
@@ -1633,7 +1633,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
 
                         UIMessageBoxInfo info = new UIMessageBoxInfo();
                         info.title = CommonData.Instance.TranslatedString(5000031);
-                        info.infomation = string.Format(Game.MainUIGeneral.FormatString(5000399), (BattleData[BattleLevelID + 1] as LevelGroup).Info.Name);
+                        info.infomation = string.Format(MainUIGeneral.FormatString(5000399), (BattleData[BattleLevelID + 1] as LevelGroup).Info.Name);
                         info.okString = CommonData.Instance.TranslatedString(5000014);
                         UIMessageBox.Show(info, panel.GetComponent<UIPanel>(), (System.Action)null);
                         return;
@@ -1648,7 +1648,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
 
                         UIMessageBoxInfo info = new UIMessageBoxInfo();
                         info.title = CommonData.Instance.TranslatedString(5000031);
-                        info.infomation = string.Format(Game.MainUIGeneral.FormatString(5000380), (BattleData[EliteLevelID + 1] as LevelGroup).Info.m_GroupOpenLevel);
+                        info.infomation = string.Format(MainUIGeneral.FormatString(5000380), (BattleData[EliteLevelID + 1] as LevelGroup).Info.m_GroupOpenLevel);
                         info.okString = CommonData.Instance.TranslatedString(5000014);
                         UIMessageBox.Show(info, panel.GetComponent<UIPanel>(), (System.Action)null);
                         return;
@@ -1657,7 +1657,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
                     {
                         UIMessageBoxInfo info = new UIMessageBoxInfo();
                         info.title = CommonData.Instance.TranslatedString(5000031);
-                        info.infomation = string.Format(Game.MainUIGeneral.FormatString(5000399), (BattleData[EliteLevelID + 1] as LevelGroup).Info.Name);
+                        info.infomation = string.Format(MainUIGeneral.FormatString(5000399), (BattleData[EliteLevelID + 1] as LevelGroup).Info.Name);
                         info.okString = CommonData.Instance.TranslatedString(5000014);
                         UIMessageBox.Show(info, panel.GetComponent<UIPanel>(), (System.Action)null);
                         return;
@@ -2255,7 +2255,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
             // instance is never wired twice.
             if (battlePageItem.button.GetComponent<UIButtonMessage>() == null)
             {
-                MainUIGeneral.AddUIButtonSoundPlayer(battlePageItem.button.gameObject, Game.MainUIGeneral.SoundAgree);
+                MainUIGeneral.AddUIButtonSoundPlayer(battlePageItem.button.gameObject, MainUIGeneral.SoundAgree);
                 MainUIGeneral.AddUIButtonMessage(battlePageItem.button.gameObject, gameObject, "OnBtnClicked", UIButtonMessage.Trigger.OnClick);
                 EnterLevelResult res;
                 PlayerData.Instance.EnterLevelCheck(battlePageItem.Level, out res);//當關卡可以入場就可以修改課程
@@ -2499,7 +2499,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
         battlePageItem.Level = data as LevelInfo;
         if (battlePageItem.button.GetComponent<UIButtonMessage>() == null)
         {
-            MainUIGeneral.AddUIButtonSoundPlayer(battlePageItem.button.gameObject, Game.MainUIGeneral.SoundAgree);
+            MainUIGeneral.AddUIButtonSoundPlayer(battlePageItem.button.gameObject, MainUIGeneral.SoundAgree);
             MainUIGeneral.AddUIButtonMessage(battlePageItem.button.gameObject, battleItemPanel.gameObject, callbackAdapter, UIButtonMessage.Trigger.OnClick);
             MainUIGeneral.AddDoubleClickPreventer(battlePageItem.button.gameObject);
         }
@@ -2512,16 +2512,16 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
         AniArrow.name = "Ani_Arrow";
 
         leftArrow = AniArrow.transform.FindChild("LButton").gameObject;
-        Game.MainUIGeneral.AddUIButtonSoundPlayer(leftArrow, Game.MainUIGeneral.SoundAgree);
-        Game.MainUIGeneral.AddCourseButton(leftArrow, "battleroundpageswitch", "prev");
-        Game.MainUIGeneral.AddUIButtonMessage(leftArrow, gameObject, "EnterPreviousPage", UIButtonMessage.Trigger.OnClick);
-        Game.MainUIGeneral.AddDoubleClickPreventer(leftArrow);
+        MainUIGeneral.AddUIButtonSoundPlayer(leftArrow, MainUIGeneral.SoundAgree);
+        MainUIGeneral.AddCourseButton(leftArrow, "battleroundpageswitch", "prev");
+        MainUIGeneral.AddUIButtonMessage(leftArrow, gameObject, "EnterPreviousPage", UIButtonMessage.Trigger.OnClick);
+        MainUIGeneral.AddDoubleClickPreventer(leftArrow);
 
         rightArrow = AniArrow.transform.FindChild("RButton").gameObject;
-        Game.MainUIGeneral.AddUIButtonSoundPlayer(rightArrow, Game.MainUIGeneral.SoundAgree);
-        Game.MainUIGeneral.AddCourseButton(rightArrow, "battleroundpageswitch", "next");
-        Game.MainUIGeneral.AddUIButtonMessage(rightArrow, gameObject, "EnterNextPage", UIButtonMessage.Trigger.OnClick);
-        Game.MainUIGeneral.AddDoubleClickPreventer(rightArrow);
+        MainUIGeneral.AddUIButtonSoundPlayer(rightArrow, MainUIGeneral.SoundAgree);
+        MainUIGeneral.AddCourseButton(rightArrow, "battleroundpageswitch", "next");
+        MainUIGeneral.AddUIButtonMessage(rightArrow, gameObject, "EnterNextPage", UIButtonMessage.Trigger.OnClick);
+        MainUIGeneral.AddDoubleClickPreventer(rightArrow);
 
         AniArrow.transform.localPosition = new Vector3(0f, -50f, -1f);
     }
@@ -2651,7 +2651,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
                     {
                         UIMessageBox.Show(PagePanel
                         , CommonData.Instance.TranslatedString(5000031)
-                        , Game.MainUIGeneral.FormatString(5000361)
+                        , MainUIGeneral.FormatString(5000361)
                         , CommonData.Instance.TranslatedString(8000023), () =>
                         {
                             GoToVIPPage();
@@ -2853,7 +2853,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
             GameAudioManager.PlaySound("Sound/UI/UI_lock");
             UIMessageBoxInfo info = new UIMessageBoxInfo();
             info.title = CommonData.Instance.TranslatedString(5000031);
-            info.infomation = string.Format(Game.MainUIGeneral.FormatString(5000396), CommonData.Instance.GameSettings.ActivityOpenLevel);
+            info.infomation = string.Format(MainUIGeneral.FormatString(5000396), CommonData.Instance.GameSettings.ActivityOpenLevel);
             info.okString = CommonData.Instance.TranslatedString(5000014);
             UIMessageBox.Show(info, widgetCollector.gameObject.GetComponent<UIPanel>(), (System.Action)null);
             return;
@@ -2899,7 +2899,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
             GameAudioManager.PlaySound("Sound/UI/UI_lock");
             UIMessageBoxInfo info = new UIMessageBoxInfo();
             info.title = CommonData.Instance.TranslatedString(5000031);
-            info.infomation = string.Format(Game.MainUIGeneral.FormatString(5000381), CommonData.Instance.GameSettings.LegendOpenLevel);
+            info.infomation = string.Format(MainUIGeneral.FormatString(5000381), CommonData.Instance.GameSettings.LegendOpenLevel);
             info.okString = CommonData.Instance.TranslatedString(5000014);
             UIMessageBox.Show(info, widgetCollector.gameObject.GetComponent<UIPanel>(), (System.Action)null);
             return;
@@ -2972,7 +2972,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
             GameAudioManager.PlaySound("Sound/UI/UI_lock");
             UIMessageBoxInfo info = new UIMessageBoxInfo();
             info.title = CommonData.Instance.TranslatedString(5000031);
-            info.infomation = string.Format(Game.MainUIGeneral.FormatString(5066540), CommonData.Instance.GameSettings.LegendLevel);
+            info.infomation = string.Format(MainUIGeneral.FormatString(5066540), CommonData.Instance.GameSettings.LegendLevel);
             info.okString = CommonData.Instance.TranslatedString(5000014);
             UIMessageBox.Show(info, widgetCollector.gameObject.GetComponent<UIPanel>(), (System.Action)null);
             return;
@@ -3095,7 +3095,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
         {
             UIMessageBoxInfo info = new UIMessageBoxInfo();
             info.title = CommonData.Instance.TranslatedString(5061072);
-            info.infomation = Game.MainUIGeneral.FormatString(5000299);
+            info.infomation = MainUIGeneral.FormatString(5000299);
             info.okString = CommonData.Instance.TranslatedString(5000014);
             UIMessageBox.Show(info, PagePanel, new System.Action[1]
                 {

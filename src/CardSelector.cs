@@ -674,18 +674,18 @@ public class CardSelector : UIPageControl
                 // in the overview.
                 if (card.Info.Type == Game.CardType.Fragment)
                 {
-                    index = MainUIGeneral.GenerateDefaultCard(Game.CommonData.Instance.SurpassDataTable.FragmentToCard(card.InfoID)).InfoID;
+                    index = MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(card.InfoID)).InfoID;
                 }
                 else
                 {
                     index = card.InfoID;
                 }
 
-                if (MartialOverview.ContainsKey(Game.CommonData.Instance.SurpassDataTable.GetSurpassData(index).MaxTimes) == false)
+                if (MartialOverview.ContainsKey(CommonData.Instance.SurpassDataTable.GetSurpassData(index).MaxTimes) == false)
                 {
-                    MartialOverview[Game.CommonData.Instance.SurpassDataTable.GetSurpassData(index).MaxTimes] = new List<Card>();
+                    MartialOverview[CommonData.Instance.SurpassDataTable.GetSurpassData(index).MaxTimes] = new List<Card>();
                 }
-                MartialOverview[Game.CommonData.Instance.SurpassDataTable.GetSurpassData(index).MaxTimes].Add(card);
+                MartialOverview[CommonData.Instance.SurpassDataTable.GetSurpassData(index).MaxTimes].Add(card);
             }
         }
     }
@@ -927,8 +927,8 @@ public class CardSelector : UIPageControl
         CanCallCards = new List<Card>();
         foreach (Card card in CardList)
         {
-            int MaxFragment = Game.CommonData.Instance.GameSettings.SummonFragment(
-                                    MainUIGeneral.GenerateDefaultCard(Game.CommonData.Instance.SurpassDataTable.FragmentToCard(card.Info.ID)).Star);
+            int MaxFragment = CommonData.Instance.GameSettings.SummonFragment(
+                                    MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(card.Info.ID)).Star);
             int CurrentFragment = GameApp.Instance.SelfData.fragment[card.Info.ID];
             if (CurrentFragment >= MaxFragment)
             {
@@ -957,9 +957,9 @@ public class CardSelector : UIPageControl
         {
             // Surpass cost is read for the next star level, so a 3-star card is checked against
             // the cost for 4 stars.
-            int NeedFragment = Game.CommonData.Instance.GameSettings.SurpassFragment(card.Star + 1);
+            int NeedFragment = CommonData.Instance.GameSettings.SurpassFragment(card.Star + 1);
 
-            int CurrentFragment = Game.GameApp.Instance.SelfData.fragment[Game.CommonData.Instance.SurpassDataTable.GetSurpassData(card.Info.ID).FragmentID];
+            int CurrentFragment = Game.GameApp.Instance.SelfData.fragment[CommonData.Instance.SurpassDataTable.GetSurpassData(card.Info.ID).FragmentID];
             if (CurrentFragment >= NeedFragment)
             {
                 CanSurpassCards.Add(card);
@@ -976,7 +976,7 @@ public class CardSelector : UIPageControl
         RankupData rankUpData;
         foreach (Card card in CardList)
         {
-            rankUpData = Game.CommonData.Instance.RankupDataTable.GetFirstRankupData(card.InfoID);
+            rankUpData = CommonData.Instance.RankupDataTable.GetFirstRankupData(card.InfoID);
             if (rankUpData == null)
             {
                 continue; //顶级卡无法突破
@@ -3158,8 +3158,8 @@ public class CardSelector : UIPageControl
         int MaxFragment = 0;
         if (itemData.Info.Type != CardType.Fragment)
         {
-            MaxFragment = Game.CommonData.Instance.GameSettings.SurpassFragment(itemData.Star + 1);
-            UIcontrol.SurpassItemData(itemData, Game.GameApp.Instance.SelfData.fragment[Game.CommonData.Instance.SurpassDataTable.GetSurpassData(itemData.Info.ID).FragmentID], MaxFragment,
+            MaxFragment = CommonData.Instance.GameSettings.SurpassFragment(itemData.Star + 1);
+            UIcontrol.SurpassItemData(itemData, Game.GameApp.Instance.SelfData.fragment[CommonData.Instance.SurpassDataTable.GetSurpassData(itemData.Info.ID).FragmentID], MaxFragment,
                                         mainmanager, itemData);
             cardWidgets.ForegroundSprite.enabled = false;
             cardWidgets.cardIcon.GetComponent<UITexture>().color = Color.white;
@@ -3171,14 +3171,14 @@ public class CardSelector : UIPageControl
             // A fragment is drawn as a dark silhouette of the card it summons. Its progress is the
             // owned fragments against the summon cost for that card's star level.
             MaxFragment =
-                Game.CommonData.Instance.GameSettings.SummonFragment(
-                    MainUIGeneral.GenerateDefaultCard(Game.CommonData.Instance.SurpassDataTable.FragmentToCard(itemData.Info.ID)).Star
+                CommonData.Instance.GameSettings.SummonFragment(
+                    MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(itemData.Info.ID)).Star
                     );
 
-            UIcontrol.SurpassItemData(MainUIGeneral.GenerateDefaultCard(Game.CommonData.Instance.SurpassDataTable.FragmentToCard(itemData.Info.ID)),
+            UIcontrol.SurpassItemData(MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(itemData.Info.ID)),
                                           Game.GameApp.Instance.SelfData.fragment[itemData.Info.ID],
                                           MaxFragment, mainmanager, itemData);
-            cardWidgets.ButtonCard = MainUIGeneral.GenerateDefaultCard(Game.CommonData.Instance.SurpassDataTable.FragmentToCard(itemData.Info.ID));
+            cardWidgets.ButtonCard = MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(itemData.Info.ID));
             cardWidgets.ForegroundSprite.enabled = false;
             cardWidgets.cardIcon.GetComponent<UITexture>().color = Color.black;
             cardWidgets.cardLV.enabled = false;
@@ -3321,7 +3321,7 @@ public class CardSelector : UIPageControl
                 NeedCardTearList = new List<int>();
                 NeedDismantleList = new List<int>();
                 bool IsCanRankup = false;
-                RankupData rankUpData = Game.CommonData.Instance.RankupDataTable.GetFirstRankupData(itemData.InfoID);
+                RankupData rankUpData = CommonData.Instance.RankupDataTable.GetFirstRankupData(itemData.InfoID);
                 // The rank-up icon is checked only for max-level cards with WeaponType 0. The
                 // matching rules are the same as in ChooseRankUpCard.
                 if (rankUpData != null && itemData.Level >= itemData.Info.MaxLevel && itemData.Info.WeaponType == 0)
@@ -3577,8 +3577,8 @@ public class CardSelector : UIPageControl
             int MaxFragment = 0;
             if (itemData.Info.Type != CardType.Fragment)
             {
-                MaxFragment = Game.CommonData.Instance.GameSettings.SurpassFragment(itemData.Star + 1);
-                UIcontrol.SurpassItemData(itemData, Game.GameApp.Instance.SelfData.fragment[Game.CommonData.Instance.SurpassDataTable.GetSurpassData(itemData.Info.ID).FragmentID], MaxFragment,
+                MaxFragment = CommonData.Instance.GameSettings.SurpassFragment(itemData.Star + 1);
+                UIcontrol.SurpassItemData(itemData, Game.GameApp.Instance.SelfData.fragment[CommonData.Instance.SurpassDataTable.GetSurpassData(itemData.Info.ID).FragmentID], MaxFragment,
                                             mainmanager, itemData);
                 cardWidgets.ForegroundSprite.enabled = false;
                 cardWidgets.cardIcon.GetComponent<UITexture>().color = Color.white;
@@ -3588,14 +3588,14 @@ public class CardSelector : UIPageControl
             else
             {
                 MaxFragment =
-                    Game.CommonData.Instance.GameSettings.SummonFragment(
-                        MainUIGeneral.GenerateDefaultCard(Game.CommonData.Instance.SurpassDataTable.FragmentToCard(itemData.Info.ID)).Star
+                    CommonData.Instance.GameSettings.SummonFragment(
+                        MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(itemData.Info.ID)).Star
                         );
 
-                UIcontrol.SurpassItemData(MainUIGeneral.GenerateDefaultCard(Game.CommonData.Instance.SurpassDataTable.FragmentToCard(itemData.Info.ID)),
+                UIcontrol.SurpassItemData(MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(itemData.Info.ID)),
                                               Game.GameApp.Instance.SelfData.fragment[itemData.Info.ID],
                                               MaxFragment, mainmanager, itemData);
-                cardWidgets.ButtonCard = MainUIGeneral.GenerateDefaultCard(Game.CommonData.Instance.SurpassDataTable.FragmentToCard(itemData.Info.ID));
+                cardWidgets.ButtonCard = MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(itemData.Info.ID));
                 cardWidgets.ForegroundSprite.enabled = false;
                 cardWidgets.cardIcon.GetComponent<UITexture>().color = Color.black;
                 cardWidgets.cardLV.enabled = false;
@@ -3691,10 +3691,10 @@ public class CardSelector : UIPageControl
     {
         int value1 = 0;
         int value2 = 0;
-        int fragmentMax1 = Game.CommonData.Instance.GameSettings.SummonFragment(
-                                    MainUIGeneral.GenerateDefaultCard(Game.CommonData.Instance.SurpassDataTable.FragmentToCard(card1.Info.ID)).Star);
-        int fragmentMax2 = Game.CommonData.Instance.GameSettings.SummonFragment(
-                                    MainUIGeneral.GenerateDefaultCard(Game.CommonData.Instance.SurpassDataTable.FragmentToCard(card2.Info.ID)).Star);
+        int fragmentMax1 = CommonData.Instance.GameSettings.SummonFragment(
+                                    MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(card1.Info.ID)).Star);
+        int fragmentMax2 = CommonData.Instance.GameSettings.SummonFragment(
+                                    MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(card2.Info.ID)).Star);
         int fragmentCurrent1 = Game.GameApp.Instance.SelfData.fragment[card1.InfoID];
         int fragmentCurrent2 = Game.GameApp.Instance.SelfData.fragment[card2.InfoID];
 
@@ -4083,10 +4083,10 @@ public class CardSelector : UIPageControl
         {
             int value1 = 0;
             int value2 = 0;
-            int fragmentMax1 = Game.CommonData.Instance.GameSettings.SummonFragment(
-                MainUIGeneral.GenerateDefaultCard(Game.CommonData.Instance.SurpassDataTable.FragmentToCard(x.Info.ID)).Star);
-            int fragmentMax2 = Game.CommonData.Instance.GameSettings.SummonFragment(
-                MainUIGeneral.GenerateDefaultCard(Game.CommonData.Instance.SurpassDataTable.FragmentToCard(y.Info.ID)).Star);
+            int fragmentMax1 = CommonData.Instance.GameSettings.SummonFragment(
+                MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(x.Info.ID)).Star);
+            int fragmentMax2 = CommonData.Instance.GameSettings.SummonFragment(
+                MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(y.Info.ID)).Star);
             int fragmentCurrent1 = Game.GameApp.Instance.SelfData.fragment[x.InfoID];
             int fragmentCurrent2 = Game.GameApp.Instance.SelfData.fragment[y.InfoID];
 

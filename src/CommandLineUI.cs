@@ -113,7 +113,7 @@ public class CommandLineUI : CDaemon<CommandLineUI> {
 		StopAllCoroutines();
 		dragged = opened = false;
 		if ( !visible ) {
-			CallAfterOneFrame(() => {
+			CDaemon.CallAfterOneFrame(() => {
 				StartCoroutine( OnOpened( 0.5f ) );
 				focused = !(autoFocus = true);
 			});
@@ -135,7 +135,7 @@ public class CommandLineUI : CDaemon<CommandLineUI> {
 			}
 			typingAnimationCoroutine = StartCoroutine( TypingAnimation( command ) );
 		}
-		CallAfterOneFrame(() => {
+		CDaemon.CallAfterOneFrame(() => {
 			focused = !(autoFocus = true);
 		});
 #endif
@@ -198,7 +198,7 @@ public class CommandLineUI : CDaemon<CommandLineUI> {
 				watchWindowRect.x = watchWindowRect.y = 0;
 				watchWindowRect.width = guiRect.width * 0.8f;
 			}
-			CallOnFrameEnd(() => {
+			CDaemon.CallOnFrameEnd(() => {
 				if ( !removeWatchList.Contains( cmd ) ) watchList[ cmd ] = output;
 			});
 		};
@@ -341,7 +341,7 @@ public class CommandLineUI : CDaemon<CommandLineUI> {
 			CommandLine.GlobalTimeScale( Time.timeScale + 0.001f * Mathf.Exp( 5 * ( ++pressFrames ) / fps ) );
 		else if ( Input.GetKeyUp( KeyCode.Backslash ) ) {
 			CommandLine.GlobalTimeScale( 1 );
-			CallAfterOneFrame(() => { CommandLine.GlobalTimeScale( 0 );  });
+			CDaemon.CallAfterOneFrame(() => { CommandLine.GlobalTimeScale( 0 );  });
 		}
 		else {
 			pressFrames = 0;
@@ -359,7 +359,7 @@ public class CommandLineUI : CDaemon<CommandLineUI> {
 		keyDown = Event.current.type == EventType.KeyDown;
 		if ( Event.current.type == EventType.Repaint ) {
 			bool focusState = GUI.GetNameOfFocusedControl() == "CommandField";
-			CallOnFrameEnd(() => {
+			CDaemon.CallOnFrameEnd(() => {
 				if ( focused != focusState ) {
 					if ( focused = focusState ) {
 						keyboard = TouchScreenKeyboard.Open( input );
@@ -379,7 +379,7 @@ public class CommandLineUI : CDaemon<CommandLineUI> {
 
 		if ( watchList.Count > 0 && GUI.Button( watchWindowRect, GUIContent.none, GUIStyle.none ) ) {
 			clickWatchWindow = true;
-			CallOnFrameEnd(() => { clickWatchWindow = false; });
+			CDaemon.CallOnFrameEnd(() => { clickWatchWindow = false; });
 		}
 
 		if ( visible ) {
@@ -551,7 +551,7 @@ public class CommandLineUI : CDaemon<CommandLineUI> {
 					}
 					if ( keyCode == KeyCode.Escape ) {
 						if ( needDrawAutoComplete ) {
-							CallOnFrameEnd(() => {
+							CDaemon.CallOnFrameEnd(() => {
 								autoCompleteList.Clear();
 							});
 						} else {
@@ -568,7 +568,7 @@ public class CommandLineUI : CDaemon<CommandLineUI> {
 
 		if ( pressOrDone && input != string.Empty ) {
 			string commandString = input;
-			CallAfterOneFrame(() => { CommandLine.Execute( commandString ); });
+			CDaemon.CallAfterOneFrame(() => { CommandLine.Execute( commandString ); });
 
 			if ( inputHistory.Count == 0 || inputHistory[inputHistory.Count - 1] != input ) {
 				inputHistory.Add(input);
@@ -584,7 +584,7 @@ public class CommandLineUI : CDaemon<CommandLineUI> {
 				input = lastInput = ( keyboard.text = inputHistory[inputHistoryIndex] );
 				if ( input != null && editor != null ) {
 					editor.selectPos = editor.pos = downPress ? input.Length : 0;
-					CallOnFrameEnd(() => {
+					CDaemon.CallOnFrameEnd(() => {
 						autoCompleteList.Clear();
 					});
 				}
@@ -623,7 +623,7 @@ public class CommandLineUI : CDaemon<CommandLineUI> {
 				if ( GUILayout.Button(s + "<color=#00000000>__</color>", autoCompleteStyle, GUILayout.Height(height)) ) {
 					index = i;
 					clickAutoComplete = true;
-					CallAfterOneFrame(() => {
+					CDaemon.CallAfterOneFrame(() => {
 						clickAutoComplete = false;
 						autoCompleteList.Clear();
 					});
@@ -648,7 +648,7 @@ public class CommandLineUI : CDaemon<CommandLineUI> {
 				case KeyCode.Tab:
 				case LineFeed:
 				case KeyCode.Return:
-					CallAfterOneFrame(() => { autoCompleteList.Clear(); });
+					CDaemon.CallAfterOneFrame(() => { autoCompleteList.Clear(); });
 				break;
 			}
 		}

@@ -236,7 +236,7 @@ public class ComplexActivityContentItem : MonoBehaviour {
 	{
 		TitleTexture.mainTexture = Resources.Load(LoadTexture + CommonData.Instance.QuestTable[questID].icon) as Texture;
 
-		if (CommonData.Instance.QuestTable[questID].rewardType1 != Quest.Reward.Nothing)
+		if (CommonData.Instance.QuestTable[questID].rewardType1 != Quest.Reward.None)
 		{
 			//判別為獎牌
 			if (CommonData.Instance.QuestTable[questID].rewardType1 == Quest.Reward.Card)
@@ -251,7 +251,7 @@ public class ComplexActivityContentItem : MonoBehaviour {
 		else
 			IconAmounts[0].text = string.Empty;
 
-		if (CommonData.Instance.QuestTable[questID].rewardType2 != Game.Quest.Reward.Nothing)
+		if (CommonData.Instance.QuestTable[questID].rewardType2 != Quest.Reward.None)
 		{
 			//判別為獎牌
 			if (CommonData.Instance.QuestTable[questID].rewardType2 == Quest.Reward.Card)
@@ -266,7 +266,7 @@ public class ComplexActivityContentItem : MonoBehaviour {
 		else
 			IconAmounts[1].text = string.Empty;
 
-		if (CommonData.Instance.QuestTable[questID].rewardType3 != Game.Quest.Reward.Nothing)
+		if (CommonData.Instance.QuestTable[questID].rewardType3 != Quest.Reward.None)
 		{
 			//判別為獎牌
 			if (CommonData.Instance.QuestTable[questID].rewardType3 == Quest.Reward.Card)
@@ -480,7 +480,7 @@ public class ComplexActivityContentItem : MonoBehaviour {
 				}
 			}
 			//若是已經完成待領取的狀態
-			else if (CommonData.Instance.QuestTable[questID].status == Game.Quest.Status.Complete)
+			else if (CommonData.Instance.QuestTable[questID].status == Quest.Status.Complete)
 			{
 				// 若是回贈領鑽
 				if (CommonData.Instance.QuestTable[questID].targetType == Quest.Target.OwnGolds)

@@ -73,8 +73,8 @@ public class DailyRewardMessageBox : MonoBehaviour
 		Texture rewardTexture = null;
 		
 		// The order of this list is relied on by index below: 0 is the friend-point icon, 1 is
-		// ICON_money01 (used for ATTACH_FP), and 2 is the gold texture (used for
-		// ATTACH_GAME_MONEY).
+		// ICON_money01 (used for SilverCoin), and 2 is the gold texture (used for
+		// GoldCoin).
 		List<string> loadList = new List<string>();
 		loadList.Add("Texture/Icon/ICON_friend");
 		loadList.Add("Texture/Icon/ICON_money01");
@@ -89,9 +89,9 @@ public class DailyRewardMessageBox : MonoBehaviour
 		switch (info.m_Type) {
 		// With no attachment, no reward object is spawned, no sound plays, and the info labels
 		// keep their prefab text.
-		case Game.Mail.Attachment.ATTACH_NULL:
+		case (int)Game.AttachmentKind.None:
 			break;
-		case Game.Mail.Attachment.ATTACH_CARD:
+		case (int)Game.AttachmentKind.Card:
 			{
 				GameObject pReward1 = NGUITools.AddChild(base.gameObject, reward1) as GameObject;
 				pReward1.name = "reward";
@@ -154,7 +154,7 @@ public class DailyRewardMessageBox : MonoBehaviour
 			// A type not listed here still spawns both reward slots and plays the sound, but the
 			// labels stay unchanged and the icon stays null.
 			switch (info.m_Type) {
-			case Game.Mail.Attachment.ATTACH_FRIENDPOINT:
+			case (int)Game.AttachmentKind.FriendshipValue:
 				
 				// The asset is read right after the task starts, and the load callbacks do
 				// nothing. Whatever GetAsset returns at this moment, possibly null, is what the
@@ -166,7 +166,7 @@ public class DailyRewardMessageBox : MonoBehaviour
 				infoLabel_vip.text = (CommonData.Instance.TranslatedString(5062032));
 				infoLabel_vip_item.text = (CommonData.Instance.TranslatedString(8000019)) + " X " + info.m_Amount;
 				break;
-			case Game.Mail.Attachment.ATTACH_FP:
+			case (int)Game.AttachmentKind.SilverCoin:
 				
 				rewardTexture = assetModel.GetAsset(loadList[1]) as Texture;
 				infoLabel.text = (CommonData.Instance.TranslatedString(5062031));
@@ -175,7 +175,7 @@ public class DailyRewardMessageBox : MonoBehaviour
 				infoLabel_vip.text = (CommonData.Instance.TranslatedString(5062032));
 				infoLabel_vip_item.text = (CommonData.Instance.TranslatedString(8000017)) + " X " + info.m_Amount;
 				break;
-			case Game.Mail.Attachment.ATTACH_GAME_MONEY:
+			case (int)Game.AttachmentKind.GoldCoin:
 				
 				rewardTexture = assetModel.GetAsset(loadList[2]) as Texture;
 				infoLabel.text = (CommonData.Instance.TranslatedString(5062031));
@@ -236,9 +236,9 @@ public class DailyRewardMessageBox : MonoBehaviour
 		assetModel.InceptTask(loadList, listener, false);
 		
 		switch (info.m_Type) {
-		case Game.Mail.Attachment.ATTACH_NULL:
+		case (int)Game.AttachmentKind.None:
 			break;
-		case Game.Mail.Attachment.ATTACH_CARD:
+		case (int)Game.AttachmentKind.Card:
 			{
 				GameObject pReward1 = NGUITools.AddChild(base.gameObject, reward1) as GameObject;
 				pReward1.name = "reward";
@@ -280,17 +280,17 @@ public class DailyRewardMessageBox : MonoBehaviour
 				infoLabel.text = (CommonData.Instance.TranslatedString(5062031));
 			}
 			switch (info.m_Type) {
-			case Game.Mail.Attachment.ATTACH_FRIENDPOINT:
+			case (int)Game.AttachmentKind.FriendshipValue:
 				
 				rewardTexture = assetModel.GetAsset(loadList[0]) as Texture;
 				infoLabel_item.text = (CommonData.Instance.TranslatedString(8000019)) + " X " + info.m_Amount;
 				break;
-			case Game.Mail.Attachment.ATTACH_FP:
+			case (int)Game.AttachmentKind.SilverCoin:
 				
 				rewardTexture = assetModel.GetAsset(loadList[1]) as Texture;
 				infoLabel_item.text = (CommonData.Instance.TranslatedString(8000017)) + " X " + info.m_Amount;
 				break;
-			case Game.Mail.Attachment.ATTACH_GAME_MONEY:
+			case (int)Game.AttachmentKind.GoldCoin:
 				
 				rewardTexture = assetModel.GetAsset(loadList[2]) as Texture;
 				infoLabel_item.text = (CommonData.Instance.TranslatedString(8000018)) + " X " + info.m_Amount;

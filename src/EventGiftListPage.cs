@@ -984,7 +984,7 @@ public class EventGiftListPage : UIPageManager.UIPage,StoreGiftPageDisplay.iStor
 				callFromIapResume = false;
 			}
 			
-			ProductList = EvriMexAppStoreUtil.AppStoreManager.Instance.ProductList;
+			ProductList = AppStoreManager.Instance.ProductList;
 			
 			Main.Instance.topFrame.Refresh();
 		}
@@ -1572,7 +1572,7 @@ public class EventGiftListPage : UIPageManager.UIPage,StoreGiftPageDisplay.iStor
 		// A failed query gives an empty list, so SetPrice and the buy lookup find no product
 		// instead of a null list.
 		ProductList = String.IsNullOrEmpty(error) ?
-                    EvriMexAppStoreUtil.AppStoreManager.Instance.ProductList :
+                    AppStoreManager.Instance.ProductList :
                     new List<AppStore.Product>();
 
 		// The UI is built only on the first product result; later results only refresh prices.
@@ -1752,7 +1752,7 @@ public class EventGiftListPage : UIPageManager.UIPage,StoreGiftPageDisplay.iStor
 				Game.PlayerData.Instance.payable.SetFund();
 			}
 			
-			ProductList = EvriMexAppStoreUtil.AppStoreManager.Instance.ProductList;
+			ProductList = AppStoreManager.Instance.ProductList;
 			
 			_DeleteTempOrder();
 			

@@ -974,12 +974,12 @@ public class FightingFormula
 
         // During replay the recorded team's combat value is used, as long as a record exists for
         // the hashed team key.
-        if (FightingRecord.FightingRecordController.isPlayMode)
+        if (Game.FightingRecord.FightingRecordController.isPlayMode)
         {
-            int teamKey = FightingRecord.FightingRecordController.Instance.replayTeamKey.GetHashCode();
-            if (FightingRecord.FightingRecordController.Instance.LoadTeams(teamKey) != null)
+            int teamKey = Game.FightingRecord.FightingRecordController.Instance.replayTeamKey.GetHashCode();
+            if (Game.FightingRecord.FightingRecordController.Instance.LoadTeams(teamKey) != null)
             {
-                return FightingRecord.FightingRecordController.Instance.LoadTeams(teamKey).playerCombat;
+                return Game.FightingRecord.FightingRecordController.Instance.LoadTeams(teamKey).playerCombat;
             }
         }
 
@@ -1064,12 +1064,12 @@ public class FightingFormula
 
         List<Card> tempCardList = GameApp.Instance.SelfData.CardGroupDataList[cardGroupIndex];
 
-        if (FightingRecord.FightingRecordController.isPlayMode)
+        if (Game.FightingRecord.FightingRecordController.isPlayMode)
         {
-            int teamKey = FightingRecord.FightingRecordController.Instance.replayTeamKey.GetHashCode();
-            if (FightingRecord.FightingRecordController.Instance.LoadTeams(teamKey) != null)
+            int teamKey = Game.FightingRecord.FightingRecordController.Instance.replayTeamKey.GetHashCode();
+            if (Game.FightingRecord.FightingRecordController.Instance.LoadTeams(teamKey) != null)
             {
-                return FightingRecord.FightingRecordController.Instance.LoadTeams(teamKey).playerCombat;
+                return Game.FightingRecord.FightingRecordController.Instance.LoadTeams(teamKey).playerCombat;
             }
         }
         

@@ -353,6 +353,7 @@ public class Invite : GUtTable
 
 	public enum Reward
 	{
+		None = 0,
 		Silver = 1,
 		Gold,
 		Exp,

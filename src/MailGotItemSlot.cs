@@ -173,35 +173,35 @@ public class MailGotItemSlot : MonoBehaviour {
 		// A quality not listed keeps the prefab's frame and back sprites.
 		switch( quality )
 		{
-			case (int)Attribute.Quality.N :
+			case 0 :
 			{
 				m_FrameSprite.spriteName = "k02_p7";
 				m_BackSprite.spriteName = "k02_p7_back";
 			}
 			break;
 
-		case (int)Attribute.Quality.R :
+		case 1 :
 			{
 				m_FrameSprite.spriteName = "k02_p8";
 				m_BackSprite.spriteName = "k02_p8_back";
 			}
 			break;
 
-		case (int)Attribute.Quality.SR :
+		case 2 :
 			{
 				m_FrameSprite.spriteName = "k02_p9";
 				m_BackSprite.spriteName = "k02_p9_back";
 			}
 			break;
 
-		case (int)Attribute.Quality.SSR:
+		case 3:
 			{
 				m_FrameSprite.spriteName = "k02_p10";
 				m_BackSprite.spriteName = "k02_p10_back";
 			}
 			break;
 
-		case (int)Attribute.Quality.UR :
+		case 4 :
 			{
 				m_FrameSprite.spriteName = "k02_p11";
 				m_BackSprite.spriteName = "k02_p11_back";

@@ -756,43 +756,43 @@ public partial class MessageHandler
                 }
                 if (msg.nonCardss.ContainsKey(Quest.Reward.Pvp))
                 {
-                    // The Pvp reward list maps positions 0 to 3 onto the Gemini, Taurus, cancer
-                    // and Virgo point pools in that order, so the list must have at least four
+                    // The Pvp reward list maps positions 0 to 3 onto the rank battle, expedition, money
+                    // and real-time point pools in that order, so the list must have at least four
                     // entries. Zero entries leave their pool untouched.
                     List<int> reward = msg.nonCardss[Quest.Reward.Pvp];
                     if (reward[0] != 0)
                     {
-                        pd.pvpPoint[(int)ActivityBase.Group.Gemini] += reward[0];
+                        pd.pvpPoint[(int)PVPPoint.GamePVPPoint] += reward[0];
                     }                        
                     if (reward[1] != 0)
                     {
-                        pd.pvpPoint[(int)ActivityBase.Group.Taurus] += reward[1];
+                        pd.pvpPoint[(int)PVPPoint.GameExpeditionPoint] += reward[1];
                     }                        
                     if (reward[2] != 0)
                     {
-                        pd.pvpPoint[(int)ActivityBase.Group.cancer] += reward[2];
+                        pd.pvpPoint[(int)PVPPoint.GameMoney] += reward[2];
                     }                       
                     if (reward[3] != 0)
                     {
-                        pd.pvpPoint[(int)ActivityBase.Group.Virgo] += reward[3];
+                        pd.pvpPoint[(int)PVPPoint.GameRealtimePoint] += reward[3];
                     }
                 }
                 if (msg.nonCardss.ContainsKey(Quest.Reward.Guild))
                 {
-                    pd.pvpPoint[(int)ActivityBase.Group.Libra] += msg.nonCardss[Quest.Reward.Guild][0];
+                    pd.pvpPoint[(int)PVPPoint.GameGuildPoint] += msg.nonCardss[Quest.Reward.Guild][0];
                 }
                 if (msg.nonCardss.ContainsKey(Quest.Reward.Escort))
                 {
-                    // The Escort reward list maps position 0 to Leo and position 1 to Orion, so it
+                    // The Escort reward list maps position 0 to silver and position 1 to gold, so it
                     // needs at least two entries.
                     List<int> reward = msg.nonCardss[Quest.Reward.Escort];
                     if (reward[0] != 0)
                     {
-                        pd.pvpPoint[(int)ActivityBase.Group.Leo] += reward[0];
+                        pd.pvpPoint[(int)PVPPoint.GameSilverEscortPoint] += reward[0];
                     }
                     if (reward[1] != 0)
                     {
-                        pd.pvpPoint[(int)ActivityBase.Group.Orion] += reward[1];
+                        pd.pvpPoint[(int)PVPPoint.GameGoldEscortPoint] += reward[1];
                     }
                 }
                 if (msg.nonCardss.ContainsKey(Quest.Reward.VipExp))
@@ -819,7 +819,7 @@ public partial class MessageHandler
         HandleErrors(msg);
     }
 
-    public void getFightingRecord(FightingRecord.RoundKey rk, Action<GetFightingRecord> callback = null)
+    public void getFightingRecord(Game.FightingRecord.RoundKey rk, Action<GetFightingRecord> callback = null)
     {
         GetFightingRecord msg = new GetFightingRecord();
         // The round key fields are copied one to one onto the request, so the server can find a

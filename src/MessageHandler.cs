@@ -580,10 +580,10 @@ public partial class MessageHandler
 
                     // Every non-World message is also copied into the World list, so World acts as
                     // the combined feed for all channels.
-                    if (pair.Key != (int)ChatInfo.ChannelType.World) {
-                        if (!chatBox.ContainsKey((long)ChatInfo.ChannelType.World))
-                            chatBox.Add((long)(ChatInfo.ChannelType.World), new List<ChatInfo>());
-                        chatBox[(long)ChatInfo.ChannelType.World].AddRange(pair.Value);
+                    if (pair.Key != (int)ChatInfo.ChannelType.Channel_World) {
+                        if (!chatBox.ContainsKey((long)ChatInfo.ChannelType.Channel_World))
+                            chatBox.Add((long)(ChatInfo.ChannelType.Channel_World), new List<ChatInfo>());
+                        chatBox[(long)ChatInfo.ChannelType.Channel_World].AddRange(pair.Value);
                     }
                 }
 
@@ -608,9 +608,9 @@ public partial class MessageHandler
 
                 // LastChatSerialID only moves forward. It is taken from the newest World entry, so
                 // the next GetChatInfo asks for messages after it.
-                if (0 < chatBox[(long)ChatInfo.ChannelType.World].Count && chatBox[(long)ChatInfo.ChannelType.World].Last().serialID > Game.PlayerData.Instance.LastChatSerialID)
+                if (0 < chatBox[(long)ChatInfo.ChannelType.Channel_World].Count && chatBox[(long)ChatInfo.ChannelType.Channel_World].Last().serialID > Game.PlayerData.Instance.LastChatSerialID)
                 {
-                    Game.PlayerData.Instance.LastChatInfo = chatBox[(long)ChatInfo.ChannelType.World].Last();
+                    Game.PlayerData.Instance.LastChatInfo = chatBox[(long)ChatInfo.ChannelType.Channel_World].Last();
                     Game.PlayerData.Instance.LastChatSerialID = Game.PlayerData.Instance.LastChatInfo.serialID;
                 }
 
@@ -641,8 +641,8 @@ public partial class MessageHandler
                 if (Game.PlayerData.Instance.ChatBox == null)
                     Game.PlayerData.Instance.ChatBox = new Dictionary<long, List<ChatInfo>>();
                 Dictionary<long, List<ChatInfo>> chatBox = Game.PlayerData.Instance.ChatBox;
-                if (!chatBox.ContainsKey((long)ChatInfo.ChannelType.World))
-                    chatBox.Add((long)ChatInfo.ChannelType.World, new List<ChatInfo>());
+                if (!chatBox.ContainsKey((long)ChatInfo.ChannelType.Channel_World))
+                    chatBox.Add((long)ChatInfo.ChannelType.Channel_World, new List<ChatInfo>());
                 // This reads msg.m_AllChatInfo from the captured request object. The World list is
                 // created beforehand because the AddRange below indexes it without checking.
                 foreach (KeyValuePair<int, List<ChatInfo>> pair in msg.m_AllChatInfo) {
@@ -650,8 +650,8 @@ public partial class MessageHandler
                         chatBox.Add(pair.Key, new List<ChatInfo>());
                     chatBox[pair.Key].AddRange(pair.Value);
 
-                    if (pair.Key != (int)ChatInfo.ChannelType.World)
-                        chatBox[(long)ChatInfo.ChannelType.World].AddRange(pair.Value);
+                    if (pair.Key != (int)ChatInfo.ChannelType.Channel_World)
+                        chatBox[(long)ChatInfo.ChannelType.Channel_World].AddRange(pair.Value);
                 }
 
                 for (int chatType = 0; chatType <= 1; chatType++) {
@@ -666,8 +666,8 @@ public partial class MessageHandler
                     chatBox[chatType].AddRange(chatInfoList);
                 }
 
-                if (0 < chatBox[(long)ChatInfo.ChannelType.World].Count && chatBox[(long)ChatInfo.ChannelType.World].Last().serialID > Game.PlayerData.Instance.LastChatSerialID) {
-                    Game.PlayerData.Instance.LastChatInfo = chatBox[(long)ChatInfo.ChannelType.World].Last();
+                if (0 < chatBox[(long)ChatInfo.ChannelType.Channel_World].Count && chatBox[(long)ChatInfo.ChannelType.Channel_World].Last().serialID > Game.PlayerData.Instance.LastChatSerialID) {
+                    Game.PlayerData.Instance.LastChatInfo = chatBox[(long)ChatInfo.ChannelType.Channel_World].Last();
                     Game.PlayerData.Instance.LastChatSerialID = Game.PlayerData.Instance.LastChatInfo.serialID;
                 }
 

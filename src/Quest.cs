@@ -67,6 +67,7 @@ public class Quest : GUtTable {
     }
 
     public enum Reward {
+        None = 0,
         Silver = 1,
         Gold,
         Exp,

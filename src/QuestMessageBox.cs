@@ -159,9 +159,9 @@ public class QuestMessageBox : MonoBehaviour
 		
 		// Only None counts as empty. A slot is counted here exactly when SetUpIcon will fill it,
 		// so the size and the contents agree.
-		if(CommonData.Instance.QuestTable[ID].rewardType1 != Datas.Quest.Reward.None) ae += 1;
-		if(CommonData.Instance.QuestTable[ID].rewardType2 != Datas.Quest.Reward.None) ae += 1;
-		if(CommonData.Instance.QuestTable[ID].rewardType3 != Datas.Quest.Reward.None) ae += 1;
+		if(CommonData.Instance.QuestTable[ID].rewardType1 != Quest.Reward.None) ae += 1;
+		if(CommonData.Instance.QuestTable[ID].rewardType2 != Quest.Reward.None) ae += 1;
+		if(CommonData.Instance.QuestTable[ID].rewardType3 != Quest.Reward.None) ae += 1;
 
 		NPC.transform.localPosition = new Vector3(0, -40 + 40 * ae, -250);
 		NPC.transform.localScale = Vector3.one * 0.05f;
@@ -190,9 +190,9 @@ public class QuestMessageBox : MonoBehaviour
 		GameObject prefab = Resources.Load("UILocal/Prefabs/QuestMessageBox") as GameObject;
 		GameObject NPC = NGUITools.AddChild(parentPanel.gameObject, prefab); 
 		
-		if(CommonData.Instance.QuestTable[ID].rewardType1 != Datas.Quest.Reward.None) ae += 1;
-		if(CommonData.Instance.QuestTable[ID].rewardType2 != Datas.Quest.Reward.None) ae += 1;
-		if(CommonData.Instance.QuestTable[ID].rewardType3 != Datas.Quest.Reward.None) ae += 1;
+		if(CommonData.Instance.QuestTable[ID].rewardType1 != Quest.Reward.None) ae += 1;
+		if(CommonData.Instance.QuestTable[ID].rewardType2 != Quest.Reward.None) ae += 1;
+		if(CommonData.Instance.QuestTable[ID].rewardType3 != Quest.Reward.None) ae += 1;
 		
 		NPC.transform.localPosition = new Vector3(0, -40 + 40 * ae, -250);
 		NPC.transform.localScale = Vector3.one * 0.05f;
@@ -234,9 +234,9 @@ public class QuestMessageBox : MonoBehaviour
             tr.gameObject.layer = NPC.layer;
         }
 		
-		if(CommonData.Instance.QuestTable[ID].rewardType1 != Datas.Quest.Reward.None) ae += 1;
-		if(CommonData.Instance.QuestTable[ID].rewardType2 != Datas.Quest.Reward.None) ae += 1;
-		if(CommonData.Instance.QuestTable[ID].rewardType3 != Datas.Quest.Reward.None) ae += 1;
+		if(CommonData.Instance.QuestTable[ID].rewardType1 != Quest.Reward.None) ae += 1;
+		if(CommonData.Instance.QuestTable[ID].rewardType2 != Quest.Reward.None) ae += 1;
+		if(CommonData.Instance.QuestTable[ID].rewardType3 != Quest.Reward.None) ae += 1;
 		
 		NPC.transform.localPosition = new Vector3(0, -40 + 40 * ae, -250);
 		NPC.transform.localScale = Vector3.one * 0.05f;
@@ -311,25 +311,25 @@ public class QuestMessageBox : MonoBehaviour
 	void SetUpIcon()
 	{
 
-		if(CommonData.Instance.QuestTable[questID].rewardType1 != Datas.Quest.Reward.None)
+		if(CommonData.Instance.QuestTable[questID].rewardType1 != Quest.Reward.None)
 		{
-			if(CommonData.Instance.QuestTable[questID].rewardType1 == Datas.Quest.Reward.Card) ShowRewordCard(card, CommonData.Instance.QuestTable[questID].rewardCardId1, 0, CommonData.Instance.QuestTable[questID].rewardAmount1);
+			if(CommonData.Instance.QuestTable[questID].rewardType1 == Quest.Reward.Card) ShowRewordCard(card, CommonData.Instance.QuestTable[questID].rewardCardId1, 0, CommonData.Instance.QuestTable[questID].rewardAmount1);
 			else ShowRewordSprite(other, CommonData.Instance.QuestTable[questID].rewardType1, 0, CommonData.Instance.QuestTable[questID].rewardAmount1, CommonData.Instance.QuestTable[questID].rewardCardId1);
 		}
 		else
 			infoLabel[0].text = "";
 		
-		if(CommonData.Instance.QuestTable[questID].rewardType2 != Datas.Quest.Reward.None)
+		if(CommonData.Instance.QuestTable[questID].rewardType2 != Quest.Reward.None)
 		{
-			if(CommonData.Instance.QuestTable[questID].rewardType2 == Datas.Quest.Reward.Card) ShowRewordCard(card, CommonData.Instance.QuestTable[questID].rewardCardId2, 1, CommonData.Instance.QuestTable[questID].rewardAmount2 );
+			if(CommonData.Instance.QuestTable[questID].rewardType2 == Quest.Reward.Card) ShowRewordCard(card, CommonData.Instance.QuestTable[questID].rewardCardId2, 1, CommonData.Instance.QuestTable[questID].rewardAmount2 );
 			else ShowRewordSprite(other, CommonData.Instance.QuestTable[questID].rewardType2, 1, CommonData.Instance.QuestTable[questID].rewardAmount2, CommonData.Instance.QuestTable[questID].rewardCardId2);
 		}
 		else
 			infoLabel[1].text = "";
 		
-		if(CommonData.Instance.QuestTable[questID].rewardType3 != Datas.Quest.Reward.None)
+		if(CommonData.Instance.QuestTable[questID].rewardType3 != Quest.Reward.None)
 		{
-			if(CommonData.Instance.QuestTable[questID].rewardType3 == Datas.Quest.Reward.Card) ShowRewordCard(card, CommonData.Instance.QuestTable[questID].rewardCardId3, 2, CommonData.Instance.QuestTable[questID].rewardAmount3);
+			if(CommonData.Instance.QuestTable[questID].rewardType3 == Quest.Reward.Card) ShowRewordCard(card, CommonData.Instance.QuestTable[questID].rewardCardId3, 2, CommonData.Instance.QuestTable[questID].rewardAmount3);
 			else ShowRewordSprite(other, CommonData.Instance.QuestTable[questID].rewardType3, 2, CommonData.Instance.QuestTable[questID].rewardAmount3, CommonData.Instance.QuestTable[questID].rewardCardId3);
 		}
 		else
@@ -421,13 +421,13 @@ public class QuestMessageBox : MonoBehaviour
 		}
 	}
 	
-	void ShowRewordSprite(GameObject RewardSprite, Datas.Quest.Reward type, int order, int amount, int use)
+	void ShowRewordSprite(GameObject RewardSprite, Quest.Reward type, int order, int amount, int use)
 	{
 		GameObject Sprite = NGUITools.AddChild(this.gameObject, RewardSprite);
 		UITexture Texture =  Sprite.transform.FindChild("titleTexture").GetComponent<UITexture>();
 		switch(type)
 		{
-		case Datas.Quest.Reward.Silver:
+		case Quest.Reward.Silver:
 		{
 			infoLabel[order].text = CommonData.Instance.TranslatedString(RewordNames[0]) + " x " + amount.ToString();
 			Texture.mainTexture = Resources.Load(RewordIcon[0]) as Texture;
@@ -436,7 +436,7 @@ public class QuestMessageBox : MonoBehaviour
 			Sprite.gameObject.transform.localScale = Vector3.one * 0.7f;
 		}
 			break;
-		case Datas.Quest.Reward.Gold:
+		case Quest.Reward.Gold:
 		{
 			infoLabel[order].text = CommonData.Instance.TranslatedString(RewordNames[1]) + " x " + amount.ToString();
 			Texture.mainTexture = Resources.Load(RewordIcon[1]) as Texture;
@@ -445,7 +445,7 @@ public class QuestMessageBox : MonoBehaviour
 			Sprite.gameObject.transform.localScale = Vector3.one * 0.7f;
 		}
 			break;
-		case Datas.Quest.Reward.Exp:
+		case Quest.Reward.Exp:
 		{
 			infoLabel[order].text = CommonData.Instance.TranslatedString(RewordNames[2]) + " x " + amount.ToString();
 			if (CommonData.lang == CommonData.Lang.CN)
@@ -461,7 +461,7 @@ public class QuestMessageBox : MonoBehaviour
 			Sprite.gameObject.transform.localScale = Vector3.one * 0.7f;
 		}
 			break;
-		case Datas.Quest.Reward.Ticket:
+		case Quest.Reward.Ticket:
 		{
 			infoLabel[order].text = CommonData.Instance.TranslatedString(RewordNames[3]) + " x " + amount.ToString();
 			Texture.mainTexture = Resources.Load(RewordIcon[3]) as Texture;
@@ -470,7 +470,7 @@ public class QuestMessageBox : MonoBehaviour
 			Sprite.gameObject.transform.localScale = Vector3.one * 0.7f;
 		}
 			break;
-		case Datas.Quest.Reward.Pvp:
+		case Quest.Reward.Pvp:
 		{
 			// The extra reward value selects the entry: use = 1 reads index 4 of both arrays. Use
 			// must stay within the array bounds.
@@ -481,7 +481,7 @@ public class QuestMessageBox : MonoBehaviour
 			Sprite.gameObject.transform.localScale = Vector3.one * 0.7f;
 		}
 			break;
-		case Datas.Quest.Reward.Guild:
+		case Quest.Reward.Guild:
 		{
 			// Guild always uses index 8.
 			infoLabel[order].text = CommonData.Instance.TranslatedString(RewordNames[8]) + " x " + amount.ToString();
@@ -491,7 +491,7 @@ public class QuestMessageBox : MonoBehaviour
 			Sprite.gameObject.transform.localScale = Vector3.one * 0.7f;
 		}
 			break;
-		case Datas.Quest.Reward.Escort:
+		case Quest.Reward.Escort:
 		{
 			// Offset by 8: use = 1 reads index 9, and use = 3 reads index 11.
 			infoLabel[order].text = CommonData.Instance.TranslatedString(RewordNames[use + 8]) + " x " + amount.ToString();
@@ -501,7 +501,7 @@ public class QuestMessageBox : MonoBehaviour
 			Sprite.gameObject.transform.localScale = Vector3.one * 0.7f;
 		}
 			break;
-		case Datas.Quest.Reward.VipExp:
+		case Quest.Reward.VipExp:
 		{
 			infoLabel[order].text = CommonData.Instance.TranslatedString(RewordNames[11]) + " x " + amount.ToString();
 			if (CommonData.lang == CommonData.Lang.CN)

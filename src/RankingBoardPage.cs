@@ -12,6 +12,7 @@ public class RankingBoardPage : UIPageManager.UIPage
     /// Selects which realtime board CheckRunRefreshTypeFun reloads.
     /// </summary>
     enum RefreshType { ChallengePersion, ChallengeGuild }
+    enum CHALLENGE_TOPTAB { CHALLENGE }
     
     #region Params
     public AnimationClip[] contentsAni;
@@ -1940,7 +1941,7 @@ public class RankingBoardPage : UIPageManager.UIPage
         {
             switch (m_iCamp)
             {
-                case (int)Const.CHALLENGE_TOPTAB.CHALLENGE:
+                case (int)CHALLENGE_TOPTAB.CHALLENGE:
                     OnChallenge();
                     break;
                 default:
@@ -1952,7 +1953,7 @@ public class RankingBoardPage : UIPageManager.UIPage
         {
             switch (m_iCamp)
             {
-                case (int)Const.CHALLENGE_TOPTAB.CHALLENGE:
+                case (int)CHALLENGE_TOPTAB.CHALLENGE:
                     OnChallenge();
                     break;
                 default:

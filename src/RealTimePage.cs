@@ -209,7 +209,7 @@ public class RealTimePage : UIPageManager.UIPage
 
 			// Stores the server's used-ticket count; remaining tickets are always shown as
 			// BPVPTicket minus this value.
-			GameApp.Instance.SelfData.dailyPvpCount[(int)(GameData.PlayerData.PlayerDailyPvp.pvp_rank_busy)] = m._ticket;
+			GameApp.Instance.SelfData.dailyPvpCount[(int)Pvp.PvpRule.RealTime] = m._ticket;
 			bHaveSeasonData = true;
 		}
 		else
@@ -350,8 +350,8 @@ public class RealTimePage : UIPageManager.UIPage
 			else
 			{
 				// Remaining tickets: with BPVPTicket 5 and 2 used, "<$t>" becomes 3.
-				contentsScr.BattleTime.text = CommonData.Instance.TranslatedString(5120107).Replace("<$t>", (CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicket - GameApp.Instance.SelfData.dailyPvpCount[(int)(GameData.PlayerData.PlayerDailyPvp.pvp_rank_busy)]).ToString());
-				contentsScr.StartBattleLabel.text = (CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicket - GameApp.Instance.SelfData.dailyPvpCount[(int)(GameData.PlayerData.PlayerDailyPvp.pvp_rank_busy)]) > 0 ? MainUIGeneral.FormatString(5120005) : MainUIGeneral.FormatString(5120106);
+				contentsScr.BattleTime.text = CommonData.Instance.TranslatedString(5120107).Replace("<$t>", (CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicket - GameApp.Instance.SelfData.dailyPvpCount[(int)Pvp.PvpRule.RealTime]).ToString());
+				contentsScr.StartBattleLabel.text = (CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicket - GameApp.Instance.SelfData.dailyPvpCount[(int)Pvp.PvpRule.RealTime]) > 0 ? MainUIGeneral.FormatString(5120005) : MainUIGeneral.FormatString(5120106);
 			}
 		}
 		else
@@ -389,14 +389,14 @@ public class RealTimePage : UIPageManager.UIPage
     {
         // A player with Onchallenge of 1 can start a match with no tickets left; otherwise a
         // purchase offer is shown.
-        if(((CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicket - GameApp.Instance.SelfData.dailyPvpCount[(int)(GameData.PlayerData.PlayerDailyPvp.pvp_rank_busy)]) > 0 || Onchallenge == 1))
+        if(((CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicket - GameApp.Instance.SelfData.dailyPvpCount[(int)Pvp.PvpRule.RealTime]) > 0 || Onchallenge == 1))
 			PvpRankBattle.GetRealTimeEnemyCard(ShowRealTimeSelectRolePage);
         else
         {
 			// Price is looked up by purchases made plus one, so the first purchase reads m_data[1]
 			// and the second m_data[2].
-			int CurrentPvpBuyTicketValue = CommonData.Instance.MoreNumTable.Data[(int)MoreNumConstant.PVP_RANK_BATTLE_BUY_TICKET].m_data[Game.GameApp.Instance.SelfData.buyPvpchallenge[(int)(GameData.PlayerData.PlayerPvpBuy.pvp_rank_buy)] + 1];
-			int SurPlusBuyCount = CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicketBuy - Game.GameApp.Instance.SelfData.buyPvpchallenge[(int)(GameData.PlayerData.PlayerPvpBuy.pvp_rank_buy)];
+			int CurrentPvpBuyTicketValue = CommonData.Instance.MoreNumTable.Data[(int)MoreNumConstant.PVP_RANK_BATTLE_BUY_TICKET].m_data[Game.GameApp.Instance.SelfData.buyPvpchallenge[(int)Pvp.PvpRule.RealTime] + 1];
+			int SurPlusBuyCount = CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicketBuy - Game.GameApp.Instance.SelfData.buyPvpchallenge[(int)Pvp.PvpRule.RealTime];
             UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111),
                 string.Format(MainUIGeneral.FormatString(5120108), CurrentPvpBuyTicketValue.ToString(), SurPlusBuyCount.ToString() + "/" + CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicketBuy.ToString()),
                 MainUIGeneral.FormatString(5000014), ShowBuyTicket,
@@ -406,8 +406,8 @@ public class RealTimePage : UIPageManager.UIPage
 
     void ShowBuyTicket()
     {
-        int SurPlusBuyCount = CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicketBuy - Game.GameApp.Instance.SelfData.buyPvpchallenge[(int)(GameData.PlayerData.PlayerPvpBuy.pvp_rank_buy)];
-       	int CurrentPvpBuyTicketValue = CommonData.Instance.MoreNumTable.Data[(int)MoreNumConstant.PVP_RANK_BATTLE_BUY_TICKET].m_data[Game.GameApp.Instance.SelfData.buyPvpchallenge[(int)(GameData.PlayerData.PlayerPvpBuy.pvp_rank_buy)] + 1];
+        int SurPlusBuyCount = CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicketBuy - Game.GameApp.Instance.SelfData.buyPvpchallenge[(int)Pvp.PvpRule.RealTime];
+       	int CurrentPvpBuyTicketValue = CommonData.Instance.MoreNumTable.Data[(int)MoreNumConstant.PVP_RANK_BATTLE_BUY_TICKET].m_data[Game.GameApp.Instance.SelfData.buyPvpchallenge[(int)Pvp.PvpRule.RealTime] + 1];
 
         // Both the remaining purchases and the gold balance are checked before asking the server;
         // each failing case has its own message.
@@ -439,8 +439,8 @@ public class RealTimePage : UIPageManager.UIPage
     void onBuyTicket(WebMsg msg)
     {
         // Lowering the used count raises the remaining tickets by one, matching the bought ticket.
-        Game.GameApp.Instance.SelfData.dailyPvpCount[(int)(GameData.PlayerData.PlayerDailyPvp.pvp_rank_busy)]--;
-        Game.GameApp.Instance.SelfData.buyPvpchallenge[(int)(GameData.PlayerData.PlayerPvpBuy.pvp_rank_buy)]++;
+        Game.GameApp.Instance.SelfData.dailyPvpCount[(int)Pvp.PvpRule.RealTime]--;
+        Game.GameApp.Instance.SelfData.buyPvpchallenge[(int)Pvp.PvpRule.RealTime]++;
 
         contentsScr.WinNum[0].spriteName = "kf_n1_t022_0";
         contentsScr.GiveUpBtn.gameObject.SetActive(true);
@@ -449,7 +449,7 @@ public class RealTimePage : UIPageManager.UIPage
         contentsScr.StartBtn.gameObject.SetActive(true);
         contentsScr.BattleTime.gameObject.SetActive(true);
         contentsScr.GetRewardBtn.gameObject.SetActive(false);
-        contentsScr.BattleTime.text = CommonData.Instance.TranslatedString(5120107).Replace("<$t>", (CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicket - GameApp.Instance.SelfData.dailyPvpCount[(int)(GameData.PlayerData.PlayerDailyPvp.pvp_rank_busy)]).ToString());
+        contentsScr.BattleTime.text = CommonData.Instance.TranslatedString(5120107).Replace("<$t>", (CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicket - GameApp.Instance.SelfData.dailyPvpCount[(int)Pvp.PvpRule.RealTime]).ToString());
 		contentsScr.StartBattleLabel.text = MainUIGeneral.FormatString(5120005);
 		SetTopFrameIcon(true);
     }
@@ -462,7 +462,7 @@ public class RealTimePage : UIPageManager.UIPage
 		// nothing here.
 		if(Onchallenge == -1)
 		{
-			GameApp.Instance.SelfData.dailyPvpCount[(int)(GameData.PlayerData.PlayerDailyPvp.pvp_rank_busy)]++;
+			GameApp.Instance.SelfData.dailyPvpCount[(int)Pvp.PvpRule.RealTime]++;
 		}
 
         // These values are handed to RealTimeScene through the shared table because this page is
@@ -679,8 +679,8 @@ public class RealTimePage : UIPageManager.UIPage
 	        contentsScr.StartBtn.gameObject.SetActive(true);
 	        contentsScr.BattleTime.gameObject.SetActive(true);
 	        contentsScr.GetRewardBtn.gameObject.SetActive(false);
-	        contentsScr.BattleTime.text = CommonData.Instance.TranslatedString(5120107).Replace("<$t>", (CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicket - GameApp.Instance.SelfData.dailyPvpCount[(int)(GameData.PlayerData.PlayerDailyPvp.pvp_rank_busy)]).ToString());
-			contentsScr.StartBattleLabel.text = (CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicket - GameApp.Instance.SelfData.dailyPvpCount[(int)(GameData.PlayerData.PlayerDailyPvp.pvp_rank_busy)]) > 0 ? MainUIGeneral.FormatString(5120005) : MainUIGeneral.FormatString(5120106);
+	        contentsScr.BattleTime.text = CommonData.Instance.TranslatedString(5120107).Replace("<$t>", (CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicket - GameApp.Instance.SelfData.dailyPvpCount[(int)Pvp.PvpRule.RealTime]).ToString());
+			contentsScr.StartBattleLabel.text = (CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].BPVPTicket - GameApp.Instance.SelfData.dailyPvpCount[(int)Pvp.PvpRule.RealTime]) > 0 ? MainUIGeneral.FormatString(5120005) : MainUIGeneral.FormatString(5120106);
 		}
 		else
 		{

@@ -167,7 +167,7 @@ public class RewardItemSimple : MonoBehaviour
 				BtnLabel.effectColor = new Color(0.0f,101.0f/255.0f,34.0f/255.0f,1.0f);
 				
 			}
-			else if (status == Quest.Status.Factual){
+			else if (status == Quest.Status.None){
 				CheckBtn.SetActive(false);
 				ProgressSprite.enabled = true;
 				clearSprite.enabled = false;

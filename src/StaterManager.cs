@@ -1044,8 +1044,8 @@ public class StaterManager : MonoBehaviour
             
         if (Array.Exists(types, t => t == StaterManager.Type.RedPacket))
         {
-            DateTimeOffset tempDeadLine = GameApp.Instance.SelfData.setRedPackets.GetDeadline(Game.ActivityType.Qhongbao_New);
-            TimeSpan timeSpan = GameApp.Instance.SelfData.setRedPackets.GetDeadline(Game.ActivityType.Qhongbao_New) - ServerTime.Now;
+            DateTimeOffset tempDeadLine = GameApp.Instance.SelfData.setRedPackets.GetDeadline((int)Game.ActivityType.Qhongbao_New);
+            TimeSpan timeSpan = GameApp.Instance.SelfData.setRedPackets.GetDeadline((int)Game.ActivityType.Qhongbao_New) - ServerTime.Now;
             // A deadline at or before server time counts as a badge.
             if ((int)timeSpan.TotalSeconds <= 0)
             {

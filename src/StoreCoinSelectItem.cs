@@ -171,7 +171,7 @@ public class StoreCoinSelectItem : MonoBehaviour
 							activityInfo.text = CommonData.Instance.TranslatedString(5010012);
 						}
 					}				
-				} else if (se2.kind == StoreEvent.Kind.FirstTimeBonusForAll) {//单个周边活动
+				} else if (se2.kind == StoreEvent.Kind.OnceGoldCoinBonus) {//单个周边活动
 					
 					// This event is granted once per player across all products, so any record of
 					// the event hides the bonus display.

@@ -2086,7 +2086,7 @@ public class StoreCoinSelectPage : UIPageManager.UIPage, StoreGiftPageDisplay.iS
             // Shows a signed percentage; for example, a ratio of 0.15 gives "+15%".
             string ratioStr = string.Format("{0:+#;-#}%", ratio);
 
-            var storeID = currentEvent.kind == StoreEvent.Kind.Normal ? 5010006 : 5010007;
+            var storeID = currentEvent.kind == StoreEvent.Kind.GoldCoinBonus ? 5010006 : 5010007;
 
             topTitle.rightSmallLabel.text = MainUIGeneral.FormatString(storeID) +
                                             ratioStr

@@ -96,7 +96,7 @@ public class StorePageItem : MonoBehaviour
                         int ratioBonus = Convert.ToInt32(storeEvent.ratio * 100d);
                         string bonus = System.String.Format("{0:+#;-#}%", ratioBonus);
                         // Money events and every other event kind use different text.
-                        int typecontent = (storeEvent.kind == BaseMsg.Kind.StoreMoneyActivity ? 5010006 : 5010007);                                       
+                        int typecontent = (storeEvent.kind == StoreEvent.Kind.GoldCoinBonus ? 5010006 : 5010007);                                       
                         activityTime.text = MainUIGeneral.FormatString(typecontent) + bonus + string.Format("({0}~{1})", startDate, endDate);
                     }
                     else
@@ -139,7 +139,7 @@ public class StorePageItem : MonoBehaviour
                             activityLabel.text = MainUIGeneral.FormatString(5010001);
                             int ratioBonus = Convert.ToInt32(storeEvent.ratio * 100d);
                             string bonus = System.String.Format("{0:+#;-#}%", ratioBonus);
-                            int typecontent = (storeEvent.kind == BaseMsg.Kind.StoreMoneyActivity ? 5010006 : 5010007);
+                            int typecontent = (storeEvent.kind == StoreEvent.Kind.GoldCoinBonus ? 5010006 : 5010007);
                             activityTime.text = MainUIGeneral.FormatString(typecontent) + bonus + string.Format("({0}~{1})", startDate, endDate);
                         }
                         else

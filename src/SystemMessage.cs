@@ -89,7 +89,7 @@ public class SystemMessage : MonoBehaviour {
     private IEnumerator _doAddBulletin() {
         yield return new WaitForSeconds(bulletinsSeconds);
         _addBulletin();
-        Game.DebugEx.Log("_doAddBulletin " + DateTime.Now.ToString());
+        Debug.Log("_doAddBulletin " + DateTime.Now.ToString());
         m_doAddBulletin = true;
     }
     void Update() {

@@ -1801,7 +1801,7 @@ public class TELRIRELLoadingState : MonoBehaviour
             {
                 if (_pMainController.BattleData.Characters[i] != null)
                 {
-					sState.ShowCharState(true, Game.ABAssetModel.MergePath("Texture/Icon/", _pMainController.BattleData.Characters[i].Info.Appearance.HUDHeadIcon),
+					sState.ShowCharState(true, ABAssetModel.MergePath("Texture/Icon/", _pMainController.BattleData.Characters[i].Info.Appearance.HUDHeadIcon),
                                       _pMainController.BattleData.Characters[i].Info.Camp,
                                       _pMainController.BattleData.Characters[i].Info.QualityValue, i);
                     if (Pvp.IsOneByOne || Pvp.IsRealTime)
@@ -1821,7 +1821,7 @@ public class TELRIRELLoadingState : MonoBehaviour
                 {
                     if (_pMainController.pvpBattleData.Characters[i] != null && !Pvp.IsEscort)
                     {
-						sState.ShowCharState(true, Game.ABAssetModel.MergePath("Texture/Icon/", _pMainController.pvpBattleData.Characters[i].Info.Appearance.HUDHeadIcon),
+						sState.ShowCharState(true, ABAssetModel.MergePath("Texture/Icon/", _pMainController.pvpBattleData.Characters[i].Info.Appearance.HUDHeadIcon),
                                           _pMainController.pvpBattleData.Characters[i].Info.Camp,
                                           _pMainController.pvpBattleData.Characters[i].Info.QualityValue, i + 3);
                         sState.ShowHpSpInfo(i == 0 || Pvp.IsExpedition  || Pvp.IsCrossPvp, i + 3);
@@ -1842,13 +1842,13 @@ public class TELRIRELLoadingState : MonoBehaviour
             for (int i = 3; i < 6; i++)
             {
                 if (_pMainController.BattleData.Characters[i] != null)
-                    sAlterState.ShowCharState(true, Game.ABAssetModel.MergePath("Texture/Icon/", _pMainController.BattleData.Characters[i].Info.Appearance.HUDHeadIcon),
+                    sAlterState.ShowCharState(true, ABAssetModel.MergePath("Texture/Icon/", _pMainController.BattleData.Characters[i].Info.Appearance.HUDHeadIcon),
                                       _pMainController.BattleData.Characters[i].Info.Camp,
                                       _pMainController.BattleData.Characters[i].Info.QualityValue, i - 3,true);
                 if (Pvp.active)
                 {
                     if (_pMainController.pvpBattleData.Characters[i] != null)
-                        sAlterState.ShowCharState(true, Game.ABAssetModel.MergePath("Texture/Icon/", _pMainController.pvpBattleData.Characters[i].Info.Appearance.HUDHeadIcon),
+                        sAlterState.ShowCharState(true, ABAssetModel.MergePath("Texture/Icon/", _pMainController.pvpBattleData.Characters[i].Info.Appearance.HUDHeadIcon),
                                           _pMainController.pvpBattleData.Characters[i].Info.Camp,
                                           _pMainController.pvpBattleData.Characters[i].Info.QualityValue, i - 3,false);
                 }
@@ -1861,7 +1861,7 @@ public class TELRIRELLoadingState : MonoBehaviour
         if (HUD_GamePadButton) ctrlBtn = HUD_GamePadButton.GetComponent<HUDGamepadButton>();
         
         if (ctrlBtn && _pMainController.BattleData.Characters[3] != null&&!Pvp.IsCrossPvp)
-			ctrlBtn.ShowFriendIcon(Game.ABAssetModel.MergePath("Texture/Icon/", _pMainController.BattleData.Characters[3].Info.Appearance.HUDHeadIcon),
+			ctrlBtn.ShowFriendIcon(ABAssetModel.MergePath("Texture/Icon/", _pMainController.BattleData.Characters[3].Info.Appearance.HUDHeadIcon),
                                _pMainController.BattleData.Characters[3].Info.QualityValue, _pMainController.BattleData.Characters[3].Info.Camp);
 
         if (ctrlBtn)
@@ -2203,12 +2203,12 @@ public class TELRIRELLoadingState : MonoBehaviour
             
             // A model goes on the non-cached first-stage list unless it is already in the preload
             // list.
-            if (!_liPreload.Contains(Game.ABAssetModel.MergePath("Model/", cardInfo.Appearance.ModelName)))
-                _liNonCatchReload.Add(Game.ABAssetModel.MergePath("Model/", cardInfo.Appearance.ModelName));
+            if (!_liPreload.Contains(ABAssetModel.MergePath("Model/", cardInfo.Appearance.ModelName)))
+                _liNonCatchReload.Add(ABAssetModel.MergePath("Model/", cardInfo.Appearance.ModelName));
 
 
 
-            _liPreload.Add(Game.ABAssetModel.MergePath("Texture/Icon/", cardInfo.Appearance.HUDHeadIcon));
+            _liPreload.Add(ABAssetModel.MergePath("Texture/Icon/", cardInfo.Appearance.HUDHeadIcon));
             
             _pMainController.PreloadAnimation(_liPreload, pe_list);
             
@@ -2221,7 +2221,7 @@ public class TELRIRELLoadingState : MonoBehaviour
                     if (skillLvInfo.m_Function[j].IsBuffSkill() || skillLvInfo.m_Function[j].IsDeBuffSkill()
                         || skillLvInfo.m_Function[j].IsDOTSkill() || skillLvInfo.m_Function[j].IsSummonSkill())
                     {
-                        _liPreload.Add(Game.ABAssetModel.MergePath("SFX/", skillLvInfo.m_Function[j].sParameter));
+                        _liPreload.Add(ABAssetModel.MergePath("SFX/", skillLvInfo.m_Function[j].sParameter));
                     }
 
                     // Summon skills also preload the summoned enemy, using the function's second
@@ -2242,7 +2242,7 @@ public class TELRIRELLoadingState : MonoBehaviour
                     if (skillLvInfo.m_Function[j].IsBuffSkill() || skillLvInfo.m_Function[j].IsDeBuffSkill()
                         || skillLvInfo.m_Function[j].IsDOTSkill() || skillLvInfo.m_Function[j].IsSummonSkill())
                     {
-                        _liPreload.Add(Game.ABAssetModel.MergePath("SFX/", skillLvInfo.m_Function[j].sParameter));
+                        _liPreload.Add(ABAssetModel.MergePath("SFX/", skillLvInfo.m_Function[j].sParameter));
                     }
                     
                     if (skillLvInfo.m_Function[j].IsSummonSkill())
@@ -2257,7 +2257,7 @@ public class TELRIRELLoadingState : MonoBehaviour
             _talkList.AddRange(CommonData.Instance.TalkShowTable.GetSound(_CardInfoID, TalkShow.Type.Skill));
             foreach (string _itemSound in _talkList)
             {
-                _liPreload.Add(Game.ABAssetModel.MergePath("Sound/voice/", _itemSound));
+                _liPreload.Add(ABAssetModel.MergePath("Sound/voice/", _itemSound));
             }
         }
     }

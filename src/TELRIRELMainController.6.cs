@@ -324,12 +324,12 @@ public partial class TELRIRELMainController : MonoBehaviour {
 			if((SndPC != null && SndPCAttr != null && SndPCAttr._bSupport)
 				|| _pHUDPlayerState.GetCharHPRatio(1) <= 0)
 			{
-				_pHUDPlayerState._Member[(int)ChangeGroup.Dex.Second]._spHead.color = new Color(0.39f,0.39f,0.39f,1);
+				_pHUDPlayerState._Member[1]._spHead.color = new Color(0.39f,0.39f,0.39f,1);
 			}
 			if((TrdPC != null && TrdPCAttr != null && TrdPCAttr._bSupport)
 				|| _pHUDPlayerState.GetCharHPRatio(2) <= 0)
 			{
-				_pHUDPlayerState._Member[(int)ChangeGroup.Dex.Third]._spHead.color = new Color(0.39f,0.39f,0.39f,1);
+				_pHUDPlayerState._Member[2]._spHead.color = new Color(0.39f,0.39f,0.39f,1);
 			}
 			//被助战者有无双技，把自己的屏蔽掉
 			if(FriendPC != null && FriendPC.GetComponent<CharacterAttribute>() != null && FriendPC.GetComponent<CharacterAttribute>()._bSupport)

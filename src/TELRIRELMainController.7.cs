@@ -309,9 +309,9 @@ public partial class TELRIRELMainController : MonoBehaviour {
 							preload_list.Add(ABAssetModel.MergePath("SFX/", frame.SP1));
 						if (!string.IsNullOrEmpty(frame.SP3))
 							preload_list.Add(ABAssetModel.MergePath("Sound/SE/", frame.SP3));
-						// Frames that hold card skills also need the freeze effect and its break
+						// Frames that freeze the target (ICE) also need the freeze effect and its break
 						// effect.
-						if (frame.IP2 == (int) Skill.SpecialEffectType.SET_TARGET_DEBUFF_CARD_HOLD) {
+						if (frame.IP2 == (int) CHurtInfo.HurtState.ICE) {
 							preload_list.Add("SFX/debuff_blockskill_freeze");
 							preload_list.Add("SFX/debuff_blockskill_freeze_break");
 						}

@@ -164,7 +164,7 @@ public class VIP_PresentItem : MonoBehaviour {
                     CheckBtn.GetComponent<UIButton>().normalSprite = "kf_n1_p015_4";
                     BtnLabel.effectColor = new Color(0.6235294f, 0.2745098f, 0.1137255f);
                 }
-                else if (CommonData.Instance.QuestTable[ID].status == Quest.Status.Active)
+                else if (CommonData.Instance.QuestTable[ID].status == Quest.Status.None)
                 {
                     BtnLabel.text = CommonData.Instance.TranslatedString(5040288);
                     sfx.gameObject.SetActive(false);
@@ -180,12 +180,12 @@ public class VIP_PresentItem : MonoBehaviour {
 
     /// <summary>
     /// Fills three reward slots, so IconPostions and IconAmounts need at least three entries.
-    /// NoGift leaves the amount blank and adds no icon. Each call adds new child objects.
+    /// None leaves the amount blank and adds no icon. Each call adds new child objects.
     /// </summary>
     void SetUpItem()
     {
         TitleTexture.mainTexture = Resources.Load(LoadTexture + CommonData.Instance.QuestTable[questID].icon) as Texture;
-        if (CommonData.Instance.QuestTable[questID].rewardType1 != Quest.Reward.NoGift)
+        if (CommonData.Instance.QuestTable[questID].rewardType1 != Quest.Reward.None)
         {
             if (CommonData.Instance.QuestTable[questID].rewardType1 == Quest.Reward.Card)
             {
@@ -202,7 +202,7 @@ public class VIP_PresentItem : MonoBehaviour {
             IconAmounts[0].text = string.Empty;
         }
 
-        if (CommonData.Instance.QuestTable[questID].rewardType2 != Quest.Reward.NoGift)
+        if (CommonData.Instance.QuestTable[questID].rewardType2 != Quest.Reward.None)
         {
             if (CommonData.Instance.QuestTable[questID].rewardType2 == Quest.Reward.Card)
             {
@@ -219,7 +219,7 @@ public class VIP_PresentItem : MonoBehaviour {
             IconAmounts[1].text = string.Empty;
         }
 
-        if (CommonData.Instance.QuestTable[questID].rewardType3 != Quest.Reward.NoGift)
+        if (CommonData.Instance.QuestTable[questID].rewardType3 != Quest.Reward.None)
         {
             if (CommonData.Instance.QuestTable[questID].rewardType3 == Quest.Reward.Card)
             {
@@ -362,7 +362,7 @@ public class VIP_PresentItem : MonoBehaviour {
             {
                 // Uses the VIP and gold values saved in ShowItem. Only OwnGolds quests with
                 // OnPushBuyGold set respond. Any other blocked quest does nothing.
-                if (CommonData.Instance.QuestTable[questID].status == Quest.Status.Progress || CommonData.Instance.QuestTable[questID].status == Quest.Status.Active || vipLv < vipLvRequest || nowGoldCoin < requestGoldCoin)
+                if (CommonData.Instance.QuestTable[questID].status == Quest.Status.Progress || CommonData.Instance.QuestTable[questID].status == Quest.Status.None || vipLv < vipLvRequest || nowGoldCoin < requestGoldCoin)
                 {
                     if ( CommonData.Instance.QuestTable[questID].targetType == Quest.Target.OwnGolds && OnPushBuyGold != null )//點選前往去充值
                     {

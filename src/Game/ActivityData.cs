@@ -274,7 +274,7 @@ namespace Game
             StoreEvent item = null;
             foreach (StoreEvent se in m_StoreEvents)
             {
-                if (se.kind == StoreEvent.Kind.FirstPurchaseGemsx3)
+                if (se.kind == StoreEvent.Kind.OnceGoldCoinBonus)
                 {
                     if (PlayerData.Instance.HasStoreEventRecord(se.id))
                         continue;

@@ -758,7 +758,7 @@ namespace Game
     {
         public int m_LevelID = 0;
         public int m_CardGroupID=0;
-        public Game.Pvp.PvpType pvpType;
+        public Pvp.PvpType pvpType;
         public string m_HelperID = string.Empty;
         public Instance m_Level = null;
         public EnterLevelResult m_Result;
@@ -819,7 +819,7 @@ namespace Game
     {
         public int m_LevelID = 0;
         public int m_CardGroupID = 0;
-        public Game.Pvp.PvpType pvpType;
+        public Pvp.PvpType pvpType;
         public string m_HelperID = string.Empty;
         public Instance m_Level = null;
         public EnterLevelResult m_Result;

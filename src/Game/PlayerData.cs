@@ -77,8 +77,8 @@ namespace Game
         public string InvitationRewardRecord = string.Empty;
 
 		//Guild
-		public Game.GuildMemberState SelfGuildMember;
-		public Game.Guild GuildData;
+		public GuildMemberState SelfGuildMember;
+		public Guild GuildData;
 
 		// Prepaid Events
 		private Dictionary<string,PrepaidEventRecord> m_PrepaidEventRecords;
@@ -2056,8 +2056,8 @@ namespace Game
 
 		public void DeserializeGuildFromJson(JSONObject jso)
 		{
-			Game.GuildMemberState tempInfo = new GuildMemberState(jso.GetField("Master").l, jso.GetField("MasterName").str, jso.GetField("Name").str, GuildJob.Master);
-			PlayerData.Instance.GuildData = new Game.Guild(tempInfo.GetAccountID, jso.GetField("ID").l, jso.GetField("Name").str,
+			GuildMemberState tempInfo = new GuildMemberState(jso.GetField("Master").l, jso.GetField("MasterName").str, jso.GetField("Name").str, GuildJob.Master);
+			PlayerData.Instance.GuildData = new Guild(tempInfo.GetAccountID, jso.GetField("ID").l, jso.GetField("Name").str,
 			                                               jso.GetField("FlagUp").str, jso.GetField("FlagMid").str, jso.GetField("FlagDown").str);
 			PlayerData.Instance.GuildData.AddNewMember(tempInfo);
 			PlayerData.Instance.GuildData.SetGuildValue((int)jso.GetField("GuildLevel").l, jso.GetField("GuildExp").l,

@@ -24,6 +24,7 @@ public class UIWidget : UIRect
 
 	protected bool mChanged = true;
 	UIDrawCall mDrawCall;
+	UIPanel mPanel;
 
 	public Color color
 	{
@@ -140,7 +141,25 @@ public class UIWidget : UIRect
 		return new Vector3(offset.x * mWidth, offset.y * mHeight, 0f);
 	}
 
+	// The panel the widget belongs to: the nearest one up the hierarchy.
+	public UIPanel panel
+	{
+		get
+		{
+			if (mPanel == null)
+				mPanel = UIPanel.Find(cachedTransform, false);
+			return mPanel;
+		}
+	}
+
 	public virtual void MarkAsChanged() { mChanged = true; }
+
+	// After a move to another parent, the widget finds its panel again.
+	public virtual void ParentHasChanged()
+	{
+		mPanel = null;
+		MarkAsChanged();
+	}
 
 	// Snaps the position to whole pixels and the scale to one.
 	public virtual void MakePixelPerfect()

@@ -18,6 +18,11 @@ namespace UnityEngine
 			weight = 1f;
 		}
 
+		public static implicit operator bool(AnimationState state)
+		{
+			return state != null;
+		}
+
 		public AnimationClip clip { get; private set; }
 		public string name { get; set; }
 		public float weight { get; set; }

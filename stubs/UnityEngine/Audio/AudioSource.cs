@@ -43,6 +43,16 @@ namespace UnityEngine
 			startedAt = Time.time;
 		}
 
+		/// <summary>Holds the clip where it is; Play starts it over.</summary>
+		public void Pause()
+		{
+			if (startedAt >= 0f)
+			{
+				offset = Elapsed;
+				startedAt = -1f;
+			}
+		}
+
 		public void Stop()
 		{
 			startedAt = -1f;

@@ -99,7 +99,7 @@ namespace UnityEngine
 		{
 			if (s_Scenes.Count == 0)
 				throw new InvalidOperationException("EngineLoop.RegisterScenes was not called");
-			LoadNow(0, false);
+			LoadNow(0, false, false);
 		}
 
 		internal static int SceneCount { get { return s_Scenes.Count; } }
@@ -127,7 +127,7 @@ namespace UnityEngine
 			return op;
 		}
 
-		static void LoadNow(int index, bool additive)
+		static void LoadNow(int index, bool additive, bool tellLoaded)
 		{
 			string sceneName = s_Scenes[index];
 			if (!additive)
@@ -157,7 +157,7 @@ namespace UnityEngine
 			}
 			foreach (GameObject root in s_Roots.ToArray())
 				Lifecycle.Refresh(root);
-			if (!additive)
+			if (!additive && tellLoaded)
 				foreach (MonoBehaviour mb in s_Behaviours.ToArray())
 					if (!mb.m_Destroyed && mb.m_OnEnableCalled)
 						Lifecycle.Call(mb, Lifecycle.For(mb.GetType()).OnLevelWasLoaded, index);
@@ -224,6 +224,8 @@ namespace UnityEngine
 
 		internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> which)
 		{
+			if (!owner.m_HasCoroutines)
+				return;
 			foreach (Coroutine c in s_Coroutines)
 				if (!c.m_Done && ReferenceEquals(c.m_Owner, owner) && which(c))
 					c.Stop();
@@ -236,6 +238,8 @@ namespace UnityEngine
 
 		internal static void CancelInvokes(MonoBehaviour mb, string name)
 		{
+			if (!mb.m_HasInvokes)
+				return;
 			foreach (InvokeEntry e in s_Invokes)
 				if (ReferenceEquals(e.Behaviour, mb) && (name == null || e.Name == name))
 					e.Cancelled = true;
@@ -450,7 +454,7 @@ namespace UnityEngine
 			{
 				PendingLoad load = s_PendingLoads[0];
 				s_PendingLoads.RemoveAt(0);
-				LoadNow(load.Index, load.Additive);
+				LoadNow(load.Index, load.Additive, true);
 				load.Operation.m_IsDone = true;
 			}
 		}

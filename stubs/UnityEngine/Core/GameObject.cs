@@ -96,9 +96,27 @@ namespace UnityEngine
 				Debug.LogError("AddComponent: cannot add '" + componentType + "'");
 				return null;
 			}
+			AddRequired(componentType, true);
 			Component c = AttachNew(componentType);
 			Lifecycle.Refresh(this);
 			return c;
+		}
+
+		// Adds what [RequireComponent] on the type asks for and the object lacks.
+		internal void AddRequired(Type componentType, bool live)
+		{
+			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type t in new Type[] { r.m_Type0, r.m_Type1 })
+					if (t != null && (object)GetComponent(t) == null && !t.IsAbstract && typeof(Component).IsAssignableFrom(t))
+					{
+						if (live)
+							AddComponent(t);
+						else
+						{
+							AddRequired(t, false);
+							AttachNew(t);
+						}
+					}
 		}
 
 		// Creates and attaches a component without running its life cycle.

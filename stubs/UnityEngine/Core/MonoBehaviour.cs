@@ -13,6 +13,8 @@ namespace UnityEngine
 		internal bool m_OnEnableCalled;
 		internal Action m_Update, m_LateUpdate, m_FixedUpdate, m_OnGUI;
 		internal bool m_DelegatesMade;
+		// whether it ever started a coroutine or an Invoke (spares searching the loop's lists)
+		internal bool m_HasCoroutines, m_HasInvokes;
 
 		public bool useGUILayout { get; set; } = true;
 
@@ -68,6 +70,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
 				return null;
 			}
+			m_HasCoroutines = true;
 			Coroutine c = new Coroutine(this, routine, methodName);
 			EngineLoop.AddCoroutine(c);
 			c.Advance();
@@ -111,6 +114,7 @@ namespace UnityEngine
 				Debug.LogError("Trying to Invoke method: " + GetType().Name + "." + methodName + " couldn't be called.");
 				return;
 			}
+			m_HasInvokes = true;
 			EngineLoop.AddInvoke(this, methodName, m, time, repeatRate);
 		}
 

@@ -166,10 +166,7 @@ namespace UnityEngine
 
 		static bool HasSerializeField(FieldInfo f)
 		{
-			foreach (object a in f.GetCustomAttributes(true))
-				if (a.GetType().Name == "SerializeField")
-					return true;
-			return false;
+			return f.IsDefined(typeof(SerializeField), true);
 		}
 
 		internal static bool IsSerializableType(Type t)

@@ -266,6 +266,11 @@ namespace UnityEngine
 			Rotate(new Vector3(xAngle, yAngle, zAngle));
 		}
 
+		public void Rotate(Vector3 axis, float angle)
+		{
+			localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
+		}
+
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
 			Quaternion q = Quaternion.AngleAxis(angle, axis);

@@ -2,10 +2,11 @@
 //
 // Format, one item a line; indentation (spaces, a tab counts 4) nests an item under the line above it
 // with less indentation; blank lines and lines starting with # are skipped.
-//   Name              a GameObject; the first one is the root, the others are children of the
-//                     GameObject they are indented under
+//   Name              a GameObject; the first one is the root (it takes the file's name, as a prefab
+//                     does), the others are children of the GameObject they are indented under
 //   :TypeName         a component added to that GameObject (short or full class name, from any loaded
-//                     assembly: the game's StartPage, the UI toolkit's UILabel, ...); ":Transform" is its Transform
+//                     assembly: the game's StartPage, the UI toolkit's UILabel, ...); ":Transform" is its
+//                     Transform; components a class requires ([RequireComponent]) are added when missing
 //   member = value    under a component: its field (any visibility, first) or property (with a setter);
 //                     right under a GameObject: active, tag, layer, or a member of its Transform
 //                     (localPosition, localEulerAngles, localScale, ...)
@@ -154,6 +155,8 @@ namespace UnityEngine
 					return null;
 				}
 				ctx.Root.name = Path.GetFileNameWithoutExtension(file);
+				foreach (Component c in ctx.Root.GetComponentsInChildren(typeof(Component), true))
+					c.gameObject.AddRequired(c.GetType(), false);
 				foreach (Assignment a in assignments)
 				{
 					ctx.Line = a.Line;

@@ -28,6 +28,7 @@ namespace UnityEngine
 		public static void Label(Rect position, GUIContent content, GUIStyle style) { }
 		public static void Box(Rect position, string text) { }
 		public static void Box(Rect position, string text, GUIStyle style) { }
+		public static void Box(Rect position, GUIContent content) { }
 		public static void Box(Rect position, GUIContent content, GUIStyle style) { }
 
 		public static bool Button(Rect position, string text) { return false; }
@@ -37,11 +38,12 @@ namespace UnityEngine
 		public static bool Button(Rect position, Texture image, GUIStyle style) { return false; }
 		public static bool RepeatButton(Rect position, string text) { return false; }
 		public static bool RepeatButton(Rect position, string text, GUIStyle style) { return false; }
+		public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) { return false; }
 
 		public static void DrawTexture(Rect position, Texture image) { }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
-		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { }
+		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend = true) { }
 
 		public static void BeginGroup(Rect position) { }
 		public static void BeginGroup(Rect position, GUIStyle style) { }

@@ -38,6 +38,7 @@ namespace UnityEngine
 
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return value; }
+		public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return value; }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
 		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
 		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return selected; }

@@ -22,7 +22,9 @@ namespace UnityEngine
 		{
 			name = other.name;
 			normal = other.normal;
+			hover = other.hover;
 			active = other.active;
+			contentOffset = other.contentOffset;
 			alignment = other.alignment;
 			fontSize = other.fontSize;
 			fontStyle = other.fontStyle;
@@ -37,7 +39,9 @@ namespace UnityEngine
 
 		public string name { get; set; }
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
+		public GUIStyleState hover { get; set; } = new GUIStyleState();
 		public GUIStyleState active { get; set; } = new GUIStyleState();
+		public Vector2 contentOffset { get; set; }
 		public TextAnchor alignment { get; set; }
 		public int fontSize { get; set; }
 		public FontStyle fontStyle { get; set; }

@@ -22,6 +22,9 @@ namespace UnityEngine
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
 		public float height { get; set; } = 2f;
+		public float slopeLimit { get; set; } = 45f;
+		public float stepOffset { get; set; } = 0.3f;
+		public bool detectCollisions { get; set; } = true;
 		public Vector3 velocity { get; private set; }
 		public bool isGrounded { get; private set; }
 

@@ -17,6 +17,16 @@ namespace UnityEngine
 			name = string.Empty;
 		}
 
+		/// <summary>A material from shader source text; the shader is named after the source's Shader "name".</summary>
+		public Material(string contents)
+		{
+			string shaderName = contents ?? string.Empty;
+			int open = shaderName.IndexOf('"');
+			int close = open >= 0 ? shaderName.IndexOf('"', open + 1) : -1;
+			shader = Shader.Find(close > open ? shaderName.Substring(open + 1, close - open - 1) : shaderName);
+			name = string.Empty;
+		}
+
 		public Material(Material source)
 		{
 			name = source.name;

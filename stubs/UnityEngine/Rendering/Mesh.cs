@@ -79,6 +79,30 @@ namespace UnityEngine
 			bounds = b;
 		}
 
+		public int[] GetTriangles(int submesh)
+		{
+			return submesh == 0 ? (int[])triangles.Clone() : new int[0];
+		}
+
+		/// <summary>Each vertex normal becomes the normalised sum of the normals of the triangles that use it.</summary>
+		public void RecalculateNormals()
+		{
+			Vector3[] sums = new Vector3[positions.Length];
+			int[] t = triangles;
+			for (int i = 0; i + 2 < t.Length; i += 3)
+			{
+				Vector3 n = Vector3.Cross(positions[t[i + 1]] - positions[t[i]], positions[t[i + 2]] - positions[t[i]]);
+				sums[t[i]] += n;
+				sums[t[i + 1]] += n;
+				sums[t[i + 2]] += n;
+			}
+			for (int i = 0; i < sums.Length; i++)
+			{
+				sums[i] = sums[i].normalized;
+			}
+			normals = sums;
+		}
+
 		public void Optimize() { }
 
 		/// <summary>Appends every instance's vertices (moved by its matrix), channels and triangles into this mesh.</summary>

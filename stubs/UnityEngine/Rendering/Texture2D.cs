@@ -70,6 +70,14 @@ namespace UnityEngine
 			return result;
 		}
 
+		public void SetPixels32(Color32[] colors)
+		{
+			for (int i = 0; i < Math.Min(colors.Length, pixels.Length); i++)
+			{
+				pixels[i] = colors[i];
+			}
+		}
+
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
