@@ -122,7 +122,7 @@ public class BattlePageItem : MonoBehaviour
                 texture.enabled = false;
             }
 
-            if (levelGroup.Info.Type == (int)LevelGroupType.GuildLevel) //公会副本图片内容
+            if (levelGroup.Info.Type == LevelGroupType.Guild) //公会副本图片内容
             {
                 nameSprite.atlas = CommonData.Instance.AtlasLanguage("Name"); ;
                 NameObj.SetActive(false);
@@ -214,7 +214,7 @@ public class BattlePageItem : MonoBehaviour
                 labelBottom4.gameObject.SetActive(false);
             }
 
-            if (levelGroup.Info.Type == (int)LevelGroupType.GuildLevel) // Note for Guild
+            if (levelGroup.Info.Type == LevelGroupType.Guild) // Note for Guild
             {
                 labelBottom2.text = levelGroup.Info.Title;
                 labelBottom2.pivot = UIWidget.Pivot.Left;

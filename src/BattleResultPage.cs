@@ -397,7 +397,7 @@ public class BattleResultPage : UIPageControl {
 	{
 		TitleName.gameObject.SetActive (false);
 		title.gameObject.SetActive (true);
-		if (CommonData.lang == CommonData.Lang.JP) {
+		if (CommonData.lang == CommonData.Lang.TW) {
 			TitleName.atlas = atlasname [0];
 		}
 		if (CommonData.lang == CommonData.Lang.CN) {

@@ -1799,7 +1799,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
     {
         // A claim is sent only when the current stars reach the chest's threshold and it is still
         // unclaimed. Otherwise the tap does nothing.
-        if (LevelStar >= CommonData.Instance.StarsRewadrTable.Data[ID].StarNumber && CommonData.Instance.StarsRewadrTable.Data[ID].status == StarsReward.Status.UnClaimed)
+        if (LevelStar >= CommonData.Instance.StarsRewadrTable.Data[ID].StarNumber && CommonData.Instance.StarsRewadrTable.Data[ID].status == StarsReward.Status.Progress)
         {
             MessageHandler.GetStarReward(ID, (bool ok, string msg) =>
             {
@@ -2216,7 +2216,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
             TreasureSfx[i].SetActive(false);
             if (Number >= CommonData.Instance.StarsRewadrTable.Data[StarsGiftID[Main.Instance.CurrentLevelGroup.Info.m_ID][i]].StarNumber)
             {
-                if (CommonData.Instance.StarsRewadrTable.Data[StarsGiftID[Main.Instance.CurrentLevelGroup.Info.m_ID][i]].status == StarsReward.Status.UnClaimed)
+                if (CommonData.Instance.StarsRewadrTable.Data[StarsGiftID[Main.Instance.CurrentLevelGroup.Info.m_ID][i]].status == StarsReward.Status.Progress)
                 {
                     TreasureObj[i].GetComponent<UITexture>().mainTexture = Resources.Load("Texture/UI/" + OpenReward[i]) as Texture;
                     TreasureObj[i].GetComponent<Animation>().enabled = true;

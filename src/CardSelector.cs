@@ -434,7 +434,7 @@ public class CardSelector : UIPageControl
         foreach (Card card in GameApp.Instance.SelfData.CardAlbum.Values)
         {
             card.NewGot = false;
-            StaterManager.Instance.SetTypeStaterValue(StaterManager.Type.None);
+            StaterManager.Instance.SetTypeStaterValue(StaterManager.Type.NewCard);
         }
 
     }

@@ -600,11 +600,11 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         }
         else if (_sAction == anim_in)
         {
-            return GetAnimationEventName((int)AnimeID.STAGEIN, realMotionID);
+            return GetAnimationEventName((int)AnimeID.IN, realMotionID);
         }
         else if (_sAction == anim_out)
         {
-            return GetAnimationEventName((int)AnimeID.STAGEOUT, realMotionID);
+            return GetAnimationEventName((int)AnimeID.OUT, realMotionID);
         }
         else if (_sAction == anim_dead)
         {
@@ -612,43 +612,43 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         }
         else if (_sAction == anim_dead_wait)
         {
-            return GetAnimationEventName((int)AnimeID.DEADWAIT, realMotionID);
+            return GetAnimationEventName((int)AnimeID.DEAD_WAIT, realMotionID);
         }
         else if (_sAction == anim_dead_revive)
         {
-            return GetAnimationEventName((int)AnimeID.DEADREVIVE, realMotionID);
+            return GetAnimationEventName((int)AnimeID.DEAD_REVIVE, realMotionID);
         }
         else if (_sAction == anim_hit)
         {
-            return GetAnimationEventName((int)AnimeID.HITBACK, realMotionID);
+            return GetAnimationEventName((int)AnimeID.HIT, realMotionID);
         }
         else if (_sAction == anim_hit_air_01)
         {
-            return GetAnimationEventName((int)AnimeID.HITAIR_UP, realMotionID);
+            return GetAnimationEventName((int)AnimeID.HIT_AIR_01, realMotionID);
         }
         else if (_sAction == anim_hit_air_02)
         {
-            return GetAnimationEventName((int)AnimeID.HITAIR_STAY, realMotionID);
+            return GetAnimationEventName((int)AnimeID.HIT_AIR_02, realMotionID);
         }
         else if (_sAction == anim_hit_air_03)
         {
-            return GetAnimationEventName((int)AnimeID.HITAIR_DOWN, realMotionID);
+            return GetAnimationEventName((int)AnimeID.HIT_AIR_03, realMotionID);
         }
         else if (_sAction == anim_hit_air_04)
         {
-            return GetAnimationEventName((int)AnimeID.HITAIR_DOWN_WAIT, realMotionID);
+            return GetAnimationEventName((int)AnimeID.HIT_AIR_04, realMotionID);
         }
         else if (_sAction == anim_hit_air_05)
         {
-            return GetAnimationEventName((int)AnimeID.HITAIR_STAND_UP, realMotionID);
+            return GetAnimationEventName((int)AnimeID.HIT_AIR_05, realMotionID);
         }
         else if (_sAction == anim_hit_03)
         {
-            return GetAnimationEventName((int)AnimeID.HITNOIZE, realMotionID);
+            return GetAnimationEventName((int)AnimeID.HIT_SOUND, realMotionID);
         }
         else if (_sAction == anim_hit_04)
         {
-            return GetAnimationEventName((int)AnimeID.HITEARTHSHOCK, realMotionID);
+            return GetAnimationEventName((int)AnimeID.HIT_QUAKE, realMotionID);
         }
         else if (_sAction == anim_dodge)
         {
@@ -676,7 +676,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         }
         else if (_sAction == anim_atk_05_caught)
         {
-            return GetAnimationEventName((int)AnimeID.ATTACK_05_CAUGHT, realMotionID);
+            return GetAnimationEventName((int)AnimeID.ATTACK_CATCH, realMotionID);
         }
         else if (_sAction == anim_skill)
         {
@@ -684,7 +684,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         }
         else if (_sAction == anim_skill_caught)
         {
-            return GetAnimationEventName((int)AnimeID.SKILL_CAUGHT, realMotionID);
+            return GetAnimationEventName((int)AnimeID.SKILL_CATCH, realMotionID);
         }
         else if (_sAction == anim_muso)
         {
@@ -692,31 +692,31 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         }
         else if (_sAction == anim_muso_caught)
         {
-            return GetAnimationEventName((int)AnimeID.MUSO_CAUGHT, realMotionID);
+            return GetAnimationEventName((int)AnimeID.MUSO_CATCH, realMotionID);
         }
         else if (_sAction == anim_emo)
         {
-            return GetAnimationEventName((int)AnimeID.ACT_EMO, realMotionID);
+            return GetAnimationEventName((int)AnimeID.EMO, realMotionID);
         }
         else if (_sAction == anim_hit_spear_skill04)
         {
-            return GetAnimationEventName((int)AnimeID.HIT_SPEAR_SKILL04, realMotionID);
+            return GetAnimationEventName((int)AnimeID.CAUGHT_SPEAR_SKILL_04, realMotionID);
         }
         else if (_sAction == anim_hit_punch_attack05)
         {
-            return GetAnimationEventName((int)AnimeID.HIT_PUNCH_ATTACK05, realMotionID);
+            return GetAnimationEventName((int)AnimeID.CAUGHT_PUNCH_ATTACK_05, realMotionID);
         }
         else if (_sAction == anim_hit_punch_skill03)
         {
-            return GetAnimationEventName((int)AnimeID.HIT_PUNCH_SKILL03, realMotionID);
+            return GetAnimationEventName((int)AnimeID.CAUGHT_PUNCH_SKILL_03, realMotionID);
         }
         else if (_sAction == anim_hit_punch_skill04)
         {
-            return GetAnimationEventName((int)AnimeID.HIT_PUNCH_SKILL04, realMotionID);
+            return GetAnimationEventName((int)AnimeID.CAUGHT_PUNCH_SKILL_04, realMotionID);
         }
         else if (_sAction == anim_hit_heavy_attack05)
         {
-            return GetAnimationEventName((int)AnimeID.HIT_HEAVY_ATTACK05, realMotionID);
+            return GetAnimationEventName((int)AnimeID.CAUGHT_HEAVY_ATTACK_05, realMotionID);
         }
         else if (_sAction == anim_win)
         {
@@ -728,7 +728,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         }
         else if (_sAction == anim_shield_break)
         {
-            return GetAnimationEventName((int)AnimeID.BREAK_ARMOR, realMotionID);
+            return GetAnimationEventName((int)AnimeID.SHIELD, realMotionID);
         }
 
         return null;
@@ -746,31 +746,31 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         else if (_sAction == anim_move)
             return (int)AnimeID.MOVE;
         else if (_sAction == anim_in)
-            return (int)AnimeID.STAGEIN;
+            return (int)AnimeID.IN;
         else if (_sAction == anim_out)
-            return (int)AnimeID.STAGEOUT;
+            return (int)AnimeID.OUT;
         else if (_sAction == anim_dead)
             return (int)AnimeID.DEAD;
         else if (_sAction == anim_dead_wait)
-            return (int)AnimeID.DEADWAIT;
+            return (int)AnimeID.DEAD_WAIT;
         else if (_sAction == anim_dead_revive)
-            return (int)AnimeID.DEADREVIVE;
+            return (int)AnimeID.DEAD_REVIVE;
         else if (_sAction == anim_hit)
-            return (int)AnimeID.HITBACK;
+            return (int)AnimeID.HIT;
         else if (_sAction == anim_hit_air_01)
-            return (int)AnimeID.HITAIR_UP;
+            return (int)AnimeID.HIT_AIR_01;
         else if (_sAction == anim_hit_air_02)
-            return (int)AnimeID.HITAIR_STAY;
+            return (int)AnimeID.HIT_AIR_02;
         else if (_sAction == anim_hit_air_03)
-            return (int)AnimeID.HITAIR_DOWN;
+            return (int)AnimeID.HIT_AIR_03;
         else if (_sAction == anim_hit_air_04)
-            return (int)AnimeID.HITAIR_DOWN_WAIT;
+            return (int)AnimeID.HIT_AIR_04;
         else if (_sAction == anim_hit_air_05)
-            return (int)AnimeID.HITAIR_STAND_UP;
+            return (int)AnimeID.HIT_AIR_05;
         else if (_sAction == anim_hit_03)
-            return (int)AnimeID.HITNOIZE;
+            return (int)AnimeID.HIT_SOUND;
         else if (_sAction == anim_hit_04)
-            return (int)AnimeID.HITEARTHSHOCK;
+            return (int)AnimeID.HIT_QUAKE;
         else if (_sAction == anim_dodge)
             return (int)AnimeID.DODGE;
         else if (_sAction == anim_atk_01)
@@ -784,33 +784,33 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         else if (_sAction == anim_atk_05)
             return (int)AnimeID.ATTACK_05;
         else if (_sAction == anim_atk_05_caught)
-            return (int)AnimeID.ATTACK_05_CAUGHT;
+            return (int)AnimeID.ATTACK_CATCH;
         else if (_sAction == anim_skill)
             return (int)AnimeID.SKILL;
         else if (_sAction == anim_skill_caught)
-            return (int)AnimeID.SKILL_CAUGHT;
+            return (int)AnimeID.SKILL_CATCH;
         else if (_sAction == anim_muso)
             return (int)AnimeID.MUSO;
         else if (_sAction == anim_muso_caught)
-            return (int)AnimeID.MUSO_CAUGHT;
+            return (int)AnimeID.MUSO_CATCH;
         else if (_sAction == anim_emo)
-            return (int)AnimeID.ACT_EMO;
+            return (int)AnimeID.EMO;
         else if (_sAction == anim_hit_spear_skill04)
-            return (int)AnimeID.HIT_SPEAR_SKILL04;
+            return (int)AnimeID.CAUGHT_SPEAR_SKILL_04;
         else if (_sAction == anim_hit_punch_attack05)
-            return (int)AnimeID.HIT_PUNCH_ATTACK05;
+            return (int)AnimeID.CAUGHT_PUNCH_ATTACK_05;
         else if (_sAction == anim_hit_punch_skill03)
-            return (int)AnimeID.HIT_PUNCH_SKILL03;
+            return (int)AnimeID.CAUGHT_PUNCH_SKILL_03;
         else if (_sAction == anim_hit_punch_skill04)
-            return (int)AnimeID.HIT_PUNCH_SKILL04;
+            return (int)AnimeID.CAUGHT_PUNCH_SKILL_04;
         else if (_sAction == anim_hit_heavy_attack05)
-            return (int)AnimeID.HIT_HEAVY_ATTACK05;
+            return (int)AnimeID.CAUGHT_HEAVY_ATTACK_05;
         else if (_sAction == anim_win)
             return (int)AnimeID.WIN;
         else if (_sAction == anim_skill2)
             return (int)AnimeID.SKILL2;
         else if (_sAction == anim_shield_break)
-            return (int)AnimeID.BREAK_ARMOR;
+            return (int)AnimeID.SHIELD;
 
         return -1;
     }
@@ -970,39 +970,39 @@ public class CharAnimation : AnimationHandler, ICharAnimation
 
         anim_wait = GetAnimationName((int)AnimeID.WAIT, motion_id);
         anim_move = GetAnimationName((int)AnimeID.MOVE, motion_id);
-        anim_in = GetAnimationName((int)AnimeID.STAGEIN, motion_id);
-        anim_out = GetAnimationName((int)AnimeID.STAGEOUT, motion_id);
+        anim_in = GetAnimationName((int)AnimeID.IN, motion_id);
+        anim_out = GetAnimationName((int)AnimeID.OUT, motion_id);
         anim_dead = GetAnimationName((int)AnimeID.DEAD, motion_id);
-        anim_dead_wait = GetAnimationName((int)AnimeID.DEADWAIT, motion_id);
-        anim_dead_revive = GetAnimationName((int)AnimeID.DEADREVIVE, motion_id);
-        anim_hit = GetAnimationName((int)AnimeID.HITBACK, motion_id);
-        anim_hit_air_01 = GetAnimationName((int)AnimeID.HITAIR_UP, motion_id);
-        anim_hit_air_02 = GetAnimationName((int)AnimeID.HITAIR_STAY, motion_id);
-        anim_hit_air_03 = GetAnimationName((int)AnimeID.HITAIR_DOWN, motion_id);
-        anim_hit_air_04 = GetAnimationName((int)AnimeID.HITAIR_DOWN_WAIT, motion_id);
-        anim_hit_air_05 = GetAnimationName((int)AnimeID.HITAIR_STAND_UP, motion_id);
-        anim_hit_03 = GetAnimationName((int)AnimeID.HITNOIZE, motion_id);
-        anim_hit_04 = GetAnimationName((int)AnimeID.HITEARTHSHOCK, motion_id);
+        anim_dead_wait = GetAnimationName((int)AnimeID.DEAD_WAIT, motion_id);
+        anim_dead_revive = GetAnimationName((int)AnimeID.DEAD_REVIVE, motion_id);
+        anim_hit = GetAnimationName((int)AnimeID.HIT, motion_id);
+        anim_hit_air_01 = GetAnimationName((int)AnimeID.HIT_AIR_01, motion_id);
+        anim_hit_air_02 = GetAnimationName((int)AnimeID.HIT_AIR_02, motion_id);
+        anim_hit_air_03 = GetAnimationName((int)AnimeID.HIT_AIR_03, motion_id);
+        anim_hit_air_04 = GetAnimationName((int)AnimeID.HIT_AIR_04, motion_id);
+        anim_hit_air_05 = GetAnimationName((int)AnimeID.HIT_AIR_05, motion_id);
+        anim_hit_03 = GetAnimationName((int)AnimeID.HIT_SOUND, motion_id);
+        anim_hit_04 = GetAnimationName((int)AnimeID.HIT_QUAKE, motion_id);
         anim_dodge = GetAnimationName((int)AnimeID.DODGE, motion_id);
         anim_atk_01 = GetAnimationName((int)AnimeID.ATTACK_01, motion_id);
         anim_atk_02 = GetAnimationName((int)AnimeID.ATTACK_02, motion_id);
         anim_atk_03 = GetAnimationName((int)AnimeID.ATTACK_03, motion_id);
         anim_atk_04 = GetAnimationName((int)AnimeID.ATTACK_04, motion_id);
         anim_atk_05 = GetAnimationName((int)AnimeID.ATTACK_05, motion_id);
-        anim_atk_05_caught = GetAnimationName((int)AnimeID.ATTACK_05_CAUGHT, motion_id);
+        anim_atk_05_caught = GetAnimationName((int)AnimeID.ATTACK_CATCH, motion_id);
         anim_skill = GetAnimationName((int)AnimeID.SKILL, motion_id);
         anim_win = GetAnimationName((int)AnimeID.WIN, motion_id);
         anim_skill2 = GetAnimationName((int)AnimeID.SKILL2, motion_id);
-        anim_skill_caught = GetAnimationName((int)AnimeID.SKILL_CAUGHT, motion_id);
+        anim_skill_caught = GetAnimationName((int)AnimeID.SKILL_CATCH, motion_id);
         anim_muso = GetAnimationName((int)AnimeID.MUSO, motion_id);
-        anim_muso_caught = GetAnimationName((int)AnimeID.MUSO_CAUGHT, motion_id);
-        anim_emo = GetAnimationName((int)AnimeID.ACT_EMO, motion_id);
-        anim_hit_spear_skill04 = GetAnimationName((int)AnimeID.HIT_SPEAR_SKILL04, motion_id);
-        anim_hit_punch_attack05 = GetAnimationName((int)AnimeID.HIT_PUNCH_ATTACK05, motion_id);
-        anim_hit_punch_skill03 = GetAnimationName((int)AnimeID.HIT_PUNCH_SKILL03, motion_id);
-        anim_hit_punch_skill04 = GetAnimationName((int)AnimeID.HIT_PUNCH_SKILL04, motion_id);
-        anim_hit_heavy_attack05 = GetAnimationName((int)AnimeID.HIT_HEAVY_ATTACK05, motion_id);
-        anim_shield_break = GetAnimationName((int)AnimeID.BREAK_ARMOR, motion_id);
+        anim_muso_caught = GetAnimationName((int)AnimeID.MUSO_CATCH, motion_id);
+        anim_emo = GetAnimationName((int)AnimeID.EMO, motion_id);
+        anim_hit_spear_skill04 = GetAnimationName((int)AnimeID.CAUGHT_SPEAR_SKILL_04, motion_id);
+        anim_hit_punch_attack05 = GetAnimationName((int)AnimeID.CAUGHT_PUNCH_ATTACK_05, motion_id);
+        anim_hit_punch_skill03 = GetAnimationName((int)AnimeID.CAUGHT_PUNCH_SKILL_03, motion_id);
+        anim_hit_punch_skill04 = GetAnimationName((int)AnimeID.CAUGHT_PUNCH_SKILL_04, motion_id);
+        anim_hit_heavy_attack05 = GetAnimationName((int)AnimeID.CAUGHT_HEAVY_ATTACK_05, motion_id);
+        anim_shield_break = GetAnimationName((int)AnimeID.SHIELD, motion_id);
 
         // The Animation indexer returns null for an unknown name, so a set without a wait clip
         // starts with nothing playing.
@@ -1310,12 +1310,12 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                 {
                     animation.CrossFade(anim_shield_break, 0.1f);
 
-                    if (animation[GetAnimationEventName((int)AnimeID.BREAK_ARMOR, _iMotionID) + "_event"])
-                        animation.Stop(GetAnimationEventName((int)AnimeID.BREAK_ARMOR, _iMotionID) + "_event");
+                    if (animation[GetAnimationEventName((int)AnimeID.SHIELD, _iMotionID) + "_event"])
+                        animation.Stop(GetAnimationEventName((int)AnimeID.SHIELD, _iMotionID) + "_event");
 
                     // The companion event clip takes the move clip's speed, so anim_move must
                     // resolve to a clip even in this branch.
-                    PlayAnimationEvent((int)AnimeID.BREAK_ARMOR, animation[anim_move].speed);
+                    PlayAnimationEvent((int)AnimeID.SHIELD, animation[anim_move].speed);
                 }
             }
             else if (_GetCurrentSpeed() > 0.1f)
@@ -1614,7 +1614,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                 _fBscSpeed = BscAnimSpeed[anim_hit_air_02];
                 animation.Play(anim_hit_air_02, PlayMode.StopAll);
             }
-            PlayAnimationEvent((int)AnimeID.HITAIR_STAY, BscAnimSpeed[anim_hit_air_02]);
+            PlayAnimationEvent((int)AnimeID.HIT_AIR_02, BscAnimSpeed[anim_hit_air_02]);
 
             _sAction = anim_hit_air_02;
             _bHit = true;
@@ -1630,7 +1630,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     _fBscSpeed = BscAnimSpeed[anim_hit_air_03];
                     animation.Play(anim_hit_air_03, PlayMode.StopAll);
                 }
-                PlayAnimationEvent((int)AnimeID.HITAIR_DOWN, BscAnimSpeed[anim_hit_air_03]);
+                PlayAnimationEvent((int)AnimeID.HIT_AIR_03, BscAnimSpeed[anim_hit_air_03]);
 
                 _sAction = anim_hit_air_03;
                 SendMessage("OnHitReact", 1, SendMessageOptions.DontRequireReceiver);
@@ -1646,7 +1646,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     _fBscSpeed = BscAnimSpeed[anim_hit_air_02];
                     animation.Play(anim_hit_air_02, PlayMode.StopAll);
                 }
-                PlayAnimationEvent((int)AnimeID.HITAIR_STAY, BscAnimSpeed[anim_hit_air_02]);
+                PlayAnimationEvent((int)AnimeID.HIT_AIR_02, BscAnimSpeed[anim_hit_air_02]);
 
                 _sAction = anim_hit_air_02;
                 _bHit = true;
@@ -1668,7 +1668,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                 animation[anim_hit_air_04].speed = BscAnimSpeed[anim_hit_air_04];
                 _fBscSpeed = BscAnimSpeed[anim_hit_air_04];
                 animation.Play(anim_hit_air_04, PlayMode.StopAll);
-                PlayAnimationEvent((int)AnimeID.HITAIR_DOWN_WAIT, BscAnimSpeed[anim_hit_air_04]);
+                PlayAnimationEvent((int)AnimeID.HIT_AIR_04, BscAnimSpeed[anim_hit_air_04]);
 
                 _sAction = anim_hit_air_04;
                 _bHit = true;
@@ -1682,7 +1682,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                         var main_obj = GameObject.FindGameObjectWithTag("main_control");
                         var mainController = main_obj.GetComponent<TELRIRELMainController>();
                         mainController.SupportMode(1);
-                        mainController.ChangeToTutorialState(TELRIRELMainController.TutorialState.GET_HURT_GROUNDED);
+                        mainController.ChangeToTutorialState(2);
                     }
                 }
             }
@@ -1725,7 +1725,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
             animation[anim_hit_air_05].speed = BscAnimSpeed[anim_hit_air_05];
             _fBscSpeed = BscAnimSpeed[anim_hit_air_05];
             animation.Play(anim_hit_air_05, PlayMode.StopAll);
-            PlayAnimationEvent((int)AnimeID.HITAIR_STAND_UP, BscAnimSpeed[anim_hit_air_05]);
+            PlayAnimationEvent((int)AnimeID.HIT_AIR_05, BscAnimSpeed[anim_hit_air_05]);
 
             _sAction = anim_hit_air_05;
             _bHit = true;
@@ -2107,8 +2107,8 @@ public class CharAnimation : AnimationHandler, ICharAnimation
 
         switch (frame_data.IP2)
         {
-            case (int)AnimeID.HIT_PUNCH_ATTACK05:
-            case (int)AnimeID.HIT_HEAVY_ATTACK05:
+            case (int)AnimeID.CAUGHT_PUNCH_ATTACK_05:
+            case (int)AnimeID.CAUGHT_HEAVY_ATTACK_05:
                 _bBuffInvincible = true;
                 if (!_bMusoSkill)
                 {
@@ -2118,7 +2118,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     animation[anim_atk_05_caught].time = frame_data.Frame;
                     animation.Play(anim_atk_05_caught, PlayMode.StopAll);
                     _sAction = anim_atk_05_caught;
-                    PlayCatchAnimationEvent((int)AnimeID.ATTACK_05_CAUGHT, BscAnimSpeed[anim_atk_05_caught], frame_data.Frame);
+                    PlayCatchAnimationEvent((int)AnimeID.ATTACK_CATCH, BscAnimSpeed[anim_atk_05_caught], frame_data.Frame);
                 }
                 else
                 {
@@ -2128,12 +2128,12 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     animation[anim_muso_caught].time = frame_data.Frame;
                     animation.Play(anim_muso_caught, PlayMode.StopAll);
                     _sAction = anim_muso_caught;
-                    PlayCatchAnimationEvent((int)AnimeID.MUSO_CAUGHT, BscAnimSpeed[anim_muso_caught], frame_data.Frame);
+                    PlayCatchAnimationEvent((int)AnimeID.MUSO_CATCH, BscAnimSpeed[anim_muso_caught], frame_data.Frame);
                 }
                 break;
-            case (int)AnimeID.HIT_SPEAR_SKILL04:
-            case (int)AnimeID.HIT_PUNCH_SKILL03:
-            case (int)AnimeID.HIT_PUNCH_SKILL04:
+            case (int)AnimeID.CAUGHT_SPEAR_SKILL_04:
+            case (int)AnimeID.CAUGHT_PUNCH_SKILL_03:
+            case (int)AnimeID.CAUGHT_PUNCH_SKILL_04:
                 _bBuffInvincible = true;
                 if (!_bMusoSkill)
                 {
@@ -2143,7 +2143,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     animation[anim_skill_caught].time = frame_data.Frame;
                     animation.Play(anim_skill_caught, PlayMode.StopAll);
                     _sAction = anim_skill_caught;
-                    PlayCatchAnimationEvent((int)AnimeID.SKILL_CAUGHT, BscAnimSpeed[anim_skill_caught], frame_data.Frame);
+                    PlayCatchAnimationEvent((int)AnimeID.SKILL_CATCH, BscAnimSpeed[anim_skill_caught], frame_data.Frame);
                 }
                 else
                 {
@@ -2153,7 +2153,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     animation[anim_muso_caught].time = frame_data.Frame;
                     animation.Play(anim_muso_caught, PlayMode.StopAll);
                     _sAction = anim_muso_caught;
-                    PlayCatchAnimationEvent((int)AnimeID.MUSO_CAUGHT, BscAnimSpeed[anim_muso_caught], frame_data.Frame);
+                    PlayCatchAnimationEvent((int)AnimeID.MUSO_CATCH, BscAnimSpeed[anim_muso_caught], frame_data.Frame);
                 }
                 break;
         }
@@ -2335,7 +2335,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                         _fBscSpeed = BscAnimSpeed[anim_hit];
                         animation.Play(anim_hit, PlayMode.StopAll);
 
-                        PlayAnimationEvent((int)AnimeID.HITBACK, BscAnimSpeed[anim_hit]);
+                        PlayAnimationEvent((int)AnimeID.HIT, BscAnimSpeed[anim_hit]);
 
                         _sAction = anim_hit;
                         _bHit = true;
@@ -2352,7 +2352,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                         animation[anim_hit_03].speed = BscAnimSpeed[anim_hit_03];
                         _fBscSpeed = BscAnimSpeed[anim_hit_03];
                         animation.Play(anim_hit_03, PlayMode.StopAll);
-                        PlayAnimationEvent((int)AnimeID.HITNOIZE, BscAnimSpeed[anim_hit_03]);
+                        PlayAnimationEvent((int)AnimeID.HIT_SOUND, BscAnimSpeed[anim_hit_03]);
 
                         _sAction = anim_hit_03;
 
@@ -2370,7 +2370,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                         animation[anim_hit_04].speed = BscAnimSpeed[anim_hit_04];
                         _fBscSpeed = BscAnimSpeed[anim_hit_04];
                         animation.Play(anim_hit_04, PlayMode.StopAll);
-                        PlayAnimationEvent((int)AnimeID.HITEARTHSHOCK, BscAnimSpeed[anim_hit_04]);
+                        PlayAnimationEvent((int)AnimeID.HIT_QUAKE, BscAnimSpeed[anim_hit_04]);
 
                         _sAction = anim_hit_04;
 
@@ -2405,7 +2405,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     animation[anim_hit_air_01].speed = BscAnimSpeed[anim_hit_air_01];
                     _fBscSpeed = BscAnimSpeed[anim_hit_air_01];
                     animation.Play(anim_hit_air_01, PlayMode.StopAll);
-                    PlayAnimationEvent((int)AnimeID.HITAIR_UP, BscAnimSpeed[anim_hit_air_01]);
+                    PlayAnimationEvent((int)AnimeID.HIT_AIR_01, BscAnimSpeed[anim_hit_air_01]);
 
                     _sAction = anim_hit_air_01;
                     _bHit = true;
@@ -2424,7 +2424,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     animation[anim_hit_air_02].speed = BscAnimSpeed[anim_hit_air_02];
                     _fBscSpeed = BscAnimSpeed[anim_hit_air_02];
                     animation.Play(anim_hit_air_02, PlayMode.StopAll);
-                    PlayAnimationEvent((int)AnimeID.HITAIR_STAY, BscAnimSpeed[anim_hit_air_02]);
+                    PlayAnimationEvent((int)AnimeID.HIT_AIR_02, BscAnimSpeed[anim_hit_air_02]);
 
                     _sAction = anim_hit_air_02;
                     _bHit = true;
@@ -2438,7 +2438,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     animation[anim_hit_air_01].speed = BscAnimSpeed[anim_hit_air_01];
                     _fBscSpeed = BscAnimSpeed[anim_hit_air_01];
                     animation.Play(anim_hit_air_01, PlayMode.StopAll);
-                    PlayAnimationEvent((int)AnimeID.HITAIR_UP, BscAnimSpeed[anim_hit_air_01]);
+                    PlayAnimationEvent((int)AnimeID.HIT_AIR_01, BscAnimSpeed[anim_hit_air_01]);
 
                     _sAction = anim_hit_air_01;
                     _bHit = true;
@@ -2458,7 +2458,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     animation[anim_hit_spear_skill04].speed = hurt_info.m_fAnimeSpeed;
                     animation.Play(anim_hit_spear_skill04, PlayMode.StopAll);
 
-                    PlayAnimationEvent((int)AnimeID.HIT_SPEAR_SKILL04, hurt_info.m_fAnimeSpeed);
+                    PlayAnimationEvent((int)AnimeID.CAUGHT_SPEAR_SKILL_04, hurt_info.m_fAnimeSpeed);
 
                     _sAction = anim_hit_spear_skill04;
                     _bHit = true;
@@ -2481,7 +2481,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     animation[anim_hit_punch_attack05].speed = hurt_info.m_fAnimeSpeed;
                     animation.Play(anim_hit_punch_attack05, PlayMode.StopAll);
 
-                    PlayAnimationEvent((int)AnimeID.HIT_PUNCH_ATTACK05, hurt_info.m_fAnimeSpeed);
+                    PlayAnimationEvent((int)AnimeID.CAUGHT_PUNCH_ATTACK_05, hurt_info.m_fAnimeSpeed);
 
                     _sAction = anim_hit_punch_attack05;
                     _bHit = true;
@@ -2502,7 +2502,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     animation[anim_hit_punch_skill03].speed = hurt_info.m_fAnimeSpeed;
                     animation.Play(anim_hit_punch_skill03, PlayMode.StopAll);
 
-                    PlayAnimationEvent((int)AnimeID.HIT_PUNCH_SKILL03, hurt_info.m_fAnimeSpeed);
+                    PlayAnimationEvent((int)AnimeID.CAUGHT_PUNCH_SKILL_03, hurt_info.m_fAnimeSpeed);
 
                     _sAction = anim_hit_punch_skill03;
                     _bHit = true;
@@ -2523,7 +2523,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     animation[anim_hit_punch_skill04].speed = hurt_info.m_fAnimeSpeed;
                     animation.Play(anim_hit_punch_skill04, PlayMode.StopAll);
 
-                    PlayAnimationEvent((int)AnimeID.HIT_PUNCH_SKILL04, hurt_info.m_fAnimeSpeed);
+                    PlayAnimationEvent((int)AnimeID.CAUGHT_PUNCH_SKILL_04, hurt_info.m_fAnimeSpeed);
 
                     _sAction = anim_hit_punch_skill04;
                     _bHit = true;
@@ -2544,7 +2544,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     animation[anim_hit_heavy_attack05].speed = hurt_info.m_fAnimeSpeed;
                     animation.Play(anim_hit_heavy_attack05, PlayMode.StopAll);
 
-                    PlayAnimationEvent((int)AnimeID.HIT_HEAVY_ATTACK05, hurt_info.m_fAnimeSpeed);
+                    PlayAnimationEvent((int)AnimeID.CAUGHT_HEAVY_ATTACK_05, hurt_info.m_fAnimeSpeed);
 
                     _sAction = anim_hit_heavy_attack05;
                     _bHit = true;
@@ -2914,7 +2914,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                     animation[anim_hit_air_01].speed = BscAnimSpeed[anim_hit_air_01];
                     _fBscSpeed = BscAnimSpeed[anim_hit_air_01];
                     animation.Play(anim_hit_air_01, PlayMode.StopAll);
-                    PlayAnimationEvent((int)AnimeID.HITAIR_UP, BscAnimSpeed[anim_hit_air_01]);
+                    PlayAnimationEvent((int)AnimeID.HIT_AIR_01, BscAnimSpeed[anim_hit_air_01]);
 
                     _sAction = anim_hit_air_01;
                     _bHit = true;
@@ -3538,7 +3538,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
 
             _sAction = anim_out;
 
-            PlayAnimationEvent((int)AnimeID.STAGEOUT, BscAnimSpeed[anim_out]);
+            PlayAnimationEvent((int)AnimeID.OUT, BscAnimSpeed[anim_out]);
             if (charAttr != null)
             {
                 charAttr._bSupport = false;
@@ -3574,13 +3574,13 @@ public class CharAnimation : AnimationHandler, ICharAnimation
 
         if (IsPC())
         {
-            PlayAnimationEvent((int)AnimeID.STAGEIN, BscAnimSpeed[anim_in]);
+            PlayAnimationEvent((int)AnimeID.IN, BscAnimSpeed[anim_in]);
         }
         else if (charAttr && !charAttr.IsFriend)
         {
             float more = charAttr._bBoss >= 3 ? 1f : 0f;
 
-            PlayAnimationEvent((int)AnimeID.STAGEIN, BscAnimSpeed[anim_in]);
+            PlayAnimationEvent((int)AnimeID.IN, BscAnimSpeed[anim_in]);
             // Cancelled first, so a repeated entry does not leave an earlier, shorter timer that
             // would end the new one early.
             CancelInvoke("OnEventAttackEnd");
@@ -3645,7 +3645,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
                 animation.Play(anim_dead_revive, PlayMode.StopAll);
 
                 _sAction = anim_dead_revive;
-                PlayAnimationEvent((int)AnimeID.DEADREVIVE, BscAnimSpeed[anim_dead_revive]);
+                PlayAnimationEvent((int)AnimeID.DEAD_REVIVE, BscAnimSpeed[anim_dead_revive]);
 
                 OnEventBuffInvincible();
             }
@@ -3678,7 +3678,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         animation[anim_emo].speed = BscAnimSpeed[anim_emo];
         _fBscSpeed = BscAnimSpeed[anim_emo];
         animation.Play(anim_emo, PlayMode.StopAll);
-        PlayAnimationEvent((int)AnimeID.ACT_EMO, BscAnimSpeed[anim_emo]);
+        PlayAnimationEvent((int)AnimeID.EMO, BscAnimSpeed[anim_emo]);
 
         _sAction = anim_emo;
         _bEmo = true;
@@ -3699,7 +3699,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
             animation.Play(anim_out, PlayMode.StopAll);
 
             _sAction = anim_out;
-            PlayAnimationEvent((int)AnimeID.STAGEOUT, BscAnimSpeed[anim_out]);
+            PlayAnimationEvent((int)AnimeID.OUT, BscAnimSpeed[anim_out]);
         }
     }
 

@@ -2141,7 +2141,7 @@ public class CharController : MonoBehaviour, ICharController
             }
         }
 
-        if( hurt_info.defenceState != CHurtInfo.DefenceState.DefNone )
+        if( hurt_info.defenceState != CHurtInfo.DefenceState.NONE )
         {
             target.SendMessage("OnDefenceEffect", hurt_info.defenceState, SendMessageOptions.DontRequireReceiver);
         }

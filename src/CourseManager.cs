@@ -516,7 +516,7 @@ public class CourseManager : MonoBehaviour
             DisplayTrainingAVG();
             // Mark type None, or a target already registered, shows the mark now. Otherwise it
             // appears when the target registers. Either way m_MarkBtns needs at least one entry.
-            if (stepData.m_MarkType == TrainingMarkManager.MarkTpye.None || ccMap.ContainsKey(stepData.m_MarkBtns[0]))
+            if (stepData.m_MarkType == TrainingMarkManager.MarkTpye.NonDisplay || ccMap.ContainsKey(stepData.m_MarkBtns[0]))
             {
                 EnableCourseButtonMark();
             }

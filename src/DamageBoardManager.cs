@@ -78,7 +78,7 @@ public class DamageBoardManager : MonoBehaviour {
             return;
 
         // Zero damage and the None level never show a board.
-        if (damageInfo.m_DamageLevel == CDamageInfo.DamageLevel.None || damageInfo.m_iValue == 0)
+        if (damageInfo.m_DamageLevel == CDamageInfo.DamageLevel.NONE || damageInfo.m_iValue == 0)
         {
             return;
         }
@@ -89,7 +89,7 @@ public class DamageBoardManager : MonoBehaviour {
         {
             PvpController.Instance.SendRemoteMessage(damageInfo.JsonDump(), RPCMode.Others);
         }
-        else if(damageInfo.RealTimeDamageLevel != CDamageInfo.DamageLevel.None)
+        else if(damageInfo.RealTimeDamageLevel != CDamageInfo.DamageLevel.NONE)
         {
             damageInfo.m_DamageLevel = damageInfo.RealTimeDamageLevel;
         }
@@ -135,7 +135,7 @@ public class DamageBoardManager : MonoBehaviour {
         if (Hide)
             return;
 
-        if (defenceState == CHurtInfo.DefenceState.None)
+        if (defenceState == CHurtInfo.DefenceState.NONE)
         {
             return;
         }

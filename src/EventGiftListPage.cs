@@ -1722,7 +1722,7 @@ public class EventGiftListPage : UIPageManager.UIPage,StoreGiftPageDisplay.iStor
 		VerifyFeedbackMsg msg = _msg as VerifyFeedbackMsg;
 		Debug.Log(String.Format("VerifyFeedback Result:{0}, ProductID:{1}, Number:{2}", msg.m_Result.ToString(), msg.m_ProductID, msg.m_Number));
 		String errMsg = String.Empty;
-		if (msg.m_Result == VerifyFeedbackMsg.Result.OK)
+		if (msg.m_Result == VerifyFeedbackMsg.Result.Succeed)
 		{
 			AppStoreManager.Instance.SetPaymentMethod(paymentKind);
 			AppStoreManager.Instance.OnPurchaseVerifyFinish();
@@ -1825,7 +1825,7 @@ public class EventGiftListPage : UIPageManager.UIPage,StoreGiftPageDisplay.iStor
 		
 		// On success the reward box replaces the text message, so the error dialog branch below
 		// never runs for OK.
-		if (msg.m_Result == VerifyFeedbackMsg.Result.OK)
+		if (msg.m_Result == VerifyFeedbackMsg.Result.Succeed)
 		{
 			ShowBuyOKBox(msg.m_BasicNum);
 		}
@@ -1845,7 +1845,7 @@ public class EventGiftListPage : UIPageManager.UIPage,StoreGiftPageDisplay.iStor
 				PagePanel, 
 				new Action[]{ 
 					() => {
-                         if(msg.m_Result == VerifyFeedbackMsg.Result.OK)
+                         if(msg.m_Result == VerifyFeedbackMsg.Result.Succeed)
                        {
 							OnConfirmBuyOK(false, msg.m_BasicNum);
 						}

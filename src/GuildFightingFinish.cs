@@ -88,7 +88,7 @@ public class GuildFightingFinish : MonoBehaviour {
         foreach (GameObject monster in monsterList)
         {
             CharacterAttribute attr = monster.GetComponent<CharacterAttribute>();
-            if (attr && attr._bBoss >= CharacterAttribute.BOSS_SPECIAL_TYPE.BOSS1 && attr.HP > 0)
+            if (attr && attr._bBoss >= 2 && attr.HP > 0)
             {
                 bossList.Add(attr.HP);
                 alreadyActiveBossNumber += 1;

@@ -44,7 +44,7 @@ public class HUDLevelOption : MonoBehaviour {
 		if (GameObject.Find("HUD_OptionDialog") == null && 
 			GameObject.Find("HUD_RecheckQuitGame") == null && 
 			_pMainController != null && 
-			_pMainController.GameState == TELRIRELMainController.EABFGameState.Data && 
+			_pMainController.GameState == (int)TELRIRELMainController.eGameState.eGameState_Playing && 
 			!_pMainController.BossCamMove &&
 		    _pMainController.IsMainPCAlive && 
 			!_pMainController.IsShowingControllerMenu && 

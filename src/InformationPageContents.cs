@@ -224,7 +224,7 @@ public class InformationPageContents : MonoBehaviour
 	}
 	void ShowUnityAds()
 	{
-		UnityAdsManager.Show((int)UnityAdsManager.UnityAdsType.enterGalleryButtom);
+		UnityAdsManager.Show(2);
 	}
 
 	void OnBtnInfo()
@@ -255,7 +255,7 @@ public class InformationPageContents : MonoBehaviour
 		// set; it must be set before the request below so the reply is not missed.
 		Game.GameApp.Instance.MsgHandler.Listener.OnGetPromoReward = (webMsg)=>{
 			Game.GetPromoReward getPromoReward = webMsg as Game.GetPromoReward;
-			if(getPromoReward.eResult == Game.GetPromoReward.eActivityReward.OK){
+			if(getPromoReward.eResult == Game.GetPromoReward.eActivityReward.Succeed){
 
 				Game.GameApp.Instance.SelfData.ResetMailGotTime();
 
@@ -277,7 +277,7 @@ public class InformationPageContents : MonoBehaviour
 		// silently ignored.
 		Game.GameApp.Instance.MsgHandler.Listener.OnGetPromoReward = (webMsg)=>{
 			Game.GetPromoReward getPromoReward = webMsg as Game.GetPromoReward;
-			if(getPromoReward.eResult == Game.GetPromoReward.eActivityReward.OK){
+			if(getPromoReward.eResult == Game.GetPromoReward.eActivityReward.Succeed){
 				
 				Game.GameApp.Instance.SelfData.ResetMailGotTime();
 				

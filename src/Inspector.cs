@@ -122,8 +122,8 @@ public class Inspector : CDaemon<Inspector> {
 
   IEnumerator OnDragged() {
     dragged = true;
-    // Depends on the Swipe state order placing every dragging state between drag and touching.
-    while (Swipe.states.drag <= Swipe.Instance.state && Swipe.Instance.state <= Swipe.states.touching) {
+    // Depends on the Swipe state order placing every dragging state between touch_began and touch_stationary.
+    while (Swipe.states.touch_began <= Swipe.Instance.state && Swipe.Instance.state <= Swipe.states.touch_stationary) {
       hierarchyWidth = Swipe.Instance.currentPosition.x;
       // Keeps at least 100 scaled pixels on each side. For example, at width 1920 and scale 2 the
       // split stays within 200..1720.

@@ -215,7 +215,7 @@ public class IntegratePVPPage : UIPageManager.UIPage
 	{
 		UISprite texture = button.transform.FindChild("Texture").GetComponent<UISprite>();
 		texture.atlas = atlastexture[0];
-		if (CommonData.lang == CommonData.Lang.NONE)
+		if (CommonData.lang == CommonData.Lang.TW)
 		{
 			texture.atlas = atlastexture[0];
 		}
@@ -265,7 +265,7 @@ public class IntegratePVPPage : UIPageManager.UIPage
 				tweenPosition.delay = 0.15f;
 			}
 		}
-		if (CommonData.lang == CommonData.Lang.NONE)
+		if (CommonData.lang == CommonData.Lang.TW)
 		{
 			Lg = string.Empty;
 		}

@@ -11,8 +11,8 @@ public class LoadVipUpSfx : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		// Only the Zh, CN and EN languages load an effect; any other language leaves sfx unset.
-		if (CommonData.lang == CommonData.Lang.Zh)
+		// Only the TW, CN and EN languages load an effect; any other language leaves sfx unset.
+		if (CommonData.lang == CommonData.Lang.TW)
 		{
 			sfx = NGUITools.AddChild(gameObject, (Object)Resources.Load("UILocal/SFX/VIP_up_in_tw") as GameObject);
 		}

@@ -2421,7 +2421,7 @@ public class Main : MonoBehaviour
         GameApp.Instance.MsgHandler.Listener.OnGetPromoReward = (WebMsg webMsg) =>
         {
             GetPromoReward respond = webMsg as GetPromoReward;
-            if (respond.eResult == GetPromoReward.eActivityReward.OK)
+            if (respond.eResult == GetPromoReward.eActivityReward.Succeed)
             {
                 GameApp.Instance.SelfData.ResetMailGotTime();
                 UIMessageBox.Show(PageManager.GetTopPage().PagePanel, 5000031, 5001209, 5000014, null);
@@ -3010,7 +3010,7 @@ public class Main : MonoBehaviour
                 PurchaseProductMsg _msg = (PurchaseProductMsg)webMsg;
                 if (_msg.ErrorCode == 0)
                 {
-                    if (_msg.m_Result == PurchaseProductMsg.eResult.Ok)
+                    if (_msg.m_Result == PurchaseProductResult.OK)
                     {
                         handler.sendResponse(true);
                         // 表示刷新成功
@@ -3071,7 +3071,7 @@ public class Main : MonoBehaviour
                 PurchaseProductMsg _msg = (PurchaseProductMsg)webMsg;
                 if (_msg.ErrorCode == 0)
                 {
-                    if (_msg.m_Result == PurchaseProductMsg.eResult.Ok)
+                    if (_msg.m_Result == PurchaseProductResult.OK)
                     {
                         handler.sendResponse(true);
                         // 表示刷新成功

@@ -525,7 +525,7 @@ public partial class MemoryProfiler : CDaemon<MemoryProfiler> {
 		// Scroll positions are restored after every frame so dragging resizes the area without
 		// scrolling it.
 		var orgScroll = new Vector2[] { scroll[0], scroll[1] };
-		while (Swipe.Instance.state != Swipe.State.None) {
+		while (Swipe.Instance.state != Swipe.states.none) {
 			yield return CDaemon.waitForEndOfFrame;
 
 			// The drag offset is divided by GuiScale to move into layout units, and the result is

@@ -108,7 +108,7 @@ public partial class MessageHandler
 
                         // Silver and gold are credited for every battle type, but the summary box
                         // is queued only for tournament rewards.
-                        if (message.Length > 0 && type == (int)CommonData.BATTLE_TYPE.TOURNAMENT)
+                        if (message.Length > 0 && type == (int)PVPPoint.GamePVPPoint)
                         {
                             PlayerData.Instance.MessageQueue.Enqueue(new UIMessageBoxInfo()
                             {
@@ -125,7 +125,7 @@ public partial class MessageHandler
                         // than PlayerData.Instance, and it is always added, even when it is 0.
                         Game.GameApp.Instance.SelfData.SilverCoin += worshipBonus;
 
-                        if (message1.Length > 0 && type == (int)CommonData.BATTLE_TYPE.TOURNAMENT)
+                        if (message1.Length > 0 && type == (int)PVPPoint.GamePVPPoint)
                         {
                             PlayerData.Instance.MessageQueue.Enqueue(new UIMessageBoxInfo()
                             {
@@ -402,10 +402,10 @@ public partial class MessageHandler
         // int.MaxValue clamp, unlike GetPayoff.
         Game.GameApp.Instance.SelfData.GoldCoin += msg._goldcoin;
         Game.GameApp.Instance.SelfData.SilverCoin += msg._silvercoin;
-        Game.GameApp.Instance.SelfData.pvpPoint[(int)CommonData.BATTLE_TYPE.TOURNAMENT] += msg._PVPPoint;
-        Game.GameApp.Instance.SelfData.pvpPoint[(int)CommonData.BATTLE_TYPE.EXPEDITION] += msg._ExperditionPoint;
-        Game.GameApp.Instance.SelfData.pvpPoint[(int)CommonData.BATTLE_TYPE.MONEYCENTER] += msg._MoneyPoint;
-        Game.GameApp.Instance.SelfData.pvpPoint[(int)CommonData.BATTLE_TYPE.CHARIOTFIGHT] += msg._RealtimeCoin;
+        Game.GameApp.Instance.SelfData.pvpPoint[(int)PVPPoint.GamePVPPoint] += msg._PVPPoint;
+        Game.GameApp.Instance.SelfData.pvpPoint[(int)PVPPoint.GameExpeditionPoint] += msg._ExperditionPoint;
+        Game.GameApp.Instance.SelfData.pvpPoint[(int)PVPPoint.GameMoney] += msg._MoneyPoint;
+        Game.GameApp.Instance.SelfData.pvpPoint[(int)PVPPoint.GameRealtimePoint] += msg._RealtimeCoin;
         for (int i = 0; i < msg._rewardlist.Count; i++)
         {
             Game.GameApp.Instance.SelfData.AddCard(msg._rewardlist[i]);

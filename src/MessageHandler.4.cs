@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GLib;
 
-using WebServicePJ;
 using WebService;
 using Game;
 
@@ -748,7 +747,7 @@ public partial class MessageHandler
 			// Rewards are granted only when the server reports success and the mail is in the
 			// local inbox, since the amount is read from the stored mail's attachment, not from
 			// the reply.
-			if (msg.m_Result == GetAttachmentMsg.GetResult.GR_OK && inboxMailFound)
+			if (msg.m_Result == AttachmentResult.OK && inboxMailFound)
 			{
 				AttachmentKind k = (AttachmentKind) m.m_Attachment.m_Type;
 				if (k == AttachmentKind.FriendshipValue)
@@ -835,7 +834,7 @@ public partial class MessageHandler
 			Mail m = null;
 			PlayerData data = GameApp.Instance.SelfData;
 			bool inboxMailFound = data.Inbox.TryGetValue(msg.m_MailID, out m);
-			if (msg.m_Result == GetAttachmentMsg.GetResult.GR_OK && inboxMailFound)
+			if (msg.m_Result == AttachmentResult.OK && inboxMailFound)
 			{
 				AttachmentKind k = (AttachmentKind) m.m_Attachment.m_Type;
 				if (k == AttachmentKind.FriendshipValue)

@@ -159,7 +159,7 @@ public class MultinationalLanguages : MonoBehaviour
 		
 		if (src == TraditionalBtn)
 		{
-			changelanguage=(int)global::CommonData.Lang.Tra_Chinese;
+			changelanguage=(int)global::CommonData.Lang.TW;
 			RefreshBtnState();
 			Debug.Log("TraditionalBtn");
 			// The new language takes effect as soon as a button is pressed, not when the screen
@@ -169,7 +169,7 @@ public class MultinationalLanguages : MonoBehaviour
 		
 		else if (src == SimplifiedBtn)
 		{
-			changelanguage=(int)global::CommonData.Lang.Sim_Chinese;
+			changelanguage=(int)global::CommonData.Lang.CN;
 			RefreshBtnState();
 			
 			Debug.Log("SimplifiedBtn");
@@ -178,7 +178,7 @@ public class MultinationalLanguages : MonoBehaviour
 		
 		else if (src == EnglishBtn)
 		{
-			changelanguage=(int)global::CommonData.Lang.English;
+			changelanguage=(int)global::CommonData.Lang.EN;
 			RefreshBtnState();
 			Debug.Log("EnglishBtn");
 			CommonData.lang=(global::CommonData.Lang)changelanguage;
@@ -205,21 +205,21 @@ public class MultinationalLanguages : MonoBehaviour
 	{
 		// Exactly one button is disabled, the selected one; a value matching none of the three
 		// leaves the previous states unchanged.
-		if(changelanguage==(int)global::CommonData.Lang.Tra_Chinese)
+		if(changelanguage==(int)global::CommonData.Lang.TW)
 		{
 			TraditionalBtn.GetComponent<UIImageButton>().isEnabled=false;
 			SimplifiedBtn.GetComponent<UIImageButton>().isEnabled=true;
 			EnglishBtn.GetComponent<UIImageButton>().isEnabled=true;
 		}
 
-		if(changelanguage==(int)global::CommonData.Lang.Sim_Chinese)
+		if(changelanguage==(int)global::CommonData.Lang.CN)
 		{
 			TraditionalBtn.GetComponent<UIImageButton>().isEnabled=true;
 			SimplifiedBtn.GetComponent<UIImageButton>().isEnabled=false;
 			EnglishBtn.GetComponent<UIImageButton>().isEnabled=true;
 		}
 
-		if(changelanguage==(int)global::CommonData.Lang.English)
+		if(changelanguage==(int)global::CommonData.Lang.EN)
 		{
 			TraditionalBtn.GetComponent<UIImageButton>().isEnabled=true;
 			SimplifiedBtn.GetComponent<UIImageButton>().isEnabled=true;

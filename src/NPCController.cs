@@ -1747,7 +1747,7 @@ internal class NPCController : MonoBehaviour, ICharController
             }
         }
 
-        if (hurt_info.defenceState != CHurtInfo.DefenceState.None)
+        if (hurt_info.defenceState != CHurtInfo.DefenceState.NONE)
             target.SendMessage("OnDefenceEffect",hurt_info.defenceState, SendMessageOptions.DontRequireReceiver);
 
         CharController charCtl = target.GetComponent<CharController>();

@@ -250,7 +250,7 @@ public class PhysicTrap : MonoBehaviour {
 		
 		CDamageInfo info    = new CDamageInfo();
 		info.killer         = this.gameObject;
-		info.m_DamageLevel  = target.tag == "player" ? CDamageInfo.DamageLevel.Low : CDamageInfo.DamageLevel.Heavy;        
+		info.m_DamageLevel  = target.tag == "player" ? CDamageInfo.DamageLevel.WEAK : CDamageInfo.DamageLevel.STRONG;        
 		info.m_iValue       = iDam;
 		
 		target.SendMessage("OnHitWithTrap", SendMessageOptions.DontRequireReceiver);
@@ -288,7 +288,7 @@ public class PhysicTrap : MonoBehaviour {
 				ret_info.m_HurtState = CHurtInfo.HurtState.NOIZE;
 			break;
 		}
-		if(ret_info.m_HurtState != CHurtInfo.HurtState.NULL)
+		if(ret_info.m_HurtState != CHurtInfo.HurtState.NONE)
 		{
 			ret_info.m_fDistance = _pTrapInfo._fHitBack;
 		}

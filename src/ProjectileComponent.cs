@@ -333,7 +333,7 @@ public class ProjectileComponent : MonoBehaviour
 		}
 		else
 		{
-			if (ht.m_HurtState == CHurtInfo.HurtState.HITBACK || ht.m_HurtState == CHurtInfo.HurtState.BEBACKED)
+			if (ht.m_HurtState == CHurtInfo.HurtState.HITBACK)
 			{
 				if (frame_data.IP4 >= 0)
 				{

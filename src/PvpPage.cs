@@ -233,16 +233,16 @@ public class PvpPage : UIPageManager.UIPage, PvpMessagePage.Caller, PvpSelectPag
 		UILabel lab = obj.AddComponent<UILabel>();
 		lab.text = text;
 		lab.fontSize = fontSize;
-		lab.color = MainUIGeneral.DefaultLabelColor;
+		lab.color = MainUIGeneral.ContentColor;
 		lab.effectStyle = UILabel.Effect.Outline8;
-		// Small fonts get a black outline. Larger ones use the default shadow colour.
+		// Small fonts get a black outline. Larger ones get a white one.
 		if(fontSize <= 14)
 		{
 			lab.effectColor = Color.black;
 		}
 		else
 		{
-			lab.effectColor = MainUIGeneral.DefaultShadowColor;
+			lab.effectColor = MainUIGeneral.ValueableColor;
 		}
 		return lab;
 	}

@@ -383,7 +383,7 @@ public class StartPage : UIPageManager.UIPage
         {
             switch (evType)
             {
-                case AreaSelect.EventType.OK:
+                case AreaSelect.EventType.Select:
                     {
                         if (target.selectArea != null)
                         {

@@ -1158,7 +1158,7 @@ public class StoreCoinSelectPage : UIPageManager.UIPage, StoreGiftPageDisplay.iS
 
         string failMessage = string.Empty;
 
-        if (msg.m_Result == VerifyFeedbackMsg.Result.Success)
+        if (msg.m_Result == VerifyFeedbackMsg.Result.Succeed)
         {
             AppStoreManager.Instance.SetPaymentMethod(paymentKind);
             AppStoreManager.Instance.OnPurchaseVerifyFinish();
@@ -1321,7 +1321,7 @@ public class StoreCoinSelectPage : UIPageManager.UIPage, StoreGiftPageDisplay.iS
 
             var mbox =UIMessageBox.Show(mbInfo, PagePanel, ()=>
             {
-                if (msg.m_Result == VerifyFeedbackMsg.Result.Success)
+                if (msg.m_Result == VerifyFeedbackMsg.Result.Succeed)
                 {
                     OnConfirmBuyOK(false, msg.m_BasicNum);
                 }
@@ -1830,7 +1830,7 @@ public class StoreCoinSelectPage : UIPageManager.UIPage, StoreGiftPageDisplay.iS
         itemPurchase[datacount].name = string.Format("GoldItem_{0}", datacount);
         itemPurchase[datacount].GetComponent<StoreCoinSelectItem>().PurchaseButton.onClick.Clear();
 
-        EventDelegate.Add(itemPurchase[datacount].GetComponent<StoreCoinSelectItem>().PurchaseButton.onClick, () => { UnityAdsManager.Show(UnityAdsManager.StartMode.storepage); });
+        EventDelegate.Add(itemPurchase[datacount].GetComponent<StoreCoinSelectItem>().PurchaseButton.onClick, () => { UnityAdsManager.Show(3); });
 
     }
 

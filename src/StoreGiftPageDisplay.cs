@@ -40,9 +40,9 @@ public class StoreGiftPageDisplay : UIPageManager.UIPage {
             panel.AddComponent<UIPanel>();
         }
 		
-		// For USD top-ups no gift contents are built; the page either opens the reward dialog or
+		// For Combat top-ups no gift contents are built; the page either opens the reward dialog or
 		// pops itself, and topframe is never assigned on this path.
-		if(type == StoreCoinSelectPage.Type.USD) {			
+		if(type == StoreCoinSelectPage.Type.Combat) {			
 			if(gotThresholds(storeGiftPage.m_prepaidEvent, storeGiftPage.m_goldCoin))	{
 				Game.GameApp.Instance.MsgHandler.GetPersonalInbox(_GetPersonalInbox);
 			}

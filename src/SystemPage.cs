@@ -707,7 +707,7 @@ public class SystemPage : UIPageManager.UIPage, AnnouncementPage.Caller
 		// share it.
 		GameApp.Instance.MsgHandler.Listener.OnGetPromoReward = delegate (WebMsg webMsg) {
 			GetPromoReward msg = webMsg as GetPromoReward;
-			if (msg.eResult == GetPromoReward.eActivityReward.OK)
+			if (msg.eResult == GetPromoReward.eActivityReward.Succeed)
 			{
 				GameApp.Instance.SelfData.ResetMailGotTime();
 				UIMessageBox.Show(this.PagePanel, 5000031, 5001209, 5000014, null);
@@ -775,7 +775,7 @@ public class SystemPage : UIPageManager.UIPage, AnnouncementPage.Caller
 	{
 		GameApp.Instance.MsgHandler.Listener.OnGetPromoReward = delegate (WebMsg webMsg) {
 			GetPromoReward d = webMsg as GetPromoReward;
-			if (d.eResult == GetPromoReward.eActivityReward.OK)
+			if (d.eResult == GetPromoReward.eActivityReward.Succeed)
 			{
 				GameApp.Instance.SelfData.ResetMailGotTime();
 				UIMessageBox.Show(this.PagePanel, 5000031, 5001209, 5000014, null);

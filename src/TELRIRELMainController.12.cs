@@ -15,6 +15,18 @@ public partial class TELRIRELMainController : MonoBehaviour
 
 		Max,	
 	} 
+	/// <summary>
+	/// Values of GameState (_iState), as ChangeState moves between them.
+	/// </summary>
+	public enum eGameState
+	{
+		eGameState_Loading,
+		eGameState_Game,
+		eGameState_Playing,	// fighting, or its end
+		eGameState_Quit,
+		eGameState_Tutorial,	// tutorial or AVG scene
+		eGameState_ArtTest,
+	}
 	#region 外部資料
 
 	public class DropBoxInfo

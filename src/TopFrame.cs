@@ -1053,7 +1053,7 @@ public class TopFrame : UIPageManager.UIPage, GachaProcessPage.GachaCaller
 		{
 			GameApp.Instance.MsgHandler.Listener.OnGetPromoReward = (WebMsg webMsg) => {
 				var msg = webMsg as GetPromoReward;
-				if (msg.eResult == GetPromoReward.eGetPromoResult.SUCCESS) {
+				if (msg.eResult == GetPromoReward.eActivityReward.Succeed) {
 					SetICHasSendMail();
 				}
 				else {

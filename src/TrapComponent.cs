@@ -127,7 +127,7 @@ public class TrapComponent : MonoBehaviour {
 				CDamageInfo pDamageInfo = new CDamageInfo();
 				pDamageInfo.killer = gameObject;
 				// Players take normal-level damage, every other tag special-level.
-				pDamageInfo.m_DamageLevel = target.tag == "player" ? CDamageInfo.DamageLevel.NORMAL : CDamageInfo.DamageLevel.SPECIAL;
+				pDamageInfo.m_DamageLevel = target.tag == "player" ? CDamageInfo.DamageLevel.NORMAL : CDamageInfo.DamageLevel.WEAK;
 				pDamageInfo.m_iValue =  iDamage;
 				// Receivers are optional, so targets without these handlers ignore the hit
 				// silently.

@@ -446,9 +446,9 @@ public class UIGeneralTopTitle : MonoBehaviour
 		component.SetUpButton(component.leftButton.gameObject, "UILocal/Prefabs/Top_Ani");
 		component.SetUpButton(component.rightButton.gameObject, "UILocal/Prefabs/Top_Ani");
 		component.TitleName.gameObject.SetActive(true);
-		// atlasname is expected to hold the language atlases in the order ZH_TW, CN, EN. For any
+		// atlasname is expected to hold the language atlases in the order TW, CN, EN. For any
 		// other language, the atlas set in the prefab is kept.
-		if (CommonData.lang == CommonData.Lang.ZH_TW)
+		if (CommonData.lang == CommonData.Lang.TW)
 		{
 			component.TitleName.atlas = component.atlasname[0];
 		}
@@ -611,7 +611,7 @@ public class UIGeneralTopTitle : MonoBehaviour
 		component.TitleName.gameObject.SetActive(true);
 		if (Name != null)
 		{
-			if (CommonData.lang == CommonData.Lang.ZH_TW)
+			if (CommonData.lang == CommonData.Lang.TW)
 			{
 				component.TitleName.atlas = component.atlasname[0];
 			}
@@ -682,7 +682,7 @@ public class UIGeneralTopTitle : MonoBehaviour
 		component.TitleName.gameObject.SetActive(true);
 		if (Name != null)
 		{
-			if (CommonData.lang == CommonData.Lang.ZH_TW)
+			if (CommonData.lang == CommonData.Lang.TW)
 			{
 				component.TitleName.atlas = component.atlasname[0];
 			}
@@ -715,7 +715,7 @@ public class UIGeneralTopTitle : MonoBehaviour
 		component.SetUpButton(component.leftButton.gameObject, "UILocal/Prefabs/Top_Ani");
 		component.SetUpButton(component.rightButton.gameObject, "UILocal/Prefabs/Top_Ani");
 		component.TitleName.gameObject.SetActive(true);
-		if (CommonData.lang == CommonData.Lang.ZH_TW)
+		if (CommonData.lang == CommonData.Lang.TW)
 		{
 			component.TitleName.atlas = component.atlasname[0];
 		}
@@ -853,7 +853,7 @@ public class UIGeneralTopTitle : MonoBehaviour
 		component.SetUpButton(component.leftButton.gameObject, "UILocal/Prefabs/Top_Ani");
 		component.SetUpButton(component.rightButton.gameObject, "UILocal/Prefabs/Top_Ani");
 		component.TitleName.gameObject.SetActive(true);
-		if (CommonData.lang == CommonData.Lang.ZH_TW)
+		if (CommonData.lang == CommonData.Lang.TW)
 		{
 			component.TitleName.atlas = component.atlasname[0];
 		}

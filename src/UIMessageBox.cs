@@ -21,6 +21,13 @@ public class UIMessageBox : UIPageControl
     /// </summary>
     bool IsLogout;
 
+    /// <summary>
+    /// Preset texts for the Show overloads below; each value is the string-table ID of its text.
+    /// </summary>
+    public enum ETitle { Notice = 5000031 }
+    public enum EMessage { Retry = 5000076, BindUserFailed = 5000002, NotSupportPlatform = 5000003 }
+    public enum ESelection { Confirm = 5000014, Close = 5000023, Ok = 5000024 }
+
     #region  互動式訊息方塊專用之物件連結
 
     /// <summary>
@@ -1198,7 +1205,7 @@ public class UIMessageBox : UIPageControl
                     cmpCardButton.cardLVBackGround.gameObject.SetActive(false);
                     cmpCardButton.ShowCardAmound(false);
                     // DragonSoul items report their quantity in fragment rather than Amount.
-                    int amount = target[Valued].Info.Usage == CommonData.UsageType.DragonSoul ? target[Valued].fragment : target[Valued].Amount;
+                    int amount = target[Valued].Info.Usage == UsageType.DragonSoul ? target[Valued].fragment : target[Valued].Amount;
                     cmpCardButton._cardAmount.text = amount.ToString();
                     UILabel rewardText = (list[i].GetComponent<WidgetsCollector>().collects[0] as GameObject).GetComponent<UILabel>();
                     // The row total multiplies the per-card amount by the number of merged copies.
@@ -1958,6 +1965,18 @@ public class UIMessageBox : UIPageControl
 
         UIMessageBox msgBox_ret = Show(info, parentPanel, new System.Action[] { ok, cancel });
         return msgBox_ret;
+    }
+
+    public static UIMessageBox Show(UIPanel parentPanel, ETitle title, EMessage information, ESelection okBtn, System.Action ok)
+    {
+        return Show(parentPanel, CommonData.Instance.TranslatedString((int)title), CommonData.Instance.TranslatedString((int)information),
+            CommonData.Instance.TranslatedString((int)okBtn), ok);
+    }
+
+    public static UIMessageBox Show(UIPanel parentPanel, ETitle title, EMessage information, ESelection okBtn, System.Action ok, ESelection cancellBtn, System.Action cancel)
+    {
+        return Show(parentPanel, CommonData.Instance.TranslatedString((int)title), CommonData.Instance.TranslatedString((int)information),
+            CommonData.Instance.TranslatedString((int)okBtn), ok, CommonData.Instance.TranslatedString((int)cancellBtn), cancel);
     }
     
     public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string okBtn, System.Action ok, string cancellBtn, System.Action cancel,bool isLogout)

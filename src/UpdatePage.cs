@@ -11,6 +11,29 @@ public class UpdatePage : MonoBehaviour
 {
     #region Define
 
+    /// <summary>
+    /// Row IDs of the local string table (TranslatedLocalString) used by the login screens.
+    /// Title, NeedUpdateVersion and GoUpdateVersion are the rows of the version dialog.
+    /// </summary>
+    public enum StringKind
+    {
+        Reconnecting = 12,
+        UserFreezed = 13,
+        Title = 14,
+        NeedUpdateVersion = 15,
+        GoUpdateVersion = 16,
+    }
+
+    /// <summary>
+    /// Stack index of each page pushed in Start, for PageManager.PopPagesTo(int).
+    /// </summary>
+    public enum UIPageOrder
+    {
+        UpdateLoadingPage,
+        UpdatePageTopFrame,
+        StartPage,
+    }
+
     private WidgetsCollector widgetsCollector;
 
     public AnimationCurve modelRotaion;

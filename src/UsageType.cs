@@ -9,4 +9,5 @@ public static class UsageType
     public const int Materials = 900004;
     public const int BookForRank = 900005;
     public const int RankUpCost = 900007;
+    public const int DragonSoul = 900013;     // counted in SelfData.fragment
 }

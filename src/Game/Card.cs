@@ -1163,11 +1163,11 @@ namespace Game
 			return ( skillMaxExp - skillExp > 0 ) ? (skillMaxExp - skillExp) : 0;
 		}
 		
-		public CardDataUpgrade CaculateSkillUpdrade(SkillLvInfo skillInfo, SkillLvInfo.CoditionType type = SkillLvInfo.CoditionType.None)
+		public CardDataUpgrade CaculateSkillUpdrade(SkillLvInfo skillInfo, SkillLvInfo.CoditionType type = SkillLvInfo.CoditionType.AllPass)
 		{
 			CardDataUpgrade tmpCardUpgrade = new CardDataUpgrade();
 			// Bonuses are computed only when the skill's target matches this card and its first
-			// condition is None or equals type. Otherwise every field stays at the CardDataUpgrade
+			// condition is AllPass or equals type. Otherwise every field stays at the CardDataUpgrade
 			// defaults.
 			if( skillInfo != null
 			   && CompareSkillTarget(this, skillInfo)
@@ -1377,7 +1377,7 @@ namespace Game
 		}
 		public static bool CompareSkillCodition(SkillLvInfo.CoditionType skillType, SkillLvInfo.CoditionType currentType)
 		{
-			if( skillType == SkillLvInfo.CoditionType.None)
+			if( skillType == SkillLvInfo.CoditionType.AllPass)
 			{
 				return true;
 			}

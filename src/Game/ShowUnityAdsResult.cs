@@ -32,9 +32,9 @@ namespace Game
                     serializer.Serialize("goldCoin", ref goldCoin);
                     serializer.Serialize("watchAdsTime", ref watchAdsTime);
 
-                    // A card is read only when the first free gift setting is FreeCard; otherwise
+                    // A card is read only when the first free gift setting is 2 (a card); otherwise
                     // _rewardCard stays null.
-                    if (GameSettings.Instance.FreeGiftSet(0) == (int)GameSettings.FreeBenefitKind.FreeCard)
+                    if (GameSettings.Instance.FreeGiftSet(0) == 2)
                     {
                         JSONObject j = new JSONObject();
                         serializer.Serialize("rewardCard", ref j);

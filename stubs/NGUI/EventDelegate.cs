@@ -1,9 +1,10 @@
-// Stands in for NGUI's EventDelegate: a callback, or a target object plus a method name, kept in lists that widgets execute.
+// Stands in for NGUI's EventDelegate.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+// A callback, or a target object plus a method name, kept in lists that widgets execute.
 [Serializable]
 public class EventDelegate
 {

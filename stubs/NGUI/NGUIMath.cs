@@ -43,7 +43,7 @@ public static class NGUIMath
 			Transform wt = w.cachedTransform;
 			foreach (Vector3 corner in w.localCorners)
 			{
-				Vector3 v = relativeTo.InverseTransformPoint(wt.TransformPoint(corner));
+				Vector3 v = wt == relativeTo ? corner : relativeTo.InverseTransformPoint(wt.TransformPoint(corner));
 				min = new Vector3(Mathf.Min(min.x, v.x), Mathf.Min(min.y, v.y), Mathf.Min(min.z, v.z));
 				max = new Vector3(Mathf.Max(max.x, v.x), Mathf.Max(max.y, v.y), Mathf.Max(max.z, v.z));
 				found = true;

@@ -1,8 +1,9 @@
-// Stands in for NGUI's NGUIText: the shared text settings and the line wrapping, measured with plain glyph widths
-// (half the font size for narrow characters, the full size for wide ones) as nothing is rendered.
+// Stands in for NGUI's NGUIText.
 using System.Text;
 using UnityEngine;
 
+// The shared text settings and the line wrapping, measured with plain glyph widths (half the font size for
+// narrow characters, the full size for wide ones) as nothing is rendered.
 public static class NGUIText
 {
 	public enum Alignment
@@ -211,6 +212,14 @@ public static class NGUIText
 			x += w;
 			if (ch == ' ')
 				lastSpace = sb.Length - 1;
+		}
+		// A line cut short ends without the spaces before the cut.
+		if (!fits)
+		{
+			int end = sb.Length;
+			while (end > 0 && sb[end - 1] == ' ')
+				--end;
+			sb.Length = end;
 		}
 		finalText = sb.ToString();
 		return fits;

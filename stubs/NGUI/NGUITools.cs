@@ -1,7 +1,8 @@
-// Stands in for NGUI's NGUITools: adding children under a parent, activating hierarchies, widget colliders and small helpers.
+// Stands in for NGUI's NGUITools.
 using System.Collections.Generic;
 using UnityEngine;
 
+// Adding children under a parent, activating hierarchies, widget colliders and small helpers.
 public static class NGUITools
 {
 	// A new empty child at the parent's origin, on the parent's layer.

@@ -1,7 +1,7 @@
 // Stands in for NGUI's RealTime: time that ignores the time scale (kept internal, the game does not call it).
 using UnityEngine;
 
-internal static class RealTime
+public static class RealTime
 {
 	public static float time { get { return Time.realtimeSinceStartup; } }
 

@@ -1,7 +1,8 @@
-// Stands in for NGUI's SpringPanel: each frame springs a panel's position toward a target, moving its clip
-// offset the other way, and disables itself on arrival.
+// Stands in for NGUI's SpringPanel.
 using UnityEngine;
 
+// Each frame springs a panel's position toward a target, moving its clip offset the other way, and disables
+// itself on arrival.
 public class SpringPanel : MonoBehaviour
 {
 	public delegate void OnFinished();

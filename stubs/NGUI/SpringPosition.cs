@@ -1,6 +1,7 @@
-// Stands in for NGUI's SpringPosition: each frame springs the object's position toward a target and disables itself on arrival.
+// Stands in for NGUI's SpringPosition.
 using UnityEngine;
 
+// Each frame springs the object's position toward a target and disables itself on arrival.
 public class SpringPosition : MonoBehaviour
 {
 	public Vector3 target = Vector3.zero;

@@ -1,8 +1,9 @@
-// Stands in for NGUI's TypewriterEffect: reveals its label's text a character at a time (charsPerSecond, extra
-// delays after sentence ends and new lines) on the frame loop, and runs onFinished when all of it shows.
+// Stands in for NGUI's TypewriterEffect.
 using System.Collections.Generic;
 using UnityEngine;
 
+// Reveals its label's text a character at a time (charsPerSecond, extra delays after sentence ends and new
+// lines) on the frame loop, and runs onFinished when all of it shows.
 public class TypewriterEffect : MonoBehaviour
 {
 	public static TypewriterEffect current;

@@ -1,7 +1,8 @@
-// Stands in for NGUI's UIAnchor: each Update places the object at a side or corner of the screen (or of a container
-// widget), plus a relative and a pixel offset; with runOnlyOnce it does so once and disables itself.
+// Stands in for NGUI's UIAnchor.
 using UnityEngine;
 
+// Each Update places the object at a side or corner of the screen (or of a container widget), plus a relative
+// and a pixel offset; with runOnlyOnce it does so once and disables itself.
 public class UIAnchor : MonoBehaviour
 {
 	public enum Side

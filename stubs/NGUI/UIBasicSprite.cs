@@ -1,6 +1,7 @@
-// Stands in for NGUI's UIBasicSprite: the sprite kinds (simple, sliced, tiled, filled) and fill settings shared by sprites and textures.
+// Stands in for NGUI's UIBasicSprite.
 using UnityEngine;
 
+// The sprite kinds (simple, sliced, tiled, filled) and fill settings shared by sprites and textures.
 public abstract class UIBasicSprite : UIWidget
 {
 	public enum Type

@@ -1,8 +1,9 @@
-// Stands in for NGUI's UIButton: a clickable widget; when the engine sends OnClick to its object, its onClick
-// delegates run (with UIButton.current set); its state swaps the target sprite and colour.
+// Stands in for NGUI's UIButton.
 using System.Collections.Generic;
 using UnityEngine;
 
+// A clickable widget; when the engine sends OnClick to its object, its onClick delegates run (with
+// UIButton.current set); its state swaps the target sprite and colour.
 public class UIButton : UIButtonColor
 {
 	public static UIButton current;

@@ -1,7 +1,8 @@
-// Stands in for NGUI's UIButtonColor: tints the target widget by state (normal, hover, pressed, disabled)
-// when the engine sends OnHover/OnPress to the object.
+// Stands in for NGUI's UIButtonColor.
 using UnityEngine;
 
+// Tints the target widget by state (normal, hover, pressed, disabled) when the engine sends OnHover/OnPress to
+// the object.
 public class UIButtonColor : MonoBehaviour
 {
 	public enum State

@@ -1,7 +1,8 @@
-// Stands in for NGUI's UIButtonMessage: on its trigger (click, press, release, hover, double click) sends
-// target.SendMessage(functionName, gameObject) to the target (or itself), and to the target's children if asked.
+// Stands in for NGUI's UIButtonMessage.
 using UnityEngine;
 
+// On its trigger (click, press, release, hover, double click) sends target.SendMessage(functionName, gameObject)
+// to the target (or itself), and to the target's children if asked.
 public class UIButtonMessage : MonoBehaviour
 {
 	public enum Trigger

@@ -1,6 +1,7 @@
-// Stands in for NGUI's UIButtonSound: plays a clip through NGUITools.PlaySound on its trigger (the engine keeps audio as values).
+// Stands in for NGUI's UIButtonSound.
 using UnityEngine;
 
+// Plays a clip through NGUITools.PlaySound on its trigger (the engine keeps audio as values).
 public class UIButtonSound : MonoBehaviour
 {
 	public enum Trigger

@@ -1,7 +1,8 @@
-// Stands in for NGUI's UICamera: the input state shared by the UI (last touch, current touch, dragging, focus).
-// Nothing is raycast here: events reach widgets as the engine's SendMessage("OnClick"/"OnPress"/...) calls.
+// Stands in for NGUI's UICamera.
 using UnityEngine;
 
+// The input state shared by the UI (last touch, current touch, dragging, focus). Nothing is raycast here: events
+// reach widgets as the engine's SendMessage("OnClick"/"OnPress"/...) calls.
 public class UICamera : MonoBehaviour
 {
 	public enum ClickNotification

@@ -1,7 +1,7 @@
-// Stands in for NGUI's UICheckbox (the older name of the toggle): isChecked, and on each change
-// eventReceiver.SendMessage(functionName, isChecked).
+// Stands in for NGUI's UICheckbox (the older name of the toggle).
 using UnityEngine;
 
+// IsChecked, and on each change eventReceiver.SendMessage(functionName, isChecked).
 public class UICheckbox : UIToggle
 {
 	public GameObject eventReceiver;

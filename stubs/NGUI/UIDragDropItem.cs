@@ -1,8 +1,9 @@
-// Stands in for NGUI's UIDragDropItem: an item the engine's OnDragStart/OnDrag/OnDragEnd messages drag
-// (itself, or a copy when cloneOnDrag, which is destroyed on release); it calls OnDragDropStart, moves with
-// the drag, and calls OnDragDropRelease with the object under the touch (UICamera.hoveredObject).
+// Stands in for NGUI's UIDragDropItem.
 using UnityEngine;
 
+// An item the engine's OnDragStart/OnDrag/OnDragEnd messages drag (itself, or a copy when cloneOnDrag, which is
+// destroyed on release); it calls OnDragDropStart, moves with the drag, and calls OnDragDropRelease with the
+// object under the touch (UICamera.hoveredObject).
 public class UIDragDropItem : MonoBehaviour
 {
 	public enum Restriction

@@ -1,8 +1,9 @@
-// Stands in for NGUI's UIGrid: lays its children out in cells (cellWidth x cellHeight, maxPerLine per line) on
-// Start, on Reposition(), and on the next Update after repositionNow is set.
+// Stands in for NGUI's UIGrid.
 using System.Collections.Generic;
 using UnityEngine;
 
+// Lays its children out in cells (cellWidth x cellHeight, maxPerLine per line) on Start, on Reposition(), and on
+// the next Update after repositionNow is set.
 public class UIGrid : MonoBehaviour
 {
 	public enum Arrangement

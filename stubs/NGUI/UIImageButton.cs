@@ -1,7 +1,8 @@
-// Stands in for NGUI's UIImageButton: swaps its target sprite by state (normal, hover, pressed, disabled)
-// when the engine sends OnHover/OnPress to the object.
+// Stands in for NGUI's UIImageButton.
 using UnityEngine;
 
+// Swaps its target sprite by state (normal, hover, pressed, disabled) when the engine sends OnHover/OnPress to
+// the object.
 public class UIImageButton : MonoBehaviour
 {
 	public UISprite target;

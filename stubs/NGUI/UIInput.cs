@@ -1,8 +1,9 @@
-// Stands in for NGUI's UIInput: an input field whose value shows on its label (the default text while empty);
-// setting the value runs onChange, Submit() runs onSubmit, and the engine's OnSelect message focuses it.
+// Stands in for NGUI's UIInput.
 using System.Collections.Generic;
 using UnityEngine;
 
+// An input field whose value shows on its label (the default text while empty); setting the value runs onChange,
+// Submit() runs onSubmit, and the engine's OnSelect message focuses it.
 public class UIInput : MonoBehaviour
 {
 	public static UIInput current;

@@ -1,7 +1,8 @@
-// Stands in for NGUI's UILabel: a text widget that keeps its text and style, wraps the text into its
-// rectangle and resizes by its overflow rule (measured with NGUIText's plain glyph widths; nothing is drawn).
+// Stands in for NGUI's UILabel.
 using UnityEngine;
 
+// A text widget that keeps its text and style, wraps the text into its rectangle and resizes by its overflow
+// rule (measured with NGUIText's plain glyph widths; nothing is drawn).
 public class UILabel : UIWidget
 {
 	public enum Effect

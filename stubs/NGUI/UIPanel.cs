@@ -11,7 +11,7 @@ public class UIPanel : UIRect
 
 	[SerializeField] float mAlpha = 1f;
 	[SerializeField] int mDepth = 0;
-	[SerializeField] Vector4 mClipRange = new Vector4(0f, 0f, 300f, 200f);
+	[SerializeField] Vector4 mClipRange = Vector4.zero;
 	[SerializeField] Vector2 mClipOffset = Vector2.zero;
 
 	public int depth

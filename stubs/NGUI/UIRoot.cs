@@ -1,7 +1,8 @@
-// Stands in for NGUI's UIRoot: the top of a UI hierarchy, scaling it so that activeHeight units fill the screen
-// (the screen's own height within limits, or a manual size fitted by width and/or height).
+// Stands in for NGUI's UIRoot.
 using UnityEngine;
 
+// The top of a UI hierarchy, scaling it so that activeHeight units fill the screen (the screen's own height
+// within limits, or a manual size fitted by width and/or height).
 public class UIRoot : MonoBehaviour
 {
 	public enum Scaling

@@ -1,7 +1,8 @@
-// Stands in for NGUI's UIScrollBar: a slider whose bar size shows how much of a scroll view's content is visible;
-// scrollValue is the older name of its value.
+// Stands in for NGUI's UIScrollBar.
 using UnityEngine;
 
+// A slider whose bar size shows how much of a scroll view's content is visible; scrollValue is the older name of
+// its value.
 public class UIScrollBar : UISlider
 {
 	[SerializeField] protected float mSize = 1f;

@@ -1,7 +1,8 @@
-// Stands in for NGUI's UIScrollView: moves its panel's content (the object's position against the panel's clip
-// offset) by drags, scroll bars or a reset to its content pivot, keeps it within the clip region, and sets its scroll bars.
+// Stands in for NGUI's UIScrollView.
 using UnityEngine;
 
+// Moves its panel's content (the object's position against the panel's clip offset) by drags, scroll bars or a
+// reset to its content pivot, keeps it within the clip region, and sets its scroll bars.
 public class UIScrollView : MonoBehaviour
 {
 	public enum Movement

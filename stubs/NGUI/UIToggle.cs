@@ -1,8 +1,9 @@
-// Stands in for NGUI's UIToggle: an on/off value flipped by the engine's OnClick; in a group only one is on.
-// A change runs onChange (with UIToggle.current set).
+// Stands in for NGUI's UIToggle.
 using System.Collections.Generic;
 using UnityEngine;
 
+// An on/off value flipped by the engine's OnClick; in a group only one is on. A change runs onChange (with
+// UIToggle.current set).
 public class UIToggle : MonoBehaviour
 {
 	static readonly List<UIToggle> list = new List<UIToggle>();

@@ -1,9 +1,10 @@
-// Stands in for NGUI's UITweener: the base of tweens. Each frame (engine Update) it advances its factor by
-// deltaTime / duration (unscaled time when ignoreTimeScale), eases it and applies it through OnUpdate; a Once
-// tween that reaches its end disables itself and runs onFinished, then eventReceiver.SendMessage(callWhenFinished).
+// Stands in for NGUI's UITweener.
 using System.Collections.Generic;
 using UnityEngine;
 
+// The base of tweens. Each frame (engine Update) it advances its factor by deltaTime / duration (unscaled time
+// when ignoreTimeScale), eases it and applies it through OnUpdate; a Once tween that reaches its end disables
+// itself and runs onFinished, then eventReceiver.SendMessage(callWhenFinished).
 public abstract class UITweener : MonoBehaviour
 {
 	public static UITweener current;

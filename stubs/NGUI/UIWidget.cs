@@ -31,11 +31,8 @@ public class UIWidget : UIRect
 		get { return mColor; }
 		set
 		{
-			if (mColor != value)
-			{
-				mColor = value;
-				mChanged = true;
-			}
+			mColor = value;
+			mChanged = true;
 		}
 	}
 
@@ -44,9 +41,8 @@ public class UIWidget : UIRect
 		get { return mColor.a; }
 		set
 		{
-			Color c = mColor;
-			c.a = value;
-			color = c;
+			mColor.a = value;
+			mChanged = true;
 		}
 	}
 

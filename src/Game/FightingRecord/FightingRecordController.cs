@@ -2639,7 +2639,7 @@ public class FightingRecordController : MonoBehaviour
             if (GameObject.Find("HUD_OptionDialog") == null
                         && GameObject.Find("HUD_RecheckQuitGame") == null
                         && _mainController != null
-                        && _mainController.GameState == (int)TELRIRELMainController.Type2.NORMAL
+                        && _mainController.GameState == (int)TELRIRELMainController.eGameState.eGameState_Playing
                         && !_mainController.BossCamMove
                         && _mainController.IsMainPCAlive
                         && !_mainController.IsShowingControllerMenu

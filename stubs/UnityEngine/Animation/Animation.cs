@@ -1,4 +1,5 @@
 // Stands in for the engine's legacy Animation component: clips by name with their play states; nothing is posed.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -6,12 +7,12 @@ namespace UnityEngine
 {
 	public sealed class Animation : Behaviour, IEnumerable
 	{
-		readonly List<AnimationState> states = new List<AnimationState>();
-		bool ticking;
+		// Copied on Instantiate, so a copy has the same clips (its states then point to the copy).
+		List<AnimationState> states = new List<AnimationState>();
+		[NonSerialized] bool ticking;
 
 		public AnimationClip clip { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public bool playAutomatically { get; set; } = true;
 		public AnimationCullingType cullingType { get; set; }
 
 		public AnimationState this[string name]
@@ -34,20 +35,10 @@ namespace UnityEngine
 			states.Add(new AnimationState(this, clip, newName));
 		}
 
-		public void RemoveClip(string clipName)
-		{
-			states.RemoveAll(s => s.name == clipName);
-		}
-
 		public AnimationClip GetClip(string name)
 		{
 			AnimationState state = this[name];
 			return state != null ? state.clip : null;
-		}
-
-		public int GetClipCount()
-		{
-			return states.Count;
 		}
 
 		public bool IsPlaying(string name)

@@ -11,7 +11,6 @@ namespace UnityEngine
 		public string stringParameter { get; set; }
 		public float floatParameter { get; set; }
 		public int intParameter { get; set; }
-		public Object objectReferenceParameter { get; set; }
 		public SendMessageOptions messageOptions { get; set; }
 		public AnimationState animationState { get; internal set; }
 	}
@@ -26,7 +25,6 @@ namespace UnityEngine
 		}
 
 		public float length { get; set; }
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
 
 		/// <summary>The events in time order.</summary>

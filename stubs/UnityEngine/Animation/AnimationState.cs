@@ -1,12 +1,15 @@
 // Stands in for the engine's AnimationState: one clip's play state; its time runs with the game clock while enabled.
+using System;
+
 namespace UnityEngine
 {
 	public sealed class AnimationState
 	{
-		readonly Animation owner;
-		float localTime;
-		float lastUpdate;
-		bool playing;
+		// A copy made by Instantiate keeps its clip and settings but starts stopped.
+		Animation owner;
+		[NonSerialized] float localTime;
+		[NonSerialized] float lastUpdate;
+		[NonSerialized] bool playing;
 		WrapMode wrap;
 		float rate = 1f;
 
@@ -47,12 +50,6 @@ namespace UnityEngine
 		{
 			get { return rate; }
 			set { Advance(); rate = value; }
-		}
-
-		public float normalizedSpeed
-		{
-			get { return length > 0f ? speed / length : 0f; }
-			set { speed = value * length; }
 		}
 
 		public bool enabled

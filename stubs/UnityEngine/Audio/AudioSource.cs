@@ -1,10 +1,12 @@
 // Stands in for the engine's AudioSource: silent; a clip plays for its length (forever when looping) and settings are kept.
+using System;
+
 namespace UnityEngine
 {
 	public sealed class AudioSource : Behaviour
 	{
-		float startedAt = -1f;
-		float offset;
+		[NonSerialized] float startedAt = -1f;
+		[NonSerialized] float offset;
 
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;

@@ -6,7 +6,7 @@
 //   not readonly, of a serializable type (primitive, enum, string, struct, engine object reference,
 //   array or List<T> of those, [Serializable] class); the rest keeps what the constructor set;
 // - references to objects inside the copied hierarchy point to their copies; others stay as they were;
-// - property values set by a view (see ViewLoader) are set again on the copy.
+// - property values set by a view (see ViewLoader) are set again on the copy, before the fields.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -104,7 +104,7 @@ namespace UnityEngine
 			if ((object)b != null)
 				((Behaviour)dst).m_Enabled = b.m_Enabled;
 			dst.hideFlags = src.hideFlags;
-			CopyFields(src, dst, src.GetType(), map, 0);
+			// view properties first: a serialized field behind one then takes its current value
 			if (src.m_ViewProperties != null)
 			{
 				dst.m_ViewProperties = src.m_ViewProperties;
@@ -120,6 +120,7 @@ namespace UnityEngine
 					}
 				}
 			}
+			CopyFields(src, dst, src.GetType(), map, 0);
 		}
 
 		static void CopyFields(object src, object dst, Type type, Dictionary<object, object> map, int depth)

@@ -41,8 +41,6 @@ namespace UnityEngine
 		public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) { return false; }
 
 		public static void DrawTexture(Rect position, Texture image) { }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
 		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend = true) { }
 
 		public static void BeginGroup(Rect position) { }
@@ -72,12 +70,5 @@ namespace UnityEngine
 		{
 			return focused;
 		}
-	}
-
-	public enum ScaleMode
-	{
-		StretchToFill,
-		ScaleAndCrop,
-		ScaleToFit,
 	}
 }

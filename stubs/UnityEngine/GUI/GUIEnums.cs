@@ -1,4 +1,4 @@
-// Stands in for the engine's GUI enums: TextAnchor, TextAlignment, FontStyle, FocusType and EventType.
+// Stands in for the engine's GUI enums: TextAnchor, TextAlignment, FocusType and EventType.
 namespace UnityEngine
 {
 	public enum TextAnchor
@@ -19,14 +19,6 @@ namespace UnityEngine
 		Left,
 		Center,
 		Right,
-	}
-
-	public enum FontStyle
-	{
-		Normal,
-		Bold,
-		Italic,
-		BoldAndItalic,
 	}
 
 	public enum FocusType

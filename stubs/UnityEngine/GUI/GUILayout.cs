@@ -61,6 +61,5 @@ namespace UnityEngine
 	{
 		public static Rect GetLastRect() { return new Rect(0f, 0f, 1f, 1f); }
 		public static Rect GetRect(float width, float height) { return new Rect(0f, 0f, width, height); }
-		public static Rect GetRect(float width, float height, GUIStyle style) { return new Rect(0f, 0f, width, height); }
 	}
 }

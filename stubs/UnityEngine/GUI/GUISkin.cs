@@ -14,24 +14,14 @@ namespace UnityEngine
 		public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
 		public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
 		public GUIStyle window { get; set; } = new GUIStyle { name = "window" };
-		public GUIStyle textField { get; set; } = new GUIStyle { name = "textfield" };
-		public GUIStyle toggle { get; set; } = new GUIStyle { name = "toggle" };
 		public GUIStyle verticalScrollbar { get; set; } = new GUIStyle { name = "verticalscrollbar" };
-		public GUIStyle[] customStyles { get; set; } = new GUIStyle[0];
 
 		/// <summary>The style of that name (any case), or an empty style.</summary>
 		public GUIStyle GetStyle(string styleName)
 		{
-			foreach (GUIStyle style in new[] { box, button, label, window, textField, toggle, verticalScrollbar })
+			foreach (GUIStyle style in new[] { box, button, label, window, verticalScrollbar })
 			{
 				if (string.Equals(style.name, styleName, StringComparison.OrdinalIgnoreCase))
-				{
-					return style;
-				}
-			}
-			foreach (GUIStyle style in customStyles)
-			{
-				if (style != null && string.Equals(style.name, styleName, StringComparison.OrdinalIgnoreCase))
 				{
 					return style;
 				}

@@ -27,14 +27,10 @@ namespace UnityEngine
 			contentOffset = other.contentOffset;
 			alignment = other.alignment;
 			fontSize = other.fontSize;
-			fontStyle = other.fontStyle;
-			font = other.font;
 			padding = other.padding;
 			margin = other.margin;
-			border = other.border;
 			overflow = other.overflow;
 			wordWrap = other.wordWrap;
-			richText = other.richText;
 		}
 
 		public string name { get; set; }
@@ -44,14 +40,10 @@ namespace UnityEngine
 		public Vector2 contentOffset { get; set; }
 		public TextAnchor alignment { get; set; }
 		public int fontSize { get; set; }
-		public FontStyle fontStyle { get; set; }
-		public Font font { get; set; }
 		public RectOffset padding { get; set; } = new RectOffset();
 		public RectOffset margin { get; set; } = new RectOffset();
-		public RectOffset border { get; set; } = new RectOffset();
 		public RectOffset overflow { get; set; } = new RectOffset();
 		public bool wordWrap { get; set; }
-		public bool richText { get; set; } = true;
 
 		float Glyph { get { return fontSize > 0 ? fontSize : 13f; } }
 

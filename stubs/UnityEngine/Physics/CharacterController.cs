@@ -17,7 +17,7 @@ namespace UnityEngine
 
 	public sealed class CharacterController : Collider
 	{
-		float? ground;
+		[NonSerialized] float? ground;
 
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;

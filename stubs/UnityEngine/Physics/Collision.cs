@@ -5,9 +5,6 @@ namespace UnityEngine
 {
 	public struct ContactPoint
 	{
-		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public Collider thisCollider { get; set; }
 		public Collider otherCollider { get; set; }
 	}
 
@@ -15,7 +12,6 @@ namespace UnityEngine
 	{
 		public Collider collider { get; set; }
 		public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
-		public Vector3 relativeVelocity { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 

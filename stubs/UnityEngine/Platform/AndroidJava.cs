@@ -7,10 +7,7 @@ namespace UnityEngine
 	{
 		public AndroidJavaObject(string className, params object[] args)
 		{
-			this.className = className;
 		}
-
-		public string className { get; private set; }
 
 		public void Call(string methodName, params object[] args) { }
 		public T Call<T>(string methodName, params object[] args) { return default(T); }

@@ -21,12 +21,11 @@ namespace UnityEngine
 	{
 		public int width { get; set; }
 		public int height { get; set; }
-		public int refreshRate { get; set; }
 	}
 
 	public sealed class Screen
 	{
-		static int screenWidth = 1280, screenHeight = 720, rate = 60;
+		static int screenWidth = 1280, screenHeight = 720;
 
 		public static int width { get { return screenWidth; } }
 		public static int height { get { return screenHeight; } }
@@ -43,7 +42,7 @@ namespace UnityEngine
 
 		public static Resolution currentResolution
 		{
-			get { return new Resolution { width = screenWidth, height = screenHeight, refreshRate = rate }; }
+			get { return new Resolution { width = screenWidth, height = screenHeight }; }
 		}
 
 		public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
@@ -54,10 +53,6 @@ namespace UnityEngine
 			screenWidth = width;
 			screenHeight = height;
 			fullScreen = fullscreen;
-			if (preferredRefreshRate > 0)
-			{
-				rate = preferredRefreshRate;
-			}
 		}
 	}
 }

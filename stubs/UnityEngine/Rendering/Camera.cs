@@ -10,7 +10,6 @@ namespace UnityEngine
 		Color = 2,
 		SolidColor = 2,
 		Depth = 3,
-		Nothing = 4,
 	}
 
 	public sealed class Camera : Behaviour

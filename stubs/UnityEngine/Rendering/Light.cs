@@ -3,14 +3,11 @@ namespace UnityEngine
 {
 	public sealed class Light : Behaviour
 	{
-		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
 	}
 
 	public sealed class LightmapData
 	{
 		public Texture2D lightmapFar { get; set; }
-		public Texture2D lightmapNear { get; set; }
 	}
 
 	public sealed class LightProbes : Object

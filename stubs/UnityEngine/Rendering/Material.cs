@@ -40,7 +40,7 @@ namespace UnityEngine
 
 		public int renderQueue
 		{
-			get { return queue >= 0 ? queue : shader != null ? shader.renderQueue : 2000; }
+			get { return queue >= 0 ? queue : 2000; }
 			set { queue = value; }
 		}
 
@@ -63,7 +63,6 @@ namespace UnityEngine
 
 		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
 		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-		public void SetInt(string propertyName, int value) { floats[propertyName] = value; }
 		public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
 		public void SetVector(string propertyName, Vector4 vector) { vectors[propertyName] = vector; }
 
@@ -77,11 +76,6 @@ namespace UnityEngine
 		{
 			float value;
 			return floats.TryGetValue(propertyName, out value) ? value : 0f;
-		}
-
-		public int GetInt(string propertyName)
-		{
-			return (int)GetFloat(propertyName);
 		}
 
 		public Texture GetTexture(string propertyName)

@@ -1,10 +1,12 @@
 // Stands in for the engine's MeshFilter: holds the mesh a renderer would draw.
+using System;
+
 namespace UnityEngine
 {
 	public sealed class MeshFilter : Component
 	{
 		Mesh shared;
-		bool instanced;
+		[NonSerialized] bool instanced;
 
 		public Mesh sharedMesh
 		{

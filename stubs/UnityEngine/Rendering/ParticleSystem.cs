@@ -1,9 +1,11 @@
 // Stands in for the engine's ParticleSystem and ParticleSystemRenderer: no particles, play state and settings kept.
+using System;
+
 namespace UnityEngine
 {
 	public sealed class ParticleSystem : Component
 	{
-		float startedAt = -1f;
+		[NonSerialized] float startedAt = -1f;
 
 		public bool loop { get; set; } = true;
 		public float duration { get; set; } = 5f;

@@ -1,4 +1,6 @@
 // Stands in for the engine's Renderer, MeshRenderer, SkinnedMeshRenderer, TrailRenderer and SkinQuality: nothing is drawn, settings are kept.
+using System;
+
 namespace UnityEngine
 {
 	public enum SkinQuality
@@ -12,7 +14,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material[] shared = new Material[0];
-		bool instanced;
+		[NonSerialized] bool instanced;
 
 		public bool enabled { get; set; } = true;
 		public bool castShadows { get; set; } = true;

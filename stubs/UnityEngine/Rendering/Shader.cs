@@ -12,8 +12,6 @@ namespace UnityEngine
 			this.name = name;
 		}
 
-		public int renderQueue { get; set; } = 2000;
-
 		/// <summary>Every name finds one shared shader of that name.</summary>
 		public static Shader Find(string name)
 		{
