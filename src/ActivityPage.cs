@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Game;
-using Debug = UnityEngine.Debug;
 using UnityEngine;
 
 /// <summary>

@@ -172,7 +172,7 @@ public class CardBagManager : MonoBehaviour
         leastRankUpTearCard = new List<int>();
         foreach (Card card in MainUIGeneral.GetCardAlbumList())
         {
-            if (card.Info.Usage == CardInfo.UsageValue.DA_NormalSCard|| card.Info.Usage == CardInfo.UsageValue.DA_SpecialSCard)//技能卡或特殊卡
+            if (card.Info.Usage == UsageType.BookForRank|| card.Info.Usage == UsageType.RankUpCost)//技能卡或特殊卡
 			{
                 if(CommonData.Instance.ExtraMaterialTable.Data.ContainsKey(card.InfoID))//如果是卡片碎片
                 {

@@ -3824,7 +3824,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
 
             if (flash)
             {
-                OnEventSFX("sfx_skill_star");
+                OnEventSFX("sfx_skill_star", 0f, GetAnimaitonSpeed());
                 GameSoundManager.Instance.PlayOneShot("K3_supercombo", APControl.position);
             }
             // Division binds first: (0.8 / attack speed) * buff * base * influence. Example:
@@ -3834,7 +3834,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         }
         else if (charAttr.IsFriend && flash)
         {
-            OnEventSFX("sfx_skill_star");
+            OnEventSFX("sfx_skill_star", 0f, GetAnimaitonSpeed());
             GameSoundManager.Instance.PlayOneShot("K3_supercombo", APControl.position);
         }
     }
@@ -3918,7 +3918,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
             PauseController.Instance.SlowAnimation(true, 0.3f, gameObject);
             Invoke("_ShowTimeMusoSkillEnd", 0.8f);
         }
-        OnEventSFX("sfx_skill_star");
+        OnEventSFX("sfx_skill_star", 0f, GetAnimaitonSpeed());
         GameSoundManager.Instance.PlayOneShot("K3_supercombo", APControl.position);
     }
 

@@ -56,6 +56,6 @@ public class Gleg : GUtTable
 
 	public override string ToString()
 	{
-		return dict.Flatten().FormatJson("    ", int.MaxValue);
+		return CJsonHelper.FormatJson(CommandLine.Flatten(dict, false), "    ", int.MaxValue);
 	}
 }

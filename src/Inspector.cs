@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using Component = UnityEngine.Component;
 using System.Linq;
 using System.Reflection;
 

@@ -212,7 +212,7 @@ public class LoginPage : UIPageManager.UIPage
             ProceedLogin(OneSDKLogin);
             break;
         default:
-            if (Game.GameApp.Instance.IsDorreNix)
+            if (Game.GameApp.Instance.IsOnNet)
             {
                 switch (this.UserLoginKind)
                 {
@@ -693,7 +693,7 @@ public class LoginPage : UIPageManager.UIPage
             {
                 // The kind is saved only when none was saved before, so an existing choice is
                 // never overwritten.
-                if (Game.GameApp.Instance.IsDorreNix && UserLoginKind == LoginKind.Undefined)
+                if (Game.GameApp.Instance.IsOnNet && UserLoginKind == LoginKind.Undefined)
                 {
                     UserLoginKind = LoginKind.Guest;
                 }

@@ -61,7 +61,7 @@ public class OnlineAnnouncement : UIPageManager.UIPage
 	/// Pop mode is used only when pop-ups are wanted and the full board is not; if both flags are
 	/// set the board is shown first and pop-ups come on a later pass.
 	/// </summary>
-	private Bulletin.Kind shopType { get { return (needToShowPopBulletin && !needToShowBulletin) ? Bulletin.Kind.Pop : Bulletin.Kind.Bulletin;}}
+	private Bulletin.Kind shopType { get { return (needToShowPopBulletin && !needToShowBulletin) ? Bulletin.Kind.Pop : Bulletin.Kind.Common;}}
 	private bool needToShowPopBulletin { get { return GameApp.Instance.ShowPopBulletin; }}
 	private bool needToShowBulletin { get { return GameApp.Instance.ShowBulletin; }}
 
@@ -98,7 +98,7 @@ public class OnlineAnnouncement : UIPageManager.UIPage
 		}
 
 		// When the player has chosen to hide pop-ups, the flags are switched so shopType turns to
-		// Bulletin and the full board is shown.
+		// Common and the full board is shown.
 		if (OnlineAnnouncement.ToDayShow == 1) {
 			GameApp.Instance.ShowPopBulletin = false;
 			GameApp.Instance.ShowBulletin = true;
@@ -166,7 +166,7 @@ public class OnlineAnnouncement : UIPageManager.UIPage
 		{
 			// When the board closes while pop-ups are still wanted, nextPage points back to this
 			// page so the pop-up pass opens next.
-			if (shopType == Bulletin.Kind.Bulletin && this.needToShowPopBulletin)
+			if (shopType == Bulletin.Kind.Common && this.needToShowPopBulletin)
 			{
 				GameApp.Instance.ShowBulletin = false;
 				// 把下一頁改回OnlineAnnouncement，才可以看到另一個排程
@@ -540,7 +540,7 @@ public class OnlineAnnouncement : UIPageManager.UIPage
 	/// </summary>
 	private void PlayContents()
 	{
-		if (this.shopType == Bulletin.Kind.Bulletin)
+		if (this.shopType == Bulletin.Kind.Common)
 		{
 			clearTexture ();
 
@@ -571,7 +571,7 @@ public class OnlineAnnouncement : UIPageManager.UIPage
 	{	
 		// The container is placed annShiftY down; annShiftY drops by the container's height, so
 		// the next one goes below it.
-		GameObject container = NGUITools.AddChild(this.ScrollView.gameObject, new UnityEngine.Object());
+		GameObject container = NGUITools.AddChild(this.ScrollView.gameObject);
 		container.AddComponent<UIDragScrollView>();
 		BulletinContainer bulletin = container.AddComponent<BulletinContainer>();
 

@@ -184,7 +184,7 @@ public class PvpStorePage : UIPageManager.UIPage
         pvpStoreTop.GetComponent<PvpStoreTop>().infoSprite.spriteName = "kf_n1_p037_2";
         // The cost table is indexed by the number of the next reset, not the resets already done.
         // After 2 resets today the label shows entry 3.
-        pvpStoreTop.GetComponent<PvpStoreTop>().resetCost.text = string.Format(CommonData.Instance.MoreNumTable.GetMoreNumData((int)MoreNum.PvpStoreResetCost)[PlayerData.Instance.pvpShop.ResetCount(Pvp.PvpShopType.RankBattle) + 1].ToString());
+        pvpStoreTop.GetComponent<PvpStoreTop>().resetCost.text = string.Format(CommonData.Instance.MoreNumTable.GetMoreNumData(200001)[PlayerData.Instance.pvpShop.ResetCount(Pvp.PvpShopType.RankBattle) + 1].ToString());
         pvpStoreTop.GetComponent<PvpStoreTop>().resetCostSprite.spriteName = "kf_n1_p006";
         pvpStoreTop.GetComponent<PvpStoreTop>().info.text = CommonData.Instance.TranslatedString(5000271);
         pvpStoreTop.GetComponent<PvpStoreTop>().integrationLabel.text = CommonData.Instance.TranslatedString(5000272);
@@ -696,12 +696,12 @@ public class PvpStorePage : UIPageManager.UIPage
                               string.Format(MainUIGeneral.FormatString(8000004), (PlayerData.Instance.pvpShop.ResetCount(Pvp.PvpShopType.RankBattle) + 1).ToString()) +
                               "\n\n" +
                               CommonData.Instance.TranslatedString(8000002) +
-                              string.Format(MainUIGeneral.FormatString(8000007), CommonData.Instance.MoreNumTable.GetMoreNumData((int)MoreNum.PvpStoreResetCost)[PlayerData.Instance.pvpShop.ResetCount(Pvp.PvpShopType.RankBattle) + 1].ToString()),
+                              string.Format(MainUIGeneral.FormatString(8000007), CommonData.Instance.MoreNumTable.GetMoreNumData(200001)[PlayerData.Instance.pvpShop.ResetCount(Pvp.PvpShopType.RankBattle) + 1].ToString()),
                               CommonData.Instance.TranslatedString(5000660), delegate ()
             {
                 // The cost is read again when the player confirms, since gold or the reset count
                 // may have changed while the dialog was open.
-                if (CommonData.Instance.MoreNumTable.GetMoreNumData((int)MoreNum.PvpStoreResetCost)[PlayerData.Instance.pvpShop.ResetCount(Pvp.PvpShopType.RankBattle) + 1] > GameApp.Instance.SelfData.GoldCoin)
+                if (CommonData.Instance.MoreNumTable.GetMoreNumData(200001)[PlayerData.Instance.pvpShop.ResetCount(Pvp.PvpShopType.RankBattle) + 1] > GameApp.Instance.SelfData.GoldCoin)
                 {
                     UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031),
                                       CommonData.Instance.TranslatedString(5001111),

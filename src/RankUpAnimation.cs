@@ -36,6 +36,6 @@ public class RankUpAnimation : CardPageAnimation
 
     void OnDestroy()
     {
-        this.ClearAllObjectPoint();
+        MRelease.ClearAllObjectPoint(this);
     }
 }

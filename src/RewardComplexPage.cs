@@ -880,6 +880,18 @@ public class RewardComplexPage : UIPageManager.UIPage
     /// DailyRewardPage comes first, so these ordinals are one higher than the matching m_iCamp
     /// values and cannot be cast between them.
     /// </summary>
+    /// <summary>
+    /// PageID values, in tab order; DailyReward is the start-reward (daily login) tab.
+    /// </summary>
+    public enum NowPage
+    {
+        LevelReward,
+        DailyReward,
+        Online,
+        ShareToFBReward,
+        FBInvite,
+    }
+
     private enum Type
     {
         DailyRewardPage,

@@ -137,7 +137,7 @@ public class SystemPage : UIPageManager.UIPage, AnnouncementPage.Caller
                     }), "kf_k06_p04"), new SystemPage.ItemData(5001208, new System.Action(FanPage), null, "kf_k06_p06"), new SystemPage.ItemData(5001215, new System.Action(AppraiseScore), null, "kf_k06_p06_star"), new SystemPage.ItemData(5001204, new System.Action(ReportIssues), null, "kf_k06_p03"), new SystemPage.ItemData(5001501, new System.Action(BindUserBtn), new SystemPage.ItemData.ValidateFN(() => {
                     return (GameApp.Instance.CheckFlag("PelvoNoSDKLogin") || GameSettings.WeiboLogin);
                     }), "kf_k06_p07"), new SystemPage.ItemData(5005001, new System.Action(ExchangeCoupon), new SystemPage.ItemData.ValidateFN(() => {
-                    return GameApp.Instance.IsDorreNix;
+                    return GameApp.Instance.IsOnNet;
                     }), "kf_k06_p05"), new SystemPage.ItemData(5005001, new System.Action(ExchangePromoCode), new SystemPage.ItemData.ValidateFN(() => {
                     return GameApp.Instance.IsUnityGame;
                     }), "kf_k06_p05"), new SystemPage.ItemData(5001240, new System.Action(pelvoNoLogout), new SystemPage.ItemData.ValidateFN(() => {
@@ -157,7 +157,7 @@ public class SystemPage : UIPageManager.UIPage, AnnouncementPage.Caller
                 }), "kf_k06_p04"), new SystemPage.ItemData(5001208, new System.Action(FanPage), null, "kf_k06_p06"), new SystemPage.ItemData(5001215, new System.Action(AppraiseScore), null, "kf_k06_p06_star"), new SystemPage.ItemData(5001204, new System.Action(ReportIssues), null, "kf_k06_p03"), new SystemPage.ItemData(5001501, new System.Action(BindUserBtn), new SystemPage.ItemData.ValidateFN(() => {
                 return (GameApp.Instance.CheckFlag("PelvoNoSDKLogin") || GameSettings.WeiboLogin);
                 }), "kf_k06_p07"), new SystemPage.ItemData(5005001, new System.Action(ExchangeCoupon), new SystemPage.ItemData.ValidateFN(() => {
-                return GameApp.Instance.IsDorreNix;
+                return GameApp.Instance.IsOnNet;
                 }), "kf_k06_p05"), new SystemPage.ItemData(5005001, new System.Action(ExchangePromoCode), new SystemPage.ItemData.ValidateFN(() => {
                 return GameApp.Instance.IsUnityGame;
                 }), "kf_k06_p05"), new SystemPage.ItemData(5001240, new System.Action(pelvoNoLogout), new SystemPage.ItemData.ValidateFN(() => {

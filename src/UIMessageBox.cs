@@ -1969,14 +1969,12 @@ public class UIMessageBox : UIPageControl
 
     public static UIMessageBox Show(UIPanel parentPanel, ETitle title, EMessage information, ESelection okBtn, System.Action ok)
     {
-        return Show(parentPanel, CommonData.Instance.TranslatedString((int)title), CommonData.Instance.TranslatedString((int)information),
-            CommonData.Instance.TranslatedString((int)okBtn), ok);
+        return Show(parentPanel, (int)title, (int)information, (int)okBtn, ok);
     }
 
     public static UIMessageBox Show(UIPanel parentPanel, ETitle title, EMessage information, ESelection okBtn, System.Action ok, ESelection cancellBtn, System.Action cancel)
     {
-        return Show(parentPanel, CommonData.Instance.TranslatedString((int)title), CommonData.Instance.TranslatedString((int)information),
-            CommonData.Instance.TranslatedString((int)okBtn), ok, CommonData.Instance.TranslatedString((int)cancellBtn), cancel);
+        return Show(parentPanel, (int)title, (int)information, (int)okBtn, ok, (int)cancellBtn, cancel);
     }
     
     public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string okBtn, System.Action ok, string cancellBtn, System.Action cancel,bool isLogout)

@@ -16,6 +16,13 @@ namespace Game
         public const int MaxUpdateCardPropertyNum = 25; // 卡片更新屬性最大量
         public const int MaxCrossPvpCardNum = 6;	// 跨服Pvp出戰卡格
         /// <summary>
+        /// Weapon types (CardInfo.WeaponType) the card screens set apart.
+        /// </summary>
+        public static class CombatWeaponType
+        {
+            public const int Animal = 22;   // kept out of the team's equipment list
+        }
+        /// <summary>
         /// This is not a constant. It follows the player's current card groups, so it only holds
         /// once player data is loaded.
         /// </summary>

@@ -39,7 +39,7 @@ namespace Game
 		public override string ToString()
 		{
 			return string.Format("{{\"id\":{0}, \"nameId\":{1}, \"icon\":{2}, \"items\":{3}}}",
-					id, nameId, icon, _items.Flatten());
+					id, nameId, icon, CommandLine.Flatten(_items, false));
 		}
 
 		// static table
@@ -71,7 +71,7 @@ namespace Game
 
 			public override string ToString()
 			{
-				return packs.Flatten().FormatJson();
+				return CJsonHelper.FormatJson(CommandLine.Flatten(packs, false));
 			}
 
 			public class GiftPackItemTable : GUtTable

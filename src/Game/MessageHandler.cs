@@ -130,7 +130,7 @@ public partial class MessageHandler
         /// <summary>
         /// The array is sized to the number of enchant types, so every type in range has a slot.
         /// </summary>
-        public int[] m_EnchantValue = new int[(int)Card.EquipEnchantType.EnchantNum];
+        public int[] m_EnchantValue = new int[(int)Card.EquipEnchantType.MAX];
 
         public int[] EnchantValue
         {
@@ -143,7 +143,7 @@ public partial class MessageHandler
         /// </summary>
         public int GetEnchantValue(Card.EquipEnchantType attrType)
         {
-            return (int)attrType >= 0 && (int)attrType < (int)Card.EquipEnchantType.EnchantNum
+            return (int)attrType >= 0 && (int)attrType < (int)Card.EquipEnchantType.MAX
                 ? m_EnchantValue[(int)attrType]
                 : 0;
         }
@@ -361,7 +361,7 @@ namespace Game
                 stream.Serialize("totem4", ref card.TotemList[3]);
                 stream.Serialize("totem5", ref card.TotemList[4]);
                 stream.Serialize("totem6", ref card.TotemList[5]);
-                for (int i = 0; i < Card.ShieldCount; i++)
+                for (int i = 0; i < Card.SHIELD_SLOT_COUNT; i++)
                 {
                     stream.Serialize("shield" + (i + 1).ToString(), ref card.ShieldList[i]);
                 }
@@ -384,7 +384,7 @@ namespace Game
                 // that follows.
                 totemSkill.Clear();
                 stream.Serialize("equipEnchantValue", ref totemSkill);
-                int[] values = new int[(int)Card.EquipEnchantType.EnchantNum];
+                int[] values = new int[(int)Card.EquipEnchantType.MAX];
                 // A non-empty enchant array must hold at least four values. An empty or absent one
                 // leaves all enchant values at 0.
                 if (!totemSkill.IsNull() && totemSkill.list.Count > 0)
@@ -506,7 +506,7 @@ namespace Game
                 totemSkill.Clear();
 
                 totemSkill = list[31];
-                int[] values = new int[(int)Card.EquipEnchantType.EnchantNum];
+                int[] values = new int[(int)Card.EquipEnchantType.MAX];
                 if (!totemSkill.IsNull() && totemSkill.list.Count > 0)
                 {
                     values[0] = (int)totemSkill[0].n;
@@ -578,7 +578,7 @@ namespace Game
                 }
 
                 IList equip = CJsonValue.Get("equipEnchantValue") as IList;
-                int[] values = new int[(int)Card.EquipEnchantType.EnchantNum];
+                int[] values = new int[(int)Card.EquipEnchantType.MAX];
                 if (equip != null && equip.Count > 0)
                 {
                     values[0] = Convert.ToInt32(equip[0]);
