@@ -201,7 +201,7 @@ public class AnimationHandler : MonoBehaviour
 		}
 	}
 
-	protected void OnEventSFX(string sfx_name, float lift_time, float speed)
+	protected void OnEventSFX(string sfx_name, float lift_time = 0f, float speed = 1f)
 	{
 		if (!string.IsNullOrEmpty(sfx_name))
 		{
@@ -308,7 +308,7 @@ public class AnimationHandler : MonoBehaviour
 	/**
 	 * @param destroy_time(s) If the value is 0.0f, then set 5.0s.
 	 */
-	protected void _SetSFXPosition(GameObject sfx, float destroy_time, bool is_parent)
+	protected void _SetSFXPosition(GameObject sfx, float destroy_time, bool is_parent = false)
 	{
 		if (sfx == null)
 		{

@@ -1153,7 +1153,7 @@ public class BountyChallengePage : UIPageManager.UIPage , PvpMessagePage.Caller,
             }
             else
             {
-                UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5070042), string.Empty, CommonData.Instance.TranslatedString(5000660));
+                UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5070042), string.Empty, CommonData.Instance.TranslatedString(5000660), null);
                 doBuyCoin = false;
                 doAction = false;
             }
@@ -1340,7 +1340,7 @@ public class BountyChallengePage : UIPageManager.UIPage , PvpMessagePage.Caller,
                 {
                     if (Item.IsLock)
                     {
-                        UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5001714), string.Empty, CommonData.Instance.TranslatedString(5000660));
+                        UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5001714), string.Empty, CommonData.Instance.TranslatedString(5000660), null);
                         doAction = false;
                     }
                     else
@@ -1355,20 +1355,20 @@ public class BountyChallengePage : UIPageManager.UIPage , PvpMessagePage.Caller,
                         }
                         else
                         {
-                            UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5001713), string.Empty, CommonData.Instance.TranslatedString(5000660));
+                            UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5001713), string.Empty, CommonData.Instance.TranslatedString(5000660), null);
                             doAction = false;
                         }
                     }
                 }
                 else
                 {
-                    UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5001716), string.Empty, CommonData.Instance.TranslatedString(5000660));
+                    UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5001716), string.Empty, CommonData.Instance.TranslatedString(5000660), null);
                     doAction = false;
                 }
             }
             else
             {
-                UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5001710), string.Empty, CommonData.Instance.TranslatedString(5000660));
+                UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5001710), string.Empty, CommonData.Instance.TranslatedString(5000660), null);
                 doAction = false;
             }            
         }
@@ -2297,7 +2297,7 @@ public class BountyChallengePage : UIPageManager.UIPage , PvpMessagePage.Caller,
         }
         else
         {
-            UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5070041), string.Empty, CommonData.Instance.TranslatedString(5000660));
+            UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5070041), string.Empty, CommonData.Instance.TranslatedString(5000660), null);
             doBuyCoin = false;
             doAction = false;
         }
@@ -2389,7 +2389,7 @@ public class BountyChallengePage : UIPageManager.UIPage , PvpMessagePage.Caller,
 
     public void ShowCardStateErrorMsg()
     {
-        UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5001716), string.Empty, CommonData.Instance.TranslatedString(5000660));
+        UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5001716), string.Empty, CommonData.Instance.TranslatedString(5000660), null);
     }
 
     public void ShowErrorMsg()

@@ -731,7 +731,7 @@ public class CardButton : MonoBehaviour
         });
     }
 
-    public void ShowGuildMemberCardButton(Game.Card card, bool flag)
+    public void ShowGuildMemberCardButton(Game.Card card, bool flag = true)
     {
         this.ButtonCard = card;
         EnableState = CardEnable.Disable;

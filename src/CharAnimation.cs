@@ -3847,7 +3847,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
     {
         if (IsPC() || ((charAttr && charAttr._bBoss > 1 || charAttr.IsFriend)))
         {
-            PauseController.Instance.SlowAnimation(false);
+            PauseController.Instance.SlowAnimation(false, 1f);
         }
 
         SmoothFollow camera = Camera.main.gameObject.GetComponent<SmoothFollow>();

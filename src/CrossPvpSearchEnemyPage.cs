@@ -239,7 +239,7 @@ public class CrossPvpSearchEnemyPage : UIPageManager.UIPage
         Pvp.rule = Pvp.PvpRule.CrossPvp;
         FightingFormula.CalculateCard = teams;
         FightingFormula.SanitLevel = PlayerData.Instance.MilitarySaintLevel;
-        return FightingFormula.CardGroupPower();
+        return FightingFormula.CardGroupPower(FightingFormula.CalculateCard, FightingFormula.SanitLevel);
     }
 
     private int GetOpponentPower()
@@ -256,7 +256,7 @@ public class CrossPvpSearchEnemyPage : UIPageManager.UIPage
         Pvp.rule = Pvp.PvpRule.CrossPvp;
         FightingFormula.CalculateCard = teams;
         FightingFormula.SanitLevel = Pvp.opponent.militarySaintLevel;
-        return FightingFormula.CardGroupPower();
+        return FightingFormula.CardGroupPower(FightingFormula.CalculateCard, FightingFormula.SanitLevel);
     }
 
     /// <summary>

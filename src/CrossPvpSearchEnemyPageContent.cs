@@ -146,7 +146,7 @@ public class CrossPvpSearchEnemyPageContent : MonoBehaviour
 		property.isUsing = false;
 		property.isLockShow = false;
 		property.isBottomShow = false;
-		cmpCardBtn.ShowCardButton(property, createNew: false);
+		cmpCardBtn.ShowCardButton(property, asyncLoad: false);
 		// The level display is switched on after ShowCardButton so it stays visible for these
 		// preview cards.
 		cmpCardBtn.cardLV.gameObject.SetActive(true);

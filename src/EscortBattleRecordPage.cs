@@ -142,7 +142,7 @@ public class EscortBattleRecordPage : UIPageManager.UIPage
 			property.isLockShow = false;
 			property.accountID = accountID;
 			cardBtn.ShowCardButton(property);
-			cardBtn.EnableSurpassPoint(isEnabled: false);
+			cardBtn.EnableSurpassPoint(enable: false);
 			// The card button's own event is turned off and its click handlers are cleared, so a
 			// tap only opens the info page for that account.
 			cardBtn.dontAddCardButtonEvent = true;

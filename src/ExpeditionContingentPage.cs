@@ -1944,7 +1944,7 @@ public class ExpeditionContingentPage : UIPageManager.UIPage
                 FakeHiding();
 
                 FriendSkillPage FriendSkillpage = Main.Instance.PageManager.PushPage("FriendSkillPage") as FriendSkillPage;
-                FriendSkillpage.SetUpByExpeditionModelLoad(Pvp.ExpeditionID, modelload);
+                FriendSkillpage.SetUpByExpeditionModelLoad(Pvp.ExpeditionID, modelload, false);
 
                 UIButtonRecordTable.Instance.sendRecord(UIButtonRecordTable.pageName.ExpeditionContingentPage, UIButtonRecordTable.buttonName.ExpeditionFriendSkill);
             }

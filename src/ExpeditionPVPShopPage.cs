@@ -635,30 +635,30 @@ public class ExpeditionPVPShopPage : UIPageManager.UIPage
             // Clicking the girl picks a random line, and its order comes from the table.
             case (int)TalkEventType.OnPageEnter:
                 TalkOrder = 0;
-                CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, out TalkID, out GroupID);
+                CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, ref TalkID, ref GroupID);
                 SetPlayAnimation(GroupID);
                 TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;
                 break;
             case (int)TalkEventType.OnClickGirl:
-                CommonData.Instance.ShopTalkTable.GetRandomTalk(ShopType, TalkType, out TalkID, out GroupID, out TalkOrder);
+                CommonData.Instance.ShopTalkTable.GetRandomTalk(ShopType, TalkType, ref TalkID, ref GroupID, ref TalkOrder);
                 SetPlayAnimation(GroupID);
                 TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;
                 break;
             case (int)TalkEventType.OnBuyCard:
                 TalkOrder = 0;
-                CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, out TalkID, out GroupID);
+                CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, ref TalkID, ref GroupID);
                 SetPlayAnimation(GroupID);
                 TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;
                 break;
             case (int)TalkEventType.OnPageExit:
                 TalkOrder = 0;
-                CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, out TalkID, out GroupID);
+                CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, ref TalkID, ref GroupID);
                 SetPlayAnimation(GroupID);
                 TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;
                 break;
             case (int)TalkEventType.OnResetShop:
                 TalkOrder = 0;
-                CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, out TalkID, out GroupID);
+                CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, ref TalkID, ref GroupID);
                 SetPlayAnimation(GroupID);
                 TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;
                 break;

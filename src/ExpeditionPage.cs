@@ -813,7 +813,7 @@ public class ExpeditionPage : UIPageManager.UIPage
 								CDaemon.DelayCall(0.1f, delegate
 								{
 									this.GetReward(silverCoin, expeditionCoin);
-								}, false);
+								});
 							})
 						});
 						this.CheckRefreshBtn();

@@ -76,7 +76,7 @@ public class FriendAddDialog : MonoBehaviour
 		}
 	}
 
-	public static FriendAddDialog Show(GameObject parent, ContactInfo info, BtnClicked ok, BtnClicked cancel)
+	public static FriendAddDialog Show(GameObject parent, ContactInfo info, BtnClicked ok, BtnClicked cancel = null)
 	{
 		FriendAddDialog component = NGUITools.AddChild(parent, Resources.Load("UILocal/Prefabs/FriendAddPanel") as GameObject).GetComponent<FriendAddDialog>();
 		component.transform.localPosition = new Vector3(0f, -65f, -25f);

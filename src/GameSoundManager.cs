@@ -271,7 +271,7 @@ public class GameSoundManager : MonoBehaviour
         return _pUISEPlayer;
     }
 
-    public void Play(GameSound player, string name, bool loop, bool force=false)
+    public void Play(GameSound player, string name, bool loop = false, bool force=false)
     {
         if (player == null || _bSoundMuted) return;
 
@@ -336,7 +336,7 @@ public class GameSoundManager : MonoBehaviour
     int m_iMaxSE = 1;
     Dictionary<string, List<GameObject>> m_mapSE = new Dictionary<string, List<GameObject>>();
     bool needUnloadAsset = true;
-    public void PlaySE(string name, float fDelay)
+    public void PlaySE(string name, float fDelay = 0f)
     {
         if (Instance._bSoundMuted)
             return;

@@ -405,7 +405,7 @@ public class GemPage : UIPageManager.UIPage
                     // FakeHiding only sets the content alpha to 0, so this page keeps its state
                     // underneath the pushed page. BackShow shows it again.
                     FakeHiding();
-                    GameObject replacePage = manager.PushPage("ReplaceWeaponPage");
+                    GameObject replacePage = manager.PushPage("ReplaceWeaponPage").gameObject;
                     replacePage.GetComponent<ReplaceWeaponPage>().PassShowData(_infoCard, _index + 3);
                 });
             }
@@ -424,7 +424,7 @@ public class GemPage : UIPageManager.UIPage
             CDaemon.CallAfterFrames(10, () =>
             {
                 FakeHiding();
-                GameObject replacePage = manager.PushPage("ReplaceWeaponPage");
+                GameObject replacePage = manager.PushPage("ReplaceWeaponPage").gameObject;
                 replacePage.GetComponent<ReplaceWeaponPage>().PassShowData(_infoCard, _index + 3);
             });
             UIButtonRecordTable.Instance.sendRecord(UIButtonRecordTable.pageName.GemPage, UIButtonRecordTable.buttonName.EnterChangeGemPage);

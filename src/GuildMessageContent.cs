@@ -457,7 +457,7 @@ public class GuildMessageContent : MonoBehaviour {
         {
             CardButton cb = RewardDistriCard.GetComponent<CardButton>();
             Game.Card card = MainUIGeneral.GenerateDefaultCard(GiftId, false);
-            cb.ShowAtlasCardButton(card);
+            cb.ShowAtlasCardButton(card, true);
             rewardCard = card;
             UIButton button = RewardDistriCard.GetComponent<UIButton>();
             // Clears earlier handlers so repeated calls do not stack click events.

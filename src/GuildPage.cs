@@ -106,8 +106,8 @@ public class GuildPage : UIPageManager.UIPage {
     void GotoMainPage()
     {
         CourseManager.Instance.NextStepForSendMessage();
-        manager.PopPagesTo(0, null);
-        manager.PushPage("MainPage", 0);
+        manager.PopPagesTo(0);
+        manager.PushPage("MainPage");
     }
     /// <summary>
     /// Fixed indices into the WidgetsCollector list; the prefab order must match.
@@ -170,8 +170,8 @@ public class GuildPage : UIPageManager.UIPage {
         else
         {
             UIButtonRecordTable.Instance.sendRecord(UIButtonRecordTable.pageName.MainPage, UIButtonRecordTable.buttonName.enterGuildMainPage, false);
-            Main.Instance.PageManager.PopPagesTo(0, null);
-            GuildMainPage gpage = Main.Instance.PageManager.PushPage("GuildMainPage", 0).GetComponent<GuildMainPage>();
+            Main.Instance.PageManager.PopPagesTo(0);
+            GuildMainPage gpage = Main.Instance.PageManager.PushPage("GuildMainPage").GetComponent<GuildMainPage>();
             // The main page keeps a reference back to this page for its own callbacks.
             gpage.guildPage = GetComponent<GuildPage>();
         }
@@ -257,8 +257,8 @@ public class GuildPage : UIPageManager.UIPage {
         }
         else
         {
-            manager.PopPagesTo(0, null);
-            manager.PushPage("StoreCoinSelectPage", 0);
+            manager.PopPagesTo(0);
+            manager.PushPage("StoreCoinSelectPage");
         }
     }
 
@@ -407,8 +407,8 @@ public class GuildPage : UIPageManager.UIPage {
 	void OnBackClicked()
     {
         UnityEngine.Object.DestroyImmediate(anitop);
-        manager.PopPagesTo(0, null);
-        manager.PushPage("MainPage", 0);
+        manager.PopPagesTo(0);
+        manager.PushPage("MainPage");
         
 
 	}

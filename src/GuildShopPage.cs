@@ -882,30 +882,30 @@ public class GuildShopPage : UIPageManager.UIPage
 		{
 		case 5001:
 			TalkOrder = 0;
-			CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, out TalkID, out GroupID);
+			CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, ref TalkID, ref GroupID);
 			SetPlayAnimation(GroupID);
 			TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;
 			break;
 		case 5002:
-			CommonData.Instance.ShopTalkTable.GetRandomTalk(ShopType, TalkType, out TalkID, out GroupID, out TalkOrder);
+			CommonData.Instance.ShopTalkTable.GetRandomTalk(ShopType, TalkType, ref TalkID, ref GroupID, ref TalkOrder);
 			SetPlayAnimation(GroupID);
 			TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;
 			break;
 		case 5003:
 			TalkOrder = 0;
-			CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, out TalkID, out GroupID);
+			CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, ref TalkID, ref GroupID);
 			SetPlayAnimation(GroupID);
 			TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;
 			break;
 		case 5004:
 			TalkOrder = 0;
-			CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, out TalkID, out GroupID);
+			CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, ref TalkID, ref GroupID);
 			SetPlayAnimation(GroupID);
 			TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;
 			break;
 		case 5005:
 			TalkOrder = 0;
-			CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, out TalkID, out GroupID);
+			CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, ref TalkID, ref GroupID);
 			SetPlayAnimation(GroupID);
 			TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;
 			break;

@@ -198,7 +198,7 @@ public class HUDHPBar : MonoBehaviour
     /// <summary>
     /// The assignment in the test records the visible state. Showing resets the auto-hide timer.
     /// </summary>
-    public void ShowBar(bool b, bool bSetArrowMark)
+    public void ShowBar(bool b, bool bSetArrowMark = false)
     {
         if (show = b)
         {

@@ -83,7 +83,7 @@ public class HUDPlayerRewards : MonoBehaviour
 		UpdateMoneyLabel();
 	}
 
-    public void AddNewReward(int _iQuality,bool bPlaySFX,int iSFXType,int iStars)
+    public void AddNewReward(int _iQuality,bool bPlaySFX = false,int iSFXType = 0,int iStars = 0)
     {
         // Out-of-range qualities are ignored.
         if (_iQuality > -1 && qualityLable.Length > _iQuality)

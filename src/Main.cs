@@ -2114,7 +2114,7 @@ public class Main : MonoBehaviour
 
     public void ShowUILoadingBox(string identify, float delay)
     {
-        topFrame.ShowUILoadingBox(identify, delay);
+        topFrame.ShowUILoadingBox(identify, delay, false);
     }
 
     public void ShowUILoadingBox(string identify, float delay, bool backgroundState)
@@ -3417,7 +3417,7 @@ public class Main : MonoBehaviour
         }
     }
 
-    public void CheckPage(GameObject obj)
+    public void CheckPage(GameObject obj = null)
     {
         int EventGiftIndex = 0;
         if (ShowGiftEventList.Count > 0 && !GameApp.Instance.SelfData.Flags.Contains("DailyShowEventGiftOff"))

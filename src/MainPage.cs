@@ -1812,7 +1812,7 @@ public class MainPage : UIPageManager.UIPage
     #region 按鈕程序部分
     private void SetupAniTop()
     {
-        UIGeneralTopTitle top = UIGeneralTopTitle.ShowTopTitle(contents, CommonData.Instance.TranslatedString(5000431));
+        UIGeneralTopTitle top = UIGeneralTopTitle.ShowTopTitle(contents, CommonData.Instance.TranslatedString(5000431), null, null, null, null, null, true);
         top.gameObject.name = "Ani_Top";
     }
 

@@ -620,7 +620,7 @@ public partial class MessageHandler
     /// <summary>
     /// 消息。回调检测。
     /// </summary>
-    public void sendResponse(bool responseOK)
+    public void sendResponse(bool responseOK = true)
     {
         // The response check is sent only when the server flag "ResponseCheckOn" is set. Its reply
         // is ignored.

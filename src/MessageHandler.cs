@@ -277,7 +277,7 @@ public partial class MessageHandler
             // player creation.
             if (msg.m_Exists)
             {
-                Game.GameApp.Instance.SelfData.DeserializeFromJson(msg.m_Data);
+                Game.GameApp.Instance.SelfData.DeserializeFromJson(msg.m_Data, msg.detail);
 
                 // Guild data is deserialized only when the guild list is non-empty, but membership
                 // is always applied.

@@ -1831,7 +1831,7 @@ public class NPCAI : MonoBehaviour
 
             if (pMissionInfo != null)
             {
-                pMissionInfo.ShowMission(sMsg, 2.5f);
+                pMissionInfo.ShowMission(sMsg, 2.5f, 0, false, false, false);
             }
         }
     }

@@ -276,7 +276,7 @@ public class PeddlerPage : UIPageManager.UIPage
 		all_data.Clear ();
 	}
 
-	GameObject peddlerPanel;
+	public GameObject peddlerPanel;
 	WidgetsCollector widgetCollector;
 	public TouchScrollPanel itemPanel;
 	List<GameObject> peddlerStoreItem;

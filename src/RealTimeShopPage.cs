@@ -803,34 +803,34 @@ public class RealTimeShopPage : UIPageManager.UIPage
         if (TalkType == 7001)
         {
             TalkOrder = 0;
-            CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, out TalkID, out GroupID);
+            CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, ref TalkID, ref GroupID);
             SetPlayAnimation(GroupID);
             TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;            
         }
         else if (TalkType == 7002)
         {
-            CommonData.Instance.ShopTalkTable.GetRandomTalk(ShopType, TalkType, out TalkID, out GroupID, out TalkOrder);
+            CommonData.Instance.ShopTalkTable.GetRandomTalk(ShopType, TalkType, ref TalkID, ref GroupID, ref TalkOrder);
             SetPlayAnimation(GroupID);
             TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;            
         }
         else if (TalkType == 7003)
         {
             TalkOrder = 0;
-            CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, out TalkID, out GroupID);
+            CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, ref TalkID, ref GroupID);
             SetPlayAnimation(GroupID);
             TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;            
         }
         else if (TalkType == 7004)
         {
             TalkOrder = 0;
-            CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, out TalkID, out GroupID);
+            CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, ref TalkID, ref GroupID);
             SetPlayAnimation(GroupID);
             TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;                       
         }
         else if (TalkType == 7005)
         {
             TalkOrder = 0;
-            CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, out TalkID, out GroupID);
+            CommonData.Instance.ShopTalkTable.GetFixedTalk(ShopType, TalkType, ref TalkID, ref GroupID);
             SetPlayAnimation(GroupID);
             TalkLabel.GetComponent<UILabel>().text = CommonData.Instance.ShopTalkTipTable.Data[TalkID].Tip;
         }  

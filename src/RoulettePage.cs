@@ -514,7 +514,7 @@ public class RoulettePage : UIPageManager.UIPage
         for (int i = CommonData.Instance.RouletteRankTable.Data[LeaderboardRewardID].Count - 1; i >= 0; i--)
         {
             RankRewardItem t_Component = NGUITools.AddChild(rankingRewardBox.ItemGrid, Resources.Load("UILocal/Prefabs/RouletteRewardItem") as GameObject).GetComponent<RankRewardItem>();
-            t_Component.SetItemInfo(CommonData.Instance.RouletteRankTable.Data[LeaderboardRewardID][i].info, panel);
+            t_Component.SetItemInfo(CommonData.Instance.RouletteRankTable.Data[LeaderboardRewardID][i].info, panel, 0);
         }
         rankingRewardBox.ItemGrid.GetComponent<UIGrid>().cellHeight = 150;
         rankingRewardBox.ItemGrid.GetComponent<UIGrid>().Reposition();

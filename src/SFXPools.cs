@@ -39,7 +39,7 @@ public class SFXPools : MonoBehaviour {
 	/// <returns>The SFX.</returns>
 	/// <param name='name'>Name.</param>
 	/// <param name='fRemainTime'>Remain time.</param>
-	public GameObject GetSFX(string name, float fRemainTime)
+	public GameObject GetSFX(string name, float fRemainTime = 1.0f)
 	{
 		//取ABFmaincontroller,為了加載Sfx
 		if( m_pMainController == null )

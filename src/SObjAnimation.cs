@@ -205,7 +205,7 @@ public class SObjAnimation : AnimationHandler
 	{
 		// The reward message waits 2 s so it shows after the coins have been emitted.
 		yield return new WaitForSeconds(2f);
-		mainController.HUDPlayerReward.ShowMessage(2, money);
+		mainController.HUDPlayerReward.ShowMessage(2, money, 0, Vector2.zero, 0);
 	}
 
 	private void OnHurtWithEvent(CHurtInfo hurt_info)

@@ -1878,7 +1878,7 @@ public class STBContingentPage : UIPageManager.UIPage
             {
                 FakeHiding();
                 FriendSkillPage friendSkillPage = (Main.Instance.PageManager.PushPage("FriendSkillPage") as FriendSkillPage);
-                friendSkillPage.SetUpByModelLoad(TargetGroupID, modelload);
+                friendSkillPage.SetUpByModelLoad(TargetGroupID, modelload, false);
                 UIButtonRecordTable.Instance.sendRecord(UIButtonRecordTable.pageName.STBContingentPage, UIButtonRecordTable.buttonName.ExpeditionFriendSkill);
             }
             else if (btnObj == WuStatusBtn)

@@ -433,7 +433,7 @@ public class SortButtonPage : UIPageControl
         base.LeaveFunction(fn,durationTime);
     }
 
-    public override void LeaveFunction(UIPageEventHandler fn)
+    public override void LeaveFunction(UIPageEventHandler fn = null)
     {
         LeaveFunction(fn, animationDuration);
     }

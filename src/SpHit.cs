@@ -1,8 +1,8 @@
 /// <summary>
 /// SP gained from one hit, sent with OnAddSP/OnAddSP_Skill: hit count and the skill's SP rate.
 /// </summary>
-public class SpHit
+public struct SpHit
 {
     public int hit;
-    public float rate = 1f;
+    public float rate;
 }

@@ -293,7 +293,7 @@ public class SystemPage : UIPageManager.UIPage, AnnouncementPage.Caller
         else
         {
             Debug.Log("input is null");
-            UIMessageBox.ShowInputNullMessagBox(base.PagePanel, new Action[] { new System.Action(ShowInputMessageBox), new System.Action(InformationCancel) });
+            UIMessageBox.ShowInputNullMessagBox(PagePanel, new Action[] { new System.Action(ShowInputMessageBox), new System.Action(InformationCancel) });
         }
     }
 

@@ -88,7 +88,7 @@ public partial class TELRIRELMainController : MonoBehaviour {
 	/// no model but still walk poses, AI, skills and items. Duplicates are not filtered out. A
 	/// summon chain that leads back to the same monster would recurse without end.
 	/// </summary>
-	public void _PreloadOneEnemy(List<string> preload_list, int mon_id, int ai_id, int type) {
+	public void _PreloadOneEnemy(List<string> preload_list, int mon_id, int ai_id = 0, int type = 0) {
 		if (!CommonData.Instance.MonsterTable.Data.ContainsKey(mon_id))
 			return;
 		MonsterInfo mon_info = CommonData.Instance.MonsterTable.Data[mon_id];

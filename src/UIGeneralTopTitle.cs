@@ -182,7 +182,7 @@ public class UIGeneralTopTitle : MonoBehaviour
 		return component;
 	}
 
-	public static UIGeneralTopTitle ShowTop(GameObject parent, string titleName, UIGeneralTopTitle.btnCallBack LeftMsg, UIGeneralTopTitle.btnCallBack RightMsg, string[] Btns, string[] Names, List<EventDelegate.Callback> BtnMsgs, int Total, int LastClick, bool topback = false)
+	public static UIGeneralTopTitle ShowTop(GameObject parent, string titleName, UIGeneralTopTitle.btnCallBack LeftMsg, UIGeneralTopTitle.btnCallBack RightMsg, string[] Btns = null, string[] Names = null, List<EventDelegate.Callback> BtnMsgs = null, int Total = 0, int LastClick = 0, bool topback = false)
 	{
 		GameObject gameObject = NGUITools.AddChild(parent, Resources.Load("UILocal/Prefabs/TopTitle") as GameObject);
 		if (Main.Instance != null)
@@ -562,7 +562,7 @@ public class UIGeneralTopTitle : MonoBehaviour
 		return component.AniBotton = component;
 	}
 
-	public static UIGeneralTopTitle ShowCustomTopTitle(GameObject parent, string prefabPath, string title, string leftBtn, UIGeneralTopTitle.BtnCallBack leftMsg, string rightBtn, UIGeneralTopTitle.BtnCallBack rightMsg, string Name, bool titleSprite = true)
+	public static UIGeneralTopTitle ShowCustomTopTitle(GameObject parent, string prefabPath, string title, string leftBtn, UIGeneralTopTitle.BtnCallBack leftMsg, string rightBtn, UIGeneralTopTitle.BtnCallBack rightMsg, string Name = null, bool titleSprite = true)
 	{
 		GameObject gameObject = NGUITools.AddChild(parent, Resources.Load(prefabPath) as GameObject);
 		UIGeneralTopTitle component = gameObject.GetComponent<UIGeneralTopTitle>();

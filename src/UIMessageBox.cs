@@ -1902,7 +1902,7 @@ public class UIMessageBox : UIPageControl
         return msgBox_ret;
     }
 
-    public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string okBtn, System.Action ok)
+    public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string okBtn, System.Action ok = null)
     {
         UIMessageBoxInfo info = new UIMessageBoxInfo();
         info.title = title;
@@ -1943,7 +1943,7 @@ public class UIMessageBox : UIPageControl
         return msgBox_ret;
     }
 
-    public static UIMessageBox ShowOneceWipeOut(UIPanel parentPanel, string title, string information, string okBtn, System.Action ok, string cancellBtn, System.Action cancel, System.Action qanda)
+    public static UIMessageBox ShowOneceWipeOut(UIPanel parentPanel, string title, string information, string okBtn, System.Action ok, string cancellBtn, System.Action cancel, System.Action qanda = null)
     {
         UIMessageBoxInfo info = new UIMessageBoxInfo();
         info.title = title;
@@ -1955,7 +1955,7 @@ public class UIMessageBox : UIPageControl
         return msgBox_ret;
     }
 
-    public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string okBtn, System.Action ok, string cancellBtn, System.Action cancel)
+    public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string okBtn, System.Action ok, string cancellBtn, System.Action cancel = null)
     {
         UIMessageBoxInfo info = new UIMessageBoxInfo();
         info.title = title;
@@ -2017,7 +2017,7 @@ public class UIMessageBox : UIPageControl
         return msgBox_ret;
     }
 
-    public static UIMessageBox Show(UIPanel parentPanel, int title, int information, int okBtn, System.Action ok)
+    public static UIMessageBox Show(UIPanel parentPanel, int title, int information, int okBtn, System.Action ok = null)
     {
         // A title id of 0 gives an empty title, and ShowStringInfo then hides the title bar.
         string s_title = (title == 0) ?
@@ -3240,7 +3240,7 @@ public class UIMessageBox : UIPageControl
     /// <summary>
     /// The default leave uses the same 0.25 s as the entrance.
     /// </summary>
-    public override void LeaveFunction(UIPageEventHandler fn)
+    public override void LeaveFunction(UIPageEventHandler fn = null)
     {
         LeaveFunction(fn, animationDuration);
     }

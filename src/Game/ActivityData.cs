@@ -66,7 +66,7 @@ namespace Game
         /// Results are ordered by m_id so the same set always lists in the same order; available
         /// false returns every bulletin of the kind.
         /// </summary>
-        public List<Bulletin> GetKindOfBulletins(Bulletin.Kind kind, bool avaliable)
+        public List<Bulletin> GetKindOfBulletins(Bulletin.Kind kind, bool avaliable = true)
         {
             if (avaliable)
                 return m_Bulletins.Where(x => x.m_Kind == kind && x.IsAvaliable).OrderBy(x => x.m_id).ToList();
@@ -87,7 +87,7 @@ namespace Game
             set { m_GameBulletins = value; }
         }
 
-        public List<Bulletin> GetKindOfGameBulletins(Bulletin.Kind kind, bool avaliable)
+        public List<Bulletin> GetKindOfGameBulletins(Bulletin.Kind kind, bool avaliable = true)
         {
             if (avaliable)
                 return m_GameBulletins.Where(x => x.m_Kind == kind && x.IsAvaliable).OrderBy(x => x.m_id).ToList();

@@ -60,6 +60,12 @@ namespace QualeZa.Extensions {
 				return true;
 			});
 		}
+
+		// Stops the camera from drawing the named layer.
+		public static void LayerCullingHide(this Camera cam, string layerName) {
+			int layer = LayerMask.NameToLayer(layerName);
+			if(layer >= 0) cam.cullingMask &= ~(1 << layer);
+		}
 	}
 
 	public class Coroutine<T> {
