@@ -699,7 +699,7 @@ public class RealTimePage : UIPageManager.UIPage
 		for(int i = 0; i < CommonData.Instance.BigPvpRewardTable.Data[selfRewardID].Count; ++i)
 		{
 			RankRewardItem ItemObj  = NGUITools.AddChild(DragRewardBoxScr.ItemGrid, Resources.Load("UILocal/Prefabs/RankRewardItem") as GameObject).GetComponent<RankRewardItem>();
-            ItemObj.SetItemInfo(CommonData.Instance.BigPvpRewardTable.Data[selfRewardID][i].info, panel);
+            ItemObj.SetItemInfo(CommonData.Instance.BigPvpRewardTable.Data[selfRewardID][i].info, panel, 0);
 		}
 		RewardBox = DragRewardBoxScr.gameObject;
 	}
