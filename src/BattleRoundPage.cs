@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Game;
 using System;
 using System.Linq;
-using JsonFx.Json;
 using System.Xml.Linq;
 
 /// <summary>

@@ -98,7 +98,7 @@ public class EscortBattleRecordPage : UIPageManager.UIPage
 		}
 		// Rows are created up front for the record count; _cardJTable is read by the same index,
 		// so it must have at least as many rows.
-		scrollPanel.init(get_escort_challenge_record._recordJTable.Count, Resources.Load("UILocal/Prefabs/EscortBattleRecordItem") as GameObject, UIScrollView.Movement.Vertical, allowDragOutOfBound: true, startFromTop: false);
+		scrollPanel.init(get_escort_challenge_record._recordJTable.Count, Resources.Load("UILocal/Prefabs/EscortBattleRecordItem") as GameObject, UIScrollView.Movement.Vertical);
 		for (int i = 0; i < get_escort_challenge_record._recordJTable.Count; i++)
 		{
 			EscortBattleRecordItem component = scrollPanel.ScrollObjChild[i].GetComponent<EscortBattleRecordItem>();

@@ -1,10 +1,6 @@
 using System;
 using System.Xml.Serialization;
-using Facebook.MiniJSON;
 using Game;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
-using SmartLocalization;
 using UnityEngine;
 
 /// <summary>

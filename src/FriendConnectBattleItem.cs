@@ -2,11 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Facebook.MiniJSON;
 using Game;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
-using SmartLocalization;
 using UnityEngine;
 
 /// <summary>

@@ -269,7 +269,7 @@ public class HUDPlayerRewards : MonoBehaviour
 			// relative to the screen centre, then clamped to the screen edges.
 			vOutPointScreenPos = m_pMainController.MainCamera.WorldToScreenPoint(cCharAnimation.APControl.position);
 			vOutPointScreenPos *= UIAutoResize.UIScale;
-			vOutPointScreenPos -= UIAutoResize.ScreenCenter;
+			vOutPointScreenPos -= (Vector2)UIAutoResize.ScreenCenter;
 		
 			vOutPointScreenPos.x = Mathf.Clamp(
 				vOutPointScreenPos.x,

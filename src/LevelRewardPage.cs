@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Game;
-using Facebook.MiniJSON;
 
 public class LevelRewardPage : UIPageManager.UIPage {
 	public AnimationClip[] contentsAni;

@@ -4,7 +4,6 @@ using Game;
 using System;
 using System.Collections.Generic;
 using GLib;
-using ExitGames.Client.Photon;
 using MiniJSON;
 using System.Linq;
 using WebService;

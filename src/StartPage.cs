@@ -1,6 +1,5 @@
 using Game;
 using Global;
-using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Net;

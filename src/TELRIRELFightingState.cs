@@ -47,7 +47,7 @@ public class TELRIRELFightingState : MonoBehaviour, IHUDControllerActor
 	/// <summary>
 	/// Runs instead of the built-in PvP player-death handling when set.
 	/// </summary>
-	public Action onPlayerDead;
+	public Func<bool> onPlayerDead;
 
 	public HUDLevelInfo m_pHUDLevelInfo;
 
@@ -502,11 +502,8 @@ public class TELRIRELFightingState : MonoBehaviour, IHUDControllerActor
 
 		if (Pvp.active || TELRIRELMainController.pvp)
 		{
-			if (onPlayerDead != null)
-			{
-				onPlayerDead();
+			if (onPlayerDead != null && onPlayerDead())
 				return;
-			}
 			_OnPvpPlayerDead();
 			return;
 		}

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Game;
-using Facebook.Unity;
 
 
 public partial class TELRIRELMainController : MonoBehaviour {

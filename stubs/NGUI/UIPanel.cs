@@ -137,6 +137,12 @@ public class UIPanel : UIRect
 	// The panel the transform belongs to (the nearest one up the hierarchy); one is added if asked and none exists.
 	public static UIPanel Find(Transform trans, bool createIfMissing)
 	{
+		return Find(trans, createIfMissing, trans != null ? trans.gameObject.layer : 0);
+	}
+
+	// As above; a panel that is added takes the given layer.
+	public static UIPanel Find(Transform trans, bool createIfMissing, int layer)
+	{
 		for (Transform t = trans; t != null; t = t.parent)
 		{
 			UIPanel p = t.GetComponent<UIPanel>();
@@ -144,7 +150,10 @@ public class UIPanel : UIRect
 				return p;
 		}
 		if (createIfMissing && trans != null)
+		{
+			trans.gameObject.layer = layer;
 			return trans.gameObject.AddComponent<UIPanel>();
+		}
 		return null;
 	}
 }

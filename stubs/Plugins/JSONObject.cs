@@ -65,6 +65,8 @@ public class JSONObject
 	public void AddField(string v) { Add(new JSONObject(v, "string")); }
 	public void AddField(int v) { Add(new JSONObject((long)v)); }
 	public void AddField(long v) { Add(new JSONObject(v)); }
+	public void AddField(bool v) { Add(new JSONObject(v)); }
+	public void AddField(float v) { Add(new JSONObject(v)); }
 	public void AddField(JSONObject o) { Add(o); }
 
 	public void AddField(string name, JSONObject o)
