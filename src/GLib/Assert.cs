@@ -6,7 +6,7 @@ using System;
 /// A failed test throws, so a caller's loop or a table row stops there; the table loader logs
 /// it with the row's line.
 /// </summary>
-public static class Assert
+internal static class Assert
 {
     public static void Test(bool bCondition)
     {

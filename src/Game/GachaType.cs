@@ -1,14 +1,15 @@
 namespace Game
 {
 	/// <summary>
-	/// Gacha kind; the names match the "Type" strings of the "GachaSetting" game setting.
+	/// Gacha kind; the names match the "Type" strings of the "GachaSetting" game setting, the values
+	/// the server's gacha ids (card/getGacha "gachatype"; gachaCooldown is kept under them).
 	/// </summary>
 	public enum GachaType
 	{
-		General = 0,
-		Equipment = 1,
-		Friendship = 2,
-		SilverCoin = 3,
+		Friendship = 0,
+		General = 1,
+		Equipment = 2,
 		Roulette = 4,
+		SilverCoin = 6,
 	}
 }

@@ -48,7 +48,7 @@ namespace WebService
 		public static event Action<CHttpImp> onHttpResponse;
 
 		static Queue<Action> s_Replies = new Queue<Action>();
-		static bool s_Pumping;
+		static CDaemon s_Pump;
 
 		/// <summary>
 		/// data: the request as JSON text, a dictionary or an object whose public members are the
@@ -151,9 +151,10 @@ namespace WebService
 		/// </summary>
 		static void StartPump()
 		{
-			if (s_Pumping || CDaemon.isQuitting)
+			// The daemon that runs the pump; a new one takes over if it was destroyed.
+			if (s_Pump != null || CDaemon.isQuitting)
 				return;
-			s_Pumping = true;
+			s_Pump = CDaemon.Instance;
 			CDaemon.WhileCall(() => true, RunReplies);
 		}
 

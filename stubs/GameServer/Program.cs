@@ -27,11 +27,23 @@ namespace GameServer
 			string tables = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("GAME_SERVER_TABLES");
 
 			Server server = new Server(tables);
+			HttpListener listener = Listen(port);
+			Console.WriteLine("game server stand-in on http://127.0.0.1:" + port + "/" + (server.HasTables ? " (tables: " + tables + ")" : ""));
+			Console.CancelKeyPress += (s, e) => listener.Stop();
+			Serve(listener, server);
+		}
+
+		public static HttpListener Listen(int port)
+		{
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
-			Console.WriteLine("game server stand-in on http://127.0.0.1:" + port + "/" + (server.HasTables ? " (tables: " + tables + ")" : ""));
-			Console.CancelKeyPress += (s, e) => listener.Stop();
+			return listener;
+		}
+
+		// Answers one request after another until the listener stops.
+		public static void Serve(HttpListener listener, Server server)
+		{
 			while (listener.IsListening)
 			{
 				HttpListenerContext ctx;
@@ -57,7 +69,7 @@ namespace GameServer
 		public string InviteCode;
 	}
 
-	public sealed class Player
+	public sealed partial class Player
 	{
 		public long Id;
 		public long AccountId;
@@ -85,7 +97,15 @@ namespace GameServer
 		public long OnlineStart;
 	}
 
-	public sealed class Server
+	// Marks a method of Server that answers a route: JsonNode Method(JsonObject data, Player player, Session session).
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+	public sealed class RouteAttribute : Attribute
+	{
+		public readonly string Route;
+		public RouteAttribute(string route) { Route = route; }
+	}
+
+	public sealed partial class Server
 	{
 		const int Success = 0, SessionError = 3;
 		const int GameServerLogin = 10000;
@@ -105,10 +125,24 @@ namespace GameServer
 		long m_NextAccountId = 10001;
 		long m_NextPlayerId = 100001;
 
+		// the routes answered by methods marked [Route], in the other files of this folder
+		static readonly Dictionary<string, System.Reflection.MethodInfo> s_Routes = typeof(Server)
+			.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+			.Where(m => m.GetCustomAttributes(typeof(RouteAttribute), false).Length > 0)
+			.SelectMany(m => m.GetCustomAttributes(typeof(RouteAttribute), false).Select(a => new KeyValuePair<string, System.Reflection.MethodInfo>(((RouteAttribute)a).Route, m)))
+			.ToDictionary(p => p.Key, p => p.Value);
+
 		public bool HasTables { get { return m_GameSetting.Count > 0; } }
+
+		// every request received, in order: route and data
+		public readonly List<KeyValuePair<string, JsonObject>> Received = new List<KeyValuePair<string, JsonObject>>();
+
+		// the client's Table folder (other files of this folder read their tables from it)
+		readonly string m_TablesFolder;
 
 		public Server(string tables)
 		{
+			m_TablesFolder = tables;
 			if (!string.IsNullOrEmpty(tables))
 				LoadGameSetting(tables);
 		}
@@ -141,6 +175,8 @@ namespace GameServer
 		{
 			string route = ctx.Request.Url.AbsolutePath.Trim('/');
 			JsonObject data = ReadRequest(ctx.Request);
+			lock (Received)
+				Received.Add(new KeyValuePair<string, JsonObject>(route, data));
 			Session session = null;
 			Cookie cookie = ctx.Request.Cookies["sid"];
 			if (cookie != null)
@@ -277,7 +313,6 @@ namespace GameServer
 					return new JsonObject { ["instance"] = null };
 				case "card/newbieGachaRecord":
 					return new JsonObject { ["record"] = false, ["record_10"] = false };
-				case "mail/inbox":
 				case "promo/getActivityReward":
 					return new JsonObject { ["maillist"] = new JsonArray() };
 				case "bulletin/getBulletins":
@@ -307,6 +342,9 @@ namespace GameServer
 					return new JsonObject { ["start"] = start, ["total"] = total };
 				}
 			}
+			System.Reflection.MethodInfo answer;
+			if (s_Routes.TryGetValue(route, out answer))
+				return player == null ? Error(SessionError, "no player") : (JsonNode)answer.Invoke(this, new object[] { data, player, session });
 			Console.WriteLine("unknown route: " + route);
 			return Ok();
 		}

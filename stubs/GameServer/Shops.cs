@@ -1,0 +1,336 @@
+// Stands in for the game server's gacha and shop routes: draws, the silver packs, the rare (limited) shop, store products, receipts and promo codes.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public sealed partial class Player
+	{
+		// gacha id -> unix time from which its single draw is free again
+		public readonly Dictionary<int, long> GachaFreeAt = new Dictionary<int, long>();
+		// rare shop item -> how many this player bought
+		public readonly Dictionary<int, int> RareBought = new Dictionary<int, int>();
+		public readonly HashSet<string> RedeemedCodes = new HashSet<string>();
+	}
+
+	// One offer of the rare (limited) shop. Currency 2 is silver, any other gold.
+	public sealed class RareOffer
+	{
+		public int Id;
+		public int Group = 1;
+		public int Type;
+		public int CardId;
+		public int NameId;
+		public int Currency = 1;
+		public int Amount = 1;
+		public int FakePrice;
+		public int Price;
+		public int Stock;
+		public DateTimeOffset Start = DateTimeOffset.MinValue;
+		public DateTimeOffset End = DateTimeOffset.MaxValue;
+	}
+
+	public sealed partial class Server
+	{
+		// gacha ids as the client sends them (BuyGachaMsg "gachatype")
+		const int FriendGacha = 0, GeneralGacha = 1, EquipmentGacha = 2, SilverGacha = 6;
+		// a free single draw comes back after this long
+		const int FreeDrawSeconds = 24 * 3600;
+		// PurchaseMoneyResult
+		const int MoneyOk = 0, MoneyNotEnough = 1, MoneyError = -1;
+		// rare shop results: 0 bought; the client treats the others as failures
+		const int RareOk = 0, RareNotEnough = 1, RareSoldOut = 2, RareNoOffer = 3;
+
+		readonly Random m_Random = new Random();
+		List<KeyValuePair<int, int>> m_CardTypes;
+
+		// silver packs bought with gold (store/itemListPurchaseMoney): product, silver, gold price
+		static readonly object[][] s_SilverPacks =
+		{
+			new object[] { "silver_10000", 10000, 10 },
+			new object[] { "silver_55000", 55000, 50 },
+			new object[] { "silver_120000", 120000, 100 },
+		};
+		// gold products of the app store (store/itemlist): product, gold, price, PaymentKind (2 Google)
+		static readonly object[][] s_GoldProducts =
+		{
+			new object[] { "gold_60", 60, 30, 2 },
+			new object[] { "gold_300", 300, 150, 2 },
+			new object[] { "gold_980", 980, 450, 2 },
+		};
+
+		// The rare shop's offers; by default one: the first general card of Table/CardData for 100 gold, 5 in stock.
+		public readonly List<RareOffer> RareOffers = new List<RareOffer>();
+		bool m_RareDefaults;
+		// Promo codes this server knows: code -> gold it sends by mail. None by default.
+		public readonly Dictionary<string, int> PromoCodes = new Dictionary<string, int>();
+
+		// ---- gacha ----
+
+		// Table/CardData: (card id, CardType) for every row; column 0 is the id, column 3 the type.
+		List<KeyValuePair<int, int>> CardTypes()
+		{
+			if (m_CardTypes != null)
+				return m_CardTypes;
+			m_CardTypes = new List<KeyValuePair<int, int>>();
+			string file = !string.IsNullOrEmpty(m_TablesFolder) && Directory.Exists(m_TablesFolder) ? Directory.GetFiles(m_TablesFolder, "CardData.*").FirstOrDefault() : null;
+			if (file == null)
+				return m_CardTypes;
+			foreach (string line in File.ReadAllLines(file))
+			{
+				string[] cols = line.Split(',');
+				int id, type;
+				if (cols.Length > 3 && int.TryParse(cols[0], out id) && int.TryParse(cols[3], out type))
+					m_CardTypes.Add(new KeyValuePair<int, int>(id, type));
+			}
+			return m_CardTypes;
+		}
+
+		// The cards a kind of draw gives: equipment draws give equipment cards (type 1), the others generals (type 0).
+		List<int> GachaPool(int gachaId)
+		{
+			int type = gachaId == EquipmentGacha ? 1 : 0;
+			List<int> pool = CardTypes().Where(c => c.Value == type).Select(c => c.Key).ToList();
+			if (pool.Count == 0)
+				pool = CardTypes().Where(c => c.Value == 0 || c.Value == 1).Select(c => c.Key).ToList();
+			return pool;
+		}
+
+		// GameSetting GachaSetting: the entry whose GachaID is the id; its Fees map draw count -> price.
+		JsonObject GachaSetting(int gachaId)
+		{
+			JsonNode setting;
+			if (!m_GameSetting.TryGetValue("GachaSetting", out setting) || !(setting is JsonArray))
+				return null;
+			foreach (JsonNode entry in (JsonArray)setting)
+			{
+				JsonObject o = entry as JsonObject;
+				if (o != null && o["GachaID"] != null && (int)o["GachaID"].GetValue<double>() == gachaId)
+					return o;
+			}
+			return null;
+		}
+
+		[Route("card/get_soul_box")]
+		JsonNode GetSoulBox(JsonObject data, Player player, Session session)
+		{
+			// four featured generals of the general draw, until the end of the day
+			JsonArray box = new JsonArray(GachaPool(GeneralGacha).Take(4).Select(id => (JsonNode)id).ToArray());
+			DateTimeOffset end = DateTimeOffset.Now.Date.AddDays(1);
+			return new JsonObject { ["soulBox"] = box, ["expired"] = new DateTimeOffset(end.DateTime, DateTimeOffset.Now.Offset).ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture) };
+		}
+
+		// gachatype, num, free -> charge, cardlist, equipCards, packs, cooldown. A single draw is free when the
+		// kind's cooldown has passed; otherwise the fee is paid in friendship (0), silver (6) or gold.
+		[Route("card/getGacha")]
+		JsonNode GetGacha(JsonObject data, Player player, Session session)
+		{
+			int gachaId = (int)Long(data, "gachatype");
+			int num = (int)Long(data, "num");
+			bool free = Text(data, "free").ToLowerInvariant() == "true";
+			JsonObject setting = GachaSetting(gachaId);
+			JsonObject fees = setting != null ? setting["Fees"] as JsonObject : null;
+			JsonNode feeNode = fees != null ? fees[num.ToString(CultureInfo.InvariantCulture)] : null;
+			if (feeNode == null)
+				return Error(1, "no such draw");
+			int price = (int)feeNode.GetValue<double>();
+
+			long freeAt;
+			player.GachaFreeAt.TryGetValue(gachaId, out freeAt);
+			int charge = price;
+			if (free)
+			{
+				if (num != 1 || Now() < freeAt)
+					return Error(1, "no free draw yet");
+				charge = 0;
+				freeAt = Now() + FreeDrawSeconds;
+				player.GachaFreeAt[gachaId] = freeAt;
+			}
+			else
+			{
+				int wallet = gachaId == FriendGacha ? player.Friendship : gachaId == SilverGacha ? player.Silver : player.Gold;
+				if (wallet < charge)
+					return Error(1, "not enough coin");
+				if (gachaId == FriendGacha)
+					player.Friendship -= charge;
+				else if (gachaId == SilverGacha)
+					player.Silver -= charge;
+				else
+					player.Gold -= charge;
+			}
+
+			List<int> pool = GachaPool(gachaId);
+			if (pool.Count == 0)
+				return Error(1, "no cards to draw");
+			JsonArray cards = new JsonArray(), equips = new JsonArray();
+			for (int i = 0; i < num; i++)
+			{
+				int infoId = pool[m_Random.Next(pool.Count)];
+				AddCard(player, infoId);
+				JsonObject card = CardKeyed(player.Cards.Last());
+				bool equip = CardTypes().Any(c => c.Key == infoId && c.Value == 1);
+				(equip ? equips : cards).Add(card);
+			}
+			string cooldown = freeAt > 0 ? DateTimeOffset.FromUnixTimeSeconds(freeAt).ToLocalTime().ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture) : "";
+			return new JsonObject { ["charge"] = charge, ["cardlist"] = cards, ["equipCards"] = equips, ["packs"] = new JsonArray(), ["cooldown"] = cooldown };
+		}
+
+		// A card of the player (the compact array) in the keyed form MsgHelper.SerializeCard/DeserializeCard read.
+		static JsonObject CardKeyed(JsonArray c)
+		{
+			JsonObject o = new JsonObject
+			{
+				["id"] = c[1].DeepClone(), ["infoID"] = c[2].DeepClone(), ["level"] = c[3].DeepClone(), ["experience"] = c[4].DeepClone(),
+				["valuable"] = c[9].DeepClone(), ["newGot"] = c[10].DeepClone(), ["gotTime"] = c[13].DeepClone(),
+				["surpassTimes"] = c[14].DeepClone(), ["fragment"] = c[15].DeepClone(), ["amount"] = c[16].DeepClone(),
+				["ownerId"] = c[23].DeepClone(), ["wakeup"] = c[50].DeepClone(),
+				["friendSkill"] = new JsonArray(), ["equipEnchantValue"] = new JsonArray(), ["totemSkillValue"] = new JsonArray(),
+			};
+			for (int i = 0; i < 4; i++)
+				o["skillLevel" + (i + 1)] = c[5 + i].DeepClone();
+			return o;
+		}
+
+		// ---- silver packs ----
+
+		[Route("store/itemListPurchaseMoney")]
+		JsonNode SilverPackList(JsonObject data, Player player, Session session)
+		{
+			JsonArray list = new JsonArray();
+			foreach (object[] p in s_SilverPacks)
+				list.Add(new JsonObject { ["ProductID"] = (string)p[0], ["number"] = (int)p[1], ["price"] = (int)p[2], ["icon"] = "" });
+			return new JsonObject { ["list"] = list };
+		}
+
+		[Route("store/purchaseMoney")]
+		JsonNode BuySilverPack(JsonObject data, Player player, Session session)
+		{
+			string productId = Text(data, "productId");
+			object[] pack = s_SilverPacks.FirstOrDefault(p => (string)p[0] == productId);
+			if (pack == null)
+				return new JsonObject { ["result"] = MoneyError, ["productId"] = productId };
+			int silver = (int)pack[1], price = (int)pack[2];
+			if (player.Gold < price)
+				return new JsonObject { ["result"] = MoneyNotEnough, ["productId"] = productId };
+			player.Gold -= price;
+			player.Silver += silver;
+			return new JsonObject { ["result"] = MoneyOk, ["productId"] = productId, ["type"] = 0, ["number"] = silver, ["price"] = price };
+		}
+
+		// ---- app store gold ----
+
+		[Route("store/itemlist")]
+		JsonNode GoldProductList(JsonObject data, Player player, Session session)
+		{
+			JsonArray list = new JsonArray();
+			foreach (object[] p in s_GoldProducts)
+			{
+				list.Add(new JsonObject
+				{
+					["ProductID"] = (string)p[0], ["number"] = (int)p[1], ["price"] = (int)p[2], ["type"] = (int)p[3], ["icon"] = "", ["property"] = new JsonObject(),
+				});
+			}
+			return new JsonObject { ["list"] = list };
+		}
+
+		// A receipt is checked with the store that issued it; this server reaches no store, so no receipt is
+		// verified and no gold is granted.
+		[Route("store/verify")]
+		JsonNode VerifyReceipt(JsonObject data, Player player, Session session)
+		{
+			return new JsonObject { ["success"] = false, ["number"] = 0, ["productID"] = "", ["msg"] = "receipt not verified" };
+		}
+
+		// ---- rare shop ----
+
+		List<RareOffer> Offers()
+		{
+			if (!m_RareDefaults)
+			{
+				m_RareDefaults = true;
+				int first = CardTypes().Where(c => c.Value == 0).Select(c => c.Key).FirstOrDefault();
+				if (first != 0 && RareOffers.Count == 0)
+					RareOffers.Add(new RareOffer { Id = 1, CardId = first, NameId = first, FakePrice = 200, Price = 100, Stock = 5 });
+			}
+			return RareOffers;
+		}
+
+		static string TimeText(DateTimeOffset t)
+		{
+			return t == DateTimeOffset.MinValue || t == DateTimeOffset.MaxValue ? "" : t.ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture);
+		}
+
+		// canbuy is what this player may still buy of the offer
+		JsonArray RareList(Player player)
+		{
+			JsonArray list = new JsonArray();
+			foreach (RareOffer o in Offers())
+			{
+				if (DateTimeOffset.Now >= o.End)
+					continue;
+				int bought;
+				player.RareBought.TryGetValue(o.Id, out bought);
+				list.Add(new JsonObject
+				{
+					["sid"] = o.Id, ["type"] = o.Type, ["iid"] = o.CardId, ["nid"] = o.NameId, ["ct"] = o.Currency, ["num"] = o.Amount,
+					["fp"] = o.FakePrice, ["rp"] = o.Price, ["max"] = o.Stock, ["canbuy"] = Math.Max(0, o.Stock - bought), ["gid"] = o.Group,
+					["stime"] = TimeText(o.Start), ["etime"] = TimeText(o.End),
+				});
+			}
+			return list;
+		}
+
+		[Route("store/limitedShoplist")]
+		JsonNode RareShopList(JsonObject data, Player player, Session session)
+		{
+			return new JsonObject { ["result"] = RareOk, ["msg"] = "", ["list"] = RareList(player) };
+		}
+
+		[Route("store/limitedShopbuy")]
+		JsonNode RareShopBuy(JsonObject data, Player player, Session session)
+		{
+			int group = (int)Long(data, "group"), item = (int)Long(data, "item");
+			RareOffer o = Offers().Find(x => x.Id == item && x.Group == group);
+			if (o == null || DateTimeOffset.Now < o.Start || DateTimeOffset.Now >= o.End)
+				return new JsonObject { ["result"] = RareNoOffer, ["msg"] = "no such offer" };
+			int bought;
+			player.RareBought.TryGetValue(o.Id, out bought);
+			if (bought >= o.Stock)
+				return new JsonObject { ["result"] = RareSoldOut, ["msg"] = "sold out" };
+			if ((o.Currency == 2 ? player.Silver : player.Gold) < o.Price)
+				return new JsonObject { ["result"] = RareNotEnough, ["msg"] = "not enough coin" };
+			if (o.Currency == 2)
+				player.Silver -= o.Price;
+			else
+				player.Gold -= o.Price;
+			player.RareBought[o.Id] = bought + 1;
+			AddCard(player, o.CardId);
+			JsonArray card = player.Cards.Last();
+			card[16] = o.Amount;
+			return new JsonObject
+			{
+				["result"] = RareOk, ["msg"] = "", ["nowGold"] = player.Gold, ["nowSilver"] = player.Silver, ["card"] = CardKeyed(card), ["list"] = RareList(player),
+			};
+		}
+
+		// ---- promo codes ----
+
+		// PromoCodeRedeemKind in "message": 0 OK (the reward goes out by mail), 1 already redeemed; 5 unknown code
+		[Route("promo/redeemReward")]
+		JsonNode RedeemPromoCode(JsonObject data, Player player, Session session)
+		{
+			string code = Text(data, "promotecode").Trim();
+			int gold;
+			if (!PromoCodes.TryGetValue(code, out gold))
+				return new JsonObject { ["message"] = 5 };
+			if (!player.RedeemedCodes.Add(code))
+				return new JsonObject { ["message"] = 1 };
+			Post(player, "Promo code", code, 4, 0, gold);
+			return new JsonObject { ["message"] = 0 };
+		}
+	}
+}

@@ -1,0 +1,691 @@
+// Stands in for the game server's social routes: contacts (friends, invitations, gifts), mail with attachments and guilds.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public sealed partial class Player
+	{
+		public int Friendship;
+		public int Ticket;
+		public readonly List<long> Friends = new List<long>();
+		// players who asked this one to be friends, oldest first
+		public readonly List<long> Inviters = new List<long>();
+		// friend -> day (days since 1970) a gift was last sent to that friend
+		public readonly Dictionary<long, long> GiftSent = new Dictionary<long, long>();
+		// friends whose gift waits to be collected
+		public readonly HashSet<long> GiftWaiting = new HashSet<long>();
+		public long GiftDay;
+		public int GiftsReceived;
+		public readonly List<Mail> Mails = new List<Mail>();
+		public long GuildId;
+		public int GuildJob;
+		public long GuildLockTime;
+		public int GuildPoint;
+	}
+
+	public sealed class Mail
+	{
+		public int Index;
+		public long SenderId;
+		public string Sender = "";
+		public string Title = "";
+		public string Text = "";
+		public long SendTime;
+		public long ReadTime;
+		// AttachmentKind: 0 none, 1 card, 2 friendship, 3 silver, 4 gold, 5 ticket
+		public int Kind;
+		public int ItemId;
+		public int Amount;
+		public bool Got;
+	}
+
+	public sealed class Guild
+	{
+		public long Id;
+		public string Name;
+		public string FlagUp, FlagMid, FlagDown;
+		public long Master;
+		public int Level = 1;
+		public long Exp, Money, Point;
+		public int LvRestriction;
+		public int NewAddRestriction;
+		public string PublicMessage = "", PrivateMessage = "";
+		public readonly List<long> Members = new List<long>();
+		public readonly List<long> Applicants = new List<long>();
+	}
+
+	public sealed partial class Server
+	{
+		// contact kinds of the client's pack (ContactType) and the outcome codes it reads (InviteResult, ReplyResult)
+		const int ContactFriend = 1, ContactInviter = 2, ContactStranger = 3;
+		const int InviteOk = 0, InviteIsFriend = 1, InviterTooMany = 2, InviteeTooMany = 3, InviteFailed = -1;
+		const int ReplyOk = 0, ReplyInviterTooMany = 1, ReplyInviteeTooMany = 2, ReplyFailed = -1;
+		// friend slots of a new player (level table row 1) and friend gifts one may collect a day (VIP 0)
+		const int FriendLimit = 30, GiftLimit = 20;
+		const int GiftFriendship = 10, SuggestCount = 10;
+		// guild: members at most, jobs (GuildJob), the wait after leaving, the creation price when GameSetting has none
+		const int GuildSize = 30, JobMaster = 1, JobMember = 4, GuildLeaveWait = 24 * 3600, GuildPrice = 200;
+
+		readonly List<Guild> m_Guilds = new List<Guild>();
+		long m_NextGuildId = 1;
+
+		// ---- set-up for tests: another player on the same server, mail into a player's inbox ----
+
+		public Player AddPlayer(string name, int serverId = 1)
+		{
+			Player p = new Player { Id = m_NextPlayerId++, AccountId = m_NextAccountId++, ServerId = serverId, Name = name, Stamina = StartStamina, StaminaTime = Now() };
+			m_Players.Add(p);
+			return p;
+		}
+
+		public Player PlayerNamed(string name)
+		{
+			return m_Players.Find(p => p.Name == name);
+		}
+
+		public Mail Post(Player to, string title, string text, int kind = 0, int itemId = 0, int amount = 0, Player from = null)
+		{
+			Mail m = new Mail
+			{
+				Index = to.Mails.Count == 0 ? 1 : to.Mails.Max(x => x.Index) + 1, SenderId = from != null ? from.Id : 0,
+				Sender = from != null ? from.Name : "", Title = title, Text = text, SendTime = Now(), Kind = kind, ItemId = itemId, Amount = amount,
+			};
+			to.Mails.Add(m);
+			return m;
+		}
+
+		public Guild AddGuild(Player master, string name, int newAddRestriction = 0)
+		{
+			Guild g = new Guild { Id = m_NextGuildId++, Name = name, Master = master.Id, FlagUp = "", FlagMid = "", FlagDown = "", NewAddRestriction = newAddRestriction };
+			m_Guilds.Add(g);
+			Join(g, master, JobMaster);
+			return g;
+		}
+
+		public Guild GuildNamed(string name)
+		{
+			return m_Guilds.Find(g => g.Name == name);
+		}
+
+		Player PlayerById(long id)
+		{
+			return m_Players.Find(p => p.Id == id);
+		}
+
+		static long Today()
+		{
+			return Now() / 86400;
+		}
+
+		// ---- contacts ----
+
+		// today's state of the gift between p and a friend, as the friends list shows it (ContactGiftState):
+		// 1 a gift to collect, 2 one may be sent, 3 sent today
+		static int GiftState(Player p, long friend)
+		{
+			if (p.GiftWaiting.Contains(friend))
+				return 1;
+			long day;
+			return p.GiftSent.TryGetValue(friend, out day) && day == Today() ? 3 : 2;
+		}
+
+		JsonObject ContactJson(Player self, Player c, int type)
+		{
+			JsonObject card = new JsonObject();
+			if (c.Cards.Count > 0)
+			{
+				JsonArray leader = c.Cards[0];
+				// the client takes a card id only in the form of a GUID
+				card["id"] = new Guid((int)c.Id, 0, 0, new byte[8]).ToString();
+				card["infoID"] = leader[2].DeepClone();
+				card["level"] = leader[3].DeepClone();
+			}
+			return new JsonObject
+			{
+				["ContactID"] = c.Id, ["ContactLevel"] = c.Level, ["ContactSaintLevel"] = 1, ["ContactName"] = HexUtf8(c.Name),
+				["IsNew"] = false, ["AliveTime"] = Now(), ["LastHireTime"] = 0, ["LastValueGotTime"] = 0, ["ContactType"] = type,
+				["ContactGiftState"] = type == ContactFriend ? GiftState(self, c.Id) : 0, ["CardInfo"] = card, ["EquipCards"] = "",
+			};
+		}
+
+		JsonObject Pack(Player self, params KeyValuePair<int, IEnumerable<long>>[] lists)
+		{
+			JsonArray pack = new JsonArray();
+			foreach (KeyValuePair<int, IEnumerable<long>> l in lists)
+			{
+				JsonArray list = new JsonArray();
+				foreach (long id in l.Value)
+				{
+					Player c = PlayerById(id);
+					if (c != null)
+						list.Add(ContactJson(self, c, l.Key));
+				}
+				pack.Add(new JsonObject { ["TypeID"] = l.Key, ["List"] = list });
+			}
+			return new JsonObject { ["TypeCount"] = lists.Length, ["PackData"] = pack };
+		}
+
+		IEnumerable<long> Strangers(Player self)
+		{
+			return m_Players.Where(p => p.ServerId == self.ServerId && p != self && !self.Friends.Contains(p.Id)).Select(p => p.Id).Take(SuggestCount);
+		}
+
+		[Route("contact/contactList")]
+		JsonNode ContactList(JsonObject data, Player player, Session session)
+		{
+			return Pack(player, new KeyValuePair<int, IEnumerable<long>>(ContactFriend, player.Friends), new KeyValuePair<int, IEnumerable<long>>(ContactInviter, player.Inviters));
+		}
+
+		[Route("contact/suggestHelperList")]
+		JsonNode SuggestHelpers(JsonObject data, Player player, Session session)
+		{
+			return Pack(player, new KeyValuePair<int, IEnumerable<long>>(ContactStranger, Strangers(player)));
+		}
+
+		[Route("contact/helperList")]
+		JsonNode Helpers(JsonObject data, Player player, Session session)
+		{
+			return Pack(player, new KeyValuePair<int, IEnumerable<long>>(ContactFriend, player.Friends), new KeyValuePair<int, IEnumerable<long>>(ContactStranger, Strangers(player)));
+		}
+
+		// by player id or name (GetContactInfoType.NameOrId)
+		[Route("contact/getInfo")]
+		JsonNode ContactInfo(JsonObject data, Player player, Session session)
+		{
+			string param = Text(data, "param");
+			long id;
+			Player c = m_Players.Find(p => p.ServerId == player.ServerId && p != player
+				&& (p.Name == param || (long.TryParse(param, NumberStyles.Integer, CultureInfo.InvariantCulture, out id) && p.Id == id)));
+			if (c == null)
+				return new JsonObject { ["found"] = false };
+			return new JsonObject { ["found"] = true, ["contactinfo"] = ContactJson(player, c, player.Friends.Contains(c.Id) ? ContactFriend : ContactStranger) };
+		}
+
+		[Route("contact/invite")]
+		JsonNode Invite(JsonObject data, Player player, Session session)
+		{
+			Player invitee = PlayerById(Long(data, "invitee"));
+			if (invitee == null || invitee == player || invitee.ServerId != player.ServerId)
+				return new JsonObject { ["result"] = InviteFailed };
+			if (player.Friends.Contains(invitee.Id))
+				return new JsonObject { ["result"] = InviteIsFriend };
+			if (player.Friends.Count >= FriendLimit)
+				return new JsonObject { ["result"] = InviterTooMany };
+			if (invitee.Friends.Count >= FriendLimit)
+				return new JsonObject { ["result"] = InviteeTooMany };
+			if (!invitee.Inviters.Contains(player.Id))
+				invitee.Inviters.Add(player.Id);
+			return new JsonObject { ["result"] = InviteOk };
+		}
+
+		[Route("contact/reply")]
+		JsonNode Reply(JsonObject data, Player player, Session session)
+		{
+			long inviterId = Long(data, "inviter");
+			bool accept = Text(data, "accept") == "true";
+			Player inviter = PlayerById(inviterId);
+			int result = ReplyOk;
+			if (inviter == null || !player.Inviters.Contains(inviterId))
+				result = ReplyFailed;
+			else if (accept && inviter.Friends.Count >= FriendLimit)
+				result = ReplyInviterTooMany;
+			else if (accept && player.Friends.Count >= FriendLimit)
+				result = ReplyInviteeTooMany;
+			if (result != ReplyFailed)
+				player.Inviters.Remove(inviterId);
+			if (result == ReplyOk && accept)
+			{
+				player.Friends.Add(inviterId);
+				inviter.Friends.Add(player.Id);
+				inviter.Inviters.Remove(player.Id);
+			}
+			return new JsonObject { ["result"] = result, ["inviter"] = inviterId, ["accept"] = accept };
+		}
+
+		[Route("contact/remove")]
+		JsonNode RemoveContact(JsonObject data, Player player, Session session)
+		{
+			long id = Long(data, "contactid");
+			bool removed = player.Friends.Remove(id);
+			Player other = PlayerById(id);
+			if (other != null)
+				other.Friends.Remove(player.Id);
+			return new JsonObject { ["contactid"] = id.ToString(CultureInfo.InvariantCulture), ["success"] = removed };
+		}
+
+		[Route("contact/sendGift")]
+		JsonNode SendGift(JsonObject data, Player player, Session session)
+		{
+			long id = Long(data, "ContactId");
+			Player friend = PlayerById(id);
+			if (friend == null || !player.Friends.Contains(id))
+				return Error(0, "not a friend");
+			if (GiftState(player, id) != 2)
+				return Error(0, "sent today");
+			player.GiftSent[id] = Today();
+			friend.GiftWaiting.Add(player.Id);
+			return Ok();
+		}
+
+		// one friend's gift (Type 0) or all of them (Type 1): each gives friendship, up to the day's limit
+		[Route("contact/recvGift")]
+		JsonNode RecvGift(JsonObject data, Player player, Session session)
+		{
+			if (player.GiftDay != Today())
+			{
+				player.GiftDay = Today();
+				player.GiftsReceived = 0;
+			}
+			bool all = Long(data, "Type") == 1;
+			List<long> from = all ? player.GiftWaiting.Where(player.Friends.Contains).ToList() : new List<long> { Long(data, "ContactId") };
+			if (!all && !player.GiftWaiting.Contains(from[0]))
+				return Error(0, "no gift");
+			if (!all && player.GiftsReceived >= GiftLimit)
+				return Error(0, "limit");
+			JsonArray received = new JsonArray(), sent = new JsonArray();
+			foreach (long id in from)
+			{
+				if (player.GiftsReceived >= GiftLimit)
+					break;
+				player.GiftWaiting.Remove(id);
+				player.GiftsReceived++;
+				player.Friendship += GiftFriendship;
+				received.Add(id);
+			}
+			JsonObject detail = PlayerJson(player);
+			detail["friendshipValue"] = player.Friendship;
+			detail["ticket"] = player.Ticket;
+			return Ok(new JsonObject { ["detail"] = detail, ["totalReceivedCount"] = player.GiftsReceived, ["received"] = received, ["sent"] = sent });
+		}
+
+		// ---- Facebook invitations: no player here has signed in to Facebook, so none has an inviter or invited friends ----
+
+		[Route("player/getFBInviter")]
+		[Route("player/getFBInviteFriendState")]
+		JsonNode FacebookInviters(JsonObject data, Player player, Session session)
+		{
+			return new JsonObject { ["result"] = "OK", ["inviter"] = new JsonArray(), ["cards"] = new JsonArray() };
+		}
+
+		[Route("player/getFBMainInviter")]
+		JsonNode FacebookMainInviter(JsonObject data, Player player, Session session)
+		{
+			return new JsonObject { ["result"] = "NoInviter" };
+		}
+
+		[Route("player/callFBFriend")]
+		[Route("player/setFBRespondingInvitations")]
+		[Route("player/getFBFriendInviteReward")]
+		JsonNode FacebookNotSignedIn(JsonObject data, Player player, Session session)
+		{
+			return new JsonObject { ["result"] = "NotSignedIn", ["resultNum"] = 0 };
+		}
+
+		// ---- mail ----
+
+		JsonObject MailJson(Mail m, Player owner)
+		{
+			return new JsonObject
+			{
+				["index"] = m.Index, ["senderid"] = m.SenderId, ["sender"] = HexUtf8(m.Sender), ["receiver"] = HexUtf8(owner.Name),
+				["title"] = HexUtf8(m.Title), ["context"] = HexUtf8(m.Text), ["timeSend"] = m.SendTime, ["timeRead"] = m.ReadTime,
+				["isattachmentgot"] = m.Got, ["attachmenttype"] = m.Kind, ["attachmentid"] = m.ItemId, ["attachment"] = m.Amount,
+			};
+		}
+
+		[Route("mail/inbox")]
+		JsonNode Inbox(JsonObject data, Player player, Session session)
+		{
+			return new JsonObject { ["maillist"] = new JsonArray(player.Mails.Select(m => (JsonNode)MailJson(m, player)).ToArray()) };
+		}
+
+		[Route("mail/read")]
+		JsonNode ReadMail(JsonObject data, Player player, Session session)
+		{
+			Mail m = player.Mails.Find(x => x.Index == Long(data, "index"));
+			if (m == null)
+				return Error(1, "no such mail");
+			if (m.ReadTime == 0)
+				m.ReadTime = Now();
+			return new JsonObject { ["index"] = m.Index, ["time"] = m.ReadTime };
+		}
+
+		// hands over the mail's attachment once: AttachmentResult 0 OK, 1 otherwise
+		JsonObject TakeAttachment(Player player, int index)
+		{
+			Mail m = player.Mails.Find(x => x.Index == index);
+			JsonObject reply = new JsonObject { ["index"] = index, ["card"] = new JsonArray() };
+			if (m == null || m.Got || m.Kind == 0)
+			{
+				reply["result"] = 1;
+				return reply;
+			}
+			switch (m.Kind)
+			{
+				case 1:
+					for (int i = 0; i < Math.Max(1, m.Amount); i++)
+					{
+						AddCard(player, m.ItemId);
+						JsonArray c = player.Cards[player.Cards.Count - 1];
+						((JsonArray)reply["card"]).Add(new JsonObject { ["id"] = c[1].DeepClone(), ["infoID"] = m.ItemId, ["level"] = 1 });
+					}
+					break;
+				case 2: player.Friendship += m.Amount; break;
+				case 3: player.Silver += m.Amount; break;
+				case 4: player.Gold += m.Amount; break;
+				case 5: player.Ticket += m.Amount; break;
+			}
+			m.Got = true;
+			if (m.ReadTime == 0)
+				m.ReadTime = Now();
+			reply["result"] = 0;
+			reply["readtime"] = m.ReadTime;
+			return reply;
+		}
+
+		[Route("mail/attachment")]
+		JsonNode Attachment(JsonObject data, Player player, Session session)
+		{
+			return TakeAttachment(player, (int)Long(data, "index"));
+		}
+
+		// "index" = mail indexes joined by commas; the reply is one attachment reply a mail
+		[Route("mail/getallattach")]
+		JsonNode AllAttachments(JsonObject data, Player player, Session session)
+		{
+			JsonArray replies = new JsonArray();
+			foreach (string part in Text(data, "index").Split(','))
+			{
+				int index;
+				if (int.TryParse(part.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out index))
+					replies.Add(TakeAttachment(player, index));
+			}
+			return replies;
+		}
+
+		[Route("mail/delete")]
+		JsonNode DeleteMail(JsonObject data, Player player, Session session)
+		{
+			JsonArray indexes = data["index"] as JsonArray ?? new JsonArray();
+			JsonArray deleted = new JsonArray();
+			foreach (JsonNode n in indexes)
+			{
+				int index = (int)n.GetValue<double>();
+				if (player.Mails.RemoveAll(m => m.Index == index) > 0)
+					deleted.Add(index);
+			}
+			return new JsonObject { ["index"] = deleted, ["result"] = deleted.Count > 0 };
+		}
+
+		[Route("mail/sendMail")]
+		JsonNode SendMail(JsonObject data, Player player, Session session)
+		{
+			Player to = PlayerById(Long(data, "receiverID"));
+			if (to == null)
+				return Error(1, "no such player");
+			Post(to, "", Text(data, "content"), 0, 0, 0, player);
+			return Ok();
+		}
+
+		// ---- guilds ----
+
+		Guild GuildOf(Player p)
+		{
+			return p.GuildId == 0 ? null : m_Guilds.Find(g => g.Id == p.GuildId);
+		}
+
+		JsonObject GuildJson(Guild g)
+		{
+			Player master = PlayerById(g.Master);
+			return new JsonObject
+			{
+				["ID"] = g.Id, ["Name"] = HexUtf8(g.Name), ["Master"] = g.Master, ["MasterName"] = HexUtf8(master != null ? master.Name : ""),
+				["FlagUp"] = g.FlagUp, ["FlagMid"] = g.FlagMid, ["FlagDown"] = g.FlagDown, ["PublicMessage"] = HexUtf8(g.PublicMessage),
+				["PrivateMessage"] = HexUtf8(g.PrivateMessage), ["LvRestriction"] = g.LvRestriction, ["NewAddRestriction"] = g.NewAddRestriction,
+				["MemberQuantity"] = g.Members.Count, ["GuildLevel"] = g.Level, ["GuildExp"] = g.Exp, ["GuildMoney"] = g.Money, ["GuildPoint"] = g.Point,
+			};
+		}
+
+		// a member as the guild's lists show it (Guild.cs reads these keys)
+		JsonObject GuildMemberJson(Player p)
+		{
+			return new JsonObject
+			{
+				["accountid"] = p.Id, ["playername"] = HexUtf8(p.Name), ["job"] = p.GuildJob, ["logintime"] = Now(), ["point"] = p.GuildPoint,
+				["activitypoint"] = 0, ["level"] = p.Level, ["pvppower"] = 0, ["cardleader"] = new JsonObject(),
+			};
+		}
+
+		// the player's own member record (PlayerData.DeserializeGuildMemberFromJson)
+		JsonObject SelfMemberJson(Player p)
+		{
+			JsonObject m = MemberJson(p);
+			Guild g = GuildOf(p);
+			m["GuildName"] = g != null ? HexUtf8(g.Name) : "";
+			m["Job"] = p.GuildJob;
+			m["Point"] = p.GuildPoint;
+			m["LockerGuildActivityTime"] = p.GuildLockTime;
+			return m;
+		}
+
+		static JsonObject GuildReply(bool result, int error = 0)
+		{
+			return new JsonObject { ["result"] = result, ["error"] = error };
+		}
+
+		void Join(Guild g, Player p, int job)
+		{
+			g.Members.Add(p.Id);
+			p.GuildId = g.Id;
+			p.GuildJob = job;
+			foreach (Guild other in m_Guilds)
+				other.Applicants.Remove(p.Id);
+		}
+
+		[Route("guild/ishaveguild")]
+		JsonNode HasGuild(JsonObject data, Player player, Session session)
+		{
+			return new JsonObject { ["result"] = true, ["ishaveguild"] = GuildOf(player) != null, ["locktime"] = player.GuildLockTime };
+		}
+
+		// result true: the name is taken
+		[Route("guild/contentguildname")]
+		JsonNode GuildNameTaken(JsonObject data, Player player, Session session)
+		{
+			string name = Text(data, "guildname");
+			return new JsonObject { ["result"] = m_Guilds.Exists(g => g.Name == name) };
+		}
+
+		[Route("guild/newguild")]
+		JsonNode NewGuild(JsonObject data, Player player, Session session)
+		{
+			string name = Text(data, "guildname");
+			JsonNode setting;
+			int price = m_GameSetting.TryGetValue("GenerateGuild", out setting) ? (int)setting.GetValue<double>() : GuildPrice;
+			if (GuildOf(player) != null)
+				return GuildReply(false, 1);
+			if (string.IsNullOrEmpty(name) || m_Guilds.Exists(g => g.Name == name))
+				return GuildReply(false, 2);
+			if (player.Gold < price)
+				return GuildReply(false, 3);
+			player.Gold -= price;
+			Guild guild = new Guild
+			{
+				Id = m_NextGuildId++, Name = name, Master = player.Id,
+				FlagUp = Text(data, "flagup"), FlagMid = Text(data, "flagmid"), FlagDown = Text(data, "flagdown"),
+			};
+			m_Guilds.Add(guild);
+			Join(guild, player, JobMaster);
+			JsonObject reply = GuildReply(true);
+			reply["guild"] = GuildJson(guild);
+			reply["goldcoin"] = player.Gold;
+			return reply;
+		}
+
+		// guilds the player may join: not full, level allowed
+		[Route("guild/getproposeguild")]
+		JsonNode ProposeGuilds(JsonObject data, Player player, Session session)
+		{
+			JsonObject reply = GuildReply(true);
+			reply["guildlist"] = new JsonArray(m_Guilds.Where(g => g.Members.Count < GuildSize && g.LvRestriction <= player.Level)
+				.Select(g => (JsonNode)GuildJson(g)).ToArray());
+			return reply;
+		}
+
+		[Route("guild/searchguild")]
+		JsonNode SearchGuild(JsonObject data, Player player, Session session)
+		{
+			string name = Text(data, "guildname");
+			Guild g = m_Guilds.Find(x => x.Name == name);
+			if (g == null)
+				return GuildReply(false, 1);
+			JsonObject reply = GuildReply(true);
+			reply["guild"] = GuildJson(g);
+			return reply;
+		}
+
+		// asks to join a guild; one whose NewAddRestriction is 0 takes the player at once
+		[Route("guild/applicationmember")]
+		JsonNode ApplyToGuild(JsonObject data, Player player, Session session)
+		{
+			Guild g = m_Guilds.Find(x => x.Id == Long(data, "targetid"));
+			if (g == null || GuildOf(player) != null)
+				return GuildReply(false, 1);
+			if (player.GuildLockTime > Now())
+				return GuildReply(false, 2);
+			if (g.Members.Count >= GuildSize || player.Level < g.LvRestriction)
+				return GuildReply(false, 3);
+			if (g.NewAddRestriction == 0)
+				Join(g, player, JobMember);
+			else if (!g.Applicants.Contains(player.Id))
+				g.Applicants.Add(player.Id);
+			return GuildReply(true);
+		}
+
+		[Route("guild/setflage")]
+		JsonNode SetFlag(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			if (g == null || g.Master != player.Id)
+				return GuildReply(false, 1);
+			g.FlagUp = Text(data, "flagup");
+			g.FlagMid = Text(data, "flagmid");
+			g.FlagDown = Text(data, "flagdown");
+			return GuildReply(true);
+		}
+
+		[Route("guild/getguilddatainfo")]
+		JsonNode GuildInfo(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			if (g == null)
+				return GuildReply(false, 9);
+			JsonObject reply = GuildReply(true);
+			reply["guild"] = GuildJson(g);
+			reply["guildlog"] = new JsonArray();
+			return reply;
+		}
+
+		[Route("guild/getmemberall")]
+		JsonNode GuildMembers(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			if (g == null)
+				return GuildReply(false, 9);
+			JsonObject reply = GuildReply(true);
+			reply["memberall"] = new JsonArray(g.Members.Select(id => (JsonNode)GuildMemberJson(PlayerById(id))).ToArray());
+			return reply;
+		}
+
+		[Route("guild/getapplicationmember")]
+		JsonNode GuildApplicants(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			if (g == null)
+				return GuildReply(false, 9);
+			JsonObject reply = GuildReply(true);
+			reply["applicationmemberlist"] = new JsonArray(g.Applicants.Select(id => (JsonNode)GuildMemberJson(PlayerById(id))).ToArray());
+			reply["member"] = SelfMemberJson(player);
+			return reply;
+		}
+
+		[Route("guild/agreeapplicationmember")]
+		JsonNode AgreeApplicant(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			long id = Long(data, "targetid");
+			Player applicant = PlayerById(id);
+			if (g == null || g.Master != player.Id || applicant == null || !g.Applicants.Contains(id))
+				return GuildReply(false, 1);
+			g.Applicants.Remove(id);
+			if (Long(data, "agree") == 1)
+			{
+				if (g.Members.Count >= GuildSize || GuildOf(applicant) != null)
+					return GuildReply(false, 3);
+				Join(g, applicant, JobMember);
+			}
+			return GuildReply(true);
+		}
+
+		[Route("guild/setpublicmessage")]
+		JsonNode SetPublicMessage(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			if (g == null || g.Master != player.Id)
+				return GuildReply(false, 1);
+			g.PublicMessage = Text(data, "message");
+			return GuildReply(true);
+		}
+
+		[Route("guild/setprivatemessage")]
+		JsonNode SetPrivateMessage(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			if (g == null || g.Master != player.Id)
+				return GuildReply(false, 1);
+			g.PrivateMessage = Text(data, "message");
+			return GuildReply(true);
+		}
+
+		[Route("guild/delmember")]
+		JsonNode RemoveMember(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			Player target = PlayerById(Long(data, "target"));
+			if (g == null || g.Master != player.Id || target == null || target == player || target.GuildId != g.Id)
+				return GuildReply(false, 1);
+			g.Members.Remove(target.Id);
+			target.GuildId = 0;
+			target.GuildJob = 0;
+			return GuildReply(true);
+		}
+
+		// a master leaves only a guild with no one else in it (which then closes); leaving locks joining for a day
+		[Route("guild/leaveguild")]
+		JsonNode LeaveGuild(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			JsonObject reply;
+			if (g == null || (g.Master == player.Id && g.Members.Count > 1))
+			{
+				reply = GuildReply(false, 1);
+			}
+			else
+			{
+				g.Members.Remove(player.Id);
+				if (g.Members.Count == 0)
+					m_Guilds.Remove(g);
+				player.GuildId = 0;
+				player.GuildJob = 0;
+				player.GuildLockTime = Now() + GuildLeaveWait;
+				reply = GuildReply(true);
+			}
+			reply["selfmember"] = SelfMemberJson(player);
+			return reply;
+		}
+	}
+}

@@ -1,0 +1,4 @@
+using Xunit;
+
+// The engine stand-in is one global world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]

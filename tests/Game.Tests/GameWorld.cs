@@ -1,0 +1,167 @@
+// The shared test world: a fresh engine, the server stand-in in this process on a free port, the game's
+// Resources in a temp folder whose Config points at that port, the host's scenes, and the game started
+// up to its StartPage. See /tmp/tools/HARNESS.md for the API.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public sealed class GameWorld : IDisposable
+{
+	readonly HttpListener m_Listener;
+	readonly Thread m_Serving;
+	readonly string m_Folder;
+
+	public GameServer.Server Server { get; }
+	public string Url { get; }
+
+	GameWorld(string folder, int port)
+	{
+		m_Folder = folder;
+		Url = "http://127.0.0.1:" + port + "/";
+		Server = new GameServer.Server(Path.Combine(folder, "Resources", "Table"));
+		m_Listener = GameServer.Program.Listen(port);
+		m_Serving = new Thread(() => GameServer.Program.Serve(m_Listener, Server)) { IsBackground = true, Name = "game server" };
+		m_Serving.Start();
+	}
+
+	public static GameWorld Start()
+	{
+		EngineLoop.Reset();
+		string folder = Path.Combine(Path.GetTempPath(), "gameworld-" + Guid.NewGuid().ToString("N"));
+		CopyFolder(Path.Combine(AppContext.BaseDirectory, "Resources"), Path.Combine(folder, "Resources"));
+		int port = FreePort();
+		string config = Path.Combine(folder, "Resources", "Config", "Config.txt");
+		File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), @"http://127\.0\.0\.1:\d+/", "http://127.0.0.1:" + port + "/"));
+
+		GameWorld world = new GameWorld(folder, port);
+		EngineLoop.ResourcesPath = Path.Combine(folder, "Resources");
+		EngineLoop.PlayerPrefsPath = Path.Combine(folder, "PlayerPrefs.txt");
+		EngineLoop.RealTime = true;
+		UnityEngine.Debug.isDebugBuild = true;
+		// the game's settings are read once a process: a second world points the game at its own server
+		if (Game.GameApp.Instance.Initialized)
+		{
+			Game.GameApp.Instance.PortalURL = world.Url;
+			Game.GameApp.Instance.SetGameUrl(world.Url);
+		}
+		Host.Program.RegisterScenes();
+		EngineLoop.LoadFirstScene();
+		Assert.True(world.RunUntil(() => world.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "the StartPage did not show");
+		return world;
+	}
+
+	public UIPageManager PageManager
+	{
+		get
+		{
+			if (Application.loadedLevelName == "MainPage")
+				return Main.Instance != null ? Main.Instance.PageManager : null;
+			return UpdatePage.Instance != null ? UpdatePage.Instance.PageManager : null;
+		}
+	}
+
+	public UIPageManager.UIPage TopPage
+	{
+		get
+		{
+			UIPageManager manager = PageManager;
+			return manager != null ? manager.Peek() : null;
+		}
+	}
+
+	public List<string> Requests
+	{
+		get
+		{
+			lock (Server.Received)
+				return Server.Received.Select(r => r.Key).ToList();
+		}
+	}
+
+	// Frames in real time until done() holds; false when the time ran out first.
+	public bool RunUntil(Func<bool> done, float seconds = 10f)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!done())
+		{
+			if (clock.Elapsed.TotalSeconds > seconds)
+				return false;
+			EngineLoop.Step();
+		}
+		return true;
+	}
+
+	public void RunFor(float seconds)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (clock.Elapsed.TotalSeconds < seconds)
+			EngineLoop.Step();
+	}
+
+	public bool Type(string line)
+	{
+		return CommandLine.Execute(line);
+	}
+
+	public void Click(string objectName)
+	{
+		Assert.True(GameObject.Find(objectName) != null, objectName + " is not shown");
+		Assert.True(Type("sendmsg " + objectName + " OnClick"), "sendmsg " + objectName + " OnClick");
+	}
+
+	// Guest login, server choice and player creation, as a new user does them, into the MainPage scene.
+	public void LoginNewPlayer(string name = null)
+	{
+		Type("sendmsg StartPagePanelContents OnBtnClicked");
+		Assert.True(RunUntil(() => GameObject.Find("EnterBtn") != null, 20f), "the server choice did not show");
+		Click("EnterBtn");
+		Assert.True(RunUntil(() => GameObject.Find("NameOkBtn") != null), "the name input did not show");
+		if (name != null)
+			GameObject.Find("NameInput").GetComponent<UIInput>().value = name;
+		Click("NameOkBtn");
+		Assert.True(RunUntil(() => GameObject.Find("MsgOkButton") != null), "the name was not offered for confirmation");
+		Click("MsgOkButton");
+		Assert.True(RunUntil(() => Application.loadedLevelName == "MainPage" && Main.Instance != null
+			&& PageManager.spritePage.Any(p => p is TopFrame) && TopPage is MainPage, 30f), "the MainPage scene did not show TopFrame and MainPage");
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		m_Listener.Stop();
+		m_Listener.Close();
+		try
+		{
+			Directory.Delete(m_Folder, true);
+		}
+		catch (IOException)
+		{
+		}
+	}
+
+	static int FreePort()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return port;
+	}
+
+	static void CopyFolder(string from, string to)
+	{
+		foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+			Directory.CreateDirectory(Path.Combine(to, Path.GetRelativePath(from, dir)));
+		Directory.CreateDirectory(to);
+		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+			File.Copy(file, Path.Combine(to, Path.GetRelativePath(from, file)));
+	}
+}

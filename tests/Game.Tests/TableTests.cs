@@ -1,0 +1,36 @@
+using UnityEngine;
+using Xunit;
+
+// The game's data tables, loaded from the shipped resources as CommonData loads them.
+public class TableTests
+{
+	[Fact]
+	public void CommonDataLoadsTheTablesFromResources()
+	{
+		EngineLoop.Reset();
+		EngineLoop.RealTime = true;
+
+		CommonData.Instance.LoadDataFromCache();
+
+		Assert.True(EngineLoop.RunUntil(() => CommonData.Instance.CachedDataLoaded, 1200));
+		// Table/PlayerLevelData: one row a level, read by column position
+		Game.PlayerLevelData level2 = CommonData.Instance.PlayerLevelDataTable.Get(2);
+		Assert.Equal(250, level2.m_RequiredExp);
+		Assert.Equal(32, level2.m_MaxStamina);
+		// Table/UIContent: quoted text keyed by id
+		Assert.Equal("Retry", CommonData.Instance.TranslatedString(5000024));
+		EngineLoop.Reset();
+	}
+
+	[Fact]
+	public void QuotedCellKeepsItsCommasAndMissingRowsReadAsAbsent()
+	{
+		StringTable table = new StringTable();
+
+		table.ParseText("1,\"one, two\"\r\n2,\"three\"\r\n");
+
+		Assert.Equal("one, two", table.GetString(1));
+		Assert.Equal("three", table.GetString(2));
+		Assert.Null(CommonData.Instance.PlayerLevelDataTable.Get(1000));
+	}
+}

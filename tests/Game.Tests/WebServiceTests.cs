@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Web;
+using Game;
+using UnityEngine;
+using Xunit;
+
+// The game's web layer (MessageHandler -> WebAPI -> CWebService -> CHttp) against a listener on 127.0.0.1.
+public class WebServiceTests : IDisposable
+{
+	readonly HttpListener m_Listener = new HttpListener();
+	readonly string m_Url;
+	readonly List<KeyValuePair<string, string>> m_Received = new List<KeyValuePair<string, string>>();
+	string m_Reply = "{}";
+
+	public WebServiceTests()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		m_Url = "http://127.0.0.1:" + port + "/";
+		m_Listener.Prefixes.Add(m_Url);
+		m_Listener.Start();
+		new Thread(Serve) { IsBackground = true }.Start();
+		EngineLoop.Reset();
+		EngineLoop.RealTime = true;
+	}
+
+	public void Dispose()
+	{
+		m_Listener.Close();
+		EngineLoop.Reset();
+	}
+
+	// Each request: its route and its "data" field; the answer is m_Reply.
+	void Serve()
+	{
+		while (m_Listener.IsListening)
+		{
+			HttpListenerContext ctx;
+			try { ctx = m_Listener.GetContext(); }
+			catch (Exception) { return; }
+			string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+			lock (m_Received)
+				m_Received.Add(new KeyValuePair<string, string>(ctx.Request.Url.AbsolutePath, HttpUtility.ParseQueryString(body)["data"]));
+			byte[] reply = Encoding.UTF8.GetBytes(m_Reply);
+			ctx.Response.OutputStream.Write(reply, 0, reply.Length);
+			ctx.Response.Close();
+		}
+	}
+
+	[Fact]
+	public void SendPostsTheFieldsAndHandsTheReplyToTheCallback()
+	{
+		m_Reply = "{\"errorcode\":0,\"result\":true,\"power\":7}";
+		MessageHandler handler = new MessageHandler(m_Url);
+		string reply = null;
+
+		handler.Send("pvp/power", new { power = 5 }, json => reply = json, false);
+
+		Assert.True(EngineLoop.RunUntil(() => reply != null, 600));
+		Assert.Equal(7, new CJsonValue(reply).Get<int>("power"));
+		Assert.Equal("/pvp/power", m_Received[0].Key);
+		Assert.Equal(5, new CJsonValue(m_Received[0].Value).Get<int>("power"));
+	}
+
+	[Fact]
+	public void TypedMessageWritesItsRequestAndReadsItsReply()
+	{
+		m_Reply = "{\"errorcode\":0,\"error1\":\"player exist\",\"error2\":\"\"}";
+		MessageHandler handler = new MessageHandler(m_Url);
+		CreatePlayerMsg msg = new CreatePlayerMsg { m_Username = "Hero", m_Type = 2 };
+		WebMsg answered = null;
+
+		handler.Send(msg, m => answered = m, false);
+
+		Assert.True(EngineLoop.RunUntil(() => answered != null, 600));
+		Assert.Equal("player exist", ((CreatePlayerMsg)answered).m_Error1);
+		CJsonValue sent = new CJsonValue(m_Received[0].Value);
+		Assert.Equal("Hero", sent.Get<string>("name"));
+		Assert.Equal(2, sent.Get<int>("type"));
+		Assert.Equal("PlayerInitialData", sent.Get<string>("initType"));
+	}
+
+	[Fact]
+	public void ServerErrorCodeReachesACallerThatHandlesErrors()
+	{
+		m_Reply = "{\"errorcode\":2}";
+		MessageHandler handler = new MessageHandler(m_Url) { HandleErrorByCallback = true };
+		WebMsg answered = null;
+
+		handler.Send(new ValidateNameMsg { m_Username = "Hero" }, m => answered = m, false);
+
+		Assert.True(EngineLoop.RunUntil(() => answered != null, 600));
+		Assert.Equal(ErrorCode.Version, answered.ErrorCode);
+	}
+
+	[Fact]
+	public void RefusedConnectionIsANetworkError()
+	{
+		m_Listener.Close();
+		MessageHandler handler = new MessageHandler(m_Url) { HandleErrorByCallback = true };
+		WebMsg answered = null;
+
+		handler.Send(new ValidateNameMsg { m_Username = "Hero" }, m => answered = m, false);
+
+		Assert.True(EngineLoop.RunUntil(() => answered != null, 600));
+		Assert.Equal(ErrorCode.Network, answered.ErrorCode);
+	}
+}
