@@ -31,8 +31,8 @@ namespace Host
 		{
 			EngineLoop.RegisterScenes("LOGOScene", "UpdatePage", "MainPage", "FightingPage", "PvP", "RealTimeScene");
 			EngineLoop.RegisterSceneBuilder("LOGOScene", BuildLogoScene);
-			EngineLoop.RegisterSceneBuilder("UpdatePage", () => new GameObject("UpdatePage").AddComponent<UpdatePage>().rootPanel = UIRoot());
-			EngineLoop.RegisterSceneBuilder("MainPage", () => new GameObject("Main").AddComponent<global::Main>().rootPanel = UIRoot());
+			EngineLoop.RegisterSceneBuilder("UpdatePage", () => new GameObject("UpdatePage").AddComponent<UpdatePage>().rootPanel = UIRoot("UI Root", "Panel"));
+			EngineLoop.RegisterSceneBuilder("MainPage", BuildMainPage);
 			EngineLoop.RegisterSceneBuilder("FightingPage", BuildFightingPage);
 			EngineLoop.RegisterSceneBuilder("RealTimeScene", BuildRealTimeScene);
 		}
@@ -65,11 +65,26 @@ namespace Host
 			script.pelvoNoLogo = new GameObject("pelvoNoLogo");
 		}
 
+		static void BuildMainPage()
+		{
+			// the tutorial's manager, which the stage and battle code call without a check
+			new GameObject("CourseManager").AddComponent<CourseManager>();
+			global::Main main = new GameObject("Main").AddComponent<global::Main>();
+			main.rootPanel = UIRoot("UI Root (2D)", "Anchor");
+			main.modelRotaion = new AnimationCurve();
+			new GameObject("Background").transform.parent = main.rootPanel.transform;
+			NewCamera("ModelCamera");
+			NewCamera("NameCamera");
+			NewCamera("InfoModelCamera");
+		}
+
 		static void BuildFightingPage()
 		{
 			NewCamera("Main Camera").tag = "MainCamera";
-			NewCamera("HUDCamera");
+			GameObject hud = NewCamera("HUDCamera");
+			BuildBattleHud(hud.transform);
 			GameObject controller = new GameObject("TELRIRELMainController");
+			controller.tag = "main_control";
 			controller.AddComponent<TELRIRELLoadingState>();
 			controller.AddComponent<TELRIRELFightingState>();
 			controller.AddComponent<TELRIRELTutorialState>();
@@ -78,9 +93,40 @@ namespace Host
 			controller.AddComponent<TELRIRELMainController>();
 		}
 
+		// The battle HUD's objects that TELRIRELMainController.Awake looks up by name, under the HUD camera.
+		static void BuildBattleHud(Transform camera)
+		{
+			Func<string, GameObject> child = name =>
+			{
+				GameObject go = new GameObject(name);
+				go.transform.parent = camera;
+				return go;
+			};
+			foreach (string name in new[] { "HUD_Screen", "HUD_Bottom", "HUD_LevelInfo", "HUD_LevelOption", "autofight", "Label_AutoFighting",
+				"HUD_DieMask", "HUD_DarkMask", "HUD_Replay", "HUD_SkillDemo", "HUD_NetworkPing" })
+				child(name);
+			child("HUD_PlayerStats").AddComponent<HUDPlayerState>();
+			child("HUD_AlterPlayerStates").AddComponent<HUDAlterPlayerStates>();
+			child("HUD_GamePadButton").AddComponent<HUDGamepadButton>();
+			child("HUD_Joystick").AddComponent<HUDJoystickSizeCtrl>();
+			child("HUD_ComboTip").AddComponent<HUDCombo>();
+			child("HUD_Rewards").AddComponent<HUDPlayerRewards>();
+			child("HUD_BossState").AddComponent<HUDBossState>();
+			child("HUD_Msg").AddComponent<UIPanel>();
+			GameObject autoLock = child("autofightLock");
+			foreach (string name in new[] { "Label", "Lock" })
+				new GameObject(name).transform.parent = autoLock.transform;
+			autoLock.transform.Find("Label").gameObject.AddComponent<UILabel>();
+			GameObject timeScale = child("TimeScaleBtn");
+			GameObject timeScaleLabel = new GameObject("Label");
+			timeScaleLabel.transform.parent = timeScale.transform;
+			timeScaleLabel.AddComponent<UILabel>();
+			child("autoLabel").AddComponent<UILabel>();
+		}
+
 		static void BuildRealTimeScene()
 		{
-			UIPanel panel = UIRoot();
+			UIPanel panel = UIRoot("UI Root", "Panel");
 			RealTimeSceneController controller = new GameObject("RealTimeSceneController").AddComponent<RealTimeSceneController>();
 			controller.RootPanel = panel;
 			controller.UIRoot2D = new GameObject("UIRoot2D");
@@ -90,16 +136,16 @@ namespace Host
 			controller.GameLight2.AddComponent<Light>();
 		}
 
-		// The UI toolkit's root: UI Root > Camera > Panel; the panel is the scene's root panel.
-		static UIPanel UIRoot()
+		// The UI toolkit's root: root > Camera > panel; the panel is the scene's root panel.
+		static UIPanel UIRoot(string rootName, string panelName)
 		{
-			GameObject root = new GameObject("UI Root");
+			GameObject root = new GameObject(rootName);
 			root.AddComponent<UIRoot>();
 			GameObject camera = NewCamera("Camera");
 			camera.tag = "UICamera";
 			camera.transform.parent = root.transform;
 			camera.AddComponent<UICamera>();
-			GameObject panel = new GameObject("Panel");
+			GameObject panel = new GameObject(panelName);
 			panel.transform.parent = camera.transform;
 			return panel.AddComponent<UIPanel>();
 		}

@@ -202,7 +202,7 @@ public class CrossPvpPage : UIPageManager.UIPage {
 			else
 			{
 				seasonEnd = false;
-				int seasonID = Convert.ToInt32(recvMsg._season_data.GetField("season_id"));
+				int seasonID = Convert.ToInt32(recvMsg._season_data.GetField("season_id").l);
 				// Only start_time is checked; end_time is read in the same block, so both are
 				// expected together.
 				if (recvMsg._season_data.HasField("start_time"))

@@ -116,13 +116,13 @@ public class RareShopPage : UIPageManager.UIPage
         SetText(widgets, 0, CommonData.Instance.TranslatedString(shop.ItemName) + " x" + shop.Amount);
         SetText(widgets, 1, shop.RealPrice.ToString());
         SetText(widgets, 2, shop.FakePrice.ToString());
-        // What is left to buy out of the stock.
-        SetText(widgets, 3, string.Format("{0}/{1}", Mathf.Max(0, shop.SetNum - shop.CurrentNum), shop.SetNum));
+        // What is left to buy (CurrentNum, the server's "canbuy") out of the stock.
+        SetText(widgets, 3, string.Format("{0}/{1}", Mathf.Max(0, shop.CurrentNum), shop.SetNum));
 
         GameObject buyBtn = Widget(widgets, 4);
         if (buyBtn != null)
         {
-            bool soldOut = shop.CurrentNum >= shop.SetNum;
+            bool soldOut = shop.CurrentNum <= 0;
             Collider collider = buyBtn.GetComponent<Collider>();
             if (collider != null)
             {
@@ -157,7 +157,7 @@ public class RareShopPage : UIPageManager.UIPage
         {
             return;
         }
-        if (shop.CurrentNum >= shop.SetNum)
+        if (shop.CurrentNum <= 0)
         {
             return;
         }

@@ -68,7 +68,7 @@ namespace GameServer
 		[Route("chat/getDialog")]
 		JsonNode ChatDialog(JsonObject data, Player player, Session session)
 		{
-			return new JsonObject { ["msg"] = "", ["list"] = ChatsAfter(Long(data, "sid")) };
+			return new JsonObject { ["msg"] = "", ["list"] = ChatsAfter(player, Long(data, "sid")) };
 		}
 
 		[Route("chat/addDialog")]
@@ -78,26 +78,28 @@ namespace GameServer
 			string content = Text(data, "content").Trim();
 			if (type != ChatWorld && type != ChatGuild)
 				return new JsonObject { ["result"] = false, ["msg"] = "no such channel" };
-			// guild lines need a guild; the players here are in none
-			if (type == ChatGuild)
+			// guild lines go to the player's guild
+			if (type == ChatGuild && player.GuildId == 0)
 				return new JsonObject { ["result"] = false, ["msg"] = "no guild" };
 			if (content.Length == 0)
 				return new JsonObject { ["result"] = false, ["msg"] = "empty" };
 			m_Chats.Add(new JsonObject
 			{
-				["SerialID"] = ++m_ChatSerial, ["ChannelType"] = type, ["ChannelID"] = 0, ["AccountID"] = player.Id,
+				["SerialID"] = ++m_ChatSerial, ["ChannelType"] = type, ["ChannelID"] = type == ChatGuild ? player.GuildId : 0, ["AccountID"] = player.Id,
 				["Sentence"] = content, ["Name"] = player.Name, ["Level"] = player.Level,
 			});
 			if (m_Chats.Count > ChatKeep)
 				m_Chats.RemoveAt(0);
-			return new JsonObject { ["result"] = true, ["msg"] = "", ["list"] = ChatsAfter(Long(data, "sid")) };
+			return new JsonObject { ["result"] = true, ["msg"] = "", ["list"] = ChatsAfter(player, Long(data, "sid")) };
 		}
 
-		JsonArray ChatsAfter(long serial)
+		// the world lines and the lines of the player's guild after a serial number
+		JsonArray ChatsAfter(Player player, long serial)
 		{
 			JsonArray list = new JsonArray();
 			foreach (JsonObject line in m_Chats)
-				if ((long)line["SerialID"] > serial)
+				if ((long)line["SerialID"] > serial
+					&& ((int)line["ChannelType"] == ChatWorld || (long)line["ChannelID"] == player.GuildId))
 					list.Add(line.DeepClone());
 			return list;
 		}

@@ -21,11 +21,13 @@ namespace GameServer
 		// each drop is { card info id, level, round id }
 		public int InLevel;
 		public List<int[]>[] InLevelDrops;
+		// level group -> challenges bought today
+		public Dictionary<int, int> ChallengesBought = new Dictionary<int, int>();
 	}
 
 	public sealed partial class Server
 	{
-		const int LevelRefused = 4;
+		const int LevelRefused = 4, KingGroup = 6;
 		const int LevelForeRequired = 1;
 		// columns of Table/Level, Table/Round and Table/Drop
 		const int LevelStamina = 2, LevelOpenType = 3, LevelExp = 9, LevelMoney = 10, LevelTotalDropMoney = 13;
@@ -35,6 +37,8 @@ namespace GameServer
 		Dictionary<int, string[]> m_LevelRows;
 		Dictionary<int, string[]> m_RoundRows;
 		Dictionary<int, string[]> m_DropRows;
+		Dictionary<int, string[]> m_LevelGroupRows;
+		Dictionary<int, string[]> m_MoreNumRows;
 		List<int> m_RequiredExp;
 		readonly Random m_LevelRandom = new Random();
 
@@ -187,7 +191,39 @@ namespace GameServer
 			});
 		}
 
+		// More challenges of a level group for the day: the gold price is Table/MoreNum row 100013 (King groups: 800001)
+		// at the count bought so far plus one, as the client charges it.
+		[Route("level/buylevelchallengecount")]
+		JsonNode BuyLevelChallengeCount(JsonObject data, Player player, Session session)
+		{
+			LoadLevelTables();
+			int groupId = (int)Long(data, "groupid");
+			string[] group;
+			if (!m_LevelGroupRows.TryGetValue(groupId, out group))
+				return Error(LevelRefused, "no such level group");
+			string[] prices;
+			if (!m_MoreNumRows.TryGetValue(LevelInt(group, 3) == KingGroup ? 800001 : 100013, out prices))
+				return Error(LevelRefused, "no price");
+			int bought;
+			player.ChallengesBought.TryGetValue(groupId, out bought);
+			int price = LevelInt(prices, Math.Min(bought + 2, prices.Length - 1));
+			if (player.Gold < price)
+				return Error(LevelRefused, "not enough gold");
+			player.Gold -= price;
+			player.ChallengesBought[groupId] = bought + 1;
+			return new JsonObject { ["result"] = true };
+		}
+
 		// ---- the level's state ----
+
+		// The player's level records as player/getlevelRecords lists them.
+		static JsonArray LevelRecordsJson(Player player)
+		{
+			JsonArray records = new JsonArray();
+			foreach (KeyValuePair<int, int[]> r in player.LevelRecords.OrderBy(r => r.Key))
+				records.Add(new JsonObject { ["id"] = r.Key, ["status"] = r.Value[0], ["starCount"] = r.Value[1] });
+			return records;
+		}
 
 		static bool LevelCleared(Player player, int levelId)
 		{
@@ -228,6 +264,8 @@ namespace GameServer
 			{
 				["levelID"] = levelId, ["dropList"] = dropList, ["helperID"] = 0, ["expRatio"] = 1, ["coinRatio"] = 1,
 				["randomMobID"] = 0, ["pvpType"] = 0, ["levelDropList"] = new JsonArray(),
+				// no helper: a card the client reads as none
+				["helpCard"] = new JsonObject { ["id"] = "" },
 			};
 		}
 
@@ -265,9 +303,12 @@ namespace GameServer
 			return o;
 		}
 
+		// A dropped card, with an id of the form the client takes (CardTable.CreateCard: GUID length).
 		static string AddDropCard(Player player, int infoId, int level)
 		{
-			string id = AddCard(player, infoId);
+			AddCard(player, infoId);
+			string id = Guid.NewGuid().ToString();
+			player.Cards[player.Cards.Count - 1][1] = id;
 			player.Cards[player.Cards.Count - 1][3] = level;
 			return id;
 		}
@@ -288,6 +329,8 @@ namespace GameServer
 			m_LevelRows = ReadLevelTable("Level");
 			m_RoundRows = ReadLevelTable("Round");
 			m_DropRows = ReadLevelTable("Drop");
+			m_LevelGroupRows = ReadLevelTable("LevelGroup");
+			m_MoreNumRows = ReadLevelTable("MoreNum");
 			m_RequiredExp = new List<int>();
 			foreach (string[] row in ReadLevelRows("PlayerLevelData"))
 				m_RequiredExp.Add(LevelInt(row, 0));

@@ -67,6 +67,8 @@ namespace GameServer
 		public string Username;
 		public string Password;
 		public string InviteCode;
+		// a banned account: its logins are refused with "freezed"
+		public bool Frozen;
 	}
 
 	public sealed partial class Player
@@ -84,7 +86,7 @@ namespace GameServer
 		public int Gold;
 		public int CardGroupId;
 		public long OnlineTotal;
-		public int NextCardNo = 1;
+		public int RenameTimes;
 		public List<JsonArray> Cards = new List<JsonArray>();
 		public List<string[]> Groups = new List<string[]>();
 	}
@@ -107,7 +109,7 @@ namespace GameServer
 
 	public sealed partial class Server
 	{
-		const int Success = 0, SessionError = 3;
+		const int Success = 0, ClientTooOld = 2, SessionError = 3;
 		const int GameServerLogin = 10000;
 		const int GroupCount = 10, GroupSize = 7, NameLimit = 14;
 		const int StartStamina = 30;
@@ -120,6 +122,7 @@ namespace GameServer
 		// one-use codes from login/select_server: code -> (account, server)
 		readonly Dictionary<string, KeyValuePair<long, int>> m_Codes = new Dictionary<string, KeyValuePair<long, int>>();
 		readonly Dictionary<string, JsonNode> m_GameSetting = new Dictionary<string, JsonNode>();
+		readonly List<int> m_RenamePrices = new List<int>();
 		// the game servers the portal lists; each is listed as New (status 0)
 		readonly int[] m_ServerIds = { 1 };
 		long m_NextAccountId = 10001;
@@ -134,6 +137,12 @@ namespace GameServer
 
 		public bool HasTables { get { return m_GameSetting.Count > 0; } }
 
+		// the portal's state: under maintenance (status/publicInfo says so, with the time it ends), or
+		// accepting only a newer client (logins answer errorcode 2)
+		public bool Maintain;
+		public string MaintainTime = "";
+		public bool NewVersionRequired;
+
 		// every request received, in order: route and data
 		public readonly List<KeyValuePair<string, JsonObject>> Received = new List<KeyValuePair<string, JsonObject>>();
 
@@ -147,9 +156,14 @@ namespace GameServer
 				LoadGameSetting(tables);
 		}
 
-		// Table/GameSetting: one "Key",<JSON value> a line.
+		// Table/GameSetting: one "Key",<JSON value> a line; and the rename prices (Table/MoreNum row 200201).
 		void LoadGameSetting(string folder)
 		{
+			string moreNum = Directory.Exists(folder) ? Directory.GetFiles(folder, "MoreNum.*").FirstOrDefault() : null;
+			if (moreNum != null)
+				foreach (string raw in File.ReadAllLines(moreNum))
+					if (raw.StartsWith("200201,"))
+						m_RenamePrices.AddRange(raw.Trim().Split(',').Select(v => int.Parse(v, CultureInfo.InvariantCulture)));
 			string file = Directory.Exists(folder) ? Directory.GetFiles(folder, "GameSetting.*").FirstOrDefault() : null;
 			if (file == null)
 				return;
@@ -244,7 +258,7 @@ namespace GameServer
 					// empty: the client keeps the URLs of its config
 					return new JsonObject
 					{
-						["maintain"] = false, ["maintain_time"] = "", ["maintain_url"] = "", ["new_bundle_name"] = "",
+						["maintain"] = Maintain, ["maintain_time"] = Maintain ? MaintainTime : "", ["maintain_url"] = "", ["new_bundle_name"] = "",
 						["appraise_url"] = "", ["asset_url"] = "", ["game_url"] = "", ["portal_url"] = "",
 					};
 				case "login/login":
@@ -272,6 +286,8 @@ namespace GameServer
 				}
 				case "player/createPlayer":
 					return CreatePlayer(data, session, player);
+				case "player/rename":
+					return player == null ? Error(SessionError, "no player") : Rename(data, player);
 				case "player/getPlayer":
 					if (session == null)
 						return Error(SessionError, "no session");
@@ -307,7 +323,7 @@ namespace GameServer
 					return new JsonObject { ["cardGrouplist"] = groups };
 				}
 				case "player/getlevelRecords":
-					return new JsonObject { ["records"] = new JsonArray() };
+					return new JsonObject { ["records"] = LevelRecordsJson(player) };
 				case "player/getInstance":
 					// no level entered and not finished
 					return new JsonObject { ["instance"] = null };
@@ -353,6 +369,8 @@ namespace GameServer
 
 		JsonNode Login(JsonObject data, ref Session session)
 		{
+			if (NewVersionRequired)
+				return Error(ClientTooOld, "new version required");
 			int kind = (int)Long(data, "kind");
 			if (kind == GameServerLogin)
 			{
@@ -383,6 +401,8 @@ namespace GameServer
 			{
 				return new JsonObject { ["result"] = false, ["msg"] = "wrong password" };
 			}
+			if (account.Frozen)
+				return new JsonObject { ["result"] = false, ["msg"] = "freezed" };
 			// a session on the first server until one is chosen
 			session = NewSession(account.Id, m_ServerIds[0]);
 			JsonArray servers = new JsonArray();
@@ -423,6 +443,12 @@ namespace GameServer
 			Session s = new Session { Id = Guid.NewGuid().ToString("N"), AccountId = accountId, ServerId = serverId, OnlineStart = Now() };
 			m_Sessions[s.Id] = s;
 			return s;
+		}
+
+		public Account FindAccount(long accountId)
+		{
+			Account a;
+			return m_AccountsById.TryGetValue(accountId, out a) ? a : null;
 		}
 
 		// ---- players ----
@@ -496,6 +522,29 @@ namespace GameServer
 			return new JsonObject { ["result"] = true, ["error1"] = "", ["error2"] = "" };
 		}
 
+		// The first rename is free; the n-th after it costs MoreNum row 200201 at n + 1 in gold.
+		JsonNode Rename(JsonObject data, Player p)
+		{
+			string name = Text(data, "name");
+			string bad;
+			string error = CheckName(name, p.ServerId, p, out bad);
+			if (error != null)
+				return new JsonObject { ["error1"] = error, ["error2"] = HexUtf8(bad), ["newname"] = "" };
+			int price = p.RenameTimes > 0 ? RenamePrice(p.RenameTimes + 1) : 0;
+			if (p.Gold < price)
+				return new JsonObject { ["error1"] = "golds not enough", ["error2"] = "", ["newname"] = "" };
+			p.Gold -= price;
+			p.Name = name;
+			p.RenameTimes++;
+			return new JsonObject { ["error1"] = "", ["error2"] = "", ["newname"] = HexUtf8(name), ["goldCoin"] = p.Gold, ["times"] = p.RenameTimes };
+		}
+
+		// as the client reads it: MoreNum[times] is the row's column at that place (column 0 is the id), the last past the end
+		int RenamePrice(int times)
+		{
+			return m_RenamePrices.Count == 0 ? 0 : m_RenamePrices[Math.Min(times, m_RenamePrices.Count - 1)];
+		}
+
 		List<int> StartingCards(string initType, int type)
 		{
 			List<int> ids = new List<int>();
@@ -512,10 +561,11 @@ namespace GameServer
 			return ids;
 		}
 
-		// A card in the compact form the client reads by position (MsgHelper.SerializeCardCompact).
+		// A card in the compact form the client reads by position (MsgHelper.SerializeCardCompact);
+		// the client keeps only cards whose id has the length of a GUID.
 		static string AddCard(Player p, int infoId)
 		{
-			string id = p.Id + "_" + p.NextCardNo++;
+			string id = Guid.NewGuid().ToString();
 			JsonNode[] c = new JsonNode[51];
 			for (int i = 0; i < c.Length; i++)
 				c[i] = 0;

@@ -27,6 +27,10 @@ namespace GameServer
 		public long PvpInviteTo;
 		public long PvpInviteFrom;
 		public int PvpInviteAnswer;
+		public int PvpExpeditionCleared;
+		public int PvpExpeditionPoint;
+		public int PvpEscortRolls;
+		public int PvpEscortCar;
 	}
 
 	public sealed partial class Server
@@ -35,6 +39,9 @@ namespace GameServer
 		const int PvpMaxRound = 5, PvpExtraRound = 1, PvpCooldownSeconds = 600;
 		const int PvpWinPoint = 20, PvpLosePoint = 5, PvpArenaWinScore = 10;
 		const int PvpCardGroup = 5;
+		// expedition floors: computer opponents 6101-6118
+		const int PvpFloorCount = 18, PvpFloorFirstId = 6101, PvpFloorSilver = 1000, PvpFloorPoint = 10;
+		const int PvpEscortRollLimit = 3, PvpEscortCarTypes = 4;
 
 		// account ids in ladder order: index 0 is rank 1
 		readonly Dictionary<int, List<long>> m_PvpLadders = new Dictionary<int, List<long>>();
@@ -58,7 +65,12 @@ namespace GameServer
 
 		static bool PvpIsRival(long id)
 		{
-			return id >= PvpRivalFirstId && id < PvpRivalFirstId + PvpRivalCount;
+			return (id >= PvpRivalFirstId && id < PvpRivalFirstId + PvpRivalCount) || (id >= PvpFloorFirstId && id < PvpFloorFirstId + PvpFloorCount);
+		}
+
+		static string PvpRivalName(long id)
+		{
+			return id >= PvpFloorFirstId ? "Floor" + (id - PvpFloorFirstId + 1) : "Rival" + (id - PvpRivalFirstId + 1);
 		}
 
 		Player PvpFind(long id)
@@ -72,6 +84,11 @@ namespace GameServer
 			if (p.Groups.Count > PvpCardGroup && p.Groups[PvpCardGroup].Any(id => !string.IsNullOrEmpty(id)))
 				return p.Groups[PvpCardGroup];
 			return p.Groups.Count > 0 ? p.Groups[0] : new string[0];
+		}
+
+		static int PvpInt(JsonNode n)
+		{
+			return (int)double.Parse(n.ToJsonString(), CultureInfo.InvariantCulture);
 		}
 
 		static JsonArray PvpFindCard(Player p, string id)
@@ -100,7 +117,7 @@ namespace GameServer
 
 		// A ladder entry as player rows and card rows (Pvp.ReadPlayer): a player's own team, or a rival's
 		// copy of the viewer's team.
-		void PvpEntry(long id, int rank, Player viewer, JsonArray players, JsonArray cards)
+		JsonObject PvpEntry(long id, int rank, Player viewer, JsonArray players, JsonArray cards)
 		{
 			JsonObject row = new JsonObject { ["AccountID"] = id, ["rank"] = rank, ["militarySaintLevel"] = 1 };
 			string[] members = new string[7];
@@ -118,13 +135,13 @@ namespace GameServer
 					if (card == null)
 						continue;
 					members[i] = team[i];
-					cards.Add(PvpCardRow(id, team[i], card[2].GetValue<int>(), card[3].GetValue<int>()));
+					cards.Add(PvpCardRow(id, team[i], PvpInt(card[2]), PvpInt(card[3])));
 				}
 			}
 			else
 			{
-				row["Name"] = "Rival" + (id - PvpRivalFirstId + 1);
-				row["PvpPower"] = Math.Max(1, viewer.PvpPower) * (PvpRivalCount + 1 - rank) / PvpRivalCount;
+				row["Name"] = PvpRivalName(id);
+				row["PvpPower"] = Math.Max(1, viewer.PvpPower) * Math.Max(1, PvpRivalCount + 1 - rank) / PvpRivalCount;
 				row["score"] = 0;
 				row["Level"] = viewer.Level;
 				string[] team = PvpTeam(viewer);
@@ -134,12 +151,13 @@ namespace GameServer
 					if (card == null)
 						continue;
 					members[i] = "R" + id + "_" + i;
-					cards.Add(PvpCardRow(id, members[i], card[2].GetValue<int>(), card[3].GetValue<int>()));
+					cards.Add(PvpCardRow(id, members[i], PvpInt(card[2]), PvpInt(card[3])));
 				}
 			}
 			for (int i = 0; i < members.Length; i++)
 				row["Member" + i] = members[i] ?? "";
 			players.Add(row);
+			return row;
 		}
 
 		JsonNode PvpTeams(IEnumerable<long> ids, Player viewer)
@@ -361,6 +379,172 @@ namespace GameServer
 		JsonNode PvpRequestProxy(JsonObject data, Player player, Session session)
 		{
 			return Ok(new JsonObject { ["proxies"] = new JsonArray() });
+		}
+
+		// ---- expedition: a tower of 18 floors ----
+
+		JsonObject PvpExpeditionOpponents(Player player)
+		{
+			JsonArray players = new JsonArray(), cards = new JsonArray();
+			for (int i = 0; i < PvpFloorCount; i++)
+			{
+				JsonObject row = PvpEntry(PvpFloorFirstId + i, i + 1, player, players, cards);
+				row["Clear"] = i < player.PvpExpeditionCleared ? "True" : "False";
+				row["CountBuyBounes"] = 0;
+			}
+			return new JsonObject { ["opponents"] = new JsonArray(players, cards), ["timeout"] = 60 };
+		}
+
+		[Route("pvp/get_expedition_battle_data")]
+		JsonNode PvpExpeditionData(JsonObject data, Player player, Session session)
+		{
+			return Ok(PvpExpeditionOpponents(player));
+		}
+
+		// the player's cards at full strength: no expedition battle has hurt them
+		[Route("pvp/get_expedition_battle_state")]
+		JsonNode PvpExpeditionState(JsonObject data, Player player, Session session)
+		{
+			return Ok(new JsonObject { ["state"] = new JsonArray() });
+		}
+
+		[Route("pvp/end_expedition_battle")]
+		JsonNode PvpExpeditionEnd(JsonObject data, Player player, Session session)
+		{
+			return Ok(new JsonObject { ["records"] = new JsonArray(), ["timeout"] = 60 });
+		}
+
+		// A reset starts the tower again and pays for the floors cleared.
+		[Route("pvp/reset_expedition_battle")]
+		JsonNode PvpExpeditionReset(JsonObject data, Player player, Session session)
+		{
+			int silver = player.PvpExpeditionCleared * PvpFloorSilver, point = player.PvpExpeditionCleared * PvpFloorPoint;
+			player.Silver += silver;
+			player.PvpExpeditionPoint += point;
+			player.PvpExpeditionCleared = 0;
+			JsonObject reply = PvpExpeditionOpponents(player);
+			reply["silver"] = silver;
+			reply["expeditionpoint"] = point;
+			return Ok(reply);
+		}
+
+		// ---- escort ----
+
+		// the player's cart (self) and the carts out on the road (enemies): none are out
+		[Route("pvp/get_escort_data")]
+		JsonNode PvpEscortData(JsonObject data, Player player, Session session)
+		{
+			JsonArray self = new JsonArray(new JsonObject
+			{
+				["AccountID"] = player.Id, ["OnActivity"] = 0, ["CarRandCount"] = player.PvpEscortRolls, ["CarType"] = player.PvpEscortCar,
+				["EndTime"] = "", ["MaxHP"] = 0, ["CarHP"] = 0,
+			});
+			return Ok(new JsonObject { ["isfinish"] = 0, ["usecount"] = 0, ["escortdata"] = new JsonArray(self, new JsonArray()), ["buffuser"] = new JsonObject() });
+		}
+
+		// a roll for a better cart, a few times a day
+		[Route("pvp/get_escort_randomcar")]
+		JsonNode PvpEscortRandomCar(JsonObject data, Player player, Session session)
+		{
+			if (player.PvpEscortRolls >= PvpEscortRollLimit)
+				return new JsonObject { ["result"] = false, ["msg"] = "no rolls left today", ["count"] = player.PvpEscortRolls, ["cartype"] = player.PvpEscortCar };
+			player.PvpEscortRolls++;
+			player.PvpEscortCar = Math.Min(PvpEscortCarTypes - 1, player.PvpEscortCar + new Random().Next(0, 2));
+			return Ok(new JsonObject { ["count"] = player.PvpEscortRolls, ["cartype"] = player.PvpEscortCar });
+		}
+
+		// ---- cross-server PvP: one season, the player's own standing ----
+
+		[Route("crossserver/pvp_get_data")]
+		JsonNode PvpCrossData(JsonObject data, Player player, Session session)
+		{
+			string[] team = PvpTeam(player);
+			JsonArray forward = new JsonArray(), rear = new JsonArray();
+			for (int i = 0; i < 3; i++)
+			{
+				forward.Add(i < team.Length ? team[i] ?? "" : "");
+				rear.Add(i + 3 < team.Length ? team[i + 3] ?? "" : "");
+			}
+			return Ok(new JsonObject
+			{
+				["season_data"] = new JsonObject
+				{
+					["season_id"] = 1, ["start_time"] = s_PvpSeasonStart.ToString("o"), ["end_time"] = s_PvpSeasonStart.AddDays(30).ToString("o"),
+					["leaderboard_reward_id"] = 1,
+				},
+				["player_data"] = new JsonObject
+				{
+					["season_id"] = 1, ["score"] = 0, ["win_count"] = 0, ["lose_count"] = 0, ["group_power"] = player.PvpPower,
+					["forward_group"] = forward.ToJsonString(), ["reaguard_group"] = rear.ToJsonString(),
+				},
+				["rank_data"] = new JsonObject(),
+			});
+		}
+
+		// ---- friend duel invitations ----
+
+		[Route("pvpInvite/send_invitation")]
+		JsonNode PvpInviteSend(JsonObject data, Player player, Session session)
+		{
+			Player friend = PvpFind(Long(data, "friendId"));
+			if (friend == null || friend == player)
+				return new JsonObject { ["result"] = -1, ["msg"] = "no such player" };
+			if (friend.PvpInviteFrom != 0 && friend.PvpInviteFrom != player.Id)
+				return new JsonObject { ["result"] = 1, ["msg"] = "already invited" };
+			friend.PvpInviteFrom = player.Id;
+			player.PvpInviteTo = friend.Id;
+			player.PvpInviteAnswer = 1;
+			return new JsonObject { ["result"] = 0, ["msg"] = "" };
+		}
+
+		// 1 while the friend has not answered, 0 accepted, 2 refused
+		[Route("pvpInvite/wait_response")]
+		JsonNode PvpInviteWait(JsonObject data, Player player, Session session)
+		{
+			if (player.PvpInviteTo == 0 || player.PvpInviteTo != Long(data, "friendId"))
+				return new JsonObject { ["result"] = -1, ["msg"] = "no invitation" };
+			return new JsonObject { ["result"] = player.PvpInviteAnswer, ["msg"] = "" };
+		}
+
+		[Route("pvpInvite/send_cancel")]
+		JsonNode PvpInviteCancel(JsonObject data, Player player, Session session)
+		{
+			Player friend = PvpFind(player.PvpInviteTo);
+			if (friend != null && friend.PvpInviteFrom == player.Id)
+				friend.PvpInviteFrom = 0;
+			player.PvpInviteTo = 0;
+			return new JsonObject { ["result"] = 0, ["msg"] = "" };
+		}
+
+		[Route("pvpInvite/ask_invitation")]
+		JsonNode PvpInviteAsk(JsonObject data, Player player, Session session)
+		{
+			return new JsonObject { ["result"] = player.PvpInviteFrom != 0, ["invitorId"] = player.PvpInviteFrom == 0 ? "" : player.PvpInviteFrom.ToString(CultureInfo.InvariantCulture), ["msg"] = "" };
+		}
+
+		[Route("pvpInvite/invited_response")]
+		JsonNode PvpInviteAnswer(JsonObject data, Player player, Session session)
+		{
+			Player invitor = PvpFind(Long(data, "invitorId"));
+			if (invitor == null || player.PvpInviteFrom != invitor.Id)
+				return new JsonObject { ["result"] = -1, ["msg"] = "no invitation" };
+			player.PvpInviteFrom = 0;
+			string answer = Text(data, "backResponse");
+			invitor.PvpInviteAnswer = answer == "true" || answer == "1" ? 0 : 2;
+			return new JsonObject { ["result"] = 0, ["msg"] = "" };
+		}
+
+		// ---- leaderboards ----
+
+		// the players of the server by the power of their PvP team
+		[Route("pvp/get_player_leaderboard_data")]
+		JsonNode PvpPowerLeaderboard(JsonObject data, Player player, Session session)
+		{
+			JsonArray rows = new JsonArray();
+			int rank = 0;
+			foreach (Player q in m_Players.Where(q => q.ServerId == player.ServerId).OrderByDescending(q => q.PvpPower))
+				rows.Add(new JsonObject { ["rankId"] = ++rank, ["AccountID"] = q.Id, ["Name"] = q.Name, ["Power"] = q.PvpPower, ["GuildName"] = "" });
+			return Ok(new JsonObject { ["leaderboarddata"] = rows, ["playerleader"] = new JsonArray() });
 		}
 	}
 }

@@ -169,9 +169,10 @@ namespace GameServer
 			return new JsonObject { ["TypeCount"] = lists.Length, ["PackData"] = pack };
 		}
 
+		// the newest players first
 		IEnumerable<long> Strangers(Player self)
 		{
-			return m_Players.Where(p => p.ServerId == self.ServerId && p != self && !self.Friends.Contains(p.Id)).Select(p => p.Id).Take(SuggestCount);
+			return m_Players.Where(p => p.ServerId == self.ServerId && p != self && !self.Friends.Contains(p.Id)).Select(p => p.Id).Reverse().Take(SuggestCount);
 		}
 
 		[Route("contact/contactList")]
@@ -226,7 +227,7 @@ namespace GameServer
 		JsonNode Reply(JsonObject data, Player player, Session session)
 		{
 			long inviterId = Long(data, "inviter");
-			bool accept = Text(data, "accept") == "true";
+			bool accept = Text(data, "accept") == "true" || Long(data, "accept") == 1;
 			Player inviter = PlayerById(inviterId);
 			int result = ReplyOk;
 			if (inviter == null || !player.Inviters.Contains(inviterId))

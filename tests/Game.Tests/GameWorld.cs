@@ -1,6 +1,6 @@
 // The shared test world: a fresh engine, the server stand-in in this process on a free port, the game's
 // Resources in a temp folder whose Config points at that port, the host's scenes, and the game started
-// up to its StartPage. See /tmp/tools/HARNESS.md for the API.
+// up to its StartPage; the job tests drive the game through it as a user does.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -46,6 +46,9 @@ public sealed class GameWorld : IDisposable
 		EngineLoop.PlayerPrefsPath = Path.Combine(folder, "PlayerPrefs.txt");
 		EngineLoop.RealTime = true;
 		UnityEngine.Debug.isDebugBuild = true;
+		// a new app start: what the game keeps in statics as it goes starts over
+		WebService.CWebService.portalUrl = null;
+		UIPlayerNameInput.nowType = UIPlayerNameInput.showType.newPlayer;
 		// the game's settings are read once a process: a second world points the game at its own server
 		if (Game.GameApp.Instance.Initialized)
 		{
@@ -111,9 +114,13 @@ public sealed class GameWorld : IDisposable
 		return CommandLine.Execute(line);
 	}
 
+	// As a user taps what is shown: the object's scripts have started (a frame after it appeared) and the
+	// game's lock against quick repeated taps (PlayerData.IsClickBtn) is off.
 	public void Click(string objectName)
 	{
-		Assert.True(GameObject.Find(objectName) != null, objectName + " is not shown");
+		Assert.True(RunUntil(() => GameObject.Find(objectName) != null, 5f), objectName + " is not shown");
+		EngineLoop.RunFrames(2);
+		RunUntil(() => !Game.GameApp.Instance.SelfData.IsClickBtn, 2f);
 		Assert.True(Type("sendmsg " + objectName + " OnClick"), "sendmsg " + objectName + " OnClick");
 	}
 
@@ -125,7 +132,10 @@ public sealed class GameWorld : IDisposable
 		Click("EnterBtn");
 		Assert.True(RunUntil(() => GameObject.Find("NameOkBtn") != null), "the name input did not show");
 		if (name != null)
+		{
+			RunFor(0.1f);
 			GameObject.Find("NameInput").GetComponent<UIInput>().value = name;
+		}
 		Click("NameOkBtn");
 		Assert.True(RunUntil(() => GameObject.Find("MsgOkButton") != null), "the name was not offered for confirmation");
 		Click("MsgOkButton");

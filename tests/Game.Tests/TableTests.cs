@@ -9,6 +9,7 @@ public class TableTests
 	{
 		EngineLoop.Reset();
 		EngineLoop.RealTime = true;
+		EngineLoop.ResourcesPath = System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources");
 
 		CommonData.Instance.LoadDataFromCache();
 

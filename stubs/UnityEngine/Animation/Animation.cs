@@ -15,9 +15,19 @@ namespace UnityEngine
 		public WrapMode wrapMode { get; set; }
 		public AnimationCullingType cullingType { get; set; }
 
+		// The default clip is one of the component's clips, as a prefab keeps it.
 		public AnimationState this[string name]
 		{
-			get { return states.Find(s => s.name == name); }
+			get
+			{
+				AnimationState state = states.Find(s => s.name == name);
+				if (state == null && clip != null && clip.name == name)
+				{
+					AddClip(clip, name);
+					state = states.Find(s => s.name == name);
+				}
+				return state;
+			}
 		}
 
 		public bool isPlaying

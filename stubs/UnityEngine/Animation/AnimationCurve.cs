@@ -26,7 +26,8 @@ namespace UnityEngine
 
 	public class AnimationCurve
 	{
-		readonly List<Keyframe> points = new List<Keyframe>();
+		// not readonly: Instantiate copies it
+		List<Keyframe> points = new List<Keyframe>();
 
 		public AnimationCurve(params Keyframe[] keys)
 		{

@@ -495,8 +495,10 @@ namespace UnityEngine
 		// Destroys every object and forgets scenes, timers and time: a clean start for the next test.
 		public static void Reset()
 		{
-			foreach (GameObject root in s_Roots.ToArray())
-				root.DestroyNow();
+			// OnDestroy may create objects (a singleton asked for again): those go too
+			for (int pass = 0; pass < 10 && s_Roots.Count > 0; pass++)
+				foreach (GameObject root in s_Roots.ToArray())
+					root.DestroyNow();
 			s_Roots.Clear();
 			s_Behaviours.Clear();
 			s_PendingStart.Clear();

@@ -1,7 +1,8 @@
 // Stand-in for the engine's Resources: loads assets from a folder (EngineLoop.ResourcesPath, by default
 // <program folder>/Resources). "a/b" is the file a/b.<ext>, case-insensitively. By extension:
 // .view -> GameObject prefab (see ViewLoader); .png/.jpg/.jpeg/.tga -> Texture2D (size from the header,
-// pixels blank); .wav/.ogg/.mp3 -> AudioClip (silent); anything else -> TextAsset. No file -> null.
+// pixels blank); .wav/.ogg/.mp3 -> AudioClip (silent); .mat -> Material (its text names the shader:
+// Shader "name"); anything else -> TextAsset. No file -> null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -245,6 +246,10 @@ namespace UnityEngine
 			{
 				case ".view":
 					return ViewLoader.Load(file);
+				case ".mat":
+					Material mat = new Material(File.ReadAllText(file));
+					mat.name = name;
+					return mat;
 				case ".png":
 				case ".jpg":
 				case ".jpeg":

@@ -1,0 +1,596 @@
+// Stands in for the game server's card routes: lock, feed, EXP items, rank up, wake up, skills, fragments, sale and teams.
+//
+// Cards are the compact arrays of Player.Cards (MsgHelper.SerializeCardCompact: 1 id, 2 info id, 3 level, 4 exp,
+// 5-8 skill levels, 9 locked, 10 new, 13 got time, 14 surpass times, 15 fragment, 16 amount, 50 wake-ups); replies
+// carry a card in the keyed form (MsgHelper.SerializeCard). The rules read the client's tables from the tables folder:
+// CardData, CardLevelData, Composite, WakeBase, CardSurpass, Skill and GameSetting.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public sealed partial class Player
+	{
+		// soul fragments by fragment id (the client's attr kind 0)
+		public Dictionary<int, int> CardFragments = new Dictionary<int, int>();
+	}
+
+	public sealed partial class Server
+	{
+		const int CardGeneral = 0, CardFragment = 2;
+		// the EXP potions of api_version 1 of card/useCard, in the order of used_amount_list
+		static readonly int[] s_ExpPotions = { 810113, 810112, 810111, 810110 };
+		const int SoulCrystal = 810000;
+
+		Dictionary<int, string[]> m_CardRows, m_CompositeRows, m_WakeRows, m_SurpassRows;
+		Dictionary<int, List<string[]>> m_SkillRows;
+		List<string[]> m_CardLevelRows;
+
+		// ---- test set-up: what a player owns ----
+
+		// Gives the player (by player id or account id) a card of the CardData row infoId; returns its id.
+		public string GiveCard(long playerOrAccountId, int infoId, int amount = 1, int level = 1)
+		{
+			Player p = m_Players.Find(x => x.Id == playerOrAccountId || x.AccountId == playerOrAccountId);
+			// items and equipment stack in one card of their kind, as the client keeps them
+			JsonArray stack = CardCol(CardInfoRow(infoId), 3) == CardGeneral ? null : p.Cards.Find(x => CardInt(x, 2) == infoId);
+			if (stack != null)
+			{
+				stack[16] = CardInt(stack, 16) + amount;
+				return CardId(stack);
+			}
+			string id = AddCard(p, infoId);
+			JsonArray c = p.Cards[p.Cards.Count - 1];
+			if (id.Length != 36)
+			{
+				// the client keeps only cards whose id has the length of a GUID
+				id = Guid.NewGuid().ToString();
+				c[1] = id;
+			}
+			c[3] = level;
+			c[16] = amount;
+			return id;
+		}
+
+		public void GiveFragments(long playerOrAccountId, int fragmentId, int count)
+		{
+			Player p = m_Players.Find(x => x.Id == playerOrAccountId || x.AccountId == playerOrAccountId);
+			p.CardFragments[fragmentId] = CardFragmentCount(p, fragmentId) + count;
+		}
+
+		public void GiveSilver(long playerOrAccountId, int silver)
+		{
+			m_Players.Find(x => x.Id == playerOrAccountId || x.AccountId == playerOrAccountId).Silver += silver;
+		}
+
+		// ---- routes ----
+
+		[Route("card/lockCard")]
+		JsonNode LockCard(JsonObject data, Player player, Session session)
+		{
+			JsonArray ids = data["cardids"] as JsonArray ?? new JsonArray();
+			JsonArray values = data["values"] as JsonArray ?? new JsonArray();
+			for (int i = 0; i < ids.Count && i < values.Count; i++)
+			{
+				JsonArray c = FindCard(player, (string)ids[i]);
+				if (c != null)
+					c[9] = values[i].GetValueKind() == System.Text.Json.JsonValueKind.True;
+			}
+			return Ok();
+		}
+
+		[Route("card/feedCard")]
+		JsonNode FeedCard(JsonObject data, Player player, Session session)
+		{
+			JsonArray target = FindCard(player, Text(data, "cardID"));
+			List<JsonArray> mats = CardList(player, data["matIDs"] as JsonArray);
+			if (target == null || mats == null || mats.Count == 0 || mats.Contains(target))
+				return Error(1, "no such card");
+			if (mats.Any(m => CardBool(m, 9)) || mats.Any(m => InGroup(player, CardId(m))))
+				return Error(1, "locked or in a team");
+			string[] info = CardInfoRow(CardInt(target, 2));
+			// fee: (rank·a + (quality+1)·b)·level·c for each material (GameSetting FeedCostFactor)
+			double[] f = SettingNumbers("FeedCostFactor");
+			int quality = CardCol(info, 8) < 10 ? CardCol(info, 8) : CardCol(info, 8) / 10;
+			int fee = (int)((CardCol(info, 7) * f[0] + (quality + 1) * f[1]) * CardInt(target, 3) * f[2]) * mats.Count;
+			bool gold = Text(data, "type") == "GoldCoin";
+			if ((gold ? player.Gold : player.Silver) < fee)
+				return Error(1, "not enough coins");
+			// exp: each material's feed exp times its level, half again for the same camp
+			int exp = 0;
+			foreach (JsonArray m in mats)
+			{
+				string[] mi = CardInfoRow(CardInt(m, 2));
+				double e = (CardCol(info, 3) == CardGeneral ? CardCol(mi, 39) : CardCol(mi, 40)) * CardInt(m, 3);
+				exp += Convert.ToInt32(e * (CardCol(info, 4) == CardCol(mi, 4) ? 1.5 : 1));
+				player.Cards.Remove(m);
+			}
+			if (gold)
+				player.Gold -= fee;
+			else
+				player.Silver -= fee;
+			CardGainExp(target, exp);
+			return new JsonObject { ["silverFee"] = gold ? 0 : fee, ["goldFee"] = gold ? fee : 0, ["expRatio"] = 1, ["targetCard"] = CardJson(target) };
+		}
+
+		[Route("card/useCard")]
+		JsonNode UseCard(JsonObject data, Player player, Session session)
+		{
+			JsonArray target = FindCard(player, Text(data, "card_id"));
+			if (target == null)
+				return Error(1, "no such card");
+			if (Long(data, "api_version") == 0)
+			{
+				JsonArray used = FindCard(player, Text(data, "use_card_id"));
+				int amount = (int)Long(data, "amount");
+				if (used == null || amount <= 0 || CardInt(used, 16) < amount)
+					return Error(1, "not enough items");
+				CardGainExp(target, CardCol(CardInfoRow(CardInt(used, 2)), 39) * amount);
+				CardSpend(player, used, amount);
+				return new JsonObject { ["result"] = true, ["expRatio"] = 1, ["targetCard"] = CardJson(target) };
+			}
+			JsonArray list = data["used_amount_list"] as JsonArray ?? new JsonArray();
+			int[] amounts = new int[s_ExpPotions.Length];
+			for (int i = 0; i < amounts.Length && i < list.Count; i++)
+				amounts[i] = (int)list[i].GetValue<double>();
+			for (int i = 0; i < amounts.Length; i++)
+			{
+				JsonArray potion = player.Cards.Find(c => CardInt(c, 2) == s_ExpPotions[i]);
+				if (amounts[i] < 0 || (amounts[i] > 0 && (potion == null || CardInt(potion, 16) < amounts[i])))
+					return new JsonObject { ["result"] = false, ["msg"] = "not enough items" };
+			}
+			for (int i = 0; i < amounts.Length; i++)
+			{
+				if (amounts[i] == 0)
+					continue;
+				JsonArray potion = player.Cards.Find(c => CardInt(c, 2) == s_ExpPotions[i]);
+				CardGainExp(target, CardCol(CardInfoRow(s_ExpPotions[i]), 39) * amounts[i]);
+				CardSpend(player, potion, amounts[i]);
+			}
+			// version 1 sends the card as JSON text
+			return new JsonObject
+			{
+				["result"] = true, ["targetCard"] = CardJson(target).ToJsonString(),
+				["used_amount_list"] = new JsonArray(amounts.Select(a => (JsonNode)a).ToArray()),
+			};
+		}
+
+		[Route("card/rankupCard")]
+		JsonNode RankupCard(JsonObject data, Player player, Session session)
+		{
+			JsonArray target = FindCard(player, Text(data, "cardID"));
+			List<JsonArray> mats = CardList(player, data["matIDs"] as JsonArray);
+			string[] row = target == null ? null : CardTable(ref m_CompositeRows, "Composite").GetValueOrDefault(CardInt(target, 2));
+			if (row == null || mats == null || CardCol(row, 1) != (int)Long(data, "nextRankInfoID"))
+				return new JsonObject { ["result"] = false, ["msg"] = "cannot rank up" };
+			int silver = CardCol(row, 2);
+			if (player.Silver < silver || !CardHasMaterials(mats, row, 4, 10, 6))
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough materials" };
+			CardSpendMaterials(player, mats, row, 4, 10, 6);
+			player.Silver -= silver;
+			target[2] = CardCol(row, 1);
+			return new JsonObject
+			{
+				["result"] = true, ["targetCard"] = CardJson(target), ["silverFee"] = silver, ["goldFee"] = 0, ["extraCards"] = new JsonArray(),
+			};
+		}
+
+		[Route("card/wakeupCard")]
+		JsonNode WakeupCard(JsonObject data, Player player, Session session)
+		{
+			JsonArray target = FindCard(player, Text(data, "cardID"));
+			List<JsonArray> mats = CardList(player, data["matIDs"] as JsonArray);
+			string[] row = target == null ? null
+				: CardTable(ref m_WakeRows, "WakeBase").GetValueOrDefault(CardInt(target, 2) / 100 * 100 + CardInt(target, 50));
+			if (row == null || mats == null)
+				return new JsonObject { ["result"] = false, ["msg"] = "cannot wake up" };
+			// material 0 is the hero's soul fragment, the others are cards
+			int fragmentId = CardCol(row, 4), fragments = CardCol(row, 10), silver = CardCol(row, 3);
+			if (player.Silver < silver || CardFragmentCount(player, fragmentId) < fragments || !CardHasMaterials(mats, row, 5, 11, 5))
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough materials" };
+			CardSpendMaterials(player, mats, row, 5, 11, 5);
+			player.CardFragments[fragmentId] -= fragments;
+			player.Silver -= silver;
+			target[50] = CardInt(target, 50) + 1;
+			return new JsonObject
+			{
+				["result"] = true, ["targetCard"] = CardJson(target), ["silverFee"] = silver, ["goldFee"] = 0, ["hadSurpass"] = false,
+				["extraCards"] = new JsonArray(),
+			};
+		}
+
+		[Route("card/upgrade_skill")]
+		JsonNode UpgradeSkill(JsonObject data, Player player, Session session)
+		{
+			JsonArray target = FindCard(player, Text(data, "cardId"));
+			JsonArray up = data["skillUp"] as JsonArray;
+			if (target == null || up == null)
+				return new JsonObject { ["result"] = false, ["msg"] = "no such card", ["silver"] = player.Silver };
+			JsonObject refused = new JsonObject { ["result"] = false, ["card"] = CardJson(target), ["silver"] = player.Silver };
+			string[] info = CardInfoRow(CardInt(target, 2));
+			int silver = 0;
+			List<KeyValuePair<int, int>> mats = new List<KeyValuePair<int, int>>();
+			int[] levels = new int[4];
+			for (int slot = 0; slot < 4 && slot < up.Count; slot++)
+			{
+				int add = (int)up[slot].GetValue<double>();
+				levels[slot] = CardInt(target, 5 + slot);
+				List<string[]> skill;
+				if (add <= 0)
+					continue;
+				if (!CardSkills().TryGetValue(CardCol(info, 25 + slot), out skill))
+				{
+					refused["msg"] = "no skill";
+					return refused;
+				}
+				// each level costs the silver and the materials of the level it leaves
+				for (int i = 0; i < add; i++, levels[slot]++)
+				{
+					string[] lv = levels[slot] >= 1 && levels[slot] < skill.Count ? skill[levels[slot] - 1] : null;
+					if (lv == null)
+					{
+						refused["msg"] = "max level";
+						return refused;
+					}
+					silver += CardCol(lv, 28);
+					mats.Add(new KeyValuePair<int, int>(CardCol(lv, 30), CardCol(lv, 31)));
+					mats.Add(new KeyValuePair<int, int>(CardCol(lv, 32), CardCol(lv, 33)));
+				}
+			}
+			Dictionary<int, int> need = mats.Where(m => m.Key != 0 && m.Value > 0).GroupBy(m => m.Key).ToDictionary(g => g.Key, g => g.Sum(m => m.Value));
+			if (player.Silver < silver || need.Any(n => player.Cards.Where(c => CardInt(c, 2) == n.Key).Sum(c => CardInt(c, 16)) < n.Value))
+			{
+				refused["msg"] = "not enough materials";
+				return refused;
+			}
+			foreach (KeyValuePair<int, int> n in need)
+				CardSpend(player, player.Cards.Find(c => CardInt(c, 2) == n.Key), n.Value);
+			player.Silver -= silver;
+			for (int slot = 0; slot < 4; slot++)
+				target[5 + slot] = levels[slot];
+			return new JsonObject { ["result"] = true, ["msg"] = "", ["card"] = CardJson(target), ["silver"] = player.Silver };
+		}
+
+		[Route("card/fragment_summon")]
+		JsonNode FragmentSummon(JsonObject data, Player player, Session session)
+		{
+			int fragmentId = (int)Long(data, "fragment_id");
+			string[] surpass = CardTable(ref m_SurpassRows, "CardSurpass").Values.FirstOrDefault(r => CardCol(r, 1) == fragmentId);
+			if (surpass == null)
+				return new JsonObject { ["result"] = false, ["msg"] = "no such fragment" };
+			int infoId = CardCol(surpass, 0);
+			int need = SettingList("SummonFragment", CardCol(CardInfoRow(infoId), 7) - 1);
+			if (CardFragmentCount(player, fragmentId) < need)
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough fragments" };
+			player.CardFragments[fragmentId] -= need;
+			string id = GiveCard(player.Id, infoId);
+			return new JsonObject
+			{
+				["result"] = true, ["msg"] = "", ["silver"] = 0, ["fragment"] = need, ["card"] = CardJson(FindCard(player, id)), ["equipCard"] = new JsonArray(),
+			};
+		}
+
+		[Route("card/fragment_surpass")]
+		JsonNode FragmentSurpass(JsonObject data, Player player, Session session)
+		{
+			JsonArray target = FindCard(player, Text(data, "cardId"));
+			string[] surpass = target == null ? null : CardTable(ref m_SurpassRows, "CardSurpass").GetValueOrDefault(CardInt(target, 2));
+			if (surpass == null)
+				return new JsonObject { ["result"] = false, ["msg"] = "no surpass data" };
+			int times = CardInt(target, 14);
+			if (times >= CardCol(surpass, 2))
+				return new JsonObject { ["result"] = false, ["msg"] = "max stars" };
+			// the star after this surpass: rank + times + 1 (GameSetting SurpassFragment)
+			int need = SettingList("SurpassFragment", CardCol(CardInfoRow(CardInt(target, 2)), 7) + times + 1 - 2);
+			int silver = CardCol(surpass, 3);
+			int fragmentId = CardCol(surpass, 1);
+			if (CardFragmentCount(player, fragmentId) < need || player.Silver < silver)
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough fragments" };
+			player.CardFragments[fragmentId] -= need;
+			player.Silver -= silver;
+			target[14] = times + 1;
+			return new JsonObject { ["result"] = true, ["msg"] = "", ["silver"] = silver, ["fragment"] = need, ["card"] = CardJson(target) };
+		}
+
+		[Route("card/card_to_fragment")]
+		JsonNode CardToFragment(JsonObject data, Player player, Session session)
+		{
+			JsonArray target = FindCard(player, Text(data, "cardId"));
+			int amount = (int)Long(data, "feedAmount");
+			JsonArray crystal = player.Cards.Find(c => CardInt(c, 2) == SoulCrystal);
+			string[] surpass = target == null ? null : CardTable(ref m_SurpassRows, "CardSurpass").GetValueOrDefault(CardInt(target, 2));
+			if (surpass == null || amount <= 0 || crystal == null || CardInt(crystal, 16) < amount)
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough soul crystals" };
+			// one crystal makes one fragment of the card's soul
+			int fragmentId = CardCol(surpass, 1);
+			player.CardFragments[fragmentId] = CardFragmentCount(player, fragmentId) + amount;
+			CardSpend(player, crystal, amount);
+			return new JsonObject { ["result"] = true, ["msg"] = "", ["fragmentId"] = fragmentId, ["fragmentCount"] = player.CardFragments[fragmentId] };
+		}
+
+		[Route("card/soldCard")]
+		JsonNode SoldCard(JsonObject data, Player player, Session session)
+		{
+			List<JsonArray> cards = CardList(player, data["cardids"] as JsonArray);
+			if (cards == null || cards.Any(c => CardBool(c, 9) || InGroup(player, CardId(c))))
+				return Error(1, "locked, in a team or not owned");
+			int price = 0;
+			foreach (JsonArray c in cards)
+			{
+				// the sale price of the row times the level, for the whole stack
+				price += CardCol(CardInfoRow(CardInt(c, 2)), 41) * Math.Max(1, CardInt(c, 3)) * Math.Max(1, CardInt(c, 16));
+				player.Cards.Remove(c);
+			}
+			player.Silver += price;
+			return new JsonObject { ["reward_cards"] = new JsonArray(), ["totalPrice"] = price };
+		}
+
+		[Route("card/soldCardWithAmount")]
+		JsonNode SoldCardWithAmount(JsonObject data, Player player, Session session)
+		{
+			JsonArray ids = data["cardids"] as JsonArray ?? new JsonArray();
+			JsonArray amounts = data["cardamounts"] as JsonArray ?? new JsonArray();
+			bool fragments = Text(data, "isFragment") == "true";
+			JsonObject refused = new JsonObject { ["result"] = false, ["totalPrice"] = 0, ["reward_cards"] = new JsonArray() };
+			if (ids.Count != amounts.Count)
+				return refused;
+			int price = 0;
+			List<Action> sales = new List<Action>();
+			for (int i = 0; i < ids.Count; i++)
+			{
+				int amount = (int)amounts[i].GetValue<double>();
+				if (amount <= 0)
+					return refused;
+				if (fragments)
+				{
+					int fragmentId = int.Parse((string)ids[i], CultureInfo.InvariantCulture);
+					if (CardFragmentCount(player, fragmentId) < amount)
+						return refused;
+					price += CardCol(CardInfoRow(fragmentId), 41) * amount;
+					sales.Add(() => player.CardFragments[fragmentId] -= amount);
+					continue;
+				}
+				JsonArray c = FindCard(player, (string)ids[i]);
+				if (c == null || CardBool(c, 9) || InGroup(player, CardId(c)) || CardInt(c, 16) < amount)
+					return refused;
+				price += CardCol(CardInfoRow(CardInt(c, 2)), 41) * Math.Max(1, CardInt(c, 3)) * amount;
+				sales.Add(() => CardSpend(player, c, amount));
+			}
+			sales.ForEach(s => s());
+			player.Silver += price;
+			return new JsonObject { ["result"] = true, ["totalPrice"] = price, ["reward_cards"] = new JsonArray() };
+		}
+
+		[Route("player/formCardGroup")]
+		JsonNode FormCardGroup(JsonObject data, Player player, Session session)
+		{
+			Dictionary<int, JsonArray> groups = new Dictionary<int, JsonArray>();
+			if (data["groupList"] is JsonObject all)
+			{
+				foreach (KeyValuePair<string, JsonNode> g in all)
+					groups[int.Parse(g.Key, CultureInfo.InvariantCulture)] = g.Value as JsonArray ?? new JsonArray();
+			}
+			else if (data["cardlist"] is JsonArray one)
+			{
+				groups[(int)Long(data, "groupID")] = one;
+			}
+			foreach (KeyValuePair<int, JsonArray> g in groups)
+			{
+				// every member must be the player's own general, each once, at most a team's size
+				List<string> ids = g.Value.Select(n => n == null ? "" : (string)n).ToList();
+				if (g.Key < 0 || g.Key >= player.Groups.Count || ids.Count > player.Groups[g.Key].Length)
+					return new JsonObject { ["result"] = -1 };
+				List<string> members = ids.Where(id => !string.IsNullOrEmpty(id) && id != "0").ToList();
+				if (members.Distinct().Count() != members.Count
+					|| members.Any(id => FindCard(player, id) == null || CardCol(CardInfoRow(CardInt(FindCard(player, id), 2)), 3) != CardGeneral))
+					return new JsonObject { ["result"] = -1 };
+			}
+			foreach (KeyValuePair<int, JsonArray> g in groups)
+			{
+				string[] slots = Enumerable.Repeat("", player.Groups[g.Key].Length).ToArray();
+				for (int i = 0; i < g.Value.Count; i++)
+					slots[i] = g.Value[i] == null ? "" : (string)g.Value[i];
+				player.Groups[g.Key] = slots;
+			}
+			player.CardGroupId = (int)Long(data, "groupID");
+			return new JsonObject { ["result"] = 0 };
+		}
+
+		// ---- cards ----
+
+		static JsonArray FindCard(Player p, string id)
+		{
+			return string.IsNullOrEmpty(id) ? null : p.Cards.Find(c => CardId(c) == id);
+		}
+
+		// the cards of the ids, or null when one is not the player's
+		static List<JsonArray> CardList(Player p, JsonArray ids)
+		{
+			List<JsonArray> cards = new List<JsonArray>();
+			foreach (JsonNode id in ids ?? new JsonArray())
+			{
+				JsonArray c = FindCard(p, id == null ? null : (string)id);
+				if (c == null)
+					return null;
+				cards.Add(c);
+			}
+			return cards;
+		}
+
+		static string CardId(JsonArray c)
+		{
+			return c[1].GetValue<string>();
+		}
+
+		static int CardInt(JsonArray c, int i)
+		{
+			JsonValue v = c[i] as JsonValue;
+			double d;
+			return v != null && v.TryGetValue(out d) ? (int)d : 0;
+		}
+
+		static bool CardBool(JsonArray c, int i)
+		{
+			JsonValue v = c[i] as JsonValue;
+			bool b;
+			return v != null && v.TryGetValue(out b) && b;
+		}
+
+		static int CardFragmentCount(Player p, int fragmentId)
+		{
+			int n;
+			return p.CardFragments.TryGetValue(fragmentId, out n) ? n : 0;
+		}
+
+		static bool InGroup(Player p, string id)
+		{
+			return p.Groups.Any(g => g.Contains(id));
+		}
+
+		// takes amount off a stack; an emptied stack leaves the album
+		static void CardSpend(Player p, JsonArray c, int amount)
+		{
+			c[16] = CardInt(c, 16) - amount;
+			if (CardInt(c, 16) <= 0)
+				p.Cards.Remove(c);
+		}
+
+		// a Composite / WakeBase row lists six material info ids and then their six amounts; count of them from column first / amounts
+		static bool CardHasMaterials(List<JsonArray> mats, string[] row, int first, int amounts, int count)
+		{
+			for (int j = 0; j < count; j++)
+			{
+				int info = CardCol(row, first + j), need = CardCol(row, amounts + j);
+				if (info != 0 && need > 0 && mats.Where(m => CardInt(m, 2) == info).Sum(m => CardInt(m, 16)) < need)
+					return false;
+			}
+			return true;
+		}
+
+		static void CardSpendMaterials(Player p, List<JsonArray> mats, string[] row, int first, int amounts, int count)
+		{
+			for (int j = 0; j < count; j++)
+			{
+				int info = CardCol(row, first + j), need = CardCol(row, amounts + j);
+				foreach (JsonArray m in mats.Where(m => CardInt(m, 2) == info).ToList())
+				{
+					int take = Math.Min(need, CardInt(m, 16));
+					if (take > 0)
+						CardSpend(p, m, take);
+					need -= take;
+				}
+			}
+		}
+
+		// adds exp and levels up along Table/CardLevelData (row = level, column = the card's exp type; 0 ends the list)
+		void CardGainExp(JsonArray c, int exp)
+		{
+			string[] info = CardInfoRow(CardInt(c, 2));
+			int type = CardCol(info, 37), maxLevel = CardCol(info, 10);
+			int level = CardInt(c, 3);
+			exp += CardInt(c, 4);
+			List<string[]> rows = CardLevelRows();
+			while (level < maxLevel && level < rows.Count)
+			{
+				int need = CardCol(rows[level], type);
+				if (need == 0 || exp < need)
+					break;
+				exp -= need;
+				level++;
+			}
+			if (level >= maxLevel)
+				exp = 0;
+			c[3] = level;
+			c[4] = exp;
+		}
+
+		// the keyed form the client reads with MsgHelper.SerializeCard
+		static JsonObject CardJson(JsonArray c)
+		{
+			JsonObject o = new JsonObject
+			{
+				["id"] = CardId(c), ["infoID"] = CardInt(c, 2), ["level"] = CardInt(c, 3), ["experience"] = CardInt(c, 4),
+				["valuable"] = CardBool(c, 9), ["newGot"] = CardBool(c, 10), ["gotTime"] = c[13].DeepClone(),
+				["surpassTimes"] = CardInt(c, 14), ["wakeup"] = CardInt(c, 50), ["fragment"] = CardInt(c, 15), ["amount"] = CardInt(c, 16),
+				["skillExp1"] = CardInt(c, 11), ["skillExp2"] = CardInt(c, 12), ["ownerId"] = c[23].DeepClone(),
+				["totemSkillID"] = CardInt(c, 27), ["totemSkillLv"] = CardInt(c, 28),
+				["totemSkillValue"] = new JsonArray(), ["equipEnchantValue"] = c[31].DeepClone(), ["friendSkill"] = c[35].DeepClone(),
+			};
+			for (int i = 0; i < 4; i++)
+				o["skillLevel" + (i + 1)] = CardInt(c, 5 + i);
+			for (int i = 4; i < 10; i++)
+				o["skillLevel" + (i + 1)] = CardInt(c, 32 + i);
+			for (int i = 0; i < 3; i++)
+				o["equipment" + (i + 1)] = c[17 + i].DeepClone();
+			for (int i = 0; i < 6; i++)
+				o["totem" + (i + 1)] = c[i < 3 ? 20 + i : 21 + i].DeepClone();
+			for (int i = 0; i < 8; i++)
+				o["shield" + (i + 1)] = c[42 + i].DeepClone();
+			return o;
+		}
+
+		// ---- tables ----
+
+		string[] CardInfoRow(int infoId)
+		{
+			return CardTable(ref m_CardRows, "CardData").GetValueOrDefault(infoId) ?? new string[0];
+		}
+
+		List<string[]> CardLevelRows()
+		{
+			return m_CardLevelRows ?? (m_CardLevelRows = CardTableRows("CardLevelData").ToList());
+		}
+
+		// Table/Skill: rows by skill id, one a level in order
+		Dictionary<int, List<string[]>> CardSkills()
+		{
+			if (m_SkillRows == null)
+				m_SkillRows = CardTableRows("Skill").GroupBy(r => CardCol(r, 0)).ToDictionary(g => g.Key, g => g.ToList());
+			return m_SkillRows;
+		}
+
+		Dictionary<int, string[]> CardTable(ref Dictionary<int, string[]> rows, string name)
+		{
+			if (rows == null)
+			{
+				rows = new Dictionary<int, string[]>();
+				foreach (string[] row in CardTableRows(name))
+					if (!rows.ContainsKey(CardCol(row, 0)))
+						rows[CardCol(row, 0)] = row;
+			}
+			return rows;
+		}
+
+		IEnumerable<string[]> CardTableRows(string name)
+		{
+			string file = string.IsNullOrEmpty(m_TablesFolder) || !Directory.Exists(m_TablesFolder) ? null
+				: Directory.GetFiles(m_TablesFolder, name + ".*").FirstOrDefault();
+			if (file == null)
+				return new string[0][];
+			return File.ReadAllLines(file).Where(l => l.Trim().Trim(',').Length > 0).Select(l => l.Split(',').Select(x => x.Trim().Trim('"')).ToArray());
+		}
+
+		static int CardCol(string[] row, int column)
+		{
+			int n;
+			return row != null && column < row.Length && int.TryParse(row[column], NumberStyles.Integer, CultureInfo.InvariantCulture, out n) ? n : 0;
+		}
+
+		// a GameSetting list of numbers
+		double[] SettingNumbers(string key)
+		{
+			JsonNode n;
+			return m_GameSetting.TryGetValue(key, out n) && n is JsonArray a ? a.Select(x => x.GetValue<double>()).ToArray() : new double[3];
+		}
+
+		int SettingList(string key, int index)
+		{
+			double[] list = SettingNumbers(key);
+			return index >= 0 && index < list.Length ? (int)list[index] : int.MaxValue;
+		}
+	}
+}

@@ -1,0 +1,220 @@
+// The PvP jobs (jobs.md 2.G): the hub, the rank ladder, the legacy arena, real-time PvP and the other modes' data,
+// through the game's own pages and models against the server stand-in.
+using System;
+using System.Linq;
+using Game;
+using UnityEngine;
+using Xunit;
+
+public sealed class PvpJobsWorld : IDisposable
+{
+	public readonly GameWorld World;
+
+	public PvpJobsWorld()
+	{
+		World = GameWorld.Start();
+		World.LoginNewPlayer("pvptester");
+	}
+
+	public void Dispose()
+	{
+		World.Dispose();
+	}
+}
+
+public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
+{
+	readonly GameWorld m_World;
+
+	public PvpJobsTests(PvpJobsWorld fixture)
+	{
+		m_World = fixture.World;
+	}
+
+	// back to the MainPage, ready for a click
+	void AtMainPage()
+	{
+		if (!(m_World.TopPage is MainPage))
+		{
+			m_World.PageManager.PopPagesTo(0);
+			m_World.PageManager.PushPage("MainPage");
+		}
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f), "a click is still pending");
+	}
+
+	FightingPage OpenHub()
+	{
+		AtMainPage();
+		m_World.TopPage.SendMessage("OnFightingPage");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is FightingPage && GameObject.Find("FightingPagePanelContents") != null
+			&& GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>().Length > 0), "the PvP hub did not show its modes");
+		return (FightingPage)m_World.TopPage;
+	}
+
+	[Fact]
+	public void Hub_lists_the_modes_after_asking_the_server_for_the_pvp_state()
+	{
+		OpenHub();
+		Assert.Contains("pvp/get_nowlevel", m_World.Requests);
+		PvpButton[] buttons = GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>();
+		// the six modes of GameSetting PvpFightSort
+		Assert.Equal(6, buttons.Length);
+		// the rank ladder shows the VIP level's daily rounds: all 5 left
+		Assert.Contains("5", buttons[0].LimitTime.text);
+		// the bounty challenge opens at level 20
+		Assert.True(buttons[2].Lock.activeSelf);
+		Assert.False(buttons[0].Lock.activeSelf);
+	}
+
+	[Fact]
+	public void Hub_keeps_a_mode_locked_below_its_open_level()
+	{
+		OpenHub();
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
+		GameObject bounty = GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>()[2].gameObject;
+		bounty.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no message about the open level");
+		Assert.IsType<FightingPage>(m_World.TopPage);
+		Assert.DoesNotContain("pvp/get_rank_battle_money_surpass_data", m_World.Requests);
+		GameObject.Find("MsgOkButton").SendMessage("OnClick");
+		m_World.RunFor(0.5f);
+		// the refusal leaves the click lock set, as the game does, until a page's Show clears it
+		PlayerData.Instance.IsClickBtn = false;
+	}
+
+	// what PvpRankBattlePage asks for when it shows
+	[Fact]
+	public void Rank_ladder_lists_the_nearest_rivals_above_and_the_top_ten()
+	{
+		AtMainPage();
+		bool done = false, ok = false;
+		PvpRankBattle.GetData((result, msg) => { done = true; ok = result; });
+		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_rank_battle_data");
+		Assert.True(ok);
+		// a new player joins the ladder below the ten rivals
+		Assert.Equal(11, PvpRankBattle.rank);
+		Assert.Equal(new[] { 6, 7, 8, 9, 10 }, PvpRankBattle.AllOpponents.Cast<Pvp.Player>().Select(o => o.rank).OrderBy(r => r).ToArray());
+
+		done = false;
+		PvpRankBattle.GetTopList((result, msg) => { done = true; ok = result; });
+		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_rank_battle_top");
+		Assert.True(ok);
+		Assert.Equal(Enumerable.Range(1, 10), PvpRankBattle.topList.Cast<Pvp.Player>().Select(o => o.rank).OrderBy(r => r));
+	}
+
+	[Fact]
+	public void Arena_reads_the_players_record_the_top_and_the_opponents()
+	{
+		AtMainPage();
+		bool done = false, ok = false;
+		PvpArena.GetData((result, msg) => { done = true; ok = result; });
+		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get");
+		Assert.True(ok);
+		Assert.Equal(3, PvpArena.topList.Count);
+		Assert.Equal(0, PvpArena.dailyRound);
+	}
+
+	// what ExpeditionPage asks for when it shows
+	[Fact]
+	public void Expedition_starts_at_the_first_of_eighteen_floors()
+	{
+		AtMainPage();
+		bool done = false, ok = false;
+		PvpRankBattle.GetexpeditionData((result, msg) => { done = true; ok = result; });
+		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_expedition_battle_data");
+		Assert.True(ok);
+		Assert.Equal(18, PvpRankBattle.ExpeditionOpponent().Count);
+		Assert.Equal(1, PvpRankBattle.ExpeditionFloor());
+		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/get_expedition_battle_state")));
+	}
+
+	// what EscortPage asks for when it shows: no cart is out yet
+	[Fact]
+	public void Escort_shows_the_players_cart_not_yet_sent()
+	{
+		AtMainPage();
+		get_escort_data reply = null;
+		PlayerData.Instance.IsClickBtn = false;
+		GameApp.Instance.MsgHandler.Listener.Onget_escort_data = msg => reply = (get_escort_data)msg;
+		GameApp.Instance.MsgHandler.get_escort_data();
+		Assert.True(m_World.RunUntil(() => reply != null), "no reply to pvp/get_escort_data");
+		Assert.True(reply._result);
+		Assert.Equal(1, reply._selfJsonTable.Count);
+		Assert.Equal(0, reply._selfJsonTable.Get<int>(0, "OnActivity"));
+		Assert.Equal(0, reply._enemyJsonTable.Count);
+	}
+
+	// what RankingBoardHomePage asks for first: the players by team power
+	[Fact]
+	public void Power_leaderboard_ranks_the_player()
+	{
+		AtMainPage();
+		get_player_leaderboard_data reply = null;
+		GameApp.Instance.MsgHandler.Listener.Onget_player_leaderboard_data = msg => reply = (get_player_leaderboard_data)msg;
+		GameApp.Instance.MsgHandler.get_player_leaderboard_data(0);
+		Assert.True(m_World.RunUntil(() => reply != null), "no reply to pvp/get_player_leaderboard_data");
+		Assert.True(reply._result);
+		Assert.Equal("pvptester", reply._leaderboarddata[0].GetField("Name").str);
+		Assert.Equal(1, (int)reply._leaderboarddata[0].GetField("rankId").l);
+	}
+}
+
+// Challenges leave for the battle scene, so they have a world of their own.
+public sealed class PvpBattleEntryTests : IDisposable
+{
+	readonly GameWorld m_World;
+
+	public PvpBattleEntryTests()
+	{
+		m_World = GameWorld.Start();
+		m_World.LoginNewPlayer("pvpfighter");
+	}
+
+	public void Dispose()
+	{
+		m_World.Dispose();
+	}
+
+	// the ladder as PvpRankBattlePage loads it, then a challenge as its opponent button starts one
+	[Fact]
+	public void Rank_challenge_enters_the_battle_and_a_win_takes_the_rivals_place()
+	{
+		bool done = false, ok = false;
+		string message = null;
+		PvpRankBattle.GetData((result, msg) => done = true);
+		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_rank_battle_data");
+		Pvp.Player rival = PvpRankBattle.AllOpponents.Cast<Pvp.Player>().OrderBy(o => o.rank).First();
+		Assert.Equal(6, rival.rank);
+
+		Pvp.rule = Pvp.PvpRule.OneByOne;
+		done = false;
+		PvpRankBattle.StartRound(rival.accountId, false, (result, msg) => { done = true; ok = result; message = msg; });
+		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_challenge");
+		Assert.True(ok, message);
+		Assert.Equal(1, PlayerData.Instance.dailyPvpCount[(int)Pvp.PvpType.RankBattle]);
+		// the cooldown of the VIP level (600 s) runs
+		Assert.True(PlayerData.Instance.pvpCooldown[Pvp.PvpType.RankBattle].TotalSeconds > 500);
+		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 10f), "the battle scene did not load");
+
+		// the battle's end reports the win
+		done = false;
+		PvpRankBattle.EndRound(true, (result, msg) => { done = true; ok = result; });
+		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_result");
+		Assert.True(ok);
+		Assert.Equal(20, PlayerData.Instance.pvpPoint[(int)ServerPointType.OneByOne]);
+
+		done = false;
+		PvpRankBattle.GetData((result, msg) => done = true);
+		Assert.True(m_World.RunUntil(() => done));
+		Assert.Equal(6, PvpRankBattle.rank);
+
+		// a second challenge while cooling down is refused
+		Pvp.Player next = PvpRankBattle.AllOpponents.Cast<Pvp.Player>().OrderBy(o => o.rank).Last();
+		done = false;
+		PvpRankBattle.StartRound(next.accountId, false, (result, msg) => { done = true; ok = result; message = msg; });
+		Assert.True(m_World.RunUntil(() => done));
+		Assert.False(ok);
+		Assert.Equal("cooling down", message);
+		Assert.Equal(1, PlayerData.Instance.dailyPvpCount[(int)Pvp.PvpType.RankBattle]);
+	}
+}

@@ -1,0 +1,258 @@
+using System.Linq;
+using Game;
+using UnityEngine;
+using Xunit;
+
+// The start-up jobs (inventory 2.A): from the first scene through login, server choice and player creation
+// into the game, logging out and in again, renaming; and the refusals they rest on.
+public class StartupTests
+{
+	// the texts of the dialogs shown now
+	static string[] Dialogs()
+	{
+		return Object.FindObjectsOfType<UIMessageBox>().Select(b => b.infomationLabel.GetComponent<UILabel>().text).ToArray();
+	}
+
+	static bool Shows(string text)
+	{
+		return Dialogs().Any(d => d.Contains(text));
+	}
+
+	// the start button, then the server choice
+	static void StartToServerChoice(GameWorld w)
+	{
+		w.Type("sendmsg StartPagePanelContents OnBtnClicked");
+		Assert.True(w.RunUntil(() => GameObject.Find("EnterBtn") != null, 20f), "the server choice did not show");
+	}
+
+	// typing into a shown field (once its form has started)
+	static void SetInput(GameWorld w, string objectName, string text)
+	{
+		Assert.True(w.RunUntil(() => GameObject.Find(objectName) != null), objectName + " is not shown");
+		w.RunFor(0.1f);
+		GameObject.Find(objectName).GetComponent<UIInput>().value = text;
+	}
+
+	// language and intro: the logo scene hands over to UpdatePage, the first run picks the language and the
+	// StartPage shows
+	[Fact]
+	public void FirstRunPicksTheLanguageAndShowsTheStartPage()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			Assert.Null(GameObject.Find("BgBlock"));
+			Assert.Equal(1, PlayerPrefs.GetInt("First_Time"));
+			Assert.Equal(CommonData.Lang.EN, CommonData.lang);
+			Assert.IsType<StartPage>(w.TopPage);
+			Assert.Empty(w.Requests);
+		}
+	}
+
+	// server status, tables, guest login: the start button asks the portal's status, loads the tables and logs
+	// in as a guest of this device, then offers the portal's servers
+	[Fact]
+	public void StartChecksStatusLoadsTablesAndLogsInAsGuest()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			StartToServerChoice(w);
+			Assert.Equal(new[] { "status/publicInfo", "login/login" }, w.Requests.Take(2));
+			Assert.Equal("58619", (string)w.Server.Received[0].Value["svn"]);
+			Assert.NotNull(CommonData.Instance.CardInfoTable.CreateCard(new CreateCardInfo { CardID = System.Guid.NewGuid().ToString(), InfoID = 200101, Level = 1 }));
+			var login = w.Server.Received[1].Value;
+			Assert.Equal(2, (int)login["kind"]);
+			Assert.Equal(GameApp.Instance.GetMachineID(), (string)login["platform"]);
+			Assert.Equal((string)login["username"], w.Server.FindAccount(LoginPage.portalAccountId).Username);
+			Assert.True(LoginPage.serverList.ContainsKey(1));
+			Assert.IsType<ServerEnterPage>(w.TopPage);
+		}
+	}
+
+	// maintenance: the status says so, the time it ends is shown and nobody logs in
+	[Fact]
+	public void MaintenanceIsShownAndStopsTheLogin()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			w.Server.Maintain = true;
+			w.Server.MaintainTime = "18:00";
+			w.Type("sendmsg StartPagePanelContents OnBtnClicked");
+			Assert.True(w.RunUntil(() => Shows("The server is under maintenance until 18:00.")), "no maintenance notice");
+			w.RunFor(1f);
+			Assert.Equal(new[] { "status/publicInfo" }, w.Requests);
+		}
+	}
+
+	// a banned account: the login answers "freezed" and the game says so instead of offering servers
+	[Fact]
+	public void FrozenAccountIsRefused()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			StartToServerChoice(w);
+			w.Server.FindAccount(LoginPage.portalAccountId).Frozen = true;
+			GameApp.Instance.BackToLogin();
+			Assert.True(w.RunUntil(() => w.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null), "not back at the start");
+			int before = w.Requests.Count;
+			w.Type("sendmsg StartPagePanelContents OnBtnClicked");
+			Assert.True(w.RunUntil(() => Shows("This account is frozen.")), "no frozen notice");
+			Assert.Equal("login/login", w.Requests.Last());
+			Assert.Null(GameObject.Find("EnterBtn"));
+		}
+	}
+
+	// errorcode 2: the client is too old; the game asks for the update instead of logging in
+	[Fact]
+	public void TooOldClientIsAskedToUpdate()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			w.Server.NewVersionRequired = true;
+			w.Type("sendmsg StartPagePanelContents OnBtnClicked");
+			Assert.True(w.RunUntil(() => Shows("A new version is required.")), "no update notice");
+			Assert.Null(GameObject.Find("EnterBtn"));
+		}
+	}
+
+	// dev login: the dev button's form sends the typed account and password
+	[Fact]
+	public void DevLoginSendsTheTypedAccount()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			w.Click("DevBtn");
+			Assert.True(w.RunUntil(() => GameObject.Find("LoginOkBtn") != null), "no dev login form");
+			SetInput(w, "AccInput", "tester");
+			SetInput(w, "PassInput", "secret");
+			w.Click("LoginOkBtn");
+			Assert.True(w.RunUntil(() => w.Requests.Contains("login/login"), 20f), "no login");
+			var login = w.Server.Received.Last(r => r.Key == "login/login").Value;
+			Assert.Equal(1, (int)login["kind"]);
+			Assert.Equal("tester", (string)login["username"]);
+			Assert.Equal("secret", (string)login["password"]);
+			Assert.True(w.RunUntil(() => GameObject.Find("EnterBtn") != null), "the server choice did not show");
+		}
+	}
+
+	// server choice: entering the offered server fetches its code, logs in to the game server with it and asks
+	// for the player
+	[Fact]
+	public void EnteringAServerLogsInToIt()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			StartToServerChoice(w);
+			w.Click("EnterBtn");
+			Assert.True(w.RunUntil(() => w.Requests.Contains("player/getPlayer")), "no player asked for");
+			Assert.Equal(1, (int)w.Server.Received.First(r => r.Key == "login/select_server").Value["server_id"]);
+			var gameLogin = w.Server.Received.Last(r => r.Key == "login/login").Value;
+			Assert.Equal(10000, (int)gameLogin["kind"]);
+			Assert.Equal(LoginPage.portalAccountId, (long)gameLogin["account_id"]);
+			Assert.Equal(w.Url, GameApp.Instance.GameURL);
+			Assert.Equal(1, PlayerPrefs.GetInt(LoginPage.portalAccountId + "_ServerID"));
+		}
+	}
+
+	// player creation and entering the game: the name is checked and the player created with the starting team,
+	// then the account's data is loaded and the MainPage scene shows the home screen
+	[Fact]
+	public void NewPlayerIsCreatedAndEntersTheGame()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			w.LoginNewPlayer("Alice");
+			var create = w.Server.Received.First(r => r.Key == "player/createPlayer").Value;
+			Assert.Equal("Alice", (string)create["name"]);
+			Assert.Equal("PlayerInitialData", (string)create["initType"]);
+			Assert.True(w.Requests.IndexOf("player/validateName") < w.Requests.IndexOf("player/createPlayer"));
+			foreach (string route in new[] { "player/getCardAlbum", "player/getCardGroup", "mail/inbox", "player/getSettings", "activity/get" })
+				Assert.Contains(route, w.Requests);
+			Assert.Equal("Alice", PlayerData.Instance.Name);
+			Assert.Equal(3, PlayerData.Instance.CardAlbum.Count);
+			Assert.Equal(3, PlayerData.Instance.CardGroupDataList[0].Count(c => c != null));
+			Assert.IsType<TopFrame>(w.PageManager.spritePage[1]);
+			Assert.IsType<MainPage>(w.TopPage);
+		}
+	}
+
+	// an empty name is refused by the page itself: the length rule is shown and nothing is sent
+	[Fact]
+	public void EmptyNameIsRefused()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			StartToServerChoice(w);
+			w.Click("EnterBtn");
+			Assert.True(w.RunUntil(() => GameObject.Find("NameOkBtn") != null), "the name input did not show");
+			w.Click("NameResetBtn");
+			Assert.Equal("", GameObject.Find("NameInput").GetComponent<UIInput>().value);
+			w.Click("NameOkBtn");
+			Assert.True(w.RunUntil(() => Shows("A name is 1~14 characters long.")), "no refusal");
+			w.RunFor(0.5f);
+			Assert.DoesNotContain("player/validateName", w.Requests);
+			Assert.DoesNotContain("player/createPlayer", w.Requests);
+		}
+	}
+
+	// a name another player has is refused by the server's check
+	[Fact]
+	public void TakenNameIsRefused()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			w.Server.AddPlayer("Bob");
+			StartToServerChoice(w);
+			w.Click("EnterBtn");
+			Assert.True(w.RunUntil(() => GameObject.Find("NameOkBtn") != null), "the name input did not show");
+			SetInput(w, "NameInput", "Bob");
+			w.Click("NameOkBtn");
+			Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null));
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => Shows("already taken")), "no refusal");
+			Assert.DoesNotContain("player/createPlayer", w.Requests);
+		}
+	}
+
+	// logging out goes back to the start; logging in again from the same device reaches the same player
+	[Fact]
+	public void LogoutAndLoginReachTheSamePlayer()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			w.LoginNewPlayer("Carol");
+			string account = PlayerData.Instance.AccountID;
+			GameApp.Instance.BackToLogin();
+			Assert.True(w.RunUntil(() => Application.loadedLevelName == "UpdatePage" && w.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
+			Assert.Contains("login/logout", w.Requests);
+			int created = w.Requests.Count(r => r == "player/createPlayer");
+			StartToServerChoice(w);
+			w.Click("EnterBtn");
+			Assert.True(w.RunUntil(() => Application.loadedLevelName == "MainPage" && w.TopPage is MainPage, 30f), "the game did not show again");
+			Assert.Equal(created, w.Requests.Count(r => r == "player/createPlayer"));
+			Assert.Equal(account, PlayerData.Instance.AccountID);
+			Assert.Equal("Carol", PlayerData.Instance.Name);
+		}
+	}
+
+	// rename: the name on the top bar leads to the name input; the first rename is free
+	[Fact]
+	public void RenameFromTheTopBar()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			w.LoginNewPlayer("Dave");
+			w.Click("Name_button");
+			Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no rename offer");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => GameObject.Find("NameOkBtn") != null), "the name input did not show");
+			SetInput(w, "NameInput", "Davina");
+			w.Click("NameOkBtn");
+			Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null));
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => PlayerData.Instance.Name == "Davina"), "not renamed");
+			Assert.Equal("Davina", (string)w.Server.Received.Last(r => r.Key == "player/rename").Value["name"]);
+			Assert.Equal(1, PlayerData.Instance.RenameTimes);
+			Assert.Equal("Davina", w.Server.FindPlayerNamed("Davina").Name);
+		}
+	}
+}
