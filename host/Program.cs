@@ -72,6 +72,9 @@ namespace Host
 			global::Main main = new GameObject("Main").AddComponent<global::Main>();
 			main.rootPanel = UIRoot("UI Root (2D)", "Anchor");
 			main.modelRotaion = new AnimationCurve();
+			// the stage lists Main hands out on the way back from a battle (Main.LeaveFighting, RaidsPage)
+			main.gameObject.AddComponent<BattlePageDataProvider>();
+			main.gameObject.AddComponent<LegendPageDataProvider>();
 			new GameObject("Background").transform.parent = main.rootPanel.transform;
 			NewCamera("ModelCamera");
 			NewCamera("NameCamera");
@@ -80,17 +83,28 @@ namespace Host
 
 		static void BuildFightingPage()
 		{
-			NewCamera("Main Camera").tag = "MainCamera";
+			GameObject camera = NewCamera("Main Camera");
+			camera.tag = "MainCamera";
+			// the battle camera's follow and its win shot (TELRIRELMainController.SetWinAni)
+			camera.AddComponent<SmoothFollow>();
+			// the HUD's camera, under the UI toolkit's root (the loading screen sizes itself from it)
 			GameObject hud = NewCamera("HUDCamera");
+			hud.transform.parent = new GameObject("UI Root (2D)").AddComponent<UIRoot>().transform;
 			BuildBattleHud(hud.transform);
+			BuildBattleLoadingPage(hud.transform);
 			GameObject controller = new GameObject("TELRIRELMainController");
 			controller.tag = "main_control";
-			controller.AddComponent<TELRIRELLoadingState>();
-			controller.AddComponent<TELRIRELFightingState>();
-			controller.AddComponent<TELRIRELTutorialState>();
+			// the controller wakes first: its Awake makes the battle data that the states' Awake read
+			controller.AddComponent<TELRIRELMainController>();
+			// the battle's states start off: the controller turns on one at a time (loading first, after its fade-in)
+			controller.AddComponent<TELRIRELLoadingState>().enabled = false;
+			controller.AddComponent<TELRIRELFightingState>().enabled = false;
+			TELRIRELTutorialState tutorial = controller.AddComponent<TELRIRELTutorialState>();
+			tutorial.enabled = false;
+			// the tutorial's arrow targets: the joystick's stick, which it watches every frame
+			tutorial._Btn_Joystick = hud.transform.Find("HUD_Joystick/JoystickNGUI").gameObject;
 			controller.AddComponent<ABFHUDController>();
 			controller.AddComponent<TELRIRELTestMode>();
-			controller.AddComponent<TELRIRELMainController>();
 		}
 
 		// The battle HUD's objects that TELRIRELMainController.Awake looks up by name, under the HUD camera.
@@ -106,9 +120,22 @@ namespace Host
 				"HUD_DieMask", "HUD_DarkMask", "HUD_Replay", "HUD_SkillDemo", "HUD_NetworkPing" })
 				child(name);
 			child("HUD_PlayerStats").AddComponent<HUDPlayerState>();
-			child("HUD_AlterPlayerStates").AddComponent<HUDAlterPlayerStates>();
+			// the three team and enemy slots, each with its head, frame and quality frame
+			HUDAlterPlayerStates alter = child("HUD_AlterPlayerStates").AddComponent<HUDAlterPlayerStates>();
+			for (int i = 0; i < 3; i++)
+			{
+				alter.players[i] = AlterSlot(alter.transform, "AlterMember" + (i + 1), "HUD_MemberHead", "HUD_MemberFrame", "HUD_Memberfront");
+				alter.enemies[i] = AlterSlot(alter.transform, "AlterEnemy" + (i + 1), "HUD_EnemyHead", "HUD_EnemyFrame", "HUD_Enemyfront");
+			}
 			child("HUD_GamePadButton").AddComponent<HUDGamepadButton>();
-			child("HUD_Joystick").AddComponent<HUDJoystickSizeCtrl>();
+			// the joystick: its stick (JoystickNGUI) and the stick's button (JoystickUI)
+			GameObject joystick = child("HUD_Joystick");
+			joystick.AddComponent<HUDJoystickSizeCtrl>();
+			GameObject stick = new GameObject("JoystickNGUI");
+			stick.transform.parent = joystick.transform;
+			GameObject stickButton = new GameObject("hud_joystick_button");
+			stickButton.transform.parent = stick.transform;
+			stickButton.AddComponent<JoystickUI>();
 			child("HUD_ComboTip").AddComponent<HUDCombo>();
 			child("HUD_Rewards").AddComponent<HUDPlayerRewards>();
 			child("HUD_BossState").AddComponent<HUDBossState>();
@@ -122,6 +149,50 @@ namespace Host
 			timeScaleLabel.transform.parent = timeScale.transform;
 			timeScaleLabel.AddComponent<UILabel>();
 			child("autoLabel").AddComponent<UILabel>();
+		}
+
+		// The battle's loading screen, whose widgets TELRIRELLoadingState.Awake takes from its collector by index:
+		// 1 the progress slider, 12 and 20 textures, 22 and 23 sprites, 0, 2, 8, 11 and 13 plain objects, the rest labels.
+		static void BuildBattleLoadingPage(Transform camera)
+		{
+			GameObject page = new GameObject("LoadingPage");
+			page.transform.parent = camera;
+			WidgetsCollector widgets = page.AddComponent<WidgetsCollector>();
+			widgets.collects = new UnityEngine.Object[31];
+			for (int i = 0; i < widgets.collects.Length; i++)
+			{
+				GameObject widget = new GameObject("Widget" + i);
+				widget.transform.parent = page.transform;
+				widgets.collects[i] = widget;
+				if (i == 1)
+				{
+					widget.AddComponent<UISlider>();
+					foreach (string part in new[] { "Background", "Foreground" })
+					{
+						GameObject sprite = new GameObject(part);
+						sprite.transform.parent = widget.transform;
+						sprite.AddComponent<UISprite>();
+					}
+				}
+				else if (i == 12 || i == 20)
+					widget.AddComponent<UITexture>();
+				else if (i == 22 || i == 23)
+					widget.AddComponent<UISprite>();
+				else if (i != 0 && i != 2 && i != 8 && i != 11 && i != 13)
+					widget.AddComponent<UILabel>();
+			}
+		}
+
+		static GameObject AlterSlot(Transform parent, string name, string head, string frame, string quality)
+		{
+			GameObject slot = new GameObject(name);
+			slot.transform.parent = parent;
+			foreach (string part in new[] { head, frame, quality })
+				new GameObject(part).transform.parent = slot.transform;
+			slot.transform.Find(head).gameObject.AddComponent<UITexture>();
+			slot.transform.Find(frame).gameObject.AddComponent<UISprite>();
+			slot.transform.Find(quality).gameObject.AddComponent<UISprite>();
+			return slot;
 		}
 
 		static void BuildRealTimeScene()

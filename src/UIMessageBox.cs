@@ -3262,7 +3262,8 @@ public class UIMessageBox : UIPageControl
     /// </summary>
     private void OnOKClick()
     {
-        // Both branches behave the same. A global IsClickBtn flag blocks any second OK press, from
+        // An input box first takes its typed text into InputValue, which its OK function reads. A
+        // global IsClickBtn flag blocks any second OK press, from
         // this or any other box, for 0.6 s after one is accepted. OnDestroy also clears the flag,
         // so closing the box lifts the block early.
         if (InputGo.activeSelf)
@@ -3271,6 +3272,7 @@ public class UIMessageBox : UIPageControl
             {
                 Game.GameApp.Instance.SelfData.IsClickBtn = true;
                 StartCoroutine(BtnClickCD(0.6f));
+                InputValue = InputGo.GetComponent<UIInput>().label.text;
                 if (OKFunction != null)
                 {
                     OKFunction();

@@ -1,4 +1,4 @@
-// Stands in for the game server's card routes: lock, feed, EXP items, rank up, wake up, skills, fragments, sale and teams.
+// Stands in for the game server's card routes: lock, feed, EXP items, rank up, wake up, skills, fragments, stamina items, sale and teams.
 //
 // Cards are the compact arrays of Player.Cards (MsgHelper.SerializeCardCompact: 1 id, 2 info id, 3 level, 4 exp,
 // 5-8 skill levels, 9 locked, 10 new, 13 got time, 14 surpass times, 15 fragment, 16 amount, 50 wake-ups); replies
@@ -312,6 +312,22 @@ namespace GameServer
 			return new JsonObject { ["result"] = true, ["msg"] = "", ["fragmentId"] = fragmentId, ["fragmentCount"] = player.CardFragments[fragmentId] };
 		}
 
+		// a stamina gem (usage 900008): one of the item restores the stamina of its CardData column 50
+		[Route("card/get_stamina")]
+		JsonNode GetStaminaItem(JsonObject data, Player player, Session session)
+		{
+			int infoId = (int)Long(data, "id");
+			JsonArray item = player.Cards.Find(c => CardInt(c, 2) == infoId);
+			int stamina = CardCol(CardInfoRow(infoId), 50);
+			if (item == null || stamina <= 0)
+				return new JsonObject { ["result"] = false, ["msg"] = "no such item" };
+			if (player.Stamina + stamina > short.MaxValue)
+				return new JsonObject { ["result"] = false, ["msg"] = "stamina full" };
+			CardSpend(player, item, 1);
+			player.Stamina += stamina;
+			return new JsonObject { ["result"] = true, ["msg"] = "", ["stamina"] = player.Stamina };
+		}
+
 		[Route("card/soldCard")]
 		JsonNode SoldCard(JsonObject data, Player player, Session session)
 		{
@@ -400,6 +416,15 @@ namespace GameServer
 			return new JsonObject { ["result"] = 0 };
 		}
 
+		// the soul fragments as the client reads them from the player's attributes: kind 0 -> fragment id -> [count]
+		static void AddCardAttrs(Player p, JsonObject attr)
+		{
+			JsonObject fragments = new JsonObject();
+			foreach (KeyValuePair<int, int> f in p.CardFragments)
+				fragments[f.Key.ToString(CultureInfo.InvariantCulture)] = new JsonArray(f.Value);
+			attr["0"] = fragments;
+		}
+
 		// ---- cards ----
 
 		static JsonArray FindCard(Player p, string id)
@@ -428,9 +453,11 @@ namespace GameServer
 
 		static int CardInt(JsonArray c, int i)
 		{
+			// numbers put in here are ints or longs, those read from a request are JSON elements
 			JsonValue v = c[i] as JsonValue;
 			double d;
-			return v != null && v.TryGetValue(out d) ? (int)d : 0;
+			return v != null && v.GetValueKind() == System.Text.Json.JsonValueKind.Number
+				&& double.TryParse(v.ToJsonString(), NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? (int)d : 0;
 		}
 
 		static bool CardBool(JsonArray c, int i)

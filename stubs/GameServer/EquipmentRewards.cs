@@ -35,19 +35,26 @@ namespace GameServer
 
 		// ---- for tests ----
 
-		// Gives a card (Cards.cs GiveCard; equipment not worn, items stacked into one card) and returns its id.
+		// Gives a card and returns its id: items stack into one card of their kind, each piece of equipment is a card of
+		// its own (the client keeps equipment, usage 9001xx-9005xx, apart), not worn; generals through Cards.cs GiveCard.
 		public string GrantCard(Player p, int infoId, int amount = 1)
 		{
-			JsonArray stack = EqRow("CardData", infoId) != null && EqInt(EqRow("CardData", infoId), EqDType) > EqEquipment ? EqCardOfInfo(p, infoId) : null;
+			string[] info = EqRow("CardData", infoId);
+			int type = info != null ? EqInt(info, EqDType) : -1;
+			JsonArray stack = type > EqEquipment ? EqCardOfInfo(p, infoId) : null;
 			if (stack != null)
 			{
 				stack[EqAmount] = (int)stack[EqAmount] + amount;
 				return (string)stack[EqId];
 			}
-			string id = GiveCard(p.Id, infoId, amount);
-			JsonArray c = EqCardById(p, id);
-			if (EqInfoType(c) != EqGeneral)
-				c[EqOwner] = "0";
+			if (type != EqEquipment)
+				return GiveCard(p.Id, infoId, amount);
+			string id = null;
+			for (int i = 0; i < amount; i++)
+			{
+				id = AddCard(p, infoId);
+				EqCardById(p, id)[EqOwner] = "0";
+			}
 			return id;
 		}
 
@@ -82,7 +89,9 @@ namespace GameServer
 				equip[EqOwner] = target[EqId].DeepClone();
 			}
 			target[EqSlot + slot - 1] = equip != null ? (string)equip[EqId] : "";
-			return new JsonObject { ["card"] = EqNamedCard(target), ["reward_cards"] = new JsonArray(), ["remove_card_id"] = previous != null ? removed : "" };
+			// no "card": the client moves the equipment itself from the request (MessageHandler._OnEquipCard reads the
+			// slot's old equipment and the equipment's old owner after adding the reply's card)
+			return new JsonObject { ["reward_cards"] = new JsonArray(), ["remove_card_id"] = previous != null ? removed : "" };
 		}
 
 		// One level a step, each step costing PlayerLevelData[level] column 8 in silver; at most the card's

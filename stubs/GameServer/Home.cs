@@ -1,5 +1,5 @@
-// Stands in for the game server's home-screen services: chat, marquee, free stamina ("milk"), the top bar's
-// silver/stamina purchases with gold, promotion rewards and issue reports.
+// Stands in for the game server's home-screen services: chat, marquee, bulletins, free stamina ("milk"), the top
+// bar's silver/stamina purchases with gold, promotion rewards and issue reports.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -34,6 +34,7 @@ namespace GameServer
 		readonly List<JsonObject> m_Marquees = new List<JsonObject>();
 		long m_MarqueeSerial;
 		readonly List<JsonObject> m_IssueReports = new List<JsonObject>();
+		readonly List<KeyValuePair<string, JsonObject>> m_Bulletins = new List<KeyValuePair<string, JsonObject>>();
 		readonly Dictionary<string, List<string[]>> m_HomeTables = new Dictionary<string, List<string[]>>();
 
 		// A player by name (for a test to set up what it needs, e.g. gold bought elsewhere).
@@ -132,6 +133,32 @@ namespace GameServer
 				if ((long)line["ID"] > after)
 					list.Add(line.DeepClone());
 			return new JsonObject { ["msg"] = "", ["id"] = m_MarqueeSerial.ToString(CultureInfo.InvariantCulture), ["list"] = list };
+		}
+
+		// ---- bulletins: per language; the client shows those whose time has come and not passed ----
+
+		// Puts up a bulletin in a language (the client's CommonData lang: TW, CN, EN); kind is the client's
+		// Bulletin.Kind, start and end unix seconds.
+		public void AddBulletin(string language, int kind, string message, long start, long end)
+		{
+			lock (m_Bulletins)
+				m_Bulletins.Add(new KeyValuePair<string, JsonObject>(language, new JsonObject
+				{
+					["message"] = message, ["url"] = "", ["pic"] = "", ["button_text"] = "", ["kind"] = kind,
+					["StartTime"] = start, ["EndTime"] = end,
+				}));
+		}
+
+		// Answered before sign-in too (the portal asks for them): a bare list of the bulletins of the language.
+		JsonNode Bulletins(JsonObject data)
+		{
+			string language = Text(data, "language");
+			JsonArray list = new JsonArray();
+			lock (m_Bulletins)
+				foreach (KeyValuePair<string, JsonObject> b in m_Bulletins)
+					if (b.Key == language)
+						list.Add(b.Value.DeepClone());
+			return list;
 		}
 
 		// ---- free stamina: a drink every NewMilkTime hours, at most two in stock ----

@@ -265,6 +265,10 @@ namespace GameServer
 					return Login(data, ref session);
 				case "login/select_server":
 					return SelectServer(data, session, baseUrl);
+				case "login/getInviteCode":
+					return GetInviteCode(data, session);
+				case "login/checkInviteCode":
+					return CheckInviteCode(data, session);
 				case "login/logout":
 					if (session != null)
 					{
@@ -332,6 +336,7 @@ namespace GameServer
 				case "promo/getActivityReward":
 					return new JsonObject { ["maillist"] = new JsonArray() };
 				case "bulletin/getBulletins":
+					return Bulletins(data);
 				case "store/getEvents":
 				case "store/getEventRecord":
 				case "store/gatPrepaidEvent":
@@ -342,7 +347,6 @@ namespace GameServer
 					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "" });
 				case "player/get_payoff":
 					return new JsonObject { ["result"] = false, ["msg"] = "nothing to claim" };
-				case "activity/get_luckyroulette_data":
 				case "activity/get_kingbefall_data":
 					return new JsonObject { ["result"] = false, ["msg"] = "no event" };
 				case "player/getOpenVersion":
@@ -592,6 +596,9 @@ namespace GameServer
 
 		static JsonObject PlayerJson(Player p)
 		{
+			JsonObject attr = new JsonObject();
+			AddHomeAttrs(p, attr);
+			AddCardAttrs(p, attr);
 			return new JsonObject
 			{
 				["account"] = p.Id, ["name"] = HexUtf8(p.Name), ["level"] = p.Level, ["exp"] = p.Exp,
@@ -600,7 +607,7 @@ namespace GameServer
 				["friendshipValue"] = 0, ["elementType"] = p.Type, ["promotionTime"] = 0, ["cardGroupID"] = p.CardGroupId,
 				["onlineGiftReceiveTime"] = 0, ["onlineGiftStep"] = 0, ["onlineGiftStep_Vip"] = 0, ["onlineGift_Treasure"] = 0,
 				["accumulatedGold"] = 0, ["ticket"] = 0, ["honor"] = 0, ["fbid"] = "", ["inviteid"] = 0, ["invitefbid"] = "",
-				["accumulatedVipExp"] = 0, ["attr"] = new JsonObject(),
+				["accumulatedVipExp"] = 0, ["attr"] = attr,
 			};
 		}
 

@@ -1,4 +1,4 @@
-// Stands in for the game server's PvP routes: the rank ladder, the legacy arena, real-time and cross-server PvP data, expedition, escort, friend duel invitations and leaderboards.
+// Stands in for the game server's PvP routes: the rank ladder and its replays, worship, the bounty challenge, the PvP shops, the legacy arena, real-time and cross-server PvP, expedition, escort, friend duel invitations and leaderboards.
 //
 // The ladder holds every player of a server (joining at the bottom on first look) above ten computer rivals
 // (account ids 6001-6010, ranks 1-10 at the start) whose teams mirror the looking player's team.
@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -31,6 +32,13 @@ namespace GameServer
 		public int PvpExpeditionPoint;
 		public int PvpEscortRolls;
 		public int PvpEscortCar;
+		// the players worshipped today, and the worship gold received today
+		public HashSet<long> PvpWorshipped = new HashSet<long>();
+		public int PvpWorshipGold;
+		public int PvpBountyResets;
+		public int PvpBountyDaily;
+		// the PvP shops' purchases: PVPShop row -> times bought
+		public Dictionary<int, int> PvpShopBought = new Dictionary<int, int>();
 	}
 
 	public sealed partial class Server
@@ -47,6 +55,8 @@ namespace GameServer
 		readonly Dictionary<int, List<long>> m_PvpLadders = new Dictionary<int, List<long>>();
 		// rank battle records: (attacker, target, attacker's rank, target's rank, win, start, end)
 		readonly List<object[]> m_PvpRecords = new List<object[]>();
+		// recorded battles as uploaded (LZMA + Base64 text), by their round key
+		readonly Dictionary<string, string> m_PvpReplays = new Dictionary<string, string>();
 
 		List<long> PvpLadder(Player p)
 		{
@@ -280,6 +290,10 @@ namespace GameServer
 				ladder[mine] = target;
 			}
 			player.PvpPoint += win ? PvpWinPoint : PvpLosePoint;
+			// the battle's recording, when the client's recorder uploads it with the result
+			string frames = Text(data, "frame_all");
+			if (frames.Length > 0)
+				m_PvpReplays[PvpReplayKey(PvpRoundKey(data["round_key"]))] = frames;
 			return Ok(new JsonObject { ["point"] = player.PvpPoint, ["rank"] = ladder.IndexOf(player.Id) + 1 });
 		}
 
@@ -532,6 +546,138 @@ namespace GameServer
 			string answer = Text(data, "backResponse");
 			invitor.PvpInviteAnswer = answer == "true" || answer == "1" ? 0 : 2;
 			return new JsonObject { ["result"] = 0, ["msg"] = "" };
+		}
+
+		// ---- battle replays ----
+
+		// the round key as sent: an object, or its JSON text
+		static JsonObject PvpRoundKey(JsonNode node)
+		{
+			if (node is JsonObject)
+				return (JsonObject)node;
+			try
+			{
+				return JsonNode.Parse(node == null ? "{}" : node.ToString()) as JsonObject ?? new JsonObject();
+			}
+			catch (Exception)
+			{
+				return new JsonObject();
+			}
+		}
+
+		static string PvpReplayKey(JsonObject key)
+		{
+			return string.Join("|", Long(key, "round"), Long(key, "type"), Long(key, "pvp_round"), Long(key, "player_id"), Long(key, "opponent_id"), Text(key, "lock_time"));
+		}
+
+		[Route("record/get_fighting_record_frames")]
+		JsonNode PvpReplayFrames(JsonObject data, Player player, Session session)
+		{
+			string frames;
+			if (!m_PvpReplays.TryGetValue(PvpReplayKey(data), out frames))
+				return new JsonObject { ["result"] = false, ["frame_all"] = "", ["gameExc"] = "no such record", ["exception"] = "" };
+			return Ok(new JsonObject { ["frame_all"] = frames, ["gameExc"] = "", ["exception"] = "" });
+		}
+
+		// ---- worship: once a day per player of the top ten; Table/WorshipPoint by the target's rank gives the
+		// worshipper points and the target gold (up to the day's limit) ----
+
+		int[] PvpTableRow(string table, int id)
+		{
+			string file = Directory.Exists(m_TablesFolder) ? Directory.GetFiles(m_TablesFolder, table + ".*").FirstOrDefault() : null;
+			if (file == null)
+				return null;
+			foreach (string raw in File.ReadAllLines(file))
+			{
+				string[] cells = raw.Trim().Split(',');
+				int first;
+				if (cells.Length > 1 && int.TryParse(cells[0], out first) && first == id)
+					return cells.Select(c => { int v; int.TryParse(c, NumberStyles.Integer, CultureInfo.InvariantCulture, out v); return v; }).ToArray();
+			}
+			return null;
+		}
+
+		[Route("pvp/rank_battle_worshiper")]
+		JsonNode PvpWorship(JsonObject data, Player player, Session session)
+		{
+			long target = Long(data, "targetid");
+			int rank = PvpLadder(player).IndexOf(target) + 1;
+			int[] row = rank > 0 ? PvpTableRow("WorshipPoint", rank) : null;
+			if (target == player.Id || row == null)
+				return new JsonObject { ["result"] = false, ["msg"] = "not in the top list" };
+			if (!player.PvpWorshipped.Add(target))
+				return new JsonObject { ["result"] = false, ["msg"] = "already worshipped today" };
+			player.PvpPoint += row[3];
+			Player owner = PvpIsRival(target) ? null : PvpFind(target);
+			if (owner != null)
+			{
+				int gold = Math.Max(0, Math.Min(row[1], row[2] - owner.PvpWorshipGold));
+				owner.PvpWorshipGold += gold;
+				owner.Gold += gold;
+			}
+			return Ok(new JsonObject { ["point"] = player.PvpPoint });
+		}
+
+		// ---- bounty challenge ----
+
+		// no card of the bounty list is being challenged
+		[Route("pvp/get_rank_battle_money_surpass_data")]
+		JsonNode PvpBountyState(JsonObject data, Player player, Session session)
+		{
+			return Ok(new JsonObject { ["surpass_state"] = new JsonArray() });
+		}
+
+		// the player's bounty fights: none are kept
+		[Route("pvp/get_pvp_money_record")]
+		JsonNode PvpBountyRecord(JsonObject data, Player player, Session session)
+		{
+			return Ok(new JsonObject { ["record"] = new JsonArray(new JsonArray(), new JsonArray(), new JsonArray()) });
+		}
+
+		// more challenges today, for gold: Table/MoreNum row 200003 prices the n-th reset
+		[Route("pvp/reset_battle_challenge_money")]
+		JsonNode PvpBountyReset(JsonObject data, Player player, Session session)
+		{
+			int[] prices = PvpTableRow("MoreNum", 200003);
+			if (prices == null)
+				return new JsonObject { ["result"] = false, ["msg"] = "no price" };
+			int cost = prices[Math.Min(player.PvpBountyResets + 1, prices.Length - 1)];
+			if (player.Gold < cost)
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough gold" };
+			player.Gold -= cost;
+			player.PvpBountyResets++;
+			player.PvpBountyDaily = 0;
+			return new JsonObject { ["result"] = true, ["msg"] = "ok" };
+		}
+
+		// ---- the PvP shops: Table/PVPShop rows (id, type, time, probability, group, card, name, amount, target, price)
+		// bought with the points of their mode ----
+
+		[Route("pvp/buy")]
+		JsonNode PvpShopBuy(JsonObject data, Player player, Session session)
+		{
+			int type = (int)Long(data, "type"), id = (int)Long(data, "id");
+			int[] row = PvpTableRow("PVPShop", id);
+			if (row == null || row[1] != type || (type != 1 && type != 2))
+				return new JsonObject { ["result"] = false, ["msg"] = "no such item" };
+			int points = type == 1 ? player.PvpPoint : player.PvpExpeditionPoint, price = row[9];
+			if (points < price)
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough points" };
+			if (type == 1)
+				player.PvpPoint -= price;
+			else
+				player.PvpExpeditionPoint -= price;
+			int bought;
+			player.PvpShopBought.TryGetValue(id, out bought);
+			player.PvpShopBought[id] = bought + 1;
+			JsonArray cards = new JsonArray();
+			for (int i = 0; i < Math.Max(1, row[7]); i++)
+			{
+				AddCard(player, row[5]);
+				// the card as stored text reads it (CardJson reads numbers parsed from JSON)
+				cards.Add(CardJson((JsonArray)JsonNode.Parse(player.Cards[player.Cards.Count - 1].ToJsonString())));
+			}
+			return Ok(new JsonObject { ["point"] = points - price, ["cards"] = cards });
 		}
 
 		// ---- leaderboards ----

@@ -15,6 +15,23 @@ namespace GameServer
 		// rare shop item -> how many this player bought
 		public readonly Dictionary<int, int> RareBought = new Dictionary<int, int>();
 		public readonly HashSet<string> RedeemedCodes = new HashSet<string>();
+		// lucky roulette coins (the score of the slots won), spent in the roulette shop
+		public int RouletteCoin;
+	}
+
+	// The lucky roulette event: 12 slots, each [slot, type, card id, amount, score]; card 889997 is the bonus pool
+	// slot (wins half the pool in gold), 889998 silver. Spins cost gold.
+	public sealed class RouletteEvent
+	{
+		public int Id = 1;
+		public int OneTimeCost = 100;
+		public int TenTimeCost = 900;
+		public int BonusPool;
+		public readonly List<int[]> Slots = new List<int[]>();
+		public DateTimeOffset Start = DateTimeOffset.Now.AddDays(-1);
+		public DateTimeOffset End = DateTimeOffset.Now.AddDays(7);
+		public string LastWinner = "";
+		public int LastWinnerGold;
 	}
 
 	// One offer of the rare (limited) shop. Currency 2 is silver, any other gold.
@@ -68,6 +85,9 @@ namespace GameServer
 		bool m_RareDefaults;
 		// Promo codes this server knows: code -> gold it sends by mail. None by default.
 		public readonly Dictionary<string, int> PromoCodes = new Dictionary<string, int>();
+		// The running lucky roulette; none by default. With no slots set, its 12 slots are the first generals of
+		// Table/CardData, one each, scoring 1 to 12.
+		public RouletteEvent Roulette;
 
 		// ---- gacha ----
 
@@ -238,11 +258,18 @@ namespace GameServer
 		}
 
 		// A receipt is checked with the store that issued it; this server reaches no store, so no receipt is
-		// verified and no gold is granted.
+		// verified and no gold is granted: the answer is ErrorCode.Fail (5), which the client reads as a final
+		// refusal (the cached order is dropped).
+		const int ReceiptFail = 5;
+
 		[Route("store/verify")]
 		JsonNode VerifyReceipt(JsonObject data, Player player, Session session)
 		{
-			return new JsonObject { ["success"] = false, ["number"] = 0, ["productID"] = "", ["msg"] = "receipt not verified" };
+			JsonObject o = Error(ReceiptFail, "receipt not verified");
+			o["success"] = false;
+			o["number"] = 0;
+			o["productID"] = "";
+			return o;
 		}
 
 		// ---- rare shop ----
@@ -331,6 +358,97 @@ namespace GameServer
 				return new JsonObject { ["message"] = 1 };
 			Post(player, "Promo code", code, 4, 0, gold);
 			return new JsonObject { ["message"] = 0 };
+		}
+
+		// ---- lucky roulette ----
+
+		const int RouletteGold = 889997, RouletteSilver = 889998;
+
+		RouletteEvent RunningRoulette()
+		{
+			RouletteEvent r = Roulette;
+			if (r == null || DateTimeOffset.Now < r.Start || DateTimeOffset.Now >= r.End)
+				return null;
+			if (r.Slots.Count == 0)
+			{
+				List<int> generals = GachaPool(GeneralGacha);
+				for (int i = 0; i < 12 && generals.Count > 0; i++)
+					r.Slots.Add(new[] { i, 0, generals[i % generals.Count], 1, i + 1 });
+			}
+			return r.Slots.Count == 12 ? r : null;
+		}
+
+		[Route("activity/get_luckyroulette_data")]
+		JsonNode RouletteData(JsonObject data, Player player, Session session)
+		{
+			RouletteEvent r = RunningRoulette();
+			if (r == null)
+				return new JsonObject { ["result"] = false, ["msg"] = "no event" };
+			JsonArray slots = new JsonArray(r.Slots.Select(x => (JsonNode)new JsonArray(x.Select(v => (JsonNode)v).ToArray())).ToArray());
+			JsonObject ev = new JsonObject
+			{
+				["ID"] = r.Id, ["OneTimeCost"] = r.OneTimeCost, ["TenTimeCost"] = r.TenTimeCost, ["BonusPool"] = r.BonusPool,
+				["LeaderboardRewardID"] = 0, ["lastetimewinner"] = HexUtf8(r.LastWinner), ["lastetimewinnergetmonney"] = r.LastWinnerGold,
+				["StartTime"] = TimeText(r.Start), ["EndTime"] = TimeText(r.End), ["Reward"] = slots,
+			};
+			return new JsonObject { ["result"] = true, ["msg"] = "", ["luckyroulette_event"] = ev, ["roulette_coin"] = player.RouletteCoin };
+		}
+
+		// activityid, randomcount (1 or 10): the spins are paid in gold, each lands on a random slot whose prize
+		// (a card, silver, or half the bonus pool) and score go to the player.
+		[Route("activity/get_luckyroulette_reward")]
+		JsonNode RouletteSpin(JsonObject data, Player player, Session session)
+		{
+			RouletteEvent r = RunningRoulette();
+			int count = (int)Long(data, "randomcount");
+			if (r == null || Long(data, "activityid") != r.Id || (count != 1 && count != 10))
+				return new JsonObject { ["result"] = false, ["msg"] = "no event" };
+			int cost = count == 1 ? r.OneTimeCost : r.TenTimeCost;
+			if (player.Gold < cost)
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough gold" };
+			player.Gold -= cost;
+			JsonArray rewards = new JsonArray();
+			bool winner = false;
+			for (int i = 0; i < count; i++)
+			{
+				int[] slot = r.Slots[m_Random.Next(r.Slots.Count)];
+				int cardId = slot[2], amount = slot[3];
+				player.RouletteCoin += slot[4];
+				if (cardId == RouletteGold || cardId == RouletteSilver)
+				{
+					if (cardId == RouletteGold)
+					{
+						amount = r.BonusPool / 2;
+						r.BonusPool -= amount;
+						player.Gold += amount;
+						r.LastWinner = player.Name;
+						r.LastWinnerGold = amount;
+						winner = true;
+					}
+					else
+						player.Silver += amount;
+					JsonObject coin = CardKeyed(new JsonArray(Enumerable.Range(0, 51).Select(n => (JsonNode)0).ToArray()));
+					coin["id"] = "";
+					coin["infoID"] = cardId;
+					coin["amount"] = amount;
+					rewards.Add(coin);
+					continue;
+				}
+				AddCard(player, cardId);
+				JsonArray card = player.Cards.Last();
+				card[16] = amount;
+				rewards.Add(CardKeyed(card));
+			}
+			return new JsonObject
+			{
+				["result"] = true, ["msg"] = "", ["reward"] = rewards, ["reward_card_equip"] = new JsonArray(), ["winner"] = winner, ["bonuspool"] = r.BonusPool,
+			};
+		}
+
+		[Route("activity/get_luckyrouletteCoin")]
+		JsonNode RouletteCoin(JsonObject data, Player player, Session session)
+		{
+			return new JsonObject { ["result"] = true, ["msg"] = "", ["roulettecoin"] = player.RouletteCoin };
 		}
 	}
 }

@@ -25,6 +25,9 @@ namespace GameServer
 		public int GuildJob;
 		public long GuildLockTime;
 		public int GuildPoint;
+		// guild donations made on DonateDay (days since 1970)
+		public long DonateDay;
+		public int DonateCount;
 	}
 
 	public sealed class Mail
@@ -56,6 +59,8 @@ namespace GameServer
 		public string PublicMessage = "", PrivateMessage = "";
 		public readonly List<long> Members = new List<long>();
 		public readonly List<long> Applicants = new List<long>();
+		// donation item id (the client's Guild_donate row) -> experience donated into it
+		public readonly Dictionary<int, long> DonateExp = new Dictionary<int, long>();
 	}
 
 	public sealed partial class Server
@@ -69,6 +74,9 @@ namespace GameServer
 		const int GiftFriendship = 10, SuggestCount = 10;
 		// guild: members at most, jobs (GuildJob), the wait after leaving, the creation price when GameSetting has none
 		const int GuildSize = 30, JobMaster = 1, JobMember = 4, GuildLeaveWait = 24 * 3600, GuildPrice = 200;
+		// a mail with no sending player comes from the system: the client's Table/SystemMail row 7001 (minus the sender id),
+		// whose empty title and formats keep the mail's own title and text
+		const int SystemSender = -7001;
 
 		readonly List<Guild> m_Guilds = new List<Guild>();
 		long m_NextGuildId = 1;
@@ -91,7 +99,7 @@ namespace GameServer
 		{
 			Mail m = new Mail
 			{
-				Index = to.Mails.Count == 0 ? 1 : to.Mails.Max(x => x.Index) + 1, SenderId = from != null ? from.Id : 0,
+				Index = to.Mails.Count == 0 ? 1 : to.Mails.Max(x => x.Index) + 1, SenderId = from != null ? from.Id : SystemSender,
 				Sender = from != null ? from.Name : "", Title = title, Text = text, SendTime = Now(), Kind = kind, ItemId = itemId, Amount = amount,
 			};
 			to.Mails.Add(m);
@@ -662,6 +670,73 @@ namespace GameServer
 			g.Members.Remove(target.Id);
 			target.GuildId = 0;
 			target.GuildJob = 0;
+			return GuildReply(true);
+		}
+
+		// ---- guild donations ----
+
+		// GameSetting rows the client shows and deducts the same way: times a day, and per kind [exp, guild points, price]
+		int Setting(string key, int index = -1)
+		{
+			JsonNode n;
+			if (!m_GameSetting.TryGetValue(key, out n))
+				return 0;
+			return (int)(index < 0 ? n : n[index]).GetValue<double>();
+		}
+
+		static readonly string[] DonateKinds = { null, "GuildSilverDonate", "GuildGoldDonate", "GuildRichDonate" };
+
+		int DonationsToday(Player p)
+		{
+			if (p.DonateDay != Today())
+			{
+				p.DonateDay = Today();
+				p.DonateCount = 0;
+			}
+			return p.DonateCount;
+		}
+
+		// "donatelist": item id -> guild experience in it; "donatetime" key 0: the player's donations today
+		[Route("guild/donatelist")]
+		JsonNode DonateList(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			if (g == null)
+				return GuildReply(false, 9);
+			JsonObject list = new JsonObject();
+			foreach (KeyValuePair<int, long> e in g.DonateExp)
+				list[e.Key.ToString(CultureInfo.InvariantCulture)] = e.Value;
+			JsonObject reply = GuildReply(true);
+			reply["donatelist"] = list;
+			reply["donatetime"] = new JsonObject { ["0"] = DonationsToday(player) };
+			return reply;
+		}
+
+		// donatetype 1 silver, 2 gold, 3 rich (gold): takes the price, gives the item its experience and the player guild points
+		[Route("guild/donateguildmoney")]
+		JsonNode Donate(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			int type = (int)Long(data, "donatetype");
+			if (g == null || type < 1 || type >= DonateKinds.Length)
+				return GuildReply(false, 1);
+			if (DonationsToday(player) >= Setting("GuildDonateTimes"))
+				return GuildReply(false, 2);
+			string kind = DonateKinds[type];
+			int price = Setting(kind, 2);
+			if ((type == 1 ? player.Silver : player.Gold) < price)
+				return GuildReply(false, 3);
+			if (type == 1)
+				player.Silver -= price;
+			else
+				player.Gold -= price;
+			int id = (int)Long(data, "donateid");
+			long exp;
+			g.DonateExp.TryGetValue(id, out exp);
+			g.DonateExp[id] = exp + Setting(kind, 0);
+			g.Exp += Setting(kind, 0);
+			player.GuildPoint += Setting(kind, 1);
+			player.DonateCount++;
 			return GuildReply(true);
 		}
 

@@ -32,14 +32,25 @@ public sealed class GameWorld : IDisposable
 		m_Serving.Start();
 	}
 
-	public static GameWorld Start()
+	// the world's settings differ from the game's Config (a world started with config lines)
+	static bool s_OwnConfig;
+
+	// config: "Key = value" lines that replace the Config's line of that key (or are added to it), e.g.
+	// "Operator = OnNet", "InviteCodeSwitch = true"
+	public static GameWorld Start(params string[] config)
 	{
 		EngineLoop.Reset();
 		string folder = Path.Combine(Path.GetTempPath(), "gameworld-" + Guid.NewGuid().ToString("N"));
 		CopyFolder(Path.Combine(AppContext.BaseDirectory, "Resources"), Path.Combine(folder, "Resources"));
 		int port = FreePort();
-		string config = Path.Combine(folder, "Resources", "Config", "Config.txt");
-		File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), @"http://127\.0\.0\.1:\d+/", "http://127.0.0.1:" + port + "/"));
+		string configFile = Path.Combine(folder, "Resources", "Config", "Config.txt");
+		string text = Regex.Replace(File.ReadAllText(configFile), @"http://127\.0\.0\.1:\d+/", "http://127.0.0.1:" + port + "/");
+		foreach (string line in config)
+		{
+			Regex key = new Regex(@"^" + Regex.Escape(line.Split('=')[0].Trim()) + @"\s*=.*$", RegexOptions.Multiline);
+			text = key.IsMatch(text) ? key.Replace(text, line.Replace("$", "$$"), 1) : text + Environment.NewLine + line;
+		}
+		File.WriteAllText(configFile, text);
 
 		GameWorld world = new GameWorld(folder, port);
 		EngineLoop.ResourcesPath = Path.Combine(folder, "Resources");
@@ -52,9 +63,18 @@ public sealed class GameWorld : IDisposable
 		// the game's settings are read once a process: a second world points the game at its own server
 		if (Game.GameApp.Instance.Initialized)
 		{
+			// the game reads its Config once (GameApp.Initialize): a world with its own settings, and the
+			// world after it, have the game read this world's Config again
+			if (config.Length > 0 || s_OwnConfig)
+			{
+				Game.GameApp.Instance.Flags.Clear();
+				typeof(Game.GameApp).GetMethod("_LoadConfig", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+					.Invoke(Game.GameApp.Instance, null);
+			}
 			Game.GameApp.Instance.PortalURL = world.Url;
 			Game.GameApp.Instance.SetGameUrl(world.Url);
 		}
+		s_OwnConfig = config.Length > 0;
 		Host.Program.RegisterScenes();
 		EngineLoop.LoadFirstScene();
 		Assert.True(world.RunUntil(() => world.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "the StartPage did not show");

@@ -1,0 +1,281 @@
+// Jobs of section 2.C (cards and team): lock, feed, EXP potions, rank up, fragments (summon, surpass, soul crystals),
+// wake up, skills, sale and teams, sent through the game's own MessageHandler calls that the pages' buttons make.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Game;
+using Xunit;
+
+public sealed class CardWorld : IDisposable
+{
+	public readonly GameWorld World = GameWorld.Start();
+
+	public CardWorld()
+	{
+		World.LoginNewPlayer("Carder");
+	}
+
+	public void Dispose()
+	{
+		World.Dispose();
+	}
+}
+
+public class CardJobsTests : IClassFixture<CardWorld>
+{
+	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
+	const int Blade = 200101, BladeRank2 = 200102, Spear = 200201, Archer = 200301, BladeSoul = 290101, ArcherSoul = 290103;
+	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
+	readonly CardWorld m_Fixture;
+	GameWorld World { get { return m_Fixture.World; } }
+	PlayerData Self { get { return GameApp.Instance.SelfData; } }
+	long PlayerId { get { return long.Parse(Self.AccountID); } }
+
+	public CardJobsTests(CardWorld fixture)
+	{
+		m_Fixture = fixture;
+	}
+
+	// test set-up: the server gives a card, and the client reads its album afresh as it does at login
+	string Give(int infoId, int amount = 1, int level = 1)
+	{
+		string id = World.Server.GiveCard(PlayerId, infoId, amount, level);
+		ReloadAlbum();
+		return id;
+	}
+
+	void ReloadAlbum()
+	{
+		foreach (string old in Self.CardAlbum.Keys.ToList())
+			Self.RemoveCard(old);
+		bool done = false;
+		GameApp.Instance.MsgHandler.GetCardAlbum(msg => done = true);
+		Assert.True(World.RunUntil(() => done), "the album did not arrive");
+	}
+
+	// items stack in one card of their kind, shared by the tests of this class: how many the client holds
+	int Held(int infoId)
+	{
+		return Self.CardAlbum.Values.Where(c => c.InfoID == infoId).Sum(c => c.Amount);
+	}
+
+	void GiveSilver(int silver)
+	{
+		World.Server.GiveSilver(PlayerId, silver);
+		Self.SilverCoin += silver;
+	}
+
+	// the fragments the client reads from the player's attributes at login
+	void GiveFragments(int fragmentId, int count)
+	{
+		World.Server.GiveFragments(PlayerId, fragmentId, count);
+		Self.fragment[fragmentId] += count;
+	}
+
+	[Fact]
+	public void LockingACardMarksItOnBothSidesAndKeepsItFromSale()
+	{
+		string id = Give(Spear);
+		GameApp.Instance.MsgHandler.LockCard(new List<string> { id }, new List<bool> { true });
+		Assert.True(World.RunUntil(() => Self.CardAlbum[id].Valuable), "the card was not locked");
+		Assert.Contains("card/lockCard", World.Requests);
+
+		long silver = Self.SilverCoin;
+		GameApp.Instance.MsgHandler.SellCard(new List<string> { id }, new List<int> { 1 });
+		World.RunFor(1f);
+		Assert.True(Self.CardAlbum.ContainsKey(id), "a locked card was sold");
+		Assert.Equal(silver, Self.SilverCoin);
+	}
+
+	[Fact]
+	public void FeedingConsumesTheMaterialsRaisesTheLevelAndTakesTheFee()
+	{
+		string target = Give(Blade);
+		List<string> mats = new List<string> { Give(Spear), Give(Spear) };
+		GiveSilver(100);
+		long silver = Self.SilverCoin;
+		Card before = Self.CardAlbum[target];
+		int expected = Card.CalculateFeedExp(before, mats.Select(m => Self.CardAlbum[m]).ToList());
+		int fee = Card.CalculateFeedFee(before, mats.Select(m => Self.CardAlbum[m]).ToList());
+
+		GameApp.Instance.MsgHandler.FeedCard(target, mats, false);
+		Assert.True(World.RunUntil(() => !Self.CardAlbum.ContainsKey(mats[0])), "the fed cards stayed");
+		Assert.False(Self.CardAlbum.ContainsKey(mats[1]));
+		// 200 exp: level 1 needs 100, level 2 needs 200
+		Assert.Equal(200, expected);
+		Assert.Equal(2, Self.CardAlbum[target].Level);
+		Assert.Equal(100, Self.CardAlbum[target].Exp);
+		Assert.Equal(silver - fee, Self.SilverCoin);
+	}
+
+	[Fact]
+	public void ExpPotionsLevelTheCardAndAreUsedUp()
+	{
+		string target = Give(Blade);
+		string potions = Give(Potion, 5);
+		int held = Held(Potion);
+		// the level-up page sends the amounts of its four potion slots, the 810110 slot last
+		GameApp.Instance.MsgHandler.UseCard(target, 0, 0, 0, 3);
+		Assert.True(World.RunUntil(() => Self.CardAlbum[target].Level == 3), "the card did not level up");
+		Assert.Equal(0, Self.CardAlbum[target].Exp);
+		Assert.Equal(held - 3, Self.CardAlbum[potions].Amount);
+	}
+
+	[Fact]
+	public void RankingUpTurnsTheCardIntoTheNextRankForMaterialsAndSilver()
+	{
+		string target = Give(Blade);
+		string ore = Give(Ore, 2), jade = Give(Jade);
+		int ores = Held(Ore), jades = Held(Jade);
+		GiveSilver(5000);
+		long silver = Self.SilverCoin;
+		GameApp.Instance.MsgHandler.CardRankup(target, new List<string> { ore, jade }, BladeRank2, false);
+		Assert.True(World.RunUntil(() => Self.CardAlbum[target].InfoID == BladeRank2), "the card did not rank up");
+		Assert.Equal(silver - 5000, Self.SilverCoin);
+		// the Composite row takes two ores and one jade
+		Assert.Equal(ores - 2, Held(Ore));
+		Assert.Equal(jades - 1, Held(Jade));
+	}
+
+	[Fact]
+	public void RankingUpWithoutTheMaterialsIsRefused()
+	{
+		string target = Give(Blade);
+		GiveSilver(5000);
+		GameApp.Instance.MsgHandler.CardRankup(target, new List<string>(), BladeRank2, false);
+		World.RunFor(1f);
+		Assert.Equal(Blade, Self.CardAlbum[target].InfoID);
+	}
+
+	[Fact]
+	public void FragmentsSummonTheirHeroOnlyWhenThereAreEnough()
+	{
+		bool? ok = null;
+		MessageHandler.FragmentSummon(ArcherSoul, (result, msg, card) => ok = result);
+		Assert.True(World.RunUntil(() => ok != null), "no reply");
+		Assert.False(ok.Value);
+
+		GiveFragments(ArcherSoul, 10);
+		Card summoned = null;
+		MessageHandler.FragmentSummon(ArcherSoul, (result, msg, card) => summoned = card);
+		Assert.True(World.RunUntil(() => summoned != null), "no hero was summoned");
+		Assert.Equal(Archer, summoned.InfoID);
+		Assert.True(Self.CardAlbum.ContainsKey(summoned.ID));
+		Assert.Equal(0, Self.fragment[ArcherSoul]);
+	}
+
+	[Fact]
+	public void SurpassAndWakeUpSpendSoulFragments()
+	{
+		string target = Give(Blade);
+		string scroll = Give(Scroll);
+		int scrolls = Held(Scroll);
+		GiveFragments(BladeSoul, 15);
+		GiveSilver(3000);
+
+		bool? surpassed = null;
+		MessageHandler.FragmentSurpass(Self.CardAlbum[target], (result, msg) => surpassed = result);
+		Assert.True(World.RunUntil(() => surpassed != null), "no reply to the surpass");
+		Assert.True(surpassed.Value);
+		Assert.Equal(1, Self.CardAlbum[target].SurpassTimes);
+		Assert.Equal(5, Self.fragment[BladeSoul]);
+
+		// wake-up step 0 of the hero: 5 souls, one scroll, 2000 silver
+		GameApp.Instance.MsgHandler.CardWakeup(target, new List<string> { scroll });
+		Assert.True(World.RunUntil(() => Self.CardAlbum[target].Wakeup == 1), "the card did not wake up");
+		Assert.Equal(0, Self.fragment[BladeSoul]);
+		Assert.Equal(scrolls - 1, Held(Scroll));
+	}
+
+	[Fact]
+	public void SkillUpgradeRaisesTheSkillLevelForSilverAndScrolls()
+	{
+		string target = Give(Blade);
+		Give(Scroll);
+		GiveSilver(100);
+		bool? ok = null;
+		MessageHandler.UpgradeSkill(target, new[] { 1, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, (result, msg) => ok = result);
+		Assert.True(World.RunUntil(() => ok != null), "no reply");
+		Assert.True(ok.Value);
+		Assert.Equal(2, Self.CardAlbum[target].SkillLevelList[0]);
+
+		ok = null;
+		MessageHandler.UpgradeSkill(target, new[] { 1, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, (result, msg) => ok = result);
+		Assert.True(World.RunUntil(() => ok != null), "no reply");
+		Assert.False(ok.Value);
+		Assert.Equal(2, Self.CardAlbum[target].SkillLevelList[0]);
+	}
+
+	[Fact]
+	public void SoulCrystalsBecomeFragmentsOfTheChosenHero()
+	{
+		string target = Give(Spear);
+		string crystals = Give(Crystal, 3);
+		int held = Held(Crystal);
+		bool? ok = null;
+		GameApp.Instance.MsgHandler.CardToFragment(target, 2, (result, msg) => ok = result);
+		Assert.True(World.RunUntil(() => ok != null), "no reply");
+		Assert.True(ok.Value);
+		Assert.Equal(2, Self.fragment[290102]);
+		Assert.Equal(held - 2, Self.CardAlbum[crystals].Amount);
+	}
+
+	[Fact]
+	public void SellingPaysTheSalePriceAndTakesTheCards()
+	{
+		string hero = Give(Spear, 1, 2);
+		long silver = Self.SilverCoin;
+		GameApp.Instance.MsgHandler.SellCard(new List<string> { hero });
+		Assert.True(World.RunUntil(() => !Self.CardAlbum.ContainsKey(hero)), "the card was not sold");
+		// sale price 100 times level 2
+		Assert.Equal(silver + 200, Self.SilverCoin);
+
+		string ore = Give(Ore, 5);
+		int ores = Held(Ore);
+		silver = Self.SilverCoin;
+		GameApp.Instance.MsgHandler.SellCard(new List<string> { ore }, new List<int> { 2 });
+		Assert.True(World.RunUntil(() => Self.CardAlbum[ore].Amount == ores - 2), "the stack did not shrink");
+		Assert.Equal(silver + 100, Self.SilverCoin);
+	}
+
+	[Fact]
+	public void FormingATeamStoresItsMembersAndRefusesItems()
+	{
+		string a = Give(Blade), b = Give(Archer), ore = Give(Ore);
+		FormCardGroupResult? result = null;
+		MessageHandler.Instance.Listener.OnFormCardGroup = msg => result = ((FormCardGroupMsg)msg).m_Result;
+		GameApp.Instance.MsgHandler.FormCardGroup(1, new List<string> { a, b }, 0);
+		Assert.True(World.RunUntil(() => result != null), "no reply");
+		Assert.Equal(FormCardGroupResult.OK, result);
+		Assert.Contains("player/formCardGroup", World.Requests);
+
+		result = null;
+		GameApp.Instance.MsgHandler.FormCardGroup(2, new List<string> { a, ore }, 0);
+		Assert.True(World.RunUntil(() => result != null), "no reply");
+		Assert.Equal(FormCardGroupResult.Unknown, result);
+	}
+
+	[Fact]
+	public void StaminaGemsRestoreStaminaAndAreUsedUp()
+	{
+		// the item backpack's use button on a stamina gem (usage 900008) sends the gem's info id
+		Give(StaminaGem, 2);
+		int gems = Held(StaminaGem), stamina = Self.Stamina;
+		bool? ok = null;
+		GameApp.Instance.MsgHandler.GetStamina_item(StaminaGem, result => ok = result);
+		Assert.True(World.RunUntil(() => ok != null), "no reply");
+		Assert.True(ok.Value);
+		// the gem's CardData row restores 50
+		Assert.Equal(stamina + 50, Self.Stamina);
+		ReloadAlbum();
+		Assert.Equal(gems - 1, Held(StaminaGem));
+
+		// an ore is no stamina gem: it restores nothing
+		Give(Ore);
+		ok = null;
+		GameApp.Instance.MsgHandler.GetStamina_item(Ore, result => ok = result);
+		Assert.True(World.RunUntil(() => ok != null), "no reply");
+		Assert.False(ok.Value);
+		Assert.Equal(stamina + 50, Self.Stamina);
+	}
+}

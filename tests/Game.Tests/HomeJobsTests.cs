@@ -1,0 +1,200 @@
+using System;
+using System.Linq;
+using Game;
+using UnityEngine;
+using Xunit;
+
+// Jobs of the home screen (hub, top-bar purchases, free stamina, chat, marquee) and the settings page.
+public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
+{
+	public sealed class World : IDisposable
+	{
+		public readonly GameWorld Game;
+		public World()
+		{
+			Game = GameWorld.Start();
+			Game.LoginNewPlayer("Homer");
+		}
+		public void Dispose() { Game.Dispose(); }
+	}
+
+	readonly GameWorld w;
+	public HomeJobsTests(World world) { w = world.Game; }
+
+	GameServer.Player Me { get { return w.Server.FindPlayerNamed("Homer"); } }
+
+	// the click lock the home buttons take is released by Main after a short while
+	void WaitForClickLock()
+	{
+		Assert.True(w.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 5f), "the click lock stayed on");
+	}
+
+	int Count(string route) { return w.Requests.Count(r => r == route); }
+
+	// job 15: the hub, once shown, asks for the chat's serial number and then the lines after it
+	[Fact]
+	public void HubAsksForTheChatOnShow()
+	{
+		Assert.True(w.RunUntil(() => w.Requests.Contains("chat/getDialog")), "no chat/getDialog");
+		Assert.True(w.Requests.IndexOf("chat/getSid") < w.Requests.IndexOf("chat/getDialog"));
+		Assert.NotNull(PlayerData.Instance.ChatBox);
+	}
+
+	// job 16: stamina for gold from the top bar: the price of the day's first buy is taken, the stamina added
+	[Fact]
+	public void BuyStaminaWithGold()
+	{
+		Me.Gold = 500;
+		PlayerData.Instance.GoldCoin = 500;
+		int stamina = PlayerData.Instance.Stamina;
+		int before = Count("store/purchase");
+		WaitForClickLock();
+		Main.Instance.topFrame.BuyStaminaMessage();
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no offer shown");
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => Count("store/purchase") > before && PlayerData.Instance.GoldCoin == 450), "the purchase was not applied");
+		Assert.Equal(450, Me.Gold);
+		Assert.Equal(stamina + 60, PlayerData.Instance.Stamina);
+		Assert.Equal(1, PlayerData.Instance.dailyPurchaseCount[1002]);
+
+		// the VIP level allows one a day: the second is refused before any request
+		w.RunFor(2f);
+		Main.Instance.topFrame.BuyStaminaMessage();
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no offer shown");
+		w.Click("MsgOkButton");
+		w.RunFor(1f);
+		Assert.Equal(before + 1, Count("store/purchase"));
+		Assert.Equal(450, PlayerData.Instance.GoldCoin);
+	}
+
+	// job 16: without the gold for the price nothing is sent
+	[Fact]
+	public void BuyStaminaWithoutGoldIsRefused()
+	{
+		PlayerData.Instance.GoldCoin = 0;
+		int before = Count("store/purchase");
+		WaitForClickLock();
+		Main.Instance.topFrame.BuyStaminaMessage();
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no offer shown");
+		w.Click("MsgOkButton");
+		w.RunFor(1f);
+		Assert.Equal(before, Count("store/purchase"));
+	}
+
+	// job 17: a drink of free stamina: one drink less in stock, the stamina added
+	[Fact]
+	public void TakeFreeStamina()
+	{
+		int stamina = PlayerData.Instance.Stamina;
+		WaitForClickLock();
+		w.Click("MilkItem");
+		Assert.True(w.RunUntil(() => GameObject.Find("MilkGetBtn") != null), "the milk window did not show");
+		WaitForClickLock();
+		w.Click("MilkGetBtn");
+		Assert.True(w.RunUntil(() => w.Requests.Contains("player/get_milk") && PlayerData.Instance.Stamina == stamina + 30), "no stamina taken");
+		Assert.Equal(1, PlayerData.Instance.GetAttrValue(PlayerData.PlayerAttr.Kind.Milk, 10));
+		Assert.Equal(1, Me.MilkStock);
+	}
+
+	// job 18: a world chat line goes to the server and comes back in the page's text
+	[Fact]
+	public void SendWorldChat()
+	{
+		Main.Instance.PageManager.PushPage("ChatPage");
+		// the list shows once the window's opening tween has ended
+		Assert.True(w.RunUntil(() => GameObject.Find("SendButton") != null && GameObject.Find("ChatContent") != null), "the chat page did not show");
+		GameObject.Find("ChatInput").GetComponentInChildren<UIInput>().value = "hello all";
+		w.Click("SendButton");
+		UILabel text = GameObject.Find("ChatContent").GetComponentInChildren<UILabel>();
+		Assert.True(w.RunUntil(() => text.text.Contains("hello all")), "the line did not show");
+		Assert.Contains(w.Requests, r => r == "chat/addDialog");
+
+		// a second line within the wait is not sent
+		int sent = Count("chat/addDialog");
+		GameObject.Find("ChatInput").GetComponentInChildren<UIInput>().value = "again";
+		w.Click("SendButton");
+		w.RunFor(0.5f);
+		Assert.Equal(sent, Count("chat/addDialog"));
+		Main.Instance.PageManager.PopPage();
+	}
+
+	// job 19: a marquee line put up by the server reaches the player's marquee box
+	[Fact]
+	public void MarqueeLinesArrive()
+	{
+		w.Server.AddMarquee(Me, 1, 7);
+		GameApp.Instance.MsgHandler.GetMarquee();
+		Assert.True(w.RunUntil(() => PlayerData.Instance.lastMarqueeID >= 1), "no marquee line");
+		Assert.Contains(w.Requests, r => r == "marquee/getMarquee");
+	}
+
+	// job 19: the bulletins of the player's language arrive; of those, only the ones running now are offered
+	[Fact]
+	public void BulletinsOfTheLanguageArrive()
+	{
+		long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		string lang = CommonData.lang.ToString();
+		w.Server.AddBulletin(lang, (int)Bulletin.Kind.Common, "new cards", now - 60, now + 3600);
+		w.Server.AddBulletin(lang, (int)Bulletin.Kind.Common, "old news", now - 7200, now - 3600);
+		w.Server.AddBulletin(lang == "EN" ? "TW" : "EN", (int)Bulletin.Kind.Common, "elsewhere", now - 60, now + 3600);
+		WebMsg reply = null;
+		GameApp.Instance.MsgHandler.GetBulletins(m => reply = m);
+		Assert.True(w.RunUntil(() => reply != null), "no bulletins");
+		Assert.Equal(new[] { "new cards", "old news" }, GameApp.Instance.ActivityData.Bulletins.Select(b => b.m_Content));
+		Assert.Equal(new[] { "new cards" }, GameApp.Instance.ActivityData.GetKindOfBulletins(Bulletin.Kind.Common).Select(b => b.m_Content));
+	}
+
+	// job 88: the typed "timescale" command scales the game's time until "ts 1"; an unknown command is not run
+	[Fact]
+	public void TypedTimeScaleCommand()
+	{
+		Assert.True(w.Type("ts 0.5"));
+		try
+		{
+			Assert.True(w.RunUntil(() => Time.timeScale == 0.5f, 2f), "the time scale stayed");
+			Assert.Equal(0.5f, CommandLine.globalTimeScale);
+		}
+		finally
+		{
+			w.Type("ts 1");
+			w.RunUntil(() => CommandLine.globalTimeScale == 1f && Time.timeScale == 1f, 2f);
+		}
+		Assert.Equal(1f, Time.timeScale);
+		Assert.False(w.Type("nosuchcommand"));
+	}
+
+	// job 86: the settings page opens on its sound tab; "-" lowers the music volume a step
+	[Fact]
+	public void SettingsLowerTheMusic()
+	{
+		WaitForClickLock();
+		Main.Instance.mainPage.SendMessage("OnSystemPageNew");
+		Assert.True(w.RunUntil(() => GameObject.Find("MusicLower") != null, 5f), "the settings did not show");
+		float volume = GameAudioManager.MusicVolume;
+		try
+		{
+			w.Click("MusicLower");
+			Assert.True(w.RunUntil(() => GameAudioManager.MusicVolume < volume), "the volume stayed");
+			Assert.Equal(volume - 0.1f, GameAudioManager.MusicVolume, 3);
+		}
+		finally
+		{
+			GameAudioManager.MusicVolume = volume;
+		}
+	}
+
+	// job 86: rating the app is rewarded once
+	[Fact]
+	public void PromoRewardOnce()
+	{
+		GetPromoReward.eActivityReward? result = null;
+		GameApp.Instance.MsgHandler.Listener.OnGetPromoReward = m => result = ((GetPromoReward)m).eResult;
+		GameApp.Instance.MsgHandler.GetPromoReward("appraiseScore");
+		Assert.True(w.RunUntil(() => result != null));
+		Assert.Equal(GetPromoReward.eActivityReward.Succeed, result);
+		result = null;
+		GameApp.Instance.MsgHandler.GetPromoReward("appraiseScore");
+		Assert.True(w.RunUntil(() => result != null));
+		Assert.Equal(GetPromoReward.eActivityReward.Already, result);
+	}
+}

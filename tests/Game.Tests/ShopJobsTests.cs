@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Game;
+using UnityEngine;
+using Xunit;
+
+// Jobs of gacha, shops and purchases, for one logged-in player ("Shopper").
+public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
+{
+	public sealed class World : IDisposable
+	{
+		public readonly GameWorld Game;
+		public World()
+		{
+			Game = GameWorld.Start();
+			Game.LoginNewPlayer("Shopper");
+		}
+		public void Dispose() { Game.Dispose(); }
+	}
+
+	readonly GameWorld w;
+	public ShopJobsTests(World world) { w = world.Game; }
+
+	static MessageHandler Handler { get { return GameApp.Instance.MsgHandler; } }
+	static PlayerData Self { get { return GameApp.Instance.SelfData; } }
+	GameServer.Player Me { get { return w.Server.PlayerNamed("Shopper"); } }
+
+	// the player's gold on both sides, as a login would have read it
+	void GiveGold(int gold)
+	{
+		Me.Gold = gold;
+		Self.GoldCoin = gold;
+	}
+
+	// MainPage's general draw: the engine goes to TopFrame and GachaProcessPage is pushed
+	GachaProcessPage OpenGeneralDraw()
+	{
+		Main.Instance.topFrame.Engine = new GachaProcessPage.GeneralEngine();
+		w.PageManager.PushPage("GachaProcessPage");
+		Assert.True(w.RunUntil(() => w.TopPage is GachaProcessPage && GameObject.Find("DrawOneBtn") != null));
+		return (GachaProcessPage)w.TopPage;
+	}
+
+	int Count(string route) { return w.Requests.Count(r => r == route); }
+
+	// ---- job 42: gacha ----
+
+	[Fact]
+	public void GachaFreeDrawThenPaidTenDrawThenRefusedWithoutGold()
+	{
+		GachaProcessPage page = OpenGeneralDraw();
+		int cards = Self.CardAlbum.Count, serverCards = Me.Cards.Count;
+		GiveGold(0);
+
+		// the first single draw is free: one card, nothing charged, the cooldown starts
+		Assert.Equal("0", page.priceOneLabel.text);
+		w.Click("DrawOneBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("ReceiveCardDialog(Clone)") != null || Self.CardAlbum.Count > cards), "no card came");
+		Assert.Equal(cards + 1, Self.CardAlbum.Count);
+		Assert.Equal(serverCards + 1, Me.Cards.Count);
+		Assert.Equal(0, Self.GoldCoin);
+		Assert.True(PlayerData.Instance.gachaCooldown[GachaType.General] > TimeSpan.Zero);
+		Assert.Equal("300", page.priceOneLabel.text);
+		Assert.Equal("2800", page.priceTenLabel.text);
+
+		// the ten draw costs its fee on both sides
+		GiveGold(3000);
+		w.RunFor(0.6f);
+		w.Click("DrawTenBtn");
+		Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 11), "the ten cards did not come");
+		Assert.Equal(200, Self.GoldCoin);
+		Assert.Equal(200, Me.Gold);
+
+		// 200 gold is short of a single draw: refused before anything is sent
+		int sent = Count("card/getGacha");
+		w.RunFor(0.6f);
+		w.Click("DrawOneBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no refusal shown");
+		w.RunFor(0.3f);
+		Assert.Equal(sent, Count("card/getGacha"));
+		Assert.Equal(cards + 11, Self.CardAlbum.Count);
+		w.Click("MsgOkButton");
+		w.PageManager.PopPage();
+	}
+
+	// ---- job 43: gold through the app store ----
+
+	[Fact]
+	public void GoldProductsListedButAnUnverifiedReceiptGrantsNothing()
+	{
+		AppStoreProductsMsg list = null;
+		Handler.Listener.OnGetAppStoreProducts = m => list = m as AppStoreProductsMsg;
+		Handler.GetAppStoreProducts();
+		Assert.True(w.RunUntil(() => list != null), "no product list");
+		Assert.Equal(3, list.m_mapProductList[PaymentKind.Google].Count);
+
+		// a receipt the store never issued: the server refuses it and no gold comes
+		GiveGold(10);
+		VerifyIAPMsg verify = null;
+		Handler.Listener.OnIAPVerify = m => verify = m as VerifyIAPMsg;
+		Handler.VerifyIAP(new Dictionary<string, string> { { "store", "googleplay" }, { "purchase", "{\"productId\":\"gold_980\"}" }, { "sign", "x" } });
+		Assert.True(w.RunUntil(() => verify != null), "no verify reply");
+		Assert.False(verify.m_Success);
+		Assert.Equal(ErrorCode.Fail, verify.ErrorCode);
+		Assert.Equal(10, Me.Gold);
+		Assert.Equal(10, Self.GoldCoin);
+	}
+
+	// ---- job 50: silver packs for gold ----
+
+	[Fact]
+	public void SilverPackBoughtWithGoldAndRefusedWhenShort()
+	{
+		GetItemListPurchaseMoneyMsg list = null;
+		Handler.Listener.OnGetItemListPurchaseMoney = m => list = m as GetItemListPurchaseMoneyMsg;
+		Handler.GetItemListPurchaseMoney();
+		Assert.True(w.RunUntil(() => list != null), "no silver packs");
+		AppStore.Product pack = list.m_ProductList.First(p => p.ID == "silver_55000");
+
+		GiveGold(60);
+		int silver = Me.Silver;
+		PurchaseMoneyMsg bought = null;
+		Handler.Listener.OnPurchaseMoney = m => bought = m as PurchaseMoneyMsg;
+		Handler.PurchaseMoney(pack.ID);
+		Assert.True(w.RunUntil(() => bought != null));
+		Assert.Equal(PurchaseMoneyResult.OK, bought.m_Result);
+		Assert.Equal(50, bought.m_Price);
+		Assert.Equal(10, Me.Gold);
+
+		// 10 gold left: the same pack is refused and nothing changes
+		bought = null;
+		Handler.PurchaseMoney(pack.ID);
+		Assert.True(w.RunUntil(() => bought != null));
+		Assert.Equal(PurchaseMoneyResult.NotEnoughtCoin, bought.m_Result);
+		Assert.Equal(10, Me.Gold);
+		Assert.Equal(silver + 55000, Me.Silver);
+	}
+
+	// ---- job 48: the rare shop ----
+
+	[Fact]
+	public void RareShopSellsItsStockAndThenRefuses()
+	{
+		GiveGold(1000);
+		int cards = Self.CardAlbum.Count;
+		w.PageManager.PushPage("RareShopPage");
+		Assert.True(w.RunUntil(() => GameObject.Find("RareBuyBtn") != null), "no rare shop row");
+		GameServer.RareOffer offer = w.Server.RareOffers[0];
+		offer.Stock = 1;
+		w.PageManager.PopPage();
+		w.PageManager.PushPage("RareShopPage");
+		Assert.True(w.RunUntil(() => GameObject.Find("RareBuyBtn") != null && GameObject.Find("Stock").GetComponent<UILabel>().text == "1/1"));
+
+		w.Click("RareBuyBtn");
+		Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
+		Assert.Equal(1000 - offer.Price, Self.GoldCoin);
+		Assert.Equal(1000 - offer.Price, Me.Gold);
+		Assert.True(w.RunUntil(() => GameObject.Find("Stock") != null && GameObject.Find("Stock").GetComponent<UILabel>().text == "0/1"));
+
+		// sold out: the server refuses a further buy
+		bool? ok = null;
+		Handler.Purchase_Rare(offer.Group, offer.Id, new List<RareShop>(), (success, json, got) => ok = success);
+		Assert.True(w.RunUntil(() => ok != null));
+		Assert.False(ok.Value);
+		Assert.Equal(1000 - offer.Price, Me.Gold);
+		w.PageManager.PopPage();
+	}
+
+	// ---- job 51: the lucky roulette ----
+
+	[Fact]
+	public void RouletteSpinIsPaidInGoldAndRefusedWhenShort()
+	{
+		w.Server.Roulette = new GameServer.RouletteEvent();
+		try
+		{
+			GetLuckyRouletteDataMsg ev = null;
+			Handler.Listener.Onget_luckyroulette_data = m => ev = m as GetLuckyRouletteDataMsg;
+			Handler.GetLuckyrouletteData();
+			Assert.True(w.RunUntil(() => ev != null), "no roulette data");
+			Assert.True(ev._result);
+			Assert.Equal(12, ev._luckyroulette_event.GetField("Reward").list.Count);
+			int id = (int)ev._luckyroulette_event.GetField("ID").n;
+
+			// one spin: its cost in gold, a slot's card and score
+			GiveGold(150);
+			int cards = Me.Cards.Count;
+			GetLuckyRouletteRewardMsg spin = null;
+			Handler.Listener.Onget_luckyroulette_reward = m => spin = m as GetLuckyRouletteRewardMsg;
+			Handler.GetLuckyrouletteReward(id, 1);
+			Assert.True(w.RunUntil(() => spin != null), "no spin reply");
+			Assert.True(spin._result);
+			Assert.Single(spin._reward.list);
+			Assert.Equal(50, Me.Gold);
+			Assert.Equal(cards + 1, Me.Cards.Count);
+			Assert.True(Me.RouletteCoin > 0);
+
+			// 50 gold is short of ten spins: refused, nothing taken
+			spin = null;
+			Handler.GetLuckyrouletteReward(id, 10);
+			Assert.True(w.RunUntil(() => spin != null));
+			Assert.False(spin._result);
+			Assert.Equal(50, Me.Gold);
+			Assert.Equal(cards + 1, Me.Cards.Count);
+
+			// the roulette shop shows the coins won
+			int? coin = null;
+			Handler.GetCoin_RouletteShop(id, (ok, c) => coin = c);
+			Assert.True(w.RunUntil(() => coin != null));
+			Assert.Equal(Me.RouletteCoin, coin.Value);
+		}
+		finally
+		{
+			w.Server.Roulette = null;
+		}
+	}
+}
