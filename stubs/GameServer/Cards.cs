@@ -1,4 +1,4 @@
-// Stands in for the game server's card routes: lock, feed, EXP items, rank up, wake up, skills, fragments, stamina items, sale and teams.
+// Stands in for the game server's card routes: lock, feed, EXP items, rank up, wake up, skills, fragments, stamina and VIP items, gift bags, sale and teams; the military saint title, masteries, bodyguards and another player's card equipment.
 //
 // Cards are the compact arrays of Player.Cards (MsgHelper.SerializeCardCompact: 1 id, 2 info id, 3 level, 4 exp,
 // 5-8 skill levels, 9 locked, 10 new, 13 got time, 14 surpass times, 15 fragment, 16 amount, 50 wake-ups); replies
@@ -17,6 +17,10 @@ namespace GameServer
 	{
 		// soul fragments by fragment id (the client's attr kind 0)
 		public Dictionary<int, int> CardFragments = new Dictionary<int, int>();
+		public int VipExp;
+		public int SaintLevel = 1;
+		// mastery levels by ball id (type·10000000 + ball)
+		public Dictionary<int, int> Masteries = new Dictionary<int, int>();
 	}
 
 	public sealed partial class Server
@@ -36,8 +40,8 @@ namespace GameServer
 		public string GiveCard(long playerOrAccountId, int infoId, int amount = 1, int level = 1)
 		{
 			Player p = m_Players.Find(x => x.Id == playerOrAccountId || x.AccountId == playerOrAccountId);
-			// items and equipment stack in one card of their kind, as the client keeps them
-			JsonArray stack = CardCol(CardInfoRow(infoId), 3) == CardGeneral ? null : p.Cards.Find(x => CardInt(x, 2) == infoId);
+			// items and equipment stack in one card of their kind, as the client keeps them, but those of usage 9001xx-9005xx
+			JsonArray stack = CardCol(CardInfoRow(infoId), 3) == CardGeneral || CardOwnEntry(infoId) ? null : p.Cards.Find(x => CardInt(x, 2) == infoId);
 			if (stack != null)
 			{
 				stack[16] = CardInt(stack, 16) + amount;
@@ -65,6 +69,11 @@ namespace GameServer
 		public void GiveSilver(long playerOrAccountId, int silver)
 		{
 			m_Players.Find(x => x.Id == playerOrAccountId || x.AccountId == playerOrAccountId).Silver += silver;
+		}
+
+		public void GiveGold(long playerOrAccountId, int gold)
+		{
+			m_Players.Find(x => x.Id == playerOrAccountId || x.AccountId == playerOrAccountId).Gold += gold;
 		}
 
 		// ---- routes ----
@@ -618,6 +627,289 @@ namespace GameServer
 		{
 			double[] list = SettingNumbers(key);
 			return index >= 0 && index < list.Length ? (int)list[index] : int.MaxValue;
+		}
+	}
+
+	// card/get_vipexp, card/getGiftBagList, player/checkSaintLevelUp, player/masteriesLevelUp, player/masteriesReset,
+	// contact/getsurpassequipment, card/setGeneralShield, card/unloadGeneralShield, card/upShield, card/upStarShield
+	public sealed partial class Server
+	{
+		const int MasteryPoints = 840230;   // + player type: the point items of the mastery branches
+
+		// a bodyguard ("shield", usage 900500) goes into one of a general's eight shield slots (columns 42-49)
+		[Route("card/setGeneralShield")]
+		JsonNode SetGeneralShield(JsonObject data, Player player, Session session)
+		{
+			JsonArray general = FindCard(player, Text(data, "generalid")), shield = FindCard(player, Text(data, "shieldid"));
+			int idx = (int)Long(data, "shieldidx");
+			if (general == null || shield == null || CardCol(CardInfoRow(CardInt(shield, 2)), 6) != ShieldUsage || idx < 0 || idx > 7
+				|| CardCol(CardInfoRow(CardInt(general, 2)), 3) != CardGeneral || ShieldWearer(player, shield) != null || (string)general[42 + idx] != "")
+				return new JsonObject { ["result"] = false };
+			general[42 + idx] = CardId(shield);
+			shield[23] = CardId(general);
+			return new JsonObject { ["result"] = true };
+		}
+
+		// taking a shield off spends one unload ticket
+		[Route("card/unloadGeneralShield")]
+		JsonNode UnloadGeneralShield(JsonObject data, Player player, Session session)
+		{
+			JsonArray general = FindCard(player, Text(data, "generalid")), shield = FindCard(player, Text(data, "shieldid"));
+			int idx = (int)Long(data, "shieldidx");
+			JsonArray ticket = player.Cards.Find(c => CardInt(c, 2) == UnloadTicket);
+			if (general == null || shield == null || idx < 0 || idx > 7 || (string)general[42 + idx] != CardId(shield) || ticket == null)
+				return new JsonObject { ["result"] = false };
+			CardSpend(player, ticket, 1);
+			general[42 + idx] = "";
+			shield[23] = "";
+			return new JsonObject { ["result"] = true };
+		}
+
+		// feeding shields to a shield: each gives the exp of its Table/BGBasicTable row (star, level), the silver is
+		// exp · GameSetting BGLVupSilver, and the levels of the shield's star take their exp in turn (0 = the top)
+		[Route("card/upShield")]
+		JsonNode UpShield(JsonObject data, Player player, Session session)
+		{
+			JsonArray shield = FindCard(player, Text(data, "shieldid"));
+			List<JsonArray> mats = CardList(player, data["_selectidlist"] as JsonArray);
+			if (shield == null || mats == null || mats.Count == 0 || mats.Contains(shield)
+				|| mats.Any(m => CardCol(CardInfoRow(CardInt(m, 2)), 6) != ShieldUsage || ShieldWearer(player, m) != null))
+				return new JsonObject { ["result"] = false };
+			List<string[]> rows = CardTableRows("BGBasicTable").ToList();
+			int exp = mats.Sum(m => CardCol(rows.FirstOrDefault(r => CardCol(r, 0) == ShieldStar(m) && CardCol(r, 1) == CardInt(m, 3)), 7));
+			int silver = exp * (int)SettingNumber("BGLVupSilver");
+			if (player.Silver < silver)
+				return new JsonObject { ["result"] = false };
+			int level = CardInt(shield, 3), total = exp + CardInt(shield, 4);
+			foreach (string[] r in rows.Where(r => CardCol(r, 0) == ShieldStar(shield)).OrderBy(r => CardCol(r, 1)))
+			{
+				if (CardCol(r, 1) != level)
+					continue;
+				if (CardCol(r, 6) == 0 || CardCol(r, 6) > total)
+					break;
+				total -= CardCol(r, 6);
+				level++;
+			}
+			foreach (JsonArray m in mats)
+				player.Cards.Remove(m);
+			player.Silver -= silver;
+			shield[3] = level;
+			shield[4] = total;
+			return new JsonObject { ["result"] = true, ["lv"] = level, ["exp"] = total, ["silver"] = player.Silver };
+		}
+
+		// a star for a shield: a free copy of it at the top level and of its star is used up, for GameSetting BGStarSilver[star - 1]
+		[Route("card/upStarShield")]
+		JsonNode UpStarShield(JsonObject data, Player player, Session session)
+		{
+			JsonArray shield = FindCard(player, Text(data, "shieldid")), copy = FindCard(player, Text(data, "selectid"));
+			int maxLevel = CardTableRows("BGBasicTable").Select(r => CardCol(r, 1)).DefaultIfEmpty(0).Max();
+			if (shield == null || copy == null || copy == shield || CardInt(copy, 2) != CardInt(shield, 2) || ShieldWearer(player, copy) != null
+				|| CardInt(copy, 3) < maxLevel || ShieldStar(copy) != ShieldStar(shield))
+				return new JsonObject { ["result"] = false };
+			int silver = SettingList("BGStarSilver", ShieldStar(shield) - 1);
+			if (player.Silver < silver)
+				return new JsonObject { ["result"] = false };
+			player.Cards.Remove(copy);
+			player.Silver -= silver;
+			shield[3] = 1;
+			shield[4] = 0;
+			shield[14] = CardInt(shield, 14) + 1;
+			return new JsonObject { ["result"] = true, ["silver"] = player.Silver };
+		}
+
+		const int ShieldUsage = 900500, UnloadTicket = 889996;
+
+		// the general wearing the shield, if any
+		static JsonArray ShieldWearer(Player p, JsonArray shield)
+		{
+			return p.Cards.Find(c => Enumerable.Range(42, 8).Any(i => (c[i] as JsonValue)?.GetValueKind() == System.Text.Json.JsonValueKind.String && (string)c[i] == CardId(shield)));
+		}
+
+		// the client's Card.Star: rank plus surpasses
+		int ShieldStar(JsonArray c)
+		{
+			return CardCol(CardInfoRow(CardInt(c, 2)), 7) + CardInt(c, 14);
+		}
+
+		double SettingNumber(string key)
+		{
+			JsonNode n;
+			return m_GameSetting.TryGetValue(key, out n) && n is JsonValue v && v.GetValueKind() == System.Text.Json.JsonValueKind.Number ? v.GetValue<double>() : 0;
+		}
+
+		// the client keeps items of usage 9001xx-9005xx one card each (PlayerData.AddCard)
+		bool CardOwnEntry(int infoId)
+		{
+			int usage = CardCol(CardInfoRow(infoId), 6) / 100;
+			return usage >= 9001 && usage <= 9005;
+		}
+
+		// another player's card: the equipment it wears (columns 17-19), keyed by equipment id
+		[Route("contact/getsurpassequipment")]
+		JsonNode GetSurpassEquipment(JsonObject data, Player player, Session session)
+		{
+			long target = Long(data, "targetid");
+			Player other = m_Players.Find(p => p.AccountId == target && p.ServerId == player.ServerId);
+			JsonArray card = other == null ? null : FindCard(other, Text(data, "surpassid"));
+			JsonObject equipment = new JsonObject();
+			if (card == null)
+				return new JsonObject { ["result"] = false, ["equipment"] = equipment };
+			for (int i = 17; i <= 19; i++)
+			{
+				JsonArray e = FindCard(other, (card[i] as JsonValue)?.GetValueKind() == System.Text.Json.JsonValueKind.String ? (string)card[i] : null);
+				if (e != null)
+					equipment[CardId(e)] = CardJson(e);
+			}
+			return new JsonObject { ["result"] = true, ["equipment"] = equipment };
+		}
+
+		// a VIP gem (usage 900017): one of the item adds the VIP exp of its CardData column 50
+		[Route("card/get_vipexp")]
+		JsonNode GetVipExpItem(JsonObject data, Player player, Session session)
+		{
+			int infoId = (int)Long(data, "id");
+			JsonArray item = player.Cards.Find(c => CardInt(c, 2) == infoId);
+			int exp = CardCol(CardInfoRow(infoId), 50);
+			if (item == null || exp <= 0 || CardCol(CardInfoRow(infoId), 6) != 900017)
+				return new JsonObject { ["result"] = false, ["msg"] = "no such item" };
+			CardSpend(player, item, 1);
+			player.VipExp += exp;
+			return new JsonObject { ["result"] = true, ["msg"] = "", ["exp"] = player.VipExp };
+		}
+
+		// a gift bag (Table/Present: type 1 gives the rows of reward 1, type 2 those of rewards 1-3, type 3 the chosen
+		// hero of reward 1); Table/Reward rows: id, kind (1 silver, 2 gold, 3 exp, 5 card of column 2), -, amount
+		[Route("card/getGiftBagList")]
+		JsonNode GetGiftBagList(JsonObject data, Player player, Session session)
+		{
+			int bagId = (int)Long(data, "giftBagID"), amount = (int)Long(data, "amount"), hero = (int)Long(data, "heroCardID");
+			JsonArray bag = FindCard(player, Text(data, "giftBagCardID"));
+			string[] present = CardTableRows("Present").FirstOrDefault(r => CardCol(r, 0) == bagId);
+			if (bag == null || CardInt(bag, 2) != bagId || present == null || amount <= 0 || CardInt(bag, 16) < amount)
+				return GiftBagRefusal("not enough gift bags");
+			int type = CardCol(present, 1);
+			List<int> rewardIds = type == 2 ? new List<int> { CardCol(present, 2), CardCol(present, 3), CardCol(present, 4) } : new List<int> { CardCol(present, 2) };
+			List<string[]> rows = CardTableRows("Reward").Where(r => CardCol(r, 0) != 0 && rewardIds.Contains(CardCol(r, 0))).ToList();
+			if (type == 3)
+			{
+				rows = rows.Where(r => CardCol(r, 1) == 5 && CardCol(r, 2) == hero).ToList();
+				if (rows.Count == 0)
+					return GiftBagRefusal("no such hero in the bag");
+			}
+			CardSpend(player, bag, amount);
+			int silver = 0, gold = 0, exp = 0;
+			Dictionary<int, int> cards = new Dictionary<int, int>();
+			foreach (string[] r in rows)
+			{
+				int n = CardCol(r, 3) * amount;
+				switch (CardCol(r, 1))
+				{
+					case 1: silver += n; break;
+					case 2: gold += n; break;
+					case 3: exp += n; break;
+					case 5: cards[CardCol(r, 2)] = cards.GetValueOrDefault(CardCol(r, 2)) + n; break;
+				}
+			}
+			player.Silver += silver;
+			player.Gold += gold;
+			player.Exp += exp;
+			JsonArray got = new JsonArray();
+			foreach (KeyValuePair<int, int> kv in cards)
+				CardGrant(player, kv.Key, kv.Value, got);
+			return new JsonObject { ["result"] = true, ["cards"] = got, ["nonCards"] = GiftBagNonCards(silver, gold, exp) };
+		}
+
+		// the client reads every plain field of nonCards, also when it was refused
+		static JsonObject GiftBagRefusal(string msg)
+		{
+			return new JsonObject { ["result"] = false, ["msg"] = msg, ["cards"] = new JsonArray(), ["nonCards"] = GiftBagNonCards(0, 0, 0) };
+		}
+
+		static JsonObject GiftBagNonCards(int silver, int gold, int exp)
+		{
+			return new JsonObject { ["addSilver"] = silver, ["addGold"] = gold, ["addExp"] = exp, ["addTicket"] = 0, ["addGuildPoint"] = 0 };
+		}
+
+		// cards given to the player in the keyed form: a general each, an item stack with amount = what was added (the client
+		// adds an item's amount to its stack)
+		void CardGrant(Player player, int infoId, int amount, JsonArray into)
+		{
+			bool general = CardCol(CardInfoRow(infoId), 3) == CardGeneral;
+			for (int i = 0; i < (general ? amount : 1); i++)
+			{
+				JsonObject o = CardJson(FindCard(player, GiveCard(player.Id, infoId, general ? 1 : amount)));
+				o["amount"] = general ? 1 : amount;
+				into.Add(o);
+			}
+		}
+
+		// the client sends the title exp of its team; Table/MilitarySaintLevel row L holds the exp that lifts level L to L + 1,
+		// the last row's level is the highest
+		[Route("player/checkSaintLevelUp")]
+		JsonNode CheckSaintLevelUp(JsonObject data, Player player, Session session)
+		{
+			Dictionary<int, int> need = CardTableRows("MilitarySaintLevel").GroupBy(r => CardCol(r, 0)).ToDictionary(g => g.Key, g => CardCol(g.First(), 1));
+			int exp = (int)Long(data, "saint_exp"), max = need.Count - 1, level = player.SaintLevel;
+			if ((int)Long(data, "saint_level") != level || level >= max)
+				return new JsonObject { ["result"] = false, ["afterLevel"] = level, ["maxLevel"] = level >= max };
+			bool oneKey = data["one_key"] != null && data["one_key"].GetValueKind() == System.Text.Json.JsonValueKind.True;
+			while (level < max && need.ContainsKey(level) && exp >= need[level])
+			{
+				level++;
+				if (!oneKey)
+					break;
+			}
+			bool up = level > player.SaintLevel;
+			player.SaintLevel = level;
+			return new JsonObject { ["result"] = up, ["afterLevel"] = level, ["maxLevel"] = level >= max };
+		}
+
+		// Table/Masteries row ball + level: cost in points (column 11, the item MasteryPoints + type) and silver (column 12)
+		[Route("player/masteriesLevelUp")]
+		JsonNode MasteriesLevelUp(JsonObject data, Player player, Session session)
+		{
+			int type = (int)Long(data, "playerType"), ball = (int)Long(data, "masteriesBall");
+			int level = player.Masteries.GetValueOrDefault(ball) + 1;
+			string[] row = CardTableRows("Masteries").FirstOrDefault(r => CardCol(r, 0) == ball + level);
+			JsonArray points = player.Cards.Find(c => CardInt(c, 2) == MasteryPoints + type);
+			if (row == null || ball / 10000000 != type)
+				return new JsonObject { ["result"] = false, ["msg"] = "highest level" };
+			int pointCost = CardCol(row, 11), silver = CardCol(row, 12);
+			if (points == null || CardInt(points, 16) < pointCost || player.Silver < silver)
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough points or silver" };
+			string cardId = CardId(points);
+			CardSpend(player, points, pointCost);
+			player.Silver -= silver;
+			player.Masteries[ball] = level;
+			return new JsonObject
+			{
+				["result"] = true, ["msg"] = "", ["masteriesBall"] = ball, ["level"] = level, ["silvercoin"] = player.Silver,
+				["pointCost"] = pointCost, ["cardID"] = cardId,
+			};
+		}
+
+		// gives back the points spent on the balls of the type for the gold of GameSetting MasteriesReset
+		[Route("player/masteriesReset")]
+		JsonNode MasteriesReset(JsonObject data, Player player, Session session)
+		{
+			int type = (int)Long(data, "playerType");
+			int price = (int)SettingNumber("MasteriesReset");
+			if (player.Gold < price)
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough gold" };
+			List<string[]> rows = CardTableRows("Masteries").ToList();
+			int refund = 0;
+			foreach (KeyValuePair<int, int> kv in player.Masteries.Where(m => m.Key / 10000000 == type).ToList())
+			{
+				for (int lv = 1; lv <= kv.Value; lv++)
+					refund += CardCol(rows.FirstOrDefault(r => CardCol(r, 0) == kv.Key + lv), 11);
+				player.Masteries.Remove(kv.Key);
+			}
+			player.Gold -= price;
+			JsonArray cards = new JsonArray();
+			if (refund > 0)
+				CardGrant(player, MasteryPoints + type, refund, cards);
+			return new JsonObject { ["result"] = true, ["msg"] = "", ["playerType"] = type, ["goldcoin"] = player.Gold, ["cards"] = cards };
 		}
 	}
 }

@@ -19,6 +19,12 @@ namespace GameServer
 		// quests whose reward was taken; system unlocks whose free reward was taken
 		public HashSet<int> RewardedQuests = new HashSet<int>();
 		public HashSet<int> UnlockRewards = new HashSet<int>();
+		// system-unlock items bought (id * 100 + 2 + idx, as the client keys them); gleg give-aways taken: id -> when
+		public HashSet<int> UnlockItems = new HashSet<int>();
+		public Dictionary<int, long> GlegTaken = new Dictionary<int, long>();
+		// rewarded ads watched, and when the last one was
+		public int AdsWatched;
+		public long AdsTime;
 	}
 
 	public sealed partial class Server
@@ -357,6 +363,81 @@ namespace GameServer
 					cards.Add(EqNamedCard(EqCardById(player, GrantCard(player, card, amount))));
 			}
 			return new JsonObject { ["result"] = true, ["cards"] = cards };
+		}
+
+		// id, idx: the paid item idx of the unlock row (item id, name, count, money type 1 gold / 2 silver, price, discount)
+		[Route("activity/buy_systemunlock_item")]
+		JsonNode RwBuySystemUnlockItem(JsonObject data, Player player, Session session)
+		{
+			int id = (int)Long(data, "id"), idx = (int)Long(data, "idx");
+			string[] unlock = EqRow("SystemUnlock", id);
+			if (unlock == null || idx < 0 || idx > 1 || player.Level < EqInt(unlock, 1))
+				return Error(EqLogical, "not unlocked");
+			int at = 11 + 6 * idx, item = EqInt(unlock, at), count = EqInt(unlock, at + 2), money = EqInt(unlock, at + 3), price = EqInt(unlock, at + 4);
+			if (item == 0 || !player.UnlockItems.Add(id * 100 + 2 + idx))
+				return Error(6, "already bought");
+			if ((money == 1 ? player.Gold : money == 2 ? player.Silver : 0) < price)
+			{
+				player.UnlockItems.Remove(id * 100 + 2 + idx);
+				return Error(EqLogical, "not enough money");
+			}
+			if (money == 1)
+				player.Gold -= price;
+			else if (money == 2)
+				player.Silver -= price;
+			JsonArray cards = new JsonArray { EqNamedCard(EqCardById(player, GrantCard(player, item, count))) };
+			return new JsonObject { ["result"] = true, ["cards"] = cards };
+		}
+
+		// ---- gleg give-aways (Table/Gleg: id, title, content, condition, date, start, end, type 1 food, card, amount) ----
+
+		// Once a day, within the row's time of day; food gives its amount of stamina.
+		[Route("player/get_gleg")]
+		JsonNode RwGleg(JsonObject data, Player player, Session session)
+		{
+			int id = (int)Long(data, "gleg_id");
+			string[] gleg = EqRow("Gleg", id);
+			TimeSpan now = DateTime.Now.TimeOfDay, start, end;
+			if (gleg == null || !TimeSpan.TryParse(gleg[5], CultureInfo.InvariantCulture, out start) || !TimeSpan.TryParse(gleg[6], CultureInfo.InvariantCulture, out end)
+				|| now < start || now > end)
+				return new JsonObject { ["result"] = false, ["msg"] = "not now" };
+			long taken;
+			if (player.GlegTaken.TryGetValue(id, out taken) && RwToday(taken))
+				return new JsonObject { ["result"] = false, ["msg"] = "already taken" };
+			player.GlegTaken[id] = Now();
+			if (EqInt(gleg, 7) == 1)
+			{
+				player.Stamina += EqInt(gleg, 9);
+				player.StaminaTime = Now();
+			}
+			return Ok(new JsonObject { ["stamina"] = player.Stamina });
+		}
+
+		// ---- rewarded ads: GameSetting FreeGiftSet = [kind 1 gold / 2 card, gold or card id, views a day] ----
+
+		[Route("activity/showUnityAdsResult")]
+		JsonNode RwAdsResult(JsonObject data, Player player, Session session)
+		{
+			double[] set = SettingNumbers("FreeGiftSet");
+			int kind = (int)set[0], reward = (int)set[1], perDay = (int)set[2];
+			if (!RwToday(player.AdsTime))
+				player.AdsWatched = 0;
+			if (player.AdsWatched >= perDay)
+				return new JsonObject { ["result"] = false, ["msg"] = "no views left" };
+			player.AdsWatched++;
+			player.AdsTime = Now();
+			JsonObject reply = Ok(new JsonObject { ["watchAdsTime"] = player.AdsWatched });
+			if (kind == 1)
+				player.Gold += reward;
+			else if (kind == 2)
+				reply["rewardCard"] = EqNamedCard(EqCardById(player, GrantCard(player, reward)));
+			reply["goldCoin"] = player.Gold;
+			return reply;
+		}
+
+		static bool RwToday(long time)
+		{
+			return time != 0 && DateTimeOffset.FromUnixTimeSeconds(time).ToLocalTime().Date == DateTime.Now.Date;
 		}
 
 		// ---- rewards: AttachmentKind 1 card, 2 friendship, 3 silver, 4 gold; as a gift pack the client adds ----

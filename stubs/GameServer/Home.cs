@@ -207,6 +207,8 @@ namespace GameServer
 			int shop = (int)Long(data, "shop");
 			int id = (int)Long(data, "itemid");
 			int num = data.ContainsKey("num") ? (int)Long(data, "num") : 1;
+			if (shop == FreedomShopKind || shop == VipShopKind)
+				return FreeShopPurchase(shop, id, player);
 			int coinId = SettingInt("MainpageBuyCoin", -1), staminaId = SettingInt("MainpageBuyStamina", -1);
 			string[] item = HomeRow("NormalShop", id);
 			if (shop != NormalShopKind || item == null || (id != coinId && id != staminaId))

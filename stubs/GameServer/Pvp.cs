@@ -39,6 +39,18 @@ namespace GameServer
 		public int PvpBountyDaily;
 		// the PvP shops' purchases: PVPShop row -> times bought
 		public Dictionary<int, int> PvpShopBought = new Dictionary<int, int>();
+		// the PvP shops' resets: shop type -> resets bought
+		public Dictionary<int, int> PvpShopResets = new Dictionary<int, int>();
+		// the bounty challenge: its coins, the stages passed, the stage and rival being fought
+		public int PvpBountyCoin;
+		public int PvpBountyPassed;
+		public int PvpBountyStage;
+		public long PvpBountyTarget;
+		// cross-server PvP: the saved team, the season's standing, today's fights and bought fights
+		public string[] CrossForward = new string[0], CrossRear = new string[0];
+		public long CrossPower;
+		public int CrossScore, CrossWins, CrossLosses, CrossDaily, CrossBought;
+		public long CrossTarget;
 	}
 
 	public sealed partial class Server
@@ -488,7 +500,7 @@ namespace GameServer
 				},
 				["player_data"] = new JsonObject
 				{
-					["season_id"] = 1, ["score"] = 0, ["win_count"] = 0, ["lose_count"] = 0, ["group_power"] = player.PvpPower,
+					["season_id"] = 1, ["score"] = player.CrossScore, ["win_count"] = player.CrossWins, ["lose_count"] = player.CrossLosses, ["group_power"] = player.PvpPower,
 					["forward_group"] = forward.ToJsonString(), ["reaguard_group"] = rear.ToJsonString(),
 				},
 				["rank_data"] = new JsonObject(),
@@ -678,6 +690,245 @@ namespace GameServer
 				cards.Add(CardJson((JsonArray)JsonNode.Parse(player.Cards[player.Cards.Count - 1].ToJsonString())));
 			}
 			return Ok(new JsonObject { ["point"] = points - price, ["cards"] = cards });
+		}
+
+		// a new choice of goods for the shop's points, for gold when asked (manual): Table/MoreNum rows 200001 (ladder shop) and
+		// 200002 (expedition shop) price the n-th reset
+		[Route("pvp/reset_shop")]
+		JsonNode PvpShopReset(JsonObject data, Player player, Session session)
+		{
+			int type = (int)Long(data, "type");
+			if (type != 1 && type != 2)
+				return new JsonObject { ["result"] = false, ["msg"] = "no such shop" };
+			int resets;
+			player.PvpShopResets.TryGetValue(type, out resets);
+			if (data["manual"] != null && data["manual"].ToJsonString() == "true")
+			{
+				int[] prices = PvpTableRow("MoreNum", 200000 + type);
+				int cost = prices == null ? 0 : prices[Math.Min(resets + 1, prices.Length - 1)];
+				if (player.Gold < cost)
+					return new JsonObject { ["result"] = false, ["msg"] = "not enough gold" };
+				player.Gold -= cost;
+				player.PvpShopResets[type] = ++resets;
+			}
+			foreach (int id in player.PvpShopBought.Keys.ToList())
+			{
+				int[] row = PvpTableRow("PVPShop", id);
+				if (row != null && row[1] == type)
+					player.PvpShopBought.Remove(id);
+			}
+			return Ok(new JsonObject
+			{
+				["point"] = type == 1 ? player.PvpPoint : player.PvpExpeditionPoint, ["resetCount"] = resets, ["groupId"] = 1,
+				["deadline"] = DateTimeOffset.Now.Date.AddDays(1).ToString("o"), ["goldcoin"] = player.Gold,
+			});
+		}
+
+		// ---- bounty challenge: Table/BountyRule rows (stage, bet, ...) name the stages; three rivals a stage ----
+
+		const int PvpBountyRivals = 3, PvpBountyDailyLimit = 5;
+
+		// the rivals of a stage (targetaccountid is the stage)
+		[Route("pvp/rank_battle_money_select_target")]
+		JsonNode PvpBountyTargets(JsonObject data, Player player, Session session)
+		{
+			int stage = (int)Long(data, "targetaccountid");
+			if (PvpTableRow("BountyRule", stage) == null)
+				return new JsonObject { ["result"] = false, ["msg"] = "no such stage" };
+			JsonArray records = (JsonArray)PvpTeams(Enumerable.Range(PvpRivalFirstId, PvpBountyRivals).Select(i => (long)i), player);
+			foreach (JsonNode row in (JsonArray)records[0])
+				row["Clear"] = stage <= player.PvpBountyPassed;
+			foreach (JsonNode card in (JsonArray)records[1])
+			{
+				card["GotTime"] = NowText();
+				card["Owner"] = card["AccountID"].ToJsonString();
+			}
+			return Ok(new JsonObject { ["records"] = records });
+		}
+
+		// a fight of a stage: the stage's bet is staked from the bounty coins
+		[Route("pvp/rank_battle_challenge_money")]
+		JsonNode PvpBountyChallenge(JsonObject data, Player player, Session session)
+		{
+			int stage = (int)Long(data, "targetaccountid");
+			long target = Long(data, "targetid");
+			int[] rule = PvpTableRow("BountyRule", stage);
+			if (rule == null || target < PvpRivalFirstId || target >= PvpRivalFirstId + PvpBountyRivals)
+				return new JsonObject { ["result"] = false, ["msg"] = "no such target", ["error"] = 0 };
+			if (player.PvpBountyDaily >= PvpBountyDailyLimit)
+				return new JsonObject { ["result"] = false, ["msg"] = "no challenges left today", ["error"] = 0 };
+			if (player.PvpBountyCoin < rule[1])
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough coins", ["error"] = 1 };
+			player.PvpBountyCoin -= rule[1];
+			player.PvpBountyDaily++;
+			player.PvpBountyStage = stage;
+			player.PvpBountyTarget = target;
+			return new JsonObject { ["result"] = true, ["msg"] = "ok" };
+		}
+
+		// the fight's end: a win pays back twice the bet and passes the stage
+		[Route("pvp/rank_battle_result_money")]
+		JsonNode PvpBountyResult(JsonObject data, Player player, Session session)
+		{
+			int stage = (int)Long(data, "level");
+			int[] rule = PvpTableRow("BountyRule", stage);
+			if (rule == null || stage != player.PvpBountyStage)
+				return new JsonObject { ["result"] = false, ["msg"] = "no fight" };
+			player.PvpBountyStage = 0;
+			if (Long(data, "result") == 1)
+			{
+				player.PvpBountyCoin += 2 * rule[1];
+				player.PvpBountyPassed = Math.Max(player.PvpBountyPassed, stage);
+			}
+			return Ok(new JsonObject { ["point"] = player.PvpBountyCoin, ["passlevel"] = player.PvpBountyPassed });
+		}
+
+		// ---- cross-server PvP: the players of every server who saved a team meet; 2 fights a day, more for gold ----
+
+		const int PvpCrossDaily = 2, PvpCrossBuyCost = 10, PvpCrossWinScore = 20, PvpCrossLoseScore = 5;
+
+		static string[] PvpIds(JsonObject data, string key)
+		{
+			string text = Text(data, key);
+			return string.IsNullOrEmpty(text) ? new string[0] : JsonNode.Parse(text).AsArray().Select(n => n.GetValue<string>()).ToArray();
+		}
+
+		[Route("crossserver/pvp_save_group")]
+		JsonNode PvpCrossSaveGroup(JsonObject data, Player player, Session session)
+		{
+			string[] forward = PvpIds(data, "for_card_ids"), rear = PvpIds(data, "rea_card_ids");
+			if (forward.Length + rear.Length == 0 || forward.Concat(rear).Any(id => PvpFindCard(player, id) == null))
+				return new JsonObject { ["result"] = false, ["msg"] = "no such card" };
+			player.CrossForward = forward;
+			player.CrossRear = rear;
+			player.CrossPower = Long(data, "power");
+			return new JsonObject { ["result"] = true, ["msg"] = "ok" };
+		}
+
+		[Route("crossserver/pvp_challenge")]
+		JsonNode PvpCrossChallenge(JsonObject data, Player player, Session session)
+		{
+			if (player.CrossDaily >= PvpCrossDaily + player.CrossBought)
+				return new JsonObject { ["result"] = false, ["msg"] = "no fights left today" };
+			long power = Long(data, "update_power");
+			if (power >= 0)
+				player.CrossPower = power;
+			Player target = m_Players.Where(q => q != player && q.CrossForward.Length + q.CrossRear.Length > 0)
+				.OrderBy(q => Math.Abs(q.CrossScore - player.CrossScore)).FirstOrDefault();
+			if (target == null)
+				return Ok(new JsonObject { ["search_no_target"] = true, ["target_data"] = new JsonObject(), ["target_battle_group"] = new JsonObject(), ["target_cards"] = new JsonArray() });
+			player.CrossDaily++;
+			player.CrossTarget = target.Id;
+			JsonArray cards = new JsonArray();
+			foreach (string id in target.CrossForward.Concat(target.CrossRear))
+				cards.Add(PvpCrossCard(target, PvpFindCard(target, id)));
+			return Ok(new JsonObject
+			{
+				["search_no_target"] = false,
+				["target_data"] = new JsonObject { ["account_id"] = target.Id, ["name"] = target.Name, ["score"] = target.CrossScore },
+				["target_battle_group"] = new JsonObject
+				{
+					["season_id"] = 1, ["military_saint_level"] = 1,
+					["forward_group"] = new JsonArray(target.CrossForward.Select(i => (JsonNode)i).ToArray()).ToJsonString(),
+					["reaguard_group"] = new JsonArray(target.CrossRear.Select(i => (JsonNode)i).ToArray()).ToJsonString(),
+				},
+				["target_cards"] = cards,
+			});
+		}
+
+		// one card as the client's Pvp.ReadCrossPvpCard reads it
+		static JsonObject PvpCrossCard(Player owner, JsonArray c)
+		{
+			JsonObject o = new JsonObject
+			{
+				["account_id"] = owner.Id, ["card_id"] = c[1].GetValue<string>(), ["info_id"] = PvpInt(c[2]), ["level"] = PvpInt(c[3]), ["exp"] = PvpInt(c[4]),
+				["skillExp1"] = 0, ["skillExp2"] = 0, ["surpassTimes"] = 0, ["amount"] = 1, ["totemSkillID"] = 0, ["totemSkillLv"] = 0,
+				["owner"] = owner.Id.ToString(CultureInfo.InvariantCulture), ["equipEnchantValue"] = "", ["totemSkillValue"] = "", ["friendskill"] = "",
+			};
+			for (int i = 1; i <= 10; i++)
+				o["skillLevel" + i] = 1;
+			for (int i = 1; i <= 3; i++)
+				o["equipment" + i] = "";
+			for (int i = 1; i <= 6; i++)
+				o["totem" + i] = "";
+			for (int i = 1; i <= 8; i++)
+				o["shield" + i] = "";
+			return o;
+		}
+
+		JsonObject PvpCrossEntry(Player q, int rank)
+		{
+			return new JsonObject
+			{
+				["server_id"] = q.ServerId, ["account_id"] = q.Id, ["name"] = q.Name, ["power"] = q.CrossPower, ["score"] = q.CrossScore,
+				["rank"] = rank, ["pvp_class"] = 1, ["pvp_group"] = 1, ["win_count"] = q.CrossWins, ["lose_count"] = q.CrossLosses,
+			};
+		}
+
+		List<Player> PvpCrossBoard()
+		{
+			return m_Players.Where(q => q.CrossForward.Length + q.CrossRear.Length > 0).OrderByDescending(q => q.CrossScore).ToList();
+		}
+
+		// win 0 is a victory (as the client sends it)
+		[Route("crossserver/pvp_result")]
+		JsonNode PvpCrossResult(JsonObject data, Player player, Session session)
+		{
+			if (player.CrossTarget == 0)
+				return new JsonObject { ["result"] = false, ["msg"] = "no fight" };
+			player.CrossTarget = 0;
+			if (Long(data, "win") == 0)
+			{
+				player.CrossWins++;
+				player.CrossScore += PvpCrossWinScore;
+			}
+			else
+			{
+				player.CrossLosses++;
+				player.CrossScore = Math.Max(0, player.CrossScore - PvpCrossLoseScore);
+			}
+			return Ok(new JsonObject { ["self_leaderboard"] = PvpCrossEntry(player, PvpCrossBoard().IndexOf(player) + 1), ["daily_count"] = player.CrossDaily });
+		}
+
+		// leaving the search or the fight counts as a loss
+		[Route("crossserver/pvp_give_up")]
+		JsonNode PvpCrossGiveUp(JsonObject data, Player player, Session session)
+		{
+			if (player.CrossTarget != 0)
+			{
+				player.CrossTarget = 0;
+				player.CrossLosses++;
+				player.CrossScore = Math.Max(0, player.CrossScore - PvpCrossLoseScore);
+			}
+			return new JsonObject { ["result"] = true, ["msg"] = "ok" };
+		}
+
+		// one more fight today for GameSetting ResetPvpCooldownCost gold
+		[Route("crossserver/pvp_buy_count")]
+		JsonNode PvpCrossBuyCount(JsonObject data, Player player, Session session)
+		{
+			if (player.Gold < PvpCrossBuyCost)
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough gold" };
+			player.Gold -= PvpCrossBuyCost;
+			player.CrossBought++;
+			return Ok(new JsonObject { ["buy_count"] = player.CrossBought });
+		}
+
+		// the season's standings, by server
+		[Route("crossserver/pvp_get_leaderboard_data")]
+		JsonNode PvpCrossLeaderboard(JsonObject data, Player player, Session session)
+		{
+			List<Player> board = PvpCrossBoard();
+			JsonObject servers = new JsonObject();
+			for (int i = 0; i < board.Count; i++)
+			{
+				string key = board[i].ServerId.ToString(CultureInfo.InvariantCulture);
+				if (servers[key] == null)
+					servers[key] = new JsonArray();
+				servers[key].AsArray().Add(PvpCrossEntry(board[i], i + 1));
+			}
+			int mine = board.IndexOf(player);
+			return Ok(new JsonObject { ["is_now"] = true, ["leaderboard_data"] = servers, ["self_data"] = mine < 0 ? new JsonObject() : PvpCrossEntry(player, mine + 1) });
 		}
 
 		// ---- leaderboards ----

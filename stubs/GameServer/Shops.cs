@@ -1,4 +1,4 @@
-// Stands in for the game server's gacha and shop routes: draws, the silver packs, the rare (limited) shop, store products, receipts and promo codes.
+// Stands in for the game server's gacha and shop routes: draws, the silver packs, the peddler and VIP shop, the rare (limited) shop, store products, receipts and promo codes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,6 +17,8 @@ namespace GameServer
 		public readonly HashSet<string> RedeemedCodes = new HashSet<string>();
 		// lucky roulette coins (the score of the slots won), spent in the roulette shop
 		public int RouletteCoin;
+		// peddler (1) and VIP shop (2) items bought: shop * 100 + item id % 100 -> count
+		public readonly Dictionary<int, int> FreeShopBought = new Dictionary<int, int>();
 	}
 
 	// The lucky roulette event: 12 slots, each [slot, type, card id, amount, score]; card 889997 is the bonus pool
@@ -272,6 +274,20 @@ namespace GameServer
 			return o;
 		}
 
+		// The order of a top-up, event gift pack or growth fund paid at another store: not verified either, so no
+		// gold, package or fund; status 2 is VerifyFeedbackMsg.Result.Failed.
+		[Route("store/verifyFeedback")]
+		JsonNode VerifyStoreOrder(JsonObject data, Player player, Session session)
+		{
+			JsonObject o = Error(ReceiptFail, "order not verified");
+			o["status"] = 2;
+			o["number"] = 0;
+			o["goldcoins"] = 0;
+			o["growth_fund"] = 0;
+			o["packageItem"] = new JsonArray();
+			return o;
+		}
+
 		// ---- rare shop ----
 
 		List<RareOffer> Offers()
@@ -342,6 +358,42 @@ namespace GameServer
 			{
 				["result"] = RareOk, ["msg"] = "", ["nowGold"] = player.Gold, ["nowSilver"] = player.Silver, ["card"] = CardKeyed(card), ["list"] = RareList(player),
 			};
+		}
+
+		// ---- peddler and VIP shop (store/purchase with shop 1 or 2, routed from Home.cs) ----
+
+		const int FreedomShopKind = 1, VipShopKind = 2;
+
+		// A Table/FreeShop row (id, type, probability, group, item, name, amount, money, price, version): each item
+		// sells once; Money 1 is paid in gold, 2 in silver. The reply names the cost and the cards got.
+		JsonObject FreeShopPurchase(int shop, int id, Player player)
+		{
+			string[] row = HomeRow("FreeShop", id);
+			if (row == null)
+				return Failed("not sold");
+			int key = shop * 100 + id % 100, bought;
+			player.FreeShopBought.TryGetValue(key, out bought);
+			if (bought > 0)
+				return Failed("sold out");
+			int money = Cell(row, 7), price = Cell(row, 8);
+			if (money != 1 && money != 2)
+				return Failed("not sold");
+			if ((money == 1 ? player.Gold : player.Silver) < price)
+				return Failed(money == 1 ? "not enough gold" : "not enough silver");
+			if (money == 1)
+				player.Gold -= price;
+			else
+				player.Silver -= price;
+			player.FreeShopBought[key] = bought + 1;
+			JsonArray cards = new JsonArray();
+			for (int i = 0; i < Math.Max(1, Cell(row, 6)); i++)
+			{
+				AddCard(player, Cell(row, 4));
+				cards.Add(CardKeyed(player.Cards.Last()));
+			}
+			JsonObject reply = new JsonObject { ["result"] = true, ["msg"] = "", ["purchaseCount"] = bought + 1, ["cards"] = cards };
+			reply[money == 1 ? "gold" : "silver"] = price;
+			return reply;
 		}
 
 		// ---- promo codes ----

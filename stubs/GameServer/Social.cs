@@ -28,6 +28,8 @@ namespace GameServer
 		// guild donations made on DonateDay (days since 1970)
 		public long DonateDay;
 		public int DonateCount;
+		// invite-code rewards recorded as taken (login/updatePlayerRewardRecord), in order
+		public readonly List<int> InviteRewards = new List<int>();
 	}
 
 	public sealed class Mail
@@ -151,6 +153,8 @@ namespace GameServer
 				card["id"] = new Guid((int)c.Id, 0, 0, new byte[8]).ToString();
 				card["infoID"] = leader[2].DeepClone();
 				card["level"] = leader[3].DeepClone();
+				// the client reads the card's friend skills as a list (MsgHelper.SerializeCard)
+				card["friendSkill"] = new JsonArray();
 			}
 			return new JsonObject
 			{
@@ -762,6 +766,39 @@ namespace GameServer
 			}
 			reply["selfmember"] = SelfMemberJson(player);
 			return reply;
+		}
+
+		// ---- invite-code rewards (the portal's record and the game's gold) ----
+
+		// GetCoin: the gold of the reward row the player took; UID: the player's own id
+		[Route("player/get_invite_reward")]
+		JsonNode InviteReward(JsonObject data, Player player, Session session)
+		{
+			int gold = (int)Long(data, "GetCoin");
+			if (Long(data, "UID") != player.Id || gold < 0)
+				return new JsonObject { ["result"] = false, ["msg"] = "not this player" };
+			player.Gold += gold;
+			return Ok(new JsonObject { ["goldCoin"] = player.Gold });
+		}
+
+		// CodeToUpdate: the player's own invite code; IPRRIndex: the reward row taken, recorded once
+		[Route("login/updatePlayerRewardRecord")]
+		JsonNode InviteRewardRecord(JsonObject data, Player player, Session session)
+		{
+			Account account;
+			int index = (int)Long(data, "IPRRIndex");
+			if (!m_AccountsById.TryGetValue(session.AccountId, out account) || account.InviteCode != Text(data, "CodeToUpdate"))
+				return new JsonObject { ["result"] = false, ["msg"] = "no such code" };
+			if (player.InviteRewards.Contains(index))
+				return new JsonObject { ["result"] = false, ["msg"] = "already recorded" };
+			player.InviteRewards.Add(index);
+			return Ok();
+		}
+
+		// the record as login/getInviteCode gives it (InvitePlayerRewardRecord): "3,5,"
+		public string InviteRewardRecord(Player player)
+		{
+			return string.Concat(player.InviteRewards.Select(i => i.ToString(CultureInfo.InvariantCulture) + ","));
 		}
 	}
 }

@@ -28,7 +28,17 @@ public sealed class GameWorld : IDisposable
 		Url = "http://127.0.0.1:" + port + "/";
 		Server = new GameServer.Server(Path.Combine(folder, "Resources", "Table"));
 		m_Listener = GameServer.Program.Listen(port);
-		m_Serving = new Thread(() => GameServer.Program.Serve(m_Listener, Server)) { IsBackground = true, Name = "game server" };
+		m_Serving = new Thread(() =>
+		{
+			try
+			{
+				GameServer.Program.Serve(m_Listener, Server);
+			}
+			catch (Exception) when (!m_Listener.IsListening)
+			{
+				// the world ended while a reply was being written
+			}
+		}) { IsBackground = true, Name = "game server" };
 		m_Serving.Start();
 	}
 

@@ -167,6 +167,84 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		w.PageManager.PopPage();
 	}
 
+	// ---- job 47: the peddler (Table/FreeShop 4001: card 200101 for 50 gold) ----
+
+	[Fact]
+	public void PeddlerItemSellsOnceForGoldAndIsRefusedWhenSoldOut()
+	{
+		GiveGold(80);
+		int cards = Self.CardAlbum.Count;
+		List<Card> got = null;
+		bool? ok = null;
+		Handler.Purchase(Shop.Freedom, 4001, (success, json, c) => { ok = success; got = c; });
+		Assert.True(w.RunUntil(() => ok != null), "no purchase reply");
+		Assert.True(ok.Value);
+		Assert.Equal(200101, Assert.Single(got).InfoID);
+		Assert.Equal(cards + 1, Self.CardAlbum.Count);
+		Assert.Equal(30, Self.GoldCoin);
+		Assert.Equal(30, Me.Gold);
+		Assert.Equal(1, Self.freedomShop[1]);
+
+		// each item sells once: a second buy is refused and nothing is taken
+		ok = null;
+		GiveGold(80);
+		Handler.Purchase(Shop.Freedom, 4001, (success, json, c) => ok = success);
+		Assert.True(w.RunUntil(() => ok != null));
+		Assert.False(ok.Value);
+		Assert.Equal(80, Me.Gold);
+		Assert.Equal(cards + 1, Self.CardAlbum.Count);
+	}
+
+	// ---- job 46: the VIP shop (Table/FreeShop 4002: card 200102 for 3000 silver) ----
+
+	[Fact]
+	public void VipShopItemIsPaidInSilverAndRefusedWhenShort()
+	{
+		Me.Silver = 100;
+		Self.SilverCoin = 100;
+		bool? ok = null;
+		Handler.Purchase(Shop.VipShop, 4002, (success, json, c) => ok = success);
+		Assert.True(w.RunUntil(() => ok != null), "no purchase reply");
+		Assert.False(ok.Value);
+		Assert.Equal(100, Me.Silver);
+
+		Me.Silver = 5000;
+		Self.SilverCoin = 5000;
+		int cards = Self.CardAlbum.Count;
+		ok = null;
+		Handler.Purchase(Shop.VipShop, 4002, (success, json, c) => ok = success);
+		Assert.True(w.RunUntil(() => ok != null));
+		Assert.True(ok.Value);
+		Assert.Equal(2000, Self.SilverCoin);
+		Assert.Equal(2000, Me.Silver);
+		Assert.Equal(cards + 1, Self.CardAlbum.Count);
+		Assert.Equal(1, Self.freedomShop[102]);
+	}
+
+	// ---- jobs 44/45: a gift pack or top-up paid at another store grants nothing unverified ----
+
+	[Fact]
+	public void UnverifiedStoreOrderGrantsNoGoldOrGiftPack()
+	{
+		GiveGold(10);
+		VerifyFeedbackMsg reply = null;
+		Handler.Listener.OnVerifyFeedback = m => reply = m as VerifyFeedbackMsg;
+		Handler.HandleErrorByCallback = true;
+		try
+		{
+			Handler.VerifyFeedback(new Dictionary<string, string> { { "store", "MyCard" }, { "orderId", "1" } });
+			Assert.True(w.RunUntil(() => reply != null), "no verify reply");
+		}
+		finally
+		{
+			Handler.HandleErrorByCallback = false;
+		}
+		Assert.Equal(ErrorCode.Fail, reply.ErrorCode);
+		Assert.Equal("store/verifyFeedback", w.Requests.Last(r => r.StartsWith("store/")));
+		Assert.Equal(10, Me.Gold);
+		Assert.Equal(10, Self.GoldCoin);
+	}
+
 	// ---- job 51: the lucky roulette ----
 
 	[Fact]

@@ -78,11 +78,17 @@ public class StartupMoreTests
 					}
 					lock (Paths)
 						Paths.Add(ctx.Request.Url.AbsolutePath);
-					if (ctx.Request.Url.AbsolutePath == "/area.txt")
-						ctx.Response.OutputStream.Write(body, 0, body.Length);
-					else
-						ctx.Response.StatusCode = 404;
-					ctx.Response.Close();
+					try
+					{
+						if (ctx.Request.Url.AbsolutePath == "/area.txt")
+							ctx.Response.OutputStream.Write(body, 0, body.Length);
+						else
+							ctx.Response.StatusCode = 404;
+						ctx.Response.Close();
+					}
+					catch (Exception) when (!m_Listener.IsListening)
+					{
+					}
 				}
 			}) { IsBackground = true }.Start();
 		}

@@ -1,0 +1,231 @@
+// More jobs of section 2.C: VIP-EXP items and gift bags of the item backpack, the military saint title, masteries,
+// bodyguards (shields) and viewing another player's card,
+// sent through the game's own MessageHandler calls that the pages' buttons make.
+using System.Collections.Generic;
+using System.Linq;
+using Game;
+using Xunit;
+
+public class CardMoreJobsTests : IClassFixture<CardWorld>
+{
+	// VIP gem 292002 (100 VIP exp), gift bag 292003 (Present: rewards 2001 = 500 silver + 2 ores, 2002 = 10 gold),
+	// speed mastery points 840231, mastery ball 10000100 (level 1: 3 points 100 silver, level 2: 5 points 200 silver)
+	const int Blade = 200101, Sword = 300101, VipGem = 292002, GiftBag = 292003, Ore = 296001, StaminaGem = 292001, SpeedPoints = 840231, Ball = 10000100;
+	// bodyguard 292005 (star 1: level 1 needs 100 exp, each level-1 shield fed gives 50, 2 silver an exp), unload ticket 889996
+	const int Shield = 292005, UnloadTicket = 889996;
+	readonly CardWorld m_Fixture;
+	GameWorld World { get { return m_Fixture.World; } }
+	PlayerData Self { get { return GameApp.Instance.SelfData; } }
+	long PlayerId { get { return long.Parse(Self.AccountID); } }
+
+	public CardMoreJobsTests(CardWorld fixture)
+	{
+		m_Fixture = fixture;
+	}
+
+	// test set-up: the server gives a card, and the client reads its album afresh as it does at login
+	string Give(int infoId, int amount = 1)
+	{
+		string id = World.Server.GiveCard(PlayerId, infoId, amount);
+		ReloadAlbum();
+		return id;
+	}
+
+	void ReloadAlbum()
+	{
+		foreach (string old in Self.CardAlbum.Keys.ToList())
+			Self.RemoveCard(old);
+		bool done = false;
+		GameApp.Instance.MsgHandler.GetCardAlbum(msg => done = true);
+		Assert.True(World.RunUntil(() => done), "the album did not arrive");
+	}
+
+	int Held(int infoId)
+	{
+		return Self.CardAlbum.Values.Where(c => c.InfoID == infoId).Sum(c => c.Amount);
+	}
+
+	[Fact]
+	public void AVipGemAddsItsVipExpAndIsUsedUp()
+	{
+		Give(VipGem, 2);
+		int held = Held(VipGem);
+		long exp = Self.accumulatedVipExp;
+		bool? ok = null;
+		GameApp.Instance.MsgHandler.GetVipExp_item(VipGem, r => ok = r);
+		Assert.True(World.RunUntil(() => ok.HasValue), "no reply");
+		Assert.True(ok.Value);
+		Assert.Contains("card/get_vipexp", World.Requests);
+		Assert.Equal(exp + 100, Self.accumulatedVipExp);
+		ReloadAlbum();
+		Assert.Equal(held - 1, Held(VipGem));
+
+		// a stamina gem is no VIP gem: refused, nothing spent
+		Give(StaminaGem);
+		int stamina = Held(StaminaGem);
+		ok = null;
+		GameApp.Instance.MsgHandler.GetVipExp_item(StaminaGem, r => ok = r);
+		Assert.True(World.RunUntil(() => ok.HasValue), "no reply");
+		Assert.False(ok.Value);
+		Assert.Equal(exp + 100, Self.accumulatedVipExp);
+		ReloadAlbum();
+		Assert.Equal(stamina, Held(StaminaGem));
+	}
+
+	[Fact]
+	public void OpeningGiftBagsGivesTheirRewardsTimesTheAmount()
+	{
+		string bag = Give(GiftBag, 3);
+		long silver = Self.SilverCoin, gold = Self.GoldCoin;
+		int ores = Held(Ore);
+		GetGiftBagListMsg reply = null;
+		GameApp.Instance.MsgHandler.Listener.OnGiftBagList = msg => reply = msg as GetGiftBagListMsg;
+		GameApp.Instance.MsgHandler.GetGiftBagList(GiftBag, bag, 2);
+		Assert.True(World.RunUntil(() => reply != null), "no reply");
+		Assert.True(reply.m_Result);
+		Assert.Equal(silver + 1000, Self.SilverCoin);
+		Assert.Equal(gold + 20, Self.GoldCoin);
+		Assert.Equal(ores + 4, Held(Ore));
+		Assert.Equal(1, Self.CardAlbum[bag].Amount);
+
+		// more bags than held: refused, the client's album stays
+		reply = null;
+		GameApp.Instance.MsgHandler.GetGiftBagList(GiftBag, bag, 2);
+		Assert.True(World.RunUntil(() => reply != null), "no reply");
+		Assert.False(reply.m_Result);
+		Assert.Equal(1, Self.CardAlbum[bag].Amount);
+		Assert.Equal(silver + 1000, Self.SilverCoin);
+	}
+
+	[Fact]
+	public void TheMilitarySaintTitleRisesToItsHighestLevelOnce()
+	{
+		int level = Self.MilitarySaintLevel;
+		CheckMilitarySaintLevelUpMsg reply = null;
+		GameApp.Instance.MsgHandler.CheckMilitarySaintLevel(0, level, true, m => reply = m);
+		Assert.True(World.RunUntil(() => reply != null), "no reply");
+		Assert.Contains("player/checkSaintLevelUp", World.Requests);
+		// Table/MilitarySaintLevel: level 1 needs 0 exp to rise; its last row's level (2) is the highest
+		Assert.True(reply.m_Result);
+		Assert.True(reply.m_maxLevel);
+		Assert.Equal(2, Self.MilitarySaintLevel);
+
+		reply = null;
+		GameApp.Instance.MsgHandler.CheckMilitarySaintLevel(5000, 2, true, m => reply = m);
+		Assert.True(World.RunUntil(() => reply != null), "no reply");
+		Assert.False(reply.m_Result);
+		Assert.Equal(2, Self.MilitarySaintLevel);
+	}
+
+	[Fact]
+	public void MasteriesCostPointsAndSilverAndAResetGivesThePointsBackForGold()
+	{
+		string points = Give(SpeedPoints, 10);
+		World.Server.GiveSilver(PlayerId, 300);
+		World.Server.GiveGold(PlayerId, 50);
+		Self.SilverCoin += 300;
+		Self.GoldCoin += 50;
+		long silver = Self.SilverCoin, gold = Self.GoldCoin;
+		for (int level = 1; level <= 2; level++)
+		{
+			bool? ok = null;
+			GameApp.Instance.MsgHandler.MasteriesLevelUp(1, Ball, r => ok = r);
+			Assert.True(World.RunUntil(() => ok.HasValue), "no reply");
+			Assert.True(ok.Value);
+			Assert.Equal(level, Self.getMasteriesLevel(Ball));
+		}
+		Assert.Equal(2, Self.CardAlbum[points].Amount);
+		Assert.Equal(silver - 300, Self.SilverCoin);
+
+		// the ball has no level 3
+		bool? refused = null;
+		GameApp.Instance.MsgHandler.MasteriesLevelUp(1, Ball, r => refused = r);
+		Assert.True(World.RunUntil(() => refused.HasValue), "no reply");
+		Assert.False(refused.Value);
+
+		bool? reset = null;
+		GameApp.Instance.MsgHandler.MasteriesReset(1, r => reset = r);
+		Assert.True(World.RunUntil(() => reset.HasValue), "no reply");
+		Assert.True(reset.Value);
+		Assert.Equal(0, Self.getMasteriesLevel(Ball));
+		Assert.Equal(gold - 50, Self.GoldCoin);
+		Assert.Equal(10, Held(SpeedPoints));
+	}
+
+	[Fact]
+	public void ViewingAnotherPlayersCardFetchesTheEquipmentItWears()
+	{
+		GameServer.Player other = World.Server.AddPlayer("Lender");
+		string hero = World.Server.GiveCard(other.Id, Blade);
+		string sword = World.Server.GiveCard(other.Id, Sword, 1, 5);
+		other.Cards.Find(c => (string)c[1] == hero)[17] = sword;
+
+		// as UICardInfoPage.FriendCardInfo asks for it
+		getSurpassEquipment reply = null;
+		MessageHandler.Instance.getSurpassEquipment((uint)other.AccountId, hero);
+		MessageHandler.Instance.Listener.OngetSurpassEquipment = m => reply = m as getSurpassEquipment;
+		Assert.True(World.RunUntil(() => reply != null), "no reply");
+		Assert.Contains("contact/getsurpassequipment", World.Requests);
+		Assert.True(reply._result);
+		Assert.Equal(new[] { sword }, reply.friendEquipmentMap.Keys);
+		Assert.Equal(Sword, reply.friendEquipmentMap[sword].InfoID);
+		Assert.Equal(5, reply.friendEquipmentMap[sword].Level);
+
+		// a card the player does not own
+		reply = null;
+		MessageHandler.Instance.getSurpassEquipment((uint)other.AccountId, Give(Blade));
+		Assert.True(World.RunUntil(() => reply != null), "no reply");
+		Assert.False(reply._result);
+		Assert.Empty(reply.friendEquipmentMap);
+	}
+
+	[Fact]
+	public void ABodyguardIsWornFedWithOtherBodyguardsAndTakenOffWithATicket()
+	{
+		string hero = Give(Blade), shield = Give(Shield), food1 = Give(Shield), food2 = Give(Shield);
+		World.Server.GiveSilver(PlayerId, 200);
+		Self.SilverCoin += 200;
+		long silver = Self.SilverCoin;
+		SetGeneralShield set = null;
+		MessageHandler.Instance.Listener.OnSetGeneralShield = m => set = m as SetGeneralShield;
+		MessageHandler.Instance.SetGeneralShield(hero, shield, 0);
+		Assert.True(World.RunUntil(() => set != null), "no reply");
+		Assert.True(set._result);
+		Assert.Equal(shield, Self.CardAlbum[hero].ShieldList[0]);
+		Assert.Equal(hero, Self.CardAlbum[shield].OwnerID);
+
+		// the slot is taken
+		set = null;
+		MessageHandler.Instance.SetGeneralShield(hero, food1, 0);
+		Assert.True(World.RunUntil(() => set != null), "no reply");
+		Assert.False(set._result);
+		Assert.Equal(shield, Self.CardAlbum[hero].ShieldList[0]);
+
+		UpShield up = null;
+		MessageHandler.Instance.Listener.OnUpShield = m => up = m as UpShield;
+		MessageHandler.Instance.UpShield(hero, shield, 0, new List<string> { food1, food2 });
+		Assert.True(World.RunUntil(() => up != null), "no reply");
+		Assert.True(up._result);
+		Assert.Equal(2, Self.CardAlbum[shield].Level);
+		Assert.Equal(0, Self.CardAlbum[shield].Exp);
+		Assert.Equal(silver - 200, Self.SilverCoin);
+		Assert.False(Self.CardAlbum.ContainsKey(food1) || Self.CardAlbum.ContainsKey(food2));
+
+		// taking it off needs a ticket
+		UnloadGeneralShield unload = null;
+		MessageHandler.Instance.Listener.OnUnloadGeneralShield = m => unload = m as UnloadGeneralShield;
+		MessageHandler.Instance.UnloadGeneralShield(hero, shield, 0);
+		Assert.True(World.RunUntil(() => unload != null), "no reply");
+		Assert.False(unload._result);
+		Give(UnloadTicket);
+		unload = null;
+		MessageHandler.Instance.UnloadGeneralShield(hero, shield, 0);
+		Assert.True(World.RunUntil(() => unload != null), "no reply");
+		Assert.True(unload._result);
+		Assert.Equal("", Self.CardAlbum[hero].ShieldList[0]);
+		Assert.Equal(0, Self.UnShieldTicket);
+		ReloadAlbum();
+		Assert.Equal(0, Held(UnloadTicket));
+		Assert.Equal("", Self.CardAlbum[shield].OwnerID);
+	}
+}

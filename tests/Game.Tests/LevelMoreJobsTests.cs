@@ -1,0 +1,63 @@
+// More jobs of section 2.F (PvE stages): the stage page a battle returns to.
+using System.Linq;
+using Game;
+using UnityEngine;
+using Xunit;
+
+public class LevelMoreJobsTests : IClassFixture<LevelWorld>
+{
+	const int Group = 50, First = 5001;
+	readonly LevelWorld m_Fixture;
+	GameWorld World { get { return m_Fixture.World; } }
+
+	public LevelMoreJobsTests(LevelWorld fixture)
+	{
+		m_Fixture = fixture;
+	}
+
+	int Count(string route)
+	{
+		return World.Requests.Count(r => r == route);
+	}
+
+	// Into a level of the story group as the stage page's start does (Main.EnterBattle), then the pause menu's give-up.
+	void FightAndGiveUp(int levelId)
+	{
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && Main.Instance != null), "not in the MainPage");
+		Main main = Main.Instance;
+		main.CurrentLevelGroup = new LevelGroup { Info = CommonData.Instance.LevelGroupTable.GetInfo(Group), Status = LevelStatus.Enabled };
+		main.CurrentLevel = new Level { Info = CommonData.Instance.LevelTable.FindLevelInfo(levelId), Status = LevelStatus.Enabled };
+		main.CurrentGroupID = PlayerData.Instance.CurrentGroupID;
+		main.CurrentGroup = PlayerData.Instance.CardGroupDataList[main.CurrentGroupID];
+		main.EnterBattle();
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage" && TELRIRELMainController.Instance != null, 20f), "the battle scene did not load");
+		World.RunFor(1f);
+		int left = Count("level/leaveLevel");
+		TELRIRELMainController.Instance.SetGiveUpState(true);
+		TELRIRELMainController.Instance.QuitFighting(false);
+		Assert.True(World.RunUntil(() => Count("level/leaveLevel") > left && PlayerData.Instance.LevelInstance == null, 20f), "the result was not reported");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && Main.Instance != null), "not back in the MainPage");
+	}
+
+	[Fact]
+	public void GivingUpABattleReturnsToTheStagePageOfThatLevel()
+	{
+		m_Fixture.Player.Stamina = 30;
+		// another player of the server, whom the stage page offers as a helper (contact/helperList)
+		GameServer.Player helper = World.Server.AddPlayer("Helper54");
+		World.Server.GiveCard(helper.Id, 200101);
+		FightAndGiveUp(First);
+		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage), "the stage page did not show");
+		World.RunFor(1f);
+		Assert.Equal(First, Main.Instance.CurrentLevel.Info.m_ID);
+		Assert.Equal(Group, Main.Instance.CurrentLevelGroup.Info.m_ID);
+		// the stage page shows the level: its name, its difficulty and the stamina left after the battle's cost
+		WidgetsCollector widgets = World.TopPage.PagePanel.GetComponentInChildren<WidgetsCollector>();
+		LevelInfo info = CommonData.Instance.LevelTable.FindLevelInfo(First);
+		Assert.Equal(info.Name, ((GameObject)widgets.collects[0]).GetComponent<UILabel>().text);
+		Assert.EndsWith(info.m_Difficulty.ToString(), ((GameObject)widgets.collects[19]).GetComponent<UILabel>().text);
+		Assert.Equal(24, PlayerData.Instance.Stamina);
+		// a level never cleared offers no sweep
+		Assert.False(((GameObject)widgets.collects[13]).activeSelf);
+	}
+}
