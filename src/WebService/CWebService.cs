@@ -80,6 +80,7 @@ namespace WebService
 				post.Add("guid", guid);
 
 			StartPump();
+			CDaemon pump = s_Pump;
 			CHttp.Request(HttpImpType, url, post, "POST", string.Empty, true, (CHttpImp http) =>
 			{
 				// CHttpImp_HttpWebRequest answers on a worker thread: the reply waits for the
@@ -87,6 +88,9 @@ namespace WebService
 				CWebServiceResult result = new CWebServiceResult(http, userData);
 				Post(() =>
 				{
+					// A reply to a request of a daemon that is gone belongs to a world that is gone.
+					if (pump != s_Pump)
+						return;
 					if (onHttpResponse != null)
 					{
 						try { onHttpResponse(http); }
