@@ -48,8 +48,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		PlayerData.Instance.GoldCoin = 500;
 		int stamina = PlayerData.Instance.Stamina;
 		int before = Count("store/purchase");
-		WaitForClickLock();
-		Main.Instance.topFrame.BuyStaminaMessage();
+		w.Click("GoodsBuy");
 		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no offer shown");
 		w.Click("MsgOkButton");
 		Assert.True(w.RunUntil(() => Count("store/purchase") > before && PlayerData.Instance.GoldCoin == 450), "the purchase was not applied");
@@ -58,8 +57,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.Equal(1, PlayerData.Instance.dailyPurchaseCount[1002]);
 
 		// the VIP level allows one a day: the second is refused before any request
-		w.RunFor(2f);
-		Main.Instance.topFrame.BuyStaminaMessage();
+		w.Click("GoodsBuy");
 		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no offer shown");
 		w.Click("MsgOkButton");
 		w.RunFor(1f);
@@ -73,12 +71,37 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 	{
 		PlayerData.Instance.GoldCoin = 0;
 		int before = Count("store/purchase");
-		WaitForClickLock();
-		Main.Instance.topFrame.BuyStaminaMessage();
+		w.Click("GoodsBuy");
 		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no offer shown");
 		w.Click("MsgOkButton");
 		w.RunFor(1f);
 		Assert.Equal(before, Count("store/purchase"));
+	}
+
+	// job 16: silver for gold from the top bar: "+" counts the buys the gold allows, OK pays for them and the
+	// silver and a line a buy come back; past the gold "+" says so
+	[Fact]
+	public void BuySilverWithGold()
+	{
+		Me.Gold = 20;
+		PlayerData.Instance.GoldCoin = 20;
+		long silver = PlayerData.Instance.SilverCoin;
+		int before = Count("store/purchase");
+		w.Click("MoneyBuy");
+		w.Click("PlusBtn");
+		Assert.Equal("1", GameObject.Find("Count").GetComponent<UILabel>().text);
+		w.Click("PlusBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no notice of too little gold");
+		Assert.Equal("1", GameObject.Find("Count").GetComponent<UILabel>().text);
+		w.Click("MsgCancelButton");
+		w.Click("SilverOkBtn");
+		Assert.True(w.RunUntil(() => Count("store/purchase") > before && PlayerData.Instance.SilverCoin > silver), "the silver did not come");
+		Assert.Equal(10, Me.Gold);
+		Assert.Equal(Me.Silver, PlayerData.Instance.SilverCoin);
+		Assert.Equal(silver + 10000, Me.Silver);
+		Assert.True(w.RunUntil(() => GameObject.Find("message_1") != null), "no line for the buy");
+		w.Click("SilverCancelBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("SilverOkBtn") == null), "the window stayed");
 	}
 
 	// job 17: a drink of free stamina: one drink less in stock, the stamina added
@@ -100,7 +123,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 	[Fact]
 	public void SendWorldChat()
 	{
-		Main.Instance.PageManager.PushPage("ChatPage");
+		w.Click("ChatButton");
 		// the list shows once the window's opening tween has ended
 		Assert.True(w.RunUntil(() => GameObject.Find("SendButton") != null && GameObject.Find("ChatContent") != null), "the chat page did not show");
 		GameObject.Find("ChatInput").GetComponentInChildren<UIInput>().value = "hello all";
@@ -163,13 +186,11 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.False(w.Type("nosuchcommand"));
 	}
 
-	// job 86: the settings page opens on its sound tab; "-" lowers the music volume a step
+	// job 86: on the settings' sound tab "-" lowers the music volume a step
 	[Fact]
 	public void SettingsLowerTheMusic()
 	{
-		WaitForClickLock();
-		Main.Instance.mainPage.SendMessage("OnSystemPageNew");
-		Assert.True(w.RunUntil(() => GameObject.Find("MusicLower") != null, 5f), "the settings did not show");
+		OpenSettingsTab(0, "MusicLower");
 		float volume = GameAudioManager.MusicVolume;
 		try
 		{
@@ -181,20 +202,72 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		{
 			GameAudioManager.MusicVolume = volume;
 		}
+		BackHome();
 	}
 
-	// job 86: rating the app is rewarded once
+	// job 86: the help tab shows the guide of the OptionInfo table; its FAQ button the questions
 	[Fact]
-	public void PromoRewardOnce()
+	public void HelpTabShowsGuideAndQuestions()
 	{
-		GetPromoReward.eActivityReward? result = null;
-		GameApp.Instance.MsgHandler.Listener.OnGetPromoReward = m => result = ((GetPromoReward)m).eResult;
-		GameApp.Instance.MsgHandler.GetPromoReward("appraiseScore");
-		Assert.True(w.RunUntil(() => result != null));
-		Assert.Equal(GetPromoReward.eActivityReward.Succeed, result);
-		result = null;
-		GameApp.Instance.MsgHandler.GetPromoReward("appraiseScore");
-		Assert.True(w.RunUntil(() => result != null));
-		Assert.Equal(GetPromoReward.eActivityReward.Already, result);
+		OpenSettingsTab(1, "FAQBtn");
+		UILabel text = GameObject.Find("HelpPageContents(Clone)/Text").GetComponent<UILabel>();
+		Assert.True(w.RunUntil(() => text.text.StartsWith("Guide:")), "the guide did not show");
+		w.Click("FAQBtn");
+		Assert.True(w.RunUntil(() => text.text.StartsWith("FAQ:")), "the questions did not show");
+		BackHome();
+	}
+
+	// the settings page on a tab of its title bar (0 sound, 1 help, 2 information, 3 language); shown: an
+	// object of the tab
+	void OpenSettingsTab(int tab, string shown)
+	{
+		w.Click("OnSystemPageNew");
+		Assert.True(w.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount == 4, 5f), "the settings did not show");
+		EngineLoop.RunFrames(2);
+		GameObject.Find("AllBtns").transform.GetChild(tab).gameObject.SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => GameObject.Find(shown) != null), "the tab did not show");
+	}
+
+	void OpenInformationTab()
+	{
+		OpenSettingsTab(2, "contactUsBtn");
+	}
+
+	void BackHome()
+	{
+		w.Click("LeftBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "not back home");
+	}
+
+	// job 86: rating the app from the information tab is rewarded once; the second time says so
+	[Fact]
+	public void RatingTheAppIsRewardedOnce()
+	{
+		OpenInformationTab();
+		w.Click("appraisalBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no answer shown");
+		Assert.Contains("appraiseScore", Me.PromoClaimed);
+		w.Click("MsgOkButton");
+		int sent = Count("promo/getPromoReward");
+		w.Click("appraisalBtn");
+		Assert.True(w.RunUntil(() => Count("promo/getPromoReward") > sent && GameObject.Find("MsgOkButton") != null), "no answer shown");
+		Assert.Single(Me.PromoClaimed);
+		w.Click("MsgOkButton");
+		BackHome();
+	}
+
+	// job 86: reporting an issue from the information tab sends the player's details and opens the report page
+	// the server answers with
+	[Fact]
+	public void ReportAnIssue()
+	{
+		OpenInformationTab();
+		int reports = w.Server.IssueReportCount;
+		w.Click("contactUsBtn");
+		Assert.True(w.RunUntil(() => w.Server.IssueReportCount == reports + 1), "no report");
+		var report = w.Server.Received.Last(r => r.Key == "login/reportIssue").Value;
+		Assert.Equal("Homer", (string)report["userName"]);
+		Assert.True(w.RunUntil(() => EngineLoop.OpenedUrls.Any(u => u.EndsWith("?report=" + (reports + 1)))), "the report page was not opened");
+		BackHome();
 	}
 }

@@ -263,23 +263,26 @@ public class StartupMoreTests
 		}
 	}
 
-	// bind account: the guest's binding asks the portal for a binding token and opens the binding page with it
-	// in the web view (as the settings' bind button does, on the page it is on)
+	// bind account: the settings' information tab's bind button asks the portal for a binding token of the
+	// guest's account and opens the binding page with it in the web view
 	[Fact]
 	public void GuestAccountIsBoundThroughTheBindingPage()
 	{
 		using (GameWorld w = GameWorld.Start())
 		{
 			w.LoginNewPlayer("Erin");
-			bool finished = false;
-			w.TopPage.gameObject.AddComponent<BindPelvoNoScreen>().Bind(() => finished = true);
+			w.Click("OnSystemPageNew");
+			Assert.True(w.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount == 4, 5f), "the settings did not show");
+			EngineLoop.RunFrames(2);
+			// the third tab of the title bar: information
+			GameObject.Find("AllBtns").transform.GetChild(2).gameObject.SendMessage("OnClick");
+			w.Click("BindUserBtn");
 			Assert.True(w.RunUntil(() => EngineLoop.OpenedUrls.Any(u => u.Contains("gamebinding"))), "the binding page was not opened");
 			Assert.Contains("login/bindUser", w.Requests);
 			string url = EngineLoop.OpenedUrls.Last(u => u.Contains("gamebinding"));
 			string token = url.Substring(url.IndexOf("token=") + "token=".Length);
 			Assert.Equal(LoginPage.portalAccountId, w.Server.BindTokens[token]);
 			Assert.Contains("account_id=" + LoginPage.portalAccountId, url);
-			Assert.False(finished);
 		}
 	}
 	// the home screen's eight-trigram (shield) button shows its page with its contents; back returns home

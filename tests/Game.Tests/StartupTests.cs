@@ -255,4 +255,42 @@ public class StartupTests
 			Assert.Equal("Davina", w.Server.FindPlayerNamed("Davina").Name);
 		}
 	}
+
+	// rename from the settings' information tab: the player's own name is refused by the server's check; the
+	// first rename is free, the second costs gold and without it the page says so
+	[Fact]
+	public void RenameFromTheInformationTab()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			w.LoginNewPlayer("Hal");
+			w.Click("OnSystemPageNew");
+			Assert.True(w.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount == 4, 5f), "the settings did not show");
+			EngineLoop.RunFrames(2);
+			// the third tab of the title bar: information
+			GameObject.Find("AllBtns").transform.GetChild(2).gameObject.SendMessage("OnClick");
+			w.Click("renameBtn");
+			w.Click("MsgOkButton");
+			SetInput(w, "NameInput", "Hal");
+			w.Click("NameOkBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => Shows("already taken")), "the same name was not refused");
+			Assert.DoesNotContain("player/rename", w.Requests);
+			w.Click("MsgOkButton");
+			SetInput(w, "NameInput", "Hank");
+			w.Click("NameOkBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => PlayerData.Instance.Name == "Hank"), "not renamed");
+			Assert.Equal("Hank", w.Server.FindPlayerNamed("Hank").Name);
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => w.TopPage is SystemPageNew && GameObject.Find("renameBtn") != null), "the information tab did not show again");
+
+			// the second costs MoreNum 200201's second price: 100 gold
+			PlayerData.Instance.GoldCoin = 50;
+			w.Click("renameBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5001111))), "too little gold was not said");
+			Assert.IsNotType<UIPlayerNameInput>(w.TopPage);
+		}
+	}
 }
