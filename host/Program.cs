@@ -72,6 +72,10 @@ namespace Host
 			global::Main main = new GameObject("Main").AddComponent<global::Main>();
 			main.rootPanel = UIRoot("UI Root (2D)", "Anchor");
 			main.modelRotaion = new AnimationCurve();
+			// the UI fonts and the two dynamic fonts the language tab switches between (Chinese, Latin)
+			UIFont font = Resources.Load("Font/NormalFont", typeof(UIFont)) as UIFont;
+			main.uIFont = new System.Collections.Generic.List<UIFont> { font, font };
+			main.TTF_Font = new System.Collections.Generic.List<Font> { new Font("Chinese"), new Font("Latin") };
 			// the stage lists Main hands out on the way back from a battle (Main.LeaveFighting, RaidsPage)
 			main.gameObject.AddComponent<BattlePageDataProvider>();
 			main.gameObject.AddComponent<LegendPageDataProvider>();

@@ -141,32 +141,6 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Main.Instance.PageManager.PopPage();
 	}
 
-	// job 19: a marquee line put up by the server reaches the player's marquee box
-	[Fact]
-	public void MarqueeLinesArrive()
-	{
-		w.Server.AddMarquee(Me, 1, 7);
-		GameApp.Instance.MsgHandler.GetMarquee();
-		Assert.True(w.RunUntil(() => PlayerData.Instance.lastMarqueeID >= 1), "no marquee line");
-		Assert.Contains(w.Requests, r => r == "marquee/getMarquee");
-	}
-
-	// job 19: the bulletins of the player's language arrive; of those, only the ones running now are offered
-	[Fact]
-	public void BulletinsOfTheLanguageArrive()
-	{
-		long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-		string lang = CommonData.lang.ToString();
-		w.Server.AddBulletin(lang, (int)Bulletin.Kind.Common, "new cards", now - 60, now + 3600);
-		w.Server.AddBulletin(lang, (int)Bulletin.Kind.Common, "old news", now - 7200, now - 3600);
-		w.Server.AddBulletin(lang == "EN" ? "TW" : "EN", (int)Bulletin.Kind.Common, "elsewhere", now - 60, now + 3600);
-		WebMsg reply = null;
-		GameApp.Instance.MsgHandler.GetBulletins(m => reply = m);
-		Assert.True(w.RunUntil(() => reply != null), "no bulletins");
-		Assert.Equal(new[] { "new cards", "old news" }, GameApp.Instance.ActivityData.Bulletins.Select(b => b.m_Content));
-		Assert.Equal(new[] { "new cards" }, GameApp.Instance.ActivityData.GetKindOfBulletins(Bulletin.Kind.Common).Select(b => b.m_Content));
-	}
-
 	// job 88: the typed "timescale" command scales the game's time until "ts 1"; an unknown command is not run
 	[Fact]
 	public void TypedTimeScaleCommand()

@@ -293,4 +293,64 @@ public class StartupTests
 			Assert.IsNotType<UIPlayerNameInput>(w.TopPage);
 		}
 	}
+
+	// the texts of the bulletins on the board (in the game the portal's and the game server's bulletins are both
+	// shown: the server stand-in is both, so each is there twice)
+	static string[] BulletinTexts()
+	{
+		return GameObject.Find("AnnouncementPageContents(Clone)/View").GetComponentsInChildren<UILabel>().Select(l => l.text).Distinct().ToArray();
+	}
+
+	// announcements: the running bulletins of the player's language show at the server choice and on entering
+	// the game (the ended one and another language's not); back goes on, the marquee's runs along the top bar,
+	// and the home screen's notice button shows them again
+	[Fact]
+	public void BulletinsShowAtTheStartAndFromTheNoticeButton()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			string lang = CommonData.lang.ToString();
+			w.Server.AddBulletin(lang, (int)Bulletin.Kind.Common, "new cards", now - 60, now + 3600);
+			w.Server.AddBulletin(lang, (int)Bulletin.Kind.Common, "old news", now - 7200, now - 3600);
+			w.Server.AddBulletin(lang == "EN" ? "TW" : "EN", (int)Bulletin.Kind.Common, "elsewhere", now - 60, now + 3600);
+			w.Server.AddBulletin(lang, (int)Bulletin.Kind.Marquee, "double drops today", now - 60, now + 3600);
+			w.Type("sendmsg StartPagePanelContents OnBtnClicked");
+			Assert.True(w.RunUntil(() => w.TopPage is OnlineAnnouncement && GameObject.Find("BackBtn") != null, 20f), "the bulletins did not show at the start");
+			Assert.Equal(new[] { "new cards" }, BulletinTexts());
+			w.Click("BackBtn");
+			w.Click("EnterBtn");
+			w.Click("NameOkBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => Application.loadedLevelName == "MainPage" && w.TopPage is OnlineAnnouncement && GameObject.Find("BackBtn") != null, 30f), "the bulletins did not show on entering");
+			Assert.Equal(new[] { "new cards" }, BulletinTexts());
+			w.Click("BackBtn");
+			Assert.True(w.RunUntil(() => w.TopPage is MainPage && GameObject.Find("BackBtn") == null), "back did not return home");
+			// the marquee bulletin runs along the top bar
+			UILabel marquee = GameObject.Find("MostTopInfoBar/Marquee/Info").GetComponent<UILabel>();
+			Assert.True(w.RunUntil(() => marquee.text == "double drops today"), "the marquee did not run");
+			w.Click("PrepaidNoticeButton");
+			Assert.True(w.RunUntil(() => w.TopPage is OnlineAnnouncement && GameObject.Find("BackBtn") != null), "the notice button did not show them");
+			Assert.Equal(new[] { "new cards" }, BulletinTexts());
+		}
+	}
+
+	// language: the settings' language tab switches the language; the home scene is loaded again in it
+	[Fact]
+	public void LanguageTabSwitchesTheLanguage()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			w.LoginNewPlayer("Ivy");
+			Main before = Main.Instance;
+			w.Click("OnSystemPageNew");
+			Assert.True(w.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount == 4, 5f), "the settings did not show");
+			EngineLoop.RunFrames(2);
+			// the fourth tab of the title bar: language
+			GameObject.Find("AllBtns").transform.GetChild(3).gameObject.SendMessage("OnClick");
+			w.Click("SimplifiedBtn");
+			Assert.Equal(CommonData.Lang.CN, CommonData.lang);
+			Assert.True(w.RunUntil(() => Main.Instance != before && w.TopPage is MainPage, 20f), "the home scene was not loaded again");
+		}
+	}
 }
