@@ -40,6 +40,27 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.NotNull(PlayerData.Instance.ChatBox);
 	}
 
+	// job 15: the home buttons open their pages (the shield button in the row Strengthen folds out), and back
+	// returns home
+	[Fact]
+	public void HomeButtonsOpenTheirPages()
+	{
+		foreach (var button in new[] { new { Name = "OnFightingPage", Page = typeof(FightingPage) }, new { Name = "OnShieldPage", Page = typeof(ShieldPage) },
+			new { Name = "OnSystemPageNew", Page = typeof(SystemPageNew) }, new { Name = "ChatButton", Page = typeof(ChatPage) } })
+		{
+			if (button.Name == "OnShieldPage")
+				w.Click("OnStrengthen");
+			w.Click(button.Name);
+			Assert.True(w.RunUntil(() => w.TopPage != null && w.TopPage.GetType() == button.Page), button.Name + " did not open its page");
+			// the chat window's own close button
+			if (button.Page == typeof(ChatPage))
+				w.Click("ChatPageContents/ChatButton");
+			else
+				BackHome();
+			Assert.True(w.RunUntil(() => w.TopPage is MainPage), "not back home from " + button.Name);
+		}
+	}
+
 	// job 16: stamina for gold from the top bar: the price of the day's first buy is taken, the stamina added
 	[Fact]
 	public void BuyStaminaWithGold()
@@ -119,26 +140,32 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.Equal(1, Me.MilkStock);
 	}
 
-	// job 18: a world chat line goes to the server and comes back in the page's text
+	// job 18: a world chat line goes to the server and comes back in the page's text; an empty line is not sent,
+	// nor a second line within the wait; the window's close button returns home
 	[Fact]
 	public void SendWorldChat()
 	{
 		w.Click("ChatButton");
 		// the list shows once the window's opening tween has ended
 		Assert.True(w.RunUntil(() => GameObject.Find("SendButton") != null && GameObject.Find("ChatContent") != null), "the chat page did not show");
+		int sent = Count("chat/addDialog");
+		GameObject.Find("ChatInput").GetComponentInChildren<UIInput>().value = "  ";
+		w.Click("SendButton");
+		w.RunFor(0.5f);
+		Assert.Equal(sent, Count("chat/addDialog"));
+
 		GameObject.Find("ChatInput").GetComponentInChildren<UIInput>().value = "hello all";
 		w.Click("SendButton");
 		UILabel text = GameObject.Find("ChatContent").GetComponentInChildren<UILabel>();
 		Assert.True(w.RunUntil(() => text.text.Contains("hello all")), "the line did not show");
-		Assert.Contains(w.Requests, r => r == "chat/addDialog");
+		Assert.Equal(sent + 1, Count("chat/addDialog"));
 
-		// a second line within the wait is not sent
-		int sent = Count("chat/addDialog");
 		GameObject.Find("ChatInput").GetComponentInChildren<UIInput>().value = "again";
 		w.Click("SendButton");
 		w.RunFor(0.5f);
-		Assert.Equal(sent, Count("chat/addDialog"));
-		Main.Instance.PageManager.PopPage();
+		Assert.Equal(sent + 1, Count("chat/addDialog"));
+		w.Click("ChatPageContents/ChatButton");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the chat did not close");
 	}
 
 	// job 88: the typed "timescale" command scales the game's time until "ts 1"; an unknown command is not run
