@@ -1,4 +1,5 @@
-// Stands in for the portal's start-up services: invite codes at first entry and binding a guest account to a portal account.
+// Stands in for the portal's start-up services: invite codes at first entry and binding a guest account to a portal account;
+// and the game server's log of the app leaving and resuming.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -34,7 +35,7 @@ namespace GameServer
 				["CreatedTime"] = created.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
 				["InvitePlayerCounts"] = m_InvitedBy.Values.Count(id => id == account.Id),
 				["InvitePlayerRewardRecord"] = "", ["InvitationRewardRecord"] = "",
-				["HasInputCode"] = m_InvitedBy.ContainsKey(account.Id) ? 1 : 0, ["HasSendMail"] = 0,
+				["HasInputCode"] = HasInputCode(account.Id), ["HasSendMail"] = m_InviteMailSent.Contains(account.Id) ? 1 : 0,
 			};
 		}
 
@@ -50,6 +51,73 @@ namespace GameServer
 				return new JsonObject { ["result"] = false, ["msg"] = "code already entered" };
 			m_InvitedBy[session.AccountId] = inviter.Id;
 			return new JsonObject { ["result"] = true, ["msg"] = "" };
+		}
+
+		// the "code entered" flag an account's client set (login/updateInviteCodeHasInputCode), over the code it entered
+		readonly Dictionary<long, int> m_HasInputCode = new Dictionary<long, int>();
+		// accounts whose invite mail was sent, accounts whose player reached the invite level
+		readonly HashSet<long> m_InviteMailSent = new HashSet<long>();
+		public readonly HashSet<long> InviteLevelComplete = new HashSet<long>();
+		// sessions whose app is in the background (login/leavegamelog)
+		readonly HashSet<string> m_Away = new HashSet<string>();
+
+		int HasInputCode(long account)
+		{
+			int flag;
+			return m_HasInputCode.TryGetValue(account, out flag) ? flag : m_InvitedBy.ContainsKey(account) ? 1 : 0;
+		}
+
+		// the account of the session, when code is its invite code
+		Account OwnCode(Session session, string code)
+		{
+			Account account = FindAccount(session.AccountId);
+			return account != null && account.InviteCode == code ? account : null;
+		}
+
+		[Route("login/updateInviteCodeHasInputCode")]
+		JsonNode UpdateInviteCodeHasInputCode(JsonObject data, Player player, Session session)
+		{
+			Account account = OwnCode(session, Text(data, "CodeToUpdate"));
+			if (account == null)
+				return new JsonObject { ["result"] = false, ["msg"] = "no such code" };
+			m_HasInputCode[account.Id] = (int)Long(data, "InviteCodeHasInputCode");
+			return new JsonObject { ["result"] = true, ["msg"] = "" };
+		}
+
+		[Route("login/updateInviteCodeInputLevelComplete")]
+		JsonNode UpdateInviteCodeInputLevelComplete(JsonObject data, Player player, Session session)
+		{
+			if (Long(data, "UserID") != session.AccountId)
+				return new JsonObject { ["result"] = false, ["msg"] = "not this account" };
+			InviteLevelComplete.Add(session.AccountId);
+			return new JsonObject { ["result"] = true, ["msg"] = "" };
+		}
+
+		// the invite mail (a promotion reward) was sent: once an account
+		[Route("login/setICHasSendMail")]
+		JsonNode SetICHasSendMail(JsonObject data, Player player, Session session)
+		{
+			Account account = OwnCode(session, Text(data, "CodeToUpdate"));
+			if (account == null || !m_InviteMailSent.Add(account.Id))
+				return new JsonObject { ["result"] = false, ["msg"] = account == null ? "no such code" : "already sent" };
+			return new JsonObject { ["result"] = true, ["msg"] = "" };
+		}
+
+		// the app went to the background: the time online so far is counted and the count stops until it resumes
+		[Route("login/leavegamelog")]
+		JsonNode LeaveGameLog(JsonObject data, Player player, Session session)
+		{
+			if (m_Away.Add(session.Id))
+				player.OnlineTotal += Now() - session.OnlineStart;
+			return Ok();
+		}
+
+		[Route("login/resumeGameLog")]
+		JsonNode ResumeGameLog(JsonObject data, Player player, Session session)
+		{
+			if (m_Away.Remove(session.Id))
+				session.OnlineStart = Now();
+			return Ok();
 		}
 
 		// An account that logged in from another device before (for a test: e.g. the friend whose invite code a new

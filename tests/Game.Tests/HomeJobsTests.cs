@@ -187,6 +187,35 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.False(w.Type("nosuchcommand"));
 	}
 
+	// the app going to the background logs the leave, and the server counts the time online up to it; coming back
+	// logs the resume
+	[Fact]
+	public void LeavingAndResumingTheAppAreLogged()
+	{
+		long online = Me.OnlineTotal;
+		w.RunFor(1.1f);
+		EngineLoop.SendApplicationPause(true);
+		Assert.True(w.RunUntil(() => Me.OnlineTotal > online), "the time online was not counted");
+		Assert.Contains("login/leavegamelog", w.Requests);
+		EngineLoop.SendApplicationPause(false);
+		Assert.True(w.RunUntil(() => w.Requests.Contains("login/resumeGameLog")), "no resume");
+		Assert.Equal(GameApp.Instance.GetMachineID(), (string)w.Server.Received.Last(r => r.Key == "login/resumeGameLog").Value["mid"]);
+	}
+
+	// job 87: the typed "notification" command schedules a notification through the platform's notifier and
+	// "nt dump" shows what that notifier keeps (on this platform: none, as its answer says)
+	[Fact]
+	public void TypedNotificationCommands()
+	{
+		Assert.True(w.Type("notification add 9 hello 60"));
+		Assert.Contains("LocalNotificationController.Send(9, \"hello\"", CommandLine.log);
+		Assert.Contains("It is not supported to send a loacal notification in this platform", CommandLine.log);
+		Assert.True(w.Type("nt dump"));
+		Assert.Contains("It is not supported to dump loacal notifications in this platform", CommandLine.log);
+		Assert.True(w.Type("nt"));
+		Assert.Contains("Usage: notification {add", CommandLine.log);
+	}
+
 	// job 86: on the settings' sound tab "-" lowers the music volume a step
 	[Fact]
 	public void SettingsLowerTheMusic()
