@@ -84,24 +84,34 @@ namespace GameServer
 				return new JsonObject { ["result"] = false, ["msg"] = "no guild" };
 			if (content.Length == 0)
 				return new JsonObject { ["result"] = false, ["msg"] = "empty" };
-			m_Chats.Add(new JsonObject
-			{
-				["SerialID"] = ++m_ChatSerial, ["ChannelType"] = type, ["ChannelID"] = type == ChatGuild ? player.GuildId : 0, ["AccountID"] = player.Id,
-				["Sentence"] = content, ["Name"] = player.Name, ["Level"] = player.Level,
-			});
-			if (m_Chats.Count > ChatKeep)
-				m_Chats.RemoveAt(0);
+			Say(player, type, content);
 			return new JsonObject { ["result"] = true, ["msg"] = "", ["list"] = ChatsAfter(player, Long(data, "sid")) };
+		}
+
+		// A chat line of a player (also for a test: a line of another player) in channel type 0 (world) or 1 (guild).
+		public void Say(Player player, int type, string content)
+		{
+			lock (m_Chats)
+			{
+				m_Chats.Add(new JsonObject
+				{
+					["SerialID"] = ++m_ChatSerial, ["ChannelType"] = type, ["ChannelID"] = type == ChatGuild ? player.GuildId : 0, ["AccountID"] = player.Id,
+					["Sentence"] = content, ["Name"] = player.Name, ["Level"] = player.Level,
+				});
+				if (m_Chats.Count > ChatKeep)
+					m_Chats.RemoveAt(0);
+			}
 		}
 
 		// the world lines and the lines of the player's guild after a serial number
 		JsonArray ChatsAfter(Player player, long serial)
 		{
 			JsonArray list = new JsonArray();
-			foreach (JsonObject line in m_Chats)
-				if ((long)line["SerialID"] > serial
-					&& ((int)line["ChannelType"] == ChatWorld || (long)line["ChannelID"] == player.GuildId))
-					list.Add(line.DeepClone());
+			lock (m_Chats)
+				foreach (JsonObject line in m_Chats)
+					if ((long)line["SerialID"] > serial
+						&& ((int)line["ChannelType"] == ChatWorld || (long)line["ChannelID"] == player.GuildId))
+						list.Add(line.DeepClone());
 			return list;
 		}
 

@@ -168,6 +168,56 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the chat did not close");
 	}
 
+	// job 18: the guild channel of a player in no guild says so, and nothing can be sent there
+	[Fact]
+	public void GuildChannelWithoutAGuild()
+	{
+		w.Click("ChatButton");
+		Assert.True(w.RunUntil(() => GameObject.Find("ChatContent") != null && GameObject.Find("Ani_Top/AllBtns") != null), "the chat page did not show");
+		EngineLoop.RunFrames(2);
+		w.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		// the second tab of the title bar: guild
+		GameObject.Find("Ani_Top/AllBtns").transform.GetChild(1).gameObject.SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => GameObject.Find("SendButton") == null), "the send button stayed");
+		Assert.Equal("You are in no guild.", GameObject.Find("ChatPageContents/Windows/Msg").GetComponent<UILabel>().text);
+		w.Click("ChatPageContents/ChatButton");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the chat did not close");
+	}
+
+	// job 18: tapping another player's name in the chat opens the name pop-up; its friend button invites them
+	[Fact]
+	public void ChatNameInvitesAFriend()
+	{
+		GameServer.Player zed = w.Server.AddPlayer("Zed");
+		w.Server.Say(zed, 0, "anyone there?");
+		w.Click("ChatButton");
+		Assert.True(w.RunUntil(() => GameObject.Find("ChatContent") != null), "the chat page did not show");
+		UILabel text = GameObject.Find("ChatContent").GetComponentInChildren<UILabel>();
+		// the page's lines come with the chat's next poll
+		Assert.True(w.RunUntil(() => text.text.Contains("anyone there?"), 30f), "the line did not come");
+		// where the name is: a point of the text whose link is Zed's
+		Vector3[] corners = text.localCorners;
+		Vector3? at = null;
+		for (float y = corners[1].y - 1; at == null && y > corners[0].y; y -= 3)
+			for (float x = corners[0].x + 1; at == null && x < corners[2].x; x += 3)
+			{
+				Vector3 p = text.transform.TransformPoint(new Vector3(x, y, 0));
+				string url = text.GetUrlAtPosition(p);
+				if (url != null && url.StartsWith(zed.Id + ":"))
+					at = p;
+			}
+		Assert.NotNull(at);
+		UICamera.lastWorldPosition = at.Value;
+		w.Click("ChatContent");
+		Assert.True(w.RunUntil(() => GameObject.Find("PopList") != null), "no pop-up");
+		Assert.Equal("Zed", GameObject.Find("PopList/Name").GetComponent<UILabel>().text);
+		w.Click("PopList/Friend");
+		Assert.True(w.RunUntil(() => zed.Inviters.Contains(Me.Id)), "no invitation");
+		Assert.True(w.RunUntil(() => GameObject.Find("PopList") == null), "the pop-up stayed");
+		w.Click("ChatPageContents/ChatButton");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the chat did not close");
+	}
+
 	// job 88: the typed "timescale" command scales the game's time until "ts 1"; an unknown command is not run
 	[Fact]
 	public void TypedTimeScaleCommand()
