@@ -280,14 +280,20 @@ namespace GameServer
 
 		// ---- settings page: promotion rewards, issue reports ----
 
-		// Rewards for liking the fan page / rating the app: 0 = given, 1 = already claimed.
+		// Rewards for liking the fan page / rating the app: 0 = given (by mail: the client fetches its inbox then),
+		// 1 = already claimed. The reward, 20 gold, is chosen.
+		const int PromoGold = 20, MailGold = 4;
+
 		[Route("promo/getPromoReward")]
 		JsonNode PromoReward(JsonObject data, Player player, Session session)
 		{
 			string activity = Text(data, "activityID");
 			if (activity.Length == 0)
 				return new JsonObject { ["result"] = 3 };
-			return new JsonObject { ["result"] = player.PromoClaimed.Add(activity) ? 0 : 1 };
+			if (!player.PromoClaimed.Add(activity))
+				return new JsonObject { ["result"] = 1 };
+			Post(player, "Thank you", "A reward for your support.", MailGold, 0, PromoGold);
+			return new JsonObject { ["result"] = 0 };
 		}
 
 		// Keeps the report; the client opens url?data to let the player write it.

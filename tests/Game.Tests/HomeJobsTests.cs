@@ -319,7 +319,8 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "not back home");
 	}
 
-	// job 86: rating the app from the information tab is rewarded once; the second time says so
+	// job 86: rating the app from the information tab is rewarded once (by mail: job 15, the mail button's badge
+	// counts it); the second time says so
 	[Fact]
 	public void RatingTheAppIsRewardedOnce()
 	{
@@ -334,6 +335,9 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.Single(Me.PromoClaimed);
 		w.Click("MsgOkButton");
 		BackHome();
+		// the reward came by mail: the mail button's badge counts it
+		Assert.Contains(Me.Mails, m => m.Kind == 4 && m.Amount == 20);
+		Assert.True(w.RunUntil(() => GameObject.Find("OnMailViewerPage/BottomStater(Clone)/Background").GetComponent<UISprite>().enabled), "no badge on the mail button");
 	}
 
 	// job 86: reporting an issue from the information tab sends the player's details and opens the report page

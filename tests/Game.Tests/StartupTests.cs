@@ -257,7 +257,7 @@ public class StartupTests
 	}
 
 	// rename from the settings' information tab: the player's own name is refused by the server's check; the
-	// first rename is free, the second costs gold and without it the page says so
+	// first rename is free, the second costs gold: without it the page says so, with it the gold of the reply is kept
 	[Fact]
 	public void RenameFromTheInformationTab()
 	{
@@ -291,6 +291,21 @@ public class StartupTests
 			w.Click("MsgOkButton");
 			Assert.True(w.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5001111))), "too little gold was not said");
 			Assert.IsNotType<UIPlayerNameInput>(w.TopPage);
+			w.Click("MsgCancelButton");
+
+			// with the gold: the server takes the price and the client keeps the gold the reply gives
+			GameServer.Player me = w.Server.FindPlayerNamed("Hank");
+			me.Gold = 150;
+			PlayerData.Instance.GoldCoin = 150;
+			w.Click("renameBtn");
+			w.Click("MsgOkButton");
+			SetInput(w, "NameInput", "Hugo");
+			w.Click("NameOkBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => PlayerData.Instance.Name == "Hugo"), "not renamed again");
+			Assert.Equal(50, me.Gold);
+			Assert.Equal(50, PlayerData.Instance.GoldCoin);
+			Assert.Equal(2, PlayerData.Instance.RenameTimes);
 		}
 	}
 
