@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Game;
+using UnityEngine;
 using Xunit;
 
 public class CardMoreJobsTests : IClassFixture<CardWorld>
@@ -38,6 +39,17 @@ public class CardMoreJobsTests : IClassFixture<CardWorld>
 		bool done = false;
 		GameApp.Instance.MsgHandler.GetCardAlbum(msg => done = true);
 		Assert.True(World.RunUntil(() => done), "the album did not arrive");
+	}
+
+	// back to the MainPage, ready for a click
+	void AtMainPage()
+	{
+		if (!(World.TopPage is MainPage))
+		{
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
+		}
+		Assert.True(World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f), "a click is still pending");
 	}
 
 	int Held(int infoId)
@@ -126,28 +138,25 @@ public class CardMoreJobsTests : IClassFixture<CardWorld>
 		Self.SilverCoin += 300;
 		Self.GoldCoin += 50;
 		long silver = Self.SilverCoin, gold = Self.GoldCoin;
+		AtMainPage();
+		// the masteries button is in the strengthen button's drawer
+		World.Click("OnStrengthen");
+		World.Click("OnMasteriesPage");
+		Assert.True(World.RunUntil(() => GameObject.Find("MasteriesABall(Clone)") != null), "the masteries board did not show its balls");
+		World.Click("MasteriesABall(Clone)");
 		for (int level = 1; level <= 2; level++)
 		{
-			bool? ok = null;
-			GameApp.Instance.MsgHandler.MasteriesLevelUp(1, Ball, r => ok = r);
-			Assert.True(World.RunUntil(() => ok.HasValue), "no reply");
-			Assert.True(ok.Value);
-			Assert.Equal(level, Self.getMasteriesLevel(Ball));
+			World.Click("UpgradeBtn");
+			Assert.True(World.RunUntil(() => Self.getMasteriesLevel(Ball) == level), "the ball did not rise to level " + level);
 		}
 		Assert.Equal(2, Self.CardAlbum[points].Amount);
 		Assert.Equal(silver - 300, Self.SilverCoin);
+		// the ball has no level 3: the pop-up hides its upgrade button
+		Assert.True(World.RunUntil(() => GameObject.Find("UpgradeBtn") == null), "the upgrade stayed offered");
 
-		// the ball has no level 3
-		bool? refused = null;
-		GameApp.Instance.MsgHandler.MasteriesLevelUp(1, Ball, r => refused = r);
-		Assert.True(World.RunUntil(() => refused.HasValue), "no reply");
-		Assert.False(refused.Value);
-
-		bool? reset = null;
-		GameApp.Instance.MsgHandler.MasteriesReset(1, r => reset = r);
-		Assert.True(World.RunUntil(() => reset.HasValue), "no reply");
-		Assert.True(reset.Value);
-		Assert.Equal(0, Self.getMasteriesLevel(Ball));
+		World.Click("ResetBtn");
+		World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => Self.getMasteriesLevel(Ball) == 0), "the masteries were not reset");
 		Assert.Equal(gold - 50, Self.GoldCoin);
 		Assert.Equal(10, Held(SpeedPoints));
 	}
