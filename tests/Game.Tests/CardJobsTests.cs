@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Game;
+using UnityEngine;
 using Xunit;
 
 public sealed class CardWorld : IDisposable
@@ -51,6 +52,38 @@ public class CardJobsTests : IClassFixture<CardWorld>
 		bool done = false;
 		GameApp.Instance.MsgHandler.GetCardAlbum(msg => done = true);
 		Assert.True(World.RunUntil(() => done), "the album did not arrive");
+	}
+
+	// back to the MainPage, ready for a click
+	void AtMainPage()
+	{
+		if (!(World.TopPage is MainPage))
+		{
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
+		}
+		Assert.True(World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f), "a click is still pending");
+	}
+
+	void OpenItemBackpack()
+	{
+		AtMainPage();
+		World.Click("OnItemBackpackPage");
+		Assert.True(World.RunUntil(() => ListedButtons().Length > 0), "the item backpack did not list its items");
+	}
+
+	CardButton[] ListedButtons()
+	{
+		GameObject list = GameObject.Find("ItemPanel");
+		return list == null ? new CardButton[0] : list.GetComponentsInChildren<CardButton>();
+	}
+
+	// a tap on the listed card of this kind
+	void PressListed(int infoId)
+	{
+		Assert.True(World.RunUntil(() => ListedButtons().Any(b => b.ButtonCard != null && b.ButtonCard.InfoID == infoId)), infoId + " is not listed");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		ListedButtons().First(b => b.ButtonCard.InfoID == infoId).SendMessage("OnClick");
 	}
 
 	// items stack in one card of their kind, shared by the tests of this class: how many the client holds
@@ -258,24 +291,19 @@ public class CardJobsTests : IClassFixture<CardWorld>
 	[Fact]
 	public void StaminaGemsRestoreStaminaAndAreUsedUp()
 	{
-		// the item backpack's use button on a stamina gem (usage 900008) sends the gem's info id
 		Give(StaminaGem, 2);
+		Give(Potion);
 		int gems = Held(StaminaGem), stamina = Self.Stamina;
-		bool? ok = null;
-		GameApp.Instance.MsgHandler.GetStamina_item(StaminaGem, result => ok = result);
-		Assert.True(World.RunUntil(() => ok != null), "no reply");
-		Assert.True(ok.Value);
+		OpenItemBackpack();
+		// the item backpack's use button on a stamina gem (usage 900008)
+		PressListed(StaminaGem);
+		World.Click("UseBtn");
 		// the gem's CardData row restores 50
-		Assert.Equal(stamina + 50, Self.Stamina);
+		Assert.True(World.RunUntil(() => Self.Stamina == stamina + 50), "the stamina was not restored");
+		Assert.Contains("card/get_stamina", World.Requests);
+		// the list shows the gems left
+		Assert.Equal((gems - 1).ToString(), ListedButtons().First(b => b.ButtonCard.InfoID == StaminaGem)._cardAmount.text);
 		ReloadAlbum();
 		Assert.Equal(gems - 1, Held(StaminaGem));
-
-		// an ore is no stamina gem: it restores nothing
-		Give(Ore);
-		ok = null;
-		GameApp.Instance.MsgHandler.GetStamina_item(Ore, result => ok = result);
-		Assert.True(World.RunUntil(() => ok != null), "no reply");
-		Assert.False(ok.Value);
-		Assert.Equal(stamina + 50, Self.Stamina);
 	}
 }

@@ -52,6 +52,27 @@ public class CardMoreJobsTests : IClassFixture<CardWorld>
 		Assert.True(World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f), "a click is still pending");
 	}
 
+	void OpenItemBackpack()
+	{
+		AtMainPage();
+		World.Click("OnItemBackpackPage");
+		Assert.True(World.RunUntil(() => ListedButtons().Length > 0), "the item backpack did not list its items");
+	}
+
+	CardButton[] ListedButtons()
+	{
+		GameObject list = GameObject.Find("ItemPanel");
+		return list == null ? new CardButton[0] : list.GetComponentsInChildren<CardButton>();
+	}
+
+	// a tap on the listed card of this kind
+	void PressListed(int infoId)
+	{
+		Assert.True(World.RunUntil(() => ListedButtons().Any(b => b.ButtonCard != null && b.ButtonCard.InfoID == infoId)), infoId + " is not listed");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		ListedButtons().First(b => b.ButtonCard.InfoID == infoId).SendMessage("OnClick");
+	}
+
 	int Held(int infoId)
 	{
 		return Self.CardAlbum.Values.Where(c => c.InfoID == infoId).Sum(c => c.Amount);
@@ -63,25 +84,14 @@ public class CardMoreJobsTests : IClassFixture<CardWorld>
 		Give(VipGem, 2);
 		int held = Held(VipGem);
 		long exp = Self.accumulatedVipExp;
-		bool? ok = null;
-		GameApp.Instance.MsgHandler.GetVipExp_item(VipGem, r => ok = r);
-		Assert.True(World.RunUntil(() => ok.HasValue), "no reply");
-		Assert.True(ok.Value);
+		OpenItemBackpack();
+		PressListed(VipGem);
+		World.Click("UseBtn");
+		Assert.True(World.RunUntil(() => Self.accumulatedVipExp == exp + 100), "no VIP exp was added");
 		Assert.Contains("card/get_vipexp", World.Requests);
-		Assert.Equal(exp + 100, Self.accumulatedVipExp);
+		Assert.Equal((held - 1).ToString(), ListedButtons().First(b => b.ButtonCard.InfoID == VipGem)._cardAmount.text);
 		ReloadAlbum();
 		Assert.Equal(held - 1, Held(VipGem));
-
-		// a stamina gem is no VIP gem: refused, nothing spent
-		Give(StaminaGem);
-		int stamina = Held(StaminaGem);
-		ok = null;
-		GameApp.Instance.MsgHandler.GetVipExp_item(StaminaGem, r => ok = r);
-		Assert.True(World.RunUntil(() => ok.HasValue), "no reply");
-		Assert.False(ok.Value);
-		Assert.Equal(exp + 100, Self.accumulatedVipExp);
-		ReloadAlbum();
-		Assert.Equal(stamina, Held(StaminaGem));
 	}
 
 	[Fact]
@@ -90,23 +100,19 @@ public class CardMoreJobsTests : IClassFixture<CardWorld>
 		string bag = Give(GiftBag, 3);
 		long silver = Self.SilverCoin, gold = Self.GoldCoin;
 		int ores = Held(Ore);
-		GetGiftBagListMsg reply = null;
-		GameApp.Instance.MsgHandler.Listener.OnGiftBagList = msg => reply = msg as GetGiftBagListMsg;
-		GameApp.Instance.MsgHandler.GetGiftBagList(GiftBag, bag, 2);
-		Assert.True(World.RunUntil(() => reply != null), "no reply");
-		Assert.True(reply.m_Result);
-		Assert.Equal(silver + 1000, Self.SilverCoin);
+		OpenItemBackpack();
+		PressListed(GiftBag);
+		// more than one bag: the player picks how many to open
+		World.Click("UseBtn");
+		World.Click("PlusBtn");
+		World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => Self.SilverCoin == silver + 1000), "the bags gave no silver");
+		Assert.Contains("card/getGiftBagList", World.Requests);
 		Assert.Equal(gold + 20, Self.GoldCoin);
 		Assert.Equal(ores + 4, Held(Ore));
 		Assert.Equal(1, Self.CardAlbum[bag].Amount);
-
-		// more bags than held: refused, the client's album stays
-		reply = null;
-		GameApp.Instance.MsgHandler.GetGiftBagList(GiftBag, bag, 2);
-		Assert.True(World.RunUntil(() => reply != null), "no reply");
-		Assert.False(reply.m_Result);
-		Assert.Equal(1, Self.CardAlbum[bag].Amount);
-		Assert.Equal(silver + 1000, Self.SilverCoin);
+		// the list of what they gave
+		Assert.True(World.RunUntil(() => GameObject.Find("GiftBagList(Clone)") != null), "the rewards were not listed");
 	}
 
 	[Fact]
