@@ -147,9 +147,28 @@ public class CardJobsTests : IClassFixture<CardWorld>
 		string target = Give(Blade);
 		string potions = Give(Potion, 5);
 		int held = Held(Potion);
-		// the level-up page sends the amounts of its four potion slots, the 810110 slot last
-		GameApp.Instance.MsgHandler.UseCard(target, 0, 0, 0, 3);
+		// a card rises no higher than its player
+		World.Server.PlayerNamed("Carder").Level = 10;
+		Self.Level = 10;
+		// the item backpack's use button on an EXP potion (usage 900001) opens the level-up page
+		OpenItemBackpack();
+		PressListed(Potion);
+		World.Click("UseBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find(target) != null), "the level-up page did not list the card");
+		World.Click(target);
+		// the small potion's button (slot 0): each tap drinks one, 100 exp
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject drink = GameObject.Find("Button0");
+			drink.SendMessage("OnPress", true);
+			drink.SendMessage("OnPress", false);
+			drink.SendMessage("OnClick");
+		}
+		Assert.Equal((held - 3).ToString(), GameObject.Find("Button0/Amount").GetComponent<UILabel>().text);
+		// closing the page sends what was drunk
+		World.Click("CloseButton");
 		Assert.True(World.RunUntil(() => Self.CardAlbum[target].Level == 3), "the card did not level up");
+		Assert.Contains("card/useCard", World.Requests);
 		Assert.Equal(0, Self.CardAlbum[target].Exp);
 		Assert.Equal(held - 3, Self.CardAlbum[potions].Amount);
 	}
