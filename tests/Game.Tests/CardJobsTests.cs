@@ -263,12 +263,19 @@ public class CardJobsTests : IClassFixture<CardWorld>
 	{
 		string target = Give(Spear);
 		string crystals = Give(Crystal, 3);
-		int held = Held(Crystal);
-		bool? ok = null;
-		GameApp.Instance.MsgHandler.CardToFragment(target, 2, (result, msg) => ok = result);
-		Assert.True(World.RunUntil(() => ok != null), "no reply");
-		Assert.True(ok.Value);
-		Assert.Equal(2, Self.fragment[290102]);
+		int held = Held(Crystal), fragments = Self.fragment[290102];
+		// the item backpack's use button on a soul crystal (usage 900015) opens the soul convert page
+		OpenItemBackpack();
+		PressListed(Crystal);
+		World.Click("UseBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find(target) != null), "the soul convert page did not list the hero");
+		World.Click(target);
+		World.Click("Button1st");
+		World.Click("Button1st");
+		// closing the page sends what was added
+		World.Click("CloseButton");
+		Assert.True(World.RunUntil(() => Self.fragment[290102] == fragments + 2), "no fragments were added");
+		Assert.Contains("card/card_to_fragment", World.Requests);
 		Assert.Equal(held - 2, Self.CardAlbum[crystals].Amount);
 	}
 
