@@ -298,20 +298,22 @@ public class CardJobsTests : IClassFixture<CardWorld>
 	}
 
 	[Fact]
-	public void FormingATeamStoresItsMembersAndRefusesItems()
+	public void AutoFillingATeamPutsTheStrongestGeneralsInItAndStoresIt()
 	{
-		string a = Give(Blade), b = Give(Archer), ore = Give(Ore);
-		FormCardGroupResult? result = null;
-		MessageHandler.Instance.Listener.OnFormCardGroup = msg => result = ((FormCardGroupMsg)msg).m_Result;
-		GameApp.Instance.MsgHandler.FormCardGroup(1, new List<string> { a, b }, 0);
-		Assert.True(World.RunUntil(() => result != null), "no reply");
-		Assert.Equal(FormCardGroupResult.OK, result);
-		Assert.Contains("player/formCardGroup", World.Requests);
-
-		result = null;
-		GameApp.Instance.MsgHandler.FormCardGroup(2, new List<string> { a, ore }, 0);
-		Assert.True(World.RunUntil(() => result != null), "no reply");
-		Assert.Equal(FormCardGroupResult.Unknown, result);
+		// two strong heroes, stronger than the others held
+		string a = Give(Blade, 1, 20), b = Give(Archer, 1, 20);
+		AtMainPage();
+		World.Click("OnContingentPage");
+		Assert.True(World.RunUntil(() => GameObject.Find("GroupCardButton(Clone)") != null), "the team page did not list the cards");
+		// auto-fill the team by power, then leave: the page sends the new team
+		World.Click("AutoBtn");
+		World.Click("LeftBtn");
+		Assert.True(World.RunUntil(() => World.Requests.Contains("player/formCardGroup")), "the team was not sent");
+		Assert.True(World.RunUntil(() => World.TopPage is MainPage), "the team page did not close");
+		List<string> team = Self.CardGroupList[Self.CurrentGroupID];
+		Assert.Contains(a, team);
+		Assert.Contains(b, team);
+		Assert.True(World.RunUntil(() => World.Server.PlayerNamed("Carder").Groups[Self.CurrentGroupID].Take(3).SequenceEqual(team.Take(3))), "the server kept another team");
 	}
 
 	[Fact]
