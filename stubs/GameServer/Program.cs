@@ -602,7 +602,7 @@ namespace GameServer
 			return new JsonObject
 			{
 				["account"] = p.Id, ["name"] = HexUtf8(p.Name), ["level"] = p.Level, ["exp"] = p.Exp,
-				["stamina"] = p.Stamina, ["staminaLastUpdateTime"] = p.StaminaTime, ["militarySaintLevel"] = 1,
+				["stamina"] = p.Stamina, ["staminaLastUpdateTime"] = p.StaminaTime, ["militarySaintLevel"] = p.SaintLevel,
 				["maxFriend"] = 10, ["maxCard"] = 10, ["silverCoin"] = p.Silver, ["goldCoin"] = p.Gold,
 				["friendshipValue"] = 0, ["elementType"] = p.Type, ["promotionTime"] = 0, ["cardGroupID"] = p.CardGroupId,
 				["onlineGiftReceiveTime"] = 0, ["onlineGiftStep"] = 0, ["onlineGiftStep_Vip"] = 0, ["onlineGift_Treasure"] = 0,

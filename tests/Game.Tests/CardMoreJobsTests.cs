@@ -116,23 +116,24 @@ public class CardMoreJobsTests : IClassFixture<CardWorld>
 	}
 
 	[Fact]
-	public void TheMilitarySaintTitleRisesToItsHighestLevelOnce()
+	public void TheMilitarySaintTitleRisesOnlyWithEnoughPower()
 	{
 		int level = Self.MilitarySaintLevel;
-		CheckMilitarySaintLevelUpMsg reply = null;
-		GameApp.Instance.MsgHandler.CheckMilitarySaintLevel(0, level, true, m => reply = m);
-		Assert.True(World.RunUntil(() => reply != null), "no reply");
+		AtMainPage();
+		World.Click("OnContingentPage");
+		World.Click("MilitarySaintBtn");
+		// Table/MilitarySaintLevel: level 1 needs no power to rise
+		World.Click("OkBtn");
+		Assert.True(World.RunUntil(() => Self.MilitarySaintLevel == level + 1), "the title did not rise");
 		Assert.Contains("player/checkSaintLevelUp", World.Requests);
-		// Table/MilitarySaintLevel: level 1 needs 0 exp to rise; its last row's level (2) is the highest
-		Assert.True(reply.m_Result);
-		Assert.True(reply.m_maxLevel);
-		Assert.Equal(2, Self.MilitarySaintLevel);
+		Assert.Equal(2, World.Server.PlayerNamed("Carder").SaintLevel);
 
-		reply = null;
-		GameApp.Instance.MsgHandler.CheckMilitarySaintLevel(5000, 2, true, m => reply = m);
-		Assert.True(World.RunUntil(() => reply != null), "no reply");
-		Assert.False(reply.m_Result);
-		Assert.Equal(2, Self.MilitarySaintLevel);
+		// level 2 needs 1000 power, more than the heroes on the list have: the page sends nothing
+		int sent = World.Requests.Count(r => r == "player/checkSaintLevelUp");
+		World.Click("OkBtn");
+		World.RunFor(1f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "player/checkSaintLevelUp"));
+		Assert.Equal(level + 1, Self.MilitarySaintLevel);
 	}
 
 	[Fact]
