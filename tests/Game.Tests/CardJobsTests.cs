@@ -317,6 +317,20 @@ public class CardJobsTests : IClassFixture<CardWorld>
 	}
 
 	[Fact]
+	public void ATeamMembersDetailsShowItsCard()
+	{
+		AtMainPage();
+		World.Click("OnContingentPage");
+		// a tap on a team member's name bar opens its details
+		World.Click("GroupPCName(Clone)");
+		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && GameObject.Find("CardInfoPageGeneral_1(Clone)") != null), "the details did not show");
+		Card shown = Self.CardAlbum.Values.First(c => c.Info.Name == GameObject.Find("InfoWindow/Name").GetComponent<UILabel>().text);
+		Assert.Equal(string.Format("{0}/{1}", shown.Level, shown.MaxLV), GameObject.Find("InfoWindow/Level").GetComponent<UILabel>().text);
+		Assert.Contains(shown.ID, Self.CardGroupList[Self.CurrentGroupID]);
+		Assert.Equal(FightingFormula.CardPower(shown, Self.MilitarySaintLevel).ToString(), GameObject.Find("InfoWindow/Power").GetComponent<UILabel>().text);
+	}
+
+	[Fact]
 	public void StaminaGemsRestoreStaminaAndAreUsedUp()
 	{
 		Give(StaminaGem, 2);
