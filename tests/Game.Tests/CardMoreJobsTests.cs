@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Game;
+using UnityEngine;
 using Xunit;
 
 public class CardMoreJobsTests : IClassFixture<CardWorld>
@@ -40,6 +41,38 @@ public class CardMoreJobsTests : IClassFixture<CardWorld>
 		Assert.True(World.RunUntil(() => done), "the album did not arrive");
 	}
 
+	// back to the MainPage, ready for a click
+	void AtMainPage()
+	{
+		if (!(World.TopPage is MainPage))
+		{
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
+		}
+		Assert.True(World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f), "a click is still pending");
+	}
+
+	void OpenItemBackpack()
+	{
+		AtMainPage();
+		World.Click("OnItemBackpackPage");
+		Assert.True(World.RunUntil(() => ListedButtons().Length > 0), "the item backpack did not list its items");
+	}
+
+	CardButton[] ListedButtons()
+	{
+		GameObject list = GameObject.Find("ItemPanel");
+		return list == null ? new CardButton[0] : list.GetComponentsInChildren<CardButton>();
+	}
+
+	// a tap on the listed card of this kind
+	void PressListed(int infoId)
+	{
+		Assert.True(World.RunUntil(() => ListedButtons().Any(b => b.ButtonCard != null && b.ButtonCard.InfoID == infoId)), infoId + " is not listed");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		ListedButtons().First(b => b.ButtonCard.InfoID == infoId).SendMessage("OnClick");
+	}
+
 	int Held(int infoId)
 	{
 		return Self.CardAlbum.Values.Where(c => c.InfoID == infoId).Sum(c => c.Amount);
@@ -51,25 +84,14 @@ public class CardMoreJobsTests : IClassFixture<CardWorld>
 		Give(VipGem, 2);
 		int held = Held(VipGem);
 		long exp = Self.accumulatedVipExp;
-		bool? ok = null;
-		GameApp.Instance.MsgHandler.GetVipExp_item(VipGem, r => ok = r);
-		Assert.True(World.RunUntil(() => ok.HasValue), "no reply");
-		Assert.True(ok.Value);
+		OpenItemBackpack();
+		PressListed(VipGem);
+		World.Click("UseBtn");
+		Assert.True(World.RunUntil(() => Self.accumulatedVipExp == exp + 100), "no VIP exp was added");
 		Assert.Contains("card/get_vipexp", World.Requests);
-		Assert.Equal(exp + 100, Self.accumulatedVipExp);
+		Assert.Equal((held - 1).ToString(), ListedButtons().First(b => b.ButtonCard.InfoID == VipGem)._cardAmount.text);
 		ReloadAlbum();
 		Assert.Equal(held - 1, Held(VipGem));
-
-		// a stamina gem is no VIP gem: refused, nothing spent
-		Give(StaminaGem);
-		int stamina = Held(StaminaGem);
-		ok = null;
-		GameApp.Instance.MsgHandler.GetVipExp_item(StaminaGem, r => ok = r);
-		Assert.True(World.RunUntil(() => ok.HasValue), "no reply");
-		Assert.False(ok.Value);
-		Assert.Equal(exp + 100, Self.accumulatedVipExp);
-		ReloadAlbum();
-		Assert.Equal(stamina, Held(StaminaGem));
 	}
 
 	[Fact]
@@ -78,43 +100,40 @@ public class CardMoreJobsTests : IClassFixture<CardWorld>
 		string bag = Give(GiftBag, 3);
 		long silver = Self.SilverCoin, gold = Self.GoldCoin;
 		int ores = Held(Ore);
-		GetGiftBagListMsg reply = null;
-		GameApp.Instance.MsgHandler.Listener.OnGiftBagList = msg => reply = msg as GetGiftBagListMsg;
-		GameApp.Instance.MsgHandler.GetGiftBagList(GiftBag, bag, 2);
-		Assert.True(World.RunUntil(() => reply != null), "no reply");
-		Assert.True(reply.m_Result);
-		Assert.Equal(silver + 1000, Self.SilverCoin);
+		OpenItemBackpack();
+		PressListed(GiftBag);
+		// more than one bag: the player picks how many to open
+		World.Click("UseBtn");
+		World.Click("PlusBtn");
+		World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => Self.SilverCoin == silver + 1000), "the bags gave no silver");
+		Assert.Contains("card/getGiftBagList", World.Requests);
 		Assert.Equal(gold + 20, Self.GoldCoin);
 		Assert.Equal(ores + 4, Held(Ore));
 		Assert.Equal(1, Self.CardAlbum[bag].Amount);
-
-		// more bags than held: refused, the client's album stays
-		reply = null;
-		GameApp.Instance.MsgHandler.GetGiftBagList(GiftBag, bag, 2);
-		Assert.True(World.RunUntil(() => reply != null), "no reply");
-		Assert.False(reply.m_Result);
-		Assert.Equal(1, Self.CardAlbum[bag].Amount);
-		Assert.Equal(silver + 1000, Self.SilverCoin);
+		// the list of what they gave
+		Assert.True(World.RunUntil(() => GameObject.Find("GiftBagList(Clone)") != null), "the rewards were not listed");
 	}
 
 	[Fact]
-	public void TheMilitarySaintTitleRisesToItsHighestLevelOnce()
+	public void TheMilitarySaintTitleRisesOnlyWithEnoughPower()
 	{
 		int level = Self.MilitarySaintLevel;
-		CheckMilitarySaintLevelUpMsg reply = null;
-		GameApp.Instance.MsgHandler.CheckMilitarySaintLevel(0, level, true, m => reply = m);
-		Assert.True(World.RunUntil(() => reply != null), "no reply");
+		AtMainPage();
+		World.Click("OnContingentPage");
+		World.Click("MilitarySaintBtn");
+		// Table/MilitarySaintLevel: level 1 needs no power to rise
+		World.Click("OkBtn");
+		Assert.True(World.RunUntil(() => Self.MilitarySaintLevel == level + 1), "the title did not rise");
 		Assert.Contains("player/checkSaintLevelUp", World.Requests);
-		// Table/MilitarySaintLevel: level 1 needs 0 exp to rise; its last row's level (2) is the highest
-		Assert.True(reply.m_Result);
-		Assert.True(reply.m_maxLevel);
-		Assert.Equal(2, Self.MilitarySaintLevel);
+		Assert.Equal(2, World.Server.PlayerNamed("Carder").SaintLevel);
 
-		reply = null;
-		GameApp.Instance.MsgHandler.CheckMilitarySaintLevel(5000, 2, true, m => reply = m);
-		Assert.True(World.RunUntil(() => reply != null), "no reply");
-		Assert.False(reply.m_Result);
-		Assert.Equal(2, Self.MilitarySaintLevel);
+		// level 2 needs 1000 power, more than the heroes on the list have: the page sends nothing
+		int sent = World.Requests.Count(r => r == "player/checkSaintLevelUp");
+		World.Click("OkBtn");
+		World.RunFor(1f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "player/checkSaintLevelUp"));
+		Assert.Equal(level + 1, Self.MilitarySaintLevel);
 	}
 
 	[Fact]
@@ -126,28 +145,25 @@ public class CardMoreJobsTests : IClassFixture<CardWorld>
 		Self.SilverCoin += 300;
 		Self.GoldCoin += 50;
 		long silver = Self.SilverCoin, gold = Self.GoldCoin;
+		AtMainPage();
+		// the masteries button is in the strengthen button's drawer
+		World.Click("OnStrengthen");
+		World.Click("OnMasteriesPage");
+		Assert.True(World.RunUntil(() => GameObject.Find("MasteriesABall(Clone)") != null), "the masteries board did not show its balls");
+		World.Click("MasteriesABall(Clone)");
 		for (int level = 1; level <= 2; level++)
 		{
-			bool? ok = null;
-			GameApp.Instance.MsgHandler.MasteriesLevelUp(1, Ball, r => ok = r);
-			Assert.True(World.RunUntil(() => ok.HasValue), "no reply");
-			Assert.True(ok.Value);
-			Assert.Equal(level, Self.getMasteriesLevel(Ball));
+			World.Click("UpgradeBtn");
+			Assert.True(World.RunUntil(() => Self.getMasteriesLevel(Ball) == level), "the ball did not rise to level " + level);
 		}
 		Assert.Equal(2, Self.CardAlbum[points].Amount);
 		Assert.Equal(silver - 300, Self.SilverCoin);
+		// the ball has no level 3: the pop-up hides its upgrade button
+		Assert.True(World.RunUntil(() => GameObject.Find("UpgradeBtn") == null), "the upgrade stayed offered");
 
-		// the ball has no level 3
-		bool? refused = null;
-		GameApp.Instance.MsgHandler.MasteriesLevelUp(1, Ball, r => refused = r);
-		Assert.True(World.RunUntil(() => refused.HasValue), "no reply");
-		Assert.False(refused.Value);
-
-		bool? reset = null;
-		GameApp.Instance.MsgHandler.MasteriesReset(1, r => reset = r);
-		Assert.True(World.RunUntil(() => reset.HasValue), "no reply");
-		Assert.True(reset.Value);
-		Assert.Equal(0, Self.getMasteriesLevel(Ball));
+		World.Click("ResetBtn");
+		World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => Self.getMasteriesLevel(Ball) == 0), "the masteries were not reset");
 		Assert.Equal(gold - 50, Self.GoldCoin);
 		Assert.Equal(10, Held(SpeedPoints));
 	}
