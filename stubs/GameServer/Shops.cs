@@ -19,6 +19,11 @@ namespace GameServer
 		public int RouletteCoin;
 		// peddler (1) and VIP shop (2) items bought: shop * 100 + item id % 100 -> count
 		public readonly Dictionary<int, int> FreeShopBought = new Dictionary<int, int>();
+		// peddler (1) and VIP shop (2): the group of Table/FreeShop on sale, the paid refreshes since the last free
+		// one, and the unix time of the next free refresh (0: due at once)
+		public readonly Dictionary<int, int> FreeShopGroup = new Dictionary<int, int>();
+		public readonly Dictionary<int, int> FreeShopResets = new Dictionary<int, int>();
+		public readonly Dictionary<int, long> FreeShopDeadline = new Dictionary<int, long>();
 	}
 
 	// The lucky roulette event: 12 slots, each [slot, type, card id, amount, score]; card 889997 is the bonus pool
@@ -394,6 +399,83 @@ namespace GameServer
 			JsonObject reply = new JsonObject { ["result"] = true, ["msg"] = "", ["purchaseCount"] = bought + 1, ["cards"] = cards };
 			reply[money == 1 ? "gold" : "silver"] = price;
 			return reply;
+		}
+
+		// ---- refreshing the peddler and VIP shop (store/purchaseProduct) ----
+
+		// ProductType: ResetShop 6 (peddler), ResetShop_Vip 7 (VIP shop); the other products are not sold here
+		const int ResetShopProduct = 6, ResetVipShopProduct = 7;
+		// PurchaseProductResult
+		const int ProductOk = 0, ProductNotEnough = 1, ProductError = -1;
+		// a free refresh comes every this long (chosen)
+		const int FreeShopRefreshSeconds = 3 * 3600;
+
+		// Once the free refresh is due the stock turns to the next group for nothing and the paid count starts over;
+		// before that a refresh costs MoreNum 100011 at the paid count + 1 in gold. Either way the items sell again.
+		[Route("store/purchaseProduct")]
+		JsonNode PurchaseProduct(JsonObject data, Player player, Session session)
+		{
+			int type = (int)Long(data, "type");
+			if (type != ResetShopProduct && type != ResetVipShopProduct)
+				return new JsonObject { ["result"] = ProductError, ["type"] = type, ["price"] = 0, ["msg"] = "not sold" };
+			int shop = type == ResetShopProduct ? FreedomShopKind : VipShopKind;
+			int resets, group;
+			long deadline;
+			player.FreeShopResets.TryGetValue(shop, out resets);
+			player.FreeShopGroup.TryGetValue(shop, out group);
+			player.FreeShopDeadline.TryGetValue(shop, out deadline);
+			int price = 0;
+			if (Now() >= deadline)
+			{
+				resets = 0;
+				deadline = Now() + FreeShopRefreshSeconds;
+			}
+			else
+			{
+				string[] prices = HomeRow("MoreNum", 100011);
+				price = prices == null ? 0 : Cell(prices, Math.Min(resets + 1, prices.Length - 1));
+				if (prices == null || player.Gold < price)
+					return new JsonObject { ["result"] = ProductNotEnough, ["type"] = type, ["price"] = 0, ["msg"] = "not enough gold" };
+				resets++;
+			}
+			// the groups of Table/FreeShop in turn
+			List<int> groups = HomeTable("FreeShop").Select(r => Cell(r, 3)).Distinct().OrderBy(g => g).ToList();
+			int next = groups.FirstOrDefault(g => g > group);
+			group = next != 0 ? next : groups.FirstOrDefault();
+			player.Gold -= price;
+			player.FreeShopResets[shop] = resets;
+			player.FreeShopGroup[shop] = group;
+			player.FreeShopDeadline[shop] = deadline;
+			foreach (int key in player.FreeShopBought.Keys.Where(k => k / 100 == shop).ToList())
+				player.FreeShopBought.Remove(key);
+			JsonObject feedback = new JsonObject
+			{
+				["groupId"] = group, ["resetCount"] = resets,
+				["deadline"] = DateTimeOffset.FromUnixTimeSeconds(deadline).ToString("o", CultureInfo.InvariantCulture),
+			};
+			return new JsonObject { ["result"] = ProductOk, ["type"] = type, ["price"] = price, ["feedback"] = feedback, ["msg"] = "" };
+		}
+
+		// PlayerAttr.Kind.freedomShop: -1 / 99 the groups, 0 / 100 the paid refreshes with the next free one, and
+		// 1-98 / 101-198 the items bought, of the peddler / VIP shop
+		const int AttrFreedomShop = 2;
+
+		static void AddShopAttrs(Player p, JsonObject attr)
+		{
+			JsonObject shop = new JsonObject();
+			foreach (int kind in new[] { FreedomShopKind, VipShopKind })
+			{
+				int block = (kind - 1) * 100, group, resets;
+				long deadline;
+				p.FreeShopGroup.TryGetValue(kind, out group);
+				p.FreeShopResets.TryGetValue(kind, out resets);
+				p.FreeShopDeadline.TryGetValue(kind, out deadline);
+				shop[(block - 1).ToString(CultureInfo.InvariantCulture)] = new JsonArray(group);
+				shop[block.ToString(CultureInfo.InvariantCulture)] = new JsonArray(resets, UnixText(deadline));
+			}
+			foreach (KeyValuePair<int, int> b in p.FreeShopBought)
+				shop[((b.Key / 100 - 1) * 100 + b.Key % 100).ToString(CultureInfo.InvariantCulture)] = new JsonArray(b.Value);
+			attr[AttrFreedomShop.ToString(CultureInfo.InvariantCulture)] = shop;
 		}
 
 		// ---- promo codes ----

@@ -167,32 +167,45 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		w.PageManager.PopPage();
 	}
 
-	// ---- job 47: the peddler (Table/FreeShop 4001: card 200101 for 50 gold) ----
+	// ---- job 47: the peddler (Table/FreeShop 4001: card 200101 for 50 gold; 4002: card 200102 for 3000 silver) ----
+
+	// the home screen's shop button opens the peddler with its rows
+	void OpenPeddler()
+	{
+		w.Click("OnPeddlerPage");
+		Assert.True(w.RunUntil(() => w.TopPage is PeddlerPage && GameObject.Find("peddlerItem_1") != null), "the peddler did not show its rows");
+	}
 
 	[Fact]
-	public void PeddlerItemSellsOnceForGoldAndIsRefusedWhenSoldOut()
+	public void PeddlerSellsEachRowOnceAndRefusesWhenSoldOutOrShort()
 	{
 		GiveGold(80);
+		Me.Silver = 100;
+		Self.SilverCoin = 100;
 		int cards = Self.CardAlbum.Count;
-		List<Card> got = null;
-		bool? ok = null;
-		Handler.Purchase(Shop.Freedom, 4001, (success, json, c) => { ok = success; got = c; });
-		Assert.True(w.RunUntil(() => ok != null), "no purchase reply");
-		Assert.True(ok.Value);
-		Assert.Equal(200101, Assert.Single(got).InfoID);
-		Assert.Equal(cards + 1, Self.CardAlbum.Count);
+		OpenPeddler();
+		Assert.Equal("50", GameObject.Find("peddlerItem_0/Price").GetComponent<UILabel>().text);
+		Assert.Equal("3000", GameObject.Find("peddlerItem_1/Price").GetComponent<UILabel>().text);
+
+		// the gold row: bought, the card comes, the row shows sold out
+		w.Click("peddlerItem_0/BuyBtn");
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
 		Assert.Equal(30, Self.GoldCoin);
 		Assert.Equal(30, Me.Gold);
-		Assert.Equal(1, Self.freedomShop[1]);
+		Assert.True(w.RunUntil(() => GameObject.Find("peddlerItem_0/Activity").activeSelf), "the row is not marked sold out");
+		Assert.Equal(0, GameObject.Find("peddlerItem_0/BuyBtn").GetComponent<UIButton>().onClick.Count);
 
-		// each item sells once: a second buy is refused and nothing is taken
-		ok = null;
-		GiveGold(80);
-		Handler.Purchase(Shop.Freedom, 4001, (success, json, c) => ok = success);
-		Assert.True(w.RunUntil(() => ok != null));
-		Assert.False(ok.Value);
-		Assert.Equal(80, Me.Gold);
+		// 100 silver is short of the silver row: the page says so and sends nothing
+		int sent = Count("store/purchase");
+		w.Click("peddlerItem_1/BuyBtn");
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no refusal shown");
+		w.RunFor(0.3f);
+		Assert.Equal(sent, Count("store/purchase"));
+		Assert.Equal(100, Me.Silver);
 		Assert.Equal(cards + 1, Self.CardAlbum.Count);
+		w.PageManager.PopPagesTo(0);
 	}
 
 	// ---- job 46: the VIP shop (Table/FreeShop 4002: card 200102 for 3000 silver) ----
