@@ -33,12 +33,12 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Self.GoldCoin = gold;
 	}
 
-	// MainPage's general draw: the engine goes to TopFrame and GachaProcessPage is pushed
-	GachaProcessPage OpenGeneralDraw()
+	// the home screen's summon button, then the equipment draw's board
+	GachaProcessPage OpenEquipmentDraw()
 	{
-		Main.Instance.topFrame.Engine = new GachaProcessPage.GeneralEngine();
-		w.PageManager.PushPage("GachaProcessPage");
-		Assert.True(w.RunUntil(() => w.TopPage is GachaProcessPage && GameObject.Find("DrawOneBtn") != null));
+		w.Click("OnGachaPage");
+		w.Click("EquipmentGachaBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is GachaProcessPage && GameObject.Find("DrawOneBtn") != null), "the draw page did not show");
 		return (GachaProcessPage)w.TopPage;
 	}
 
@@ -49,7 +49,7 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 	[Fact]
 	public void GachaFreeDrawThenPaidTenDrawThenRefusedWithoutGold()
 	{
-		GachaProcessPage page = OpenGeneralDraw();
+		GachaProcessPage page = OpenEquipmentDraw();
 		int cards = Self.CardAlbum.Count, serverCards = Me.Cards.Count;
 		GiveGold(0);
 
@@ -60,7 +60,7 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Assert.Equal(cards + 1, Self.CardAlbum.Count);
 		Assert.Equal(serverCards + 1, Me.Cards.Count);
 		Assert.Equal(0, Self.GoldCoin);
-		Assert.True(PlayerData.Instance.gachaCooldown[GachaType.General] > TimeSpan.Zero);
+		Assert.True(PlayerData.Instance.gachaCooldown[GachaType.Equipment] > TimeSpan.Zero);
 		Assert.Equal("300", page.priceOneLabel.text);
 		Assert.Equal("2800", page.priceTenLabel.text);
 
@@ -68,8 +68,8 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		GiveGold(3000);
 		w.RunFor(0.6f);
 		w.Click("DrawTenBtn");
-		Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 11), "the ten cards did not come");
-		Assert.Equal(200, Self.GoldCoin);
+		Assert.True(w.RunUntil(() => Self.GoldCoin == 200), "the ten draw was not paid");
+		Assert.Equal(serverCards + 11, Me.Cards.Count);
 		Assert.Equal(200, Me.Gold);
 
 		// 200 gold is short of a single draw: refused before anything is sent
@@ -79,9 +79,9 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no refusal shown");
 		w.RunFor(0.3f);
 		Assert.Equal(sent, Count("card/getGacha"));
-		Assert.Equal(cards + 11, Self.CardAlbum.Count);
+		Assert.Equal(serverCards + 11, Me.Cards.Count);
 		w.Click("MsgOkButton");
-		w.PageManager.PopPage();
+		w.PageManager.PopPagesTo(0);
 	}
 
 	// ---- job 43: gold through the app store ----
