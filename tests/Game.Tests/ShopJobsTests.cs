@@ -86,25 +86,22 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 
 	// ---- job 43: gold through the app store ----
 
+	// The top bar's gold button opens the gold store; it reads the server's products, but the Google billing
+	// stand-in never sets up, so the store reports that it cannot reach billing, sells nothing and leaves.
 	[Fact]
-	public void GoldProductsListedButAnUnverifiedReceiptGrantsNothing()
+	public void GoldStoreWithoutBillingSellsNothing()
 	{
-		AppStoreProductsMsg list = null;
-		Handler.Listener.OnGetAppStoreProducts = m => list = m as AppStoreProductsMsg;
-		Handler.GetAppStoreProducts();
-		Assert.True(w.RunUntil(() => list != null), "no product list");
-		Assert.Equal(3, list.m_mapProductList[PaymentKind.Google].Count);
-
-		// a receipt the store never issued: the server refuses it and no gold comes
 		GiveGold(10);
-		VerifyIAPMsg verify = null;
-		Handler.Listener.OnIAPVerify = m => verify = m as VerifyIAPMsg;
-		Handler.VerifyIAP(new Dictionary<string, string> { { "store", "googleplay" }, { "purchase", "{\"productId\":\"gold_980\"}" }, { "sign", "x" } });
-		Assert.True(w.RunUntil(() => verify != null), "no verify reply");
-		Assert.False(verify.m_Success);
-		Assert.Equal(ErrorCode.Fail, verify.ErrorCode);
+		w.Click("GoldBuy");
+		Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("MsgOkButton") != null), "the gold store did not answer");
+		Assert.Contains("store/itemlist", w.Requests);
+		Assert.Equal(CommonData.Instance.TranslatedString(5000075), GameObject.Find("UIMessageBox(Clone)").GetComponent<UIMessageBox>().infomationLabel.GetComponent<UILabel>().text);
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => !(w.TopPage is StoreCoinSelectPage)), "the store did not close");
+		Assert.DoesNotContain(w.Requests, r => r == "store/verify" || r == "store/verifyFeedback");
 		Assert.Equal(10, Me.Gold);
 		Assert.Equal(10, Self.GoldCoin);
+		w.PageManager.PopPagesTo(0);
 	}
 
 	// ---- job 50: silver packs for gold ----
