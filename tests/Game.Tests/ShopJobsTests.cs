@@ -36,10 +36,21 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 	// the home screen's summon button, then the equipment draw's board
 	GachaProcessPage OpenEquipmentDraw()
 	{
+		Home();
 		w.Click("OnGachaPage");
 		w.Click("EquipmentGachaBtn");
 		Assert.True(w.RunUntil(() => w.TopPage is GachaProcessPage && GameObject.Find("DrawOneBtn") != null), "the draw page did not show");
 		return (GachaProcessPage)w.TopPage;
+	}
+
+	// back on the home screen, as its home button leaves a page
+	void Home()
+	{
+		if (w.TopPage is MainPage)
+			return;
+		w.PageManager.PopPagesTo(0);
+		w.PageManager.PushPage("MainPage");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage && GameObject.Find("OnGachaPage") != null), "the home screen did not show");
 	}
 
 	int Count(string route) { return w.Requests.Count(r => r == route); }
@@ -92,13 +103,15 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 	public void GoldStoreWithoutBillingSellsNothing()
 	{
 		GiveGold(10);
+		Home();
+		int verified = w.Requests.Count(r => r == "store/verify" || r == "store/verifyFeedback");
 		w.Click("GoldBuy");
 		Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("MsgOkButton") != null), "the gold store did not answer");
 		Assert.Contains("store/itemlist", w.Requests);
 		Assert.Equal(CommonData.Instance.TranslatedString(5000075), GameObject.Find("UIMessageBox(Clone)").GetComponent<UIMessageBox>().infomationLabel.GetComponent<UILabel>().text);
 		w.Click("MsgOkButton");
 		Assert.True(w.RunUntil(() => !(w.TopPage is StoreCoinSelectPage)), "the store did not close");
-		Assert.DoesNotContain(w.Requests, r => r == "store/verify" || r == "store/verifyFeedback");
+		Assert.Equal(verified, w.Requests.Count(r => r == "store/verify" || r == "store/verifyFeedback"));
 		Assert.Equal(10, Me.Gold);
 		Assert.Equal(10, Self.GoldCoin);
 		w.PageManager.PopPagesTo(0);
@@ -169,6 +182,7 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 	// the home screen's shop button opens the peddler with its rows
 	void OpenPeddler()
 	{
+		Home();
 		w.Click("OnPeddlerPage");
 		Assert.True(w.RunUntil(() => w.TopPage is PeddlerPage && GameObject.Find("peddlerItem_1") != null), "the peddler did not show its rows");
 	}
