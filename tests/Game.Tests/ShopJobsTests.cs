@@ -219,30 +219,36 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		w.PageManager.PopPagesTo(0);
 	}
 
-	// ---- job 46: the VIP shop (Table/FreeShop 4002: card 200102 for 3000 silver) ----
+	// ---- job 48: the VIP shop (VIP 4: 1000 gold paid in; Table/FreeShop 4002: card 200102 for 3000 silver) ----
 
 	[Fact]
-	public void VipShopItemIsPaidInSilverAndRefusedWhenShort()
+	public void VipShopOpensFromItsButtonAtVip4AndSellsForSilver()
 	{
-		Me.Silver = 100;
-		Self.SilverCoin = 100;
-		bool? ok = null;
-		Handler.Purchase(Shop.VipShop, 4002, (success, json, c) => ok = success);
-		Assert.True(w.RunUntil(() => ok != null), "no purchase reply");
-		Assert.False(ok.Value);
-		Assert.Equal(100, Me.Silver);
-
+		Self.accumulatedGold = 1000;
 		Me.Silver = 5000;
 		Self.SilverCoin = 5000;
 		int cards = Self.CardAlbum.Count;
-		ok = null;
-		Handler.Purchase(Shop.VipShop, 4002, (success, json, c) => ok = success);
-		Assert.True(w.RunUntil(() => ok != null));
-		Assert.True(ok.Value);
-		Assert.Equal(2000, Self.SilverCoin);
-		Assert.Equal(2000, Me.Silver);
-		Assert.Equal(cards + 1, Self.CardAlbum.Count);
-		Assert.Equal(1, Self.freedomShop[102]);
+		try
+		{
+			w.PageManager.PopPagesTo(0);
+			w.PageManager.PushPage("MainPage");
+			w.Click("PrepaidVIPShopButton");
+			Assert.True(w.RunUntil(() => w.TopPage is VIPShopPage && GameObject.Find("peddlerItem_1") != null), "the VIP shop did not show its rows");
+			Assert.Equal("3000", GameObject.Find("peddlerItem_1/Price").GetComponent<UILabel>().text);
+
+			w.Click("peddlerItem_1/BuyBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
+			Assert.Equal(2000, Self.SilverCoin);
+			Assert.Equal(2000, Me.Silver);
+			Assert.Equal(1, Self.freedomShop[102]);
+			Assert.True(w.RunUntil(() => GameObject.Find("peddlerItem_1/Activity").activeSelf), "the row is not marked sold out");
+		}
+		finally
+		{
+			Self.accumulatedGold = 0;
+			Home();
+		}
 	}
 
 	// ---- jobs 44/45: a gift pack or top-up paid at another store grants nothing unverified ----
