@@ -147,34 +147,45 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Assert.Equal(silver + 55000, Me.Silver);
 	}
 
-	// ---- job 48: the rare shop ----
+	// ---- job 48: the rare shop (its home-screen button from VIP 6, 5000 gold paid in, once Main's hourly check
+	// found offers) ----
 
 	[Fact]
-	public void RareShopSellsItsStockAndThenRefuses()
+	public void RareShopOpensFromItsButtonAndSellsItsStockThenRefuses()
 	{
 		GiveGold(1000);
+		Self.accumulatedGold = 5000;
+		Main.Instance.isOpen_rareShop = true;
 		int cards = Self.CardAlbum.Count;
-		w.PageManager.PushPage("RareShopPage");
-		Assert.True(w.RunUntil(() => GameObject.Find("RareBuyBtn") != null), "no rare shop row");
-		GameServer.RareOffer offer = w.Server.RareOffers[0];
-		offer.Stock = 1;
-		w.PageManager.PopPage();
-		w.PageManager.PushPage("RareShopPage");
-		Assert.True(w.RunUntil(() => GameObject.Find("RareBuyBtn") != null && GameObject.Find("Stock").GetComponent<UILabel>().text == "1/1"));
+		try
+		{
+			w.PageManager.PopPagesTo(0);
+			w.PageManager.PushPage("MainPage");
+			w.Click("PrepaidRareShopButton");
+			Assert.True(w.RunUntil(() => w.TopPage is RareShopPage && GameObject.Find("RareBuyBtn") != null), "no rare shop row");
+			GameServer.RareOffer offer = w.Server.RareOffers[0];
+			Assert.Equal(offer.Stock + "/" + offer.Stock, GameObject.Find("Stock").GetComponent<UILabel>().text);
 
-		w.Click("RareBuyBtn");
-		Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
-		Assert.Equal(1000 - offer.Price, Self.GoldCoin);
-		Assert.Equal(1000 - offer.Price, Me.Gold);
-		Assert.True(w.RunUntil(() => GameObject.Find("Stock") != null && GameObject.Find("Stock").GetComponent<UILabel>().text == "0/1"));
+			w.Click("RareBuyBtn");
+			Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
+			Assert.Equal(1000 - offer.Price, Self.GoldCoin);
+			Assert.Equal(1000 - offer.Price, Me.Gold);
+			Assert.True(w.RunUntil(() => GameObject.Find("Stock").GetComponent<UILabel>().text == (offer.Stock - 1) + "/" + offer.Stock));
 
-		// sold out: the server refuses a further buy
-		bool? ok = null;
-		Handler.Purchase_Rare(offer.Group, offer.Id, new List<RareShop>(), (success, json, got) => ok = success);
-		Assert.True(w.RunUntil(() => ok != null));
-		Assert.False(ok.Value);
-		Assert.Equal(1000 - offer.Price, Me.Gold);
-		w.PageManager.PopPage();
+			// the stock runs out on the server: a further buy is refused and nothing is taken
+			offer.Stock = 1;
+			int sent = Count("store/limitedShopbuy");
+			w.Click("RareBuyBtn");
+			Assert.True(w.RunUntil(() => Count("store/limitedShopbuy") == sent + 1));
+			w.RunFor(0.5f);
+			Assert.Equal(1000 - offer.Price, Me.Gold);
+			Assert.Equal(cards + 1, Self.CardAlbum.Count);
+		}
+		finally
+		{
+			Self.accumulatedGold = 0;
+			Home();
+		}
 	}
 
 	// ---- job 47: the peddler (Table/FreeShop 4001: card 200101 for 50 gold; 4002: card 200102 for 3000 silver) ----
