@@ -55,7 +55,8 @@ namespace GameServer
 		public string FlagUp, FlagMid, FlagDown;
 		public long Master;
 		public int Level = 1;
-		public long Exp, Money, Point;
+		public long Exp, Money, Point, ActivityPoint;
+		public long CreateTime;
 		public int LvRestriction;
 		public int NewAddRestriction;
 		public string PublicMessage = "", PrivateMessage = "";
@@ -75,7 +76,7 @@ namespace GameServer
 		const int FriendLimit = 30, GiftLimit = 20;
 		const int GiftFriendship = 10, SuggestCount = 10;
 		// guild: members at most, jobs (GuildJob), the wait after leaving, the creation price when GameSetting has none
-		const int GuildSize = 30, JobMaster = 1, JobMember = 4, GuildLeaveWait = 24 * 3600, GuildPrice = 200;
+		const int GuildSize = 30, JobMaster = 1, JobVice = 2, JobMember = 3, GuildLeaveWait = 24 * 3600, GuildPrice = 200;
 		// a mail with no sending player comes from the system: the client's Table/SystemMail row 7001 (minus the sender id),
 		// whose empty title and formats keep the mail's own title and text
 		const int SystemSender = -7001;
@@ -110,7 +111,7 @@ namespace GameServer
 
 		public Guild AddGuild(Player master, string name, int newAddRestriction = 0)
 		{
-			Guild g = new Guild { Id = m_NextGuildId++, Name = name, Master = master.Id, FlagUp = "", FlagMid = "", FlagDown = "", NewAddRestriction = newAddRestriction };
+			Guild g = new Guild { Id = m_NextGuildId++, Name = name, Master = master.Id, FlagUp = "", FlagMid = "", FlagDown = "", NewAddRestriction = newAddRestriction, CreateTime = Now() };
 			m_Guilds.Add(g);
 			Join(g, master, JobMaster);
 			return g;
@@ -460,6 +461,9 @@ namespace GameServer
 				["FlagUp"] = g.FlagUp, ["FlagMid"] = g.FlagMid, ["FlagDown"] = g.FlagDown, ["PublicMessage"] = HexUtf8(g.PublicMessage),
 				["PrivateMessage"] = HexUtf8(g.PrivateMessage), ["LvRestriction"] = g.LvRestriction, ["NewAddRestriction"] = g.NewAddRestriction,
 				["MemberQuantity"] = g.Members.Count, ["GuildLevel"] = g.Level, ["GuildExp"] = g.Exp, ["GuildMoney"] = g.Money, ["GuildPoint"] = g.Point,
+				["GuildActivityPoint"] = g.ActivityPoint, ["CreateTime"] = g.CreateTime,
+				["GuildMembers"] = new JsonArray(g.Members.Select(id => (JsonNode)id).ToArray()),
+				["VicePresident"] = new JsonArray(g.Members.Where(id => { Player m = PlayerById(id); return m != null && m.GuildJob == JobVice; }).Select(id => (JsonNode)id).ToArray()),
 			};
 		}
 
@@ -469,8 +473,24 @@ namespace GameServer
 			return new JsonObject
 			{
 				["accountid"] = p.Id, ["playername"] = HexUtf8(p.Name), ["job"] = p.GuildJob, ["logintime"] = Now(), ["point"] = p.GuildPoint,
-				["activitypoint"] = 0, ["level"] = p.Level, ["pvppower"] = 0, ["cardleader"] = new JsonObject(),
+				["activitypoint"] = 0, ["level"] = p.Level, ["pvppower"] = 0, ["cardleader"] = CardLeaderJson(p),
 			};
+		}
+
+		// the first card of the player's first team as the guild lists show it (Guild.GetGuildMemberCard)
+		static JsonObject CardLeaderJson(Player p)
+		{
+			string id = p.Groups.Count > 0 ? p.Groups[0][0] : "";
+			JsonArray card = p.Cards.Find(c => (string)c[1] == id) ?? (p.Cards.Count > 0 ? p.Cards[0] : null);
+			if (card == null)
+				return null;
+			JsonObject leader = new JsonObject { ["id"] = card[1].DeepClone(), ["infoID"] = card[2].DeepClone(), ["level"] = card[3].DeepClone(), ["fragment"] = 0 };
+			foreach (string slot in new[] { "equipment1", "equipment2", "equipment3", "totem1", "totem2", "totem3", "totem4", "totem5", "totem6" })
+				leader[slot] = "";
+			leader["totemSkillID"] = 0;
+			leader["totemSkillLv"] = 0;
+			leader["surpassTimes"] = 0;
+			return leader;
 		}
 
 		// the player's own member record (PlayerData.DeserializeGuildMemberFromJson)
@@ -528,7 +548,7 @@ namespace GameServer
 			player.Gold -= price;
 			Guild guild = new Guild
 			{
-				Id = m_NextGuildId++, Name = name, Master = player.Id,
+				Id = m_NextGuildId++, Name = name, Master = player.Id, CreateTime = Now(),
 				FlagUp = Text(data, "flagup"), FlagMid = Text(data, "flagmid"), FlagDown = Text(data, "flagdown"),
 			};
 			m_Guilds.Add(guild);

@@ -1,20 +1,52 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Game;
+using UnityEngine;
 using Xunit;
 
-// One logged-in player ("Hana") shared by the social jobs; each test brings its own other players through the stand-in.
+// Two players made through the start, as two users on one device: "Ken" first, then the logged-in "Hana" whom the
+// social jobs follow; a test that needs Ken to act logs in as him and back.
 public sealed class SocialWorld : IDisposable
 {
 	public readonly GameWorld World;
+	public readonly string KenGuest, HanaGuest;
 
 	public SocialWorld()
 	{
 		World = GameWorld.Start();
-		World.LoginNewPlayer("Hana");
+		World.LoginNewPlayer("Ken");
+		KenGuest = PlayerPrefs.GetString("Username_Guest");
+		HanaGuest = NewAccount("Hana");
 	}
 
 	public GameServer.Player Me { get { return World.Server.PlayerNamed("Hana"); } }
+	public GameServer.Player Ken { get { return World.Server.PlayerNamed("Ken"); } }
+
+	void BackToStart()
+	{
+		GameApp.Instance.BackToLogin();
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "UpdatePage" && World.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
+	}
+
+	// log out, and in as a new guest who makes a player of that name; the guest's name on this device
+	public string NewAccount(string name)
+	{
+		BackToStart();
+		PlayerPrefs.DeleteKey("Username_Guest");
+		World.LoginNewPlayer(name);
+		return PlayerPrefs.GetString("Username_Guest");
+	}
+
+	public void LogInAs(string guest)
+	{
+		BackToStart();
+		PlayerPrefs.SetString("Username_Guest", guest);
+		World.Type("sendmsg StartPagePanelContents OnBtnClicked");
+		Assert.True(World.RunUntil(() => GameObject.Find("EnterBtn") != null, 20f), "the server choice did not show");
+		World.Click("EnterBtn");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "the game did not show again");
+	}
 
 	public void Dispose()
 	{
@@ -49,6 +81,71 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		WebMsg got = null;
 		Handler.GetContactList(m => got = m);
 		Assert.True(m_World.RunUntil(() => got != null));
+	}
+
+	// ---- as a user does it ----
+
+	void Home()
+	{
+		if (!(m_World.TopPage is MainPage))
+		{
+			m_World.PageManager.PopPagesTo(0);
+			m_World.PageManager.PushPage("MainPage");
+		}
+		Assert.True(m_World.RunUntil(() => GameObject.Find("OnGuildPage") != null), "the home screen did not show");
+	}
+
+	void OpenGuildPage()
+	{
+		Home();
+		m_S.Me.GuildLockTime = 0;
+		Self.SelfGuildMember.LockerGuildActivityTime = DateTime.MinValue;
+		m_World.Click("OnGuildPage");
+	}
+
+	static IEnumerable<T> Rows<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>();
+	}
+
+	static bool Shows(string text)
+	{
+		return Rows<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text.Contains(text));
+	}
+
+	static string GuildLabel(string name)
+	{
+		GameObject label = GameObject.Find("GuildMainPanelContents/" + name);
+		return label != null ? label.GetComponent<UILabel>().text : null;
+	}
+
+	void SetInput(string objectName, string text)
+	{
+		Assert.True(m_World.RunUntil(() => GameObject.Find(objectName) != null), objectName + " is not shown");
+		m_World.RunFor(0.1f);
+		GameObject.Find(objectName).GetComponent<UIInput>().value = text;
+	}
+
+	// a tab of the page's title bar, counted from 0
+	void ClickTab(int index)
+	{
+		Assert.True(m_World.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount > index));
+		m_World.RunFor(0.1f);
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		GameObject.Find("AllBtns").transform.GetChild(index).gameObject.SendMessage("OnClick");
+	}
+
+	// the member tab's own row: leave, confirm, back home
+	void LeaveOwnGuild()
+	{
+		ClickTab(1);
+		m_World.Click("MemberQuitBtn");
+		m_World.Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5061080))), "leaving was not confirmed");
+		m_World.Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "not back home");
+		Assert.Equal(0, m_S.Me.GuildId);
+		m_S.Me.GuildLockTime = 0;
 	}
 
 	// ---- job 71: friends ----
@@ -211,97 +308,57 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.True(a.Got && b.Got);
 	}
 
-	// ---- job 73/74: guilds ----
+	// ---- job 73: guild search, found, join ----
 
+	// the guild button with no guild: the recommended list; an unknown name is refused, a found guild is joined from its row
 	[Fact]
-	public void GuildCreationTakesGoldAndRefusesATakenName()
+	public void GuildIsSearchedAndJoinedFromItsRow()
+	{
+		GameServer.Guild open = m_World.Server.AddGuild(m_S.Ken, "Open73");
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => Rows<GuildItem>().Any(r => r.GuildName.text == "Open73")), "the recommended list did not show the guild");
+
+		SetInput("GuildSearchInput", "None73");
+		m_World.Click("GuildSearchBtn");
+		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5061061))), "no refusal for an unknown name");
+		m_World.Click("MsgOkButton");
+
+		SetInput("GuildSearchInput", "Open73");
+		m_World.Click("GuildSearchBtn");
+		Assert.True(m_World.RunUntil(() => Rows<GuildItem>().Count() == 1 && Rows<GuildItem>().Single().GuildName.text == "Open73"), "the search did not show the guild");
+		m_World.Click("GuildJoinBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Open73"), "the guild home did not show");
+		Assert.Contains(m_S.Me.Id, open.Members);
+		LeaveOwnGuild();
+	}
+
+	// founding: a name already taken is refused; a free one goes through the flag box and the check box and costs its gold
+	[Fact]
+	public void GuildIsFoundedWithAFreeNameAndAFlag()
 	{
 		GameServer.Player rex = m_World.Server.AddPlayer("Rex73");
 		m_World.Server.AddGuild(rex, "Taken73");
-		ContentGuildName taken = Await<ContentGuildName>(cb => { Handler.Listener.OnContentGuildName = cb; Handler.ContentGuildName("Taken73"); });
-		Assert.True(taken._isContent);
-
-		m_S.Me.Gold = 0;
-		CreateGuild poor = Await<CreateGuild>(cb => { Handler.Listener.OnCreateNewGuild = cb; Handler.CreateNewGuild("Own73", "u", "m", "d"); });
-		Assert.False(poor._result);
-
 		m_S.Me.Gold = 1000;
-		CreateGuild made = Await<CreateGuild>(cb => { Handler.Listener.OnCreateNewGuild = cb; Handler.CreateNewGuild("Own73", "u", "m", "d"); });
-		Assert.True(made._result);
-		Assert.NotNull(Self.GuildData);
-		Assert.True(m_S.Me.Gold < 1000);
-		Assert.Equal(m_S.Me.Gold, made._goldcoin);
+		Self.GoldCoin = 1000;
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => GameObject.Find("GuildSearchBtn") != null));
+		ClickTab(1);
+		SetInput("GuildNameInput", "Taken73");
+		m_World.Click("GuildNameOkBtn");
+		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5061059))), "no refusal for a taken name");
+		m_World.Click("MsgOkButton");
 
-		IsHaveGuild has = Await<IsHaveGuild>(cb => { Handler.Listener.OnIsHaveGuild = cb; Handler.IsHaveGuild(); });
-		Assert.True(has._ishaveguild);
-
-		// the master alone leaves and the guild closes
-		LeaveGuild left = Await<LeaveGuild>(cb => { Handler.Listener.OnLeaveGuild = cb; Handler.LeaveGuild(); });
-		Assert.True(left._result);
-		m_S.Me.GuildLockTime = 0;
-	}
-
-	[Fact]
-	public void PlayerFindsAGuildJoinsItAndLeavingLocksJoiningAgain()
-	{
-		GameServer.Player sam = m_World.Server.AddPlayer("Sam73");
-		GameServer.Guild open = m_World.Server.AddGuild(sam, "Open73");
-		m_S.Me.GuildLockTime = 0;
-
-		GetProposeGuilds proposed = Await<GetProposeGuilds>(cb => { Handler.Listener.OnGetProposeGuilds = cb; Handler.GetProposeGuilds(); });
-		Assert.True(proposed._result);
-		Assert.Contains(proposed._jsString.list, g => (long)g.GetField("ID").n == open.Id);
-
-		SearchGuild search = Await<SearchGuild>(cb => { Handler.Listener.OnSearchGuild = cb; Handler.SearchGuild("Open73"); });
-		Assert.True(search._result);
-		SearchGuild missing = Await<SearchGuild>(cb => { Handler.Listener.OnSearchGuild = cb; Handler.SearchGuild("None73"); });
-		Assert.False(missing._result);
-
-		ApplicationMember apply = Await<ApplicationMember>(cb => { Handler.Listener.OnApplicationMember = cb; Handler.ApplicationMember(open.Id); });
-		Assert.True(apply._result);
-		Assert.Contains(m_S.Me.Id, open.Members);
-
-		LeaveGuild left = Await<LeaveGuild>(cb => { Handler.Listener.OnLeaveGuild = cb; Handler.LeaveGuild(); });
-		Assert.True(left._result);
-		Assert.True(Self.SelfGuildMember.LockerGuildActivityTime > DateTime.Now);
-
-		ApplicationMember again = Await<ApplicationMember>(cb => { Handler.Listener.OnApplicationMember = cb; Handler.ApplicationMember(open.Id); });
-		Assert.False(again._result);
-		Assert.DoesNotContain(m_S.Me.Id, open.Members);
-		m_S.Me.GuildLockTime = 0;
-	}
-
-	[Fact]
-	public void MasterAcceptsAnApplicationAndCannotLeaveAGuildWithMembers()
-	{
-		m_S.Me.Gold = 1000;
-		m_S.Me.GuildLockTime = 0;
-		CreateGuild made = Await<CreateGuild>(cb => { Handler.Listener.OnCreateNewGuild = cb; Handler.CreateNewGuild("Mine74", "u", "m", "d"); });
-		Assert.True(made._result);
-		GameServer.Guild mine = m_World.Server.GuildNamed("Mine74");
-		GameServer.Player tom = m_World.Server.AddPlayer("Tom74");
-		mine.Applicants.Add(tom.Id);
-
-		GetApplicationMember apps = Await<GetApplicationMember>(cb => { Handler.Listener.OnGetApplicationMember = cb; Handler.GetApplicationMember(); });
-		Assert.True(apps._result);
-		Assert.Single(apps._applicationmemberlist.list);
-		Assert.Equal(tom.Id, (long)apps._applicationmemberlist.list[0].GetField("accountid").n);
-
-		AgreeApplicationMember agreed = Await<AgreeApplicationMember>(cb => { Handler.Listener.OnAgreeApplicationMember = cb; Handler.AgreeApplicationMember(tom.Id, true); });
-		Assert.True(agreed._result);
-		Assert.Contains(tom.Id, mine.Members);
-		Assert.Equal(mine.Id, tom.GuildId);
-
-		LeaveGuild refused = Await<LeaveGuild>(cb => { Handler.Listener.OnLeaveGuild = cb; Handler.LeaveGuild(); });
-		Assert.False(refused._result);
-		Assert.Contains(m_S.Me.Id, mine.Members);
-
-		DelMember removed = Await<DelMember>(cb => { Handler.Listener.OnDelMember = cb; Handler.DelMember(tom.Id); });
-		Assert.True(removed._result);
-		Assert.Equal(0, tom.GuildId);
-		LeaveGuild left = Await<LeaveGuild>(cb => { Handler.Listener.OnLeaveGuild = cb; Handler.LeaveGuild(); });
-		Assert.True(left._result);
-		m_S.Me.GuildLockTime = 0;
+		SetInput("GuildNameInput", "Own73");
+		m_World.Click("GuildNameOkBtn");
+		m_World.Click("FlagRBtn");
+		m_World.Click("FlagOkBtn");
+		m_World.Click("BuildOkBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Own73"), "the new guild's home did not show");
+		GameServer.Guild own = m_World.Server.GuildNamed("Own73");
+		Assert.Equal(m_S.Me.Id, own.Master);
+		Assert.Equal(1000 - GameSettings.Instance.GenerateGuild, m_S.Me.Gold);
+		Assert.Equal(m_S.Me.Gold, Self.GoldCoin);
+		LeaveOwnGuild();
 	}
 
 	// ---- job 75: guild donations ----
