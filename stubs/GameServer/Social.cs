@@ -80,6 +80,12 @@ namespace GameServer
 		// a mail with no sending player comes from the system: the client's Table/SystemMail row 7001 (minus the sender id),
 		// whose empty title and formats keep the mail's own title and text
 		const int SystemSender = -7001;
+		// the guild errors the client tells apart (GuildError) and how new members may join (GuildNewAddType)
+		const int ErrNoGold = 2, ErrInformation = 3, ErrNoPower = 5, ErrLevelLock = 6, ErrNoGuild = 9, ErrFullMember = 12,
+			ErrActivityTimeLock = 18, ErrTargetHasGuild = 19;
+		const int NotOpen = 2;
+		// vice presidents a guild may have (GuildMessageContent offers a third no more)
+		const int ViceLimit = 2;
 
 		readonly List<Guild> m_Guilds = new List<Guild>();
 		long m_NextGuildId = 1;
@@ -510,6 +516,12 @@ namespace GameServer
 			return new JsonObject { ["result"] = result, ["error"] = error };
 		}
 
+		// the master and the vice presidents run the guild's members and notices
+		static bool Manages(Player p)
+		{
+			return p.GuildJob == JobMaster || p.GuildJob == JobVice;
+		}
+
 		void Join(Guild g, Player p, int job)
 		{
 			g.Members.Add(p.Id);
@@ -540,11 +552,11 @@ namespace GameServer
 			JsonNode setting;
 			int price = m_GameSetting.TryGetValue("GenerateGuild", out setting) ? (int)setting.GetValue<double>() : GuildPrice;
 			if (GuildOf(player) != null)
-				return GuildReply(false, 1);
+				return GuildReply(false, ErrTargetHasGuild);
 			if (string.IsNullOrEmpty(name) || m_Guilds.Exists(g => g.Name == name))
-				return GuildReply(false, 2);
+				return GuildReply(false, ErrInformation);
 			if (player.Gold < price)
-				return GuildReply(false, 3);
+				return GuildReply(false, ErrNoGold);
 			player.Gold -= price;
 			Guild guild = new Guild
 			{
@@ -587,11 +599,13 @@ namespace GameServer
 		{
 			Guild g = m_Guilds.Find(x => x.Id == Long(data, "targetid"));
 			if (g == null || GuildOf(player) != null)
-				return GuildReply(false, 1);
+				return GuildReply(false, ErrInformation);
 			if (player.GuildLockTime > Now())
-				return GuildReply(false, 2);
-			if (g.Members.Count >= GuildSize || player.Level < g.LvRestriction)
-				return GuildReply(false, 3);
+				return GuildReply(false, ErrActivityTimeLock);
+			if (g.Members.Count >= GuildSize)
+				return GuildReply(false, ErrFullMember);
+			if (player.Level < g.LvRestriction || g.NewAddRestriction == NotOpen)
+				return GuildReply(false, ErrLevelLock);
 			if (g.NewAddRestriction == 0)
 				Join(g, player, JobMember);
 			else if (!g.Applicants.Contains(player.Id))
@@ -652,13 +666,15 @@ namespace GameServer
 			Guild g = GuildOf(player);
 			long id = Long(data, "targetid");
 			Player applicant = PlayerById(id);
-			if (g == null || g.Master != player.Id || applicant == null || !g.Applicants.Contains(id))
+			if (g == null || !Manages(player) || applicant == null || !g.Applicants.Contains(id))
 				return GuildReply(false, 1);
 			g.Applicants.Remove(id);
 			if (Long(data, "agree") == 1)
 			{
-				if (g.Members.Count >= GuildSize || GuildOf(applicant) != null)
-					return GuildReply(false, 3);
+				if (GuildOf(applicant) != null)
+					return GuildReply(false, ErrTargetHasGuild);
+				if (g.Members.Count >= GuildSize)
+					return GuildReply(false, ErrFullMember);
 				Join(g, applicant, JobMember);
 			}
 			return GuildReply(true);
@@ -668,7 +684,7 @@ namespace GameServer
 		JsonNode SetPublicMessage(JsonObject data, Player player, Session session)
 		{
 			Guild g = GuildOf(player);
-			if (g == null || g.Master != player.Id)
+			if (g == null || !Manages(player))
 				return GuildReply(false, 1);
 			g.PublicMessage = Text(data, "message");
 			return GuildReply(true);
@@ -678,7 +694,7 @@ namespace GameServer
 		JsonNode SetPrivateMessage(JsonObject data, Player player, Session session)
 		{
 			Guild g = GuildOf(player);
-			if (g == null || g.Master != player.Id)
+			if (g == null || !Manages(player))
 				return GuildReply(false, 1);
 			g.PrivateMessage = Text(data, "message");
 			return GuildReply(true);
@@ -689,11 +705,65 @@ namespace GameServer
 		{
 			Guild g = GuildOf(player);
 			Player target = PlayerById(Long(data, "target"));
-			if (g == null || g.Master != player.Id || target == null || target == player || target.GuildId != g.Id)
+			if (g == null || !Manages(player) || target == null || target == player || target.GuildId != g.Id
+				|| (player.GuildJob == JobVice && target.GuildJob != JobMember))
 				return GuildReply(false, 1);
 			g.Members.Remove(target.Id);
 			target.GuildId = 0;
 			target.GuildJob = 0;
+			return GuildReply(true);
+		}
+
+		// ---- guild jobs and joining rules ----
+
+		[Route("guild/getjob")]
+		JsonNode GetJob(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			if (g == null)
+				return GuildReply(false, ErrNoGuild);
+			JsonObject reply = GuildReply(true);
+			reply["job"] = player.GuildJob;
+			return reply;
+		}
+
+		// the master names a vice president (2), takes one back (3) or hands the guild over (1: the target becomes master,
+		// the master a vice president)
+		[Route("guild/setjob")]
+		JsonNode SetJob(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			Player target = PlayerById(Long(data, "target"));
+			int job = (int)Long(data, "job");
+			if (g == null)
+				return GuildReply(false, ErrNoGuild);
+			if (g.Master != player.Id || target == null || target == player || target.GuildId != g.Id || job < JobMaster || job > JobMember)
+				return GuildReply(false, ErrNoPower);
+			if (job == JobVice && target.GuildJob != JobVice && g.Members.Count(id => PlayerById(id).GuildJob == JobVice) >= ViceLimit)
+				return GuildReply(false, ErrNoPower);
+			if (job == JobMaster)
+			{
+				g.Master = target.Id;
+				player.GuildJob = JobVice;
+			}
+			target.GuildJob = job;
+			return GuildReply(true);
+		}
+
+		// the master or a vice president sets the level a new member needs and how one joins (GuildNewAddType)
+		[Route("guild/setnewaddrestriction")]
+		JsonNode SetNewAddRestriction(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			int type = (int)Long(data, "newaddrestriction");
+			if (g == null)
+				return GuildReply(false, ErrNoGuild);
+			if (player.GuildJob != JobMaster && player.GuildJob != JobVice)
+				return GuildReply(false, ErrNoPower);
+			if (type < 0 || type > NotOpen)
+				return GuildReply(false, ErrInformation);
+			g.LvRestriction = (int)Long(data, "lvrestriction");
+			g.NewAddRestriction = type;
 			return GuildReply(true);
 		}
 

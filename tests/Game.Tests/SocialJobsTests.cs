@@ -361,7 +361,50 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		LeaveOwnGuild();
 	}
 
-	// ---- job 75: guild donations ----
+// ---- job 74: the guild home: applications, joining rules, notice, jobs, members ----
+
+	// the master's manager button: Ken's application is accepted, the joining rules and the notice are set; on the member
+	// tab Ken is made vice president and then removed
+	[Fact]
+	public void MasterRunsTheGuildFromItsHome()
+	{
+		GameServer.Guild home = m_World.Server.AddGuild(m_S.Me, "Home74", 1);
+		home.Applicants.Add(m_S.Ken.Id);
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Home74"), "the guild home did not show");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("GuildIcon/WantIn").GetComponent<UISprite>().enabled), "no mark for the application");
+
+		m_World.Click("GuildIcon");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildManagerPage && Rows<GuildMemberApplicationItem>().Any()), "the applications did not show");
+		Assert.Equal("Ken", Rows<GuildMemberApplicationItem>().Single().NameLabel.text);
+		m_World.Click("ApplicantAcceptBtn");
+		Assert.True(m_World.RunUntil(() => home.Members.Contains(m_S.Ken.Id)), "Ken did not join");
+		Assert.Equal(home.Id, m_S.Ken.GuildId);
+
+		ClickTab(2);
+		SetInput("LimitLevelInput", "5");
+		m_World.Click("CloseLimitBtn");
+		ClickTab(3);
+		SetInput("MsgInput", "Raid at nine");
+		m_World.Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage), "the notice did not close the manager page");
+		Assert.Equal("Raid at nine", home.PublicMessage);
+		Assert.True(m_World.RunUntil(() => home.NewAddRestriction == 2), "the joining rules were not sent");
+		Assert.Equal(5, home.LvRestriction);
+
+		ClickTab(1);
+		m_World.Click("MemberActBtn");
+		m_World.Click("letViceBoss");
+		Assert.True(m_World.RunUntil(() => m_S.Ken.GuildJob == 2), "Ken was not made vice president");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("GuildMainPanelContents").GetComponentsInChildren<GuildMemberItem>().Length == 2));
+		m_World.Click("MemberActBtn");
+		m_World.Click("removeMember");
+		Assert.True(m_World.RunUntil(() => !home.Members.Contains(m_S.Ken.Id)), "Ken was not removed");
+		Assert.Equal(0, m_S.Ken.GuildId);
+		LeaveOwnGuild();
+	}
+
+		// ---- job 75: guild donations ----
 
 	[Fact]
 	public void GuildDonationsTakeThePriceRaiseTheGuildAndStopAtTheDailyLimit()
