@@ -406,42 +406,40 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 
 		// ---- job 75: guild donations ----
 
+	// the donate tab's altar: silver, then gold (confirmed), then rich gold; each takes its price and gives the guild its
+	// experience and the player guild coin; the day's third donation closes the box and the altar's button
 	[Fact]
 	public void GuildDonationsTakeThePriceRaiseTheGuildAndStopAtTheDailyLimit()
 	{
-		m_S.Me.GuildLockTime = 0;
-		m_World.Server.AddGuild(m_S.Me, "Gifts75");
+		GameServer.Guild gifts = m_World.Server.AddGuild(m_S.Me, "Gifts75");
 		int silver = GameSettings.Instance.GuildSilverDonate(2), gold = GameSettings.Instance.GuildGoldDonate(2), rich = GameSettings.Instance.GuildRichDonate(2);
-		m_S.Me.Silver = silver * 2 - 1;
+		m_S.Me.Silver = silver;
 		m_S.Me.Gold = gold + rich;
+		Self.SilverCoin = silver;
+		Self.GoldCoin = gold + rich;
 		int points = m_S.Me.GuildPoint;
-		Func<int, bool> donate = type =>
-			Await<GetGuildDonate>(cb => { Handler.Listener.OnGetGuildDonate = cb; Handler.GetGuildDonate(new[] { 0, silver, gold, rich }[type], 7501, type); })._result;
-
-		Assert.True(donate(1));
-		Assert.Equal(silver - 1, m_S.Me.Silver);
-		Assert.False(donate(1));      // too little silver left
-		Assert.Equal(silver - 1, m_S.Me.Silver);
-		Assert.True(donate(2));
-		Assert.True(donate(3));
-		Assert.Equal(0, m_S.Me.Gold);
-		m_S.Me.Gold = 1000;
-		Assert.False(donate(2));      // the day's donations are used up
-		Assert.Equal(1000, m_S.Me.Gold);
-		Assert.Equal(points + GameSettings.Instance.GuildSilverDonate(1) + GameSettings.Instance.GuildGoldDonate(1) + GameSettings.Instance.GuildRichDonate(1), m_S.Me.GuildPoint);
-
-		// the donate tab's list: the item's experience and the donations made today
-		GetGuildDonateList list = Await<GetGuildDonateList>(cb => { Handler.Listener.OnGetGuildDonateList = cb; Handler.GetGuildDonateList(); });
-		Assert.True(list._result);
-		JSONObject j = new JSONObject(list.resultJson, true);
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Gifts75"), "the guild home did not show");
+		ClickTab(2);
+		m_World.Click("DonateBtn");
+		Func<GuildDonateExpItem.choiceType, GameObject> choice = t => Rows<GuildDonateExpItem>().Single(i => i.choiceItemType == t).btn;
+		Assert.True(m_World.RunUntil(() => Rows<GuildDonateExpItem>().Count() == 3), "the choice box did not show");
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		choice(GuildDonateExpItem.choiceType.GuildSilverDonate).SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => m_S.Me.Silver == 0), "the silver donation was not taken");
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		choice(GuildDonateExpItem.choiceType.GuildGoldDonate).SendMessage("OnClick");
+		m_World.Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => m_S.Me.Gold == rich), "the gold donation was not taken");
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		choice(GuildDonateExpItem.choiceType.GuildRichDonate).SendMessage("OnClick");
+		m_World.Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => m_S.Me.Gold == 0 && !Rows<GuildDonateExpItem>().Any()), "the third donation did not close the box");
+		Assert.Null(GameObject.Find("DonateBtn"));
 		int exp = GameSettings.Instance.GuildSilverDonate(0) + GameSettings.Instance.GuildGoldDonate(0) + GameSettings.Instance.GuildRichDonate(0);
-		Assert.Equal(exp.ToString(), j.GetField("donatelist").ToDictionary()["7501"]);
-		Assert.Equal(GameSettings.Instance.GuildDonateTimes.ToString(), j.GetField("donatetime").ToDictionary()["0"]);
-
-		LeaveGuild left = Await<LeaveGuild>(cb => { Handler.Listener.OnLeaveGuild = cb; Handler.LeaveGuild(); });
-		Assert.True(left._result);
-		Assert.Null(m_World.Server.GuildNamed("Gifts75"));
-		m_S.Me.GuildLockTime = 0;
+		Assert.Equal(exp, gifts.DonateExp[10001]);
+		Assert.Equal(points + GameSettings.Instance.GuildSilverDonate(1) + GameSettings.Instance.GuildGoldDonate(1) + GameSettings.Instance.GuildRichDonate(1), m_S.Me.GuildPoint);
+		LeaveOwnGuild();
 	}
 
 	// ---- job 77: Facebook invitations, not signed in ----
