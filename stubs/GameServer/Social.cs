@@ -79,7 +79,7 @@ namespace GameServer
 		const int GuildSize = 30, JobMaster = 1, JobVice = 2, JobMember = 3, GuildLeaveWait = 24 * 3600, GuildPrice = 200;
 		// a mail with no sending player comes from the system: the client's Table/SystemMail row 7001 (minus the sender id),
 		// whose empty title and formats keep the mail's own title and text
-		const int SystemSender = -7001;
+		const int SystemSender = -7001, MailTextId = 5001400;
 		// the guild errors the client tells apart (GuildError) and how new members may join (GuildNewAddType)
 		const int ErrNoGold = 2, ErrInformation = 3, ErrNoPower = 5, ErrLevelLock = 6, ErrNoGuild = 9, ErrFullMember = 12,
 			ErrActivityTimeLock = 18, ErrTargetHasGuild = 19;
@@ -104,11 +104,12 @@ namespace GameServer
 			return m_Players.Find(p => p.Name == name);
 		}
 
-		public Mail Post(Player to, string title, string text, int kind = 0, int itemId = 0, int amount = 0, Player from = null)
+		// gift: a present of the game (sender 0: the mail page's gift tab), else a letter of a player or the system
+		public Mail Post(Player to, string title, string text, int kind = 0, int itemId = 0, int amount = 0, Player from = null, bool gift = false)
 		{
 			Mail m = new Mail
 			{
-				Index = to.Mails.Count == 0 ? 1 : to.Mails.Max(x => x.Index) + 1, SenderId = from != null ? from.Id : SystemSender,
+				Index = to.Mails.Count == 0 ? 1 : to.Mails.Max(x => x.Index) + 1, SenderId = gift ? 0 : from != null ? from.Id : SystemSender,
 				Sender = from != null ? from.Name : "", Title = title, Text = text, SendTime = Now(), Kind = kind, ItemId = itemId, Amount = amount,
 			};
 			to.Mails.Add(m);
@@ -121,6 +122,21 @@ namespace GameServer
 			m_Guilds.Add(g);
 			Join(g, master, JobMaster);
 			return g;
+		}
+
+		// the player leaves the guild, which closes when no one is left in it
+		public void DropFromGuild(Player p)
+		{
+			Guild g = GuildOf(p);
+			if (g == null)
+				return;
+			g.Members.Remove(p.Id);
+			if (g.Members.Count == 0)
+				m_Guilds.Remove(g);
+			else if (g.Master == p.Id)
+				g.Master = g.Members[0];
+			p.GuildId = 0;
+			p.GuildJob = 0;
 		}
 
 		public Guild GuildNamed(string name)
@@ -347,12 +363,21 @@ namespace GameServer
 
 		// ---- mail ----
 
+		// the client reads the title and text of a gift or a player's letter as a table string with its values (Mail.UpdateText):
+		// UIContent row 5001400 ("<$t>", chosen) with the mail's own text; a system letter's stand as they are
+		static string MailText(Mail m, string text)
+		{
+			if (m.SenderId < 0)
+				return text;
+			return new JsonObject { ["uicontent"] = MailTextId, ["value1"] = HexUtf8(text) }.ToJsonString();
+		}
+
 		JsonObject MailJson(Mail m, Player owner)
 		{
 			return new JsonObject
 			{
 				["index"] = m.Index, ["senderid"] = m.SenderId, ["sender"] = HexUtf8(m.Sender), ["receiver"] = HexUtf8(owner.Name),
-				["title"] = HexUtf8(m.Title), ["context"] = HexUtf8(m.Text), ["timeSend"] = m.SendTime, ["timeRead"] = m.ReadTime,
+				["title"] = HexUtf8(MailText(m, m.Title)), ["context"] = HexUtf8(MailText(m, m.Text)), ["timeSend"] = m.SendTime, ["timeRead"] = m.ReadTime,
 				["isattachmentgot"] = m.Got, ["attachmenttype"] = m.Kind, ["attachmentid"] = m.ItemId, ["attachment"] = m.Amount,
 			};
 		}

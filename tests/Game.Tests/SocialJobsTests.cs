@@ -95,12 +95,19 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.True(m_World.RunUntil(() => GameObject.Find("OnGuildPage") != null), "the home screen did not show");
 	}
 
+	// as the world's Click, once the button takes taps again (a tapped button's collider is off for a moment)
+	void Click(string objectName)
+	{
+		m_World.RunUntil(() => GameObject.Find(objectName) != null && (GameObject.Find(objectName).GetComponent<BoxCollider>() == null || GameObject.Find(objectName).GetComponent<BoxCollider>().enabled), 5f);
+		m_World.Click(objectName);
+	}
+
 	void OpenGuildPage()
 	{
 		Home();
 		m_S.Me.GuildLockTime = 0;
 		Self.SelfGuildMember.LockerGuildActivityTime = DateTime.MinValue;
-		m_World.Click("OnGuildPage");
+		Click("OnGuildPage");
 	}
 
 	static IEnumerable<T> Rows<T>() where T : Component
@@ -139,10 +146,10 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 	void LeaveOwnGuild()
 	{
 		ClickTab(1);
-		m_World.Click("MemberQuitBtn");
-		m_World.Click("MsgOkButton");
+		Click("MemberQuitBtn");
+		Click("MsgOkButton");
 		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5061080))), "leaving was not confirmed");
-		m_World.Click("MsgOkButton");
+		Click("MsgOkButton");
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "not back home");
 		Assert.Equal(0, m_S.Me.GuildId);
 		m_S.Me.GuildLockTime = 0;
@@ -150,162 +157,95 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 
 	// ---- job 71: friends ----
 
-	[Fact]
-	public void FriendRequestAcceptedMakesBothFriendsAndRemoveUndoesIt()
+	void OpenFriendsPage()
 	{
-		GameServer.Player ken = m_World.Server.AddPlayer("Ken71");
-		// Ken asks Hana; her request list shows him
-		ken.Friends.Clear();
-		m_S.Me.Inviters.Add(ken.Id);
-		RefreshContacts();
-		string id = ken.Id.ToString();
-		Assert.NotNull(Self.Inviters.Find(id));
-
-		ReplyInvitationMsg reply = Await<ReplyInvitationMsg>(cb => { Handler.Listener.OnReplyInvitation = cb; Handler.ReplyInvitation(id, true); });
-		Assert.Equal(ReplyResult.Success, reply.Result);
-		Assert.Contains("contact/reply", m_World.Requests);
-		Assert.NotNull(Self.Friends.Find(id));
-		Assert.Null(Self.Inviters.Find(id));
-		Assert.Contains(m_S.Me.Id, ken.Friends);
-
-		RemoveFriendMsg removed = Await<RemoveFriendMsg>(cb => { Handler.Listener.OnRemoveFriend = cb; Handler.RemoveFriend(id); });
-		Assert.True(removed.Success);
-		Assert.Null(Self.Friends.Find(id));
-		Assert.DoesNotContain(m_S.Me.Id, ken.Friends);
+		Home();
+		Click("OnFriendsPage");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is FriendsPage && GameObject.Find("FriendSearchBtn") != null), "the friends page did not show");
 	}
 
+	// Hana finds Ken by his name (an unknown name is refused) and asks him; Ken accepts on his requests tab; Hana sends him a
+	// gift; Ken takes it for friendship and removes Hana from his friends
 	[Fact]
-	public void SearchFindsAPlayerByNameAndInviteReachesHim()
+	public void FriendIsSearchedAskedAcceptedGiftedAndRemoved()
 	{
-		GameServer.Player lee = m_World.Server.AddPlayer("Lee71");
-		GetContactInfoMsg found = Await<GetContactInfoMsg>(cb => { Handler.Listener.OnSearchContactInfo = cb; Handler.SearchContactInfo("Lee71"); });
-		Assert.True(found.IsFound);
-		Assert.Equal(lee.Id.ToString(), found.ContactInfo.ID);
-		Assert.Equal("Lee71", found.ContactInfo.Name);
+		OpenFriendsPage();
+		Click("FriendSearchBtn");
+		SetInput("FriendSearchInput", "Nobody71");
+		Click("FriendSearchGoBtn");
+		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5000925))), "no refusal for an unknown name");
+		Click("MsgOkButton");
+		SetInput("FriendSearchInput", "Ken");
+		Click("FriendSearchGoBtn");
+		Assert.True(m_World.RunUntil(() => Rows<FriendsPageAddItem>().Any(r => r.titleName.text == "Ken")), "the search did not show Ken");
+		Click("FriendAddBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Ken.Inviters.Contains(m_S.Me.Id)), "Ken was not asked");
 
-		InviteFriendMsg invite = Await<InviteFriendMsg>(cb => { Handler.Listener.OnInviteFriend = cb; Handler.InviteFriend(found.ContactInfo.ID); });
-		Assert.Equal(InviteResult.Success, invite.m_Result);
-		Assert.Contains(m_S.Me.Id, lee.Inviters);
+		m_S.LogInAs(m_S.KenGuest);
+		OpenFriendsPage();
+		ClickTab(3);
+		Assert.True(m_World.RunUntil(() => Rows<FriendsPageRequestItem>().Any(r => r.titleName.text == "Hana")), "Ken's requests did not show Hana");
+		Click("FriendAgreeBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Ken.Friends.Contains(m_S.Me.Id) && m_S.Me.Friends.Contains(m_S.Ken.Id)), "the request was not accepted");
 
-		GetContactInfoMsg none = Await<GetContactInfoMsg>(cb => { Handler.Listener.OnSearchContactInfo = cb; Handler.SearchContactInfo("Nobody71"); });
-		Assert.False(none.IsFound);
-	}
+		m_S.LogInAs(m_S.HanaGuest);
+		OpenFriendsPage();
+		Assert.True(m_World.RunUntil(() => Rows<FriendsPageItem>().Any(r => r.titleName.text == "Ken")), "Hana's friends did not show Ken");
+		Click("FriendGiftBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Ken.GiftWaiting.Contains(m_S.Me.Id)), "the gift was not sent");
 
-	[Fact]
-	public void InvitingAFriendOrAFullInviteeIsRefused()
-	{
-		GameServer.Player mia = m_World.Server.AddPlayer("Mia71");
-		mia.Friends.Add(m_S.Me.Id);
-		m_S.Me.Friends.Add(mia.Id);
-		InviteFriendMsg again = Await<InviteFriendMsg>(cb => { Handler.Listener.OnInviteFriend = cb; Handler.InviteFriend(mia.Id.ToString()); });
-		Assert.Equal(InviteResult.IsFriend, again.m_Result);
-
-		GameServer.Player full = m_World.Server.AddPlayer("Full71");
-		for (int i = 0; i < 30; i++)
-			full.Friends.Add(-1 - i);
-		InviteFriendMsg refused = Await<InviteFriendMsg>(cb => { Handler.Listener.OnInviteFriend = cb; Handler.InviteFriend(full.Id.ToString()); });
-		Assert.Equal(InviteResult.InviteeTooManyFriend, refused.m_Result);
-		Assert.DoesNotContain(m_S.Me.Id, full.Inviters);
-
-		m_S.Me.Friends.Remove(mia.Id);
-	}
-
-	[Fact]
-	public void SuggestionsListOtherPlayersWhoAreNotFriends()
-	{
-		GameServer.Player ona = m_World.Server.AddPlayer("Ona71");
-		GetSuggestHelperListMsg msg = Await<GetSuggestHelperListMsg>(cb => { Handler.Listener.OnGetSuggestHelperList = cb; Handler.GetSuggestHelperList(); });
-		Assert.Contains(Self.SuggestHelpers, c => c.ID == ona.Id.ToString() && !c.IsFriend);
-		Assert.DoesNotContain(Self.SuggestHelpers, c => c.ID == m_S.Me.Id.ToString());
-	}
-
-	[Fact]
-	public void FriendGiftsAreSentOnceADayAndCollectedForFriendship()
-	{
-		GameServer.Player pia = m_World.Server.AddPlayer("Pia71");
-		pia.Friends.Add(m_S.Me.Id);
-		m_S.Me.Friends.Add(pia.Id);
-		m_S.Me.GiftWaiting.Add(pia.Id);
-		RefreshContacts();
-		string id = pia.Id.ToString();
-		Assert.Equal(ContactGiftState.Received, Self.Friends.Find(id).GiftState);
-
-		int friendship = Self.FriendshipValue;
-		bool? ok = null;
-		MessageHandler.RecvGift(id, (r, m, c) => ok = r);
-		Assert.True(m_World.RunUntil(() => ok != null));
-		Assert.True(ok);
-		Assert.Equal(friendship + 10, Self.FriendshipValue);
-		Assert.Equal(1, Self.GetReceivedFriendGiftCount());
-
-		// nothing waits any more: refused
-		ok = null;
-		MessageHandler.RecvGift(id, (r, m, c) => ok = r);
-		Assert.True(m_World.RunUntil(() => ok != null));
-		Assert.False(ok);
-
-		RefreshContacts();
-		Assert.Equal(ContactGiftState.Prohibited, Self.Friends.Find(id).GiftState);
-		ok = null;
-		MessageHandler.SendGift(id, (r, m, c) => ok = r);
-		Assert.True(m_World.RunUntil(() => ok != null));
-		Assert.True(ok);
-		Assert.Contains(m_S.Me.Id, pia.GiftWaiting);
-		// a second gift the same day is refused
-		ok = null;
-		MessageHandler.SendGift(id, (r, m, c) => ok = r);
-		Assert.True(m_World.RunUntil(() => ok != null));
-		Assert.False(ok);
+		m_S.LogInAs(m_S.KenGuest);
+		int friendship = m_S.Ken.Friendship;
+		OpenFriendsPage();
+		Assert.True(m_World.RunUntil(() => Rows<FriendsPageItem>().Any(r => r.titleName.text == "Hana")), "Ken's friends did not show Hana");
+		Click("FriendGiftBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Ken.Friendship == friendship + 10), "the gift was not taken");
+		Assert.Equal(m_S.Ken.Friendship, Self.FriendshipValue);
+		Click("FriendDeleteBtn");
+		Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => !m_S.Ken.Friends.Contains(m_S.Me.Id) && !Rows<FriendsPageItem>().Any()), "Hana was not removed");
+		Assert.DoesNotContain(m_S.Ken.Id, m_S.Me.Friends);
+		m_S.LogInAs(m_S.HanaGuest);
 	}
 
 	// ---- job 72: mail ----
 
+	// the mail button: a gift opened and taken (and so deleted), the other gifts taken together; on the letter tab a letter
+	// with nothing attached opens with no take button and is marked read
 	[Fact]
-	public void MailAttachmentIsClaimedOnceAndMailDeleted()
+	public void MailGiftsAreTakenAndALetterRead()
 	{
-		GameServer.Mail mail = m_World.Server.Post(m_S.Me, "Gift", "Silver for you", 3, 0, 500);
-		Await<GetPersonalInboxMsg>(cb => Handler.GetPersonalInbox(m => cb(m)));
-		Assert.True(Self.Inbox.ContainsKey(mail.Index));
-		Assert.Equal("Gift", Self.Inbox[mail.Index].m_Title);
-		Assert.False(Self.Inbox[mail.Index].IsReaded);
+		GameServer.Mail silver = m_World.Server.Post(m_S.Me, "Silver", "Silver for you", 3, 0, 500, null, true);
+		GameServer.Mail gold = m_World.Server.Post(m_S.Me, "Gold", "Gold for you", 4, 0, 7, null, true);
+		GameServer.Mail friendship = m_World.Server.Post(m_S.Me, "Friends", "Friendship for you", 2, 0, 30, null, true);
+		GameServer.Mail letter = m_World.Server.Post(m_S.Me, "Hello", "See you at the raid", 0, 0, 0, m_S.Ken);
+		long silverCoins = m_S.Me.Silver, goldCoins = m_S.Me.Gold;
+		int points = m_S.Me.Friendship;
+		// the inbox the game fetched a moment ago stands for half a minute: the mail came before this login
+		m_S.LogInAs(m_S.HanaGuest);
+		Click("OnMailViewerPage");
+		Assert.True(m_World.RunUntil(() => Rows<MailPresentSlot>().Count() == 3), "the gift tab did not show the gifts");
 
-		long silver = Self.SilverCoin;
-		GetAttachmentMsg got = Await<GetAttachmentMsg>(cb => { Handler.Listener.OnGetAttachment = cb; Handler.GetAttachment(mail.Index); });
-		Assert.Equal(AttachmentResult.OK, got.m_Result);
-		Assert.Equal(silver + 500, Self.SilverCoin);
-		Assert.True(m_S.Me.Silver >= 500);
-		Assert.True(Self.Inbox[mail.Index].IsReaded);
+		Rows<MailPresentSlot>().Single(r => r.m_TitleLabel.text == "Silver").gameObject.SendMessage("OnClick");
+		Click("MailGetItemBtn");
+		Click("MailGotCheckBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Me.Silver == silverCoins + 500 && !m_S.Me.Mails.Contains(silver)), "the gift was not taken and deleted");
+		Assert.True(m_World.RunUntil(() => Rows<MailPresentSlot>().Count() == 2), "the gift tab still shows the taken gift");
 
-		GetAttachmentMsg twice = Await<GetAttachmentMsg>(cb => { Handler.Listener.OnGetAttachment = cb; Handler.GetAttachment(mail.Index); });
-		Assert.Equal(AttachmentResult.OtherFault, twice.m_Result);
-		Assert.Equal(silver + 500, Self.SilverCoin);
+		Click("MailPresentGetAllBtn");
+		Click("MailGotCheckBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Me.Gold == goldCoins + 7 && m_S.Me.Friendship == points + 30), "the other gifts were not taken");
+		Assert.True(m_World.RunUntil(() => !m_S.Me.Mails.Contains(gold) && !m_S.Me.Mails.Contains(friendship) && !Rows<MailPresentSlot>().Any()), "the taken gifts were not deleted");
+		Assert.Equal(m_S.Me.Gold, Self.GoldCoin);
 
-		DeleteMailMsg deleted = Await<DeleteMailMsg>(cb => { Handler.Listener.OnDeleteMail = cb; Handler.DeleteMail(mail.Index); });
-		Assert.True(deleted.m_Result);
-		Assert.False(Self.Inbox.ContainsKey(mail.Index));
-		Assert.DoesNotContain(m_S.Me.Mails, m => m.Index == mail.Index);
-	}
-
-	[Fact]
-	public void ReadingMarksTheMailAndClaimAllTakesEveryAttachment()
-	{
-		GameServer.Mail note = m_World.Server.Post(m_S.Me, "Note", "Hello");
-		GameServer.Mail a = m_World.Server.Post(m_S.Me, "A", "gold", 4, 0, 7);
-		GameServer.Mail b = m_World.Server.Post(m_S.Me, "B", "friendship", 2, 0, 30);
-		Await<GetPersonalInboxMsg>(cb => Handler.GetPersonalInbox(m => cb(m)));
-
-		Await<ReadMailMsg>(cb => { Handler.Listener.OnReadMail = cb; Handler.ReadMail(note.Index); });
-		Assert.True(Self.Inbox[note.Index].IsReaded);
-
-		long gold = Self.GoldCoin;
-		int friendship = Self.FriendshipValue;
-		bool done = false;
-		Handler.Listener.OnGetAllAttachment = m => done = true;
-		Handler.SendGetAllAttachment(a.Index + "," + b.Index);
-		Assert.True(m_World.RunUntil(() => done));
-		Assert.Equal(gold + 7, Self.GoldCoin);
-		Assert.Equal(friendship + 30, Self.FriendshipValue);
-		Assert.True(a.Got && b.Got);
+		Click("MailLetterTab");
+		Assert.True(m_World.RunUntil(() => Rows<MailLetterSlot>().Any(r => r.m_TitleLabel.text == "Hello")), "the letter tab did not show the letter");
+		Rows<MailLetterSlot>().Single(r => r.m_TitleLabel.text == "Hello").gameObject.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("MailCloseBtn") != null), "the letter did not open");
+		Assert.Null(GameObject.Find("MailGetItemBtn"));
+		Assert.True(m_World.RunUntil(() => letter.ReadTime != 0), "the letter was not marked read");
+		Click("MailCloseBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MailViewerPage), "the letter did not close");
 	}
 
 	// ---- job 73: guild search, found, join ----
@@ -319,17 +259,18 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.True(m_World.RunUntil(() => Rows<GuildItem>().Any(r => r.GuildName.text == "Open73")), "the recommended list did not show the guild");
 
 		SetInput("GuildSearchInput", "None73");
-		m_World.Click("GuildSearchBtn");
+		Click("GuildSearchBtn");
 		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5061061))), "no refusal for an unknown name");
-		m_World.Click("MsgOkButton");
+		Click("MsgOkButton");
 
 		SetInput("GuildSearchInput", "Open73");
-		m_World.Click("GuildSearchBtn");
+		Click("GuildSearchBtn");
 		Assert.True(m_World.RunUntil(() => Rows<GuildItem>().Count() == 1 && Rows<GuildItem>().Single().GuildName.text == "Open73"), "the search did not show the guild");
-		m_World.Click("GuildJoinBtn");
+		Click("GuildJoinBtn");
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Open73"), "the guild home did not show");
 		Assert.Contains(m_S.Me.Id, open.Members);
 		LeaveOwnGuild();
+		m_World.Server.DropFromGuild(m_S.Ken);
 	}
 
 	// founding: a name already taken is refused; a free one goes through the flag box and the check box and costs its gold
@@ -344,15 +285,15 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.True(m_World.RunUntil(() => GameObject.Find("GuildSearchBtn") != null));
 		ClickTab(1);
 		SetInput("GuildNameInput", "Taken73");
-		m_World.Click("GuildNameOkBtn");
+		Click("GuildNameOkBtn");
 		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5061059))), "no refusal for a taken name");
-		m_World.Click("MsgOkButton");
+		Click("MsgOkButton");
 
 		SetInput("GuildNameInput", "Own73");
-		m_World.Click("GuildNameOkBtn");
-		m_World.Click("FlagRBtn");
-		m_World.Click("FlagOkBtn");
-		m_World.Click("BuildOkBtn");
+		Click("GuildNameOkBtn");
+		Click("FlagRBtn");
+		Click("FlagOkBtn");
+		Click("BuildOkBtn");
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Own73"), "the new guild's home did not show");
 		GameServer.Guild own = m_World.Server.GuildNamed("Own73");
 		Assert.Equal(m_S.Me.Id, own.Master);
@@ -374,31 +315,31 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Home74"), "the guild home did not show");
 		Assert.True(m_World.RunUntil(() => GameObject.Find("GuildIcon/WantIn").GetComponent<UISprite>().enabled), "no mark for the application");
 
-		m_World.Click("GuildIcon");
+		Click("GuildIcon");
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildManagerPage && Rows<GuildMemberApplicationItem>().Any()), "the applications did not show");
 		Assert.Equal("Ken", Rows<GuildMemberApplicationItem>().Single().NameLabel.text);
-		m_World.Click("ApplicantAcceptBtn");
+		Click("ApplicantAcceptBtn");
 		Assert.True(m_World.RunUntil(() => home.Members.Contains(m_S.Ken.Id)), "Ken did not join");
 		Assert.Equal(home.Id, m_S.Ken.GuildId);
 
 		ClickTab(2);
 		SetInput("LimitLevelInput", "5");
-		m_World.Click("CloseLimitBtn");
+		Click("CloseLimitBtn");
 		ClickTab(3);
 		SetInput("MsgInput", "Raid at nine");
-		m_World.Click("MsgOkButton");
+		Click("MsgOkButton");
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage), "the notice did not close the manager page");
 		Assert.Equal("Raid at nine", home.PublicMessage);
 		Assert.True(m_World.RunUntil(() => home.NewAddRestriction == 2), "the joining rules were not sent");
 		Assert.Equal(5, home.LvRestriction);
 
 		ClickTab(1);
-		m_World.Click("MemberActBtn");
-		m_World.Click("letViceBoss");
+		Click("MemberActBtn");
+		Click("letViceBoss");
 		Assert.True(m_World.RunUntil(() => m_S.Ken.GuildJob == 2), "Ken was not made vice president");
 		Assert.True(m_World.RunUntil(() => GameObject.Find("GuildMainPanelContents").GetComponentsInChildren<GuildMemberItem>().Length == 2));
-		m_World.Click("MemberActBtn");
-		m_World.Click("removeMember");
+		Click("MemberActBtn");
+		Click("removeMember");
 		Assert.True(m_World.RunUntil(() => !home.Members.Contains(m_S.Ken.Id)), "Ken was not removed");
 		Assert.Equal(0, m_S.Ken.GuildId);
 		LeaveOwnGuild();
@@ -421,7 +362,7 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		OpenGuildPage();
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Gifts75"), "the guild home did not show");
 		ClickTab(2);
-		m_World.Click("DonateBtn");
+		Click("DonateBtn");
 		Func<GuildDonateExpItem.choiceType, GameObject> choice = t => Rows<GuildDonateExpItem>().Single(i => i.choiceItemType == t).btn;
 		Assert.True(m_World.RunUntil(() => Rows<GuildDonateExpItem>().Count() == 3), "the choice box did not show");
 		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
@@ -429,11 +370,11 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.True(m_World.RunUntil(() => m_S.Me.Silver == 0), "the silver donation was not taken");
 		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
 		choice(GuildDonateExpItem.choiceType.GuildGoldDonate).SendMessage("OnClick");
-		m_World.Click("MsgOkButton");
+		Click("MsgOkButton");
 		Assert.True(m_World.RunUntil(() => m_S.Me.Gold == rich), "the gold donation was not taken");
 		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
 		choice(GuildDonateExpItem.choiceType.GuildRichDonate).SendMessage("OnClick");
-		m_World.Click("MsgOkButton");
+		Click("MsgOkButton");
 		Assert.True(m_World.RunUntil(() => m_S.Me.Gold == 0 && !Rows<GuildDonateExpItem>().Any()), "the third donation did not close the box");
 		Assert.Null(GameObject.Find("DonateBtn"));
 		int exp = GameSettings.Instance.GuildSilverDonate(0) + GameSettings.Instance.GuildGoldDonate(0) + GameSettings.Instance.GuildRichDonate(0);

@@ -7,8 +7,16 @@ namespace UnityEngine
 {
 	public sealed partial class GameObject : Object
 	{
-		internal readonly List<Component> m_Components = new List<Component>();
-		internal Transform m_Transform;
+		// The engine keeps these on its own side: code that clears an object's reference fields by reflection
+		// (MRelease.ClearAllObjectPoint) leaves them, as it does in the engine, since they are not fields here.
+		struct Parts
+		{
+			public List<Component> Components;
+			public Transform Transform;
+		}
+		Parts m_Parts = new Parts { Components = new List<Component>() };
+		internal List<Component> m_Components { get { return m_Parts.Components; } }
+		internal Transform m_Transform { get { return m_Parts.Transform; } set { m_Parts.Transform = value; } }
 		internal bool m_ActiveSelf = true;
 		internal bool m_Live;
 		internal bool m_DontDestroyOnLoad;
