@@ -385,12 +385,34 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 
 	// ---- job 77: Facebook invitations, not signed in ----
 
+	// the reward centre's invitation tab: with no Facebook sign-in the buttons say so; the rewards and the (empty) invited
+	// friends show; the inviter button offers the sign-in, which the stand-in refuses, so no inviter is asked for
 	[Fact]
-	public void WithoutFacebookThereIsNoInviterAndNoInvitedFriend()
+	public void FacebookInvitationsShowTheirRewardsAndAskForTheSignIn()
 	{
-		GetFBInviter list = Await<GetFBInviter>(cb => { Handler.Listener.OnGetFBInviter = cb; Handler.GetFBInviter(); });
-		Assert.True(list._result);
-		Assert.Empty(list._inviterList);
-		Assert.Contains("player/getFBInviter", m_World.Requests);
+		Home();
+		Click("OnRewardComplexPage");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is RewardComplexPage || GameObject.Find("AllBtns") != null), "the reward centre did not show");
+		ClickTab(4);
+		Assert.True(m_World.RunUntil(() => GameObject.Find("FBInviterBtn") != null), "the invitation tab did not show");
+		m_World.RunFor(0.2f);
+		Assert.Equal(CommonData.Instance.TranslatedString(5069012), GameObject.Find("FBInviterBtn/Label").GetComponent<UILabel>().text);
+
+		Click("FBInviteRewardBtn");
+		Assert.True(m_World.RunUntil(() => Rows<FBInviteRewardItem>().Count() == CommonData.Instance.FriendInviteTable.Data.Count), "the rewards did not show");
+		Assert.Equal("20", Rows<FBInviteRewardItem>().First().ItemCount[0].text);
+		Click("DragMsgCloseBtn");
+
+		Click("FBFriendStateBtn");
+		Assert.True(m_World.RunUntil(() => Rows<FBFriendStateBox>().Any(b => b.Info.text == CommonData.Instance.TranslatedString(5069105))), "the invited friends did not show");
+		Assert.Contains("player/getFBInviteFriendState", m_World.Requests);
+		Click("FBFriendStateCloseBtn");
+
+		Click("FBInviterBtn");
+		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5069007))), "the sign-in was not offered");
+		Click("MsgOkButton");
+		m_World.RunFor(0.5f);
+		Assert.False(CDaemon<FacebookMediator>.Instance.IsFBLogin);
+		Assert.DoesNotContain("player/getFBInviter", m_World.Requests);
 	}
 }
