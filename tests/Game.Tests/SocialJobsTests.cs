@@ -415,4 +415,17 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.False(CDaemon<FacebookMediator>.Instance.IsFBLogin);
 		Assert.DoesNotContain("player/getFBInviter", m_World.Requests);
 	}
+	// ---- job 78: share for rewards ----
+
+	// the reward centre's share tab lists the share quests' rewards (none is open without a share done)
+	[Fact]
+	public void ShareTabListsTheShareRewards()
+	{
+		Home();
+		Click("OnRewardComplexPage");
+		ClickTab(3);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ShareToFBRewardPage && GameObject.Find("ShareToFBRewardPageContents(Clone)") != null), "the share tab did not show");
+		m_World.RunFor(0.5f);
+		Assert.Equal(CommonData.Instance.QuestTable.availableShareToFBRewards.Count, Rows<RewardItemSimple>().Count());
+	}
 }
