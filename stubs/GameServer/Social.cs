@@ -55,7 +55,8 @@ namespace GameServer
 		public string FlagUp, FlagMid, FlagDown;
 		public long Master;
 		public int Level = 1;
-		public long Exp, Money, Point;
+		public long Exp, Money, Point, ActivityPoint;
+		public long CreateTime;
 		public int LvRestriction;
 		public int NewAddRestriction;
 		public string PublicMessage = "", PrivateMessage = "";
@@ -75,10 +76,16 @@ namespace GameServer
 		const int FriendLimit = 30, GiftLimit = 20;
 		const int GiftFriendship = 10, SuggestCount = 10;
 		// guild: members at most, jobs (GuildJob), the wait after leaving, the creation price when GameSetting has none
-		const int GuildSize = 30, JobMaster = 1, JobMember = 4, GuildLeaveWait = 24 * 3600, GuildPrice = 200;
+		const int GuildSize = 30, JobMaster = 1, JobVice = 2, JobMember = 3, GuildLeaveWait = 24 * 3600, GuildPrice = 200;
 		// a mail with no sending player comes from the system: the client's Table/SystemMail row 7001 (minus the sender id),
 		// whose empty title and formats keep the mail's own title and text
-		const int SystemSender = -7001;
+		const int SystemSender = -7001, MailTextId = 5001400;
+		// the guild errors the client tells apart (GuildError) and how new members may join (GuildNewAddType)
+		const int ErrNoGold = 2, ErrInformation = 3, ErrNoPower = 5, ErrLevelLock = 6, ErrNoGuild = 9, ErrFullMember = 12,
+			ErrActivityTimeLock = 18, ErrTargetHasGuild = 19;
+		const int NotOpen = 2;
+		// vice presidents a guild may have (GuildMessageContent offers a third no more)
+		const int ViceLimit = 2;
 
 		readonly List<Guild> m_Guilds = new List<Guild>();
 		long m_NextGuildId = 1;
@@ -97,11 +104,12 @@ namespace GameServer
 			return m_Players.Find(p => p.Name == name);
 		}
 
-		public Mail Post(Player to, string title, string text, int kind = 0, int itemId = 0, int amount = 0, Player from = null)
+		// gift: a present of the game (sender 0: the mail page's gift tab), else a letter of a player or the system
+		public Mail Post(Player to, string title, string text, int kind = 0, int itemId = 0, int amount = 0, Player from = null, bool gift = false)
 		{
 			Mail m = new Mail
 			{
-				Index = to.Mails.Count == 0 ? 1 : to.Mails.Max(x => x.Index) + 1, SenderId = from != null ? from.Id : SystemSender,
+				Index = to.Mails.Count == 0 ? 1 : to.Mails.Max(x => x.Index) + 1, SenderId = gift ? 0 : from != null ? from.Id : SystemSender,
 				Sender = from != null ? from.Name : "", Title = title, Text = text, SendTime = Now(), Kind = kind, ItemId = itemId, Amount = amount,
 			};
 			to.Mails.Add(m);
@@ -110,10 +118,25 @@ namespace GameServer
 
 		public Guild AddGuild(Player master, string name, int newAddRestriction = 0)
 		{
-			Guild g = new Guild { Id = m_NextGuildId++, Name = name, Master = master.Id, FlagUp = "", FlagMid = "", FlagDown = "", NewAddRestriction = newAddRestriction };
+			Guild g = new Guild { Id = m_NextGuildId++, Name = name, Master = master.Id, FlagUp = "", FlagMid = "", FlagDown = "", NewAddRestriction = newAddRestriction, CreateTime = Now() };
 			m_Guilds.Add(g);
 			Join(g, master, JobMaster);
 			return g;
+		}
+
+		// the player leaves the guild, which closes when no one is left in it
+		public void DropFromGuild(Player p)
+		{
+			Guild g = GuildOf(p);
+			if (g == null)
+				return;
+			g.Members.Remove(p.Id);
+			if (g.Members.Count == 0)
+				m_Guilds.Remove(g);
+			else if (g.Master == p.Id)
+				g.Master = g.Members[0];
+			p.GuildId = 0;
+			p.GuildJob = 0;
 		}
 
 		public Guild GuildNamed(string name)
@@ -340,12 +363,21 @@ namespace GameServer
 
 		// ---- mail ----
 
+		// the client reads the title and text of a gift or a player's letter as a table string with its values (Mail.UpdateText):
+		// UIContent row 5001400 ("<$t>", chosen) with the mail's own text; a system letter's stand as they are
+		static string MailText(Mail m, string text)
+		{
+			if (m.SenderId < 0)
+				return text;
+			return new JsonObject { ["uicontent"] = MailTextId, ["value1"] = HexUtf8(text) }.ToJsonString();
+		}
+
 		JsonObject MailJson(Mail m, Player owner)
 		{
 			return new JsonObject
 			{
 				["index"] = m.Index, ["senderid"] = m.SenderId, ["sender"] = HexUtf8(m.Sender), ["receiver"] = HexUtf8(owner.Name),
-				["title"] = HexUtf8(m.Title), ["context"] = HexUtf8(m.Text), ["timeSend"] = m.SendTime, ["timeRead"] = m.ReadTime,
+				["title"] = HexUtf8(MailText(m, m.Title)), ["context"] = HexUtf8(MailText(m, m.Text)), ["timeSend"] = m.SendTime, ["timeRead"] = m.ReadTime,
 				["isattachmentgot"] = m.Got, ["attachmenttype"] = m.Kind, ["attachmentid"] = m.ItemId, ["attachment"] = m.Amount,
 			};
 		}
@@ -460,6 +492,9 @@ namespace GameServer
 				["FlagUp"] = g.FlagUp, ["FlagMid"] = g.FlagMid, ["FlagDown"] = g.FlagDown, ["PublicMessage"] = HexUtf8(g.PublicMessage),
 				["PrivateMessage"] = HexUtf8(g.PrivateMessage), ["LvRestriction"] = g.LvRestriction, ["NewAddRestriction"] = g.NewAddRestriction,
 				["MemberQuantity"] = g.Members.Count, ["GuildLevel"] = g.Level, ["GuildExp"] = g.Exp, ["GuildMoney"] = g.Money, ["GuildPoint"] = g.Point,
+				["GuildActivityPoint"] = g.ActivityPoint, ["CreateTime"] = g.CreateTime,
+				["GuildMembers"] = new JsonArray(g.Members.Select(id => (JsonNode)id).ToArray()),
+				["VicePresident"] = new JsonArray(g.Members.Where(id => { Player m = PlayerById(id); return m != null && m.GuildJob == JobVice; }).Select(id => (JsonNode)id).ToArray()),
 			};
 		}
 
@@ -469,8 +504,24 @@ namespace GameServer
 			return new JsonObject
 			{
 				["accountid"] = p.Id, ["playername"] = HexUtf8(p.Name), ["job"] = p.GuildJob, ["logintime"] = Now(), ["point"] = p.GuildPoint,
-				["activitypoint"] = 0, ["level"] = p.Level, ["pvppower"] = 0, ["cardleader"] = new JsonObject(),
+				["activitypoint"] = 0, ["level"] = p.Level, ["pvppower"] = 0, ["cardleader"] = CardLeaderJson(p),
 			};
+		}
+
+		// the first card of the player's first team as the guild lists show it (Guild.GetGuildMemberCard)
+		static JsonObject CardLeaderJson(Player p)
+		{
+			string id = p.Groups.Count > 0 ? p.Groups[0][0] : "";
+			JsonArray card = p.Cards.Find(c => (string)c[1] == id) ?? (p.Cards.Count > 0 ? p.Cards[0] : null);
+			if (card == null)
+				return null;
+			JsonObject leader = new JsonObject { ["id"] = card[1].DeepClone(), ["infoID"] = card[2].DeepClone(), ["level"] = card[3].DeepClone(), ["fragment"] = 0 };
+			foreach (string slot in new[] { "equipment1", "equipment2", "equipment3", "totem1", "totem2", "totem3", "totem4", "totem5", "totem6" })
+				leader[slot] = "";
+			leader["totemSkillID"] = 0;
+			leader["totemSkillLv"] = 0;
+			leader["surpassTimes"] = 0;
+			return leader;
 		}
 
 		// the player's own member record (PlayerData.DeserializeGuildMemberFromJson)
@@ -488,6 +539,12 @@ namespace GameServer
 		static JsonObject GuildReply(bool result, int error = 0)
 		{
 			return new JsonObject { ["result"] = result, ["error"] = error };
+		}
+
+		// the master and the vice presidents run the guild's members and notices
+		static bool Manages(Player p)
+		{
+			return p.GuildJob == JobMaster || p.GuildJob == JobVice;
 		}
 
 		void Join(Guild g, Player p, int job)
@@ -520,15 +577,15 @@ namespace GameServer
 			JsonNode setting;
 			int price = m_GameSetting.TryGetValue("GenerateGuild", out setting) ? (int)setting.GetValue<double>() : GuildPrice;
 			if (GuildOf(player) != null)
-				return GuildReply(false, 1);
+				return GuildReply(false, ErrTargetHasGuild);
 			if (string.IsNullOrEmpty(name) || m_Guilds.Exists(g => g.Name == name))
-				return GuildReply(false, 2);
+				return GuildReply(false, ErrInformation);
 			if (player.Gold < price)
-				return GuildReply(false, 3);
+				return GuildReply(false, ErrNoGold);
 			player.Gold -= price;
 			Guild guild = new Guild
 			{
-				Id = m_NextGuildId++, Name = name, Master = player.Id,
+				Id = m_NextGuildId++, Name = name, Master = player.Id, CreateTime = Now(),
 				FlagUp = Text(data, "flagup"), FlagMid = Text(data, "flagmid"), FlagDown = Text(data, "flagdown"),
 			};
 			m_Guilds.Add(guild);
@@ -567,11 +624,13 @@ namespace GameServer
 		{
 			Guild g = m_Guilds.Find(x => x.Id == Long(data, "targetid"));
 			if (g == null || GuildOf(player) != null)
-				return GuildReply(false, 1);
+				return GuildReply(false, ErrInformation);
 			if (player.GuildLockTime > Now())
-				return GuildReply(false, 2);
-			if (g.Members.Count >= GuildSize || player.Level < g.LvRestriction)
-				return GuildReply(false, 3);
+				return GuildReply(false, ErrActivityTimeLock);
+			if (g.Members.Count >= GuildSize)
+				return GuildReply(false, ErrFullMember);
+			if (player.Level < g.LvRestriction || g.NewAddRestriction == NotOpen)
+				return GuildReply(false, ErrLevelLock);
 			if (g.NewAddRestriction == 0)
 				Join(g, player, JobMember);
 			else if (!g.Applicants.Contains(player.Id))
@@ -632,13 +691,15 @@ namespace GameServer
 			Guild g = GuildOf(player);
 			long id = Long(data, "targetid");
 			Player applicant = PlayerById(id);
-			if (g == null || g.Master != player.Id || applicant == null || !g.Applicants.Contains(id))
+			if (g == null || !Manages(player) || applicant == null || !g.Applicants.Contains(id))
 				return GuildReply(false, 1);
 			g.Applicants.Remove(id);
 			if (Long(data, "agree") == 1)
 			{
-				if (g.Members.Count >= GuildSize || GuildOf(applicant) != null)
-					return GuildReply(false, 3);
+				if (GuildOf(applicant) != null)
+					return GuildReply(false, ErrTargetHasGuild);
+				if (g.Members.Count >= GuildSize)
+					return GuildReply(false, ErrFullMember);
 				Join(g, applicant, JobMember);
 			}
 			return GuildReply(true);
@@ -648,7 +709,7 @@ namespace GameServer
 		JsonNode SetPublicMessage(JsonObject data, Player player, Session session)
 		{
 			Guild g = GuildOf(player);
-			if (g == null || g.Master != player.Id)
+			if (g == null || !Manages(player))
 				return GuildReply(false, 1);
 			g.PublicMessage = Text(data, "message");
 			return GuildReply(true);
@@ -658,7 +719,7 @@ namespace GameServer
 		JsonNode SetPrivateMessage(JsonObject data, Player player, Session session)
 		{
 			Guild g = GuildOf(player);
-			if (g == null || g.Master != player.Id)
+			if (g == null || !Manages(player))
 				return GuildReply(false, 1);
 			g.PrivateMessage = Text(data, "message");
 			return GuildReply(true);
@@ -669,11 +730,65 @@ namespace GameServer
 		{
 			Guild g = GuildOf(player);
 			Player target = PlayerById(Long(data, "target"));
-			if (g == null || g.Master != player.Id || target == null || target == player || target.GuildId != g.Id)
+			if (g == null || !Manages(player) || target == null || target == player || target.GuildId != g.Id
+				|| (player.GuildJob == JobVice && target.GuildJob != JobMember))
 				return GuildReply(false, 1);
 			g.Members.Remove(target.Id);
 			target.GuildId = 0;
 			target.GuildJob = 0;
+			return GuildReply(true);
+		}
+
+		// ---- guild jobs and joining rules ----
+
+		[Route("guild/getjob")]
+		JsonNode GetJob(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			if (g == null)
+				return GuildReply(false, ErrNoGuild);
+			JsonObject reply = GuildReply(true);
+			reply["job"] = player.GuildJob;
+			return reply;
+		}
+
+		// the master names a vice president (2), takes one back (3) or hands the guild over (1: the target becomes master,
+		// the master a vice president)
+		[Route("guild/setjob")]
+		JsonNode SetJob(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			Player target = PlayerById(Long(data, "target"));
+			int job = (int)Long(data, "job");
+			if (g == null)
+				return GuildReply(false, ErrNoGuild);
+			if (g.Master != player.Id || target == null || target == player || target.GuildId != g.Id || job < JobMaster || job > JobMember)
+				return GuildReply(false, ErrNoPower);
+			if (job == JobVice && target.GuildJob != JobVice && g.Members.Count(id => PlayerById(id).GuildJob == JobVice) >= ViceLimit)
+				return GuildReply(false, ErrNoPower);
+			if (job == JobMaster)
+			{
+				g.Master = target.Id;
+				player.GuildJob = JobVice;
+			}
+			target.GuildJob = job;
+			return GuildReply(true);
+		}
+
+		// the master or a vice president sets the level a new member needs and how one joins (GuildNewAddType)
+		[Route("guild/setnewaddrestriction")]
+		JsonNode SetNewAddRestriction(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			int type = (int)Long(data, "newaddrestriction");
+			if (g == null)
+				return GuildReply(false, ErrNoGuild);
+			if (player.GuildJob != JobMaster && player.GuildJob != JobVice)
+				return GuildReply(false, ErrNoPower);
+			if (type < 0 || type > NotOpen)
+				return GuildReply(false, ErrInformation);
+			g.LvRestriction = (int)Long(data, "lvrestriction");
+			g.NewAddRestriction = type;
 			return GuildReply(true);
 		}
 
