@@ -16,6 +16,8 @@ namespace GameServer
 		// daily sign-in gift: 0-based index of the last gift taken (-1 none), and when
 		public int GiftIndex = -1;
 		public long GiftTime;
+		// the last day whose VIP double part is settled
+		public int GiftVipIndex = -1;
 		// quests whose reward was taken; system unlocks whose free reward was taken
 		public HashSet<int> RewardedQuests = new HashSet<int>();
 		public HashSet<int> UnlockRewards = new HashSet<int>();
@@ -249,6 +251,9 @@ namespace GameServer
 			player.GiftIndex++;
 			player.GiftTime = Now();
 			string[] gift = gifts[player.GiftIndex];
+			// a day with a VIP double level (column 4) leaves its VIP part owed to a player below that level
+			if (EqInt(gift, 4) <= 0 && player.GiftVipIndex == player.GiftIndex - 1)
+				player.GiftVipIndex = player.GiftIndex;
 			JsonObject reply = RwGiftState(player, gifts);
 			reply["newGot"] = true;
 			reply["vipDouble"] = false;
@@ -286,8 +291,8 @@ namespace GameServer
 				rewards.Add(new JsonArray(row.Select(cell => (JsonNode)cell).ToArray()));
 			return new JsonObject
 			{
-				["rewards"] = rewards, ["index"] = player.GiftIndex, ["vipIndex"] = -1, ["treasureIndex"] = 0, ["cycle"] = 0,
-				["timestamp"] = player.GiftTime, ["period"] = "", ["showVipExtra"] = false,
+				["rewards"] = rewards, ["index"] = player.GiftIndex, ["vipIndex"] = player.GiftVipIndex, ["treasureIndex"] = player.GiftTreasure, ["cycle"] = 0,
+				["timestamp"] = player.GiftTime, ["period"] = "", ["showVipExtra"] = player.GiftVipIndex < player.GiftIndex,
 			};
 		}
 

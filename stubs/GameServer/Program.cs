@@ -605,7 +605,7 @@ namespace GameServer
 				["stamina"] = p.Stamina, ["staminaLastUpdateTime"] = p.StaminaTime, ["militarySaintLevel"] = 1,
 				["maxFriend"] = 10, ["maxCard"] = 10, ["silverCoin"] = p.Silver, ["goldCoin"] = p.Gold,
 				["friendshipValue"] = 0, ["elementType"] = p.Type, ["promotionTime"] = 0, ["cardGroupID"] = p.CardGroupId,
-				["onlineGiftReceiveTime"] = 0, ["onlineGiftStep"] = 0, ["onlineGiftStep_Vip"] = 0, ["onlineGift_Treasure"] = 0,
+				["onlineGiftReceiveTime"] = p.GiftTime, ["onlineGiftStep"] = p.GiftIndex, ["onlineGiftStep_Vip"] = p.GiftVipIndex, ["onlineGift_Treasure"] = p.GiftTreasure,
 				["accumulatedGold"] = 0, ["ticket"] = 0, ["honor"] = 0, ["fbid"] = "", ["inviteid"] = 0, ["invitefbid"] = "",
 				["accumulatedVipExp"] = 0, ["attr"] = attr,
 			};

@@ -248,39 +248,6 @@ public class EquipmentRewardJobsTests : IClassFixture<EquipmentRewardWorld>
 		Assert.False(ok);
 	}
 
-	// ---- 80: daily sign-in gift ----
-
-	[Fact]
-	public void DailyGiftIsTakenOnceADayAndMakeUpNeedsCounts()
-	{
-		Player.GiftIndex = -1;
-		Player.GiftTime = 0;
-		WebMsg info = null;
-		GameApp.Instance.MsgHandler.GetOnlineGiftInfo(msg => info = msg);
-		Assert.True(World.RunUntil(() => info != null));
-		Assert.True(Self.OnlineGiftCanGet);
-		Assert.Equal(7, GameApp.Instance.ActivityData.OnlineGifts.Count);
-
-		long silver = Self.SilverCoin;
-		WebMsg got = null;
-		GameApp.Instance.MsgHandler.GetOnlineGift(msg => got = msg);
-		Assert.True(World.RunUntil(() => got != null));
-		Assert.Equal(0, Self.OnlineGiftIndex);
-		Assert.False(Self.OnlineGiftCanGet);
-		Assert.Equal(silver + 1000, Self.SilverCoin);
-
-		GameApp.Instance.MsgHandler.HandleErrorByCallback = true;
-		got = null;
-		GameApp.Instance.MsgHandler.GetOnlineGift(msg => got = msg);
-		Assert.True(World.RunUntil(() => got != null));
-		Assert.NotEqual(ErrorCode.None, got.ErrorCode);
-
-		SupplementOnlineGiftMsg makeUp = null;
-		GameApp.Instance.MsgHandler.SupplementOnlineGift(msg => makeUp = (SupplementOnlineGiftMsg)msg);
-		Assert.True(World.RunUntil(() => makeUp != null));
-		Assert.Equal(SupplementOnlineGiftMsg.Result.NotEnoughtSupplementCounts, makeUp.m_Msg);
-	}
-
 	// ---- 81-83: quest rewards ----
 
 	[Fact]

@@ -1,0 +1,91 @@
+// Jobs of section 2.I (rewards, quests and events), each from its home-screen button: the daily sign-in page, the
+// reward centre, quests, activity pages, gleg give-aways and system unlocks, ads, free-game offers and the survey.
+using System;
+using System.Linq;
+using Game;
+using UnityEngine;
+using Xunit;
+
+public sealed class RewardWorld : IDisposable
+{
+	public readonly GameWorld World = GameWorld.Start();
+
+	public RewardWorld()
+	{
+		World.LoginNewPlayer("Rita");
+	}
+
+	public void Dispose()
+	{
+		World.Dispose();
+	}
+}
+
+public class RewardJobsTests : IClassFixture<RewardWorld>
+{
+	readonly RewardWorld m_Fixture;
+	GameWorld World { get { return m_Fixture.World; } }
+	PlayerData Self { get { return GameApp.Instance.SelfData; } }
+	GameServer.Player Player { get { return World.Server.PlayerNamed("Rita"); } }
+
+	public RewardJobsTests(RewardWorld fixture)
+	{
+		m_Fixture = fixture;
+		GameApp.Instance.MsgHandler.HandleErrorByCallback = false;
+		// each job starts on the home screen, as its page's home button leaves it
+		if (!(World.TopPage is MainPage))
+		{
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
+		}
+		World.RunFor(0.5f);
+	}
+
+	int BoxCount<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().Length;
+	}
+
+	// ---- 80: daily sign-in ----
+
+	[Fact]
+	public void DailySignInGivesTheDaysRewardAndTheFirstChestOnce()
+	{
+		GameWorld w = World;
+		w.Click("OnDailyRewardPage");
+		Assert.True(w.RunUntil(() => GameObject.Find("DailyRewardContents(Clone)/DraggablePanel/DailyRewardBox(Clone)/reward") != null), "the calendar did not show");
+		w.RunFor(0.3f);
+		int silver = Player.Silver;
+
+		// day 1 (Table/OnlineGift 3001: 1000 silver) is pressed and taken, the box shows it, the day is marked
+		Assert.True(w.Type("sendmsg reward OnPress"));
+		Assert.True(w.RunUntil(() => GameObject.Find("DailyOkBtn") != null), "no reward box");
+		Assert.Equal(silver + 1000, Player.Silver);
+		Assert.Equal(silver + 1000, Self.SilverCoin);
+		Assert.Equal(0, Self.OnlineGiftIndex);
+		w.Click("DailyOkBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("DailyOkBtn") == null));
+		// nothing more to take today: the claim light is off; day 1 stays open for its VIP double (VIP 1)
+		Assert.True(w.RunUntil(() => GameObject.Find("DailyRewardContents(Clone)/CangetLight") == null
+			&& GameObject.Find("DailyRewardContents(Clone)/CangetLight_Vip") != null, 3f), "the claim light did not move");
+
+		// the first chest (OnlineGift_BOX 100001, day 1: 500 silver) is opened and taken; its button goes off
+		w.Click("Treasure1");
+		w.Click("TreasureOkBtn");
+		Assert.True(w.RunUntil(() => Self.OnlineGiftTreasure == 1), "the chest was not taken");
+		Assert.Equal(silver + 1500, Player.Silver);
+		Assert.False(GameObject.Find("Treasure1").GetComponent<UIButton>().isEnabled);
+
+		// day 1's VIP double needs VIP 1: the page offers the store instead of sending
+		int boxes = BoxCount<UIMessageBox>();
+		Assert.True(w.Type("sendmsg reward OnPress"));
+		Assert.True(w.RunUntil(() => BoxCount<UIMessageBox>() > boxes), "no VIP notice");
+		Assert.DoesNotContain("player/vipExtraOnlineGift", w.Requests);
+
+		// a make-up sign-in needs make-up counts (VIP): refused on the page, nothing sent
+		w.Click("SupplementBtn");
+		w.RunFor(0.5f);
+		Assert.DoesNotContain("player/supplementOnlineGift", w.Requests);
+		Assert.Equal(0, Self.OnlineGiftIndex);
+	}
+}
