@@ -313,9 +313,10 @@ namespace GameServer
 				return new JsonObject { ["result"] = false, ["msg"] = "no such quest" };
 			if (player.RewardedQuests.Contains(id))
 				return new JsonObject { ["result"] = false, ["msg"] = "already rewarded" };
-			if (!RwQuestDone(player, quest))
+			if (!RwQuestDone(player, quest, session))
 				return new JsonObject { ["result"] = false, ["msg"] = "not complete" };
 			player.RewardedQuests.Add(id);
+			player.QuestKinds[id] = EqInt(quest, 1);
 			JsonArray cards = new JsonArray();
 			for (int i = 0; i < 3; i++)
 			{
@@ -333,10 +334,11 @@ namespace GameServer
 			return Ok(new JsonObject { ["detail"] = PlayerJson(player), ["cards"] = cards });
 		}
 
-		// Quest.Target (column 19, goal in column 20): 3 player level, 10 generals owned, 11 equipment owned.
-		bool RwQuestDone(Player player, string[] quest)
+		// Quest.Target (column 19; its kind in column 20, the goal in column 21): 3 player level, 10 generals owned,
+		// 11 equipment owned, 29 days signed in, 31 seconds online.
+		bool RwQuestDone(Player player, string[] quest, Session session)
 		{
-			int goal = EqInt(quest, 20);
+			int goal = EqInt(quest, 21);
 			switch (EqInt(quest, 19))
 			{
 				case 3:
@@ -345,6 +347,10 @@ namespace GameServer
 					return player.Cards.Count(c => EqInfoType(c) == EqGeneral) >= goal;
 				case 11:
 					return player.Cards.Count(c => EqInfoType(c) == EqEquipment) >= goal;
+				case 29:
+					return player.SeenDays.Count >= goal;
+				case 31:
+					return player.OnlineTotal + Now() - session.OnlineStart >= goal;
 			}
 			return false;
 		}

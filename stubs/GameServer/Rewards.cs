@@ -1,5 +1,5 @@
 // Stands in for the game server's further reward routes: the sign-in treasure chests (player/get_OnlineGiftTreasure),
-// with the rules read from the client's tables.
+// and the quest state the client reads from the player's attributes, with the rules read from the client's tables.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,10 +11,37 @@ namespace GameServer
 	{
 		// sign-in treasure chests taken, in order (OnlineGift_BOX slots 1..5 of the cycle)
 		public int GiftTreasure;
+		// the days on which the player's data was loaded (signed in); quest id -> its Quest.Type, of those rewarded
+		public HashSet<DateTime> SeenDays = new HashSet<DateTime>();
+		public Dictionary<int, int> QuestKinds = new Dictionary<int, int>();
 	}
 
 	public sealed partial class Server
 	{
+		// PlayerData.PlayerAttr.Kind numbers: quests rewarded by Quest.Type (1 daily, 2 achievement, 3 activity daily,
+		// 4-6 activity achievement, growth fund, gift bag), and the quest targets' progress
+		const int AttrDailyQuest = 13, AttrAchievement = 14, AttrQuestTarget = 16, AttrActivityDailyQuest = 25, AttrActivityAchievement = 26;
+
+		// The player attributes this file keeps, in the client's form: kind -> type -> [value]. The player's data is
+		// loaded at sign-in, so the day counts as signed in. Targets (Quest.TargetId = target * 1000000): 3 player level,
+		// 29 days signed in, 31 seconds online in past sessions.
+		static void AddRewardAttrs(Player p, JsonObject attr)
+		{
+			p.SeenDays.Add(DateTime.Now.Date);
+			attr[AttrQuestTarget.ToString()] = new JsonObject
+			{
+				["3000000"] = new JsonArray(p.Level), ["29000000"] = new JsonArray(p.SeenDays.Count), ["31000000"] = new JsonArray(p.OnlineTotal),
+			};
+			foreach (KeyValuePair<int, int> q in p.QuestKinds)
+			{
+				int kind = q.Value == 1 ? AttrDailyQuest : q.Value == 2 ? AttrAchievement : q.Value == 3 ? AttrActivityDailyQuest : AttrActivityAchievement;
+				JsonObject rewarded = attr[kind.ToString()] as JsonObject;
+				if (rewarded == null)
+					attr[kind.ToString()] = rewarded = new JsonObject();
+				rewarded[q.Key.ToString()] = new JsonArray(2);
+			}
+		}
+
 		// ---- sign-in treasure chests (Table/OnlineGift_BOX: id, three times type/id/amount, day) ----
 
 		// id: 100000 + cycle * 100 + slot; a chest is taken in slot order once the sign-in days reach its day.

@@ -88,4 +88,57 @@ public class RewardJobsTests : IClassFixture<RewardWorld>
 		Assert.DoesNotContain("player/supplementOnlineGift", w.Requests);
 		Assert.Equal(0, Self.OnlineGiftIndex);
 	}
+
+	// ---- 81: the reward centre: level, start and online-time rewards ----
+
+	RewardItemSimple Row(string title)
+	{
+		return UnityEngine.Object.FindObjectsOfType<RewardItemSimple>().FirstOrDefault(r => r.TitleLabel.text.EndsWith(title));
+	}
+
+	// takes the row's reward by its button; the rows are built again with the reward marked taken
+	void TakeRow(string title)
+	{
+		Assert.True(World.RunUntil(() => Row(title) != null && Row(title).CheckBtn.activeInHierarchy), title + " cannot be taken");
+		World.RunFor(0.3f);
+		Row(title).CheckBtn.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => GameObject.Find("QuestOkBtn") != null), "no reward box for " + title);
+		World.Click("QuestOkBtn");
+		Assert.True(World.RunUntil(() => Row(title) != null && Row(title).clearSprite.enabled && !Row(title).CheckBtn.activeSelf), title + " is not marked taken");
+	}
+
+	void Tab(int index, string page)
+	{
+		World.RunFor(0.5f);
+		Transform tabs = GameObject.Find("Ani_Top/AllBtns").transform;
+		tabs.GetChild(index).gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage != null && World.TopPage.Name == page), page + " did not open");
+	}
+
+	[Fact]
+	public void RewardCentreTabsGiveTheirRewardsOnceDone()
+	{
+		GameWorld w = World;
+		int silver = Player.Silver;
+		w.Click("OnRewardComplexPage");
+		Assert.True(w.RunUntil(() => w.TopPage is LevelRewardPage), "the level rewards did not open");
+
+		// level 1 (Quest 3101: 300 silver) is reached; level 2 is not: its row offers no button
+		TakeRow("Level 1 reward");
+		Assert.Equal(silver + 300, Player.Silver);
+		Assert.Equal(silver + 300, Self.SilverCoin);
+		Assert.False(Row("Level 2 reward").CheckBtn.activeSelf);
+
+		// start rewards: the first day signed in (3111: 500 silver), not yet the second
+		Tab(1, "StartRewardPage");
+		TakeRow("First day");
+		Assert.False(Row("Second day").CheckBtn.activeSelf);
+
+		// online time: at once (3121: 200 silver); an hour (3122) counts down
+		Tab(2, "OnlineTimesRewardPage");
+		TakeRow("Welcome");
+		Assert.False(Row("One hour").CheckBtn.activeSelf);
+		Assert.Equal(silver + 1000, Player.Silver);
+		Assert.Subset(Player.RewardedQuests, new System.Collections.Generic.HashSet<int> { 3101, 3111, 3121 });
+	}
 }
