@@ -20,11 +20,11 @@ namespace GameServer
 	{
 		// PlayerData.PlayerAttr.Kind numbers: quests rewarded by Quest.Type (1 daily, 2 achievement, 3 activity daily,
 		// 4-6 activity achievement, growth fund, gift bag), and the quest targets' progress
-		const int AttrDailyQuest = 13, AttrAchievement = 14, AttrQuestTarget = 16, AttrActivityDailyQuest = 25, AttrActivityAchievement = 26;
+		const int AttrDailyQuest = 13, AttrAchievement = 14, AttrDailyQuestTarget = 15, AttrQuestTarget = 16, AttrActivityDailyQuest = 25, AttrActivityAchievement = 26;
 
 		// The player attributes this file keeps, in the client's form: kind -> type -> [value]. The player's data is
 		// loaded at sign-in, so the day counts as signed in. Targets (Quest.TargetId = target * 1000000): 3 player level,
-		// 29 days signed in, 31 seconds online in past sessions.
+		// 29 days signed in (today: 1), 31 seconds online in past sessions.
 		static void AddRewardAttrs(Player p, JsonObject attr)
 		{
 			p.SeenDays.Add(DateTime.Now.Date);
@@ -32,6 +32,7 @@ namespace GameServer
 			{
 				["3000000"] = new JsonArray(p.Level), ["29000000"] = new JsonArray(p.SeenDays.Count), ["31000000"] = new JsonArray(p.OnlineTotal),
 			};
+			attr[AttrDailyQuestTarget.ToString()] = new JsonObject { ["3000000"] = new JsonArray(p.Level), ["29000000"] = new JsonArray(1) };
 			foreach (KeyValuePair<int, int> q in p.QuestKinds)
 			{
 				int kind = q.Value == 1 ? AttrDailyQuest : q.Value == 2 ? AttrAchievement : q.Value == 3 ? AttrActivityDailyQuest : AttrActivityAchievement;

@@ -248,45 +248,6 @@ public class EquipmentRewardJobsTests : IClassFixture<EquipmentRewardWorld>
 		Assert.False(ok);
 	}
 
-	// ---- 81-83: quest rewards ----
-
-	[Fact]
-	public void QuestRewardIsPaidOnceAndOnlyWhenTheQuestIsDone()
-	{
-		SetLevel(3);
-		int silver = Player.Silver;
-		bool? ok = null;
-		MessageHandler.GetQuestReward(3001, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.True(ok);
-		Assert.Equal(silver + 500, Self.SilverCoin);
-		Assert.Equal(2, Self.achievement[3001]);
-
-		ok = null;
-		MessageHandler.GetQuestReward(3001, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.False(ok);
-
-		// player level 10 is not reached
-		ok = null;
-		MessageHandler.GetQuestReward(3003, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.False(ok);
-		Assert.Equal(silver + 500, Player.Silver);
-	}
-
-	[Fact]
-	public void EquipmentQuestGivesACard()
-	{
-		Give(Sword);
-		int swords = Self.CardAlbum.Values.Count(c => c.InfoID == Sword);
-		bool? ok = null;
-		MessageHandler.GetQuestReward(3002, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.True(ok);
-		Assert.Equal(swords + 1, Self.CardAlbum.Values.Count(c => c.InfoID == Sword));
-	}
-
 	// ---- 84: system-unlock reward ----
 
 	[Fact]

@@ -141,4 +141,57 @@ public class RewardJobsTests : IClassFixture<RewardWorld>
 		Assert.Equal(silver + 1000, Player.Silver);
 		Assert.Subset(Player.RewardedQuests, new System.Collections.Generic.HashSet<int> { 3101, 3111, 3121 });
 	}
+
+	// ---- 82: quests and daily quests ----
+
+	QuestItem Quest(string title)
+	{
+		return UnityEngine.Object.FindObjectsOfType<QuestItem>().FirstOrDefault(r => r.TitleLabel.text.EndsWith(title));
+	}
+
+	// the home screen's quest buttons are known by their effect (achievement, DailyQuest): the button is its parent
+	void PressButtonOf(string effect)
+	{
+		Assert.True(World.RunUntil(() => GameObject.Find(effect) != null, 5f), effect + " is not shown");
+		World.RunFor(0.3f);
+		GameObject.Find(effect).transform.parent.gameObject.SendMessage("OnClick");
+	}
+
+	[Fact]
+	public void QuestsPayWhenDoneAndDailyQuestsAreTakenAllAtOnce()
+	{
+		GameWorld w = World;
+		int silver = Player.Silver, gold = Player.Gold;
+		PressButtonOf("achievement(Clone)");
+		Assert.True(w.RunUntil(() => w.TopPage is QuestPage && Quest("Apprentice") != null), "the quest page did not open");
+
+		// level 1 reached (Quest 3001: 500 silver); level 10 (3003) is not: no button
+		Assert.False(Quest("Veteran").CheckBtn.activeSelf);
+		w.RunFor(0.3f);
+		Quest("Apprentice").CheckBtn.SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => GameObject.Find("QuestOkBtn") != null), "no reward box");
+		Assert.Equal(silver + 500, Player.Silver);
+		Assert.Equal(silver + 500, Self.SilverCoin);
+		w.Click("QuestOkBtn");
+		// a taken achievement leaves the list
+		Assert.True(w.RunUntil(() => Quest("Veteran") != null && Quest("Apprentice") == null), "the quest was not taken off");
+		w.Click("QuestBackBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "back did not return home");
+
+		// daily quests: signing in (3201: 300 silver) and the level (3202: 15 gold) are done, the sweeps (3203) not
+		PressButtonOf("DailyQuest(Clone)");
+		Assert.True(w.RunUntil(() => w.TopPage is QuestPage && Quest("Daily sweep") != null), "the daily quests did not open");
+		w.Click("GetAllBtn");
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.True(w.RunUntil(() => GameObject.Find("QuestOkBtn") != null), "no reward box");
+			w.Click("QuestOkBtn");
+			w.RunUntil(() => GameObject.Find("QuestOkBtn") == null, 2f);
+		}
+		Assert.Equal(silver + 800, Player.Silver);
+		Assert.Equal(gold + 15, Player.Gold);
+		Assert.Equal(gold + 15, Self.GoldCoin);
+		Assert.True(w.RunUntil(() => Quest("Daily sign-in") != null && Quest("Daily sign-in").clearSprite.enabled), "the daily quest is not marked taken");
+		Assert.Equal("kf_n1_p014", Quest("Daily sweep").BtnSprite.spriteName);
+	}
 }
