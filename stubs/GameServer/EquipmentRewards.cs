@@ -369,8 +369,15 @@ namespace GameServer
 			JsonArray cards = new JsonArray();
 			for (int i = 0; i < 2; i++)
 			{
+				// reward kinds as SystemUnlockInfoBox reads them: 1 silver, 2 gold, 3 exp, 5 card
 				int kind = EqInt(unlock, 5 + 3 * i), card = EqInt(unlock, 6 + 3 * i), amount = EqInt(unlock, 7 + 3 * i);
-				if (kind == 1 && card != 0)
+				if (kind == 1)
+					player.Silver += amount;
+				else if (kind == 2)
+					player.Gold += amount;
+				else if (kind == 3)
+					player.Exp += amount;
+				else if (kind == 5 && card != 0)
 					cards.Add(EqNamedCard(EqCardById(player, GrantCard(player, card, amount))));
 			}
 			return new JsonObject { ["result"] = true, ["cards"] = cards };

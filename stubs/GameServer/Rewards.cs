@@ -19,7 +19,9 @@ namespace GameServer
 	public sealed partial class Server
 	{
 		// PlayerData.PlayerAttr.Kind numbers: quests rewarded by Quest.Type (1 daily, 2 achievement, 3 activity daily,
-		// 4-6 activity achievement, growth fund, gift bag), and the quest targets' progress
+		// 4-6 activity achievement, growth fund, gift bag), the quest targets' progress, and the system-unlock rewards
+		// taken and items bought (id * 100 + 1, id * 100 + 2 + item)
+		const int AttrSystemUnlock = 34;
 		const int AttrDailyQuest = 13, AttrAchievement = 14, AttrDailyQuestTarget = 15, AttrQuestTarget = 16, AttrActivityDailyQuest = 25, AttrActivityAchievement = 26;
 
 		// The player attributes this file keeps, in the client's form: kind -> type -> [value]. The player's data is
@@ -33,6 +35,12 @@ namespace GameServer
 				["3000000"] = new JsonArray(p.Level), ["29000000"] = new JsonArray(p.SeenDays.Count), ["31000000"] = new JsonArray(p.OnlineTotal),
 			};
 			attr[AttrDailyQuestTarget.ToString()] = new JsonObject { ["3000000"] = new JsonArray(p.Level), ["29000000"] = new JsonArray(1) };
+			JsonObject unlocks = new JsonObject();
+			foreach (int id in p.UnlockRewards)
+				unlocks[(id * 100 + 1).ToString()] = new JsonArray(1);
+			foreach (int key in p.UnlockItems)
+				unlocks[key.ToString()] = new JsonArray(1);
+			attr[AttrSystemUnlock.ToString()] = unlocks;
 			foreach (KeyValuePair<int, int> q in p.QuestKinds)
 			{
 				int kind = q.Value == 1 ? AttrDailyQuest : q.Value == 2 ? AttrAchievement : q.Value == 3 ? AttrActivityDailyQuest : AttrActivityAchievement;

@@ -247,30 +247,4 @@ public class EquipmentRewardJobsTests : IClassFixture<EquipmentRewardWorld>
 		Assert.True(World.RunUntil(() => ok != null));
 		Assert.False(ok);
 	}
-
-	// ---- 84: system-unlock reward ----
-
-	[Fact]
-	public void SystemUnlockRewardIsGivenOnceFromItsOpenLevel()
-	{
-		GameApp.Instance.MsgHandler.HandleErrorByCallback = true;
-		GetSystemUnlockReward reply = null;
-		GameApp.Instance.MsgHandler.Listener.OnGetSystemUnlockReward = msg => reply = (GetSystemUnlockReward)msg;
-
-		GameApp.Instance.MsgHandler.GetSystemUnlockReward(3002);
-		Assert.True(World.RunUntil(() => reply != null));
-		Assert.False(reply._result);
-
-		reply = null;
-		GameApp.Instance.MsgHandler.GetSystemUnlockReward(3001);
-		Assert.True(World.RunUntil(() => reply != null));
-		Assert.True(reply._result);
-		Assert.Contains(reply.cards, c => c.InfoID == EnchantItem && c.Amount == 3);
-		Assert.Equal(1, Self.GetAttrValue(PlayerData.PlayerAttr.Kind.systemUnlock, 300101));
-
-		reply = null;
-		GameApp.Instance.MsgHandler.GetSystemUnlockReward(3001);
-		Assert.True(World.RunUntil(() => reply != null));
-		Assert.False(reply._result);
-	}
 }

@@ -1,5 +1,5 @@
-// More jobs of section 2.I: gleg give-aways and system-unlock items (84), rewarded ads (85), sent through the game's own
-// MessageHandler calls and UnityAdsManager that the pages' buttons make.
+// More jobs of section 2.I: gleg give-aways (84), rewarded ads (85), sent through the game's own MessageHandler calls and
+// UnityAdsManager that the pages' buttons make.
 using System;
 using System.Linq;
 using Game;
@@ -23,9 +23,7 @@ public sealed class EquipmentRewardMoreWorld : IDisposable
 
 public class EquipmentRewardMoreJobsTests : IClassFixture<EquipmentRewardMoreWorld>
 {
-	// Table/Gleg: 3001 open all day, 3002 never open, 10 stamina each; Table/SystemUnlock 3003: 300901 x2 for 50 gold,
-	// 300902 x1 for 100 silver
-	const int EnchantItem = 300901;
+	// Table/Gleg: 3001 open all day, 3002 never open, 10 stamina each
 	readonly EquipmentRewardMoreWorld m_Fixture;
 	GameWorld World { get { return m_Fixture.World; } }
 	PlayerData Self { get { return GameApp.Instance.SelfData; } }
@@ -45,15 +43,6 @@ public class EquipmentRewardMoreJobsTests : IClassFixture<EquipmentRewardMoreWor
 		return ok;
 	}
 
-	BuySystemUnlockItem Buy(int id, int idx)
-	{
-		BuySystemUnlockItem reply = null;
-		GameApp.Instance.MsgHandler.Listener.OnBuySystemUnlockItem = msg => reply = (BuySystemUnlockItem)msg;
-		GameApp.Instance.MsgHandler.BuySystemUnlockItem(id, idx);
-		Assert.True(World.RunUntil(() => reply != null), "no buy reply");
-		return reply;
-	}
-
 	// ---- 84: gleg give-away ----
 
 	[Fact]
@@ -69,27 +58,6 @@ public class EquipmentRewardMoreJobsTests : IClassFixture<EquipmentRewardMoreWor
 		Assert.False(GetGleg(3002));
 		Assert.Equal(0, Self.dailyGlegCount[3002]);
 		Assert.Equal(stamina + 10, Player.Stamina);
-	}
-
-	// ---- 84: system-unlock items ----
-
-	[Fact]
-	public void SystemUnlockItemIsBoughtOnceForItsPrice()
-	{
-		Player.Gold = 60;
-		Player.Silver = 0;
-		BuySystemUnlockItem bought = Buy(3003, 0);
-		Assert.Equal(ErrorCode.None, bought.ErrorCode);
-		Assert.True(bought._result);
-		Assert.Equal(10, Player.Gold);
-		Assert.Equal(1, Self.GetAttrValue(PlayerData.PlayerAttr.Kind.systemUnlock, 300302));
-		Assert.Contains(Self.CardAlbum.Values, c => c.InfoID == EnchantItem && c.Amount >= 2);
-
-		Assert.Equal(ErrorCode.Already, Buy(3003, 0).ErrorCode);
-		// the silver item costs 100 silver
-		Assert.Equal(ErrorCode.Logical, Buy(3003, 1).ErrorCode);
-		Assert.Equal(10, Player.Gold);
-		Assert.Equal(0, Self.GetAttrValue(PlayerData.PlayerAttr.Kind.systemUnlock, 300303));
 	}
 
 	// ---- 85: rewarded ads ----

@@ -194,4 +194,63 @@ public class RewardJobsTests : IClassFixture<RewardWorld>
 		Assert.True(w.RunUntil(() => Quest("Daily sign-in") != null && Quest("Daily sign-in").clearSprite.enabled), "the daily quest is not marked taken");
 		Assert.Equal("kf_n1_p014", Quest("Daily sweep").BtnSprite.spriteName);
 	}
+
+	// ---- 84: system-unlock rewards (Table/SystemUnlock 3001: open at level 1, 300901 x3 and 500 silver; items
+	// 300901 x2 for 50 gold, 300902 x1 for 100 silver) ----
+
+	void OpenUnlock()
+	{
+		World.Click("OpenLevelBtn(Clone)");
+		Assert.True(World.RunUntil(() => GameObject.Find("SystemUnlockItem(Clone)") != null), "the open-level list did not show");
+		World.RunFor(0.3f);
+		UnityEngine.Object.FindObjectOfType<UIDragMsgBox>().uiGrid.transform.GetChild(0).gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => GameObject.Find("UnlockCloseBtn") != null), "the reward box did not show");
+		World.RunFor(0.3f);
+	}
+
+	void BuyUnlockItem(string pos)
+	{
+		GameObject.Find(pos).GetComponentInChildren<StoreIntegrateItemV2>().button.gameObject.SendMessage("OnClick");
+		World.Click("MsgOkButton");
+		World.RunFor(0.5f);
+	}
+
+	[Fact]
+	public void SystemUnlockRewardIsTakenOnceAndItsItemsBoughtForTheirPrice()
+	{
+		GameWorld w = World;
+		int silver = Player.Silver;
+		OpenUnlock();
+		w.Click("UnlockGetBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("DragRewardOkBtn") != null), "no reward box");
+		Assert.Equal(silver + 500, Player.Silver);
+		Assert.Equal(silver + 500, Self.SilverCoin);
+		Assert.True(Self.FindCardByInfoID(300901).Amount >= 3);
+		Assert.Equal(1, Self.GetAttrValue(PlayerData.PlayerAttr.Kind.systemUnlock, 300101));
+		w.Click("DragRewardOkBtn");
+		w.Click("UnlockCloseBtn");
+		w.Click("DragMsgCloseBtn");
+		w.RunFor(0.5f);
+
+		// taken: the box offers it no more; the silver item is bought once
+		OpenUnlock();
+		Assert.Null(GameObject.Find("UnlockGetBtn"));
+		BuyUnlockItem("Item2Pos");
+		Assert.True(w.RunUntil(() => Player.Silver == silver + 400), "the silver item was not bought");
+		Assert.Equal(1, Self.GetAttrValue(PlayerData.PlayerAttr.Kind.systemUnlock, 300103));
+		Assert.True(StoreItem("Item2Pos").activityMask.enabled);
+		w.Click("MsgOkButton");
+
+		// the gold item with too little gold: the box offers gold, nothing is sent
+		Player.Gold = 10;
+		Self.GoldCoin = 10;
+		BuyUnlockItem("Item1Pos");
+		Assert.DoesNotContain(300102, Player.UnlockItems);
+		Assert.Equal(10, Player.Gold);
+	}
+
+	StoreIntegrateItemV2 StoreItem(string pos)
+	{
+		return GameObject.Find(pos).GetComponentInChildren<StoreIntegrateItemV2>();
+	}
 }
