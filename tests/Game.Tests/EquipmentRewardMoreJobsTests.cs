@@ -3,6 +3,7 @@
 using System;
 using System.Linq;
 using Game;
+using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
@@ -60,44 +61,50 @@ public class EquipmentRewardMoreJobsTests : IClassFixture<EquipmentRewardMoreWor
 		Assert.Equal(stamina + 10, Player.Stamina);
 	}
 
-	// ---- 85: rewarded ads ----
+	// ---- 85: rewarded ads (GameSetting FreeGiftSet: 10 gold a view, two views a day) ----
+
+	// the home screen's video button (MainPage's top row "013"), then the box's watch button
+	void WatchAd()
+	{
+		World.Click("013");
+		Assert.True(World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no ad box");
+		World.Click("MsgOkButton");
+		World.RunFor(0.5f);
+	}
 
 	[Fact]
-	public void WithNoAdAndNoFreeViewsLeftNothingIsReported()
+	public void AdsPayOnlyForAViewToTheEndWithinTheDaysViews()
 	{
-		int boxes = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Length;
+		int gold = Player.Gold;
 		try
 		{
-			// the ads stand-in has no ad: confirming the box shows nothing and reports nothing
-			UnityAdsManager.Show(2);
-			UIMessageBox box = null;
-			Assert.True(World.RunUntil(() => (box = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Skip(boxes).LastOrDefault()) != null), "no ad box");
-			World.RunFor(0.1f);
-			box.okButton.SendMessage("OnClick");
-			World.RunFor(0.5f);
+			// the ads stand-in has no ad: nothing is reported, nothing paid
+			WatchAd();
 			Assert.DoesNotContain("activity/showUnityAdsResult", World.Requests);
 
-			// an ad that plays to the end is not reported either: FreeGiftSet gives no free views a day
+			// an ad played to the end (the test's own answer) is reported and paid, twice a day
 			Advertisement.SetTestResult(ShowResult.Finished);
-			boxes = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Length;
-			UnityAdsManager.Show(2);
-			Assert.True(World.RunUntil(() => (box = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Skip(boxes).LastOrDefault()) != null), "no ad box");
-			World.RunFor(0.1f);
-			box.okButton.SendMessage("OnClick");
-			World.RunFor(0.5f);
-			Assert.DoesNotContain("activity/showUnityAdsResult", World.Requests);
+			for (int i = 1; i <= 2; i++)
+			{
+				WatchAd();
+				Assert.True(World.RunUntil(() => GameObject.Find("DragRewardOkBtn") != null), "no reward box");
+				Assert.Equal(gold + 10 * i, Player.Gold);
+				Assert.Equal(gold + 10 * i, Self.GoldCoin);
+				Assert.Equal(i, Self.WatchUnityAdsTimes);
+				World.Click("DragRewardOkBtn");
+				World.RunFor(0.5f);
+			}
+
+			// no views left: the home screen shows the button no more
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
+			World.RunFor(1f);
+			Assert.Null(GameObject.Find("013"));
+			Assert.Equal(2, World.Requests.Count(r => r == "activity/showUnityAdsResult"));
 		}
 		finally
 		{
 			Advertisement.SetTestResult(null);
 		}
-
-		// and the server refuses a view beyond the day's free views
-		ShowUnityAdsResult reply = null;
-		GameApp.Instance.MsgHandler.Listener.OnShowUnityAdsResult = msg => reply = (ShowUnityAdsResult)msg;
-		GameApp.Instance.MsgHandler.ShowUnityAdsResult(2);
-		Assert.True(World.RunUntil(() => reply != null), "no ads reply");
-		Assert.False(reply._result);
-		Assert.Equal(0, Self.WatchUnityAdsTimes);
 	}
 }
