@@ -1,0 +1,284 @@
+// Stands in for the game server's guild raids (guild instances): the guild's raid groups opened and reset with its
+// activity points, each level's boss hp kept between the members' fights, their damage list, the challenges a day.
+//
+// The raid groups are the client's Table/LevelGroup rows of type 4 (levels groupId * 100 + n); their unlock and reset
+// prices are Table/Guild_Instance_Limite_Reward (group, limit time, finish reward, unlock point, reset point).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public sealed partial class Player
+	{
+		// raid level group -> challenges fought today; challenges bought today (guild/guildleveltimecharged)
+		public Dictionary<int, int> GuildChallenges = new Dictionary<int, int>();
+		public int GuildChallengesBought;
+		// the raid level entered and not yet left (0: none)
+		public int InGuildLevel;
+	}
+
+	public sealed class GuildRaid
+	{
+		public long ActivityPoint;
+		// raid level group -> the time it was opened
+		public readonly Dictionary<int, long> Open = new Dictionary<int, long>();
+		public readonly Dictionary<int, GuildRaidLevel> Levels = new Dictionary<int, GuildRaidLevel>();
+	}
+
+	public sealed class GuildRaidLevel
+	{
+		public int LevelId, GroupId;
+		// 1 once the boss is beaten
+		public int StartCount;
+		public long Locker, LockTime;
+		public string Message = "";
+		// the mobs' hp left, a list a round (empty: untouched)
+		public JsonArray TargetHp = new JsonArray();
+		// account id -> damage dealt
+		public readonly Dictionary<long, long> Damage = new Dictionary<long, long>();
+	}
+
+	public sealed partial class Server
+	{
+		// GuildJobVice: the vice master's job number, chosen next to the master's 1
+		const int RaidGroupType = 4, RaidLimitUnlock = 3, RaidLimitReset = 4, GuildJobVice = 2;
+		// no guild, not the master or vice, points short, group closed or unknown, level beaten or in use, no challenges left
+		const int RaidNoGuild = 1, RaidNotAllowed = 2, RaidNoActivityPoint = 16, RaidClosed = 3, RaidLevelBusy = 5, RaidNoChallenge = 6;
+		// a member who entered a level holds it this long
+		const int RaidLockSeconds = 600;
+
+		readonly Dictionary<long, GuildRaid> m_GuildRaids = new Dictionary<long, GuildRaid>();
+		Dictionary<int, string[]> m_RaidPrices;
+
+		public GuildRaid RaidOf(long guildId)
+		{
+			GuildRaid raid;
+			if (!m_GuildRaids.TryGetValue(guildId, out raid))
+				m_GuildRaids[guildId] = raid = new GuildRaid();
+			return raid;
+		}
+
+		[Route("guild/getlevelgroupdata")]
+		JsonNode GetLevelGroupData(JsonObject data, Player player, Session session)
+		{
+			Guild guild = GuildOf(player);
+			if (guild == null)
+				return GuildReply(false, RaidNoGuild);
+			GuildRaid raid = RaidOf(guild.Id);
+			JsonArray groups = new JsonArray();
+			foreach (int groupId in RaidGroups())
+			{
+				long opened;
+				bool open = raid.Open.TryGetValue(groupId, out opened);
+				int challenges;
+				player.GuildChallenges.TryGetValue(groupId, out challenges);
+				JsonArray levels = new JsonArray();
+				foreach (GuildRaidLevel l in raid.Levels.Values.Where(l => l.GroupId == groupId).OrderBy(l => l.LevelId))
+					levels.Add(new JsonObject
+					{
+						["Message"] = l.Message, ["StartCount"] = l.StartCount, ["LevelID"] = l.LevelId, ["Locker"] = l.Locker,
+						["LockTime"] = l.LockTime, ["TargetHP"] = l.TargetHp.DeepClone(), ["GroupID"] = l.GroupId,
+					});
+				groups.Add(new JsonObject
+				{
+					["groupid"] = groupId, ["opentime"] = open ? opened : null,
+					["challengetime"] = new JsonObject { [groupId.ToString()] = challenges }, ["leveldata"] = levels,
+				});
+			}
+			JsonObject reply = GuildReply(true);
+			reply["leveldata"] = groups;
+			reply["guildactivitypoint"] = raid.ActivityPoint;
+			return reply;
+		}
+
+		// The master or vice opens a raid group with the guild's activity points.
+		[Route("guild/startlevelgroup")]
+		JsonNode StartLevelGroup(JsonObject data, Player player, Session session)
+		{
+			return OpenRaidGroup(player, (int)Long(data, "groupid"), false);
+		}
+
+		// A group whose levels are all beaten starts over, for the reset price.
+		[Route("guild/resetlevelgroup")]
+		JsonNode ResetLevelGroup(JsonObject data, Player player, Session session)
+		{
+			return OpenRaidGroup(player, (int)Long(data, "groupid"), true);
+		}
+
+		JsonObject OpenRaidGroup(Player player, int groupId, bool reset)
+		{
+			Guild guild = GuildOf(player);
+			if (guild == null)
+				return GuildReply(false, RaidNoGuild);
+			if (guild.Master != player.Id && player.GuildJob != GuildJobVice)
+				return GuildReply(false, RaidNotAllowed);
+			string[] price = RaidPrice(groupId);
+			GuildRaid raid = RaidOf(guild.Id);
+			if (price == null || raid.Open.ContainsKey(groupId) != reset)
+				return GuildReply(false, RaidClosed);
+			List<GuildRaidLevel> levels = raid.Levels.Values.Where(l => l.GroupId == groupId).ToList();
+			if (reset && levels.Any(l => l.StartCount == 0))
+				return GuildReply(false, RaidClosed);
+			int cost = LevelInt(price, reset ? RaidLimitReset : RaidLimitUnlock);
+			if (raid.ActivityPoint < cost)
+				return GuildReply(false, RaidNoActivityPoint);
+			raid.ActivityPoint -= cost;
+			raid.Open[groupId] = Now();
+			foreach (GuildRaidLevel l in levels)
+				raid.Levels.Remove(l.LevelId);
+			for (int n = 1; LevelRow(groupId * 100 + n) != null; n++)
+				raid.Levels[groupId * 100 + n] = new GuildRaidLevel { LevelId = groupId * 100 + n, GroupId = groupId };
+			return GuildReply(true);
+		}
+
+		// More raid challenges for the day; the client works out the gold price (Table/MoreNum) and sends it.
+		[Route("guild/guildleveltimecharged")]
+		JsonNode GuildLevelTimeCharged(JsonObject data, Player player, Session session)
+		{
+			int money = (int)Long(data, "money");
+			if (GuildOf(player) == null)
+				return GuildReply(false, RaidNoGuild);
+			if (money < 0 || player.Gold < money)
+				return GuildReply(false, RaidNotAllowed);
+			player.Gold -= money;
+			player.GuildChallengesBought++;
+			return GuildReply(true);
+		}
+
+		[Route("level/enterguildlevel")]
+		JsonNode EnterGuildLevel(JsonObject data, Player player, Session session)
+		{
+			int levelId = (int)Long(data, "levelID");
+			Guild guild = GuildOf(player);
+			if (guild == null)
+				return GuildReply(false, RaidNoGuild);
+			GuildRaid raid = RaidOf(guild.Id);
+			GuildRaidLevel level;
+			if (!raid.Levels.TryGetValue(levelId, out level) || !raid.Open.ContainsKey(level.GroupId))
+				return GuildReply(false, RaidClosed);
+			// one member at a time in a level, and none once its boss is beaten
+			if (level.StartCount > 0 || (level.Locker != 0 && level.Locker != player.Id && Now() - level.LockTime < RaidLockSeconds))
+				return GuildReply(false, RaidLevelBusy);
+			int challenges;
+			player.GuildChallenges.TryGetValue(level.GroupId, out challenges);
+			if (challenges >= RaidChallengesADay(player))
+				return GuildReply(false, RaidNoChallenge);
+			int cost = LevelInt(LevelRow(levelId), LevelStamina);
+			if (player.Stamina < cost)
+				return GuildReply(false, RaidNotAllowed);
+			player.Stamina -= cost;
+			player.StaminaTime = Now();
+			player.GuildChallenges[level.GroupId] = challenges + 1;
+			int groupId = (int)Long(data, "cardGroupID");
+			if (groupId >= 0 && groupId < player.Groups.Count)
+				player.CardGroupId = groupId;
+			level.Locker = player.Id;
+			level.LockTime = Now();
+			player.InGuildLevel = levelId;
+			player.InLevelDrops = RollLevelDrops(levelId);
+			JsonObject instance = LevelInstanceJson(levelId, player.InLevelDrops);
+			instance["pvpType"] = Long(data, "pvpType");
+			return new JsonObject
+			{
+				["result"] = true, ["stamina"] = player.Stamina, ["updatetime"] = player.StaminaTime, ["cardGroupID"] = player.CardGroupId,
+				["instance"] = instance, ["enemyhp"] = level.TargetHp.ToJsonString(),
+			};
+		}
+
+		// The fight's end: the damage counts for the member, the mobs keep the hp left; a beaten boss clears the level.
+		[Route("level/leaveguildlevel")]
+		JsonNode LeaveGuildLevel(JsonObject data, Player player, Session session)
+		{
+			int levelId = player.InGuildLevel;
+			Guild guild = GuildOf(player);
+			GuildRaidLevel level = null;
+			if (guild == null || levelId == 0 || !RaidOf(guild.Id).Levels.TryGetValue(levelId, out level))
+				return new JsonObject { ["result"] = false };
+			player.InGuildLevel = 0;
+			player.InLevelDrops = null;
+			level.Locker = 0;
+			long damage;
+			level.Damage.TryGetValue(player.Id, out damage);
+			level.Damage[player.Id] = damage + Math.Max(0, Long(data, "totalDamage"));
+			if (data["enemyhp"] is JsonArray hp)
+				level.TargetHp = (JsonArray)hp.DeepClone();
+			bool completed = Text(data, "completed") == "true";
+			if (completed)
+				level.StartCount = 1;
+			JsonArray cards = new JsonArray();
+			int coin = 0;
+			if (completed)
+			{
+				string[] row = LevelRow(levelId);
+				coin = LevelInt(row, LevelMoney);
+				player.Silver += coin;
+				GainLevelExp(player, LevelInt(row, LevelExp));
+			}
+			return new JsonObject
+			{
+				["result"] = true, ["levelID"] = levelId, ["status"] = level.StartCount, ["starCount"] = completed ? 3 : 0, ["passCount"] = level.StartCount,
+				["cardList"] = cards, ["detail"] = LevelDetailJson(player), ["addCoin"] = coin, ["levelGroupCards"] = new JsonArray(),
+			};
+		}
+
+		// The members' damage on a raid level, most first.
+		[Route("guild/getguildleveldamagelist")]
+		JsonNode GetGuildLevelDamageList(JsonObject data, Player player, Session session)
+		{
+			Guild guild = GuildOf(player);
+			if (guild == null)
+				return GuildReply(false, RaidNoGuild);
+			GuildRaidLevel level;
+			RaidOf(guild.Id).Levels.TryGetValue((int)Long(data, "levelid"), out level);
+			JsonArray list = new JsonArray();
+			if (level != null)
+				foreach (KeyValuePair<long, long> d in level.Damage.OrderByDescending(d => d.Value))
+				{
+					Player who = PlayerById(d.Key);
+					list.Add(new JsonObject { ["accountid"] = d.Key, ["playername"] = HexUtf8(who != null ? who.Name : ""), ["damage"] = d.Value });
+				}
+			JsonObject reply = GuildReply(true);
+			reply["damagelist"] = list;
+			reply["member"] = GuildMemberJson(player);
+			return reply;
+		}
+
+		// A level's boss counted as beaten (the master's word).
+		[Route("guild/setguildlevelclear")]
+		JsonNode SetGuildLevelClear(JsonObject data, Player player, Session session)
+		{
+			Guild guild = GuildOf(player);
+			GuildRaidLevel level;
+			if (guild == null || !RaidOf(guild.Id).Levels.TryGetValue((int)Long(data, "levelid"), out level))
+				return GuildReply(false, RaidClosed);
+			if (guild.Master != player.Id && player.GuildJob != GuildJobVice)
+				return GuildReply(false, RaidNotAllowed);
+			level.StartCount = 1;
+			return GuildReply(true);
+		}
+
+		// GameSetting GuildStagePlayturns a day and those bought
+		int RaidChallengesADay(Player player)
+		{
+			JsonNode turns;
+			return (m_GameSetting.TryGetValue("GuildStagePlayturns", out turns) ? (int)turns.GetValue<double>() : 0) + player.GuildChallengesBought;
+		}
+
+		IEnumerable<int> RaidGroups()
+		{
+			LoadLevelTables();
+			return m_LevelGroupRows.Where(g => LevelInt(g.Value, 3) == RaidGroupType).Select(g => g.Key).OrderBy(k => k);
+		}
+
+		string[] RaidPrice(int groupId)
+		{
+			LoadLevelTables();
+			if (m_RaidPrices == null)
+				m_RaidPrices = ReadLevelTable("Guild_Instance_Limite_Reward");
+			string[] row;
+			return m_LevelGroupRows.ContainsKey(groupId) && m_RaidPrices.TryGetValue(groupId, out row) ? row : null;
+		}
+	}
+}
