@@ -23,12 +23,14 @@ namespace GameServer
 		public List<int[]>[] InLevelDrops;
 		// level group -> challenges bought today
 		public Dictionary<int, int> ChallengesBought = new Dictionary<int, int>();
+		// star rewards (Table/Starsreward ids) taken
+		public HashSet<int> StarRewards = new HashSet<int>();
 	}
 
 	public sealed partial class Server
 	{
 		const int LevelRefused = 4, KingGroup = 6;
-		const int LevelForeRequired = 1;
+		const int LevelForeRequired = 1, AttrStarReward = 19;
 		// columns of Table/Level, Table/Round and Table/Drop
 		const int LevelStamina = 2, LevelOpenType = 3, LevelExp = 9, LevelMoney = 10, LevelTotalDropMoney = 13;
 		const int RoundChestDrop = 3, RoundChestDropNum = 4, RoundDrop = 5, RoundDropNum = 6;
@@ -39,6 +41,7 @@ namespace GameServer
 		Dictionary<int, string[]> m_DropRows;
 		Dictionary<int, string[]> m_LevelGroupRows;
 		Dictionary<int, string[]> m_MoreNumRows;
+		Dictionary<int, string[]> m_StarRewardRows;
 		List<int> m_RequiredExp;
 		readonly Random m_LevelRandom = new Random();
 
@@ -214,6 +217,49 @@ namespace GameServer
 			return new JsonObject { ["result"] = true };
 		}
 
+		// A chapter's star chest: its stars (the best of each level of the group) reach the row's count, taken once.
+		// Gifts as the client shows them (TreasureMessage.RewardData): 0, 1 gold, 2 silver, 3 friendship, above 10 a card.
+		[Route("player/get_star_reward")]
+		JsonNode GetStarReward(JsonObject data, Player player, Session session)
+		{
+			LoadLevelTables();
+			int id = (int)Long(data, "id");
+			string[] reward;
+			if (!m_StarRewardRows.TryGetValue(id, out reward))
+				return Error(LevelRefused, "no such star reward");
+			if (player.StarRewards.Contains(id))
+				return Error(LevelRefused, "star reward taken");
+			int group = LevelInt(reward, 1);
+			int stars = player.LevelRecords.Where(r => r.Key / 100 == group && m_LevelRows.ContainsKey(r.Key)).Sum(r => r.Value[1]);
+			if (stars < LevelInt(reward, 3))
+				return Error(LevelRefused, "not enough stars");
+			player.StarRewards.Add(id);
+			JsonArray cards = new JsonArray();
+			for (int gift = 4; gift + 1 < reward.Length && gift <= 8; gift += 2)
+			{
+				int kind = LevelInt(reward, gift), amount = LevelInt(reward, gift + 1);
+				if (kind > 10)
+					for (int n = 0; n < amount; n++)
+						cards.Add(LevelCardJson(player, AddDropCard(player, kind, 1)));
+				else if (kind <= 1)
+					player.Gold += amount;
+				else if (kind == 2)
+					player.Silver += amount;
+				else if (kind == 3)
+					player.Friendship += amount;
+			}
+			return Ok(new JsonObject { ["detail"] = LevelDetailJson(player), ["cards"] = cards });
+		}
+
+		// The star rewards taken, as the player's attr starReward (PlayerAttr.Kind 19): id -> [1].
+		static void AddLevelAttrs(Player p, JsonObject attr)
+		{
+			JsonObject taken = new JsonObject();
+			foreach (int id in p.StarRewards)
+				taken[id.ToString(CultureInfo.InvariantCulture)] = new JsonArray(1);
+			attr[AttrStarReward.ToString(CultureInfo.InvariantCulture)] = taken;
+		}
+
 		// ---- the level's state ----
 
 		// The player's level records as player/getlevelRecords lists them.
@@ -331,6 +377,7 @@ namespace GameServer
 			m_DropRows = ReadLevelTable("Drop");
 			m_LevelGroupRows = ReadLevelTable("LevelGroup");
 			m_MoreNumRows = ReadLevelTable("MoreNum");
+			m_StarRewardRows = ReadLevelTable("Starsreward");
 			m_RequiredExp = new List<int>();
 			foreach (string[] row in ReadLevelRows("PlayerLevelData"))
 				m_RequiredExp.Add(LevelInt(row, 0));

@@ -599,6 +599,7 @@ namespace GameServer
 			JsonObject attr = new JsonObject();
 			AddHomeAttrs(p, attr);
 			AddCardAttrs(p, attr);
+			AddLevelAttrs(p, attr);
 			return new JsonObject
 			{
 				["account"] = p.Id, ["name"] = HexUtf8(p.Name), ["level"] = p.Level, ["exp"] = p.Exp,

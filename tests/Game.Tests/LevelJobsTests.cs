@@ -52,6 +52,24 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		return World.Requests.Count(r => r == route);
 	}
 
+	// Out to the start page and in again: the client loads the player's state (levels, stars) anew.
+	void Relogin()
+	{
+		GameApp.Instance.BackToLogin();
+		Assert.True(World.RunUntil(() => World.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
+		World.Type("sendmsg StartPagePanelContents OnBtnClicked");
+		World.Click("EnterBtn");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "the game did not show again");
+	}
+
+	// The home screen's battle button: the story chapter's map with its stage icons.
+	List<BattlePageItem> OpenStageMap()
+	{
+		World.Click("OnBattleRoundPage");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length >= 2), "the stage map did not show");
+		return UnityEngine.Object.FindObjectsOfType<BattlePageItem>().OrderBy(i => i.Level.m_ID).ToList();
+	}
+
 	// Into the battle scene and out of it by the pause menu's give-up (HUDRecheckQuitGame.OnOKClick).
 	void FightAndGiveUp(int levelId)
 	{
@@ -69,6 +87,37 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		TELRIRELMainController.Instance.QuitFighting(false);
 		Assert.True(World.RunUntil(() => Count("level/leaveLevel") > left && PlayerData.Instance.LevelInstance == null, 20f), "the result was not reported");
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && Main.Instance != null), "not back in the MainPage");
+	}
+
+	[Fact]
+	public void TheStageMapShowsEachStageWithItsStarsAndLocksAndItsChestGivesTheStarReward()
+	{
+		GameServer.Player player = m_Fixture.Player;
+		player.LevelRecords.Clear();
+		player.LevelRecords[First] = new[] { 1, 3 };
+		player.StarRewards.Clear();
+		Relogin();
+		long gold = PlayerData.Instance.GoldCoin;
+		List<BattlePageItem> stages = OpenStageMap();
+		Assert.Equal(new[] { First, Second }, stages.Select(i => i.Level.m_ID));
+		// the first stage cleared with three stars; the second open (its forerunner cleared), no star yet
+		Assert.All(stages[0].Stars, star => Assert.Equal("kf_k01_p15a", star.GetComponent<UISprite>().spriteName));
+		Assert.All(stages[1].Stars, star => Assert.NotEqual("kf_k01_p15a", star.GetComponent<UISprite>().spriteName));
+		Assert.True(stages[1].button.GetComponent<BoxCollider>().enabled);
+		WidgetsCollector map = World.TopPage.PagePanel.GetComponentInChildren<WidgetsCollector>();
+		Assert.Equal("3", ((GameObject)map.collects[9]).GetComponent<UILabel>().text);
+
+		// the chests: the first (two stars) is taken, the second (four) is out of reach
+		World.Click("AllTreasure");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TreasureMessage>().Length == 3), "the chests did not show");
+		TreasureMessage[] chests = UnityEngine.Object.FindObjectsOfType<TreasureMessage>().OrderBy(c => c.transform.localPosition.y * -1).ToArray();
+		Assert.False(chests[1].OkButton.activeSelf);
+		World.RunFor(0.5f);
+		chests[0].OkButton.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => PlayerData.Instance.IsStarRewarded(501)), "the star reward was not taken");
+		Assert.Equal(gold + 10, PlayerData.Instance.GoldCoin);
+		Assert.Equal(gold + 10, player.Gold);
+		Assert.Contains(501, player.StarRewards);
 	}
 
 	[Fact]
