@@ -71,11 +71,21 @@ namespace GameServer
 			player.InLevelDrops = RollLevelDrops(levelId);
 			JsonObject instance = LevelInstanceJson(levelId, player.InLevelDrops);
 			instance["pvpType"] = Long(data, "pvpType");
-			return new JsonObject
+			JsonObject reply = new JsonObject
 			{
 				["stamina"] = player.Stamina, ["updatetime"] = player.StaminaTime, ["cardGroupID"] = player.CardGroupId,
 				["instance"] = instance,
 			};
+			// the helper chosen on the stage page fights with the leader card of their team
+			Player helper = PlayerById(Long(data, "helperID"));
+			if (helper != null && helper != player && helper.Cards.Count > 0)
+			{
+				JsonObject contact = ContactJson(player, helper, player.Friends.Contains(helper.Id) ? ContactFriend : ContactStranger);
+				instance["helperID"] = helper.Id;
+				instance["helpCard"] = contact["CardInfo"].DeepClone();
+				reply["helper"] = contact;
+			}
+			return reply;
 		}
 
 		[Route("level/leaveLevel")]
@@ -190,7 +200,8 @@ namespace GameServer
 			return Ok(new JsonObject
 			{
 				["instance"] = LevelInstanceJson(levelId, drops), ["detail"] = LevelDetailJson(player), ["passCount"] = passes + times,
-				["reward"] = rewards, ["extraReward"] = new JsonArray(),
+				// the sweep's closing list (WipeOutObj shows the last list as its end): no extra reward here
+				["reward"] = rewards, ["extraReward"] = new JsonArray(new JsonArray()),
 			});
 		}
 

@@ -120,16 +120,44 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		Assert.Contains(501, player.StarRewards);
 	}
 
-	[Fact]
-	public void EnteringALevelTakesItsStaminaAndLoadsTheBattle()
+	// A stage icon of the map pressed: its stage page (RaidsPage).
+	void OpenStage(BattlePageItem stage)
 	{
-		int stamina = PlayerData.Instance.Stamina;
-		EnterLevel(First);
+		EngineLoop.RunFrames(2);
+		World.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		stage.button.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage), "the stage page did not show");
+		World.RunFor(0.5f);
+	}
+
+	[Fact]
+	public void AStageShowsItsHelpersAndItsStartEntersTheLevelWithTheHelperChosenAndLoadsTheBattle()
+	{
+		GameServer.Player helper = World.Server.PlayerNamed("Helper54") ?? World.Server.AddPlayer("Helper54");
+		if (helper.Cards.Count == 0)
+			World.Server.GiveCard(helper.Id, DropCard);
+		m_Fixture.Player.Stamina = 30;
+		int stamina = 30;
+		OpenStageWith(0);
+		Assert.Equal(First, Main.Instance.CurrentLevel.Info.m_ID);
+		// the helpers offered (contact/helperList): the other player's leader card; pressing it makes them the helper
+		WidgetsCollector widgets = World.TopPage.PagePanel.GetComponentInChildren<WidgetsCollector>();
+		Assert.True(World.RunUntil(() => ((GameObject)widgets.collects[21]).GetComponentsInChildren<CardButton>().Length > 0), "no helper offered");
+		CardButton offered = ((GameObject)widgets.collects[21]).GetComponentsInChildren<CardButton>()[0];
+		offered.gameObject.SendMessage("OnClick");
+		Assert.Equal(helper.Id.ToString(), Main.Instance.HelperInfo.ID);
+
+		World.Click("Button_Image");
+		// a team of fewer than three asks first
+		if (World.RunUntil(() => GameObject.Find("MsgOkButton") != null, 2f))
+			World.Click("MsgOkButton");
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage", 20f), "the battle scene did not load");
-		Assert.Contains("level/enterLevel", World.Requests);
+		Assert.Equal(First.ToString(), Sent("level/enterLevel")["levelID"].ToString());
+		Assert.Equal(helper.Id.ToString(), Sent("level/enterLevel")["helperID"].ToString().Trim('"'));
 		Assert.Equal(stamina - Stamina, PlayerData.Instance.Stamina);
 		Instance level = (Instance)CrossSceneDataModel.Instance.objectTable["BattleInstance"];
 		Assert.Equal(First, level.m_InfoID);
+		Assert.Equal(helper.Id.ToString(), level.m_HelperID);
 		// the first round's drop, as the battle drops it from its mobs
 		Assert.Contains(level.MobDropList, d => d.m_CardID == DropCard && d.m_RoundID == 500101);
 		Assert.True(World.RunUntil(() => TELRIRELMainController.Instance != null, 20f));
@@ -160,58 +188,72 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		Assert.Equal(passes, player.LevelPasses.TryGetValue(First, out passes) ? passes : 0);
 	}
 
-	// Main.WipeOut's request (RaidsPage's sweep buttons), with the reply handed back as WipeOutPage gets it.
-	bool Sweep(int levelId, int times, out List<List<Card>> rewards)
+	// The records of the chapter's stages as the server keeps them (given the client by a new login), then the stage page of one.
+	void OpenStageWith(int stage, params int[][] records)
 	{
-		bool? result = null;
-		List<List<Card>> got = null;
-		MessageHandler.Instance.WipeOut(levelId, times, true, (ok, msg, instance, list) => { result = ok; got = list; });
-		Assert.True(World.RunUntil(() => result != null), "no answer to level/wipe_out");
-		rewards = got;
-		return result.Value;
+		GameServer.Player player = m_Fixture.Player;
+		player.LevelRecords.Clear();
+		for (int i = 0; i < records.Length; i++)
+			if (records[i] != null)
+				player.LevelRecords[First + i] = records[i];
+		Relogin();
+		OpenStage(OpenStageMap()[stage]);
+	}
+
+	// The dialog the stage page shows, pressed OK.
+	void PressOk()
+	{
+		UIMessageBox box = null;
+		Assert.True(World.RunUntil(() => (box = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().LastOrDefault()) != null), "no dialog");
+		World.RunFor(0.1f);
+		World.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		box.okButton.SendMessage("OnClick");
 	}
 
 	[Fact]
-	public void SweepingAThreeStarLevelSpendsGoldAndStaminaForEachRunAndGivesItsDrops()
+	public void SweepingAThreeStarStageFromItsPageSpendsGoldAndStaminaAndShowsItsDrops()
 	{
 		GameServer.Player player = m_Fixture.Player;
-		// cleared with three stars before, with gold and stamina for two runs
-		player.LevelRecords[First] = new[] { 1, 3 };
 		player.Gold = 25;
 		player.Stamina = 20;
+		OpenStageWith(0, new[] { 1, 3 });
 		int cards = PlayerData.Instance.CardAlbum.Count;
 		int silver = player.Silver;
-
-		List<List<Card>> rewards;
-		Assert.True(Sweep(First, 2, out rewards));
-		Assert.Equal(2, rewards.Count);
-		Assert.All(rewards, run => Assert.Equal(DropCard, Assert.Single(run).InfoID));
-		Assert.Equal(cards + 2, PlayerData.Instance.CardAlbum.Count);
-		// GameSetting WipeoutCost is 10 a run; the level costs 6 stamina and gives 100 silver a run
-		Assert.Equal(5, PlayerData.Instance.GoldCoin);
-		Assert.Equal(8, PlayerData.Instance.Stamina);
-		Assert.Equal(silver + 200, PlayerData.Instance.SilverCoin);
+		int sweeps = Count("level/wipe_out");
+		// no sweep ticket: one run for the gold of GameSetting WipeoutCost (10), asked first
+		World.Click("Button_1");
+		PressOk();
+		Assert.True(World.RunUntil(() => World.TopPage is WipeOutPage && UnityEngine.Object.FindObjectsOfType<WipeOutScrollPanel>().Length > 0), "the sweep result did not show");
+		Assert.Equal(sweeps + 1, Count("level/wipe_out"));
+		Assert.Equal("1", Sent("level/wipe_out")["Times"].ToString());
+		Assert.Equal(cards + 1, PlayerData.Instance.CardAlbum.Count);
+		Assert.Contains(PlayerData.Instance.CardAlbum.Values, c => c.InfoID == DropCard);
+		// the level costs 6 stamina and gives 100 silver a run
+		Assert.Equal(15, PlayerData.Instance.GoldCoin);
+		Assert.Equal(14, PlayerData.Instance.Stamina);
+		Assert.Equal(silver + 100, PlayerData.Instance.SilverCoin);
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<WipeOutScrollPanel>().Any(r => r.moneyvalue.text == "100")), "the run's silver is not shown");
 	}
 
 	[Fact]
-	public void ASweepIsRefusedWithoutThreeStarsOrGoldForEveryRun()
+	public void ASweepIsRefusedOnTheStagePageWithoutThreeStarsOrGoldForEveryRun()
 	{
 		GameServer.Player player = m_Fixture.Player;
-		player.Stamina = 30;
+		player.Stamina = 80;
 		player.Gold = 15;
-		List<List<Card>> rewards;
-		// never cleared
-		Assert.False(Sweep(Second, 1, out rewards));
-		// cleared with two stars
-		player.LevelRecords[Second] = new[] { 1, 2 };
-		Assert.False(Sweep(Second, 1, out rewards));
-		// three stars, but gold for one run only
-		player.LevelRecords[Second] = new[] { 1, 3 };
-		Assert.False(Sweep(Second, 2, out rewards));
-		Assert.Empty(rewards);
+		int sweeps = Count("level/wipe_out");
+		// cleared with two stars: the page says so and sends nothing
+		OpenStageWith(1, new[] { 1, 3 }, new[] { 1, 2 });
+		World.Click("Button_1");
+		PressOk();
+		// three stars, but gold for one run only: ten runs are asked, then refused for want of gold
+		OpenStageWith(1, new[] { 1, 3 }, new[] { 1, 3 });
+		World.Click("Button_10");
+		PressOk();
+		PressOk();
+		World.RunFor(0.5f);
+		Assert.Equal(sweeps, Count("level/wipe_out"));
 		Assert.Equal(15, player.Gold);
-		Assert.Equal(30, player.Stamina);
-		Assert.True(Sweep(Second, 1, out rewards));
-		Assert.Equal(5, player.Gold);
+		Assert.Equal(80, player.Stamina);
 	}
 }
