@@ -21,7 +21,6 @@ namespace GameServer
 
 	public sealed class GuildRaid
 	{
-		public long ActivityPoint;
 		// raid level group -> the time it was opened
 		public readonly Dictionary<int, long> Open = new Dictionary<int, long>();
 		public readonly Dictionary<int, GuildRaidLevel> Levels = new Dictionary<int, GuildRaidLevel>();
@@ -34,7 +33,7 @@ namespace GameServer
 		public int StartCount;
 		public long Locker, LockTime;
 		public string Message = "";
-		// the mobs' hp left, a list a round (empty: untouched)
+		// the bosses' hp left, a list a round
 		public JsonArray TargetHp = new JsonArray();
 		// account id -> damage dealt
 		public readonly Dictionary<long, long> Damage = new Dictionary<long, long>();
@@ -42,15 +41,17 @@ namespace GameServer
 
 	public sealed partial class Server
 	{
-		// GuildJobVice: the vice master's job number, chosen next to the master's 1
-		const int RaidGroupType = 4, RaidLimitUnlock = 3, RaidLimitReset = 4, GuildJobVice = 2;
-		// no guild, not the master or vice, points short, group closed or unknown, level beaten or in use, no challenges left
-		const int RaidNoGuild = 1, RaidNotAllowed = 2, RaidNoActivityPoint = 16, RaidClosed = 3, RaidLevelBusy = 5, RaidNoChallenge = 6;
+		const int RaidGroupType = 4, RaidLimitUnlock = 3, RaidLimitReset = 4, RoundBoss = 8, RoundBossCount = 9, MonsterHealth = 6;
+		// the client's GuildError numbers: no guild, not the master or vice, gold short, points short, group not open, group open
+		// already, level beaten, level in use, no challenges left
+		const int RaidNoGuild = 9, RaidNotAllowed = 5, RaidNoGold = 2, RaidNoActivityPoint = 16, RaidClosed = 7, RaidOpen = 15,
+			RaidLevelClear = 8, RaidLevelBusy = 6, RaidNoChallenge = 4;
 		// a member who entered a level holds it this long
 		const int RaidLockSeconds = 600;
 
 		readonly Dictionary<long, GuildRaid> m_GuildRaids = new Dictionary<long, GuildRaid>();
 		Dictionary<int, string[]> m_RaidPrices;
+		Dictionary<int, string[]> m_MonsterRows;
 
 		public GuildRaid RaidOf(long guildId)
 		{
@@ -89,11 +90,11 @@ namespace GameServer
 			}
 			JsonObject reply = GuildReply(true);
 			reply["leveldata"] = groups;
-			reply["guildactivitypoint"] = raid.ActivityPoint;
+			reply["guildactivitypoint"] = guild.ActivityPoint;
 			return reply;
 		}
 
-		// The master or vice opens a raid group with the guild's activity points.
+		// The master or vice opens a raid group with the guild's activity points (Guild.ActivityPoint).
 		[Route("guild/startlevelgroup")]
 		JsonNode StartLevelGroup(JsonObject data, Player player, Session session)
 		{
@@ -112,24 +113,24 @@ namespace GameServer
 			Guild guild = GuildOf(player);
 			if (guild == null)
 				return GuildReply(false, RaidNoGuild);
-			if (guild.Master != player.Id && player.GuildJob != GuildJobVice)
+			if (!Manages(player))
 				return GuildReply(false, RaidNotAllowed);
 			string[] price = RaidPrice(groupId);
 			GuildRaid raid = RaidOf(guild.Id);
 			if (price == null || raid.Open.ContainsKey(groupId) != reset)
-				return GuildReply(false, RaidClosed);
+				return GuildReply(false, reset ? RaidClosed : RaidOpen);
 			List<GuildRaidLevel> levels = raid.Levels.Values.Where(l => l.GroupId == groupId).ToList();
 			if (reset && levels.Any(l => l.StartCount == 0))
 				return GuildReply(false, RaidClosed);
 			int cost = LevelInt(price, reset ? RaidLimitReset : RaidLimitUnlock);
-			if (raid.ActivityPoint < cost)
+			if (guild.ActivityPoint < cost)
 				return GuildReply(false, RaidNoActivityPoint);
-			raid.ActivityPoint -= cost;
+			guild.ActivityPoint -= cost;
 			raid.Open[groupId] = Now();
 			foreach (GuildRaidLevel l in levels)
 				raid.Levels.Remove(l.LevelId);
 			for (int n = 1; LevelRow(groupId * 100 + n) != null; n++)
-				raid.Levels[groupId * 100 + n] = new GuildRaidLevel { LevelId = groupId * 100 + n, GroupId = groupId };
+				raid.Levels[groupId * 100 + n] = new GuildRaidLevel { LevelId = groupId * 100 + n, GroupId = groupId, TargetHp = RaidBossHp(groupId * 100 + n) };
 			return GuildReply(true);
 		}
 
@@ -141,7 +142,7 @@ namespace GameServer
 			if (GuildOf(player) == null)
 				return GuildReply(false, RaidNoGuild);
 			if (money < 0 || player.Gold < money)
-				return GuildReply(false, RaidNotAllowed);
+				return GuildReply(false, RaidNoGold);
 			player.Gold -= money;
 			player.GuildChallengesBought++;
 			return GuildReply(true);
@@ -159,7 +160,9 @@ namespace GameServer
 			if (!raid.Levels.TryGetValue(levelId, out level) || !raid.Open.ContainsKey(level.GroupId))
 				return GuildReply(false, RaidClosed);
 			// one member at a time in a level, and none once its boss is beaten
-			if (level.StartCount > 0 || (level.Locker != 0 && level.Locker != player.Id && Now() - level.LockTime < RaidLockSeconds))
+			if (level.StartCount > 0)
+				return GuildReply(false, RaidLevelClear);
+			if (level.Locker != 0 && level.Locker != player.Id && Now() - level.LockTime < RaidLockSeconds)
 				return GuildReply(false, RaidLevelBusy);
 			int challenges;
 			player.GuildChallenges.TryGetValue(level.GroupId, out challenges);
@@ -167,7 +170,7 @@ namespace GameServer
 				return GuildReply(false, RaidNoChallenge);
 			int cost = LevelInt(LevelRow(levelId), LevelStamina);
 			if (player.Stamina < cost)
-				return GuildReply(false, RaidNotAllowed);
+				return Error(LevelRefused, "not enough stamina");
 			player.Stamina -= cost;
 			player.StaminaTime = Now();
 			player.GuildChallenges[level.GroupId] = challenges + 1;
@@ -253,10 +256,26 @@ namespace GameServer
 			GuildRaidLevel level;
 			if (guild == null || !RaidOf(guild.Id).Levels.TryGetValue((int)Long(data, "levelid"), out level))
 				return GuildReply(false, RaidClosed);
-			if (guild.Master != player.Id && player.GuildJob != GuildJobVice)
+			if (!Manages(player))
 				return GuildReply(false, RaidNotAllowed);
 			level.StartCount = 1;
 			return GuildReply(true);
+		}
+
+		// A level's bosses at full hp, a list a round: the round's boss (Table/Round mission parameter 1, its hp Table/MonsterTable
+		// column 6) as many times as mission parameter 2 says.
+		JsonArray RaidBossHp(int levelId)
+		{
+			if (m_MonsterRows == null)
+				m_MonsterRows = ReadLevelTable("MonsterTable");
+			JsonArray rounds = new JsonArray();
+			foreach (KeyValuePair<int, string[]> round in m_RoundRows.Where(r => r.Key / 100 == levelId).OrderBy(r => r.Key))
+			{
+				string[] boss;
+				int hp = m_MonsterRows.TryGetValue(LevelInt(round.Value, RoundBoss), out boss) ? LevelInt(boss, MonsterHealth) : 0;
+				rounds.Add(new JsonArray(Enumerable.Repeat(hp, LevelInt(round.Value, RoundBossCount)).Select(h => (JsonNode)h).ToArray()));
+			}
+			return rounds;
 		}
 
 		// GameSetting GuildStagePlayturns a day and those bought

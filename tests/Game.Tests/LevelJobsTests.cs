@@ -25,7 +25,7 @@ public sealed class LevelWorld : IDisposable
 
 public class LevelJobsTests : IClassFixture<LevelWorld>
 {
-	const int Group = 50, First = 5001, Second = 5002, DropCard = 200101, Stamina = 6;
+	const int Group = 50, First = 5001, Second = 5002, DropCard = 200101, Stamina = 6, RaidGroup = 7001;
 	readonly LevelWorld m_Fixture;
 	GameWorld World { get { return m_Fixture.World; } }
 
@@ -255,5 +255,62 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		Assert.Equal(sweeps, Count("level/wipe_out"));
 		Assert.Equal(15, player.Gold);
 		Assert.Equal(80, player.Stamina);
+	}
+
+	// The guild page's raid tab (tab 3 of its title bar), with the player the master of a guild with activity points.
+	GameServer.Guild OpenRaidTab(long activityPoints)
+	{
+		GameServer.Player player = m_Fixture.Player;
+		GameServer.Guild guild = World.Server.GuildNamed("Raid60") ?? World.Server.AddGuild(player, "Raid60");
+		guild.ActivityPoint = activityPoints;
+		World.Server.RaidOf(guild.Id).Open.Clear();
+		World.Server.RaidOf(guild.Id).Levels.Clear();
+		player.GuildChallenges.Clear();
+		Relogin();
+		World.Click("OnGuildPage");
+		Assert.True(World.RunUntil(() => World.TopPage is GuildMainPage && GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount > 3), "the guild page did not show");
+		World.RunFor(0.1f);
+		World.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		GameObject.Find("AllBtns").transform.GetChild(3).gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GuildChallengeItem>().Length == 1), "the raid tab did not show its raid");
+		return guild;
+	}
+
+	[Fact]
+	public void TheMasterOpensAGuildRaidWithActivityPointsAndItsFirstLevelEntersTheBattle()
+	{
+		GameServer.Player player = m_Fixture.Player;
+		player.Stamina = 30;
+		GameServer.Guild guild = OpenRaidTab(150);
+		// the raid group not open: its unlock (Guild_Instance_Limite_Reward: 100 points), asked first
+		World.Click("ChallengeUnlockBtn");
+		PressOk();
+		Assert.True(World.RunUntil(() => World.Server.RaidOf(guild.Id).Open.ContainsKey(RaidGroup) && GameObject.Find("ChallengeBtn") != null), "the raid did not open");
+		Assert.Equal(50, guild.ActivityPoint);
+		Assert.Equal(50, GameApp.Instance.SelfData.GuildData.ActivityPoint);
+
+		// into the raid's map: its first level open, the second locked behind it
+		World.Click("ChallengeBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length == 2), "the raid map did not show");
+		List<BattlePageItem> stages = UnityEngine.Object.FindObjectsOfType<BattlePageItem>().OrderBy(i => i.Level.m_ID).ToList();
+		Assert.True(stages[0].button.GetComponent<BoxCollider>().enabled);
+		Assert.False(stages[1].button.GetComponent<BoxCollider>().enabled);
+		OpenStage(stages[0]);
+		World.Click("Button_Image");
+		if (World.RunUntil(() => GameObject.Find("MsgOkButton") != null, 2f))
+			World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage", 20f), "the battle scene did not load");
+		Assert.Equal((RaidGroup * 100 + 1).ToString(), Sent("level/enterguildlevel")["levelID"].ToString());
+		Assert.Equal(1, player.GuildChallenges[RaidGroup]);
+		Assert.Equal(24, player.Stamina);
+		Assert.Equal(player.Id, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].Locker);
+		Assert.True(World.RunUntil(() => TELRIRELMainController.Instance != null, 20f));
+		World.RunFor(1f);
+		// given up: the level is free again for the other members, its boss not beaten
+		TELRIRELMainController.Instance.SetGiveUpState(true);
+		TELRIRELMainController.Instance.QuitFighting(false);
+		Assert.True(World.RunUntil(() => Count("level/leaveguildlevel") > 0 && Application.loadedLevelName == "MainPage" && Main.Instance != null, 20f), "the raid battle did not end");
+		Assert.Equal(0, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].Locker);
+		Assert.Equal(0, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].StartCount);
 	}
 }
