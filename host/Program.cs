@@ -77,7 +77,8 @@ namespace Host
 			main.gameObject.AddComponent<LegendPageDataProvider>();
 			new GameObject("Background").transform.parent = main.rootPanel.transform;
 			NewCamera("ModelCamera");
-			NewCamera("NameCamera");
+			// the models' names take taps through it (TopFrame.namecamera, DamageChartPage)
+			NewCamera("NameCamera").AddComponent<UICamera>();
 			NewCamera("InfoModelCamera");
 		}
 

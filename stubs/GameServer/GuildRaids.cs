@@ -5,6 +5,7 @@
 // prices are Table/Guild_Instance_Limite_Reward (group, limit time, finish reward, unlock point, reset point).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -226,26 +227,42 @@ namespace GameServer
 			};
 		}
 
-		// The members' damage on a raid level, most first.
+		// The members' damage on a raid group (the client sends the group as "levelid"), summed over its levels: account id
+		// -> damage, and each such member's level, name and leader card (DamageChartPanel reads them as text keys).
 		[Route("guild/getguildleveldamagelist")]
 		JsonNode GetGuildLevelDamageList(JsonObject data, Player player, Session session)
 		{
 			Guild guild = GuildOf(player);
 			if (guild == null)
 				return GuildReply(false, RaidNoGuild);
-			GuildRaidLevel level;
-			RaidOf(guild.Id).Levels.TryGetValue((int)Long(data, "levelid"), out level);
-			JsonArray list = new JsonArray();
-			if (level != null)
-				foreach (KeyValuePair<long, long> d in level.Damage.OrderByDescending(d => d.Value))
-				{
-					Player who = PlayerById(d.Key);
-					list.Add(new JsonObject { ["accountid"] = d.Key, ["playername"] = HexUtf8(who != null ? who.Name : ""), ["damage"] = d.Value });
-				}
+			int groupId = (int)Long(data, "levelid");
+			JsonObject damage = new JsonObject(), members = new JsonObject();
+			foreach (IGrouping<long, KeyValuePair<long, long>> d in RaidOf(guild.Id).Levels.Values.Where(l => l.GroupId == groupId)
+				.SelectMany(l => l.Damage).GroupBy(d => d.Key))
+			{
+				Player who = PlayerById(d.Key);
+				if (who == null)
+					continue;
+				string key = d.Key.ToString(CultureInfo.InvariantCulture);
+				damage[key] = d.Sum(x => x.Value).ToString(CultureInfo.InvariantCulture);
+				JsonObject member = GuildMemberJson(who);
+				member["cardleader"] = who.Cards.Count > 0 ? RaidLeaderJson(who) : new JsonObject();
+				members[key] = member;
+			}
 			JsonObject reply = GuildReply(true);
-			reply["damagelist"] = list;
-			reply["member"] = GuildMemberJson(player);
+			reply["damagelist"] = damage;
+			reply["member"] = members;
 			return reply;
+		}
+
+		// The leader of the member's first team in the keyed form, with the fields DamageChartPanel.JsObjToCard reads.
+		static JsonObject RaidLeaderJson(Player p)
+		{
+			string id = p.Groups.Count > 0 ? p.Groups[0][0] : "";
+			JsonObject card = LevelCardJson(p, p.Cards.Exists(c => (string)c[1] == id) ? id : (string)p.Cards[0][1]);
+			card["skillExp1"] = 0;
+			card["skillExp2"] = 0;
+			return card;
 		}
 
 		// A level's boss counted as beaten (the master's word).

@@ -258,7 +258,7 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 	}
 
 	// The guild page's raid tab (tab 3 of its title bar), with the player the master of a guild with activity points.
-	GameServer.Guild OpenRaidTab(long activityPoints)
+	GameServer.Guild OpenRaidTab(long activityPoints, Action<GameServer.Guild> prepare = null)
 	{
 		GameServer.Player player = m_Fixture.Player;
 		GameServer.Guild guild = World.Server.GuildNamed("Raid60") ?? World.Server.AddGuild(player, "Raid60");
@@ -266,6 +266,8 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		World.Server.RaidOf(guild.Id).Open.Clear();
 		World.Server.RaidOf(guild.Id).Levels.Clear();
 		player.GuildChallenges.Clear();
+		if (prepare != null)
+			prepare(guild);
 		Relogin();
 		World.Click("OnGuildPage");
 		Assert.True(World.RunUntil(() => World.TopPage is GuildMainPage && GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount > 3), "the guild page did not show");
@@ -312,5 +314,37 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		Assert.True(World.RunUntil(() => Count("level/leaveguildlevel") > 0 && Application.loadedLevelName == "MainPage" && Main.Instance != null, 20f), "the raid battle did not end");
 		Assert.Equal(0, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].Locker);
 		Assert.Equal(0, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].StartCount);
+	}
+
+	[Fact]
+	public void TheRaidMapsDamageChartRanksTheMembersByTheirDamageOnTheRaid()
+	{
+		GameServer.Player ally = World.Server.PlayerNamed("Ally60") ?? World.Server.AddPlayer("Ally60");
+		if (ally.Cards.Count == 0)
+			World.Server.GiveCard(ally.Id, DropCard);
+		GameServer.Guild guild = OpenRaidTab(0, g =>
+		{
+			if (!g.Members.Contains(ally.Id))
+				g.Members.Add(ally.Id);
+			ally.GuildId = g.Id;
+			GameServer.GuildRaid raid = World.Server.RaidOf(g.Id);
+			raid.Open[RaidGroup] = 1;
+			for (int n = 1; n <= 2; n++)
+				raid.Levels[RaidGroup * 100 + n] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + n, GroupId = RaidGroup };
+			// the ally hit both levels, the player one
+			raid.Levels[RaidGroup * 100 + 1].Damage[ally.Id] = 300;
+			raid.Levels[RaidGroup * 100 + 2].Damage[ally.Id] = 200;
+			raid.Levels[RaidGroup * 100 + 1].Damage[m_Fixture.Player.Id] = 400;
+		});
+		World.Click("ChallengeBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && GameObject.Find("DamageChartButton") != null), "the raid map did not show");
+		World.Click("DamageChartButton");
+		Assert.True(World.RunUntil(() => World.TopPage is DamageChartPage && UnityEngine.Object.FindObjectsOfType<DamageChartSlot>().Length == 2), "the damage chart did not show");
+		DamageChartSlot[] rows = UnityEngine.Object.FindObjectsOfType<DamageChartSlot>().OrderBy(r => r.name).ToArray();
+		Assert.Equal(new[] { "Ally60", "Stager" }, rows.Select(r => r.m_Name.text));
+		Assert.Equal(new[] { "500", "400" }, rows.Select(r => r.m_DamageAmount.text));
+		// Table/Guild_Dmg_Rank: rank 1 gives 100, ranks 2-3 give 60; the player's own badge is the second
+		Assert.Equal(new[] { "100", "60" }, rows.Select(r => r.m_RewardAmount.text));
+		Assert.True(GameObject.Find("DamageChartPanel(Clone)/Rank2") != null);
 	}
 }
