@@ -143,7 +143,9 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		// the helpers offered (contact/helperList): the other player's leader card; pressing it makes them the helper
 		WidgetsCollector widgets = World.TopPage.PagePanel.GetComponentInChildren<WidgetsCollector>();
 		Assert.True(World.RunUntil(() => ((GameObject)widgets.collects[21]).GetComponentsInChildren<CardButton>().Length > 0), "no helper offered");
-		CardButton offered = ((GameObject)widgets.collects[21]).GetComponentsInChildren<CardButton>()[0];
+		// the helper's card, by the id the server gives a contact's leader card
+		string helperCard = new Guid((int)helper.Id, 0, 0, new byte[8]).ToString();
+		CardButton offered = ((GameObject)widgets.collects[21]).GetComponentsInChildren<CardButton>().Single(b => b.ButtonCard.ID == helperCard);
 		offered.gameObject.SendMessage("OnClick");
 		Assert.Equal(helper.Id.ToString(), Main.Instance.HelperInfo.ID);
 
