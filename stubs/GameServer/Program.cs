@@ -347,8 +347,6 @@ namespace GameServer
 					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "" });
 				case "player/get_payoff":
 					return new JsonObject { ["result"] = false, ["msg"] = "nothing to claim" };
-				case "activity/get_kingbefall_data":
-					return new JsonObject { ["result"] = false, ["msg"] = "no event" };
 				case "player/getOpenVersion":
 					return Ok(new JsonObject { ["freeshop"] = 0, ["pvpshop"] = 0, ["collect"] = 0, ["gacha"] = 0, ["levelgroup"] = 0 });
 				case "activity/get_giftevent_data":

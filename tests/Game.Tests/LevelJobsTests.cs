@@ -25,7 +25,7 @@ public sealed class LevelWorld : IDisposable
 
 public class LevelJobsTests : IClassFixture<LevelWorld>
 {
-	const int Group = 50, First = 5001, Second = 5002, DropCard = 200101, Stamina = 6, RaidGroup = 7001;
+	const int Group = 50, First = 5001, Second = 5002, DropCard = 200101, Stamina = 6, RaidGroup = 7001, KingGroup = 8001;
 	readonly LevelWorld m_Fixture;
 	GameWorld World { get { return m_Fixture.World; } }
 
@@ -348,5 +348,31 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		// Table/Guild_Dmg_Rank: rank 1 gives 100, ranks 2-3 give 60; the player's own badge is the second
 		Assert.Equal(new[] { "100", "60" }, rows.Select(r => r.m_RewardAmount.text));
 		Assert.True(GameObject.Find("DamageChartPanel(Clone)/Rank2") != null);
+	}
+
+	[Fact]
+	public void ARunningTimeLimitedBossOpensFromTheHomeScreenWithItsStageDetails()
+	{
+		// no boss event running: the home screen has no boss button
+		List<GameServer.KingEvent> events = new List<GameServer.KingEvent>(World.Server.KingEvents);
+		World.Server.KingEvents.Clear();
+		// as at a new start of the game, no event list kept from before
+		King.KingDataList = string.Empty;
+		Relogin();
+		World.RunFor(0.5f);
+		Assert.Null(GameObject.Find("009"));
+		// the boss's event runs today: its button (named by its place in the top grid) opens the boss choice
+		World.Server.KingEvents.AddRange(events);
+		Relogin();
+		World.Click("009");
+		Assert.True(World.RunUntil(() => World.TopPage is SpecialTimeBossChoicePage && GameObject.Find("STBChallengeBtn") != null), "the boss choice did not show");
+		World.Click("STBChallengeBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is SpecialTimeBossMainPage && GameObject.Find("STBFightBtn") != null), "the boss page did not show");
+		Assert.Equal(KingGroup, SpecialTimeBossChoicePage.ShowLevelGroup);
+		Assert.Equal(KingGroup * 100 + 1, SpecialTimeBossChoicePage.choiceLevel);
+		// its suggested hero (Table/KingSetting) and its difficulty (Table/Level)
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<WuItem>().Length == 1), "the suggested hero did not show");
+		Assert.Equal(DropCard, UnityEngine.Object.FindObjectsOfType<WuItem>()[0].id);
+		Assert.Equal(CommonData.Instance.LevelTable.Data[KingGroup * 100 + 1].m_Difficulty.ToString(), GameObject.Find("SpecialTimeBossMainContent(Clone)/Power").GetComponent<UILabel>().text);
 	}
 }
