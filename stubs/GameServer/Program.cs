@@ -347,8 +347,6 @@ namespace GameServer
 					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "" });
 				case "player/get_payoff":
 					return new JsonObject { ["result"] = false, ["msg"] = "nothing to claim" };
-				case "activity/get_kingbefall_data":
-					return new JsonObject { ["result"] = false, ["msg"] = "no event" };
 				case "player/getOpenVersion":
 					return Ok(new JsonObject { ["freeshop"] = 0, ["pvpshop"] = 0, ["collect"] = 0, ["gacha"] = 0, ["levelgroup"] = 0 });
 				case "activity/get_giftevent_data":
@@ -601,6 +599,7 @@ namespace GameServer
 			AddCardAttrs(p, attr);
 			AddShopAttrs(p, attr);
 			AddRewardAttrs(p, attr);
+			AddLevelAttrs(p, attr);
 			return new JsonObject
 			{
 				["account"] = p.Id, ["name"] = HexUtf8(p.Name), ["level"] = p.Level, ["exp"] = p.Exp,
