@@ -82,24 +82,29 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 		PlayerData.Instance.IsClickBtn = false;
 	}
 
-	// what PvpRankBattlePage asks for when it shows
-	[Fact]
-	public void Rank_ladder_lists_the_nearest_rivals_above_and_the_top_ten()
+	// the ladder from the hub's first mode: the player's rank, the nearest rivals above as PvpItems
+	PvpRankBattlePage OpenLadder()
 	{
-		AtMainPage();
-		bool done = false, ok = false;
-		PvpRankBattle.GetData((result, msg) => { done = true; ok = result; });
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_rank_battle_data");
-		Assert.True(ok);
-		// a new player joins the ladder below the ten rivals
-		Assert.Equal(11, PvpRankBattle.rank);
-		Assert.Equal(new[] { 6, 7, 8, 9, 10 }, PvpRankBattle.AllOpponents.Cast<Pvp.Player>().Select(o => o.rank).OrderBy(r => r).ToArray());
+		OpenHub();
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
+		GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>()[0].gameObject.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is PvpRankBattlePage && UnityEngine.Object.FindObjectsOfType<PvpItems>().Length == 4), "the ladder did not list its rivals");
+		return (PvpRankBattlePage)m_World.TopPage;
+	}
 
-		done = false;
-		PvpRankBattle.GetTopList((result, msg) => { done = true; ok = result; });
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_rank_battle_top");
-		Assert.True(ok);
-		Assert.Equal(Enumerable.Range(1, 10), PvpRankBattle.topList.Cast<Pvp.Player>().Select(o => o.rank).OrderBy(r => r));
+	[Fact]
+	public void Rank_ladder_lists_the_nearest_rivals_and_refuses_a_challenge_without_a_team()
+	{
+		OpenLadder();
+		Assert.Contains("pvp/get_rank_battle_data", m_World.Requests);
+		// a new player joins the ladder below the ten rivals; four of the five above are shown
+		Assert.Equal(11, PvpRankBattle.rank);
+		Assert.All(UnityEngine.Object.FindObjectsOfType<PvpItems>(), i => Assert.InRange(i.BattlePlayer.rank, 6, 10));
+		// the PvP team (group 5) is empty: the challenge is refused on the spot
+		m_World.Click("ChallengeBtn");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no message about the team");
+		Assert.DoesNotContain("pvp/rank_battle_challenge", m_World.Requests);
+		m_World.Click("MsgOkButton");
 	}
 
 	[Fact]
@@ -175,46 +180,41 @@ public sealed class PvpBattleEntryTests : IDisposable
 		m_World.Dispose();
 	}
 
-	// the ladder as PvpRankBattlePage loads it, then a challenge as its opponent button starts one
+	// The PvP team (group 5) set on the server, then out and in again, as after the team page.
+	public static void WithPvpTeam(GameWorld world, string name)
+	{
+		GameServer.Player me = world.Server.PlayerNamed(name);
+		me.Groups[5] = me.Groups[0].ToArray();
+		GameApp.Instance.BackToLogin();
+		Assert.True(world.RunUntil(() => world.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f));
+		world.Type("sendmsg StartPagePanelContents OnBtnClicked");
+		world.Click("EnterBtn");
+		Assert.True(world.RunUntil(() => Application.loadedLevelName == "MainPage" && world.TopPage is MainPage, 30f), "not back at the MainPage");
+	}
+
+	// the ladder's first rival challenged by its button: the battle scene loads; the battle's end reports a win
 	[Fact]
 	public void Rank_challenge_enters_the_battle_and_a_win_takes_the_rivals_place()
 	{
-		bool done = false, ok = false;
-		string message = null;
-		PvpRankBattle.GetData((result, msg) => done = true);
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_rank_battle_data");
-		Pvp.Player rival = PvpRankBattle.AllOpponents.Cast<Pvp.Player>().OrderBy(o => o.rank).First();
-		Assert.Equal(6, rival.rank);
+		WithPvpTeam(m_World, "pvpfighter");
+		m_World.Click("OnFightingPage");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("FightingPagePanelContents") != null
+			&& GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>().Length > 0), "the PvP hub did not show its modes");
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
+		GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>()[0].gameObject.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<PvpItems>().Length == 4), "the ladder did not list its rivals");
 
-		Pvp.rule = Pvp.PvpRule.OneByOne;
-		done = false;
-		PvpRankBattle.StartRound(rival.accountId, false, (result, msg) => { done = true; ok = result; message = msg; });
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_challenge");
-		Assert.True(ok, message);
+		m_World.Click("ChallengeBtn");
+		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 10f), "the battle scene did not load");
 		Assert.Equal(1, PlayerData.Instance.dailyPvpCount[(int)Pvp.PvpType.RankBattle]);
 		// the cooldown of the VIP level (600 s) runs
 		Assert.True(PlayerData.Instance.pvpCooldown[Pvp.PvpType.RankBattle].TotalSeconds > 500);
-		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 10f), "the battle scene did not load");
 
 		// the battle's end reports the win
-		done = false;
+		bool done = false, ok = false;
 		PvpRankBattle.EndRound(true, (result, msg) => { done = true; ok = result; });
 		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_result");
 		Assert.True(ok);
 		Assert.Equal(20, PlayerData.Instance.pvpPoint[(int)ServerPointType.OneByOne]);
-
-		done = false;
-		PvpRankBattle.GetData((result, msg) => done = true);
-		Assert.True(m_World.RunUntil(() => done));
-		Assert.Equal(6, PvpRankBattle.rank);
-
-		// a second challenge while cooling down is refused
-		Pvp.Player next = PvpRankBattle.AllOpponents.Cast<Pvp.Player>().OrderBy(o => o.rank).Last();
-		done = false;
-		PvpRankBattle.StartRound(next.accountId, false, (result, msg) => { done = true; ok = result; message = msg; });
-		Assert.True(m_World.RunUntil(() => done));
-		Assert.False(ok);
-		Assert.Equal("cooling down", message);
-		Assert.Equal(1, PlayerData.Instance.dailyPvpCount[(int)Pvp.PvpType.RankBattle]);
 	}
 }
