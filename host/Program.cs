@@ -197,14 +197,18 @@ namespace Host
 
 		static void BuildRealTimeScene()
 		{
-			UIPanel panel = UIRoot("UI Root", "Panel");
+			// the UI toolkit's root, which the pages look up by name (RealTimeSelectRolePage, CrossPvpSearchEnemyPage)
+			UIPanel panel = UIRoot("UI Root (2D)", "Panel");
 			RealTimeSceneController controller = new GameObject("RealTimeSceneController").AddComponent<RealTimeSceneController>();
 			controller.RootPanel = panel;
-			controller.UIRoot2D = new GameObject("UIRoot2D");
+			controller.UIRoot2D = panel.transform.root.gameObject;
 			controller.GameLight1 = new GameObject("GameLight1");
 			controller.GameLight1.AddComponent<Light>();
 			controller.GameLight2 = new GameObject("GameLight2");
 			controller.GameLight2.AddComponent<Light>();
+			// the match's network: NetworkController and its message channel (PvpController), which the
+			// controller's Start and the pages use at once
+			new GameObject("PvpController", typeof(NetworkController), typeof(PvpController));
 		}
 
 		// The UI toolkit's root: root > Camera > panel; the panel is the scene's root panel.

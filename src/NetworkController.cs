@@ -421,7 +421,7 @@ public class NetworkController : MonoBehaviour
         Debug.Log(string.Format("NetworkConnectionError: {0}", error));
         if (lastHost != null && error != NetworkConnectionError.NoError)
         {
-            var proxy = new CJsonValue(lastHost.comment).Get<string>("proxy").Split(':');
+            var proxy = new CJsonValue(lastHost.comment).Get<string>("proxy", string.Empty).Split(':');
             if (!string.IsNullOrEmpty(lastHost.guid))
             {
                 Debug.Log("Connecting via GUID (facilitator)...");

@@ -116,8 +116,9 @@ public class RealTimePvp : CDaemon<RealTimePvp> {
 		byte[] responseData = null;
 		var expiredTime = Time.realtimeSinceStartup + 1.5f;
 		// The receive callback runs on a socket thread and only sets responseData; the coroutine
-		// polls it on the main thread until it arrives or 1.5 seconds pass.
-		udpClient.BeginReceive(result => responseData = udpClient.EndReceive(result, ref serverEndPoint), null);
+		// polls it on the main thread until it arrives or 1.5 seconds pass. A receive ended by the
+		// socket's close sets nothing.
+		udpClient.BeginReceive(result => { try { responseData = udpClient.EndReceive(result, ref serverEndPoint); } catch (ObjectDisposedException) { } }, null);
 		while ((responseData == null) && (Time.realtimeSinceStartup < expiredTime)) yield return null; 
 
 		var response = string.Empty;
@@ -153,7 +154,7 @@ public class RealTimePvp : CDaemon<RealTimePvp> {
 		while (manualMatch) {
 			byte[] recvData = null;
 			var serverEndPoint = new IPEndPoint(IPAddress.Any, 0);
-			socket.BeginReceive(result => recvData = socket.EndReceive(result, ref serverEndPoint), null);
+			socket.BeginReceive(result => { try { recvData = socket.EndReceive(result, ref serverEndPoint); } catch (ObjectDisposedException) { } }, null);
 			while ((recvData == null) && (manualMatch)) yield return null;
 
 			if (recvData != null) {
@@ -204,7 +205,7 @@ public class RealTimePvp : CDaemon<RealTimePvp> {
 		while (Network.isServer && !opponentEntered) {
 			var clientEndPoint = new IPEndPoint(IPAddress.Any, 0);
 			byte[] clientRequestData = null;
-			udpServer.BeginReceive(result => clientRequestData = udpServer.EndReceive(result, ref clientEndPoint), null);
+			udpServer.BeginReceive(result => { try { clientRequestData = udpServer.EndReceive(result, ref clientEndPoint); } catch (ObjectDisposedException) { } }, null);
 			while ((clientRequestData == null) && (Network.isServer && !opponentEntered)) yield return null;
 
 			if (clientRequestData != null) {
@@ -422,7 +423,7 @@ public class RealTimePvp : CDaemon<RealTimePvp> {
 				};
 			}
 			var node = CJsonValue.Parse(server.comment);
-			var guid = node.Get<string>("guid");
+			var guid = node.Get<string>("guid", string.Empty);
 			// An empty guid in the comment means a direct connection; otherwise the connection
 			// goes through the proxy given in the comment.
 			if (guid == string.Empty) {

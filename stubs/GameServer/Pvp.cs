@@ -172,7 +172,8 @@ namespace GameServer
 					JsonArray card = string.IsNullOrEmpty(team[i]) ? null : PvpFindCard(viewer, team[i]);
 					if (card == null)
 						continue;
-					members[i] = "R" + id + "_" + i;
+					// the client takes only card ids of a GUID's length
+					members[i] = string.Format("{0:D8}-0000-4000-8000-{1:D12}", id, i);
 					cards.Add(PvpCardRow(id, members[i], PvpInt(card[2]), PvpInt(card[3])));
 				}
 			}
@@ -382,23 +383,6 @@ namespace GameServer
 		// ---- real-time PvP ----
 
 		static readonly DateTimeOffset s_PvpSeasonStart = new DateTimeOffset(DateTime.Today.AddDays(-1));
-
-		[Route("pvp/rank_battle_data_realtime")]
-		JsonNode PvpRealTimeData(JsonObject data, Player player, Session session)
-		{
-			return Ok(new JsonObject
-			{
-				["seasondata"] = new JsonObject
-				{
-					["LeaderboardRewardID"] = 1, ["BattleRewardID"] = 1, ["Season"] = 1,
-					["StartTime"] = s_PvpSeasonStart.ToString("o"), ["EndTime"] = s_PvpSeasonStart.AddDays(30).ToString("o"),
-				},
-				["record"] = new JsonObject(),
-				["leaderboarddata"] = new JsonObject { ["PVPClass"] = 10, ["Point"] = 0, ["Rank"] = 0, ["PVPGroup"] = 1 },
-				["realtimeticket"] = 0,
-				["battledata"] = new JsonObject(),
-			});
-		}
 
 		// no relay for the engine's networking: the client then keeps to its own network (UDP discovery)
 		[Route("match/request_proxy")]

@@ -66,7 +66,8 @@ namespace UnityEngine
 
 	public sealed class MasterServer
 	{
-		public static int updateRate { get; set; }
+		// the engine refreshes a registered host every 60 seconds
+		public static int updateRate { get; set; } = 60;
 		public static bool dedicatedServer { get; set; }
 	}
 }
