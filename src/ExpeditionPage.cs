@@ -1061,7 +1061,7 @@ public class ExpeditionPage : UIPageManager.UIPage
 					GameObject gameObject2 = NGUITools.AddChild(this.CExpeditionFloorInfo.CardButtonParent, gameObject);
 					gameObject2.GetComponent<CardButton>().AddCBEvent();
 					this.FloorCardItemList.Add(gameObject2);
-					CardButton.Property property = default(CardButton.Property);
+					CardButton.Property property = new CardButton.Property();
 					property.card = player.cards[j];
 					property.enableState = CardEnable.Normal;
 					property.isUsing = false;

@@ -119,48 +119,49 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 		Assert.Equal(0, PvpArena.dailyRound);
 	}
 
-	// what ExpeditionPage asks for when it shows
-	[Fact]
-	public void Expedition_starts_at_the_first_of_eighteen_floors()
+	// the hub's mode of that place in GameSetting PvpFightSort, pressed
+	void PressMode(int index)
 	{
-		AtMainPage();
-		bool done = false, ok = false;
-		PvpRankBattle.GetexpeditionData((result, msg) => { done = true; ok = result; });
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_expedition_battle_data");
-		Assert.True(ok);
-		Assert.Equal(18, PvpRankBattle.ExpeditionOpponent().Count);
-		Assert.Equal(1, PvpRankBattle.ExpeditionFloor());
-		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/get_expedition_battle_state")));
+		OpenHub();
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
+		GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>()[index].gameObject.SendMessage("OnClick");
 	}
 
-	// what EscortPage asks for when it shows: no cart is out yet
+	// the expedition from the hub: the tower's first floor engaged; the day's refreshes (none at VIP 0) used up
 	[Fact]
-	public void Escort_shows_the_players_cart_not_yet_sent()
+	public void Expedition_opens_at_the_first_of_eighteen_floors_and_refuses_a_refresh_without_one_left()
 	{
-		AtMainPage();
-		get_escort_data reply = null;
-		PlayerData.Instance.IsClickBtn = false;
-		GameApp.Instance.MsgHandler.Listener.Onget_escort_data = msg => reply = (get_escort_data)msg;
-		GameApp.Instance.MsgHandler.get_escort_data();
-		Assert.True(m_World.RunUntil(() => reply != null), "no reply to pvp/get_escort_data");
-		Assert.True(reply._result);
-		Assert.Equal(1, reply._selfJsonTable.Count);
-		Assert.Equal(0, reply._selfJsonTable.Get<int>(0, "OnActivity"));
-		Assert.Equal(0, reply._enemyJsonTable.Count);
+		PressMode(1);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && m_World.Requests.Contains("pvp/get_expedition_battle_state")), "the expedition did not show");
+		PvpExpedition tower = UnityEngine.Object.FindObjectOfType<PvpExpedition>();
+		Assert.EndsWith("1/18", tower.Floor.GetComponent<UILabel>().text);
+		Assert.True(tower.FloorCardButtonParent[0].transform.parent.Find("Engaged").gameObject.activeSelf);
+		m_World.Click("RefreshBtn");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no message about the refreshes");
+		Assert.DoesNotContain("pvp/reset_expedition_battle", m_World.Requests);
+		m_World.Click("MsgOkButton");
 	}
 
-	// what RankingBoardHomePage asks for first: the players by team power
+	// escort from the hub: the player's cart is not out, the send-out button shows
 	[Fact]
-	public void Power_leaderboard_ranks_the_player()
+	public void Escort_opens_with_the_players_cart_not_yet_sent()
+	{
+		PressMode(5);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is EscortPage && GameObject.Find("ProtectionSelectBtn") != null), "escort did not show");
+		Assert.Contains("pvp/get_escort_data", m_World.Requests);
+		Assert.False(UnityEngine.Object.FindObjectOfType<EscortPanelContents>().SelfCarState.activeSelf);
+	}
+
+	// the leaderboards from the home screen's button: the players by team power, this one first
+	[Fact]
+	public void Leaderboards_open_on_the_team_power_board_with_the_player_ranked()
 	{
 		AtMainPage();
-		get_player_leaderboard_data reply = null;
-		GameApp.Instance.MsgHandler.Listener.Onget_player_leaderboard_data = msg => reply = (get_player_leaderboard_data)msg;
-		GameApp.Instance.MsgHandler.get_player_leaderboard_data(0);
-		Assert.True(m_World.RunUntil(() => reply != null), "no reply to pvp/get_player_leaderboard_data");
-		Assert.True(reply._result);
-		Assert.Equal("pvptester", reply._leaderboarddata[0].GetField("Name").str);
-		Assert.Equal(1, (int)reply._leaderboarddata[0].GetField("rankId").l);
+		m_World.Click("OnRankingBoardHomePage");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is RankingBoardHomePage && UnityEngine.Object.FindObjectsOfType<RankingBoardRankItem>().Length > 0), "the leaderboards did not show");
+		Assert.Contains("pvp/get_player_leaderboard_data", m_World.Requests);
+		RankingBoardRankItem first = UnityEngine.Object.FindObjectsOfType<RankingBoardRankItem>().First();
+		Assert.Equal("pvptester", first.guildMemberName.text);
 	}
 }
 
