@@ -131,7 +131,8 @@ namespace GameServer
 				row["Equipment" + i] = "";
 			for (int i = 1; i <= 6; i++)
 				row["Totem" + i] = "";
-			row["EquipEnchantValue"] = "";
+			// no enchantment: the four values at 0
+			row["EquipEnchantValue"] = "[0,0,0,0]";
 			row["FriendSkill"] = "";
 			row["TotemSkillValue"] = "";
 			return row;

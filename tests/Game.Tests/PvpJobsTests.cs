@@ -181,11 +181,10 @@ public sealed class PvpBattleEntryTests : IDisposable
 		m_World.Dispose();
 	}
 
-	// The PvP team (group 5) set on the server, then out and in again, as after the team page.
-	public static void WithPvpTeam(GameWorld world, string name)
+	// The player changed on the server (the PvP team set, a level reached, ...), then out and in again.
+	public static void LogInAgain(GameWorld world, string name, Action<GameServer.Player> change)
 	{
-		GameServer.Player me = world.Server.PlayerNamed(name);
-		me.Groups[5] = me.Groups[0].ToArray();
+		change(world.Server.PlayerNamed(name));
 		GameApp.Instance.BackToLogin();
 		Assert.True(world.RunUntil(() => world.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f));
 		world.Type("sendmsg StartPagePanelContents OnBtnClicked");
@@ -193,16 +192,22 @@ public sealed class PvpBattleEntryTests : IDisposable
 		Assert.True(world.RunUntil(() => Application.loadedLevelName == "MainPage" && world.TopPage is MainPage, 30f), "not back at the MainPage");
 	}
 
+	// the hub's mode of that place in GameSetting PvpFightSort, pressed from the home screen
+	public static void PressMode(GameWorld world, int index)
+	{
+		world.Click("OnFightingPage");
+		Assert.True(world.RunUntil(() => GameObject.Find("FightingPagePanelContents") != null
+			&& GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>().Length > 0), "the PvP hub did not show its modes");
+		Assert.True(world.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
+		GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>()[index].gameObject.SendMessage("OnClick");
+	}
+
 	// the ladder's first rival challenged by its button: the battle scene loads; the battle's end reports a win
 	[Fact]
 	public void Rank_challenge_enters_the_battle_and_a_win_takes_the_rivals_place()
 	{
-		WithPvpTeam(m_World, "pvpfighter");
-		m_World.Click("OnFightingPage");
-		Assert.True(m_World.RunUntil(() => GameObject.Find("FightingPagePanelContents") != null
-			&& GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>().Length > 0), "the PvP hub did not show its modes");
-		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
-		GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>()[0].gameObject.SendMessage("OnClick");
+		LogInAgain(m_World, "pvpfighter", me => me.Groups[5] = me.Groups[0].ToArray());
+		PressMode(m_World, 0);
 		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<PvpItems>().Length == 4), "the ladder did not list its rivals");
 
 		m_World.Click("ChallengeBtn");

@@ -157,6 +157,20 @@ public sealed class PvpBountyFightTests : IDisposable
 		m_World.Dispose();
 	}
 
+	// The bounty challenge from the hub, open at level 20: its stages listed; a stage's fight refused while the
+	// bounty team (group 7) is not set.
+	[Fact]
+	public void Bounty_opens_from_the_hub_and_refuses_a_stage_without_a_team()
+	{
+		PvpBattleEntryTests.LogInAgain(m_World, "bountyfighter", me => me.Level = 20);
+		PvpBattleEntryTests.PressMode(m_World, 2);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is BountyChallengePage && UnityEngine.Object.FindObjectsOfType<BountyItem>().Length > 0), "the bounty challenge did not show its stages");
+		Assert.Contains("pvp/get_rank_battle_money_surpass_data", m_World.Requests);
+		m_World.Click("BountyFightBtn");
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIMessageBox>() != null), "no message about the team");
+		Assert.DoesNotContain("pvp/rank_battle_money_select_target", m_World.Requests);
+	}
+
 	// A bounty stage as BountyChallengePage runs it: its rivals listed, the stage's bet (Table/BountyRule) staked on
 	// a fight that enters the battle scene, and a win paying back twice the bet and passing the stage.
 	[Fact]
