@@ -87,12 +87,16 @@ namespace Host
 			camera.tag = "MainCamera";
 			// the battle camera's follow and its win shot (TELRIRELMainController.SetWinAni)
 			camera.AddComponent<SmoothFollow>();
-			// the HUD's camera, under the UI toolkit's root (the loading screen sizes itself from it)
+			// the HUD's camera, under the UI toolkit's root (the loading screen sizes itself from it; the damage
+			// numbers and HP bars find it by its tag)
 			GameObject hud = NewCamera("HUDCamera");
+			hud.tag = "UICamera";
+			hud.AddComponent<UICamera>();
 			hud.transform.parent = new GameObject("UI Root (2D)").AddComponent<UIRoot>().transform;
 			BuildBattleHud(hud.transform);
 			BuildBattleLoadingPage(hud.transform);
-			GameObject controller = new GameObject("TELRIRELMainController");
+			// the characters look the controller up by this name (CharAnimation, PvpNetworkView, RealTimeSelectRolePage)
+			GameObject controller = new GameObject("MainController");
 			controller.tag = "main_control";
 			// the controller wakes first: its Awake makes the battle data that the states' Awake read
 			controller.AddComponent<TELRIRELMainController>();
@@ -105,50 +109,20 @@ namespace Host
 			tutorial._Btn_Joystick = hud.transform.Find("HUD_Joystick/JoystickNGUI").gameObject;
 			controller.AddComponent<ABFHUDController>();
 			controller.AddComponent<TELRIRELTestMode>();
+			// the auto-fight button's message to the controller
+			UIButtonMessage auto = hud.transform.Find("autofight").gameObject.AddComponent<UIButtonMessage>();
+			auto.target = controller;
+			auto.functionName = "OnAutoFightingBtnClick";
 		}
 
-		// The battle HUD's objects that TELRIRELMainController.Awake looks up by name, under the HUD camera.
+		// The battle HUD (Scene/FightingHUD): its objects, which TELRIRELMainController.Awake and the HUD's scripts
+		// look up by name, go right under the HUD camera.
 		static void BuildBattleHud(Transform camera)
 		{
-			Func<string, GameObject> child = name =>
-			{
-				GameObject go = new GameObject(name);
-				go.transform.parent = camera;
-				return go;
-			};
-			foreach (string name in new[] { "HUD_Screen", "HUD_Bottom", "HUD_LevelInfo", "HUD_LevelOption", "autofight", "Label_AutoFighting",
-				"HUD_DieMask", "HUD_DarkMask", "HUD_Replay", "HUD_SkillDemo", "HUD_NetworkPing" })
-				child(name);
-			child("HUD_PlayerStats").AddComponent<HUDPlayerState>();
-			// the three team and enemy slots, each with its head, frame and quality frame
-			HUDAlterPlayerStates alter = child("HUD_AlterPlayerStates").AddComponent<HUDAlterPlayerStates>();
-			for (int i = 0; i < 3; i++)
-			{
-				alter.players[i] = AlterSlot(alter.transform, "AlterMember" + (i + 1), "HUD_MemberHead", "HUD_MemberFrame", "HUD_Memberfront");
-				alter.enemies[i] = AlterSlot(alter.transform, "AlterEnemy" + (i + 1), "HUD_EnemyHead", "HUD_EnemyFrame", "HUD_Enemyfront");
-			}
-			child("HUD_GamePadButton").AddComponent<HUDGamepadButton>();
-			// the joystick: its stick (JoystickNGUI) and the stick's button (JoystickUI)
-			GameObject joystick = child("HUD_Joystick");
-			joystick.AddComponent<HUDJoystickSizeCtrl>();
-			GameObject stick = new GameObject("JoystickNGUI");
-			stick.transform.parent = joystick.transform;
-			GameObject stickButton = new GameObject("hud_joystick_button");
-			stickButton.transform.parent = stick.transform;
-			stickButton.AddComponent<JoystickUI>();
-			child("HUD_ComboTip").AddComponent<HUDCombo>();
-			child("HUD_Rewards").AddComponent<HUDPlayerRewards>();
-			child("HUD_BossState").AddComponent<HUDBossState>();
-			child("HUD_Msg").AddComponent<UIPanel>();
-			GameObject autoLock = child("autofightLock");
-			foreach (string name in new[] { "Label", "Lock" })
-				new GameObject(name).transform.parent = autoLock.transform;
-			autoLock.transform.Find("Label").gameObject.AddComponent<UILabel>();
-			GameObject timeScale = child("TimeScaleBtn");
-			GameObject timeScaleLabel = new GameObject("Label");
-			timeScaleLabel.transform.parent = timeScale.transform;
-			timeScaleLabel.AddComponent<UILabel>();
-			child("autoLabel").AddComponent<UILabel>();
+			GameObject view = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Scene/FightingHUD"));
+			while (view.transform.childCount > 0)
+				view.transform.GetChild(0).parent = camera;
+			UnityEngine.Object.Destroy(view);
 		}
 
 		// The battle's loading screen, whose widgets TELRIRELLoadingState.Awake takes from its collector by index:
@@ -181,18 +155,6 @@ namespace Host
 				else if (i != 0 && i != 2 && i != 8 && i != 11 && i != 13)
 					widget.AddComponent<UILabel>();
 			}
-		}
-
-		static GameObject AlterSlot(Transform parent, string name, string head, string frame, string quality)
-		{
-			GameObject slot = new GameObject(name);
-			slot.transform.parent = parent;
-			foreach (string part in new[] { head, frame, quality })
-				new GameObject(part).transform.parent = slot.transform;
-			slot.transform.Find(head).gameObject.AddComponent<UITexture>();
-			slot.transform.Find(frame).gameObject.AddComponent<UISprite>();
-			slot.transform.Find(quality).gameObject.AddComponent<UISprite>();
-			return slot;
 		}
 
 		static void BuildRealTimeScene()

@@ -2,7 +2,8 @@
 // <program folder>/Resources). "a/b" is the file a/b.<ext>, case-insensitively. By extension:
 // .view -> GameObject prefab (see ViewLoader); .png/.jpg/.jpeg/.tga -> Texture2D (size from the header,
 // pixels blank); .wav/.ogg/.mp3 -> AudioClip (silent); .mat -> Material (its text names the shader:
-// Shader "name"); anything else -> TextAsset. No file -> null.
+// Shader "name"); .anim -> AnimationClip (plain text, one "key = value" a line: length in seconds,
+// wrapMode); anything else -> TextAsset. No file -> null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -264,12 +265,36 @@ namespace UnityEngine
 					AudioClip clip = new AudioClip();
 					clip.name = name;
 					return clip;
+				case ".anim":
+					return ReadClip(file, name);
 				default:
 					TextAsset text = new TextAsset();
 					text.m_Bytes = File.ReadAllBytes(file);
 					text.name = name;
 					return text;
 			}
+		}
+
+		// A clip as plain text: "length = 0.8", "wrapMode = Loop"; # starts a comment.
+		static AnimationClip ReadClip(string file, string name)
+		{
+			AnimationClip clip = new AnimationClip();
+			clip.name = name;
+			foreach (string raw in File.ReadAllLines(file))
+			{
+				string line = raw.Trim();
+				int eq = line.IndexOf('=');
+				if (line.Length == 0 || line[0] == '#' || eq < 0)
+					continue;
+				string key = line.Substring(0, eq).Trim(), value = line.Substring(eq + 1).Trim();
+				if (key == "length")
+					clip.length = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+				else if (key == "wrapMode")
+					clip.wrapMode = (WrapMode)Enum.Parse(typeof(WrapMode), value);
+				else
+					throw new FormatException("unknown clip key " + key);
+			}
+			return clip;
 		}
 
 		internal static void Forget(Object obj)
