@@ -118,7 +118,16 @@ namespace GameServer
 					List<int[]> list = drops[kinds[k]];
 					foreach (int index in indices.Select(n => (int)n.GetValue<double>()).Distinct())
 						if (index >= 0 && index < list.Count)
-							cards.Add(LevelCardJson(player, AddDropCard(player, list[index][0], list[index][1])));
+						{
+							// the full card the client reads here (MsgHelper.SerializeCard): with its totem, enchantments and friend skills
+							string id = AddDropCard(player, list[index][0], list[index][1]);
+							JsonArray c = player.Cards.First(card => card[1].GetValue<string>() == id);
+							JsonObject o = LevelCardJson(player, id);
+							o["totemSkillValue"] = c[33].DeepClone();
+							o["equipEnchantValue"] = c[31].DeepClone();
+							o["friendSkill"] = c[35].DeepClone();
+							cards.Add(o);
+						}
 				}
 			}
 			int passCount;

@@ -326,7 +326,10 @@ namespace UnityEngine
 				}
 				catch (MissingMethodException)
 				{
-					inst = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+					// a class made only with a params list (an animation curve's keys) starts with none
+					ConstructorInfo keys = Array.Find(type.GetConstructors(), c => c.GetParameters().Length == 1 && c.GetParameters()[0].IsDefined(typeof(ParamArrayAttribute), false));
+					inst = keys != null ? keys.Invoke(new object[] { Array.CreateInstance(keys.GetParameters()[0].ParameterType.GetElementType(), 0) })
+						: System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 				}
 				foreach (string item in Split(text.Substring(1, text.Length - 2)))
 				{
