@@ -1,0 +1,82 @@
+// Jobs 55 and 56 (the battle): a stage's fight by the HUD's buttons, its result page and the way back to the MainPage.
+using System.Linq;
+using Game;
+using UnityEngine;
+using Xunit;
+
+public class BattleJobsTests : IClassFixture<LevelWorld>
+{
+	// stage 5002: two monsters 5001 (Enemy group 5002), 120 silver, drops card 200101
+	const int Group = 50, TwoEnemies = 5002, Money = 120, DropCard = 200101;
+	readonly LevelWorld m_Fixture;
+	GameWorld World { get { return m_Fixture.World; } }
+
+	public BattleJobsTests(LevelWorld fixture)
+	{
+		m_Fixture = fixture;
+	}
+
+	// What the stage page's start does (RaidsPage.EnterBattleEvent -> Main.EnterBattle), up to the fight.
+	TELRIRELMainController EnterLevel(int levelId)
+	{
+		m_Fixture.Player.Stamina = 30;
+		// the stage before it cleared (the server lets a stage be entered only then)
+		m_Fixture.Player.LevelRecords[levelId - 1] = new[] { 1, 3 };
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && Main.Instance != null), "not in the MainPage");
+		Main main = Main.Instance;
+		main.CurrentLevelGroup = new LevelGroup { Info = CommonData.Instance.LevelGroupTable.GetInfo(Group), Status = LevelStatus.Enabled };
+		main.CurrentLevel = new Level { Info = CommonData.Instance.LevelTable.FindLevelInfo(levelId), Status = LevelStatus.Enabled };
+		main.CurrentGroupID = PlayerData.Instance.CurrentGroupID;
+		main.CurrentGroup = PlayerData.Instance.CardGroupDataList[main.CurrentGroupID];
+		main.EnterBattle();
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage" && TELRIRELFightingState.Instance != null
+			&& TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing, 30f), "the fight did not start");
+		return TELRIRELMainController.Instance;
+	}
+
+	static CharacterAttribute[] Enemies()
+	{
+		return GameObject.FindGameObjectsWithTag("enemy").Select(e => e.GetComponent<CharacterAttribute>()).ToArray();
+	}
+
+	[Fact]
+	public void AStageIsFoughtWithTheHudButtonsAndItsRewardsComeHome()
+	{
+		long silver = PlayerData.Instance.SilverCoin, exp = PlayerData.Instance.Exp;
+		int cards = PlayerData.Instance.CardAlbum.Count;
+		TELRIRELMainController battle = EnterLevel(TwoEnemies);
+		CharAnimation hero = battle.MainPC.GetComponent<CharAnimation>();
+		Assert.Equal(2, Enemies().Length);
+		int full = Enemies()[0].HP;
+
+		World.Click("Btn2_Dodge");
+		Assert.True(World.RunUntil(() => hero.IsDodge(), 2f), "no dodge");
+		World.RunUntil(() => !hero.IsDodge(), 2f);
+		World.Click("Btn3_MainSkill");
+		Assert.True(World.RunUntil(() => hero.IsUsingAttackSkill(), 2f), "no skill");
+		// the monsters come at the hero; its attacks (BSC Hit frames) take their HP until both are dead
+		bool hurt = false;
+		Assert.True(World.RunUntil(() =>
+		{
+			hurt |= Enemies().Any(e => e.HP < full);
+			if (TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing)
+				World.Type("sendmsg Btn1_NormalAttack OnClick");
+			World.RunFor(0.2f);
+			return TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Win;
+		}, 40f), "the monsters were not beaten");
+		Assert.True(hurt);
+		Assert.All(Enemies(), e => Assert.Equal(0, e.HP));
+
+		// the result: three stars (nobody fell), the stage's money and its drop
+		Assert.True(World.RunUntil(() => GameObject.Find("back_Home") != null, 40f), "the result page did not offer the way home");
+		FightingFinish result = Object.FindObjectOfType<FightingFinish>();
+		Assert.True(result.Star_Three.activeSelf);
+		Assert.Equal(Money.ToString(), result.moneyValue.text);
+		World.Click("back_Home");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "not back in the MainPage");
+		Assert.Equal(silver + Money, PlayerData.Instance.SilverCoin);
+		Assert.True(PlayerData.Instance.Exp > exp || PlayerData.Instance.Level > 1);
+		Assert.Equal(cards + 1, PlayerData.Instance.CardAlbum.Count);
+		Assert.Contains(PlayerData.Instance.CardAlbum.Values, c => c.InfoID == DropCard);
+	}
+}
