@@ -31,6 +31,13 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 
 	int Count(string route) { return w.Requests.Count(r => r == route); }
 
+	// the home chat button, once it takes taps again (a tap turns it off for 0.3 s)
+	void OpenChat()
+	{
+		Assert.True(w.RunUntil(() => GameObject.Find("ChatButton") != null && GameObject.Find("ChatButton").GetComponent<BoxCollider>().enabled), "the chat button is off");
+		w.Click("ChatButton");
+	}
+
 	// job 15: the hub, once shown, asks for the chat's serial number and then the lines after it
 	[Fact]
 	public void HubAsksForTheChatOnShow()
@@ -50,7 +57,10 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		{
 			if (button.Name == "OnShieldPage")
 				w.Click("OnStrengthen");
-			w.Click(button.Name);
+			if (button.Name == "ChatButton")
+				OpenChat();
+			else
+				w.Click(button.Name);
 			Assert.True(w.RunUntil(() => w.TopPage != null && w.TopPage.GetType() == button.Page), button.Name + " did not open its page");
 			// the chat window's own close button
 			if (button.Page == typeof(ChatPage))
@@ -145,7 +155,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 	[Fact]
 	public void SendWorldChat()
 	{
-		w.Click("ChatButton");
+		OpenChat();
 		// the list shows once the window's opening tween has ended
 		Assert.True(w.RunUntil(() => GameObject.Find("SendButton") != null && GameObject.Find("ChatContent") != null), "the chat page did not show");
 		int sent = Count("chat/addDialog");
@@ -172,12 +182,12 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 	[Fact]
 	public void GuildChannelWithoutAGuild()
 	{
-		w.Click("ChatButton");
-		Assert.True(w.RunUntil(() => GameObject.Find("ChatContent") != null && GameObject.Find("Ani_Top/AllBtns") != null), "the chat page did not show");
+		OpenChat();
+		Assert.True(w.RunUntil(() => w.TopPage is ChatPage && GameObject.Find("ChatPageContents/Ani_Top/AllBtns") != null), "the chat page did not show: " + w.TopPage);
 		EngineLoop.RunFrames(2);
 		w.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
 		// the second tab of the title bar: guild
-		GameObject.Find("Ani_Top/AllBtns").transform.GetChild(1).gameObject.SendMessage("OnClick");
+		GameObject.Find("ChatPageContents/Ani_Top/AllBtns").transform.GetChild(1).gameObject.SendMessage("OnClick");
 		Assert.True(w.RunUntil(() => GameObject.Find("SendButton") == null), "the send button stayed");
 		Assert.Equal("You are in no guild.", GameObject.Find("ChatPageContents/Windows/Msg").GetComponent<UILabel>().text);
 		w.Click("ChatPageContents/ChatButton");
@@ -190,7 +200,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 	{
 		GameServer.Player zed = w.Server.AddPlayer("Zed");
 		w.Server.Say(zed, 0, "anyone there?");
-		w.Click("ChatButton");
+		OpenChat();
 		Assert.True(w.RunUntil(() => GameObject.Find("ChatContent") != null), "the chat page did not show");
 		UILabel text = GameObject.Find("ChatContent").GetComponentInChildren<UILabel>();
 		// the page's lines come with the chat's next poll

@@ -263,6 +263,35 @@ public class StartupMoreTests
 		}
 	}
 
+	// invite code, in the game: with InviteCodeSwitch on, entering with news (the bulletins) fetches the invite
+	// state and has the invite mail (a promotion reward) sent once; below the invite table's first level the
+	// invite level is not reported
+	[Fact]
+	public void InviteMailIsSentOnEntering()
+	{
+		using (GameWorld w = GameWorld.Start("InviteCodeSwitch = true"))
+		{
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			w.Server.AddBulletin(CommonData.lang.ToString(), (int)Bulletin.Kind.Common, "news", now - 60, now + 3600);
+			w.Type("sendmsg StartPagePanelContents OnBtnClicked");
+			w.Click("BackBtn");
+			w.Click("EnterBtn");
+			Press(w, "invite code of the friend", false);
+			Press(w, "No invite code was entered.");
+			Assert.True(w.RunUntil(() => GameObject.Find("NameInput") != null, 20f), "no name input");
+			w.RunFor(0.1f);
+			GameObject.Find("NameInput").GetComponent<UIInput>().value = "Jo";
+			w.Click("NameOkBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => w.Requests.Contains("login/setICHasSendMail"), 30f), "the invite mail was not noted");
+			GameServer.Player me = w.Server.PlayerNamed("Jo");
+			Assert.Contains("InviteCode", me.PromoClaimed);
+			Assert.True(w.RunUntil(() => PlayerData.Instance.HasSendMail == 1), "the client did not keep it");
+			Assert.DoesNotContain("login/updateInviteCodeInputLevelComplete", w.Requests);
+			Assert.DoesNotContain(LoginPage.portalAccountId, w.Server.InviteLevelComplete);
+		}
+	}
+
 	// bind account: the settings' information tab's bind button asks the portal for a binding token of the
 	// guest's account and opens the binding page with it in the web view
 	[Fact]
