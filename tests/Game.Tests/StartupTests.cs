@@ -368,4 +368,46 @@ public class StartupTests
 			Assert.True(w.RunUntil(() => Main.Instance != before && w.TopPage is MainPage, 20f), "the home scene was not loaded again");
 		}
 	}
+
+	// the settings page on its first tab (sound and graphics)
+	static void OpenSoundTab(GameWorld w)
+	{
+		w.Click("OnSystemPageNew");
+		Assert.True(w.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount == 4, 5f), "the settings did not show");
+		EngineLoop.RunFrames(2);
+		GameObject.Find("AllBtns").transform.GetChild(0).gameObject.SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => GameObject.Find("QualityHigh") != null), "the sound tab did not show");
+	}
+
+	// graphics: a quality of the settings' sound tab sets the low-end mode and the resolution and loads the home
+	// scene again (high: the device's own resolution, here 720 high; low: at most 540)
+	[Fact]
+	public void QualitySetsTheResolution()
+	{
+		int mode = GameApp.lowEndMode;
+		using (GameWorld w = GameWorld.Start())
+		{
+			try
+			{
+				w.LoginNewPlayer("Jay");
+				Main before = Main.Instance;
+				OpenSoundTab(w);
+				w.Click("QualityHigh");
+				Assert.Equal(1, PlayerPrefs.GetInt("LowEndMode"));
+				Assert.True(w.RunUntil(() => Main.Instance != before && w.TopPage is MainPage, 20f), "the home scene was not loaded again");
+				Assert.True(Screen.height > 540, "the resolution stayed " + Screen.height);
+
+				before = Main.Instance;
+				OpenSoundTab(w);
+				w.Click("QualityLow");
+				Assert.Equal(3, PlayerPrefs.GetInt("LowEndMode"));
+				Assert.True(Screen.height <= 540, "the resolution stayed " + Screen.height);
+				Assert.True(w.RunUntil(() => Main.Instance != before && w.TopPage is MainPage, 20f), "the home scene was not loaded again");
+			}
+			finally
+			{
+				GameApp.lowEndMode = mode;
+			}
+		}
+	}
 }
