@@ -324,10 +324,12 @@ public class CardJobsTests : IClassFixture<CardWorld>
 		// a tap on a team member's name bar opens its details
 		World.Click("GroupPCName(Clone)");
 		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && GameObject.Find("CardInfoPageGeneral_1(Clone)") != null), "the details did not show");
-		Card shown = Self.CardAlbum.Values.First(c => c.Info.Name == GameObject.Find("InfoWindow/Name").GetComponent<UILabel>().text);
-		Assert.Equal(string.Format("{0}/{1}", shown.Level, shown.MaxLV), GameObject.Find("InfoWindow/Level").GetComponent<UILabel>().text);
-		Assert.Contains(shown.ID, Self.CardGroupList[Self.CurrentGroupID]);
-		Assert.Equal(FightingFormula.CardPower(shown, Self.MilitarySaintLevel).ToString(), GameObject.Find("InfoWindow/Power").GetComponent<UILabel>().text);
+		// one of the team, with its level and power
+		string name = GameObject.Find("InfoWindow/Name").GetComponent<UILabel>().text;
+		string level = GameObject.Find("InfoWindow/Level").GetComponent<UILabel>().text;
+		string power = GameObject.Find("InfoWindow/Power").GetComponent<UILabel>().text;
+		Assert.Contains(Self.CardGroupList[Self.CurrentGroupID].Where(id => id != "").Select(id => Self.CardAlbum[id]), c => c.Info.Name == name
+			&& string.Format("{0}/{1}", c.Level, c.MaxLV) == level && FightingFormula.CardPower(c, Self.MilitarySaintLevel).ToString() == power);
 	}
 
 	[Fact]
