@@ -275,11 +275,16 @@ namespace GameServer
 			int need = SettingList("SummonFragment", CardCol(CardInfoRow(infoId), 7) - 1);
 			if (CardFragmentCount(player, fragmentId) < need)
 				return new JsonObject { ["result"] = false, ["msg"] = "not enough fragments" };
+			// the summon costs CardSurpass's silver (column 3) a star of the hero; the reply's silver is what was paid
+			int cost = CardCol(surpass, 3) * CardCol(CardInfoRow(infoId), 7);
+			if (player.Silver < cost)
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough silver" };
+			player.Silver -= cost;
 			player.CardFragments[fragmentId] -= need;
 			string id = GiveCard(player.Id, infoId);
 			return new JsonObject
 			{
-				["result"] = true, ["msg"] = "", ["silver"] = 0, ["fragment"] = need, ["card"] = CardJson(FindCard(player, id)), ["equipCard"] = new JsonArray(),
+				["result"] = true, ["msg"] = "", ["silver"] = cost, ["fragment"] = need, ["card"] = CardJson(FindCard(player, id)), ["equipCard"] = new JsonArray(),
 			};
 		}
 

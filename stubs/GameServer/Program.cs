@@ -344,7 +344,8 @@ namespace GameServer
 					// these replies are bare lists; none are running
 					return new JsonArray();
 				case "player/getSettings":
-					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "" });
+					// WakeupLimit: star limit, quality and level a wake-up needs (values chosen)
+					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "", ["WakeupLimit"] = new JsonArray(6, 0, 1) });
 				case "player/get_payoff":
 					return new JsonObject { ["result"] = false, ["msg"] = "nothing to claim" };
 				case "activity/get_kingbefall_data":

@@ -200,20 +200,41 @@ public class CardJobsTests : IClassFixture<CardWorld>
 	}
 
 	[Fact]
-	public void FragmentsSummonTheirHeroOnlyWhenThereAreEnough()
+	public void FragmentsSummonTheirHeroForSilverOnlyWhenThereAreEnough()
 	{
-		bool? ok = null;
-		MessageHandler.FragmentSummon(ArcherSoul, (result, msg, card) => ok = result);
-		Assert.True(World.RunUntil(() => ok != null), "no reply");
-		Assert.False(ok.Value);
-
+		// the team page's tile of the archer's fragments (the archer costs 1000 silver a star)
 		GiveFragments(ArcherSoul, 10);
-		Card summoned = null;
-		MessageHandler.FragmentSummon(ArcherSoul, (result, msg, card) => summoned = card);
-		Assert.True(World.RunUntil(() => summoned != null), "no hero was summoned");
-		Assert.Equal(Archer, summoned.InfoID);
-		Assert.True(Self.CardAlbum.ContainsKey(summoned.ID));
-		Assert.Equal(0, Self.fragment[ArcherSoul]);
+		World.Server.PlayerNamed("Carder").Silver = 0;
+		Self.SilverCoin = 0;
+		AtMainPage();
+		World.Click("OnContingentPage");
+		PressTile(ArcherSoul);
+		// too little silver: the dialog gives way to an offer to buy silver, nothing is sent
+		World.Click("Ok_Btn");
+		Assert.True(World.RunUntil(() => GameObject.Find("MsgCancelButton") != null), "no offer to buy silver");
+		Assert.DoesNotContain("card/fragment_summon", World.Requests);
+		World.Click("MsgCancelButton");
+
+		GiveSilver(1000);
+		PressTile(ArcherSoul);
+		World.Click("Ok_Btn");
+		Assert.True(World.RunUntil(() => Self.fragment[ArcherSoul] == 0), "no hero was summoned");
+		Assert.Contains("card/fragment_summon", World.Requests);
+		Assert.Equal(0, Self.SilverCoin);
+		Assert.Contains(Self.CardAlbum.Values, c => c.InfoID == Archer);
+	}
+
+	void PressTile(int infoId)
+	{
+		Assert.True(World.RunUntil(() => Tiles().Any(t => t.showCard != null && t.showCard.InfoID == infoId)), infoId + " has no tile");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		Tiles().First(t => t.showCard.InfoID == infoId).SendMessage("OnClick");
+	}
+
+	GroupCardButton[] Tiles()
+	{
+		GameObject list = GameObject.Find("MartialScrollPanel");
+		return list == null ? new GroupCardButton[0] : list.GetComponentsInChildren<GroupCardButton>();
 	}
 
 	[Fact]
