@@ -93,46 +93,54 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		Assert.NotEqual(mail, Self.CardAlbum[hero].EquipmentList[0]);
 	}
 
-	// ---- 37: enhance ----
+	// ---- 37: enhance, from the equipment backpack (opened by the quest page's "go" of gotoPage 6) ----
 
-	[Fact]
-	public void EnhanceRaisesTheLevelForItsSilverUpToThePlayersLevel()
+	// the backpack with the sword chosen, then its enhance button: the equipment page's enhance window
+	void OpenEnhance()
 	{
-		string sword = Give(Sword);
-		SetLevel(3);
-		SetSilver(1000);
-		bool? ok = null;
-		List<MessageHandler.EnhanceEquipmentResult> steps = null;
-
-		// the auto button: level 1 -> 2 costs 100, 2 -> 3 costs 200, then the player's level stops it
-		GameApp.Instance.MsgHandler.EnhanceEquipment(sword, true, (r, m, list) => { ok = r; steps = list; });
-		Assert.True(World.RunUntil(() => ok != null));
-
-		Assert.True(ok);
-		Assert.Equal(2, steps.Count);
-		Assert.Equal(3, Self.CardAlbum[sword].Level);
-		Assert.Equal(700, Self.SilverCoin);
-		Assert.Equal(700, Player.Silver);
-
-		ok = null;
-		GameApp.Instance.MsgHandler.EnhanceEquipment(sword, false, (r, m, list) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.False(ok);
-		Assert.Equal(3, Self.CardAlbum[sword].Level);
+		World.PageManager.PopPagesTo(0);
+		World.PageManager.PushPage("MainPage");
+		Assert.True(World.RunUntil(() => World.TopPage is MainPage));
+		World.PageManager.PushPage("WeaponBackpackPage");
+		World.Click("WeaponBackpackPagePanel/BackpackContents_v2(Clone)/RightWindow/ItemPanel/Grid/BackPackCardButton(Clone)");
+		World.Click("UseBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is StrengthenPage && UnityEngine.GameObject.Find("OnOnceBtn") != null), "the enhance window did not show");
 	}
 
+	string EnhanceLevel { get { return UnityEngine.GameObject.Find("StrengthenContents(Clone)/MaxLabel").GetComponent<UILabel>().text; } }
+
 	[Fact]
-	public void EnhanceWithoutSilverIsRefused()
+	public void EnhanceOnceAndToTheLimitForSilverThenRefusedAtThePlayersLevel()
 	{
+		Player.Cards.RemoveAll(c => (int)c[2] / 100 == 3001);
 		string sword = Give(Sword);
-		SetLevel(3);
-		SetSilver(50);
-		bool? ok = null;
-		GameApp.Instance.MsgHandler.EnhanceEquipment(sword, false, (r, m, list) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.False(ok);
-		Assert.Equal(1, Self.CardAlbum[sword].Level);
-		Assert.Equal(50, Player.Silver);
+		// worn by a hero, as the page reports the hero's power after each rise
+		Equip(Hero, 1, sword);
+		SetLevel(4);
+		SetSilver(1000);
+		OpenEnhance();
+		Assert.Equal("100", UnityEngine.GameObject.Find("StrengthenContents(Clone)/Price").GetComponent<UILabel>().text);
+
+		// once: level 1 -> 2 for 100 silver
+		World.Click("OnOnceBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].Level == 2), "the sword did not rise");
+		Assert.Equal(900, Self.SilverCoin);
+		Assert.Equal(900, Player.Silver);
+
+		// to the limit: 2 -> 3 -> 4 for 200 and 300, then the player's level stops it
+		World.RunFor(2.5f);
+		World.Click("OnFiveBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].Level == 4), "the sword did not rise to the limit");
+		Assert.Equal(400, Player.Silver);
+
+		// at the player's level the page refuses and sends nothing
+		World.RunFor(2.5f);
+		int sent = World.Requests.Count(r => r == "card/equip_enhance");
+		World.Click("OnOnceBtn");
+		World.RunFor(0.5f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "card/equip_enhance"));
+		Assert.Equal(4, Self.CardAlbum[sword].Level);
+		World.PageManager.PopPagesTo(0);
 	}
 
 	// ---- 38: enchant, then keep or drop the roll ----
