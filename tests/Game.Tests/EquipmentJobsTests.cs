@@ -192,34 +192,39 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		Assert.All(Self.CardAlbum[sword].EquipEnchantValue, v => Assert.Equal(0, v));
 	}
 
-	// ---- 39: refine (Table/Composite: sword 300101 -> 300102 for 5000 silver, two 296001 and one 296002) ----
+	// ---- 39: refine (Table/Composite: sword 300101 -> 300102 for 5000 silver, two 296001 and one 296002), in the
+	// equipment page under the enhance window once the sword reaches GameSetting EquipRefineLVlimit (level 3) ----
 
 	[Fact]
-	public void RefineRanksTheSwordUpForItsMaterialsAndSilver()
+	public void RefineRanksTheSwordUpForItsMaterialsAndSilverFromThePage()
 	{
+		Player.Cards.RemoveAll(c => (int)c[2] / 100 == 3001 || (int)c[2] == 296001 || (int)c[2] == 296002);
+		Give(296001, 2);
+		Give(296002, 1);
 		string sword = Give(Sword);
-		Player.Cards.RemoveAll(c => (int)c[2] == 296001 || (int)c[2] == 296002);
-		string ore = Give(296001, 2);
-		string gem = Give(296002, 1);
-		CardRankupMsg reply = null;
-		GameApp.Instance.MsgHandler.Listener.OnCardRankup = msg => reply = (CardRankupMsg)msg;
+		Equip(Hero, 1, sword);
+		Player.Cards.First(c => (string)c[1] == sword)[3] = 3;
+		Give(296001, 0);
+		SetLevel(4);
 
+		// 4000 silver is short of the 5000: the page says so and sends nothing
 		SetSilver(4000);
-		GameApp.Instance.MsgHandler.CardRankup(sword, new List<string> { ore, gem }, 300102, false);
-		Assert.True(World.RunUntil(() => reply != null));
-		Assert.False(reply.m_Result);
-		Assert.Equal(Sword, Self.CardAlbum[sword].InfoID);
+		OpenEnhance();
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("Ok_Btn") != null), "the refine window did not show");
+		int sent = World.Requests.Count(r => r == "card/rankupCard");
+		World.Click("Ok_Btn");
+		World.RunFor(0.5f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "card/rankupCard"));
 
+		// with 6000 the sword becomes 300102 and the materials are used
 		SetSilver(6000);
-		reply = null;
-		GameApp.Instance.MsgHandler.CardRankup(sword, new List<string> { ore, gem }, 300102, false);
-		Assert.True(World.RunUntil(() => reply != null));
-		Assert.True(reply.m_Result);
-		Assert.Equal(300102, Self.CardAlbum[sword].InfoID);
-		Assert.Equal(1000, Self.SilverCoin);
+		OpenEnhance();
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("Ok_Btn") != null), "the refine window did not show");
+		World.Click("Ok_Btn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].InfoID == 300102), "the sword did not rank up");
 		Assert.Equal(1000, Player.Silver);
-		Assert.False(Self.CardAlbum.ContainsKey(ore));
-		Assert.False(Self.CardAlbum.ContainsKey(gem));
+		Assert.DoesNotContain(Self.CardAlbum.Values, c => c.InfoID == 296001 || c.InfoID == 296002);
+		World.PageManager.PopPagesTo(0);
 	}
 
 	// ---- 40: star up ----
