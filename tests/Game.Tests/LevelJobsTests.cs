@@ -25,7 +25,7 @@ public sealed class LevelWorld : IDisposable
 
 public class LevelJobsTests : IClassFixture<LevelWorld>
 {
-	const int Group = 50, First = 5001, Second = 5002, DropCard = 200101, Stamina = 6;
+	const int Group = 50, First = 5001, Second = 5002, DropCard = 200101, Stamina = 6, RaidGroup = 7001, KingGroup = 8001;
 	readonly LevelWorld m_Fixture;
 	GameWorld World { get { return m_Fixture.World; } }
 
@@ -52,6 +52,24 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		return World.Requests.Count(r => r == route);
 	}
 
+	// Out to the start page and in again: the client loads the player's state (levels, stars) anew.
+	void Relogin()
+	{
+		GameApp.Instance.BackToLogin();
+		Assert.True(World.RunUntil(() => World.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
+		World.Type("sendmsg StartPagePanelContents OnBtnClicked");
+		World.Click("EnterBtn");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "the game did not show again");
+	}
+
+	// The home screen's battle button: the story chapter's map with its stage icons.
+	List<BattlePageItem> OpenStageMap()
+	{
+		World.Click("OnBattleRoundPage");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length >= 2), "the stage map did not show");
+		return UnityEngine.Object.FindObjectsOfType<BattlePageItem>().OrderBy(i => i.Level.m_ID).ToList();
+	}
+
 	// Into the battle scene and out of it by the pause menu's give-up (HUDRecheckQuitGame.OnOKClick).
 	void FightAndGiveUp(int levelId)
 	{
@@ -72,15 +90,76 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 	}
 
 	[Fact]
-	public void EnteringALevelTakesItsStaminaAndLoadsTheBattle()
+	public void TheStageMapShowsEachStageWithItsStarsAndLocksAndItsChestGivesTheStarReward()
 	{
-		int stamina = PlayerData.Instance.Stamina;
-		EnterLevel(First);
+		GameServer.Player player = m_Fixture.Player;
+		player.LevelRecords.Clear();
+		player.LevelRecords[First] = new[] { 1, 3 };
+		player.StarRewards.Clear();
+		Relogin();
+		long gold = PlayerData.Instance.GoldCoin;
+		List<BattlePageItem> stages = OpenStageMap();
+		Assert.Equal(new[] { First, Second }, stages.Select(i => i.Level.m_ID));
+		// the first stage cleared with three stars; the second open (its forerunner cleared), no star yet
+		Assert.All(stages[0].Stars, star => Assert.Equal("kf_k01_p15a", star.GetComponent<UISprite>().spriteName));
+		Assert.All(stages[1].Stars, star => Assert.NotEqual("kf_k01_p15a", star.GetComponent<UISprite>().spriteName));
+		Assert.True(stages[1].button.GetComponent<BoxCollider>().enabled);
+		WidgetsCollector map = World.TopPage.PagePanel.GetComponentInChildren<WidgetsCollector>();
+		Assert.Equal("3", ((GameObject)map.collects[9]).GetComponent<UILabel>().text);
+
+		// the chests: the first (two stars) is taken, the second (four) is out of reach
+		World.Click("AllTreasure");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TreasureMessage>().Length == 3), "the chests did not show");
+		TreasureMessage[] chests = UnityEngine.Object.FindObjectsOfType<TreasureMessage>().OrderBy(c => c.transform.localPosition.y * -1).ToArray();
+		Assert.False(chests[1].OkButton.activeSelf);
+		World.RunFor(0.5f);
+		chests[0].OkButton.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => PlayerData.Instance.IsStarRewarded(501)), "the star reward was not taken");
+		Assert.Equal(gold + 10, PlayerData.Instance.GoldCoin);
+		Assert.Equal(gold + 10, player.Gold);
+		Assert.Contains(501, player.StarRewards);
+	}
+
+	// A stage icon of the map pressed: its stage page (RaidsPage).
+	void OpenStage(BattlePageItem stage)
+	{
+		EngineLoop.RunFrames(2);
+		World.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		stage.button.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage), "the stage page did not show");
+		World.RunFor(0.5f);
+	}
+
+	[Fact]
+	public void AStageShowsItsHelpersAndItsStartEntersTheLevelWithTheHelperChosenAndLoadsTheBattle()
+	{
+		GameServer.Player helper = World.Server.PlayerNamed("Helper54") ?? World.Server.AddPlayer("Helper54");
+		if (helper.Cards.Count == 0)
+			World.Server.GiveCard(helper.Id, DropCard);
+		m_Fixture.Player.Stamina = 30;
+		int stamina = 30;
+		OpenStageWith(0);
+		Assert.Equal(First, Main.Instance.CurrentLevel.Info.m_ID);
+		// the helpers offered (contact/helperList): the other player's leader card; pressing it makes them the helper
+		WidgetsCollector widgets = World.TopPage.PagePanel.GetComponentInChildren<WidgetsCollector>();
+		Assert.True(World.RunUntil(() => ((GameObject)widgets.collects[21]).GetComponentsInChildren<CardButton>().Length > 0), "no helper offered");
+		// the helper's card, by the id the server gives a contact's leader card
+		string helperCard = new Guid((int)helper.Id, 0, 0, new byte[8]).ToString();
+		CardButton offered = ((GameObject)widgets.collects[21]).GetComponentsInChildren<CardButton>().Single(b => b.ButtonCard.ID == helperCard);
+		offered.gameObject.SendMessage("OnClick");
+		Assert.Equal(helper.Id.ToString(), Main.Instance.HelperInfo.ID);
+
+		World.Click("Button_Image");
+		// a team of fewer than three asks first
+		if (World.RunUntil(() => GameObject.Find("MsgOkButton") != null, 2f))
+			World.Click("MsgOkButton");
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage", 20f), "the battle scene did not load");
-		Assert.Contains("level/enterLevel", World.Requests);
+		Assert.Equal(First.ToString(), Sent("level/enterLevel")["levelID"].ToString());
+		Assert.Equal(helper.Id.ToString(), Sent("level/enterLevel")["helperID"].ToString().Trim('"'));
 		Assert.Equal(stamina - Stamina, PlayerData.Instance.Stamina);
 		Instance level = (Instance)CrossSceneDataModel.Instance.objectTable["BattleInstance"];
 		Assert.Equal(First, level.m_InfoID);
+		Assert.Equal(helper.Id.ToString(), level.m_HelperID);
 		// the first round's drop, as the battle drops it from its mobs
 		Assert.Contains(level.MobDropList, d => d.m_CardID == DropCard && d.m_RoundID == 500101);
 		Assert.True(World.RunUntil(() => TELRIRELMainController.Instance != null, 20f));
@@ -111,58 +190,189 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		Assert.Equal(passes, player.LevelPasses.TryGetValue(First, out passes) ? passes : 0);
 	}
 
-	// Main.WipeOut's request (RaidsPage's sweep buttons), with the reply handed back as WipeOutPage gets it.
-	bool Sweep(int levelId, int times, out List<List<Card>> rewards)
-	{
-		bool? result = null;
-		List<List<Card>> got = null;
-		MessageHandler.Instance.WipeOut(levelId, times, true, (ok, msg, instance, list) => { result = ok; got = list; });
-		Assert.True(World.RunUntil(() => result != null), "no answer to level/wipe_out");
-		rewards = got;
-		return result.Value;
-	}
-
-	[Fact]
-	public void SweepingAThreeStarLevelSpendsGoldAndStaminaForEachRunAndGivesItsDrops()
+	// The records of the chapter's stages as the server keeps them (given the client by a new login), then the stage page of one.
+	void OpenStageWith(int stage, params int[][] records)
 	{
 		GameServer.Player player = m_Fixture.Player;
-		// cleared with three stars before, with gold and stamina for two runs
-		player.LevelRecords[First] = new[] { 1, 3 };
-		player.Gold = 25;
-		player.Stamina = 20;
-		int cards = PlayerData.Instance.CardAlbum.Count;
-		int silver = player.Silver;
+		player.LevelRecords.Clear();
+		for (int i = 0; i < records.Length; i++)
+			if (records[i] != null)
+				player.LevelRecords[First + i] = records[i];
+		Relogin();
+		OpenStage(OpenStageMap()[stage]);
+	}
 
-		List<List<Card>> rewards;
-		Assert.True(Sweep(First, 2, out rewards));
-		Assert.Equal(2, rewards.Count);
-		Assert.All(rewards, run => Assert.Equal(DropCard, Assert.Single(run).InfoID));
-		Assert.Equal(cards + 2, PlayerData.Instance.CardAlbum.Count);
-		// GameSetting WipeoutCost is 10 a run; the level costs 6 stamina and gives 100 silver a run
-		Assert.Equal(5, PlayerData.Instance.GoldCoin);
-		Assert.Equal(8, PlayerData.Instance.Stamina);
-		Assert.Equal(silver + 200, PlayerData.Instance.SilverCoin);
+	// The dialog the stage page shows, pressed OK.
+	void PressOk()
+	{
+		UIMessageBox box = null;
+		Assert.True(World.RunUntil(() => (box = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().LastOrDefault()) != null), "no dialog");
+		World.RunFor(0.1f);
+		World.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		box.okButton.SendMessage("OnClick");
 	}
 
 	[Fact]
-	public void ASweepIsRefusedWithoutThreeStarsOrGoldForEveryRun()
+	public void SweepingAThreeStarStageFromItsPageSpendsGoldAndStaminaAndShowsItsDrops()
+	{
+		GameServer.Player player = m_Fixture.Player;
+		player.Gold = 25;
+		player.Stamina = 20;
+		OpenStageWith(0, new[] { 1, 3 });
+		int cards = PlayerData.Instance.CardAlbum.Count;
+		int silver = player.Silver;
+		int sweeps = Count("level/wipe_out");
+		// no sweep ticket: one run for the gold of GameSetting WipeoutCost (10), asked first
+		World.Click("Button_1");
+		PressOk();
+		Assert.True(World.RunUntil(() => World.TopPage is WipeOutPage && UnityEngine.Object.FindObjectsOfType<WipeOutScrollPanel>().Length > 0), "the sweep result did not show");
+		Assert.Equal(sweeps + 1, Count("level/wipe_out"));
+		Assert.Equal("1", Sent("level/wipe_out")["Times"].ToString());
+		Assert.Equal(cards + 1, PlayerData.Instance.CardAlbum.Count);
+		Assert.Contains(PlayerData.Instance.CardAlbum.Values, c => c.InfoID == DropCard);
+		// the level costs 6 stamina and gives 100 silver a run
+		Assert.Equal(15, PlayerData.Instance.GoldCoin);
+		Assert.Equal(14, PlayerData.Instance.Stamina);
+		Assert.Equal(silver + 100, PlayerData.Instance.SilverCoin);
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<WipeOutScrollPanel>().Any(r => r.moneyvalue.text == "100")), "the run's silver is not shown");
+	}
+
+	[Fact]
+	public void ASweepIsRefusedOnTheStagePageWithoutThreeStarsOrGoldForEveryRun()
+	{
+		GameServer.Player player = m_Fixture.Player;
+		player.Stamina = 80;
+		player.Gold = 15;
+		int sweeps = Count("level/wipe_out");
+		// cleared with two stars: the page says so and sends nothing
+		OpenStageWith(1, new[] { 1, 3 }, new[] { 1, 2 });
+		World.Click("Button_1");
+		PressOk();
+		// three stars, but gold for one run only: ten runs are asked, then refused for want of gold
+		OpenStageWith(1, new[] { 1, 3 }, new[] { 1, 3 });
+		World.Click("Button_10");
+		PressOk();
+		PressOk();
+		World.RunFor(0.5f);
+		Assert.Equal(sweeps, Count("level/wipe_out"));
+		Assert.Equal(15, player.Gold);
+		Assert.Equal(80, player.Stamina);
+	}
+
+	// The guild page's raid tab (tab 3 of its title bar), with the player the master of a guild with activity points.
+	GameServer.Guild OpenRaidTab(long activityPoints, Action<GameServer.Guild> prepare = null)
+	{
+		GameServer.Player player = m_Fixture.Player;
+		GameServer.Guild guild = World.Server.GuildNamed("Raid60") ?? World.Server.AddGuild(player, "Raid60");
+		guild.ActivityPoint = activityPoints;
+		World.Server.RaidOf(guild.Id).Open.Clear();
+		World.Server.RaidOf(guild.Id).Levels.Clear();
+		player.GuildChallenges.Clear();
+		if (prepare != null)
+			prepare(guild);
+		Relogin();
+		World.Click("OnGuildPage");
+		Assert.True(World.RunUntil(() => World.TopPage is GuildMainPage && GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount > 3), "the guild page did not show");
+		World.RunFor(0.1f);
+		World.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		GameObject.Find("AllBtns").transform.GetChild(3).gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GuildChallengeItem>().Length == 1), "the raid tab did not show its raid");
+		return guild;
+	}
+
+	[Fact]
+	public void TheMasterOpensAGuildRaidWithActivityPointsAndItsFirstLevelEntersTheBattle()
 	{
 		GameServer.Player player = m_Fixture.Player;
 		player.Stamina = 30;
-		player.Gold = 15;
-		List<List<Card>> rewards;
-		// never cleared
-		Assert.False(Sweep(Second, 1, out rewards));
-		// cleared with two stars
-		player.LevelRecords[Second] = new[] { 1, 2 };
-		Assert.False(Sweep(Second, 1, out rewards));
-		// three stars, but gold for one run only
-		player.LevelRecords[Second] = new[] { 1, 3 };
-		Assert.False(Sweep(Second, 2, out rewards));
-		Assert.Empty(rewards);
-		Assert.Equal(15, player.Gold);
-		Assert.Equal(30, player.Stamina);
-		Assert.True(Sweep(Second, 1, out rewards));
-		Assert.Equal(5, player.Gold);
+		GameServer.Guild guild = OpenRaidTab(150);
+		// the raid group not open: its unlock (Guild_Instance_Limite_Reward: 100 points), asked first
+		World.Click("ChallengeUnlockBtn");
+		PressOk();
+		Assert.True(World.RunUntil(() => World.Server.RaidOf(guild.Id).Open.ContainsKey(RaidGroup) && GameObject.Find("ChallengeBtn") != null), "the raid did not open");
+		Assert.Equal(50, guild.ActivityPoint);
+		Assert.Equal(50, GameApp.Instance.SelfData.GuildData.ActivityPoint);
+
+		// into the raid's map: its first level open, the second locked behind it
+		World.Click("ChallengeBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length == 2), "the raid map did not show");
+		List<BattlePageItem> stages = UnityEngine.Object.FindObjectsOfType<BattlePageItem>().OrderBy(i => i.Level.m_ID).ToList();
+		Assert.True(stages[0].button.GetComponent<BoxCollider>().enabled);
+		Assert.False(stages[1].button.GetComponent<BoxCollider>().enabled);
+		OpenStage(stages[0]);
+		World.Click("Button_Image");
+		if (World.RunUntil(() => GameObject.Find("MsgOkButton") != null, 2f))
+			World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage", 20f), "the battle scene did not load");
+		Assert.Equal((RaidGroup * 100 + 1).ToString(), Sent("level/enterguildlevel")["levelID"].ToString());
+		Assert.Equal(1, player.GuildChallenges[RaidGroup]);
+		Assert.Equal(24, player.Stamina);
+		Assert.Equal(player.Id, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].Locker);
+		Assert.True(World.RunUntil(() => TELRIRELMainController.Instance != null, 20f));
+		World.RunFor(1f);
+		// given up: the level is free again for the other members, its boss not beaten
+		TELRIRELMainController.Instance.SetGiveUpState(true);
+		TELRIRELMainController.Instance.QuitFighting(false);
+		Assert.True(World.RunUntil(() => Count("level/leaveguildlevel") > 0 && Application.loadedLevelName == "MainPage" && Main.Instance != null, 20f), "the raid battle did not end");
+		Assert.Equal(0, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].Locker);
+		Assert.Equal(0, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].StartCount);
+	}
+
+	[Fact]
+	public void TheRaidMapsDamageChartRanksTheMembersByTheirDamageOnTheRaid()
+	{
+		GameServer.Player ally = World.Server.PlayerNamed("Ally60") ?? World.Server.AddPlayer("Ally60");
+		if (ally.Cards.Count == 0)
+			World.Server.GiveCard(ally.Id, DropCard);
+		GameServer.Guild guild = OpenRaidTab(0, g =>
+		{
+			if (!g.Members.Contains(ally.Id))
+				g.Members.Add(ally.Id);
+			ally.GuildId = g.Id;
+			GameServer.GuildRaid raid = World.Server.RaidOf(g.Id);
+			raid.Open[RaidGroup] = 1;
+			for (int n = 1; n <= 2; n++)
+				raid.Levels[RaidGroup * 100 + n] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + n, GroupId = RaidGroup };
+			// the ally hit both levels, the player one
+			raid.Levels[RaidGroup * 100 + 1].Damage[ally.Id] = 300;
+			raid.Levels[RaidGroup * 100 + 2].Damage[ally.Id] = 200;
+			raid.Levels[RaidGroup * 100 + 1].Damage[m_Fixture.Player.Id] = 400;
+		});
+		World.Click("ChallengeBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && GameObject.Find("DamageChartButton") != null), "the raid map did not show");
+		World.Click("DamageChartButton");
+		Assert.True(World.RunUntil(() => World.TopPage is DamageChartPage && UnityEngine.Object.FindObjectsOfType<DamageChartSlot>().Length == 2), "the damage chart did not show");
+		DamageChartSlot[] rows = UnityEngine.Object.FindObjectsOfType<DamageChartSlot>().OrderBy(r => r.name).ToArray();
+		Assert.Equal(new[] { "Ally60", "Stager" }, rows.Select(r => r.m_Name.text));
+		Assert.Equal(new[] { "500", "400" }, rows.Select(r => r.m_DamageAmount.text));
+		// Table/Guild_Dmg_Rank: rank 1 gives 100, ranks 2-3 give 60; the player's own badge is the second
+		Assert.Equal(new[] { "100", "60" }, rows.Select(r => r.m_RewardAmount.text));
+		Assert.True(GameObject.Find("DamageChartPanel(Clone)/Rank2") != null);
+	}
+
+	[Fact]
+	public void ARunningTimeLimitedBossOpensFromTheHomeScreenWithItsStageDetails()
+	{
+		// no boss event running: the home screen has no boss button
+		List<GameServer.KingEvent> events = new List<GameServer.KingEvent>(World.Server.KingEvents);
+		World.Server.KingEvents.Clear();
+		// as at a new start of the game, no event list kept from before
+		King.KingDataList = string.Empty;
+		Relogin();
+		World.RunFor(0.5f);
+		Assert.Null(GameObject.Find("009"));
+		// the boss's event runs today: its button (named by its place in the top grid) opens the boss choice
+		World.Server.KingEvents.AddRange(events);
+		Relogin();
+		World.Click("009");
+		Assert.True(World.RunUntil(() => World.TopPage is SpecialTimeBossChoicePage && GameObject.Find("STBChallengeBtn") != null), "the boss choice did not show");
+		World.Click("STBChallengeBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is SpecialTimeBossMainPage && GameObject.Find("STBFightBtn") != null), "the boss page did not show");
+		Assert.Equal(KingGroup, SpecialTimeBossChoicePage.ShowLevelGroup);
+		Assert.Equal(KingGroup * 100 + 1, SpecialTimeBossChoicePage.choiceLevel);
+		// its suggested hero (Table/KingSetting) and its difficulty (Table/Level)
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<WuItem>().Length == 1), "the suggested hero did not show");
+		Assert.Equal(DropCard, UnityEngine.Object.FindObjectsOfType<WuItem>()[0].id);
+		Assert.Equal(CommonData.Instance.LevelTable.Data[KingGroup * 100 + 1].m_Difficulty.ToString(), GameObject.Find("SpecialTimeBossMainContent(Clone)/Power").GetComponent<UILabel>().text);
 	}
 }

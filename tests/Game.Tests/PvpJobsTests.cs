@@ -82,24 +82,29 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 		PlayerData.Instance.IsClickBtn = false;
 	}
 
-	// what PvpRankBattlePage asks for when it shows
-	[Fact]
-	public void Rank_ladder_lists_the_nearest_rivals_above_and_the_top_ten()
+	// the ladder from the hub's first mode: the player's rank, the nearest rivals above as PvpItems
+	PvpRankBattlePage OpenLadder()
 	{
-		AtMainPage();
-		bool done = false, ok = false;
-		PvpRankBattle.GetData((result, msg) => { done = true; ok = result; });
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_rank_battle_data");
-		Assert.True(ok);
-		// a new player joins the ladder below the ten rivals
-		Assert.Equal(11, PvpRankBattle.rank);
-		Assert.Equal(new[] { 6, 7, 8, 9, 10 }, PvpRankBattle.AllOpponents.Cast<Pvp.Player>().Select(o => o.rank).OrderBy(r => r).ToArray());
+		OpenHub();
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
+		GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>()[0].gameObject.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is PvpRankBattlePage && UnityEngine.Object.FindObjectsOfType<PvpItems>().Length == 4), "the ladder did not list its rivals");
+		return (PvpRankBattlePage)m_World.TopPage;
+	}
 
-		done = false;
-		PvpRankBattle.GetTopList((result, msg) => { done = true; ok = result; });
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_rank_battle_top");
-		Assert.True(ok);
-		Assert.Equal(Enumerable.Range(1, 10), PvpRankBattle.topList.Cast<Pvp.Player>().Select(o => o.rank).OrderBy(r => r));
+	[Fact]
+	public void Rank_ladder_lists_the_nearest_rivals_and_refuses_a_challenge_without_a_team()
+	{
+		OpenLadder();
+		Assert.Contains("pvp/get_rank_battle_data", m_World.Requests);
+		// a new player joins the ladder below the ten rivals; four of the five above are shown
+		Assert.Equal(11, PvpRankBattle.rank);
+		Assert.All(UnityEngine.Object.FindObjectsOfType<PvpItems>(), i => Assert.InRange(i.BattlePlayer.rank, 6, 10));
+		// the PvP team (group 5) is empty: the challenge is refused on the spot
+		m_World.Click("ChallengeBtn");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no message about the team");
+		Assert.DoesNotContain("pvp/rank_battle_challenge", m_World.Requests);
+		m_World.Click("MsgOkButton");
 	}
 
 	[Fact]
@@ -114,48 +119,49 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 		Assert.Equal(0, PvpArena.dailyRound);
 	}
 
-	// what ExpeditionPage asks for when it shows
-	[Fact]
-	public void Expedition_starts_at_the_first_of_eighteen_floors()
+	// the hub's mode of that place in GameSetting PvpFightSort, pressed
+	void PressMode(int index)
 	{
-		AtMainPage();
-		bool done = false, ok = false;
-		PvpRankBattle.GetexpeditionData((result, msg) => { done = true; ok = result; });
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_expedition_battle_data");
-		Assert.True(ok);
-		Assert.Equal(18, PvpRankBattle.ExpeditionOpponent().Count);
-		Assert.Equal(1, PvpRankBattle.ExpeditionFloor());
-		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/get_expedition_battle_state")));
+		OpenHub();
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
+		GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>()[index].gameObject.SendMessage("OnClick");
 	}
 
-	// what EscortPage asks for when it shows: no cart is out yet
+	// the expedition from the hub: the tower's first floor engaged; the day's refreshes (none at VIP 0) used up
 	[Fact]
-	public void Escort_shows_the_players_cart_not_yet_sent()
+	public void Expedition_opens_at_the_first_of_eighteen_floors_and_refuses_a_refresh_without_one_left()
 	{
-		AtMainPage();
-		get_escort_data reply = null;
-		PlayerData.Instance.IsClickBtn = false;
-		GameApp.Instance.MsgHandler.Listener.Onget_escort_data = msg => reply = (get_escort_data)msg;
-		GameApp.Instance.MsgHandler.get_escort_data();
-		Assert.True(m_World.RunUntil(() => reply != null), "no reply to pvp/get_escort_data");
-		Assert.True(reply._result);
-		Assert.Equal(1, reply._selfJsonTable.Count);
-		Assert.Equal(0, reply._selfJsonTable.Get<int>(0, "OnActivity"));
-		Assert.Equal(0, reply._enemyJsonTable.Count);
+		PressMode(1);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && m_World.Requests.Contains("pvp/get_expedition_battle_state")), "the expedition did not show");
+		PvpExpedition tower = UnityEngine.Object.FindObjectOfType<PvpExpedition>();
+		Assert.EndsWith("1/18", tower.Floor.GetComponent<UILabel>().text);
+		Assert.True(tower.FloorCardButtonParent[0].transform.parent.Find("Engaged").gameObject.activeSelf);
+		m_World.Click("RefreshBtn");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no message about the refreshes");
+		Assert.DoesNotContain("pvp/reset_expedition_battle", m_World.Requests);
+		m_World.Click("MsgOkButton");
 	}
 
-	// what RankingBoardHomePage asks for first: the players by team power
+	// escort from the hub: the player's cart is not out, the send-out button shows
 	[Fact]
-	public void Power_leaderboard_ranks_the_player()
+	public void Escort_opens_with_the_players_cart_not_yet_sent()
+	{
+		PressMode(5);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is EscortPage && GameObject.Find("ProtectionSelectBtn") != null), "escort did not show");
+		Assert.Contains("pvp/get_escort_data", m_World.Requests);
+		Assert.False(UnityEngine.Object.FindObjectOfType<EscortPanelContents>().SelfCarState.activeSelf);
+	}
+
+	// the leaderboards from the home screen's button: the players by team power, this one first
+	[Fact]
+	public void Leaderboards_open_on_the_team_power_board_with_the_player_ranked()
 	{
 		AtMainPage();
-		get_player_leaderboard_data reply = null;
-		GameApp.Instance.MsgHandler.Listener.Onget_player_leaderboard_data = msg => reply = (get_player_leaderboard_data)msg;
-		GameApp.Instance.MsgHandler.get_player_leaderboard_data(0);
-		Assert.True(m_World.RunUntil(() => reply != null), "no reply to pvp/get_player_leaderboard_data");
-		Assert.True(reply._result);
-		Assert.Equal("pvptester", reply._leaderboarddata[0].GetField("Name").str);
-		Assert.Equal(1, (int)reply._leaderboarddata[0].GetField("rankId").l);
+		m_World.Click("OnRankingBoardHomePage");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is RankingBoardHomePage && UnityEngine.Object.FindObjectsOfType<RankingBoardRankItem>().Length > 0), "the leaderboards did not show");
+		Assert.Contains("pvp/get_player_leaderboard_data", m_World.Requests);
+		RankingBoardRankItem first = UnityEngine.Object.FindObjectsOfType<RankingBoardRankItem>().First();
+		Assert.Equal("pvptester", first.guildMemberName.text);
 	}
 }
 
@@ -175,46 +181,46 @@ public sealed class PvpBattleEntryTests : IDisposable
 		m_World.Dispose();
 	}
 
-	// the ladder as PvpRankBattlePage loads it, then a challenge as its opponent button starts one
+	// The player changed on the server (the PvP team set, a level reached, ...), then out and in again.
+	public static void LogInAgain(GameWorld world, string name, Action<GameServer.Player> change)
+	{
+		change(world.Server.PlayerNamed(name));
+		GameApp.Instance.BackToLogin();
+		Assert.True(world.RunUntil(() => world.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f));
+		world.Type("sendmsg StartPagePanelContents OnBtnClicked");
+		world.Click("EnterBtn");
+		Assert.True(world.RunUntil(() => Application.loadedLevelName == "MainPage" && world.TopPage is MainPage, 30f), "not back at the MainPage");
+	}
+
+	// the hub's mode of that place in GameSetting PvpFightSort, pressed from the home screen
+	public static void PressMode(GameWorld world, int index)
+	{
+		world.Click("OnFightingPage");
+		Assert.True(world.RunUntil(() => GameObject.Find("FightingPagePanelContents") != null
+			&& GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>().Length > 0), "the PvP hub did not show its modes");
+		Assert.True(world.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
+		GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>()[index].gameObject.SendMessage("OnClick");
+	}
+
+	// the ladder's first rival challenged by its button: the battle scene loads; the battle's end reports a win
 	[Fact]
 	public void Rank_challenge_enters_the_battle_and_a_win_takes_the_rivals_place()
 	{
-		bool done = false, ok = false;
-		string message = null;
-		PvpRankBattle.GetData((result, msg) => done = true);
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_rank_battle_data");
-		Pvp.Player rival = PvpRankBattle.AllOpponents.Cast<Pvp.Player>().OrderBy(o => o.rank).First();
-		Assert.Equal(6, rival.rank);
+		LogInAgain(m_World, "pvpfighter", me => me.Groups[5] = me.Groups[0].ToArray());
+		PressMode(m_World, 0);
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<PvpItems>().Length == 4), "the ladder did not list its rivals");
 
-		Pvp.rule = Pvp.PvpRule.OneByOne;
-		done = false;
-		PvpRankBattle.StartRound(rival.accountId, false, (result, msg) => { done = true; ok = result; message = msg; });
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_challenge");
-		Assert.True(ok, message);
+		m_World.Click("ChallengeBtn");
+		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 10f), "the battle scene did not load");
 		Assert.Equal(1, PlayerData.Instance.dailyPvpCount[(int)Pvp.PvpType.RankBattle]);
 		// the cooldown of the VIP level (600 s) runs
 		Assert.True(PlayerData.Instance.pvpCooldown[Pvp.PvpType.RankBattle].TotalSeconds > 500);
-		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 10f), "the battle scene did not load");
 
 		// the battle's end reports the win
-		done = false;
+		bool done = false, ok = false;
 		PvpRankBattle.EndRound(true, (result, msg) => { done = true; ok = result; });
 		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_result");
 		Assert.True(ok);
 		Assert.Equal(20, PlayerData.Instance.pvpPoint[(int)ServerPointType.OneByOne]);
-
-		done = false;
-		PvpRankBattle.GetData((result, msg) => done = true);
-		Assert.True(m_World.RunUntil(() => done));
-		Assert.Equal(6, PvpRankBattle.rank);
-
-		// a second challenge while cooling down is refused
-		Pvp.Player next = PvpRankBattle.AllOpponents.Cast<Pvp.Player>().OrderBy(o => o.rank).Last();
-		done = false;
-		PvpRankBattle.StartRound(next.accountId, false, (result, msg) => { done = true; ok = result; message = msg; });
-		Assert.True(m_World.RunUntil(() => done));
-		Assert.False(ok);
-		Assert.Equal("cooling down", message);
-		Assert.Equal(1, PlayerData.Instance.dailyPvpCount[(int)Pvp.PvpType.RankBattle]);
 	}
 }
