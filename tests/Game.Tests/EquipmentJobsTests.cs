@@ -227,29 +227,40 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		World.PageManager.PopPagesTo(0);
 	}
 
-	// ---- 40: star up ----
+	// ---- 40: star up, the equipment page's star tab (Table/EquipSurpass of the wearer's star, ESurpassMaterial: two
+	// 300902 and 1000 silver) ----
 
 	[Fact]
-	public void SurpassUsesTheMaterialsAndSilverOfTheTable()
+	public void StarUpFromTheStarTabTakesTheMaterialsAndSilverThenNoFurtherStar()
 	{
+		Player.Cards.RemoveAll(c => (int)c[2] / 100 == 3001 || (int)c[2] == StarStone);
 		string sword = Give(Sword);
+		Equip(Hero, 1, sword);
 		Give(StarStone, 2);
+		// GameSetting EquipEnhanceLV 15 and EquipSurpassRankLimit 20 open the enchant and star tabs; stars count up
+		// to the settings' wake-up star limit (player/getSettings WakeupLimit)
+		SetLevel(20);
+		Self.WakeupStarLimit = 6;
 		SetSilver(1500);
-		ESurpassMaterial need = CommonData.Instance.ESurpassMaterialTable.GetFirstESurpassMaterial(CommonData.Instance.EquipSurpassTable.Data[300102].WeaponID);
-		bool? ok = null;
-
-		GameApp.Instance.MsgHandler.EquipSurpass(sword, need, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-
-		Assert.True(ok);
-		Assert.Equal(1, Self.CardAlbum[sword].SurpassTimes);
-		Assert.Equal(500, Self.SilverCoin);
+		OpenEnhance();
+		UIGeneralTopTitle title = UnityEngine.GameObject.Find("StrengthenPagePanel").GetComponentInChildren<UIGeneralTopTitle>();
+		Assert.True(World.RunUntil(() => title.AllBtns.transform.childCount == 3), "no star tab");
+		World.RunFor(0.7f);
+		title.AllBtns.transform.GetChild(2).gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("SurpassUpStar(Clone)/Ok_Btn") != null), "the star tab did not show");
+		World.Click("SurpassUpStar(Clone)/Ok_Btn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].SurpassTimes == 1), "no star came");
+		Assert.Equal(500, Player.Silver);
 		Assert.Null(Self.FindCardByInfoID(StarStone));
 
-		// the next star has no row: refused
-		ok = null;
-		GameApp.Instance.MsgHandler.EquipSurpass(sword, need, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.False(ok);
+		// the stones are used up: the next star is refused and nothing is sent
+		World.RunFor(2.5f);
+		int sent = World.Requests.Count(r => r == "card/equip_surpass");
+		if (UnityEngine.GameObject.Find("SurpassUpStar(Clone)/Ok_Btn") != null)
+			World.Click("SurpassUpStar(Clone)/Ok_Btn");
+		World.RunFor(0.5f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "card/equip_surpass"));
+		Assert.Equal(1, Self.CardAlbum[sword].SurpassTimes);
+		World.PageManager.PopPagesTo(0);
 	}
 }
