@@ -93,46 +93,54 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		Assert.NotEqual(mail, Self.CardAlbum[hero].EquipmentList[0]);
 	}
 
-	// ---- 37: enhance ----
+	// ---- 37: enhance, from the equipment backpack (opened by the quest page's "go" of gotoPage 6) ----
 
-	[Fact]
-	public void EnhanceRaisesTheLevelForItsSilverUpToThePlayersLevel()
+	// the backpack with the sword chosen, then its enhance button: the equipment page's enhance window
+	void OpenEnhance()
 	{
-		string sword = Give(Sword);
-		SetLevel(3);
-		SetSilver(1000);
-		bool? ok = null;
-		List<MessageHandler.EnhanceEquipmentResult> steps = null;
-
-		// the auto button: level 1 -> 2 costs 100, 2 -> 3 costs 200, then the player's level stops it
-		GameApp.Instance.MsgHandler.EnhanceEquipment(sword, true, (r, m, list) => { ok = r; steps = list; });
-		Assert.True(World.RunUntil(() => ok != null));
-
-		Assert.True(ok);
-		Assert.Equal(2, steps.Count);
-		Assert.Equal(3, Self.CardAlbum[sword].Level);
-		Assert.Equal(700, Self.SilverCoin);
-		Assert.Equal(700, Player.Silver);
-
-		ok = null;
-		GameApp.Instance.MsgHandler.EnhanceEquipment(sword, false, (r, m, list) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.False(ok);
-		Assert.Equal(3, Self.CardAlbum[sword].Level);
+		World.PageManager.PopPagesTo(0);
+		World.PageManager.PushPage("MainPage");
+		Assert.True(World.RunUntil(() => World.TopPage is MainPage));
+		World.PageManager.PushPage("WeaponBackpackPage");
+		World.Click("WeaponBackpackPagePanel/BackpackContents_v2(Clone)/RightWindow/ItemPanel/Grid/BackPackCardButton(Clone)");
+		World.Click("UseBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is StrengthenPage && UnityEngine.GameObject.Find("OnOnceBtn") != null), "the enhance window did not show");
 	}
 
+	string EnhanceLevel { get { return UnityEngine.GameObject.Find("StrengthenContents(Clone)/MaxLabel").GetComponent<UILabel>().text; } }
+
 	[Fact]
-	public void EnhanceWithoutSilverIsRefused()
+	public void EnhanceOnceAndToTheLimitForSilverThenRefusedAtThePlayersLevel()
 	{
+		Player.Cards.RemoveAll(c => (int)c[2] / 100 == 3001);
 		string sword = Give(Sword);
-		SetLevel(3);
-		SetSilver(50);
-		bool? ok = null;
-		GameApp.Instance.MsgHandler.EnhanceEquipment(sword, false, (r, m, list) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.False(ok);
-		Assert.Equal(1, Self.CardAlbum[sword].Level);
-		Assert.Equal(50, Player.Silver);
+		// worn by a hero, as the page reports the hero's power after each rise
+		Equip(Hero, 1, sword);
+		SetLevel(4);
+		SetSilver(1000);
+		OpenEnhance();
+		Assert.Equal("100", UnityEngine.GameObject.Find("StrengthenContents(Clone)/Price").GetComponent<UILabel>().text);
+
+		// once: level 1 -> 2 for 100 silver
+		World.Click("OnOnceBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].Level == 2), "the sword did not rise");
+		Assert.Equal(900, Self.SilverCoin);
+		Assert.Equal(900, Player.Silver);
+
+		// to the limit: 2 -> 3 -> 4 for 200 and 300, then the player's level stops it
+		World.RunFor(2.5f);
+		World.Click("OnFiveBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].Level == 4), "the sword did not rise to the limit");
+		Assert.Equal(400, Player.Silver);
+
+		// at the player's level the page refuses and sends nothing
+		World.RunFor(2.5f);
+		int sent = World.Requests.Count(r => r == "card/equip_enhance");
+		World.Click("OnOnceBtn");
+		World.RunFor(0.5f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "card/equip_enhance"));
+		Assert.Equal(4, Self.CardAlbum[sword].Level);
+		World.PageManager.PopPagesTo(0);
 	}
 
 	// ---- 38: enchant, then keep or drop the roll ----
@@ -184,59 +192,75 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		Assert.All(Self.CardAlbum[sword].EquipEnchantValue, v => Assert.Equal(0, v));
 	}
 
-	// ---- 39: refine (Table/Composite: sword 300101 -> 300102 for 5000 silver, two 296001 and one 296002) ----
+	// ---- 39: refine (Table/Composite: sword 300101 -> 300102 for 5000 silver, two 296001 and one 296002), in the
+	// equipment page under the enhance window once the sword reaches GameSetting EquipRefineLVlimit (level 3) ----
 
 	[Fact]
-	public void RefineRanksTheSwordUpForItsMaterialsAndSilver()
+	public void RefineRanksTheSwordUpForItsMaterialsAndSilverFromThePage()
 	{
+		Player.Cards.RemoveAll(c => (int)c[2] / 100 == 3001 || (int)c[2] == 296001 || (int)c[2] == 296002);
+		Give(296001, 2);
+		Give(296002, 1);
 		string sword = Give(Sword);
-		Player.Cards.RemoveAll(c => (int)c[2] == 296001 || (int)c[2] == 296002);
-		string ore = Give(296001, 2);
-		string gem = Give(296002, 1);
-		CardRankupMsg reply = null;
-		GameApp.Instance.MsgHandler.Listener.OnCardRankup = msg => reply = (CardRankupMsg)msg;
+		Equip(Hero, 1, sword);
+		Player.Cards.First(c => (string)c[1] == sword)[3] = 3;
+		Give(296001, 0);
+		SetLevel(4);
 
+		// 4000 silver is short of the 5000: the page says so and sends nothing
 		SetSilver(4000);
-		GameApp.Instance.MsgHandler.CardRankup(sword, new List<string> { ore, gem }, 300102, false);
-		Assert.True(World.RunUntil(() => reply != null));
-		Assert.False(reply.m_Result);
-		Assert.Equal(Sword, Self.CardAlbum[sword].InfoID);
+		OpenEnhance();
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("Ok_Btn") != null), "the refine window did not show");
+		int sent = World.Requests.Count(r => r == "card/rankupCard");
+		World.Click("Ok_Btn");
+		World.RunFor(0.5f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "card/rankupCard"));
 
+		// with 6000 the sword becomes 300102 and the materials are used
 		SetSilver(6000);
-		reply = null;
-		GameApp.Instance.MsgHandler.CardRankup(sword, new List<string> { ore, gem }, 300102, false);
-		Assert.True(World.RunUntil(() => reply != null));
-		Assert.True(reply.m_Result);
-		Assert.Equal(300102, Self.CardAlbum[sword].InfoID);
-		Assert.Equal(1000, Self.SilverCoin);
+		OpenEnhance();
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("Ok_Btn") != null), "the refine window did not show");
+		World.Click("Ok_Btn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].InfoID == 300102), "the sword did not rank up");
 		Assert.Equal(1000, Player.Silver);
-		Assert.False(Self.CardAlbum.ContainsKey(ore));
-		Assert.False(Self.CardAlbum.ContainsKey(gem));
+		Assert.DoesNotContain(Self.CardAlbum.Values, c => c.InfoID == 296001 || c.InfoID == 296002);
+		World.PageManager.PopPagesTo(0);
 	}
 
-	// ---- 40: star up ----
+	// ---- 40: star up, the equipment page's star tab (Table/EquipSurpass of the wearer's star, ESurpassMaterial: two
+	// 300902 and 1000 silver) ----
 
 	[Fact]
-	public void SurpassUsesTheMaterialsAndSilverOfTheTable()
+	public void StarUpFromTheStarTabTakesTheMaterialsAndSilverThenNoFurtherStar()
 	{
+		Player.Cards.RemoveAll(c => (int)c[2] / 100 == 3001 || (int)c[2] == StarStone);
 		string sword = Give(Sword);
+		Equip(Hero, 1, sword);
 		Give(StarStone, 2);
+		// GameSetting EquipEnhanceLV 15 and EquipSurpassRankLimit 20 open the enchant and star tabs; stars count up
+		// to the settings' wake-up star limit (player/getSettings WakeupLimit)
+		SetLevel(20);
+		Self.WakeupStarLimit = 6;
 		SetSilver(1500);
-		ESurpassMaterial need = CommonData.Instance.ESurpassMaterialTable.GetFirstESurpassMaterial(CommonData.Instance.EquipSurpassTable.Data[300102].WeaponID);
-		bool? ok = null;
-
-		GameApp.Instance.MsgHandler.EquipSurpass(sword, need, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-
-		Assert.True(ok);
-		Assert.Equal(1, Self.CardAlbum[sword].SurpassTimes);
-		Assert.Equal(500, Self.SilverCoin);
+		OpenEnhance();
+		UIGeneralTopTitle title = UnityEngine.GameObject.Find("StrengthenPagePanel").GetComponentInChildren<UIGeneralTopTitle>();
+		Assert.True(World.RunUntil(() => title.AllBtns.transform.childCount == 3), "no star tab");
+		World.RunFor(0.7f);
+		title.AllBtns.transform.GetChild(2).gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("SurpassUpStar(Clone)/Ok_Btn") != null), "the star tab did not show");
+		World.Click("SurpassUpStar(Clone)/Ok_Btn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].SurpassTimes == 1), "no star came");
+		Assert.Equal(500, Player.Silver);
 		Assert.Null(Self.FindCardByInfoID(StarStone));
 
-		// the next star has no row: refused
-		ok = null;
-		GameApp.Instance.MsgHandler.EquipSurpass(sword, need, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.False(ok);
+		// the stones are used up: the next star is refused and nothing is sent
+		World.RunFor(2.5f);
+		int sent = World.Requests.Count(r => r == "card/equip_surpass");
+		if (UnityEngine.GameObject.Find("SurpassUpStar(Clone)/Ok_Btn") != null)
+			World.Click("SurpassUpStar(Clone)/Ok_Btn");
+		World.RunFor(0.5f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "card/equip_surpass"));
+		Assert.Equal(1, Self.CardAlbum[sword].SurpassTimes);
+		World.PageManager.PopPagesTo(0);
 	}
 }
