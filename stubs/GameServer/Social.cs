@@ -64,6 +64,10 @@ namespace GameServer
 		public readonly List<long> Applicants = new List<long>();
 		// donation item id (the client's Guild_donate row) -> experience donated into it
 		public readonly Dictionary<int, long> DonateExp = new Dictionary<int, long>();
+		// the guild's gifts to share out (a card id -> how many are left), as its raids win them (AddGuildGift)
+		public readonly Dictionary<int, int> Gifts = new Dictionary<int, int>();
+		// member -> the gift asked for and when (one a member)
+		public readonly Dictionary<long, KeyValuePair<int, long>> GiftApplications = new Dictionary<long, KeyValuePair<int, long>>();
 	}
 
 	public sealed partial class Server
@@ -81,7 +85,7 @@ namespace GameServer
 		// whose empty title and formats keep the mail's own title and text
 		const int SystemSender = -7001, MailTextId = 5001400;
 		// the guild errors the client tells apart (GuildError) and how new members may join (GuildNewAddType)
-		const int ErrNoGold = 2, ErrInformation = 3, ErrNoPower = 5, ErrLevelLock = 6, ErrNoGuild = 9, ErrFullMember = 12,
+		const int ErrNoGold = 2, ErrInformation = 3, ErrNoPower = 5, ErrLevelLock = 6, ErrNoGuild = 9, ErrFullMember = 12, ErrNoGift = 13, ErrNoMoreGift = 14,
 			ErrActivityTimeLock = 18, ErrTargetHasGuild = 19;
 		const int NotOpen = 2;
 		// vice presidents a guild may have (GuildMessageContent offers a third no more)
@@ -789,6 +793,93 @@ namespace GameServer
 				return GuildReply(false, ErrInformation);
 			g.LvRestriction = (int)Long(data, "lvrestriction");
 			g.NewAddRestriction = type;
+			return GuildReply(true);
+		}
+
+		// ---- guild gifts: members ask for one of the guild's gifts, the master hands them out ----
+
+		public void AddGuildGift(Guild g, int giftId, int count)
+		{
+			int left;
+			g.Gifts.TryGetValue(giftId, out left);
+			g.Gifts[giftId] = left + count;
+		}
+
+		// "applicationgiftlist": the gifts left; "applicationmemberlist": who asked for which
+		[Route("guild/getapplicationgift")]
+		JsonNode GuildGifts(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			if (g == null)
+				return GuildReply(false, ErrNoGuild);
+			JsonObject reply = GuildReply(true);
+			reply["applicationgiftlist"] = new JsonArray(g.Gifts.Where(e => e.Value > 0)
+				.Select(e => (JsonNode)new JsonObject { ["Giftid"] = e.Key, ["Quantity"] = e.Value }).ToArray());
+			reply["applicationmemberlist"] = new JsonArray(g.GiftApplications.Select(e => (JsonNode)new JsonObject
+			{
+				["Giftid"] = e.Value.Key, ["ApplicationMember"] = e.Key, ["ApplicationTime"] = e.Value.Value.ToString(CultureInfo.InvariantCulture) + ".0",
+			}).ToArray());
+			return reply;
+		}
+
+		// asks for a gift the guild has; asking again for the same one takes the request back
+		[Route("guild/applicationgift")]
+		JsonNode ApplyForGift(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			int giftId = (int)Long(data, "giftid");
+			int left;
+			if (g == null)
+				return GuildReply(false, ErrNoGuild);
+			KeyValuePair<int, long> asked;
+			if (g.GiftApplications.TryGetValue(player.Id, out asked) && asked.Key == giftId)
+			{
+				g.GiftApplications.Remove(player.Id);
+				return GuildReply(true);
+			}
+			if (!g.Gifts.TryGetValue(giftId, out left) || left <= 0)
+				return GuildReply(false, ErrNoGift);
+			g.GiftApplications[player.Id] = new KeyValuePair<int, long>(giftId, Now());
+			return GuildReply(true);
+		}
+
+		// the members who asked for the gift, with when they asked
+		[Route("guild/getapplicationgiftinfo")]
+		JsonNode GiftApplicants(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			int giftId = (int)Long(data, "giftid");
+			if (g == null)
+				return GuildReply(false, ErrNoGuild);
+			JsonObject reply = GuildReply(true);
+			reply["applicationgiftinfo"] = new JsonArray(g.GiftApplications.Where(e => e.Value.Key == giftId && PlayerById(e.Key) != null)
+				.Select(e => (JsonNode)new JsonObject
+				{
+					["member"] = GuildMemberJson(PlayerById(e.Key)), ["applicationtime"] = e.Value.Value.ToString(CultureInfo.InvariantCulture) + ".0",
+				}).ToArray());
+			return reply;
+		}
+
+		// the master gives one of the gift to a member who asked for it: the member gets the card
+		[Route("guild/passguildgift")]
+		JsonNode PassGift(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			int giftId = (int)Long(data, "giftid");
+			Player target = PlayerById(Long(data, "targetid"));
+			KeyValuePair<int, long> asked;
+			int left;
+			if (g == null)
+				return GuildReply(false, ErrNoGuild);
+			if (g.Master != player.Id)
+				return GuildReply(false, ErrNoPower);
+			if (!g.Gifts.TryGetValue(giftId, out left) || left <= 0)
+				return GuildReply(false, ErrNoMoreGift);
+			if (target == null || target.GuildId != g.Id || !g.GiftApplications.TryGetValue(target.Id, out asked) || asked.Key != giftId)
+				return GuildReply(false, ErrInformation);
+			g.Gifts[giftId] = left - 1;
+			g.GiftApplications.Remove(target.Id);
+			AddCard(target, giftId);
 			return GuildReply(true);
 		}
 
