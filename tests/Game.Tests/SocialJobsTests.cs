@@ -273,6 +273,28 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		m_World.Server.DropFromGuild(m_S.Ken);
 	}
 
+	// a guild whose managers check new members takes the application and says so; a closed one refuses it
+	[Fact]
+	public void JoiningAGuildFollowsItsJoiningRules()
+	{
+		GameServer.Guild checks = m_World.Server.AddGuild(m_S.Ken, "Checks73", 1);
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => Rows<GuildItem>().Any(r => r.GuildName.text == "Checks73")), "the recommended list did not show the guild");
+		Click("GuildJoinBtn");
+		Assert.True(m_World.RunUntil(() => Shows(MainUIGeneral.FormatString(5061071))), "the application was not confirmed");
+		Assert.Contains(m_S.Me.Id, checks.Applicants);
+		Assert.DoesNotContain(m_S.Me.Id, checks.Members);
+		Click("MsgOkButton");
+
+		checks.Applicants.Clear();
+		checks.NewAddRestriction = 2;
+		Click("GuildJoinBtn");
+		Assert.True(m_World.RunUntil(() => Shows(MainUIGeneral.FormatString(5061070))), "the closed guild did not refuse");
+		Assert.Empty(checks.Applicants);
+		Click("MsgOkButton");
+		m_World.Server.DropFromGuild(m_S.Ken);
+	}
+
 	// founding: a name already taken is refused; a free one goes through the flag box and the check box and costs its gold
 	[Fact]
 	public void GuildIsFoundedWithAFreeNameAndAFlag()
