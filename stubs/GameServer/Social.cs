@@ -822,13 +822,13 @@ namespace GameServer
 			return reply;
 		}
 
-		// asks for a gift the guild has; asking again for the same one takes the request back
+		// asks for one of the gifts the guild's raids give (the reward tab lists them before any is won); asking again for
+		// the same one takes the request back
 		[Route("guild/applicationgift")]
 		JsonNode ApplyForGift(JsonObject data, Player player, Session session)
 		{
 			Guild g = GuildOf(player);
 			int giftId = (int)Long(data, "giftid");
-			int left;
 			if (g == null)
 				return GuildReply(false, ErrNoGuild);
 			KeyValuePair<int, long> asked;
@@ -837,7 +837,7 @@ namespace GameServer
 				g.GiftApplications.Remove(player.Id);
 				return GuildReply(true);
 			}
-			if (!g.Gifts.TryGetValue(giftId, out left) || left <= 0)
+			if (giftId <= 0)
 				return GuildReply(false, ErrNoGift);
 			g.GiftApplications[player.Id] = new KeyValuePair<int, long>(giftId, Now());
 			return GuildReply(true);
