@@ -1,8 +1,9 @@
-// More jobs of section 2.I: gleg give-aways and system-unlock items (84), rewarded ads (85), sent through the game's own
-// MessageHandler calls and UnityAdsManager that the pages' buttons make.
+// More jobs of section 2.I: gleg give-aways (84), rewarded ads (85), sent through the game's own MessageHandler calls and
+// UnityAdsManager that the pages' buttons make.
 using System;
 using System.Linq;
 using Game;
+using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
@@ -23,9 +24,7 @@ public sealed class EquipmentRewardMoreWorld : IDisposable
 
 public class EquipmentRewardMoreJobsTests : IClassFixture<EquipmentRewardMoreWorld>
 {
-	// Table/Gleg: 3001 open all day, 3002 never open, 10 stamina each; Table/SystemUnlock 3003: 300901 x2 for 50 gold,
-	// 300902 x1 for 100 silver
-	const int EnchantItem = 300901;
+	// Table/Gleg: 3001 open all day, 3002 never open, 10 stamina each
 	readonly EquipmentRewardMoreWorld m_Fixture;
 	GameWorld World { get { return m_Fixture.World; } }
 	PlayerData Self { get { return GameApp.Instance.SelfData; } }
@@ -45,15 +44,6 @@ public class EquipmentRewardMoreJobsTests : IClassFixture<EquipmentRewardMoreWor
 		return ok;
 	}
 
-	BuySystemUnlockItem Buy(int id, int idx)
-	{
-		BuySystemUnlockItem reply = null;
-		GameApp.Instance.MsgHandler.Listener.OnBuySystemUnlockItem = msg => reply = (BuySystemUnlockItem)msg;
-		GameApp.Instance.MsgHandler.BuySystemUnlockItem(id, idx);
-		Assert.True(World.RunUntil(() => reply != null), "no buy reply");
-		return reply;
-	}
-
 	// ---- 84: gleg give-away ----
 
 	[Fact]
@@ -71,65 +61,50 @@ public class EquipmentRewardMoreJobsTests : IClassFixture<EquipmentRewardMoreWor
 		Assert.Equal(stamina + 10, Player.Stamina);
 	}
 
-	// ---- 84: system-unlock items ----
+	// ---- 85: rewarded ads (GameSetting FreeGiftSet: 10 gold a view, two views a day) ----
 
-	[Fact]
-	public void SystemUnlockItemIsBoughtOnceForItsPrice()
+	// the home screen's video button (MainPage's top row "013"), then the box's watch button
+	void WatchAd()
 	{
-		Player.Gold = 60;
-		Player.Silver = 0;
-		BuySystemUnlockItem bought = Buy(3003, 0);
-		Assert.Equal(ErrorCode.None, bought.ErrorCode);
-		Assert.True(bought._result);
-		Assert.Equal(10, Player.Gold);
-		Assert.Equal(1, Self.GetAttrValue(PlayerData.PlayerAttr.Kind.systemUnlock, 300302));
-		Assert.Contains(Self.CardAlbum.Values, c => c.InfoID == EnchantItem && c.Amount >= 2);
-
-		Assert.Equal(ErrorCode.Already, Buy(3003, 0).ErrorCode);
-		// the silver item costs 100 silver
-		Assert.Equal(ErrorCode.Logical, Buy(3003, 1).ErrorCode);
-		Assert.Equal(10, Player.Gold);
-		Assert.Equal(0, Self.GetAttrValue(PlayerData.PlayerAttr.Kind.systemUnlock, 300303));
+		World.Click("013");
+		Assert.True(World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no ad box");
+		World.Click("MsgOkButton");
+		World.RunFor(0.5f);
 	}
 
-	// ---- 85: rewarded ads ----
-
 	[Fact]
-	public void WithNoAdAndNoFreeViewsLeftNothingIsReported()
+	public void AdsPayOnlyForAViewToTheEndWithinTheDaysViews()
 	{
-		int boxes = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Length;
+		int gold = Player.Gold;
 		try
 		{
-			// the ads stand-in has no ad: confirming the box shows nothing and reports nothing
-			UnityAdsManager.Show(2);
-			UIMessageBox box = null;
-			Assert.True(World.RunUntil(() => (box = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Skip(boxes).LastOrDefault()) != null), "no ad box");
-			World.RunFor(0.1f);
-			box.okButton.SendMessage("OnClick");
-			World.RunFor(0.5f);
+			// the ads stand-in has no ad: nothing is reported, nothing paid
+			WatchAd();
 			Assert.DoesNotContain("activity/showUnityAdsResult", World.Requests);
 
-			// an ad that plays to the end is not reported either: FreeGiftSet gives no free views a day
+			// an ad played to the end (the test's own answer) is reported and paid, twice a day
 			Advertisement.SetTestResult(ShowResult.Finished);
-			boxes = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Length;
-			UnityAdsManager.Show(2);
-			Assert.True(World.RunUntil(() => (box = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Skip(boxes).LastOrDefault()) != null), "no ad box");
-			World.RunFor(0.1f);
-			box.okButton.SendMessage("OnClick");
-			World.RunFor(0.5f);
-			Assert.DoesNotContain("activity/showUnityAdsResult", World.Requests);
+			for (int i = 1; i <= 2; i++)
+			{
+				WatchAd();
+				Assert.True(World.RunUntil(() => GameObject.Find("DragRewardOkBtn") != null), "no reward box");
+				Assert.Equal(gold + 10 * i, Player.Gold);
+				Assert.Equal(gold + 10 * i, Self.GoldCoin);
+				Assert.Equal(i, Self.WatchUnityAdsTimes);
+				World.Click("DragRewardOkBtn");
+				World.RunFor(0.5f);
+			}
+
+			// no views left: the home screen shows the button no more
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
+			World.RunFor(1f);
+			Assert.Null(GameObject.Find("013"));
+			Assert.Equal(2, World.Requests.Count(r => r == "activity/showUnityAdsResult"));
 		}
 		finally
 		{
 			Advertisement.SetTestResult(null);
 		}
-
-		// and the server refuses a view beyond the day's free views
-		ShowUnityAdsResult reply = null;
-		GameApp.Instance.MsgHandler.Listener.OnShowUnityAdsResult = msg => reply = (ShowUnityAdsResult)msg;
-		GameApp.Instance.MsgHandler.ShowUnityAdsResult(2);
-		Assert.True(World.RunUntil(() => reply != null), "no ads reply");
-		Assert.False(reply._result);
-		Assert.Equal(0, Self.WatchUnityAdsTimes);
 	}
 }

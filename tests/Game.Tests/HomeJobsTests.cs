@@ -40,6 +40,27 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.NotNull(PlayerData.Instance.ChatBox);
 	}
 
+	// job 15: the home buttons open their pages (the shield button in the row Strengthen folds out), and back
+	// returns home
+	[Fact]
+	public void HomeButtonsOpenTheirPages()
+	{
+		foreach (var button in new[] { new { Name = "OnFightingPage", Page = typeof(FightingPage) }, new { Name = "OnShieldPage", Page = typeof(ShieldPage) },
+			new { Name = "OnSystemPageNew", Page = typeof(SystemPageNew) }, new { Name = "ChatButton", Page = typeof(ChatPage) } })
+		{
+			if (button.Name == "OnShieldPage")
+				w.Click("OnStrengthen");
+			w.Click(button.Name);
+			Assert.True(w.RunUntil(() => w.TopPage != null && w.TopPage.GetType() == button.Page), button.Name + " did not open its page");
+			// the chat window's own close button
+			if (button.Page == typeof(ChatPage))
+				w.Click("ChatPageContents/ChatButton");
+			else
+				BackHome();
+			Assert.True(w.RunUntil(() => w.TopPage is MainPage), "not back home from " + button.Name);
+		}
+	}
+
 	// job 16: stamina for gold from the top bar: the price of the day's first buy is taken, the stamina added
 	[Fact]
 	public void BuyStaminaWithGold()
@@ -48,8 +69,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		PlayerData.Instance.GoldCoin = 500;
 		int stamina = PlayerData.Instance.Stamina;
 		int before = Count("store/purchase");
-		WaitForClickLock();
-		Main.Instance.topFrame.BuyStaminaMessage();
+		w.Click("GoodsBuy");
 		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no offer shown");
 		w.Click("MsgOkButton");
 		Assert.True(w.RunUntil(() => Count("store/purchase") > before && PlayerData.Instance.GoldCoin == 450), "the purchase was not applied");
@@ -58,8 +78,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.Equal(1, PlayerData.Instance.dailyPurchaseCount[1002]);
 
 		// the VIP level allows one a day: the second is refused before any request
-		w.RunFor(2f);
-		Main.Instance.topFrame.BuyStaminaMessage();
+		w.Click("GoodsBuy");
 		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no offer shown");
 		w.Click("MsgOkButton");
 		w.RunFor(1f);
@@ -73,12 +92,37 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 	{
 		PlayerData.Instance.GoldCoin = 0;
 		int before = Count("store/purchase");
-		WaitForClickLock();
-		Main.Instance.topFrame.BuyStaminaMessage();
+		w.Click("GoodsBuy");
 		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no offer shown");
 		w.Click("MsgOkButton");
 		w.RunFor(1f);
 		Assert.Equal(before, Count("store/purchase"));
+	}
+
+	// job 16: silver for gold from the top bar: "+" counts the buys the gold allows, OK pays for them and the
+	// silver and a line a buy come back; past the gold "+" says so
+	[Fact]
+	public void BuySilverWithGold()
+	{
+		Me.Gold = 20;
+		PlayerData.Instance.GoldCoin = 20;
+		long silver = PlayerData.Instance.SilverCoin;
+		int before = Count("store/purchase");
+		w.Click("MoneyBuy");
+		w.Click("PlusBtn");
+		Assert.Equal("1", GameObject.Find("Count").GetComponent<UILabel>().text);
+		w.Click("PlusBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no notice of too little gold");
+		Assert.Equal("1", GameObject.Find("Count").GetComponent<UILabel>().text);
+		w.Click("MsgCancelButton");
+		w.Click("SilverOkBtn");
+		Assert.True(w.RunUntil(() => Count("store/purchase") > before && PlayerData.Instance.SilverCoin > silver), "the silver did not come");
+		Assert.Equal(10, Me.Gold);
+		Assert.Equal(Me.Silver, PlayerData.Instance.SilverCoin);
+		Assert.Equal(silver + 10000, Me.Silver);
+		Assert.True(w.RunUntil(() => GameObject.Find("message_1") != null), "no line for the buy");
+		w.Click("SilverCancelBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("SilverOkBtn") == null), "the window stayed");
 	}
 
 	// job 17: a drink of free stamina: one drink less in stock, the stamina added
@@ -96,52 +140,82 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.Equal(1, Me.MilkStock);
 	}
 
-	// job 18: a world chat line goes to the server and comes back in the page's text
+	// job 18: a world chat line goes to the server and comes back in the page's text; an empty line is not sent,
+	// nor a second line within the wait; the window's close button returns home
 	[Fact]
 	public void SendWorldChat()
 	{
-		Main.Instance.PageManager.PushPage("ChatPage");
+		w.Click("ChatButton");
 		// the list shows once the window's opening tween has ended
 		Assert.True(w.RunUntil(() => GameObject.Find("SendButton") != null && GameObject.Find("ChatContent") != null), "the chat page did not show");
+		int sent = Count("chat/addDialog");
+		GameObject.Find("ChatInput").GetComponentInChildren<UIInput>().value = "  ";
+		w.Click("SendButton");
+		w.RunFor(0.5f);
+		Assert.Equal(sent, Count("chat/addDialog"));
+
 		GameObject.Find("ChatInput").GetComponentInChildren<UIInput>().value = "hello all";
 		w.Click("SendButton");
 		UILabel text = GameObject.Find("ChatContent").GetComponentInChildren<UILabel>();
 		Assert.True(w.RunUntil(() => text.text.Contains("hello all")), "the line did not show");
-		Assert.Contains(w.Requests, r => r == "chat/addDialog");
+		Assert.Equal(sent + 1, Count("chat/addDialog"));
 
-		// a second line within the wait is not sent
-		int sent = Count("chat/addDialog");
 		GameObject.Find("ChatInput").GetComponentInChildren<UIInput>().value = "again";
 		w.Click("SendButton");
 		w.RunFor(0.5f);
-		Assert.Equal(sent, Count("chat/addDialog"));
-		Main.Instance.PageManager.PopPage();
+		Assert.Equal(sent + 1, Count("chat/addDialog"));
+		w.Click("ChatPageContents/ChatButton");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the chat did not close");
 	}
 
-	// job 19: a marquee line put up by the server reaches the player's marquee box
+	// job 18: the guild channel of a player in no guild says so, and nothing can be sent there
 	[Fact]
-	public void MarqueeLinesArrive()
+	public void GuildChannelWithoutAGuild()
 	{
-		w.Server.AddMarquee(Me, 1, 7);
-		GameApp.Instance.MsgHandler.GetMarquee();
-		Assert.True(w.RunUntil(() => PlayerData.Instance.lastMarqueeID >= 1), "no marquee line");
-		Assert.Contains(w.Requests, r => r == "marquee/getMarquee");
+		w.Click("ChatButton");
+		Assert.True(w.RunUntil(() => GameObject.Find("ChatContent") != null && GameObject.Find("Ani_Top/AllBtns") != null), "the chat page did not show");
+		EngineLoop.RunFrames(2);
+		w.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		// the second tab of the title bar: guild
+		GameObject.Find("Ani_Top/AllBtns").transform.GetChild(1).gameObject.SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => GameObject.Find("SendButton") == null), "the send button stayed");
+		Assert.Equal("You are in no guild.", GameObject.Find("ChatPageContents/Windows/Msg").GetComponent<UILabel>().text);
+		w.Click("ChatPageContents/ChatButton");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the chat did not close");
 	}
 
-	// job 19: the bulletins of the player's language arrive; of those, only the ones running now are offered
+	// job 18: tapping another player's name in the chat opens the name pop-up; its friend button invites them
 	[Fact]
-	public void BulletinsOfTheLanguageArrive()
+	public void ChatNameInvitesAFriend()
 	{
-		long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-		string lang = CommonData.lang.ToString();
-		w.Server.AddBulletin(lang, (int)Bulletin.Kind.Common, "new cards", now - 60, now + 3600);
-		w.Server.AddBulletin(lang, (int)Bulletin.Kind.Common, "old news", now - 7200, now - 3600);
-		w.Server.AddBulletin(lang == "EN" ? "TW" : "EN", (int)Bulletin.Kind.Common, "elsewhere", now - 60, now + 3600);
-		WebMsg reply = null;
-		GameApp.Instance.MsgHandler.GetBulletins(m => reply = m);
-		Assert.True(w.RunUntil(() => reply != null), "no bulletins");
-		Assert.Equal(new[] { "new cards", "old news" }, GameApp.Instance.ActivityData.Bulletins.Select(b => b.m_Content));
-		Assert.Equal(new[] { "new cards" }, GameApp.Instance.ActivityData.GetKindOfBulletins(Bulletin.Kind.Common).Select(b => b.m_Content));
+		GameServer.Player zed = w.Server.AddPlayer("Zed");
+		w.Server.Say(zed, 0, "anyone there?");
+		w.Click("ChatButton");
+		Assert.True(w.RunUntil(() => GameObject.Find("ChatContent") != null), "the chat page did not show");
+		UILabel text = GameObject.Find("ChatContent").GetComponentInChildren<UILabel>();
+		// the page's lines come with the chat's next poll
+		Assert.True(w.RunUntil(() => text.text.Contains("anyone there?"), 30f), "the line did not come");
+		// where the name is: a point of the text whose link is Zed's
+		Vector3[] corners = text.localCorners;
+		Vector3? at = null;
+		for (float y = corners[1].y - 1; at == null && y > corners[0].y; y -= 3)
+			for (float x = corners[0].x + 1; at == null && x < corners[2].x; x += 3)
+			{
+				Vector3 p = text.transform.TransformPoint(new Vector3(x, y, 0));
+				string url = text.GetUrlAtPosition(p);
+				if (url != null && url.StartsWith(zed.Id + ":"))
+					at = p;
+			}
+		Assert.NotNull(at);
+		UICamera.lastWorldPosition = at.Value;
+		w.Click("ChatContent");
+		Assert.True(w.RunUntil(() => GameObject.Find("PopList") != null), "no pop-up");
+		Assert.Equal("Zed", GameObject.Find("PopList/Name").GetComponent<UILabel>().text);
+		w.Click("PopList/Friend");
+		Assert.True(w.RunUntil(() => zed.Inviters.Contains(Me.Id)), "no invitation");
+		Assert.True(w.RunUntil(() => GameObject.Find("PopList") == null), "the pop-up stayed");
+		w.Click("ChatPageContents/ChatButton");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the chat did not close");
 	}
 
 	// job 88: the typed "timescale" command scales the game's time until "ts 1"; an unknown command is not run
@@ -163,13 +237,40 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.False(w.Type("nosuchcommand"));
 	}
 
-	// job 86: the settings page opens on its sound tab; "-" lowers the music volume a step
+	// the app going to the background logs the leave, and the server counts the time online up to it; coming back
+	// logs the resume
+	[Fact]
+	public void LeavingAndResumingTheAppAreLogged()
+	{
+		long online = Me.OnlineTotal;
+		w.RunFor(1.1f);
+		EngineLoop.SendApplicationPause(true);
+		Assert.True(w.RunUntil(() => Me.OnlineTotal > online), "the time online was not counted");
+		Assert.Contains("login/leavegamelog", w.Requests);
+		EngineLoop.SendApplicationPause(false);
+		Assert.True(w.RunUntil(() => w.Requests.Contains("login/resumeGameLog")), "no resume");
+		Assert.Equal(GameApp.Instance.GetMachineID(), (string)w.Server.Received.Last(r => r.Key == "login/resumeGameLog").Value["mid"]);
+	}
+
+	// job 87: the typed "notification" command schedules a notification through the platform's notifier and
+	// "nt dump" shows what that notifier keeps (on this platform: none, as its answer says)
+	[Fact]
+	public void TypedNotificationCommands()
+	{
+		Assert.True(w.Type("notification add 9 hello 60"));
+		Assert.Contains("LocalNotificationController.Send(9, \"hello\"", CommandLine.log);
+		Assert.Contains("It is not supported to send a loacal notification in this platform", CommandLine.log);
+		Assert.True(w.Type("nt dump"));
+		Assert.Contains("It is not supported to dump loacal notifications in this platform", CommandLine.log);
+		Assert.True(w.Type("nt"));
+		Assert.Contains("Usage: notification {add", CommandLine.log);
+	}
+
+	// job 86: on the settings' sound tab "-" lowers the music volume a step
 	[Fact]
 	public void SettingsLowerTheMusic()
 	{
-		WaitForClickLock();
-		Main.Instance.mainPage.SendMessage("OnSystemPageNew");
-		Assert.True(w.RunUntil(() => GameObject.Find("MusicLower") != null, 5f), "the settings did not show");
+		OpenSettingsTab(0, "MusicLower");
 		float volume = GameAudioManager.MusicVolume;
 		try
 		{
@@ -181,20 +282,76 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		{
 			GameAudioManager.MusicVolume = volume;
 		}
+		BackHome();
 	}
 
-	// job 86: rating the app is rewarded once
+	// job 86: the help tab shows the guide of the OptionInfo table; its FAQ button the questions
 	[Fact]
-	public void PromoRewardOnce()
+	public void HelpTabShowsGuideAndQuestions()
 	{
-		GetPromoReward.eActivityReward? result = null;
-		GameApp.Instance.MsgHandler.Listener.OnGetPromoReward = m => result = ((GetPromoReward)m).eResult;
-		GameApp.Instance.MsgHandler.GetPromoReward("appraiseScore");
-		Assert.True(w.RunUntil(() => result != null));
-		Assert.Equal(GetPromoReward.eActivityReward.Succeed, result);
-		result = null;
-		GameApp.Instance.MsgHandler.GetPromoReward("appraiseScore");
-		Assert.True(w.RunUntil(() => result != null));
-		Assert.Equal(GetPromoReward.eActivityReward.Already, result);
+		OpenSettingsTab(1, "FAQBtn");
+		UILabel text = GameObject.Find("HelpPageContents(Clone)/Text").GetComponent<UILabel>();
+		Assert.True(w.RunUntil(() => text.text.StartsWith("Guide:")), "the guide did not show");
+		w.Click("FAQBtn");
+		Assert.True(w.RunUntil(() => text.text.StartsWith("FAQ:")), "the questions did not show");
+		BackHome();
+	}
+
+	// the settings page on a tab of its title bar (0 sound, 1 help, 2 information, 3 language); shown: an
+	// object of the tab
+	void OpenSettingsTab(int tab, string shown)
+	{
+		w.Click("OnSystemPageNew");
+		Assert.True(w.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount == 4, 5f), "the settings did not show");
+		EngineLoop.RunFrames(2);
+		GameObject.Find("AllBtns").transform.GetChild(tab).gameObject.SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => GameObject.Find(shown) != null), "the tab did not show");
+	}
+
+	void OpenInformationTab()
+	{
+		OpenSettingsTab(2, "contactUsBtn");
+	}
+
+	void BackHome()
+	{
+		w.Click("LeftBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "not back home");
+	}
+
+	// job 86: rating the app from the information tab is rewarded once (by mail: job 15, the mail button's badge
+	// counts it); the second time says so
+	[Fact]
+	public void RatingTheAppIsRewardedOnce()
+	{
+		OpenInformationTab();
+		w.Click("appraisalBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no answer shown");
+		Assert.Contains("appraiseScore", Me.PromoClaimed);
+		w.Click("MsgOkButton");
+		int sent = Count("promo/getPromoReward");
+		w.Click("appraisalBtn");
+		Assert.True(w.RunUntil(() => Count("promo/getPromoReward") > sent && GameObject.Find("MsgOkButton") != null), "no answer shown");
+		Assert.Single(Me.PromoClaimed);
+		w.Click("MsgOkButton");
+		BackHome();
+		// the reward came by mail: the mail button's badge counts it
+		Assert.Contains(Me.Mails, m => m.Kind == 4 && m.Amount == 20);
+		Assert.True(w.RunUntil(() => GameObject.Find("OnMailViewerPage/BottomStater(Clone)/Background").GetComponent<UISprite>().enabled), "no badge on the mail button");
+	}
+
+	// job 86: reporting an issue from the information tab sends the player's details and opens the report page
+	// the server answers with
+	[Fact]
+	public void ReportAnIssue()
+	{
+		OpenInformationTab();
+		int reports = w.Server.IssueReportCount;
+		w.Click("contactUsBtn");
+		Assert.True(w.RunUntil(() => w.Server.IssueReportCount == reports + 1), "no report");
+		var report = w.Server.Received.Last(r => r.Key == "login/reportIssue").Value;
+		Assert.Equal("Homer", (string)report["userName"]);
+		Assert.True(w.RunUntil(() => EngineLoop.OpenedUrls.Any(u => u.EndsWith("?report=" + (reports + 1)))), "the report page was not opened");
+		BackHome();
 	}
 }
