@@ -128,6 +128,11 @@ namespace GameServer
 			return g;
 		}
 
+		public void JoinGuild(Guild g, Player p)
+		{
+			Join(g, p, JobMember);
+		}
+
 		// the player leaves the guild, which closes when no one is left in it
 		public void DropFromGuild(Player p)
 		{

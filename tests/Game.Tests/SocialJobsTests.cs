@@ -405,6 +405,47 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		LeaveOwnGuild();
 	}
 
+	// ---- job 76: guild reward distribution ----
+
+	// the reward tab lists the gifts the guild's open raid gives: Ken, a member, asks for one; the master sees who asked
+	// and gives it to him (he gets the card)
+	[Fact]
+	public void GuildGiftIsAskedForAndGiven()
+	{
+		const int RaidGroup = 7001, Gift = 200101;
+		GameServer.Guild guild = m_World.Server.AddGuild(m_S.Me, "Gifts76");
+		m_World.Server.JoinGuild(guild, m_S.Ken);
+		m_World.Server.RaidOf(guild.Id).Open[RaidGroup] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		m_World.Server.AddGuildGift(guild, Gift, 1);
+		int kenCards = m_S.Ken.Cards.Count;
+
+		m_S.LogInAs(m_S.KenGuest);
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Gifts76"), "Ken's guild home did not show");
+		ClickTab(4);
+		Click("GuildRewardApplyBtn");
+		Assert.True(m_World.RunUntil(() => guild.GiftApplications.ContainsKey(m_S.Ken.Id)), "Ken's request was not sent");
+		Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "Ken did not go back home");
+
+		m_S.LogInAs(m_S.HanaGuest);
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Gifts76"), "the guild home did not show");
+		ClickTab(4);
+		Click("GuildRewardInfoBtn");
+		Assert.True(m_World.RunUntil(() => Rows<GuildRewardDistributionItem>().Any()), "the members who asked did not show");
+		Click("GuildRewardGiveBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Ken.Cards.Count == kenCards + 1), "the gift was not given");
+		Assert.Equal(Gift, (int)m_S.Ken.Cards.Last()[2]);
+		Assert.Equal(0, guild.Gifts[Gift]);
+		Assert.False(guild.GiftApplications.ContainsKey(m_S.Ken.Id));
+		Click("MsgCancelButton");
+		Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "not back home");
+		m_World.Server.DropFromGuild(m_S.Ken);
+		m_World.Server.DropFromGuild(m_S.Me);
+	}
+
 	// ---- job 77: Facebook invitations, not signed in ----
 
 	// the reward centre's invitation tab: with no Facebook sign-in the buttons say so; the rewards and the (empty) invited
