@@ -273,6 +273,28 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		m_World.Server.DropFromGuild(m_S.Ken);
 	}
 
+	// a guild whose managers check new members takes the application and says so; a closed one refuses it
+	[Fact]
+	public void JoiningAGuildFollowsItsJoiningRules()
+	{
+		GameServer.Guild checks = m_World.Server.AddGuild(m_S.Ken, "Checks73", 1);
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => Rows<GuildItem>().Any(r => r.GuildName.text == "Checks73")), "the recommended list did not show the guild");
+		Click("GuildJoinBtn");
+		Assert.True(m_World.RunUntil(() => Shows(MainUIGeneral.FormatString(5061071))), "the application was not confirmed");
+		Assert.Contains(m_S.Me.Id, checks.Applicants);
+		Assert.DoesNotContain(m_S.Me.Id, checks.Members);
+		Click("MsgOkButton");
+
+		checks.Applicants.Clear();
+		checks.NewAddRestriction = 2;
+		Click("GuildJoinBtn");
+		Assert.True(m_World.RunUntil(() => Shows(MainUIGeneral.FormatString(5061070))), "the closed guild did not refuse");
+		Assert.Empty(checks.Applicants);
+		Click("MsgOkButton");
+		m_World.Server.DropFromGuild(m_S.Ken);
+	}
+
 	// founding: a name already taken is refused; a free one goes through the flag box and the check box and costs its gold
 	[Fact]
 	public void GuildIsFoundedWithAFreeNameAndAFlag()
@@ -381,6 +403,47 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.Equal(exp, gifts.DonateExp[10001]);
 		Assert.Equal(points + GameSettings.Instance.GuildSilverDonate(1) + GameSettings.Instance.GuildGoldDonate(1) + GameSettings.Instance.GuildRichDonate(1), m_S.Me.GuildPoint);
 		LeaveOwnGuild();
+	}
+
+	// ---- job 76: guild reward distribution ----
+
+	// the reward tab lists the gifts the guild's open raid gives: Ken, a member, asks for one; the master sees who asked
+	// and gives it to him (he gets the card)
+	[Fact]
+	public void GuildGiftIsAskedForAndGiven()
+	{
+		const int RaidGroup = 7001, Gift = 200101;
+		GameServer.Guild guild = m_World.Server.AddGuild(m_S.Me, "Gifts76");
+		m_World.Server.JoinGuild(guild, m_S.Ken);
+		m_World.Server.RaidOf(guild.Id).Open[RaidGroup] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		m_World.Server.AddGuildGift(guild, Gift, 1);
+		int kenCards = m_S.Ken.Cards.Count;
+
+		m_S.LogInAs(m_S.KenGuest);
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Gifts76"), "Ken's guild home did not show");
+		ClickTab(4);
+		Click("GuildRewardApplyBtn");
+		Assert.True(m_World.RunUntil(() => guild.GiftApplications.ContainsKey(m_S.Ken.Id)), "Ken's request was not sent");
+		Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "Ken did not go back home");
+
+		m_S.LogInAs(m_S.HanaGuest);
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Gifts76"), "the guild home did not show");
+		ClickTab(4);
+		Click("GuildRewardInfoBtn");
+		Assert.True(m_World.RunUntil(() => Rows<GuildRewardDistributionItem>().Any()), "the members who asked did not show");
+		Click("GuildRewardGiveBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Ken.Cards.Count == kenCards + 1), "the gift was not given");
+		Assert.Equal(Gift, (int)m_S.Ken.Cards.Last()[2]);
+		Assert.Equal(0, guild.Gifts[Gift]);
+		Assert.False(guild.GiftApplications.ContainsKey(m_S.Ken.Id));
+		Click("MsgCancelButton");
+		Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "not back home");
+		m_World.Server.DropFromGuild(m_S.Ken);
+		m_World.Server.DropFromGuild(m_S.Me);
 	}
 
 	// ---- job 77: Facebook invitations, not signed in ----
