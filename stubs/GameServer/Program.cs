@@ -353,8 +353,6 @@ namespace GameServer
 					return Ok(new JsonObject { ["freeshop"] = 0, ["pvpshop"] = 0, ["collect"] = 0, ["gacha"] = 0, ["levelgroup"] = 0 });
 				case "activity/get_giftevent_data":
 					return Ok(new JsonObject { ["giftevent"] = new JsonArray() });
-				case "activity/get":
-					return Ok(new JsonObject { ["data"] = new JsonArray(), ["times"] = new JsonArray(), ["ids"] = new JsonArray(), ["quests"] = new JsonArray() });
 				case "player/syncOnlineTimes":
 				{
 					long start = Long(data, "start");

@@ -1,7 +1,9 @@
 // Stands in for the game server's further reward routes: the sign-in treasure chests (player/get_OnlineGiftTreasure),
-// and the quest state the client reads from the player's attributes, with the rules read from the client's tables.
+// the running activities (activity/get), and the quest state the client reads from the player's attributes, with the
+// rules read from the client's tables.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -23,6 +25,7 @@ namespace GameServer
 		// taken and items bought (id * 100 + 1, id * 100 + 2 + item)
 		const int AttrSystemUnlock = 34;
 		const int AttrDailyQuest = 13, AttrAchievement = 14, AttrDailyQuestTarget = 15, AttrQuestTarget = 16, AttrActivityDailyQuest = 25, AttrActivityAchievement = 26;
+		const int AttrActivityQuestTarget = 28;
 
 		// The player attributes this file keeps, in the client's form: kind -> type -> [value]. The player's data is
 		// loaded at sign-in, so the day counts as signed in. Targets (Quest.TargetId = target * 1000000): 3 player level,
@@ -35,6 +38,7 @@ namespace GameServer
 				["3000000"] = new JsonArray(p.Level), ["29000000"] = new JsonArray(p.SeenDays.Count), ["31000000"] = new JsonArray(p.OnlineTotal),
 			};
 			attr[AttrDailyQuestTarget.ToString()] = new JsonObject { ["3000000"] = new JsonArray(p.Level), ["29000000"] = new JsonArray(1) };
+			attr[AttrActivityQuestTarget.ToString()] = new JsonObject { ["3000000"] = new JsonArray(p.Level), ["29000000"] = new JsonArray(p.SeenDays.Count) };
 			JsonObject unlocks = new JsonObject();
 			foreach (int id in p.UnlockRewards)
 				unlocks[(id * 100 + 1).ToString()] = new JsonArray(1);
@@ -79,6 +83,59 @@ namespace GameServer
 					cards.Add(EqNamedCard(EqCardById(player, GrantCard(player, card, amount))));
 			}
 			return new JsonObject { ["result"] = true, ["treasureIndex"] = player.GiftTreasure, ["detail"] = PlayerJson(player), ["cards"] = cards };
+		}
+
+		// ---- activities (Table/Activity, the rows as ActivityInfo reads them: id, type, start, end, hours, week days,
+		// parameters, bonus, ..., the shown text as JSON in a quoted cell) ----
+
+		// All activities of the table; the client tells which are running from their times.
+		[Route("activity/get")]
+		JsonNode RwActivities(JsonObject data, Player player, Session session)
+		{
+			JsonArray rows = new JsonArray(), ids = new JsonArray(), times = new JsonArray();
+			string file = string.IsNullOrEmpty(m_TablesFolder) ? null : Path.Combine(m_TablesFolder, "Activity.txt");
+			if (file != null && File.Exists(file))
+			{
+				foreach (string line in File.ReadAllLines(file))
+				{
+					List<string> cells = RwCells(line);
+					int id;
+					if (cells.Count < 2 || !int.TryParse(cells[0], out id))
+						continue;
+					rows.Add(new JsonArray(cells.Select(c => (JsonNode)c).ToArray()));
+					ids.Add(id);
+					times.Add(0L);
+				}
+			}
+			return Ok(new JsonObject { ["data"] = rows, ["times"] = times, ["ids"] = ids, ["quests"] = new JsonArray() });
+		}
+
+		// A table line's cells: a cell in double quotes may hold commas, "" in it is one quote.
+		static List<string> RwCells(string line)
+		{
+			List<string> cells = new List<string>();
+			System.Text.StringBuilder cell = new System.Text.StringBuilder();
+			bool quoted = false;
+			for (int i = 0; i < line.Length; i++)
+			{
+				char c = line[i];
+				if (quoted && c == '"' && i + 1 < line.Length && line[i + 1] == '"')
+				{
+					cell.Append('"');
+					i++;
+				}
+				else if (c == '"')
+					quoted = !quoted;
+				else if (c == ',' && !quoted)
+				{
+					cells.Add(cell.ToString());
+					cell.Clear();
+				}
+				else
+					cell.Append(c);
+			}
+			cells.Add(cell.ToString());
+			return cells;
 		}
 	}
 }

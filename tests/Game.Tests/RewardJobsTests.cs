@@ -253,4 +253,45 @@ public class RewardJobsTests : IClassFixture<RewardWorld>
 	{
 		return GameObject.Find(pos).GetComponentInChildren<StoreIntegrateItemV2>();
 	}
+
+	// ---- 83: activity pages (Table/Activity 4001 festival: Quest 3301, 3302; 4002 carnival: 3311, 3312) ----
+
+	ComplexActivityContentItem ActivityQuest(string title)
+	{
+		// the row shows the quest's description (QuestTip) as its title
+		return UnityEngine.Object.FindObjectsOfType<ComplexActivityContentItem>().FirstOrDefault(r => r.TitleLabel.text == title);
+	}
+
+	void TakeActivityQuest(string title)
+	{
+		Assert.True(World.RunUntil(() => ActivityQuest(title) != null && ActivityQuest(title).CheckBtn.activeInHierarchy), title + " cannot be taken");
+		World.RunFor(0.3f);
+		ActivityQuest(title).CheckBtn.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => GameObject.Find("QuestOkBtn") != null), "no reward box for " + title);
+		World.Click("QuestOkBtn");
+		Assert.True(World.RunUntil(() => ActivityQuest(title) != null && ActivityQuest(title).clearSprite.enabled), title + " is not marked taken");
+	}
+
+	[Fact]
+	public void ActivityPagesGiveTheirQuestsRewardsOnceDone()
+	{
+		GameWorld w = World;
+		int silver = Player.Silver;
+		// the festival (the home screen's activity button, top row "001"): level 1 reached (200 silver), level 5 not
+		w.Click("001");
+		Assert.True(w.RunUntil(() => w.TopPage is ComplexActivityPage && ActivityQuest("Reach level 5 in the festival") != null), "the activity page did not open");
+		Assert.False(ActivityQuest("Reach level 5 in the festival").CheckBtn.activeSelf);
+		TakeActivityQuest("Reach level 1 in the festival");
+		Assert.Equal(silver + 200, Player.Silver);
+		w.Click("ActivityCloseBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "close did not return home");
+
+		// the opening carnival ("004"): a day signed in (300 silver), not yet three
+		w.Click("004");
+		Assert.True(w.RunUntil(() => w.TopPage is OpeningCarnivalPage && ActivityQuest("Sign in on three days of the carnival") != null), "the carnival did not open");
+		Assert.False(ActivityQuest("Sign in on three days of the carnival").CheckBtn.activeSelf);
+		TakeActivityQuest("Sign in on one day of the carnival");
+		Assert.Equal(silver + 500, Player.Silver);
+		Assert.Equal(silver + 500, Self.SilverCoin);
+	}
 }
