@@ -294,4 +294,26 @@ public class RewardJobsTests : IClassFixture<RewardWorld>
 		Assert.Equal(silver + 500, Player.Silver);
 		Assert.Equal(silver + 500, Self.SilverCoin);
 	}
+
+	// ---- 85: free-game offers, from the settings' information tab ----
+
+	[Fact]
+	public void FreeGameOffersOpenFromTheSettingsAndCloseBackToThem()
+	{
+		GameWorld w = World;
+		w.Click("OnSystemPageNew");
+		// the information tab of the settings' title bar
+		Assert.True(w.RunUntil(() => w.TopPage is SystemPageNew && GameObject.Find("AllBtns") != null), "the settings did not open");
+		w.RunFor(0.5f);
+		GameObject.Find("AllBtns").transform.GetChild(2).gameObject.SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => GameObject.Find("InformationPageContents(Clone)") != null), "the information tab did not show");
+		w.RunFor(0.5f);
+		GameObject.Find("InformationPageContents(Clone)").GetComponent<InformationPageContents>().FreeGameBtn.SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => w.TopPage is FreeGameAnnouncement && GameObject.Find("FreeGameCloseBtn") != null), "the offers did not open");
+		// the offers' service (the code's own address) gives no answer here: no offer is shown
+		w.RunFor(1f);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<FreeGameItem>());
+		w.Click("FreeGameCloseBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is SystemPageNew), "close did not return to the settings");
+	}
 }
