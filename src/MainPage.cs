@@ -2835,7 +2835,7 @@ public class MainPage : UIPageManager.UIPage
                             Catinfo.title = CommonData.Instance.TranslatedString(5040014);
                             Catinfo.infomation = MainUIGeneral.FormatString(5040020);
                             Catinfo.okString = CommonData.Instance.TranslatedString(5000014);
-                            UIMessageBox.ShowGLeg(Catinfo, CommonData.Instance.GlegTable.list[0].amount, panel.gameObject.GetComponent<UIPanel>(), null);
+                            UIMessageBox.ShowGLeg(Catinfo, CommonData.Instance.GlegTable.list[0].amount, panel.gameObject.GetComponent<UIPanel>(), (System.Action)null);
                             topframe.Refresh();
                             GameAudioManager.PlaySound("Sound/UI/UI_Tacky_prompt");
                         }
@@ -2870,7 +2870,7 @@ public class MainPage : UIPageManager.UIPage
                             Ratinfo.title = CommonData.Instance.TranslatedString(5040015);
                             Ratinfo.infomation = MainUIGeneral.FormatString(5040021);
                             Ratinfo.okString = CommonData.Instance.TranslatedString(5000014);
-                            UIMessageBox.ShowGLeg(Ratinfo, CommonData.Instance.GlegTable.list[1].amount, panel.gameObject.GetComponent<UIPanel>(), null);
+                            UIMessageBox.ShowGLeg(Ratinfo, CommonData.Instance.GlegTable.list[1].amount, panel.gameObject.GetComponent<UIPanel>(), (System.Action)null);
                             topframe.Refresh();
                             GameAudioManager.PlaySound("Sound/UI/UI_Tacky_prompt");
                         }
@@ -2905,7 +2905,7 @@ public class MainPage : UIPageManager.UIPage
                             Atinfo.title = CommonData.Instance.TranslatedString(5040016);
                             Atinfo.infomation = MainUIGeneral.FormatString(5040019);
                             Atinfo.okString = CommonData.Instance.TranslatedString(5000014);
-                            UIMessageBox.ShowGLeg(Atinfo, CommonData.Instance.GlegTable.list[2].amount, panel.gameObject.GetComponent<UIPanel>(), null);
+                            UIMessageBox.ShowGLeg(Atinfo, CommonData.Instance.GlegTable.list[2].amount, panel.gameObject.GetComponent<UIPanel>(), (System.Action)null);
                             topframe.Refresh();
                             GameAudioManager.PlaySound("Sound/UI/UI_Tacky_prompt");
                         }

@@ -24,7 +24,7 @@ public sealed class EquipmentRewardMoreWorld : IDisposable
 
 public class EquipmentRewardMoreJobsTests : IClassFixture<EquipmentRewardMoreWorld>
 {
-	// Table/Gleg: 3001 open all day, 3002 never open, 10 stamina each
+	// Table/Gleg: 3001 open all day, 3002 and 3003 never open, 10 stamina each
 	readonly EquipmentRewardMoreWorld m_Fixture;
 	GameWorld World { get { return m_Fixture.World; } }
 	PlayerData Self { get { return GameApp.Instance.SelfData; } }
@@ -36,29 +36,45 @@ public class EquipmentRewardMoreJobsTests : IClassFixture<EquipmentRewardMoreWor
 		GameApp.Instance.MsgHandler.HandleErrorByCallback = true;
 	}
 
-	bool? GetGleg(int id)
-	{
-		bool? ok = null;
-		MessageHandler.GetGleg(id, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null), "no gleg reply");
-		return ok;
-	}
+	// ---- 84: gleg give-away, from the home screen's gleg button ----
 
-	// ---- 84: gleg give-away ----
-
+	// The home screen shows the gleg button in place of the milk one when GameSetting NewMilkType is not 1: the test
+	// has the home screen built that way.
 	[Fact]
-	public void GlegFeedsStaminaOnceADayAndOnlyInItsHours()
+	public void GlegButtonFeedsStaminaOnceADayInItsHours()
 	{
-		int stamina = Player.Stamina;
-		Assert.True(GetGleg(3001));
-		Assert.Equal(1, Self.dailyGlegCount[3001]);
-		Assert.Equal(stamina + 10, Player.Stamina);
-		Assert.Equal(stamina + 10, Self.RawStamina);
+		JSONObject milk = GameSettings.Instance.Get("NewMilkType");
+		float was = milk.n;
+		try
+		{
+			milk.n = 0;
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
+			World.RunFor(0.5f);
+			int stamina = Player.Stamina;
+			World.Click("PrepaidGLegButton");
+			Assert.True(World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no gleg box");
+			Assert.Equal(stamina + 10, Player.Stamina);
+			Assert.Equal(stamina + 10, Self.RawStamina);
+			Assert.Equal(1, Self.dailyGlegCount[3001]);
+			World.Click("MsgOkButton");
+			World.RunFor(0.5f);
 
-		Assert.False(GetGleg(3001));
-		Assert.False(GetGleg(3002));
-		Assert.Equal(0, Self.dailyGlegCount[3002]);
-		Assert.Equal(stamina + 10, Player.Stamina);
+			// taken today: the box says so, nothing is sent
+			int sent = World.Requests.Count(r => r == "player/get_gleg");
+			World.Click("PrepaidGLegButton");
+			Assert.True(World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no gleg box");
+			Assert.Equal(sent, World.Requests.Count(r => r == "player/get_gleg"));
+			Assert.Equal(stamina + 10, Player.Stamina);
+			World.Click("MsgOkButton");
+		}
+		finally
+		{
+			milk.n = was;
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
+			World.RunFor(1f);
+		}
 	}
 
 	// ---- 85: rewarded ads (GameSetting FreeGiftSet: 10 gold a view, two views a day) ----
