@@ -335,7 +335,7 @@ namespace GameServer
 		}
 
 		// Quest.Target (column 19; its kind in column 20, the goal in column 21): 3 player level, 10 generals owned,
-		// 11 equipment owned, 29 days signed in, 31 seconds online.
+		// 11 equipment owned, 29 days signed in, 31 seconds online; others as the client reported them.
 		bool RwQuestDone(Player player, string[] quest, Session session)
 		{
 			int goal = EqInt(quest, 21);
@@ -352,7 +352,8 @@ namespace GameServer
 				case 31:
 					return player.OnlineTotal + Now() - session.OnlineStart >= goal;
 			}
-			return false;
+			int reported;
+			return player.ReportedTargets.TryGetValue(EqInt(quest, 19), out reported) && reported >= goal;
 		}
 
 		// ---- system unlocks (Table/SystemUnlock): a free reward once the player reaches the open level ----

@@ -16,6 +16,8 @@ namespace GameServer
 		// the days on which the player's data was loaded (signed in); quest id -> its Quest.Type, of those rewarded
 		public HashSet<DateTime> SeenDays = new HashSet<DateTime>();
 		public Dictionary<int, int> QuestKinds = new Dictionary<int, int>();
+		// quest targets the client reports (player/update_quest_target): Quest.Target -> the best value
+		public Dictionary<int, int> ReportedTargets = new Dictionary<int, int>();
 	}
 
 	public sealed partial class Server
@@ -33,10 +35,13 @@ namespace GameServer
 		static void AddRewardAttrs(Player p, JsonObject attr)
 		{
 			p.SeenDays.Add(DateTime.Now.Date);
-			attr[AttrQuestTarget.ToString()] = new JsonObject
+			JsonObject targets = new JsonObject
 			{
 				["3000000"] = new JsonArray(p.Level), ["29000000"] = new JsonArray(p.SeenDays.Count), ["31000000"] = new JsonArray(p.OnlineTotal),
 			};
+			foreach (KeyValuePair<int, int> t in p.ReportedTargets)
+				targets[(t.Key * 1000000).ToString()] = new JsonArray(t.Value);
+			attr[AttrQuestTarget.ToString()] = targets;
 			attr[AttrDailyQuestTarget.ToString()] = new JsonObject { ["3000000"] = new JsonArray(p.Level), ["29000000"] = new JsonArray(1) };
 			attr[AttrActivityQuestTarget.ToString()] = new JsonObject { ["3000000"] = new JsonArray(p.Level), ["29000000"] = new JsonArray(p.SeenDays.Count) };
 			JsonObject unlocks = new JsonObject();
@@ -83,6 +88,20 @@ namespace GameServer
 					cards.Add(EqNamedCard(EqCardById(player, GrantCard(player, card, amount))));
 			}
 			return new JsonObject { ["result"] = true, ["treasureIndex"] = player.GiftTreasure, ["detail"] = PlayerJson(player), ["cards"] = cards };
+		}
+
+		// The client reports a target it measures itself (PlayerData.CheckPower: Quest.Target.Power, the team's power)
+		// as Item1 (the target) and Item2 (the value); the best value is kept.
+		[Route("player/update_quest_target")]
+		JsonNode RwQuestTarget(JsonObject data, Player player, Session session)
+		{
+			int target = (int)Long(data, "Item1"), value = (int)Long(data, "Item2");
+			int best;
+			if (target <= 0)
+				return new JsonObject { ["result"] = false, ["msg"] = "no such target" };
+			if (!player.ReportedTargets.TryGetValue(target, out best) || value > best)
+				player.ReportedTargets[target] = value;
+			return Ok();
 		}
 
 		// ---- activities (Table/Activity, the rows as ActivityInfo reads them: id, type, start, end, hours, week days,
