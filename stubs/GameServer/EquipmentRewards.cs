@@ -311,12 +311,16 @@ namespace GameServer
 			string[] quest = EqRow("Quest", id);
 			if (quest == null)
 				return new JsonObject { ["result"] = false, ["msg"] = "no such quest" };
-			if (player.RewardedQuests.Contains(id))
+			// a daily quest (Quest.Type 1, 3 activity daily) is taken again on another day
+			bool daily = EqInt(quest, 1) == 1 || EqInt(quest, 1) == 3;
+			DateTime day;
+			if (player.RewardedQuests.Contains(id) && (!daily || (player.QuestRewardDays.TryGetValue(id, out day) && day == DateTime.Now.Date)))
 				return new JsonObject { ["result"] = false, ["msg"] = "already rewarded" };
 			if (!RwQuestDone(player, quest, session))
 				return new JsonObject { ["result"] = false, ["msg"] = "not complete" };
 			player.RewardedQuests.Add(id);
 			player.QuestKinds[id] = EqInt(quest, 1);
+			player.QuestRewardDays[id] = DateTime.Now.Date;
 			JsonArray cards = new JsonArray();
 			for (int i = 0; i < 3; i++)
 			{

@@ -16,6 +16,8 @@ namespace GameServer
 		// the days on which the player's data was loaded (signed in); quest id -> its Quest.Type, of those rewarded
 		public HashSet<DateTime> SeenDays = new HashSet<DateTime>();
 		public Dictionary<int, int> QuestKinds = new Dictionary<int, int>();
+		// quest id -> the day its reward was taken (a daily quest counts as taken on that day only)
+		public Dictionary<int, DateTime> QuestRewardDays = new Dictionary<int, DateTime>();
 		// quest targets the client reports (player/update_quest_target): Quest.Target -> the best value
 		public Dictionary<int, int> ReportedTargets = new Dictionary<int, int>();
 	}
@@ -52,6 +54,8 @@ namespace GameServer
 			attr[AttrSystemUnlock.ToString()] = unlocks;
 			foreach (KeyValuePair<int, int> q in p.QuestKinds)
 			{
+				if ((q.Value == 1 || q.Value == 3) && p.QuestRewardDays[q.Key] != DateTime.Now.Date)
+					continue;
 				int kind = q.Value == 1 ? AttrDailyQuest : q.Value == 2 ? AttrAchievement : q.Value == 3 ? AttrActivityDailyQuest : AttrActivityAchievement;
 				JsonObject rewarded = attr[kind.ToString()] as JsonObject;
 				if (rewarded == null)
