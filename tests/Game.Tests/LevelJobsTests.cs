@@ -319,6 +319,31 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 	}
 
 	[Fact]
+	public void ARaidLevelIsNotEnteredOnceTheDaysChallengesAreUsed()
+	{
+		GameServer.Player player = m_Fixture.Player;
+		player.Stamina = 30;
+		OpenRaidTab(0, g =>
+		{
+			GameServer.GuildRaid raid = World.Server.RaidOf(g.Id);
+			raid.Open[RaidGroup] = 1;
+			raid.Levels[RaidGroup * 100 + 1] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + 1, GroupId = RaidGroup };
+			// GameSetting GuildStagePlayturns: three a day, all fought
+			player.GuildChallenges[RaidGroup] = 3;
+		});
+		World.Click("ChallengeBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length == 2), "the raid map did not show");
+		OpenStage(UnityEngine.Object.FindObjectsOfType<BattlePageItem>().OrderBy(i => i.Level.m_ID).First());
+		int entered = Count("level/enterguildlevel");
+		World.Click("Button_Image");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<AllTip>().Any(t => t.InfoLabel.text == CommonData.Instance.TranslatedString(5061087))), "no word of the challenges used");
+		World.RunFor(0.5f);
+		Assert.Equal(entered, Count("level/enterguildlevel"));
+		Assert.Equal("MainPage", Application.loadedLevelName);
+		Assert.Equal(30, player.Stamina);
+	}
+
+	[Fact]
 	public void TheRaidMapsDamageChartRanksTheMembersByTheirDamageOnTheRaid()
 	{
 		GameServer.Player ally = World.Server.PlayerNamed("Ally60") ?? World.Server.AddPlayer("Ally60");
