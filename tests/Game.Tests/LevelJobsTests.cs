@@ -399,5 +399,10 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<WuItem>().Length == 1), "the suggested hero did not show");
 		Assert.Equal(DropCard, UnityEngine.Object.FindObjectsOfType<WuItem>()[0].id);
 		Assert.Equal(CommonData.Instance.LevelTable.Data[KingGroup * 100 + 1].m_Difficulty.ToString(), GameObject.Find("SpecialTimeBossMainContent(Clone)/Power").GetComponent<UILabel>().text);
+
+		// its challenge: the boss's team page, with the level's stamina cost
+		World.Click("STBFightBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is STBContingentPage && GameObject.Find("STBStartBtn") != null), "the boss's team page did not show");
+		Assert.Equal("6", GameObject.Find("STBContingentPageContent(Clone)/MinaValue").GetComponent<UILabel>().text);
 	}
 }
