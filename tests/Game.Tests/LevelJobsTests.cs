@@ -167,6 +167,23 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		GiveUp();
 	}
 
+	[Fact]
+	public void TheMapsChapterChoiceListsTheChaptersAndOpensTheOneChosen()
+	{
+		Relogin();
+		OpenStageMap();
+		World.Click("ChangeLevelBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<LevelOptions>().Length > 0), "the chapter choice did not show");
+		LevelOptions chapter = UnityEngine.Object.FindObjectsOfType<LevelOptions>().Single();
+		Assert.Equal(Group, chapter.LevelGroup.Info.m_ID);
+		World.RunFor(0.1f);
+		World.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		chapter.gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelSelect>() == null), "the chapter choice did not close");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length == 2), "the chapter's map did not show");
+		Assert.Equal(Group, Main.Instance.CurrentLevelGroup.Info.m_ID);
+	}
+
 	// The last request of a route, as the server got it.
 	System.Text.Json.Nodes.JsonObject Sent(string route)
 	{
