@@ -336,6 +336,25 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 	}
 
 	[Fact]
+	public void ARaidWhoseBossesAreAllBeatenIsResetByTheMasterForItsPoints()
+	{
+		GameServer.Guild guild = OpenRaidTab(80, g =>
+		{
+			GameServer.GuildRaid raid = World.Server.RaidOf(g.Id);
+			raid.Open[RaidGroup] = 1;
+			for (int n = 1; n <= 2; n++)
+				raid.Levels[RaidGroup * 100 + n] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + n, GroupId = RaidGroup, StartCount = 1 };
+		});
+		// both levels beaten: the raid shows 100% and its button resets it (Guild_Instance_Limite_Reward: 50 points), asked first
+		Assert.Equal("100 / 100", UnityEngine.Object.FindObjectOfType<GuildChallengeItem>().transform.Find("UsePanel/ProcessBar/Process").GetComponent<UILabel>().text);
+		World.Click("ChallengeBtn");
+		PressOk();
+		Assert.True(World.RunUntil(() => World.Server.RaidOf(guild.Id).Levels.Values.All(l => l.StartCount == 0) && Count("guild/resetlevelgroup") > 0), "the raid was not reset");
+		Assert.Equal(30, guild.ActivityPoint);
+		Assert.True(World.RunUntil(() => GameApp.Instance.SelfData.GuildData.ActivityPoint == 30), "the guild's points shown were not lowered");
+	}
+
+	[Fact]
 	public void ARaidLevelIsNotEnteredOnceTheDaysChallengesAreUsed()
 	{
 		GameServer.Player player = m_Fixture.Player;
