@@ -72,6 +72,10 @@ namespace Host
 			global::Main main = new GameObject("Main").AddComponent<global::Main>();
 			main.rootPanel = UIRoot("UI Root (2D)", "Anchor");
 			main.modelRotaion = new AnimationCurve();
+			// the UI fonts and the two dynamic fonts the language tab switches between (Chinese, Latin)
+			UIFont font = Resources.Load("Font/NormalFont", typeof(UIFont)) as UIFont;
+			main.uIFont = new System.Collections.Generic.List<UIFont> { font, font };
+			main.TTF_Font = new System.Collections.Generic.List<Font> { new Font("Chinese"), new Font("Latin") };
 			// the stage lists Main hands out on the way back from a battle (Main.LeaveFighting, RaidsPage)
 			main.gameObject.AddComponent<BattlePageDataProvider>();
 			main.gameObject.AddComponent<LegendPageDataProvider>();
@@ -88,12 +92,16 @@ namespace Host
 			camera.tag = "MainCamera";
 			// the battle camera's follow and its win shot (TELRIRELMainController.SetWinAni)
 			camera.AddComponent<SmoothFollow>();
-			// the HUD's camera, under the UI toolkit's root (the loading screen sizes itself from it)
+			// the HUD's camera, under the UI toolkit's root (the loading screen sizes itself from it; the damage
+			// numbers and HP bars find it by its tag)
 			GameObject hud = NewCamera("HUDCamera");
+			hud.tag = "UICamera";
+			hud.AddComponent<UICamera>();
 			hud.transform.parent = new GameObject("UI Root (2D)").AddComponent<UIRoot>().transform;
 			BuildBattleHud(hud.transform);
 			BuildBattleLoadingPage(hud.transform);
-			GameObject controller = new GameObject("TELRIRELMainController");
+			// the characters look the controller up by this name (CharAnimation, PvpNetworkView, RealTimeSelectRolePage)
+			GameObject controller = new GameObject("MainController");
 			controller.tag = "main_control";
 			// the controller wakes first: its Awake makes the battle data that the states' Awake read
 			controller.AddComponent<TELRIRELMainController>();
@@ -106,50 +114,20 @@ namespace Host
 			tutorial._Btn_Joystick = hud.transform.Find("HUD_Joystick/JoystickNGUI").gameObject;
 			controller.AddComponent<ABFHUDController>();
 			controller.AddComponent<TELRIRELTestMode>();
+			// the auto-fight button's message to the controller
+			UIButtonMessage auto = hud.transform.Find("autofight").gameObject.AddComponent<UIButtonMessage>();
+			auto.target = controller;
+			auto.functionName = "OnAutoFightingBtnClick";
 		}
 
-		// The battle HUD's objects that TELRIRELMainController.Awake looks up by name, under the HUD camera.
+		// The battle HUD (Scene/FightingHUD): its objects, which TELRIRELMainController.Awake and the HUD's scripts
+		// look up by name, go right under the HUD camera.
 		static void BuildBattleHud(Transform camera)
 		{
-			Func<string, GameObject> child = name =>
-			{
-				GameObject go = new GameObject(name);
-				go.transform.parent = camera;
-				return go;
-			};
-			foreach (string name in new[] { "HUD_Screen", "HUD_Bottom", "HUD_LevelInfo", "HUD_LevelOption", "autofight", "Label_AutoFighting",
-				"HUD_DieMask", "HUD_DarkMask", "HUD_Replay", "HUD_SkillDemo", "HUD_NetworkPing" })
-				child(name);
-			child("HUD_PlayerStats").AddComponent<HUDPlayerState>();
-			// the three team and enemy slots, each with its head, frame and quality frame
-			HUDAlterPlayerStates alter = child("HUD_AlterPlayerStates").AddComponent<HUDAlterPlayerStates>();
-			for (int i = 0; i < 3; i++)
-			{
-				alter.players[i] = AlterSlot(alter.transform, "AlterMember" + (i + 1), "HUD_MemberHead", "HUD_MemberFrame", "HUD_Memberfront");
-				alter.enemies[i] = AlterSlot(alter.transform, "AlterEnemy" + (i + 1), "HUD_EnemyHead", "HUD_EnemyFrame", "HUD_Enemyfront");
-			}
-			child("HUD_GamePadButton").AddComponent<HUDGamepadButton>();
-			// the joystick: its stick (JoystickNGUI) and the stick's button (JoystickUI)
-			GameObject joystick = child("HUD_Joystick");
-			joystick.AddComponent<HUDJoystickSizeCtrl>();
-			GameObject stick = new GameObject("JoystickNGUI");
-			stick.transform.parent = joystick.transform;
-			GameObject stickButton = new GameObject("hud_joystick_button");
-			stickButton.transform.parent = stick.transform;
-			stickButton.AddComponent<JoystickUI>();
-			child("HUD_ComboTip").AddComponent<HUDCombo>();
-			child("HUD_Rewards").AddComponent<HUDPlayerRewards>();
-			child("HUD_BossState").AddComponent<HUDBossState>();
-			child("HUD_Msg").AddComponent<UIPanel>();
-			GameObject autoLock = child("autofightLock");
-			foreach (string name in new[] { "Label", "Lock" })
-				new GameObject(name).transform.parent = autoLock.transform;
-			autoLock.transform.Find("Label").gameObject.AddComponent<UILabel>();
-			GameObject timeScale = child("TimeScaleBtn");
-			GameObject timeScaleLabel = new GameObject("Label");
-			timeScaleLabel.transform.parent = timeScale.transform;
-			timeScaleLabel.AddComponent<UILabel>();
-			child("autoLabel").AddComponent<UILabel>();
+			GameObject view = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Scene/FightingHUD"));
+			while (view.transform.childCount > 0)
+				view.transform.GetChild(0).parent = camera;
+			UnityEngine.Object.Destroy(view);
 		}
 
 		// The battle's loading screen, whose widgets TELRIRELLoadingState.Awake takes from its collector by index:
@@ -184,28 +162,20 @@ namespace Host
 			}
 		}
 
-		static GameObject AlterSlot(Transform parent, string name, string head, string frame, string quality)
-		{
-			GameObject slot = new GameObject(name);
-			slot.transform.parent = parent;
-			foreach (string part in new[] { head, frame, quality })
-				new GameObject(part).transform.parent = slot.transform;
-			slot.transform.Find(head).gameObject.AddComponent<UITexture>();
-			slot.transform.Find(frame).gameObject.AddComponent<UISprite>();
-			slot.transform.Find(quality).gameObject.AddComponent<UISprite>();
-			return slot;
-		}
-
 		static void BuildRealTimeScene()
 		{
-			UIPanel panel = UIRoot("UI Root", "Panel");
+			// the UI toolkit's root, which the pages look up by name (RealTimeSelectRolePage, CrossPvpSearchEnemyPage)
+			UIPanel panel = UIRoot("UI Root (2D)", "Panel");
 			RealTimeSceneController controller = new GameObject("RealTimeSceneController").AddComponent<RealTimeSceneController>();
 			controller.RootPanel = panel;
-			controller.UIRoot2D = new GameObject("UIRoot2D");
+			controller.UIRoot2D = panel.transform.root.gameObject;
 			controller.GameLight1 = new GameObject("GameLight1");
 			controller.GameLight1.AddComponent<Light>();
 			controller.GameLight2 = new GameObject("GameLight2");
 			controller.GameLight2.AddComponent<Light>();
+			// the match's network: NetworkController and its message channel (PvpController), which the
+			// controller's Start and the pages use at once
+			new GameObject("PvpController", typeof(NetworkController), typeof(PvpController));
 		}
 
 		// The UI toolkit's root: root > Camera > panel; the panel is the scene's root panel.
