@@ -167,6 +167,23 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		GiveUp();
 	}
 
+	[Fact]
+	public void TheMapsChapterChoiceListsTheChaptersAndOpensTheOneChosen()
+	{
+		Relogin();
+		OpenStageMap();
+		World.Click("ChangeLevelBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<LevelOptions>().Length > 0), "the chapter choice did not show");
+		LevelOptions chapter = UnityEngine.Object.FindObjectsOfType<LevelOptions>().Single();
+		Assert.Equal(Group, chapter.LevelGroup.Info.m_ID);
+		World.RunFor(0.1f);
+		World.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		chapter.gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelSelect>() == null), "the chapter choice did not close");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length == 2), "the chapter's map did not show");
+		Assert.Equal(Group, Main.Instance.CurrentLevelGroup.Info.m_ID);
+	}
+
 	// The last request of a route, as the server got it.
 	System.Text.Json.Nodes.JsonObject Sent(string route)
 	{
@@ -319,6 +336,50 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 	}
 
 	[Fact]
+	public void ARaidWhoseBossesAreAllBeatenIsResetByTheMasterForItsPoints()
+	{
+		GameServer.Guild guild = OpenRaidTab(80, g =>
+		{
+			GameServer.GuildRaid raid = World.Server.RaidOf(g.Id);
+			raid.Open[RaidGroup] = 1;
+			for (int n = 1; n <= 2; n++)
+				raid.Levels[RaidGroup * 100 + n] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + n, GroupId = RaidGroup, StartCount = 1 };
+		});
+		// both levels beaten: the raid shows 100% and its button resets it (Guild_Instance_Limite_Reward: 50 points), asked first
+		Assert.Equal("100 / 100", UnityEngine.Object.FindObjectOfType<GuildChallengeItem>().transform.Find("UsePanel/ProcessBar/Process").GetComponent<UILabel>().text);
+		World.Click("ChallengeBtn");
+		PressOk();
+		Assert.True(World.RunUntil(() => World.Server.RaidOf(guild.Id).Levels.Values.All(l => l.StartCount == 0) && Count("guild/resetlevelgroup") > 0), "the raid was not reset");
+		Assert.Equal(30, guild.ActivityPoint);
+		Assert.True(World.RunUntil(() => GameApp.Instance.SelfData.GuildData.ActivityPoint == 30), "the guild's points shown were not lowered");
+	}
+
+	[Fact]
+	public void ARaidLevelIsNotEnteredOnceTheDaysChallengesAreUsed()
+	{
+		GameServer.Player player = m_Fixture.Player;
+		player.Stamina = 30;
+		OpenRaidTab(0, g =>
+		{
+			GameServer.GuildRaid raid = World.Server.RaidOf(g.Id);
+			raid.Open[RaidGroup] = 1;
+			raid.Levels[RaidGroup * 100 + 1] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + 1, GroupId = RaidGroup };
+			// GameSetting GuildStagePlayturns: three a day, all fought
+			player.GuildChallenges[RaidGroup] = 3;
+		});
+		World.Click("ChallengeBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length == 2), "the raid map did not show");
+		OpenStage(UnityEngine.Object.FindObjectsOfType<BattlePageItem>().OrderBy(i => i.Level.m_ID).First());
+		int entered = Count("level/enterguildlevel");
+		World.Click("Button_Image");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<AllTip>().Any(t => t.InfoLabel.text == CommonData.Instance.TranslatedString(5061087))), "no word of the challenges used");
+		World.RunFor(0.5f);
+		Assert.Equal(entered, Count("level/enterguildlevel"));
+		Assert.Equal("MainPage", Application.loadedLevelName);
+		Assert.Equal(30, player.Stamina);
+	}
+
+	[Fact]
 	public void TheRaidMapsDamageChartRanksTheMembersByTheirDamageOnTheRaid()
 	{
 		GameServer.Player ally = World.Server.PlayerNamed("Ally60") ?? World.Server.AddPlayer("Ally60");
@@ -374,5 +435,10 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<WuItem>().Length == 1), "the suggested hero did not show");
 		Assert.Equal(DropCard, UnityEngine.Object.FindObjectsOfType<WuItem>()[0].id);
 		Assert.Equal(CommonData.Instance.LevelTable.Data[KingGroup * 100 + 1].m_Difficulty.ToString(), GameObject.Find("SpecialTimeBossMainContent(Clone)/Power").GetComponent<UILabel>().text);
+
+		// its challenge: the boss's team page, with the level's stamina cost
+		World.Click("STBFightBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is STBContingentPage && GameObject.Find("STBStartBtn") != null), "the boss's team page did not show");
+		Assert.Equal("6", GameObject.Find("STBContingentPageContent(Clone)/MinaValue").GetComponent<UILabel>().text);
 	}
 }
