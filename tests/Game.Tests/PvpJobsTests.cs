@@ -93,18 +93,15 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 	}
 
 	[Fact]
-	public void Rank_ladder_lists_the_nearest_rivals_and_refuses_a_challenge_without_a_team()
+	public void Rank_ladder_lists_the_nearest_rivals_and_fills_the_team_of_a_first_visit()
 	{
 		OpenLadder();
 		Assert.Contains("pvp/get_rank_battle_data", m_World.Requests);
 		// a new player joins the ladder below the ten rivals; four of the five above are shown
 		Assert.Equal(11, PvpRankBattle.rank);
 		Assert.All(UnityEngine.Object.FindObjectsOfType<PvpItems>(), i => Assert.InRange(i.BattlePlayer.rank, 6, 10));
-		// the PvP team (group 5) is empty: the challenge is refused on the spot
-		m_World.Click("ChallengeBtn");
-		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no message about the team");
-		Assert.DoesNotContain("pvp/rank_battle_challenge", m_World.Requests);
-		m_World.Click("MsgOkButton");
+		// the empty PvP team (group 5) is filled with the player's best cards
+		Assert.True(m_World.RunUntil(() => m_World.Server.PlayerNamed("pvptester").Groups[5].Count(id => id != "") == 3), "the PvP team was not set");
 	}
 
 	[Fact]

@@ -213,3 +213,51 @@ public sealed class PvpBountyFightTests : IDisposable
 		Assert.Equal(1, PlayerData.Instance.unResetPvpValue[(int)ServerPointType.MoneyMoney]);
 	}
 }
+
+// Real-time ranked PvP (job 66) leaves for its own scene and then the battle, so it has a world of its own.
+public sealed class PvpRealTimeTests : IDisposable
+{
+	readonly GameWorld m_World;
+
+	public PvpRealTimeTests()
+	{
+		m_World = GameWorld.Start();
+		m_World.LoginNewPlayer("realtimer");
+	}
+
+	public void Dispose()
+	{
+		m_World.Dispose();
+	}
+
+	// From the hub: the season page, then the search; no one answers on the network, so the server's opponent
+	// comes as the code's fallback; the roles are picked (auto, OK) round by round up to the battle, whose end
+	// reports the win to the round.
+	[Fact]
+	public void Real_time_match_falls_back_to_the_servers_opponent_and_reaches_the_battle()
+	{
+		PvpBattleEntryTests.PressMode(m_World, 3);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is RealTimePage && GameObject.Find("StartBtn") != null), "the real-time page did not show");
+		Assert.Contains("pvp/rank_battle_data_realtime", m_World.Requests);
+		m_World.Click("StartBtn");
+		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "RealTimeScene" && GameObject.Find("AutoBtn") != null, 10f), "the role choice did not show");
+		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/rank_battle_challenge_realtime_player_vs_player"), 20f), "no fallback opponent");
+		GameServer.Player me = m_World.Server.PlayerNamed("realtimer");
+		Assert.Equal(6001, me.RtTarget);
+		Assert.Equal(1, me.RtTickets);
+		Assert.True(m_World.RunUntil(() =>
+		{
+			RealTimeSelectRolePanelContents picks = UnityEngine.Object.FindObjectOfType<RealTimeSelectRolePanelContents>();
+			if (picks != null && picks.OkBtn.gameObject.activeInHierarchy && picks.OkBtn.isEnabled && !picks.Block.activeSelf)
+			{
+				picks.AutoBtn.SendMessage("OnClick");
+				picks.OkBtn.SendMessage("OnClick");
+			}
+			return UnityEngine.Object.FindObjectOfType<TELRIRELMainController>() != null;
+		}, 120f), "the battle did not start");
+
+		PvpRankBattle.EndRound(true);
+		Assert.True(m_World.RunUntil(() => me.RtWins == 1), "no reply to pvp/rank_battle_result_realtime");
+		Assert.Equal(20, me.RtPoint);
+	}
+}
