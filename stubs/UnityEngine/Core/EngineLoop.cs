@@ -510,6 +510,7 @@ namespace UnityEngine
 			while (s_Posted.TryDequeue(out a)) { }
 			s_Scenes.Clear();
 			s_Builders.Clear();
+			Network.Reset();
 			Resources.ClearCache();
 			OpenedUrls.Clear();
 			QuitRequested = false;

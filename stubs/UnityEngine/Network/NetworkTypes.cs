@@ -48,13 +48,15 @@ namespace UnityEngine
 		HostListReceived = 4,
 	}
 
-	/// <summary>A peer; without a connection only the local one (index 0, on this machine) exists.</summary>
+	/// <summary>A peer, by its index (the server is 0, clients 1, 2, ... in joining order); all are on this machine.</summary>
 	public struct NetworkPlayer
 	{
 		internal int index;
+		// the port a server listens on (Network.player of a server)
+		internal int listenPort;
 
 		public string ipAddress { get { return "127.0.0.1"; } }
-		public int port { get { return 0; } }
+		public int port { get { return listenPort; } }
 		public string externalIP { get { return "UNASSIGNED_SYSTEM_ADDRESS"; } }
 		public int externalPort { get { return 65535; } }
 		public string guid { get { return index.ToString(); } }
