@@ -59,7 +59,8 @@ namespace UnityEngine
 		public int port { get { return listenPort; } }
 		public string externalIP { get { return "UNASSIGNED_SYSTEM_ADDRESS"; } }
 		public int externalPort { get { return 65535; } }
-		public string guid { get { return index.ToString(); } }
+		// a server's own guid is its address, so hosts told apart on the master server
+		public string guid { get { return listenPort > 0 ? ipAddress + ":" + listenPort : index.ToString(); } }
 
 		public static bool operator ==(NetworkPlayer lhs, NetworkPlayer rhs) { return lhs.index == rhs.index; }
 		public static bool operator !=(NetworkPlayer lhs, NetworkPlayer rhs) { return lhs.index != rhs.index; }
