@@ -344,7 +344,8 @@ namespace GameServer
 					// these replies are bare lists; none are running
 					return new JsonArray();
 				case "player/getSettings":
-					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "" });
+					// CrossServerPvp: the cross-server PvP button is offered (from level 41)
+					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "", ["CrossServerPvp"] = true });
 				case "player/get_payoff":
 					return new JsonObject { ["result"] = false, ["msg"] = "nothing to claim" };
 				case "activity/get_kingbefall_data":

@@ -261,3 +261,34 @@ public sealed class PvpRealTimeTests : IDisposable
 		Assert.Equal(20, me.RtPoint);
 	}
 }
+
+// Cross-server PvP (job 67) from the home screen's button, offered from level 41.
+public sealed class PvpCrossServerTests : IDisposable
+{
+	readonly GameWorld m_World;
+
+	public PvpCrossServerTests()
+	{
+		m_World = GameWorld.Start();
+		m_World.LoginNewPlayer("crosser");
+	}
+
+	public void Dispose()
+	{
+		m_World.Dispose();
+	}
+
+	// The season's page with the player's standing; a battle is refused while the two squads (six cards) are not full.
+	[Fact]
+	public void Cross_server_page_opens_and_refuses_a_battle_without_both_squads()
+	{
+		PvpBattleEntryTests.LogInAgain(m_World, "crosser", me => me.Level = 41);
+		// the home screen's top button of the cross-server kind (MainPage SetBtnType 12)
+		m_World.Click("012");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is CrossPvpPage && GameObject.Find("CrossBattleBtn") != null), "the cross-server page did not show");
+		Assert.Contains("crossserver/pvp_get_data", m_World.Requests);
+		m_World.Click("CrossBattleBtn");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no message about the squads");
+		Assert.DoesNotContain("crossserver/pvp_challenge", m_World.Requests);
+	}
+}
