@@ -1,5 +1,5 @@
-// More PvP jobs (jobs.md 2.G): the PvP shop's reset, cross-server PvP (job 67) and the bounty challenge's fight (job 63),
-// through the game's own models and message handler as their pages call them.
+// More PvP jobs (jobs.md 2.G): the PvP shop's reset, the bounty challenge (job 63), real-time (66) and cross-server
+// PvP (67), from their pages where the views are in, else through the game's own models as their pages call them.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -58,87 +58,6 @@ public sealed class PvpMoreJobsTests : IClassFixture<PvpMoreWorld>
 		Assert.False(ok);
 		Assert.Equal(1, PlayerData.Instance.pvpShop.ResetCount(Pvp.PvpShopType.RankBattle));
 		Assert.Equal(15 - price, m_S.Me.Gold);
-	}
-
-	// Cross-server PvP as CrossPvpPage drives it: the team saved, a search that finds nobody, then a rival found,
-	// the fight's result on the leaderboard, the daily limit and a bought extra fight.
-	[Fact]
-	public void Cross_pvp_saves_the_team_finds_a_rival_and_ranks_the_result()
-	{
-		MessageHandler handler = GameApp.Instance.MsgHandler;
-		string[] mine = PlayerData.Instance.CardAlbum.Keys.Take(2).ToArray();
-		WebMsg reply = null;
-		handler.Listener.OnCrossPvpSaveGroup = m => reply = m;
-		handler.cross_pvp_save_group(mine.Take(1).ToList(), mine.Skip(1).ToList(), 1234);
-		Assert.True(m_World.RunUntil(() => reply != null), "no reply to crossserver/pvp_save_group");
-		Assert.True(((cross_pvp_save_group)reply)._result);
-		Assert.Equal(mine.Take(1), m_S.Me.CrossForward);
-
-		// nobody else has a team yet
-		reply = null;
-		handler.Listener.OnCrossPvpChallenge = m => reply = m;
-		handler.cross_pvp_challenge(-1);
-		Assert.True(m_World.RunUntil(() => reply != null), "no reply to crossserver/pvp_challenge");
-		Assert.True(((cross_pvp_challenge)reply).search_no_target);
-
-		GameServer.Player rival = m_World.Server.AddPlayer("Cross67", 2);
-		JsonArray card = (JsonArray)JsonNode.Parse(m_S.Me.Cards[0].ToJsonString());
-		rival.Cards.Add(card);
-		rival.CrossForward = new[] { card[1].GetValue<string>() };
-		reply = null;
-		handler.cross_pvp_challenge(-1);
-		Assert.True(m_World.RunUntil(() => reply != null));
-		cross_pvp_challenge found = (cross_pvp_challenge)reply;
-		Assert.False(found.search_no_target);
-		PvpRankBattle.SetCrossServerPvpEnemy(found._target_data, found._target_battle_group, found._target_cards);
-		Assert.Equal("Cross67", PvpRankBattle.opponent.name);
-		Assert.Equal(card[1].GetValue<string>(), PvpRankBattle.opponent.cards[0].ID);
-
-		// a win (sent as 0) raises the score
-		reply = null;
-		handler.Listener.OnCrossPvpResult = m => reply = m;
-		handler.cross_pvp_result(0);
-		Assert.True(m_World.RunUntil(() => reply != null), "no reply to crossserver/pvp_result");
-		cross_pvp_result result = (cross_pvp_result)reply;
-		Assert.Equal(1, result.daily_count);
-		Assert.Equal(20, result._self_leaderboard.GetField("score").l);
-		Assert.Equal(1, result._self_leaderboard.GetField("rank").l);
-
-		reply = null;
-		handler.Listener.OnCrossPvpLeaderboard = m => reply = m;
-		handler.cross_pvp_get_leaderboard_data();
-		Assert.True(m_World.RunUntil(() => reply != null), "no reply to crossserver/pvp_get_leaderboard_data");
-		cross_pvp_get_leaderboard_data board = (cross_pvp_get_leaderboard_data)reply;
-		PvpRankBattle.SetCrossPvpLeaderboard(board._self_data, board._leaderboard_data);
-		Assert.Equal(20, PvpRankBattle.RBcrossPvpSelfData.Point);
-		Assert.Equal("Cross67", PvpRankBattle.RBCrossPvpDic[2].Single().Name);
-
-		// the second fight of the day, given up; a third needs a bought one
-		reply = null;
-		handler.Listener.OnCrossPvpChallenge = m => reply = m;
-		handler.cross_pvp_challenge(-1);
-		Assert.True(m_World.RunUntil(() => reply != null));
-		handler.Listener.OnCrossPvpGiveUp = m => { };
-		handler.cross_pvp_give_up();
-		Assert.True(m_World.RunUntil(() => m_S.Me.CrossLosses == 1), "no give-up");
-		Assert.Equal(15, m_S.Me.CrossScore);
-		reply = null;
-		handler.cross_pvp_challenge(-1);
-		Assert.True(m_World.RunUntil(() => reply != null));
-		Assert.False(((cross_pvp_challenge)reply)._result);
-
-		m_S.Me.Gold = 10;
-		reply = null;
-		handler.Listener.OnCrossPvpBuyCount = m => reply = m;
-		handler.cross_pvp_buy_count();
-		Assert.True(m_World.RunUntil(() => reply != null), "no reply to crossserver/pvp_buy_count");
-		Assert.Equal(1, ((cross_pvp_buy_count)reply)._buy_count);
-		Assert.Equal(0, m_S.Me.Gold);
-		reply = null;
-		handler.Listener.OnCrossPvpChallenge = m => reply = m;
-		handler.cross_pvp_challenge(-1);
-		Assert.True(m_World.RunUntil(() => reply != null));
-		Assert.True(((cross_pvp_challenge)reply)._result);
 	}
 }
 
@@ -290,5 +209,43 @@ public sealed class PvpCrossServerTests : IDisposable
 		m_World.Click("CrossBattleBtn");
 		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no message about the squads");
 		Assert.DoesNotContain("crossserver/pvp_challenge", m_World.Requests);
+	}
+
+	// With both squads set (six cards) and a rival of another server with his, a battle: the rival is found, the
+	// RealTimeScene's search page shows both squads and the battle starts; its end (a win) raises the score.
+	[Fact]
+	public void Cross_server_battle_finds_a_rival_and_reaches_the_battle()
+	{
+		GameServer.Player rival = m_World.Server.AddPlayer("Cross67", 2);
+		PvpBattleEntryTests.LogInAgain(m_World, "crosser", me =>
+		{
+			me.Level = 41;
+			foreach (JsonArray card in me.Cards.ToList())
+				me.Cards.Add(PvpCopy(card, Guid.NewGuid().ToString()));
+			me.Groups[5] = me.Cards.Select(c => c[1].GetValue<string>()).Take(6).Concat(new[] { "" }).ToArray();
+			foreach (JsonArray card in me.Cards)
+				rival.Cards.Add(PvpCopy(card, Guid.NewGuid().ToString()));
+			rival.CrossForward = rival.Cards.Take(3).Select(c => c[1].GetValue<string>()).ToArray();
+			rival.CrossRear = rival.Cards.Skip(3).Take(3).Select(c => c[1].GetValue<string>()).ToArray();
+		});
+		m_World.Click("012");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is CrossPvpPage && GameObject.Find("CrossBattleBtn") != null), "the cross-server page did not show");
+		m_World.Click("CrossBattleBtn");
+		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "RealTimeScene" && UnityEngine.Object.FindObjectOfType<CrossPvpSearchEnemyPageContent>() != null, 15f), "the search did not show");
+		Assert.Equal("Cross67", PvpRankBattle.opponent.name);
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectOfType<TELRIRELMainController>() != null, 30f), "the battle did not start");
+
+		WebMsg reply = null;
+		GameApp.Instance.MsgHandler.Listener.OnCrossPvpResult = m => reply = m;
+		GameApp.Instance.MsgHandler.cross_pvp_result(0);
+		Assert.True(m_World.RunUntil(() => reply != null), "no reply to crossserver/pvp_result");
+		Assert.Equal(20, m_World.Server.PlayerNamed("crosser").CrossScore);
+	}
+
+	static JsonArray PvpCopy(JsonArray card, string id)
+	{
+		JsonArray copy = (JsonArray)JsonNode.Parse(card.ToJsonString());
+		copy[1] = id;
+		return copy;
 	}
 }
