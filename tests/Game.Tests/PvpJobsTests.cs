@@ -219,5 +219,19 @@ public sealed class PvpBattleEntryTests : IDisposable
 		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_result");
 		Assert.True(ok);
 		Assert.Equal(20, PlayerData.Instance.pvpPoint[(int)ServerPointType.OneByOne]);
+
+		// back on the home screen, the ladder's record button lists the fight: a win
+		Application.LoadLevel("MainPage");
+		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "MainPage" && m_World.TopPage != null, 30f), "not back at the MainPage");
+		if (!(m_World.TopPage is PvpRankBattlePage))
+		{
+			m_World.PageManager.PopPagesTo(0);
+			m_World.PageManager.PushPage("MainPage");
+			PressMode(m_World, 0);
+		}
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is PvpRankBattlePage && UnityEngine.Object.FindObjectsOfType<PvpItems>().Length > 0), "the ladder did not show");
+		m_World.Click("Record");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is RecordPage && UnityEngine.Object.FindObjectOfType<RecordItem>() != null), "the fights were not listed");
+		Assert.True(UnityEngine.Object.FindObjectOfType<RecordItem>().Record.victory);
 	}
 }
