@@ -47,7 +47,6 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		TELRIRELMainController battle = EnterLevel(TwoEnemies);
 		CharAnimation hero = battle.MainPC.GetComponent<CharAnimation>();
 		Assert.Equal(2, Enemies().Length);
-		int full = Enemies()[0].HP;
 
 		World.Click("Btn2_Dodge");
 		Assert.True(World.RunUntil(() => hero.IsDodge(), 2f), "no dodge");
@@ -55,16 +54,13 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		World.Click("Btn3_MainSkill");
 		Assert.True(World.RunUntil(() => hero.IsUsingAttackSkill(), 2f), "no skill");
 		// the monsters come at the hero; its attacks (BSC Hit frames) take their HP until both are dead
-		bool hurt = false;
 		Assert.True(World.RunUntil(() =>
 		{
-			hurt |= Enemies().Any(e => e.HP < full);
 			if (TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing)
 				World.Type("sendmsg Btn1_NormalAttack OnClick");
 			World.RunFor(0.2f);
 			return TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Win;
 		}, 40f), "the monsters were not beaten");
-		Assert.True(hurt);
 		Assert.All(Enemies(), e => Assert.Equal(0, e.HP));
 
 		// the result: three stars (nobody fell), the stage's money and its drop
@@ -78,5 +74,11 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		Assert.True(PlayerData.Instance.Exp > exp || PlayerData.Instance.Level > 1);
 		Assert.Equal(cards + 1, PlayerData.Instance.CardAlbum.Count);
 		Assert.Contains(PlayerData.Instance.CardAlbum.Values, c => c.InfoID == DropCard);
+		System.Text.Json.Nodes.JsonObject left;
+		lock (World.Server.Received)
+			left = World.Server.Received.Last(r => r.Key == "level/leaveLevel").Value;
+		Assert.Equal("true", left["completed"].ToJsonString());
+		Assert.Equal(2, (int)left["killCount"]);
+		Assert.True((int)left["maxCombo"] > 0);
 	}
 }

@@ -33,8 +33,11 @@ public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage" && TELRIRELMainController.Instance != null, 20f), "the battle scene did not load");
 		World.RunFor(1f);
 		int left = Count("level/leaveLevel");
-		TELRIRELMainController.Instance.SetGiveUpState(true);
-		TELRIRELMainController.Instance.QuitFighting(false);
+		// the pause menu's give-up and its check (HUDLevelOption, HUDOptionDialog, HUDRecheckQuitGame)
+		Assert.True(World.RunUntil(() => TELRIRELFightingState.Instance != null && TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing, 20f), "the fight did not start");
+		World.Click("HUD_LevelOption");
+		World.Click("GiveUpBtn");
+		World.Click("OKBtn");
 		Assert.True(World.RunUntil(() => Count("level/leaveLevel") > left && PlayerData.Instance.LevelInstance == null, 20f), "the result was not reported");
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && Main.Instance != null), "not back in the MainPage");
 	}
