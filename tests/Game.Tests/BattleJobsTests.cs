@@ -7,7 +7,7 @@ using Xunit;
 public class BattleJobsTests : IClassFixture<LevelWorld>
 {
 	// stage 5002: two monsters 5001 (Enemy group 5002), 120 silver, drops card 200101
-	const int Group = 50, TwoEnemies = 5002, Money = 120, DropCard = 200101;
+	const int Group = 50, OneEnemy = 5001, TwoEnemies = 5002, Money = 120, DropCard = 200101;
 	readonly LevelWorld m_Fixture;
 	GameWorld World { get { return m_Fixture.World; } }
 
@@ -21,7 +21,8 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 	{
 		m_Fixture.Player.Stamina = 30;
 		// the stage before it cleared (the server lets a stage be entered only then)
-		m_Fixture.Player.LevelRecords[levelId - 1] = new[] { 1, 3 };
+		if (levelId > OneEnemy)
+			m_Fixture.Player.LevelRecords[levelId - 1] = new[] { 1, 3 };
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && Main.Instance != null), "not in the MainPage");
 		Main main = Main.Instance;
 		main.CurrentLevelGroup = new LevelGroup { Info = CommonData.Instance.LevelGroupTable.GetInfo(Group), Status = LevelStatus.Enabled };
@@ -54,13 +55,7 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		World.Click("Btn3_MainSkill");
 		Assert.True(World.RunUntil(() => hero.IsUsingAttackSkill(), 2f), "no skill");
 		// the monsters come at the hero; its attacks (BSC Hit frames) take their HP until both are dead
-		Assert.True(World.RunUntil(() =>
-		{
-			if (TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing)
-				World.Type("sendmsg Btn1_NormalAttack OnClick");
-			World.RunFor(0.2f);
-			return TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Win;
-		}, 40f), "the monsters were not beaten");
+		BeatTheMonsters();
 		Assert.All(Enemies(), e => Assert.Equal(0, e.HP));
 
 		// the result: three stars (nobody fell), the stage's money and its drop
@@ -80,5 +75,50 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		Assert.Equal("true", left["completed"].ToJsonString());
 		Assert.Equal(2, (int)left["killCount"]);
 		Assert.True((int)left["maxCombo"] > 0);
+	}
+
+	// Presses the attack button until the fight is won.
+	void BeatTheMonsters()
+	{
+		Assert.True(World.RunUntil(() =>
+		{
+			if (TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing)
+				World.Type("sendmsg Btn1_NormalAttack OnClick");
+			World.RunFor(0.2f);
+			return TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Win;
+		}, 40f), "the monsters were not beaten");
+	}
+
+	// Auto-fight (the autofight button, TELRIRELMainController.CanAutoFighting) opens with GameSetting AutoOpenLevel's
+	// stage cleared: before, the press is refused; that stage's win tells of it; then the hero fights alone.
+	[Fact]
+	public void AutoFightOpensWithItsStageClearedAndThenWinsAlone()
+	{
+		UIButton auto = null;
+		Assert.False(PlayerData.Instance.IsLevelClear(OneEnemy));
+		EnterLevel(OneEnemy);
+		auto = GameObject.Find("autofight").GetComponent<UIButton>();
+		World.Click("autofight");
+		World.RunFor(0.5f);
+		Assert.NotEqual("KF_HUD_p7n", auto.normalSprite);
+		BeatTheMonsters();
+		// the notice that auto-fight is open, then the way home
+		Assert.True(World.RunUntil(() => GameObject.Find("Tween") != null, 40f), "no notice");
+		// it takes a press after half a second (FightingFinish.lvUpEnableClickTime)
+		World.RunFor(1f);
+		World.Click("Tween");
+		Assert.True(World.RunUntil(() => GameObject.Find("back_Home") != null, 20f), "the result page did not offer the way home");
+		World.Click("back_Home");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "not back in the MainPage");
+		Assert.True(PlayerData.Instance.IsLevelClear(OneEnemy));
+
+		EnterLevel(TwoEnemies);
+		auto = GameObject.Find("autofight").GetComponent<UIButton>();
+		World.Click("autofight");
+		Assert.True(World.RunUntil(() => auto.normalSprite == "KF_HUD_p7n", 2f), "auto-fight did not start");
+		Assert.True(World.RunUntil(() => TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Win, 40f), "the hero did not win alone");
+		Assert.True(World.RunUntil(() => GameObject.Find("back_Home") != null, 40f), "the result page did not offer the way home");
+		World.Click("back_Home");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "not back in the MainPage");
 	}
 }
