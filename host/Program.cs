@@ -72,12 +72,17 @@ namespace Host
 			global::Main main = new GameObject("Main").AddComponent<global::Main>();
 			main.rootPanel = UIRoot("UI Root (2D)", "Anchor");
 			main.modelRotaion = new AnimationCurve();
+			// the UI fonts and the two dynamic fonts the language tab switches between (Chinese, Latin)
+			UIFont font = Resources.Load("Font/NormalFont", typeof(UIFont)) as UIFont;
+			main.uIFont = new System.Collections.Generic.List<UIFont> { font, font };
+			main.TTF_Font = new System.Collections.Generic.List<Font> { new Font("Chinese"), new Font("Latin") };
 			// the stage lists Main hands out on the way back from a battle (Main.LeaveFighting, RaidsPage)
 			main.gameObject.AddComponent<BattlePageDataProvider>();
 			main.gameObject.AddComponent<LegendPageDataProvider>();
 			new GameObject("Background").transform.parent = main.rootPanel.transform;
 			NewCamera("ModelCamera");
-			NewCamera("NameCamera");
+			// the models' names take taps through it (TopFrame.namecamera, DamageChartPage)
+			NewCamera("NameCamera").AddComponent<UICamera>();
 			NewCamera("InfoModelCamera");
 		}
 
@@ -159,14 +164,18 @@ namespace Host
 
 		static void BuildRealTimeScene()
 		{
-			UIPanel panel = UIRoot("UI Root", "Panel");
+			// the UI toolkit's root, which the pages look up by name (RealTimeSelectRolePage, CrossPvpSearchEnemyPage)
+			UIPanel panel = UIRoot("UI Root (2D)", "Panel");
 			RealTimeSceneController controller = new GameObject("RealTimeSceneController").AddComponent<RealTimeSceneController>();
 			controller.RootPanel = panel;
-			controller.UIRoot2D = new GameObject("UIRoot2D");
+			controller.UIRoot2D = panel.transform.root.gameObject;
 			controller.GameLight1 = new GameObject("GameLight1");
 			controller.GameLight1.AddComponent<Light>();
 			controller.GameLight2 = new GameObject("GameLight2");
 			controller.GameLight2.AddComponent<Light>();
+			// the match's network: NetworkController and its message channel (PvpController), which the
+			// controller's Start and the pages use at once
+			new GameObject("PvpController", typeof(NetworkController), typeof(PvpController));
 		}
 
 		// The UI toolkit's root: root > Camera > panel; the panel is the scene's root panel.

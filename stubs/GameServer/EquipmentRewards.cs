@@ -16,6 +16,8 @@ namespace GameServer
 		// daily sign-in gift: 0-based index of the last gift taken (-1 none), and when
 		public int GiftIndex = -1;
 		public long GiftTime;
+		// the last day whose VIP double part is settled
+		public int GiftVipIndex = -1;
 		// quests whose reward was taken; system unlocks whose free reward was taken
 		public HashSet<int> RewardedQuests = new HashSet<int>();
 		public HashSet<int> UnlockRewards = new HashSet<int>();
@@ -249,6 +251,9 @@ namespace GameServer
 			player.GiftIndex++;
 			player.GiftTime = Now();
 			string[] gift = gifts[player.GiftIndex];
+			// a day with a VIP double level (column 4) leaves its VIP part owed to a player below that level
+			if (EqInt(gift, 4) <= 0 && player.GiftVipIndex == player.GiftIndex - 1)
+				player.GiftVipIndex = player.GiftIndex;
 			JsonObject reply = RwGiftState(player, gifts);
 			reply["newGot"] = true;
 			reply["vipDouble"] = false;
@@ -286,8 +291,8 @@ namespace GameServer
 				rewards.Add(new JsonArray(row.Select(cell => (JsonNode)cell).ToArray()));
 			return new JsonObject
 			{
-				["rewards"] = rewards, ["index"] = player.GiftIndex, ["vipIndex"] = -1, ["treasureIndex"] = 0, ["cycle"] = 0,
-				["timestamp"] = player.GiftTime, ["period"] = "", ["showVipExtra"] = false,
+				["rewards"] = rewards, ["index"] = player.GiftIndex, ["vipIndex"] = player.GiftVipIndex, ["treasureIndex"] = player.GiftTreasure, ["cycle"] = 0,
+				["timestamp"] = player.GiftTime, ["period"] = "", ["showVipExtra"] = player.GiftVipIndex < player.GiftIndex,
 			};
 		}
 
@@ -308,9 +313,10 @@ namespace GameServer
 				return new JsonObject { ["result"] = false, ["msg"] = "no such quest" };
 			if (player.RewardedQuests.Contains(id))
 				return new JsonObject { ["result"] = false, ["msg"] = "already rewarded" };
-			if (!RwQuestDone(player, quest))
+			if (!RwQuestDone(player, quest, session))
 				return new JsonObject { ["result"] = false, ["msg"] = "not complete" };
 			player.RewardedQuests.Add(id);
+			player.QuestKinds[id] = EqInt(quest, 1);
 			JsonArray cards = new JsonArray();
 			for (int i = 0; i < 3; i++)
 			{
@@ -328,10 +334,11 @@ namespace GameServer
 			return Ok(new JsonObject { ["detail"] = PlayerJson(player), ["cards"] = cards });
 		}
 
-		// Quest.Target (column 19, goal in column 20): 3 player level, 10 generals owned, 11 equipment owned.
-		bool RwQuestDone(Player player, string[] quest)
+		// Quest.Target (column 19; its kind in column 20, the goal in column 21): 3 player level, 10 generals owned,
+		// 11 equipment owned, 29 days signed in, 31 seconds online.
+		bool RwQuestDone(Player player, string[] quest, Session session)
 		{
-			int goal = EqInt(quest, 20);
+			int goal = EqInt(quest, 21);
 			switch (EqInt(quest, 19))
 			{
 				case 3:
@@ -340,6 +347,10 @@ namespace GameServer
 					return player.Cards.Count(c => EqInfoType(c) == EqGeneral) >= goal;
 				case 11:
 					return player.Cards.Count(c => EqInfoType(c) == EqEquipment) >= goal;
+				case 29:
+					return player.SeenDays.Count >= goal;
+				case 31:
+					return player.OnlineTotal + Now() - session.OnlineStart >= goal;
 			}
 			return false;
 		}
@@ -358,8 +369,15 @@ namespace GameServer
 			JsonArray cards = new JsonArray();
 			for (int i = 0; i < 2; i++)
 			{
+				// reward kinds as SystemUnlockInfoBox reads them: 1 silver, 2 gold, 3 exp, 5 card
 				int kind = EqInt(unlock, 5 + 3 * i), card = EqInt(unlock, 6 + 3 * i), amount = EqInt(unlock, 7 + 3 * i);
-				if (kind == 1 && card != 0)
+				if (kind == 1)
+					player.Silver += amount;
+				else if (kind == 2)
+					player.Gold += amount;
+				else if (kind == 3)
+					player.Exp += amount;
+				else if (kind == 5 && card != 0)
 					cards.Add(EqNamedCard(EqCardById(player, GrantCard(player, card, amount))));
 			}
 			return new JsonObject { ["result"] = true, ["cards"] = cards };

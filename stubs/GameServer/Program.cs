@@ -347,8 +347,6 @@ namespace GameServer
 					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "" });
 				case "player/get_payoff":
 					return new JsonObject { ["result"] = false, ["msg"] = "nothing to claim" };
-				case "activity/get_kingbefall_data":
-					return new JsonObject { ["result"] = false, ["msg"] = "no event" };
 				case "player/getOpenVersion":
 					return Ok(new JsonObject { ["freeshop"] = 0, ["pvpshop"] = 0, ["collect"] = 0, ["gacha"] = 0, ["levelgroup"] = 0 });
 				case "activity/get_giftevent_data":
@@ -599,13 +597,16 @@ namespace GameServer
 			JsonObject attr = new JsonObject();
 			AddHomeAttrs(p, attr);
 			AddCardAttrs(p, attr);
+			AddShopAttrs(p, attr);
+			AddRewardAttrs(p, attr);
+			AddLevelAttrs(p, attr);
 			return new JsonObject
 			{
 				["account"] = p.Id, ["name"] = HexUtf8(p.Name), ["level"] = p.Level, ["exp"] = p.Exp,
-				["stamina"] = p.Stamina, ["staminaLastUpdateTime"] = p.StaminaTime, ["militarySaintLevel"] = 1,
+				["stamina"] = p.Stamina, ["staminaLastUpdateTime"] = p.StaminaTime, ["militarySaintLevel"] = p.SaintLevel,
 				["maxFriend"] = 10, ["maxCard"] = 10, ["silverCoin"] = p.Silver, ["goldCoin"] = p.Gold,
 				["friendshipValue"] = 0, ["elementType"] = p.Type, ["promotionTime"] = 0, ["cardGroupID"] = p.CardGroupId,
-				["onlineGiftReceiveTime"] = 0, ["onlineGiftStep"] = 0, ["onlineGiftStep_Vip"] = 0, ["onlineGift_Treasure"] = 0,
+				["onlineGiftReceiveTime"] = p.GiftTime, ["onlineGiftStep"] = p.GiftIndex, ["onlineGiftStep_Vip"] = p.GiftVipIndex, ["onlineGift_Treasure"] = p.GiftTreasure,
 				["accumulatedGold"] = 0, ["ticket"] = 0, ["honor"] = 0, ["fbid"] = "", ["inviteid"] = 0, ["invitefbid"] = "",
 				["accumulatedVipExp"] = 0, ["attr"] = attr,
 			};

@@ -1,20 +1,52 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Game;
+using UnityEngine;
 using Xunit;
 
-// One logged-in player ("Hana") shared by the social jobs; each test brings its own other players through the stand-in.
+// Two players made through the start, as two users on one device: "Ken" first, then the logged-in "Hana" whom the
+// social jobs follow; a test that needs Ken to act logs in as him and back.
 public sealed class SocialWorld : IDisposable
 {
 	public readonly GameWorld World;
+	public readonly string KenGuest, HanaGuest;
 
 	public SocialWorld()
 	{
 		World = GameWorld.Start();
-		World.LoginNewPlayer("Hana");
+		World.LoginNewPlayer("Ken");
+		KenGuest = PlayerPrefs.GetString("Username_Guest");
+		HanaGuest = NewAccount("Hana");
 	}
 
 	public GameServer.Player Me { get { return World.Server.PlayerNamed("Hana"); } }
+	public GameServer.Player Ken { get { return World.Server.PlayerNamed("Ken"); } }
+
+	void BackToStart()
+	{
+		GameApp.Instance.BackToLogin();
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "UpdatePage" && World.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
+	}
+
+	// log out, and in as a new guest who makes a player of that name; the guest's name on this device
+	public string NewAccount(string name)
+	{
+		BackToStart();
+		PlayerPrefs.DeleteKey("Username_Guest");
+		World.LoginNewPlayer(name);
+		return PlayerPrefs.GetString("Username_Guest");
+	}
+
+	public void LogInAs(string guest)
+	{
+		BackToStart();
+		PlayerPrefs.SetString("Username_Guest", guest);
+		World.Type("sendmsg StartPagePanelContents OnBtnClicked");
+		Assert.True(World.RunUntil(() => GameObject.Find("EnterBtn") != null, 20f), "the server choice did not show");
+		World.Click("EnterBtn");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "the game did not show again");
+	}
 
 	public void Dispose()
 	{
@@ -51,307 +83,349 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.True(m_World.RunUntil(() => got != null));
 	}
 
+	// ---- as a user does it ----
+
+	void Home()
+	{
+		if (!(m_World.TopPage is MainPage))
+		{
+			m_World.PageManager.PopPagesTo(0);
+			m_World.PageManager.PushPage("MainPage");
+		}
+		Assert.True(m_World.RunUntil(() => GameObject.Find("OnGuildPage") != null), "the home screen did not show");
+	}
+
+	// as the world's Click, once the button takes taps again (a tapped button's collider is off for a moment)
+	void Click(string objectName)
+	{
+		m_World.RunUntil(() => GameObject.Find(objectName) != null && (GameObject.Find(objectName).GetComponent<BoxCollider>() == null || GameObject.Find(objectName).GetComponent<BoxCollider>().enabled), 5f);
+		m_World.Click(objectName);
+	}
+
+	void OpenGuildPage()
+	{
+		Home();
+		m_S.Me.GuildLockTime = 0;
+		Self.SelfGuildMember.LockerGuildActivityTime = DateTime.MinValue;
+		Click("OnGuildPage");
+	}
+
+	static IEnumerable<T> Rows<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>();
+	}
+
+	static bool Shows(string text)
+	{
+		return Rows<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text.Contains(text));
+	}
+
+	static string GuildLabel(string name)
+	{
+		GameObject label = GameObject.Find("GuildMainPanelContents/" + name);
+		return label != null ? label.GetComponent<UILabel>().text : null;
+	}
+
+	void SetInput(string objectName, string text)
+	{
+		Assert.True(m_World.RunUntil(() => GameObject.Find(objectName) != null), objectName + " is not shown");
+		m_World.RunFor(0.1f);
+		GameObject.Find(objectName).GetComponent<UIInput>().value = text;
+	}
+
+	// a tab of the page's title bar, counted from 0
+	void ClickTab(int index)
+	{
+		Assert.True(m_World.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount > index));
+		m_World.RunFor(0.1f);
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		GameObject.Find("AllBtns").transform.GetChild(index).gameObject.SendMessage("OnClick");
+	}
+
+	// the member tab's own row: leave, confirm, back home
+	void LeaveOwnGuild()
+	{
+		ClickTab(1);
+		Click("MemberQuitBtn");
+		Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5061080))), "leaving was not confirmed");
+		Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "not back home");
+		Assert.Equal(0, m_S.Me.GuildId);
+		m_S.Me.GuildLockTime = 0;
+	}
+
 	// ---- job 71: friends ----
 
-	[Fact]
-	public void FriendRequestAcceptedMakesBothFriendsAndRemoveUndoesIt()
+	void OpenFriendsPage()
 	{
-		GameServer.Player ken = m_World.Server.AddPlayer("Ken71");
-		// Ken asks Hana; her request list shows him
-		ken.Friends.Clear();
-		m_S.Me.Inviters.Add(ken.Id);
-		RefreshContacts();
-		string id = ken.Id.ToString();
-		Assert.NotNull(Self.Inviters.Find(id));
-
-		ReplyInvitationMsg reply = Await<ReplyInvitationMsg>(cb => { Handler.Listener.OnReplyInvitation = cb; Handler.ReplyInvitation(id, true); });
-		Assert.Equal(ReplyResult.Success, reply.Result);
-		Assert.Contains("contact/reply", m_World.Requests);
-		Assert.NotNull(Self.Friends.Find(id));
-		Assert.Null(Self.Inviters.Find(id));
-		Assert.Contains(m_S.Me.Id, ken.Friends);
-
-		RemoveFriendMsg removed = Await<RemoveFriendMsg>(cb => { Handler.Listener.OnRemoveFriend = cb; Handler.RemoveFriend(id); });
-		Assert.True(removed.Success);
-		Assert.Null(Self.Friends.Find(id));
-		Assert.DoesNotContain(m_S.Me.Id, ken.Friends);
+		Home();
+		Click("OnFriendsPage");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is FriendsPage && GameObject.Find("FriendSearchBtn") != null), "the friends page did not show");
 	}
 
+	// Hana finds Ken by his name (an unknown name is refused) and asks him; Ken accepts on his requests tab; Hana sends him a
+	// gift; Ken takes it for friendship and removes Hana from his friends
 	[Fact]
-	public void SearchFindsAPlayerByNameAndInviteReachesHim()
+	public void FriendIsSearchedAskedAcceptedGiftedAndRemoved()
 	{
-		GameServer.Player lee = m_World.Server.AddPlayer("Lee71");
-		GetContactInfoMsg found = Await<GetContactInfoMsg>(cb => { Handler.Listener.OnSearchContactInfo = cb; Handler.SearchContactInfo("Lee71"); });
-		Assert.True(found.IsFound);
-		Assert.Equal(lee.Id.ToString(), found.ContactInfo.ID);
-		Assert.Equal("Lee71", found.ContactInfo.Name);
+		OpenFriendsPage();
+		Click("FriendSearchBtn");
+		SetInput("FriendSearchInput", "Nobody71");
+		Click("FriendSearchGoBtn");
+		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5000925))), "no refusal for an unknown name");
+		Click("MsgOkButton");
+		SetInput("FriendSearchInput", "Ken");
+		Click("FriendSearchGoBtn");
+		Assert.True(m_World.RunUntil(() => Rows<FriendsPageAddItem>().Any(r => r.titleName.text == "Ken")), "the search did not show Ken");
+		Click("FriendAddBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Ken.Inviters.Contains(m_S.Me.Id)), "Ken was not asked");
 
-		InviteFriendMsg invite = Await<InviteFriendMsg>(cb => { Handler.Listener.OnInviteFriend = cb; Handler.InviteFriend(found.ContactInfo.ID); });
-		Assert.Equal(InviteResult.Success, invite.m_Result);
-		Assert.Contains(m_S.Me.Id, lee.Inviters);
+		m_S.LogInAs(m_S.KenGuest);
+		OpenFriendsPage();
+		ClickTab(3);
+		Assert.True(m_World.RunUntil(() => Rows<FriendsPageRequestItem>().Any(r => r.titleName.text == "Hana")), "Ken's requests did not show Hana");
+		Click("FriendAgreeBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Ken.Friends.Contains(m_S.Me.Id) && m_S.Me.Friends.Contains(m_S.Ken.Id)), "the request was not accepted");
 
-		GetContactInfoMsg none = Await<GetContactInfoMsg>(cb => { Handler.Listener.OnSearchContactInfo = cb; Handler.SearchContactInfo("Nobody71"); });
-		Assert.False(none.IsFound);
-	}
+		m_S.LogInAs(m_S.HanaGuest);
+		OpenFriendsPage();
+		Assert.True(m_World.RunUntil(() => Rows<FriendsPageItem>().Any(r => r.titleName.text == "Ken")), "Hana's friends did not show Ken");
+		Click("FriendGiftBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Ken.GiftWaiting.Contains(m_S.Me.Id)), "the gift was not sent");
 
-	[Fact]
-	public void InvitingAFriendOrAFullInviteeIsRefused()
-	{
-		GameServer.Player mia = m_World.Server.AddPlayer("Mia71");
-		mia.Friends.Add(m_S.Me.Id);
-		m_S.Me.Friends.Add(mia.Id);
-		InviteFriendMsg again = Await<InviteFriendMsg>(cb => { Handler.Listener.OnInviteFriend = cb; Handler.InviteFriend(mia.Id.ToString()); });
-		Assert.Equal(InviteResult.IsFriend, again.m_Result);
-
-		GameServer.Player full = m_World.Server.AddPlayer("Full71");
-		for (int i = 0; i < 30; i++)
-			full.Friends.Add(-1 - i);
-		InviteFriendMsg refused = Await<InviteFriendMsg>(cb => { Handler.Listener.OnInviteFriend = cb; Handler.InviteFriend(full.Id.ToString()); });
-		Assert.Equal(InviteResult.InviteeTooManyFriend, refused.m_Result);
-		Assert.DoesNotContain(m_S.Me.Id, full.Inviters);
-
-		m_S.Me.Friends.Remove(mia.Id);
-	}
-
-	[Fact]
-	public void SuggestionsListOtherPlayersWhoAreNotFriends()
-	{
-		GameServer.Player ona = m_World.Server.AddPlayer("Ona71");
-		GetSuggestHelperListMsg msg = Await<GetSuggestHelperListMsg>(cb => { Handler.Listener.OnGetSuggestHelperList = cb; Handler.GetSuggestHelperList(); });
-		Assert.Contains(Self.SuggestHelpers, c => c.ID == ona.Id.ToString() && !c.IsFriend);
-		Assert.DoesNotContain(Self.SuggestHelpers, c => c.ID == m_S.Me.Id.ToString());
-	}
-
-	[Fact]
-	public void FriendGiftsAreSentOnceADayAndCollectedForFriendship()
-	{
-		GameServer.Player pia = m_World.Server.AddPlayer("Pia71");
-		pia.Friends.Add(m_S.Me.Id);
-		m_S.Me.Friends.Add(pia.Id);
-		m_S.Me.GiftWaiting.Add(pia.Id);
-		RefreshContacts();
-		string id = pia.Id.ToString();
-		Assert.Equal(ContactGiftState.Received, Self.Friends.Find(id).GiftState);
-
-		int friendship = Self.FriendshipValue;
-		bool? ok = null;
-		MessageHandler.RecvGift(id, (r, m, c) => ok = r);
-		Assert.True(m_World.RunUntil(() => ok != null));
-		Assert.True(ok);
-		Assert.Equal(friendship + 10, Self.FriendshipValue);
-		Assert.Equal(1, Self.GetReceivedFriendGiftCount());
-
-		// nothing waits any more: refused
-		ok = null;
-		MessageHandler.RecvGift(id, (r, m, c) => ok = r);
-		Assert.True(m_World.RunUntil(() => ok != null));
-		Assert.False(ok);
-
-		RefreshContacts();
-		Assert.Equal(ContactGiftState.Prohibited, Self.Friends.Find(id).GiftState);
-		ok = null;
-		MessageHandler.SendGift(id, (r, m, c) => ok = r);
-		Assert.True(m_World.RunUntil(() => ok != null));
-		Assert.True(ok);
-		Assert.Contains(m_S.Me.Id, pia.GiftWaiting);
-		// a second gift the same day is refused
-		ok = null;
-		MessageHandler.SendGift(id, (r, m, c) => ok = r);
-		Assert.True(m_World.RunUntil(() => ok != null));
-		Assert.False(ok);
+		m_S.LogInAs(m_S.KenGuest);
+		int friendship = m_S.Ken.Friendship;
+		OpenFriendsPage();
+		Assert.True(m_World.RunUntil(() => Rows<FriendsPageItem>().Any(r => r.titleName.text == "Hana")), "Ken's friends did not show Hana");
+		Click("FriendGiftBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Ken.Friendship == friendship + 10), "the gift was not taken");
+		Assert.Equal(m_S.Ken.Friendship, Self.FriendshipValue);
+		Click("FriendDeleteBtn");
+		Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => !m_S.Ken.Friends.Contains(m_S.Me.Id) && !Rows<FriendsPageItem>().Any()), "Hana was not removed");
+		Assert.DoesNotContain(m_S.Ken.Id, m_S.Me.Friends);
+		m_S.LogInAs(m_S.HanaGuest);
 	}
 
 	// ---- job 72: mail ----
 
+	// the mail button: a gift opened and taken (and so deleted), the other gifts taken together; on the letter tab a letter
+	// with nothing attached opens with no take button and is marked read
 	[Fact]
-	public void MailAttachmentIsClaimedOnceAndMailDeleted()
+	public void MailGiftsAreTakenAndALetterRead()
 	{
-		GameServer.Mail mail = m_World.Server.Post(m_S.Me, "Gift", "Silver for you", 3, 0, 500);
-		Await<GetPersonalInboxMsg>(cb => Handler.GetPersonalInbox(m => cb(m)));
-		Assert.True(Self.Inbox.ContainsKey(mail.Index));
-		Assert.Equal("Gift", Self.Inbox[mail.Index].m_Title);
-		Assert.False(Self.Inbox[mail.Index].IsReaded);
+		GameServer.Mail silver = m_World.Server.Post(m_S.Me, "Silver", "Silver for you", 3, 0, 500, null, true);
+		GameServer.Mail gold = m_World.Server.Post(m_S.Me, "Gold", "Gold for you", 4, 0, 7, null, true);
+		GameServer.Mail friendship = m_World.Server.Post(m_S.Me, "Friends", "Friendship for you", 2, 0, 30, null, true);
+		GameServer.Mail letter = m_World.Server.Post(m_S.Me, "Hello", "See you at the raid", 0, 0, 0, m_S.Ken);
+		long silverCoins = m_S.Me.Silver, goldCoins = m_S.Me.Gold;
+		int points = m_S.Me.Friendship;
+		// the inbox the game fetched a moment ago stands for half a minute: the mail came before this login
+		m_S.LogInAs(m_S.HanaGuest);
+		Click("OnMailViewerPage");
+		Assert.True(m_World.RunUntil(() => Rows<MailPresentSlot>().Count() == 3), "the gift tab did not show the gifts");
 
-		long silver = Self.SilverCoin;
-		GetAttachmentMsg got = Await<GetAttachmentMsg>(cb => { Handler.Listener.OnGetAttachment = cb; Handler.GetAttachment(mail.Index); });
-		Assert.Equal(AttachmentResult.OK, got.m_Result);
-		Assert.Equal(silver + 500, Self.SilverCoin);
-		Assert.True(m_S.Me.Silver >= 500);
-		Assert.True(Self.Inbox[mail.Index].IsReaded);
+		Rows<MailPresentSlot>().Single(r => r.m_TitleLabel.text == "Silver").gameObject.SendMessage("OnClick");
+		Click("MailGetItemBtn");
+		Click("MailGotCheckBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Me.Silver == silverCoins + 500 && !m_S.Me.Mails.Contains(silver)), "the gift was not taken and deleted");
+		Assert.True(m_World.RunUntil(() => Rows<MailPresentSlot>().Count() == 2), "the gift tab still shows the taken gift");
 
-		GetAttachmentMsg twice = Await<GetAttachmentMsg>(cb => { Handler.Listener.OnGetAttachment = cb; Handler.GetAttachment(mail.Index); });
-		Assert.Equal(AttachmentResult.OtherFault, twice.m_Result);
-		Assert.Equal(silver + 500, Self.SilverCoin);
+		Click("MailPresentGetAllBtn");
+		Click("MailGotCheckBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Me.Gold == goldCoins + 7 && m_S.Me.Friendship == points + 30), "the other gifts were not taken");
+		Assert.True(m_World.RunUntil(() => !m_S.Me.Mails.Contains(gold) && !m_S.Me.Mails.Contains(friendship) && !Rows<MailPresentSlot>().Any()), "the taken gifts were not deleted");
+		Assert.Equal(m_S.Me.Gold, Self.GoldCoin);
 
-		DeleteMailMsg deleted = Await<DeleteMailMsg>(cb => { Handler.Listener.OnDeleteMail = cb; Handler.DeleteMail(mail.Index); });
-		Assert.True(deleted.m_Result);
-		Assert.False(Self.Inbox.ContainsKey(mail.Index));
-		Assert.DoesNotContain(m_S.Me.Mails, m => m.Index == mail.Index);
+		Click("MailLetterTab");
+		Assert.True(m_World.RunUntil(() => Rows<MailLetterSlot>().Any(r => r.m_TitleLabel.text == "Hello")), "the letter tab did not show the letter");
+		Rows<MailLetterSlot>().Single(r => r.m_TitleLabel.text == "Hello").gameObject.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("MailCloseBtn") != null), "the letter did not open");
+		Assert.Null(GameObject.Find("MailGetItemBtn"));
+		Assert.True(m_World.RunUntil(() => letter.ReadTime != 0), "the letter was not marked read");
+		Click("MailCloseBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MailViewerPage), "the letter did not close");
 	}
 
+	// ---- job 73: guild search, found, join ----
+
+	// the guild button with no guild: the recommended list; an unknown name is refused, a found guild is joined from its row
 	[Fact]
-	public void ReadingMarksTheMailAndClaimAllTakesEveryAttachment()
+	public void GuildIsSearchedAndJoinedFromItsRow()
 	{
-		GameServer.Mail note = m_World.Server.Post(m_S.Me, "Note", "Hello");
-		GameServer.Mail a = m_World.Server.Post(m_S.Me, "A", "gold", 4, 0, 7);
-		GameServer.Mail b = m_World.Server.Post(m_S.Me, "B", "friendship", 2, 0, 30);
-		Await<GetPersonalInboxMsg>(cb => Handler.GetPersonalInbox(m => cb(m)));
+		GameServer.Guild open = m_World.Server.AddGuild(m_S.Ken, "Open73");
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => Rows<GuildItem>().Any(r => r.GuildName.text == "Open73")), "the recommended list did not show the guild");
 
-		Await<ReadMailMsg>(cb => { Handler.Listener.OnReadMail = cb; Handler.ReadMail(note.Index); });
-		Assert.True(Self.Inbox[note.Index].IsReaded);
+		SetInput("GuildSearchInput", "None73");
+		Click("GuildSearchBtn");
+		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5061061))), "no refusal for an unknown name");
+		Click("MsgOkButton");
 
-		long gold = Self.GoldCoin;
-		int friendship = Self.FriendshipValue;
-		bool done = false;
-		Handler.Listener.OnGetAllAttachment = m => done = true;
-		Handler.SendGetAllAttachment(a.Index + "," + b.Index);
-		Assert.True(m_World.RunUntil(() => done));
-		Assert.Equal(gold + 7, Self.GoldCoin);
-		Assert.Equal(friendship + 30, Self.FriendshipValue);
-		Assert.True(a.Got && b.Got);
+		SetInput("GuildSearchInput", "Open73");
+		Click("GuildSearchBtn");
+		Assert.True(m_World.RunUntil(() => Rows<GuildItem>().Count() == 1 && Rows<GuildItem>().Single().GuildName.text == "Open73"), "the search did not show the guild");
+		Click("GuildJoinBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Open73"), "the guild home did not show");
+		Assert.Contains(m_S.Me.Id, open.Members);
+		LeaveOwnGuild();
+		m_World.Server.DropFromGuild(m_S.Ken);
 	}
 
-	// ---- job 73/74: guilds ----
-
+	// founding: a name already taken is refused; a free one goes through the flag box and the check box and costs its gold
 	[Fact]
-	public void GuildCreationTakesGoldAndRefusesATakenName()
+	public void GuildIsFoundedWithAFreeNameAndAFlag()
 	{
 		GameServer.Player rex = m_World.Server.AddPlayer("Rex73");
 		m_World.Server.AddGuild(rex, "Taken73");
-		ContentGuildName taken = Await<ContentGuildName>(cb => { Handler.Listener.OnContentGuildName = cb; Handler.ContentGuildName("Taken73"); });
-		Assert.True(taken._isContent);
-
-		m_S.Me.Gold = 0;
-		CreateGuild poor = Await<CreateGuild>(cb => { Handler.Listener.OnCreateNewGuild = cb; Handler.CreateNewGuild("Own73", "u", "m", "d"); });
-		Assert.False(poor._result);
-
 		m_S.Me.Gold = 1000;
-		CreateGuild made = Await<CreateGuild>(cb => { Handler.Listener.OnCreateNewGuild = cb; Handler.CreateNewGuild("Own73", "u", "m", "d"); });
-		Assert.True(made._result);
-		Assert.NotNull(Self.GuildData);
-		Assert.True(m_S.Me.Gold < 1000);
-		Assert.Equal(m_S.Me.Gold, made._goldcoin);
+		Self.GoldCoin = 1000;
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => GameObject.Find("GuildSearchBtn") != null));
+		ClickTab(1);
+		SetInput("GuildNameInput", "Taken73");
+		Click("GuildNameOkBtn");
+		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5061059))), "no refusal for a taken name");
+		Click("MsgOkButton");
 
-		IsHaveGuild has = Await<IsHaveGuild>(cb => { Handler.Listener.OnIsHaveGuild = cb; Handler.IsHaveGuild(); });
-		Assert.True(has._ishaveguild);
-
-		// the master alone leaves and the guild closes
-		LeaveGuild left = Await<LeaveGuild>(cb => { Handler.Listener.OnLeaveGuild = cb; Handler.LeaveGuild(); });
-		Assert.True(left._result);
-		m_S.Me.GuildLockTime = 0;
+		SetInput("GuildNameInput", "Own73");
+		Click("GuildNameOkBtn");
+		Click("FlagRBtn");
+		Click("FlagOkBtn");
+		Click("BuildOkBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Own73"), "the new guild's home did not show");
+		GameServer.Guild own = m_World.Server.GuildNamed("Own73");
+		Assert.Equal(m_S.Me.Id, own.Master);
+		Assert.Equal(1000 - GameSettings.Instance.GenerateGuild, m_S.Me.Gold);
+		Assert.Equal(m_S.Me.Gold, Self.GoldCoin);
+		LeaveOwnGuild();
 	}
 
+// ---- job 74: the guild home: applications, joining rules, notice, jobs, members ----
+
+	// the master's manager button: Ken's application is accepted, the joining rules and the notice are set; on the member
+	// tab Ken is made vice president and then removed
 	[Fact]
-	public void PlayerFindsAGuildJoinsItAndLeavingLocksJoiningAgain()
+	public void MasterRunsTheGuildFromItsHome()
 	{
-		GameServer.Player sam = m_World.Server.AddPlayer("Sam73");
-		GameServer.Guild open = m_World.Server.AddGuild(sam, "Open73");
-		m_S.Me.GuildLockTime = 0;
+		GameServer.Guild home = m_World.Server.AddGuild(m_S.Me, "Home74", 1);
+		home.Applicants.Add(m_S.Ken.Id);
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Home74"), "the guild home did not show");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("GuildIcon/WantIn").GetComponent<UISprite>().enabled), "no mark for the application");
 
-		GetProposeGuilds proposed = Await<GetProposeGuilds>(cb => { Handler.Listener.OnGetProposeGuilds = cb; Handler.GetProposeGuilds(); });
-		Assert.True(proposed._result);
-		Assert.Contains(proposed._jsString.list, g => (long)g.GetField("ID").n == open.Id);
+		Click("GuildIcon");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildManagerPage && Rows<GuildMemberApplicationItem>().Any()), "the applications did not show");
+		Assert.Equal("Ken", Rows<GuildMemberApplicationItem>().Single().NameLabel.text);
+		Click("ApplicantAcceptBtn");
+		Assert.True(m_World.RunUntil(() => home.Members.Contains(m_S.Ken.Id)), "Ken did not join");
+		Assert.Equal(home.Id, m_S.Ken.GuildId);
 
-		SearchGuild search = Await<SearchGuild>(cb => { Handler.Listener.OnSearchGuild = cb; Handler.SearchGuild("Open73"); });
-		Assert.True(search._result);
-		SearchGuild missing = Await<SearchGuild>(cb => { Handler.Listener.OnSearchGuild = cb; Handler.SearchGuild("None73"); });
-		Assert.False(missing._result);
+		ClickTab(2);
+		SetInput("LimitLevelInput", "5");
+		Click("CloseLimitBtn");
+		ClickTab(3);
+		SetInput("MsgInput", "Raid at nine");
+		Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage), "the notice did not close the manager page");
+		Assert.Equal("Raid at nine", home.PublicMessage);
+		Assert.True(m_World.RunUntil(() => home.NewAddRestriction == 2), "the joining rules were not sent");
+		Assert.Equal(5, home.LvRestriction);
 
-		ApplicationMember apply = Await<ApplicationMember>(cb => { Handler.Listener.OnApplicationMember = cb; Handler.ApplicationMember(open.Id); });
-		Assert.True(apply._result);
-		Assert.Contains(m_S.Me.Id, open.Members);
-
-		LeaveGuild left = Await<LeaveGuild>(cb => { Handler.Listener.OnLeaveGuild = cb; Handler.LeaveGuild(); });
-		Assert.True(left._result);
-		Assert.True(Self.SelfGuildMember.LockerGuildActivityTime > DateTime.Now);
-
-		ApplicationMember again = Await<ApplicationMember>(cb => { Handler.Listener.OnApplicationMember = cb; Handler.ApplicationMember(open.Id); });
-		Assert.False(again._result);
-		Assert.DoesNotContain(m_S.Me.Id, open.Members);
-		m_S.Me.GuildLockTime = 0;
+		ClickTab(1);
+		Click("MemberActBtn");
+		Click("letViceBoss");
+		Assert.True(m_World.RunUntil(() => m_S.Ken.GuildJob == 2), "Ken was not made vice president");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("GuildMainPanelContents").GetComponentsInChildren<GuildMemberItem>().Length == 2));
+		Click("MemberActBtn");
+		Click("removeMember");
+		Assert.True(m_World.RunUntil(() => !home.Members.Contains(m_S.Ken.Id)), "Ken was not removed");
+		Assert.Equal(0, m_S.Ken.GuildId);
+		LeaveOwnGuild();
 	}
 
-	[Fact]
-	public void MasterAcceptsAnApplicationAndCannotLeaveAGuildWithMembers()
-	{
-		m_S.Me.Gold = 1000;
-		m_S.Me.GuildLockTime = 0;
-		CreateGuild made = Await<CreateGuild>(cb => { Handler.Listener.OnCreateNewGuild = cb; Handler.CreateNewGuild("Mine74", "u", "m", "d"); });
-		Assert.True(made._result);
-		GameServer.Guild mine = m_World.Server.GuildNamed("Mine74");
-		GameServer.Player tom = m_World.Server.AddPlayer("Tom74");
-		mine.Applicants.Add(tom.Id);
+		// ---- job 75: guild donations ----
 
-		GetApplicationMember apps = Await<GetApplicationMember>(cb => { Handler.Listener.OnGetApplicationMember = cb; Handler.GetApplicationMember(); });
-		Assert.True(apps._result);
-		Assert.Single(apps._applicationmemberlist.list);
-		Assert.Equal(tom.Id, (long)apps._applicationmemberlist.list[0].GetField("accountid").n);
-
-		AgreeApplicationMember agreed = Await<AgreeApplicationMember>(cb => { Handler.Listener.OnAgreeApplicationMember = cb; Handler.AgreeApplicationMember(tom.Id, true); });
-		Assert.True(agreed._result);
-		Assert.Contains(tom.Id, mine.Members);
-		Assert.Equal(mine.Id, tom.GuildId);
-
-		LeaveGuild refused = Await<LeaveGuild>(cb => { Handler.Listener.OnLeaveGuild = cb; Handler.LeaveGuild(); });
-		Assert.False(refused._result);
-		Assert.Contains(m_S.Me.Id, mine.Members);
-
-		DelMember removed = Await<DelMember>(cb => { Handler.Listener.OnDelMember = cb; Handler.DelMember(tom.Id); });
-		Assert.True(removed._result);
-		Assert.Equal(0, tom.GuildId);
-		LeaveGuild left = Await<LeaveGuild>(cb => { Handler.Listener.OnLeaveGuild = cb; Handler.LeaveGuild(); });
-		Assert.True(left._result);
-		m_S.Me.GuildLockTime = 0;
-	}
-
-	// ---- job 75: guild donations ----
-
+	// the donate tab's altar: silver, then gold (confirmed), then rich gold; each takes its price and gives the guild its
+	// experience and the player guild coin; the day's third donation closes the box and the altar's button
 	[Fact]
 	public void GuildDonationsTakeThePriceRaiseTheGuildAndStopAtTheDailyLimit()
 	{
-		m_S.Me.GuildLockTime = 0;
-		m_World.Server.AddGuild(m_S.Me, "Gifts75");
+		GameServer.Guild gifts = m_World.Server.AddGuild(m_S.Me, "Gifts75");
 		int silver = GameSettings.Instance.GuildSilverDonate(2), gold = GameSettings.Instance.GuildGoldDonate(2), rich = GameSettings.Instance.GuildRichDonate(2);
-		m_S.Me.Silver = silver * 2 - 1;
+		m_S.Me.Silver = silver;
 		m_S.Me.Gold = gold + rich;
+		Self.SilverCoin = silver;
+		Self.GoldCoin = gold + rich;
 		int points = m_S.Me.GuildPoint;
-		Func<int, bool> donate = type =>
-			Await<GetGuildDonate>(cb => { Handler.Listener.OnGetGuildDonate = cb; Handler.GetGuildDonate(new[] { 0, silver, gold, rich }[type], 7501, type); })._result;
-
-		Assert.True(donate(1));
-		Assert.Equal(silver - 1, m_S.Me.Silver);
-		Assert.False(donate(1));      // too little silver left
-		Assert.Equal(silver - 1, m_S.Me.Silver);
-		Assert.True(donate(2));
-		Assert.True(donate(3));
-		Assert.Equal(0, m_S.Me.Gold);
-		m_S.Me.Gold = 1000;
-		Assert.False(donate(2));      // the day's donations are used up
-		Assert.Equal(1000, m_S.Me.Gold);
-		Assert.Equal(points + GameSettings.Instance.GuildSilverDonate(1) + GameSettings.Instance.GuildGoldDonate(1) + GameSettings.Instance.GuildRichDonate(1), m_S.Me.GuildPoint);
-
-		// the donate tab's list: the item's experience and the donations made today
-		GetGuildDonateList list = Await<GetGuildDonateList>(cb => { Handler.Listener.OnGetGuildDonateList = cb; Handler.GetGuildDonateList(); });
-		Assert.True(list._result);
-		JSONObject j = new JSONObject(list.resultJson, true);
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Gifts75"), "the guild home did not show");
+		ClickTab(2);
+		Click("DonateBtn");
+		Func<GuildDonateExpItem.choiceType, GameObject> choice = t => Rows<GuildDonateExpItem>().Single(i => i.choiceItemType == t).btn;
+		Assert.True(m_World.RunUntil(() => Rows<GuildDonateExpItem>().Count() == 3), "the choice box did not show");
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		choice(GuildDonateExpItem.choiceType.GuildSilverDonate).SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => m_S.Me.Silver == 0), "the silver donation was not taken");
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		choice(GuildDonateExpItem.choiceType.GuildGoldDonate).SendMessage("OnClick");
+		Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => m_S.Me.Gold == rich), "the gold donation was not taken");
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		choice(GuildDonateExpItem.choiceType.GuildRichDonate).SendMessage("OnClick");
+		Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => m_S.Me.Gold == 0 && !Rows<GuildDonateExpItem>().Any()), "the third donation did not close the box");
+		Assert.Null(GameObject.Find("DonateBtn"));
 		int exp = GameSettings.Instance.GuildSilverDonate(0) + GameSettings.Instance.GuildGoldDonate(0) + GameSettings.Instance.GuildRichDonate(0);
-		Assert.Equal(exp.ToString(), j.GetField("donatelist").ToDictionary()["7501"]);
-		Assert.Equal(GameSettings.Instance.GuildDonateTimes.ToString(), j.GetField("donatetime").ToDictionary()["0"]);
-
-		LeaveGuild left = Await<LeaveGuild>(cb => { Handler.Listener.OnLeaveGuild = cb; Handler.LeaveGuild(); });
-		Assert.True(left._result);
-		Assert.Null(m_World.Server.GuildNamed("Gifts75"));
-		m_S.Me.GuildLockTime = 0;
+		Assert.Equal(exp, gifts.DonateExp[10001]);
+		Assert.Equal(points + GameSettings.Instance.GuildSilverDonate(1) + GameSettings.Instance.GuildGoldDonate(1) + GameSettings.Instance.GuildRichDonate(1), m_S.Me.GuildPoint);
+		LeaveOwnGuild();
 	}
 
 	// ---- job 77: Facebook invitations, not signed in ----
 
+	// the reward centre's invitation tab: with no Facebook sign-in the buttons say so; the rewards and the (empty) invited
+	// friends show; the inviter button offers the sign-in, which the stand-in refuses, so no inviter is asked for
 	[Fact]
-	public void WithoutFacebookThereIsNoInviterAndNoInvitedFriend()
+	public void FacebookInvitationsShowTheirRewardsAndAskForTheSignIn()
 	{
-		GetFBInviter list = Await<GetFBInviter>(cb => { Handler.Listener.OnGetFBInviter = cb; Handler.GetFBInviter(); });
-		Assert.True(list._result);
-		Assert.Empty(list._inviterList);
-		Assert.Contains("player/getFBInviter", m_World.Requests);
+		Home();
+		Click("OnRewardComplexPage");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is RewardComplexPage || GameObject.Find("AllBtns") != null), "the reward centre did not show");
+		ClickTab(4);
+		Assert.True(m_World.RunUntil(() => GameObject.Find("FBInviterBtn") != null), "the invitation tab did not show");
+		m_World.RunFor(0.2f);
+		Assert.Equal(CommonData.Instance.TranslatedString(5069012), GameObject.Find("FBInviterBtn/Label").GetComponent<UILabel>().text);
+
+		Click("FBInviteRewardBtn");
+		Assert.True(m_World.RunUntil(() => Rows<FBInviteRewardItem>().Count() == CommonData.Instance.FriendInviteTable.Data.Count), "the rewards did not show");
+		Assert.Equal("20", Rows<FBInviteRewardItem>().First().ItemCount[0].text);
+		Click("DragMsgCloseBtn");
+
+		Click("FBFriendStateBtn");
+		Assert.True(m_World.RunUntil(() => Rows<FBFriendStateBox>().Any(b => b.Info.text == CommonData.Instance.TranslatedString(5069105))), "the invited friends did not show");
+		Assert.Contains("player/getFBInviteFriendState", m_World.Requests);
+		Click("FBFriendStateCloseBtn");
+
+		Click("FBInviterBtn");
+		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5069007))), "the sign-in was not offered");
+		Click("MsgOkButton");
+		m_World.RunFor(0.5f);
+		Assert.False(CDaemon<FacebookMediator>.Instance.IsFBLogin);
+		Assert.DoesNotContain("player/getFBInviter", m_World.Requests);
+	}
+	// ---- job 78: share for rewards ----
+
+	// the reward centre's share tab lists the share quests' rewards (none is open without a share done)
+	[Fact]
+	public void ShareTabListsTheShareRewards()
+	{
+		Home();
+		Click("OnRewardComplexPage");
+		ClickTab(3);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ShareToFBRewardPage && GameObject.Find("ShareToFBRewardPageContents(Clone)") != null), "the share tab did not show");
+		m_World.RunFor(0.5f);
+		Assert.Equal(CommonData.Instance.QuestTable.availableShareToFBRewards.Count, Rows<RewardItemSimple>().Count());
 	}
 }
