@@ -7,7 +7,7 @@ using Xunit;
 public class BattleJobsTests : IClassFixture<LevelWorld>
 {
 	// stage 5002: two monsters 5001 (Enemy group 5002), 120 silver, drops card 200101
-	const int Group = 50, OneEnemy = 5001, TwoEnemies = 5002, Money = 120, DropCard = 200101;
+	const int OneEnemy = 5001, TwoEnemies = 5002, Money = 120, DropCard = 200101;
 	readonly LevelWorld m_Fixture;
 	GameWorld World { get { return m_Fixture.World; } }
 
@@ -16,23 +16,39 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		m_Fixture = fixture;
 	}
 
-	// What the stage page's start does (RaidsPage.EnterBattleEvent -> Main.EnterBattle), up to the fight.
+	// The stage's start from its page: the home screen's battle button, the stage on the map, its start
+	// (RaidsPage.EnterBattleEvent -> Main.EnterBattle, level/enterLevel), up to the fight.
 	TELRIRELMainController EnterLevel(int levelId)
 	{
 		m_Fixture.Player.Stamina = 30;
-		// the stage before it cleared (the server lets a stage be entered only then)
-		if (levelId > OneEnemy)
-			m_Fixture.Player.LevelRecords[levelId - 1] = new[] { 1, 3 };
-		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && Main.Instance != null), "not in the MainPage");
-		Main main = Main.Instance;
-		main.CurrentLevelGroup = new LevelGroup { Info = CommonData.Instance.LevelGroupTable.GetInfo(Group), Status = LevelStatus.Enabled };
-		main.CurrentLevel = new Level { Info = CommonData.Instance.LevelTable.FindLevelInfo(levelId), Status = LevelStatus.Enabled };
-		main.CurrentGroupID = PlayerData.Instance.CurrentGroupID;
-		main.CurrentGroup = PlayerData.Instance.CardGroupDataList[main.CurrentGroupID];
-		main.EnterBattle();
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 20f), "not in the MainPage");
+		World.Click("OnBattleRoundPage");
+		BattlePageItem stage = null;
+		Assert.True(World.RunUntil(() => (stage = Object.FindObjectsOfType<BattlePageItem>().FirstOrDefault(i => i.Level.m_ID == levelId)) != null), "the stage is not on the map");
+		EngineLoop.RunFrames(2);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		stage.button.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage), "the stage page did not show");
+		World.Click("Button_Image");
+		// a team of fewer than three asks first
+		if (World.RunUntil(() => GameObject.Find("MsgOkButton") != null, 2f))
+			World.Click("MsgOkButton");
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage" && TELRIRELFightingState.Instance != null
 			&& TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing, 30f), "the fight did not start");
 		return TELRIRELMainController.Instance;
+	}
+
+	// The first stage cleared on the server, then out and in again: the map opens the second stage.
+	void FirstStageCleared()
+	{
+		if (PlayerData.Instance.IsLevelClear(OneEnemy))
+			return;
+		m_Fixture.Player.LevelRecords[OneEnemy] = new[] { 1, 3 };
+		GameApp.Instance.BackToLogin();
+		Assert.True(World.RunUntil(() => World.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
+		World.Type("sendmsg StartPagePanelContents OnBtnClicked");
+		World.Click("EnterBtn");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "the game did not show again");
 	}
 
 	static CharacterAttribute[] Enemies()
@@ -43,6 +59,7 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 	[Fact]
 	public void AStageIsFoughtWithTheHudButtonsAndItsRewardsComeHome()
 	{
+		FirstStageCleared();
 		long silver = PlayerData.Instance.SilverCoin, exp = PlayerData.Instance.Exp;
 		int cards = PlayerData.Instance.CardAlbum.Count;
 		TELRIRELMainController battle = EnterLevel(TwoEnemies);
