@@ -55,7 +55,14 @@ namespace GameServer
 				{
 					break;
 				}
-				server.Handle(ctx);
+				try
+				{
+					server.Handle(ctx);
+				}
+				catch (Exception e) when (e is HttpListenerException || e is InvalidOperationException || e is IOException)
+				{
+					// the client went away before its reply was written
+				}
 			}
 		}
 	}
