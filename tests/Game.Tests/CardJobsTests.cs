@@ -224,6 +224,24 @@ public class CardJobsTests : IClassFixture<CardWorld>
 		Assert.Contains(Self.CardAlbum.Values, c => c.InfoID == Archer);
 	}
 
+	[Fact]
+	public void TooFewFragmentsOpenTheirDropGuide()
+	{
+		// the spearman's fragments: fewer than the 10 a summon takes
+		int held = Self.fragment[290102], requestsBefore = World.Requests.Count;
+		AtMainPage();
+		World.Click("OnContingentPage");
+		PressTile(290102);
+		Assert.True(World.RunUntil(() => World.TopPage is DropGuidePage && GameObject.Find("DropGuideContent(Clone)") != null), "the drop guide did not show");
+		Assert.True(World.RunUntil(() => GameObject.Find("DropGuideContent(Clone)/EXPStatus").GetComponent<UILabel>().text == "(" + held + "/10)"), "the fragments held and needed are not shown: " + GameObject.Find("DropGuideContent(Clone)/EXPStatus").GetComponent<UILabel>().text);
+		Assert.DoesNotContain("card/fragment_summon", World.Requests.Skip(requestsBefore));
+		// leave: back to the team page
+		World.Click("LeaveBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is ContingentPage), "the team page did not come back");
+		World.Click("LeftBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is MainPage), "the home page did not come back");
+	}
+
 	void PressTile(int infoId)
 	{
 		Assert.True(World.RunUntil(() => Tiles().Any(t => t.showCard != null && t.showCard.InfoID == infoId)), infoId + " has no tile");
@@ -343,7 +361,11 @@ public class CardJobsTests : IClassFixture<CardWorld>
 		AtMainPage();
 		World.Click("OnContingentPage");
 		// a tap on a team member's name bar opens its details
-		World.Click("GroupPCName(Clone)");
+		ContingentPage page = null;
+		Assert.True(World.RunUntil(() => (page = World.TopPage as ContingentPage) != null && page.modelload != null
+			&& page.modelload.NameList.Any(n => n != null && n.activeInHierarchy)), "the team has no name bars");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		page.modelload.NameList.First(n => n != null && n.activeInHierarchy).SendMessage("OnClick");
 		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && GameObject.Find("CardInfoPageGeneral_1(Clone)") != null), "the details did not show");
 		// one of the team, with its level and power
 		string name = GameObject.Find("InfoWindow/Name").GetComponent<UILabel>().text;
