@@ -54,6 +54,18 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 
 	string Hero { get { return Self.CardAlbum.Values.First(c => c.Info.Type == CardType.General).ID; } }
 
+	// the only sword of the backpack (first in its list), worn by the hero: the hero's weapon comes off, the other
+	// swords and the given materials go
+	string WornSword(params int[] materials)
+	{
+		if (!string.IsNullOrEmpty(Self.CardAlbum[Hero].EquipmentList[0]) && Self.CardAlbum[Hero].EquipmentList[0] != "0")
+			Equip(Hero, 1, string.Empty);
+		Player.Cards.RemoveAll(c => (int)c[2] / 100 == 3001 || materials.Contains((int)c[2]));
+		string sword = Give(Sword);
+		Equip(Hero, 1, sword);
+		return sword;
+	}
+
 	WebMsg Equip(string target, int slot, string equipment)
 	{
 		WebMsg reply = null;
@@ -112,10 +124,8 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 	[Fact]
 	public void EnhanceOnceAndToTheLimitForSilverThenRefusedAtThePlayersLevel()
 	{
-		Player.Cards.RemoveAll(c => (int)c[2] / 100 == 3001);
-		string sword = Give(Sword);
 		// worn by a hero, as the page reports the hero's power after each rise
-		Equip(Hero, 1, sword);
+		string sword = WornSword();
 		SetLevel(4);
 		SetSilver(1000);
 		OpenEnhance();
@@ -198,11 +208,9 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 	[Fact]
 	public void RefineRanksTheSwordUpForItsMaterialsAndSilverFromThePage()
 	{
-		Player.Cards.RemoveAll(c => (int)c[2] / 100 == 3001 || (int)c[2] == 296001 || (int)c[2] == 296002);
+		string sword = WornSword(296001, 296002);
 		Give(296001, 2);
 		Give(296002, 1);
-		string sword = Give(Sword);
-		Equip(Hero, 1, sword);
 		Player.Cards.First(c => (string)c[1] == sword)[3] = 3;
 		Give(296001, 0);
 		SetLevel(4);
@@ -233,9 +241,7 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 	[Fact]
 	public void StarUpFromTheStarTabTakesTheMaterialsAndSilverThenNoFurtherStar()
 	{
-		Player.Cards.RemoveAll(c => (int)c[2] / 100 == 3001 || (int)c[2] == StarStone);
-		string sword = Give(Sword);
-		Equip(Hero, 1, sword);
+		string sword = WornSword(StarStone);
 		Give(StarStone, 2);
 		// GameSetting EquipEnhanceLV 15 and EquipSurpassRankLimit 20 open the enchant and star tabs; stars count up
 		// to the settings' wake-up star limit (player/getSettings WakeupLimit)
