@@ -24,6 +24,12 @@ namespace GameServer
 		public readonly Dictionary<int, int> FreeShopGroup = new Dictionary<int, int>();
 		public readonly Dictionary<int, int> FreeShopResets = new Dictionary<int, int>();
 		public readonly Dictionary<int, long> FreeShopDeadline = new Dictionary<int, long>();
+		// the time-limited shop: its offers (index -> Table/FreeShop id), the indexes bought, the unix times it opened,
+		// closes and turns next, and the paid turns
+		public readonly Dictionary<int, int> TimeShopOffers = new Dictionary<int, int>();
+		public readonly HashSet<int> TimeShopBought = new HashSet<int>();
+		public long TimeShopOpen, TimeShopClose, TimeShopTurn;
+		public int TimeShopTurns;
 	}
 
 	// The lucky roulette event: 12 slots, each [slot, type, card id, amount, score]; card 889997 is the bonus pool
@@ -458,7 +464,8 @@ namespace GameServer
 
 		// PlayerAttr.Kind.freedomShop: -1 / 99 the groups, 0 / 100 the paid refreshes with the next free one, and
 		// 1-98 / 101-198 the items bought, of the peddler / VIP shop
-		const int AttrFreedomShop = 2;
+		// PlayerAttr.Kind.TimeShop
+		const int AttrFreedomShop = 2, AttrTimeShop = 33;
 
 		static void AddShopAttrs(Player p, JsonObject attr)
 		{
@@ -476,6 +483,105 @@ namespace GameServer
 			foreach (KeyValuePair<int, int> b in p.FreeShopBought)
 				shop[((b.Key / 100 - 1) * 100 + b.Key % 100).ToString(CultureInfo.InvariantCulture)] = new JsonArray(b.Value);
 			attr[AttrFreedomShop.ToString(CultureInfo.InvariantCulture)] = shop;
+
+			// the time-limited shop's times from the player's first login: -2 opened, -1 closes, 0 the paid turns with
+			// the next turn
+			if (p.TimeShopTurn == 0)
+			{
+				p.TimeShopOpen = Now();
+				p.TimeShopClose = p.TimeShopOpen + TimeShopOpenSeconds;
+				p.TimeShopTurn = p.TimeShopOpen + TimeShopTurnSeconds;
+			}
+			attr[AttrTimeShop.ToString(CultureInfo.InvariantCulture)] = new JsonObject
+			{
+				["-2"] = new JsonArray(0, UnixText(p.TimeShopOpen)), ["-1"] = new JsonArray(0, UnixText(p.TimeShopClose)),
+				["0"] = new JsonArray(p.TimeShopTurns, UnixText(p.TimeShopTurn)),
+			};
+		}
+
+		// ---- the time-limited shop (store/timeShoplist, store/timeShopbuy) ----
+
+		// it stays open this long from its turn, and turns every this long (chosen)
+		const int TimeShopOpenSeconds = 2 * 3600, TimeShopTurnSeconds = 3600;
+		// store/timeShopbuy results: 0 bought; the client treats the others as failures
+		const int TimeOk = 0, TimeNotEnough = 1, TimeSoldOut = 2, TimeClosed = 3;
+
+		// The stock is the rows of Table/FreeShop of the next group in turn (id, type, probability, group, item, name,
+		// amount, money, price, version), one an index from 1, made at the first look. It turns when its time is up, or
+		// at once for gold (a manual turn costs MoreNum 200006 at the paid turns + 1).
+		[Route("store/timeShoplist")]
+		JsonNode TimeShopList(JsonObject data, Player player, Session session)
+		{
+			bool manual = data.ContainsKey("manual") && data["manual"] != null && data["manual"].GetValueKind() == System.Text.Json.JsonValueKind.True;
+			long now = Now();
+			if (manual)
+			{
+				string[] prices = HomeRow("MoreNum", 200006);
+				int price = prices == null ? 0 : Cell(prices, Math.Min(player.TimeShopTurns + 1, prices.Length - 1));
+				if (prices == null || player.Gold < price)
+					return new JsonObject { ["result"] = TimeNotEnough, ["msg"] = "not enough gold" };
+				player.Gold -= price;
+				player.TimeShopTurns++;
+			}
+			bool turn = manual || now >= player.TimeShopTurn;
+			if (turn || player.TimeShopOffers.Count == 0)
+			{
+				List<string[]> rows = HomeTable("FreeShop");
+				List<int> groups = rows.Select(r => Cell(r, 3)).Distinct().OrderBy(g => g).ToList();
+				int current = player.TimeShopOffers.Count > 0 ? Cell(HomeRow("FreeShop", player.TimeShopOffers.Values.First()), 3) : 0;
+				int next = groups.FirstOrDefault(g => g > current);
+				int group = next != 0 ? next : groups.FirstOrDefault();
+				player.TimeShopOffers.Clear();
+				player.TimeShopBought.Clear();
+				int index = 1;
+				foreach (string[] row in rows.Where(r => Cell(r, 3) == group))
+					player.TimeShopOffers[index++] = Cell(row, 0);
+				if (turn)
+				{
+					player.TimeShopOpen = now;
+					player.TimeShopClose = now + TimeShopOpenSeconds;
+					player.TimeShopTurn = now + TimeShopTurnSeconds;
+				}
+			}
+			JsonObject list = new JsonObject();
+			foreach (KeyValuePair<int, int> offer in player.TimeShopOffers)
+			{
+				string[] row = HomeRow("FreeShop", offer.Value);
+				list[offer.Key.ToString(CultureInfo.InvariantCulture)] = new JsonObject
+				{
+					["shopId"] = offer.Value, ["type"] = Cell(row, 1), ["itemId"] = Cell(row, 4), ["itemNameId"] = Cell(row, 5),
+					["currencyType"] = Cell(row, 7), ["itemAmount"] = Cell(row, 6), ["realPrice"] = Cell(row, 8),
+				};
+			}
+			return new JsonObject
+			{
+				["result"] = 0, ["msg"] = "", ["optime"] = UnixText(player.TimeShopOpen), ["cltime"] = UnixText(player.TimeShopClose),
+				["rstime"] = UnixText(player.TimeShopTurn), ["nowGold"] = player.Gold, ["times"] = player.TimeShopTurns, ["list"] = list,
+			};
+		}
+
+		[Route("store/timeShopbuy")]
+		JsonNode TimeShopBuy(JsonObject data, Player player, Session session)
+		{
+			int index = (int)Long(data, "index"), shopId = (int)Long(data, "shopid");
+			int offered;
+			if (!player.TimeShopOffers.TryGetValue(index, out offered) || offered != shopId || Now() >= player.TimeShopClose)
+				return new JsonObject { ["result"] = TimeClosed, ["msg"] = "not on sale" };
+			if (player.TimeShopBought.Contains(index))
+				return new JsonObject { ["result"] = TimeSoldOut, ["msg"] = "sold out" };
+			string[] row = HomeRow("FreeShop", shopId);
+			int money = Cell(row, 7), price = Cell(row, 8);
+			if ((money == 2 ? player.Silver : player.Gold) < price)
+				return new JsonObject { ["result"] = TimeNotEnough, ["msg"] = "not enough coin" };
+			if (money == 2)
+				player.Silver -= price;
+			else
+				player.Gold -= price;
+			player.TimeShopBought.Add(index);
+			AddCard(player, Cell(row, 4));
+			JsonArray card = player.Cards.Last();
+			card[16] = Math.Max(1, Cell(row, 6));
+			return new JsonObject { ["result"] = TimeOk, ["msg"] = "", ["nowGold"] = player.Gold, ["nowSilver"] = player.Silver, ["card"] = CardKeyed(card) };
 		}
 
 		// ---- promo codes ----

@@ -262,6 +262,41 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		}
 	}
 
+	// ---- job 48: the time-limited shop (VIP 2: 300 gold paid in; its stock: the rows of a Table/FreeShop group) ----
+
+	[Fact]
+	public void TimeShopOpensFromItsButtonAtVip2AndSellsEachRowOnce()
+	{
+		Self.accumulatedGold = 300;
+		GiveGold(100);
+		int cards = Self.CardAlbum.Count;
+		try
+		{
+			// the shop's times came at login; its button shows while it is open
+			Assert.True(PlayerData.Instance.timeShop.isOpen, "the time shop is not open");
+			w.PageManager.PopPagesTo(0);
+			w.PageManager.PushPage("MainPage");
+			w.Click("PrepaidTimeShopButton");
+			Assert.True(w.RunUntil(() => w.TopPage is TimeShopPage && GameObject.Find("timeShopItem_0") != null), "the time shop did not show its rows");
+			GameServer.Player me = Me;
+			int shopId = me.TimeShopOffers[1];
+			Assert.Equal(GameObject.Find("timeShopItem_0").GetComponent<StoreIntegrateItem_Time>().TimeShop.ID, shopId);
+			string price = GameObject.Find("timeShopItem_0/ShowPrice/Price").GetComponent<UILabel>().text;
+
+			w.Click("timeShopItem_0/BuyBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
+			Assert.Equal(100 - int.Parse(price), Me.Gold);
+			Assert.Equal(Me.Gold, Self.GoldCoin);
+			Assert.Contains(1, Me.TimeShopBought);
+		}
+		finally
+		{
+			Self.accumulatedGold = 0;
+			Home();
+		}
+	}
+
 	// ---- jobs 44/45: a gift pack or top-up paid at another store grants nothing unverified ----
 
 	[Fact]
