@@ -288,6 +288,8 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		if (prepare != null)
 			prepare(guild);
 		Relogin();
+		// as at a new start of the game, the guild page opens on its first tab (it keeps its last tab in a static)
+		GuildMainPage.m_iCamp = -1;
 		World.Click("OnGuildPage");
 		Assert.True(World.RunUntil(() => World.TopPage is GuildMainPage && GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount > 3), "the guild page did not show");
 		World.RunFor(0.1f);
