@@ -453,12 +453,17 @@ namespace GameServer
 			return Ok(new JsonObject { ["isfinish"] = 0, ["usecount"] = 0, ["escortdata"] = new JsonArray(self, new JsonArray()), ["buffuser"] = new JsonObject() });
 		}
 
-		// a roll for a better cart, a few times a day
+		// a roll for a better cart, a few times a day: the first free, the n-th after it for Table/MoreNum row 200101 at n in gold
 		[Route("pvp/get_escort_randomcar")]
 		JsonNode PvpEscortRandomCar(JsonObject data, Player player, Session session)
 		{
 			if (player.PvpEscortRolls >= PvpEscortRollLimit)
 				return new JsonObject { ["result"] = false, ["msg"] = "no rolls left today", ["count"] = player.PvpEscortRolls, ["cartype"] = player.PvpEscortCar };
+			string[] prices = CardTableRows("MoreNum").FirstOrDefault(r => r[0] == "200101");
+			int price = player.PvpEscortRolls == 0 || prices == null ? 0 : int.Parse(prices[Math.Min(player.PvpEscortRolls, prices.Length - 1)], CultureInfo.InvariantCulture);
+			if (player.Gold < price)
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough gold", ["count"] = player.PvpEscortRolls, ["cartype"] = player.PvpEscortCar };
+			player.Gold -= price;
 			player.PvpEscortRolls++;
 			player.PvpEscortCar = Math.Min(PvpEscortCarTypes - 1, player.PvpEscortCar + new Random().Next(0, 2));
 			return Ok(new JsonObject { ["count"] = player.PvpEscortRolls, ["cartype"] = player.PvpEscortCar });

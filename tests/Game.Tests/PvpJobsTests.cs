@@ -139,7 +139,7 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 		m_World.Click("MsgOkButton");
 	}
 
-	// escort from the hub: the player's cart is not out, the send-out button shows
+	// escort from the hub: the player's cart is not out; the send-out button, open in the sign-up hours
 	[Fact]
 	public void Escort_opens_with_the_players_cart_not_yet_sent()
 	{
@@ -147,6 +147,21 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is EscortPage && GameObject.Find("ProtectionSelectBtn") != null), "escort did not show");
 		Assert.Contains("pvp/get_escort_data", m_World.Requests);
 		Assert.False(UnityEngine.Object.FindObjectOfType<EscortPanelContents>().SelfCarState.activeSelf);
+		// carts are sent out in the sign-up hours of GameSetting CarApplyPeriod only: outside them the send-out button
+		// is off; in them it offers the five carts, and a first roll for a better one is free
+		EscortPanelContents road = UnityEngine.Object.FindObjectOfType<EscortPanelContents>();
+		Assert.True(m_World.RunUntil(() => road.ProtectionSelectBtn.onClick.Count > 0), "the send-out button was not wired");
+		System.Collections.Generic.List<string> signUp = GameSettings.Instance.CarApplyPeriod(0);
+		TimeSpan now = ServerTime.Now.DateTime.TimeOfDay;
+		bool open = now >= TimeSpan.Parse(signUp[0]) && now <= TimeSpan.Parse(signUp[1]);
+		Assert.Equal(open, road.ProtectionSelectBtn.isEnabled);
+		if (!open)
+			return;
+		m_World.Click("ProtectionSelectBtn");
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SelectEscortItem>().Length == 5), "the carts were not offered");
+		m_World.Click("EscortSelectBtn");
+		Assert.True(m_World.RunUntil(() => ((EscortPage)m_World.TopPage).randomCount == 1), "no roll");
+		Assert.Equal(1, m_World.Server.PlayerNamed("pvptester").PvpEscortRolls);
 	}
 
 	// the leaderboards from the home screen's button: the players by team power, this one first
