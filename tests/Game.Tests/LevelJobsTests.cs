@@ -34,19 +34,6 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		m_Fixture = fixture;
 	}
 
-	// What the stage pages do before their start button (BattlePage.ShowRaidsPageForActivity, RaidsPage.enterBattle):
-	// the chosen group, level and team go to Main; then RaidsPage.EnterBattleEvent calls Main.EnterBattle.
-	void EnterLevel(int levelId)
-	{
-		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && Main.Instance != null), "not in the MainPage");
-		Main main = Main.Instance;
-		main.CurrentLevelGroup = new LevelGroup { Info = CommonData.Instance.LevelGroupTable.GetInfo(Group), Status = LevelStatus.Enabled };
-		main.CurrentLevel = new Level { Info = CommonData.Instance.LevelTable.FindLevelInfo(levelId), Status = LevelStatus.Enabled };
-		main.CurrentGroupID = PlayerData.Instance.CurrentGroupID;
-		main.CurrentGroup = PlayerData.Instance.CardGroupDataList[main.CurrentGroupID];
-		main.EnterBattle();
-	}
-
 	int Count(string route)
 	{
 		return World.Requests.Count(r => r == route);
@@ -68,15 +55,6 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		World.Click("OnBattleRoundPage");
 		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length >= 2), "the stage map did not show");
 		return UnityEngine.Object.FindObjectsOfType<BattlePageItem>().OrderBy(i => i.Level.m_ID).ToList();
-	}
-
-	// Into the battle scene and out of it by the pause menu's give-up (HUDRecheckQuitGame.OnOKClick).
-	void FightAndGiveUp(int levelId)
-	{
-		EnterLevel(levelId);
-		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage" && TELRIRELMainController.Instance != null, 20f), "the battle scene did not load");
-		World.RunFor(1f);
-		GiveUp();
 	}
 
 	// The give-up of the battle in progress, until its result is reported and the MainPage is back.
@@ -183,7 +161,13 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		GameServer.Player player = m_Fixture.Player;
 		player.Stamina = 30;
 		int silver = player.Silver, cards = player.Cards.Count, passes = player.LevelPasses.TryGetValue(First, out passes) ? passes : 0;
-		FightAndGiveUp(First);
+		// the first stage's start, then the pause menu's give-up
+		OpenStageWith(0);
+		World.Click("Button_Image");
+		if (World.RunUntil(() => GameObject.Find("MsgOkButton") != null, 2f))
+			World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage", 20f), "the battle scene did not load");
+		GiveUp();
 		Assert.Equal("false", Sent("level/leaveLevel")["completed"].ToJsonString());
 		// the stamina stays spent; no money, card or pass is gained
 		Assert.Equal(24, PlayerData.Instance.Stamina);

@@ -20,18 +20,21 @@ public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 		return World.Requests.Count(r => r == route);
 	}
 
-	// Into a level of the story group as the stage page's start does (Main.EnterBattle), then the pause menu's give-up.
-	void FightAndGiveUp(int levelId)
+	// Into the first stage by its start on the stage page (the map's first stage), then the pause menu's give-up.
+	void FightAndGiveUp()
 	{
-		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && Main.Instance != null), "not in the MainPage");
-		Main main = Main.Instance;
-		main.CurrentLevelGroup = new LevelGroup { Info = CommonData.Instance.LevelGroupTable.GetInfo(Group), Status = LevelStatus.Enabled };
-		main.CurrentLevel = new Level { Info = CommonData.Instance.LevelTable.FindLevelInfo(levelId), Status = LevelStatus.Enabled };
-		main.CurrentGroupID = PlayerData.Instance.CurrentGroupID;
-		main.CurrentGroup = PlayerData.Instance.CardGroupDataList[main.CurrentGroupID];
-		main.EnterBattle();
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 20f), "not in the MainPage");
+		World.Click("OnBattleRoundPage");
+		BattlePageItem stage = null;
+		Assert.True(World.RunUntil(() => (stage = UnityEngine.Object.FindObjectsOfType<BattlePageItem>().FirstOrDefault(i => i.Level.m_ID == First)) != null), "the stage is not on the map");
+		EngineLoop.RunFrames(2);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		stage.button.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage), "the stage page did not show");
+		World.Click("Button_Image");
+		if (World.RunUntil(() => GameObject.Find("MsgOkButton") != null, 2f))
+			World.Click("MsgOkButton");
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage" && TELRIRELMainController.Instance != null, 20f), "the battle scene did not load");
-		World.RunFor(1f);
 		int left = Count("level/leaveLevel");
 		// the pause menu's give-up and its check (HUDLevelOption, HUDOptionDialog, HUDRecheckQuitGame)
 		Assert.True(World.RunUntil(() => TELRIRELFightingState.Instance != null && TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing, 20f), "the fight did not start");
@@ -49,7 +52,7 @@ public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 		// another player of the server, whom the stage page offers as a helper (contact/helperList)
 		GameServer.Player helper = World.Server.AddPlayer("Helper54");
 		World.Server.GiveCard(helper.Id, 200101);
-		FightAndGiveUp(First);
+		FightAndGiveUp();
 		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage), "the stage page did not show");
 		World.RunFor(1f);
 		Assert.Equal(First, Main.Instance.CurrentLevel.Info.m_ID);
