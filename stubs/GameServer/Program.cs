@@ -583,9 +583,9 @@ namespace GameServer
 			c[10] = true;
 			c[13] = Now();
 			c[16] = 1;
+			// 23: the card that wears this one (Card.OwnerID), none yet
 			for (int i = 17; i <= 26; i++)
 				c[i] = "";
-			c[23] = p.Id.ToString(CultureInfo.InvariantCulture);
 			c[31] = new JsonArray();
 			c[33] = new JsonArray();
 			c[35] = new JsonArray();

@@ -196,12 +196,41 @@ public class CardMoreJobsTests : IClassFixture<CardWorld>
 	}
 
 	[Fact]
-	public void ABodyguardIsWornFedWithOtherBodyguardsAndTakenOffWithATicket()
+	public void ABodyguardIsFedWithOtherBodyguardsInTheItemBackpack()
 	{
-		string hero = Give(Blade), shield = Give(Shield), food1 = Give(Shield), food2 = Give(Shield);
+		string shield = Give(Shield), food1 = Give(Shield), food2 = Give(Shield);
 		World.Server.GiveSilver(PlayerId, 200);
 		Self.SilverCoin += 200;
 		long silver = Self.SilverCoin;
+		AtMainPage();
+		World.Click("OnItemBackpackPage");
+		// the bodyguard tab, then the bodyguard to feed
+		Assert.True(World.RunUntil(() => GameObject.Find("Ani_Top") != null && !Self.IsClickBtn), "the item backpack did not show");
+		GameObject.Find("Ani_Top").GetComponent<UIGeneralTopTitle>().BtnObj[4].SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => GameObject.Find("BagSelectShieldInfoBox(Clone)") != null), "the bodyguard box did not show");
+		World.RunUntil(() => ListedButtons().Any(b => b.ButtonCard != null && b.ButtonCard.ID == shield));
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		ListedButtons().First(b => b.ButtonCard.ID == shield).SendMessage("OnClick");
+		World.Click("UpBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("ShieldInfoBox(Clone)") != null), "the feeding box did not show");
+		// nothing picked: a tip, nothing sent
+		World.Click("BuyBtn");
+		World.RunFor(0.5f);
+		Assert.DoesNotContain("card/upShield", World.Requests);
+		// the two other bodyguards of the grid (each level 1 gives 50 exp, 2 silver an exp)
+		foreach (CardButton food in GameObject.Find("ShieldInfoBox(Clone)").GetComponentsInChildren<CardButton>().Where(b => b.ButtonCard != null && (b.ButtonCard.ID == food1 || b.ButtonCard.ID == food2)).ToList())
+			food.SendMessage("OnClick");
+		World.Click("BuyBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[shield].Level == 2), "the bodyguard did not rise a level");
+		Assert.Contains("card/upShield", World.Requests);
+		Assert.Equal(silver - 200, Self.SilverCoin);
+		Assert.False(Self.CardAlbum.ContainsKey(food1) || Self.CardAlbum.ContainsKey(food2));
+	}
+
+	[Fact]
+	public void ABodyguardIsWornAndTakenOffWithATicket()
+	{
+		string hero = Give(Blade), shield = Give(Shield), food1 = Give(Shield), food2 = Give(Shield);
 		SetGeneralShield set = null;
 		MessageHandler.Instance.Listener.OnSetGeneralShield = m => set = m as SetGeneralShield;
 		MessageHandler.Instance.SetGeneralShield(hero, shield, 0);
@@ -216,16 +245,6 @@ public class CardMoreJobsTests : IClassFixture<CardWorld>
 		Assert.True(World.RunUntil(() => set != null), "no reply");
 		Assert.False(set._result);
 		Assert.Equal(shield, Self.CardAlbum[hero].ShieldList[0]);
-
-		UpShield up = null;
-		MessageHandler.Instance.Listener.OnUpShield = m => up = m as UpShield;
-		MessageHandler.Instance.UpShield(hero, shield, 0, new List<string> { food1, food2 });
-		Assert.True(World.RunUntil(() => up != null), "no reply");
-		Assert.True(up._result);
-		Assert.Equal(2, Self.CardAlbum[shield].Level);
-		Assert.Equal(0, Self.CardAlbum[shield].Exp);
-		Assert.Equal(silver - 200, Self.SilverCoin);
-		Assert.False(Self.CardAlbum.ContainsKey(food1) || Self.CardAlbum.ContainsKey(food2));
 
 		// taking it off needs a ticket
 		UnloadGeneralShield unload = null;
