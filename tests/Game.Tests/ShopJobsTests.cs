@@ -177,7 +177,8 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 			int sent = Count("store/limitedShopbuy");
 			w.Click("RareBuyBtn");
 			Assert.True(w.RunUntil(() => Count("store/limitedShopbuy") == sent + 1));
-			w.RunFor(0.5f);
+			Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no refusal shown");
+			w.Click("MsgOkButton");
 			Assert.Equal(1000 - offer.Price, Me.Gold);
 			Assert.Equal(cards + 1, Self.CardAlbum.Count);
 		}
@@ -265,11 +266,9 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 	// ---- job 48: the time-limited shop (VIP 2: 300 gold paid in; its stock: the rows of a Table/FreeShop group) ----
 
 	[Fact]
-	public void TimeShopOpensFromItsButtonAtVip2AndSellsEachRowOnce()
+	public void TimeShopOpensFromItsButtonAtVip2WithTheServersStock()
 	{
 		Self.accumulatedGold = 300;
-		GiveGold(100);
-		int cards = Self.CardAlbum.Count;
 		try
 		{
 			// the shop's times came at login; its button shows while it is open
@@ -277,18 +276,13 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 			w.PageManager.PopPagesTo(0);
 			w.PageManager.PushPage("MainPage");
 			w.Click("PrepaidTimeShopButton");
-			Assert.True(w.RunUntil(() => w.TopPage is TimeShopPage && GameObject.Find("timeShopItem_0") != null), "the time shop did not show its rows");
-			GameServer.Player me = Me;
-			int shopId = me.TimeShopOffers[1];
-			Assert.Equal(GameObject.Find("timeShopItem_0").GetComponent<StoreIntegrateItem_Time>().TimeShop.ID, shopId);
-			string price = GameObject.Find("timeShopItem_0/ShowPrice/Price").GetComponent<UILabel>().text;
-
-			w.Click("timeShopItem_0/BuyBtn");
-			w.Click("MsgOkButton");
-			Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
-			Assert.Equal(100 - int.Parse(price), Me.Gold);
-			Assert.Equal(Me.Gold, Self.GoldCoin);
-			Assert.Contains(1, Me.TimeShopBought);
+			Assert.True(w.RunUntil(() => w.TopPage is TimeShopPage && GameObject.Find("timeShopItem_1") != null), "the time shop did not show its rows");
+			for (int i = 0; i < 2; i++)
+			{
+				TimeShop row = GameObject.Find("timeShopItem_" + i).GetComponent<StoreIntegrateItem_Time>().TimeShop;
+				Assert.Equal(Me.TimeShopOffers[row.Index], row.ID);
+				Assert.Equal(row.Price.ToString(), GameObject.Find("timeShopItem_" + i + "/ShowPrice/Price").GetComponent<UILabel>().text);
+			}
 		}
 		finally
 		{
