@@ -147,14 +147,14 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Assert.Equal(silver + 55000, Me.Silver);
 	}
 
-	// ---- job 48: the rare shop (its home-screen button from VIP 6, 5000 gold paid in, once Main's hourly check
+	// ---- job 48: the rare shop (its home-screen button from VIP 6, 8000 gold paid in, once Main's hourly check
 	// found offers) ----
 
 	[Fact]
 	public void RareShopOpensFromItsButtonAndSellsItsStockThenRefuses()
 	{
 		GiveGold(1000);
-		Self.accumulatedGold = 5000;
+		Self.accumulatedGold = 8000;
 		Main.Instance.isOpen_rareShop = true;
 		int cards = Self.CardAlbum.Count;
 		try
@@ -231,12 +231,12 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		w.PageManager.PopPagesTo(0);
 	}
 
-	// ---- job 48: the VIP shop (VIP 4: 1000 gold paid in; Table/FreeShop 4002: card 200102 for 3000 silver) ----
+	// ---- job 48: the VIP shop (VIP 4: 3000 gold paid in; Table/FreeShop 4002: card 200102 for 3000 silver) ----
 
 	[Fact]
 	public void VipShopOpensFromItsButtonAtVip4AndSellsForSilver()
 	{
-		Self.accumulatedGold = 1000;
+		Self.accumulatedGold = 3000;
 		Me.Silver = 5000;
 		Self.SilverCoin = 5000;
 		int cards = Self.CardAlbum.Count;
@@ -263,12 +263,12 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		}
 	}
 
-	// ---- job 48: the time-limited shop (VIP 2: 300 gold paid in; its stock: the rows of a Table/FreeShop group) ----
+	// ---- job 48: the time-limited shop (VIP 2: 1000 gold paid in; its stock: the rows of a Table/FreeShop group) ----
 
 	[Fact]
 	public void TimeShopOpensFromItsButtonAtVip2WithTheServersStock()
 	{
-		Self.accumulatedGold = 300;
+		Self.accumulatedGold = 1000;
 		try
 		{
 			// the shop's times came at login; its button shows while it is open
