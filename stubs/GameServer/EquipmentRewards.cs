@@ -311,12 +311,16 @@ namespace GameServer
 			string[] quest = EqRow("Quest", id);
 			if (quest == null)
 				return new JsonObject { ["result"] = false, ["msg"] = "no such quest" };
-			if (player.RewardedQuests.Contains(id))
+			// a daily quest (Quest.Type 1, 3 activity daily) is taken again on another day
+			bool daily = EqInt(quest, 1) == 1 || EqInt(quest, 1) == 3;
+			DateTime day;
+			if (player.RewardedQuests.Contains(id) && (!daily || (player.QuestRewardDays.TryGetValue(id, out day) && day == DateTime.Now.Date)))
 				return new JsonObject { ["result"] = false, ["msg"] = "already rewarded" };
 			if (!RwQuestDone(player, quest, session))
 				return new JsonObject { ["result"] = false, ["msg"] = "not complete" };
 			player.RewardedQuests.Add(id);
 			player.QuestKinds[id] = EqInt(quest, 1);
+			player.QuestRewardDays[id] = DateTime.Now.Date;
 			JsonArray cards = new JsonArray();
 			for (int i = 0; i < 3; i++)
 			{
@@ -335,7 +339,7 @@ namespace GameServer
 		}
 
 		// Quest.Target (column 19; its kind in column 20, the goal in column 21): 3 player level, 10 generals owned,
-		// 11 equipment owned, 29 days signed in, 31 seconds online.
+		// 11 equipment owned, 29 days signed in, 31 seconds online; others as the client reported them.
 		bool RwQuestDone(Player player, string[] quest, Session session)
 		{
 			int goal = EqInt(quest, 21);
@@ -352,7 +356,8 @@ namespace GameServer
 				case 31:
 					return player.OnlineTotal + Now() - session.OnlineStart >= goal;
 			}
-			return false;
+			int reported;
+			return player.ReportedTargets.TryGetValue(EqInt(quest, 19), out reported) && reported >= goal;
 		}
 
 		// ---- system unlocks (Table/SystemUnlock): a free reward once the player reaches the open level ----

@@ -55,7 +55,14 @@ namespace GameServer
 				{
 					break;
 				}
-				server.Handle(ctx);
+				try
+				{
+					server.Handle(ctx);
+				}
+				catch (Exception e) when (e is HttpListenerException || e is InvalidOperationException || e is IOException)
+				{
+					// the client went away before its reply was written
+				}
 			}
 		}
 	}
@@ -344,15 +351,15 @@ namespace GameServer
 					// these replies are bare lists; none are running
 					return new JsonArray();
 				case "player/getSettings":
-					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "" });
+					// WakeupLimit: star limit, quality and level a wake-up needs (values chosen); CrossServerPvp: the
+					// cross-server PvP button is offered (from level 41)
+					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "", ["WakeupLimit"] = new JsonArray(6, 0, 1), ["CrossServerPvp"] = true });
 				case "player/get_payoff":
 					return new JsonObject { ["result"] = false, ["msg"] = "nothing to claim" };
 				case "player/getOpenVersion":
 					return Ok(new JsonObject { ["freeshop"] = 0, ["pvpshop"] = 0, ["collect"] = 0, ["gacha"] = 0, ["levelgroup"] = 0 });
 				case "activity/get_giftevent_data":
 					return Ok(new JsonObject { ["giftevent"] = new JsonArray() });
-				case "activity/get":
-					return Ok(new JsonObject { ["data"] = new JsonArray(), ["times"] = new JsonArray(), ["ids"] = new JsonArray(), ["quests"] = new JsonArray() });
 				case "player/syncOnlineTimes":
 				{
 					long start = Long(data, "start");

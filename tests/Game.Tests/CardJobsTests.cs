@@ -200,20 +200,59 @@ public class CardJobsTests : IClassFixture<CardWorld>
 	}
 
 	[Fact]
-	public void FragmentsSummonTheirHeroOnlyWhenThereAreEnough()
+	public void FragmentsSummonTheirHeroForSilverOnlyWhenThereAreEnough()
 	{
-		bool? ok = null;
-		MessageHandler.FragmentSummon(ArcherSoul, (result, msg, card) => ok = result);
-		Assert.True(World.RunUntil(() => ok != null), "no reply");
-		Assert.False(ok.Value);
-
+		// the team page's tile of the archer's fragments (the archer costs 1000 silver a star)
 		GiveFragments(ArcherSoul, 10);
-		Card summoned = null;
-		MessageHandler.FragmentSummon(ArcherSoul, (result, msg, card) => summoned = card);
-		Assert.True(World.RunUntil(() => summoned != null), "no hero was summoned");
-		Assert.Equal(Archer, summoned.InfoID);
-		Assert.True(Self.CardAlbum.ContainsKey(summoned.ID));
-		Assert.Equal(0, Self.fragment[ArcherSoul]);
+		World.Server.PlayerNamed("Carder").Silver = 0;
+		Self.SilverCoin = 0;
+		AtMainPage();
+		World.Click("OnContingentPage");
+		PressTile(ArcherSoul);
+		// too little silver: the dialog gives way to an offer to buy silver, nothing is sent
+		World.Click("Ok_Btn");
+		Assert.True(World.RunUntil(() => GameObject.Find("MsgCancelButton") != null), "no offer to buy silver");
+		Assert.DoesNotContain("card/fragment_summon", World.Requests);
+		World.Click("MsgCancelButton");
+
+		GiveSilver(1000);
+		PressTile(ArcherSoul);
+		World.Click("Ok_Btn");
+		Assert.True(World.RunUntil(() => Self.fragment[ArcherSoul] == 0), "no hero was summoned");
+		Assert.Contains("card/fragment_summon", World.Requests);
+		Assert.Equal(0, Self.SilverCoin);
+		Assert.Contains(Self.CardAlbum.Values, c => c.InfoID == Archer);
+	}
+
+	[Fact]
+	public void TooFewFragmentsOpenTheirDropGuide()
+	{
+		// the spearman's fragments: fewer than the 10 a summon takes
+		int held = Self.fragment[290102], requestsBefore = World.Requests.Count;
+		AtMainPage();
+		World.Click("OnContingentPage");
+		PressTile(290102);
+		Assert.True(World.RunUntil(() => World.TopPage is DropGuidePage && GameObject.Find("DropGuideContent(Clone)") != null), "the drop guide did not show");
+		Assert.True(World.RunUntil(() => GameObject.Find("DropGuideContent(Clone)/EXPStatus").GetComponent<UILabel>().text == "(" + held + "/10)"), "the fragments held and needed are not shown: " + GameObject.Find("DropGuideContent(Clone)/EXPStatus").GetComponent<UILabel>().text);
+		Assert.DoesNotContain("card/fragment_summon", World.Requests.Skip(requestsBefore));
+		// leave: back to the team page
+		World.Click("LeaveBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is ContingentPage), "the team page did not come back");
+		World.Click("LeftBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is MainPage), "the home page did not come back");
+	}
+
+	void PressTile(int infoId)
+	{
+		Assert.True(World.RunUntil(() => Tiles().Any(t => t.showCard != null && t.showCard.InfoID == infoId)), infoId + " has no tile");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		Tiles().First(t => t.showCard.InfoID == infoId).SendMessage("OnClick");
+	}
+
+	GroupCardButton[] Tiles()
+	{
+		GameObject list = GameObject.Find("MartialScrollPanel");
+		return list == null ? new GroupCardButton[0] : list.GetComponentsInChildren<GroupCardButton>();
 	}
 
 	[Fact]
@@ -322,12 +361,18 @@ public class CardJobsTests : IClassFixture<CardWorld>
 		AtMainPage();
 		World.Click("OnContingentPage");
 		// a tap on a team member's name bar opens its details
-		World.Click("GroupPCName(Clone)");
+		ContingentPage page = null;
+		Assert.True(World.RunUntil(() => (page = World.TopPage as ContingentPage) != null && page.modelload != null
+			&& page.modelload.NameList.Any(n => n != null && n.activeInHierarchy)), "the team has no name bars");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		page.modelload.NameList.First(n => n != null && n.activeInHierarchy).SendMessage("OnClick");
 		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && GameObject.Find("CardInfoPageGeneral_1(Clone)") != null), "the details did not show");
-		Card shown = Self.CardAlbum.Values.First(c => c.Info.Name == GameObject.Find("InfoWindow/Name").GetComponent<UILabel>().text);
-		Assert.Equal(string.Format("{0}/{1}", shown.Level, shown.MaxLV), GameObject.Find("InfoWindow/Level").GetComponent<UILabel>().text);
-		Assert.Contains(shown.ID, Self.CardGroupList[Self.CurrentGroupID]);
-		Assert.Equal(FightingFormula.CardPower(shown, Self.MilitarySaintLevel).ToString(), GameObject.Find("InfoWindow/Power").GetComponent<UILabel>().text);
+		// one of the team, with its level and power
+		string name = GameObject.Find("InfoWindow/Name").GetComponent<UILabel>().text;
+		string level = GameObject.Find("InfoWindow/Level").GetComponent<UILabel>().text;
+		string power = GameObject.Find("InfoWindow/Power").GetComponent<UILabel>().text;
+		Assert.Contains(Self.CardGroupList[Self.CurrentGroupID].Where(id => id != "").Select(id => Self.CardAlbum[id]), c => c.Info.Name == name
+			&& string.Format("{0}/{1}", c.Level, c.MaxLV) == level && FightingFormula.CardPower(c, Self.MilitarySaintLevel).ToString() == power);
 	}
 
 	[Fact]

@@ -34,19 +34,6 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		m_Fixture = fixture;
 	}
 
-	// What the stage pages do before their start button (BattlePage.ShowRaidsPageForActivity, RaidsPage.enterBattle):
-	// the chosen group, level and team go to Main; then RaidsPage.EnterBattleEvent calls Main.EnterBattle.
-	void EnterLevel(int levelId)
-	{
-		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && Main.Instance != null), "not in the MainPage");
-		Main main = Main.Instance;
-		main.CurrentLevelGroup = new LevelGroup { Info = CommonData.Instance.LevelGroupTable.GetInfo(Group), Status = LevelStatus.Enabled };
-		main.CurrentLevel = new Level { Info = CommonData.Instance.LevelTable.FindLevelInfo(levelId), Status = LevelStatus.Enabled };
-		main.CurrentGroupID = PlayerData.Instance.CurrentGroupID;
-		main.CurrentGroup = PlayerData.Instance.CardGroupDataList[main.CurrentGroupID];
-		main.EnterBattle();
-	}
-
 	int Count(string route)
 	{
 		return World.Requests.Count(r => r == route);
@@ -70,21 +57,15 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		return UnityEngine.Object.FindObjectsOfType<BattlePageItem>().OrderBy(i => i.Level.m_ID).ToList();
 	}
 
-	// Into the battle scene and out of it by the pause menu's give-up (HUDRecheckQuitGame.OnOKClick).
-	void FightAndGiveUp(int levelId)
-	{
-		EnterLevel(levelId);
-		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage" && TELRIRELMainController.Instance != null, 20f), "the battle scene did not load");
-		World.RunFor(1f);
-		GiveUp();
-	}
-
 	// The give-up of the battle in progress, until its result is reported and the MainPage is back.
 	void GiveUp()
 	{
 		int left = Count("level/leaveLevel");
-		TELRIRELMainController.Instance.SetGiveUpState(true);
-		TELRIRELMainController.Instance.QuitFighting(false);
+		// the pause menu's give-up and its check (HUDLevelOption, HUDOptionDialog, HUDRecheckQuitGame)
+		Assert.True(World.RunUntil(() => TELRIRELFightingState.Instance != null && TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing, 20f), "the fight did not start");
+		World.Click("HUD_LevelOption");
+		World.Click("GiveUpBtn");
+		World.Click("OKBtn");
 		Assert.True(World.RunUntil(() => Count("level/leaveLevel") > left && PlayerData.Instance.LevelInstance == null, 20f), "the result was not reported");
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && Main.Instance != null), "not back in the MainPage");
 	}
@@ -167,6 +148,23 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		GiveUp();
 	}
 
+	[Fact]
+	public void TheMapsChapterChoiceListsTheChaptersAndOpensTheOneChosen()
+	{
+		Relogin();
+		OpenStageMap();
+		World.Click("ChangeLevelBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<LevelOptions>().Length > 0), "the chapter choice did not show");
+		LevelOptions chapter = UnityEngine.Object.FindObjectsOfType<LevelOptions>().Single();
+		Assert.Equal(Group, chapter.LevelGroup.Info.m_ID);
+		World.RunFor(0.1f);
+		World.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		chapter.gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelSelect>() == null), "the chapter choice did not close");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length == 2), "the chapter's map did not show");
+		Assert.Equal(Group, Main.Instance.CurrentLevelGroup.Info.m_ID);
+	}
+
 	// The last request of a route, as the server got it.
 	System.Text.Json.Nodes.JsonObject Sent(string route)
 	{
@@ -180,7 +178,13 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		GameServer.Player player = m_Fixture.Player;
 		player.Stamina = 30;
 		int silver = player.Silver, cards = player.Cards.Count, passes = player.LevelPasses.TryGetValue(First, out passes) ? passes : 0;
-		FightAndGiveUp(First);
+		// the first stage's start, then the pause menu's give-up
+		OpenStageWith(0);
+		World.Click("Button_Image");
+		if (World.RunUntil(() => GameObject.Find("MsgOkButton") != null, 2f))
+			World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage", 20f), "the battle scene did not load");
+		GiveUp();
 		Assert.Equal("false", Sent("level/leaveLevel")["completed"].ToJsonString());
 		// the stamina stays spent; no money, card or pass is gained
 		Assert.Equal(24, PlayerData.Instance.Stamina);
@@ -271,6 +275,8 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		if (prepare != null)
 			prepare(guild);
 		Relogin();
+		// as at a new start of the game, the guild page opens on its first tab (it keeps its last tab in a static)
+		GuildMainPage.m_iCamp = -1;
 		World.Click("OnGuildPage");
 		Assert.True(World.RunUntil(() => World.TopPage is GuildMainPage && GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount > 3), "the guild page did not show");
 		World.RunFor(0.1f);
@@ -316,6 +322,50 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		Assert.True(World.RunUntil(() => Count("level/leaveguildlevel") > 0 && Application.loadedLevelName == "MainPage" && Main.Instance != null, 20f), "the raid battle did not end");
 		Assert.Equal(0, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].Locker);
 		Assert.Equal(0, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].StartCount);
+	}
+
+	[Fact]
+	public void ARaidWhoseBossesAreAllBeatenIsResetByTheMasterForItsPoints()
+	{
+		GameServer.Guild guild = OpenRaidTab(80, g =>
+		{
+			GameServer.GuildRaid raid = World.Server.RaidOf(g.Id);
+			raid.Open[RaidGroup] = 1;
+			for (int n = 1; n <= 2; n++)
+				raid.Levels[RaidGroup * 100 + n] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + n, GroupId = RaidGroup, StartCount = 1 };
+		});
+		// both levels beaten: the raid shows 100% and its button resets it (Guild_Instance_Limite_Reward: 50 points), asked first
+		Assert.Equal("100 / 100", UnityEngine.Object.FindObjectOfType<GuildChallengeItem>().transform.Find("UsePanel/ProcessBar/Process").GetComponent<UILabel>().text);
+		World.Click("ChallengeBtn");
+		PressOk();
+		Assert.True(World.RunUntil(() => World.Server.RaidOf(guild.Id).Levels.Values.All(l => l.StartCount == 0) && Count("guild/resetlevelgroup") > 0), "the raid was not reset");
+		Assert.Equal(30, guild.ActivityPoint);
+		Assert.True(World.RunUntil(() => GameApp.Instance.SelfData.GuildData.ActivityPoint == 30), "the guild's points shown were not lowered");
+	}
+
+	[Fact]
+	public void ARaidLevelIsNotEnteredOnceTheDaysChallengesAreUsed()
+	{
+		GameServer.Player player = m_Fixture.Player;
+		player.Stamina = 30;
+		OpenRaidTab(0, g =>
+		{
+			GameServer.GuildRaid raid = World.Server.RaidOf(g.Id);
+			raid.Open[RaidGroup] = 1;
+			raid.Levels[RaidGroup * 100 + 1] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + 1, GroupId = RaidGroup };
+			// GameSetting GuildStagePlayturns: three a day, all fought
+			player.GuildChallenges[RaidGroup] = 3;
+		});
+		World.Click("ChallengeBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length == 2), "the raid map did not show");
+		OpenStage(UnityEngine.Object.FindObjectsOfType<BattlePageItem>().OrderBy(i => i.Level.m_ID).First());
+		int entered = Count("level/enterguildlevel");
+		World.Click("Button_Image");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<AllTip>().Any(t => t.InfoLabel.text == CommonData.Instance.TranslatedString(5061087))), "no word of the challenges used");
+		World.RunFor(0.5f);
+		Assert.Equal(entered, Count("level/enterguildlevel"));
+		Assert.Equal("MainPage", Application.loadedLevelName);
+		Assert.Equal(30, player.Stamina);
 	}
 
 	[Fact]
@@ -374,5 +424,10 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<WuItem>().Length == 1), "the suggested hero did not show");
 		Assert.Equal(DropCard, UnityEngine.Object.FindObjectsOfType<WuItem>()[0].id);
 		Assert.Equal(CommonData.Instance.LevelTable.Data[KingGroup * 100 + 1].m_Difficulty.ToString(), GameObject.Find("SpecialTimeBossMainContent(Clone)/Power").GetComponent<UILabel>().text);
+
+		// its challenge: the boss's team page, with the level's stamina cost
+		World.Click("STBFightBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is STBContingentPage && GameObject.Find("STBStartBtn") != null), "the boss's team page did not show");
+		Assert.Equal("6", GameObject.Find("STBContingentPageContent(Clone)/MinaValue").GetComponent<UILabel>().text);
 	}
 }
