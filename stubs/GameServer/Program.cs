@@ -55,7 +55,14 @@ namespace GameServer
 				{
 					break;
 				}
-				server.Handle(ctx);
+				try
+				{
+					server.Handle(ctx);
+				}
+				catch (Exception e) when (e is HttpListenerException || e is InvalidOperationException || e is IOException)
+				{
+					// the client went away before its reply was written
+				}
 			}
 		}
 	}
@@ -344,18 +351,15 @@ namespace GameServer
 					// these replies are bare lists; none are running
 					return new JsonArray();
 				case "player/getSettings":
-					// CrossServerPvp: the cross-server PvP button is offered (from level 41)
-					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "", ["CrossServerPvp"] = true });
+					// WakeupLimit: star limit, quality and level a wake-up needs (values chosen); CrossServerPvp: the
+					// cross-server PvP button is offered (from level 41)
+					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "", ["WakeupLimit"] = new JsonArray(6, 0, 1), ["CrossServerPvp"] = true });
 				case "player/get_payoff":
 					return new JsonObject { ["result"] = false, ["msg"] = "nothing to claim" };
-				case "activity/get_kingbefall_data":
-					return new JsonObject { ["result"] = false, ["msg"] = "no event" };
 				case "player/getOpenVersion":
 					return Ok(new JsonObject { ["freeshop"] = 0, ["pvpshop"] = 0, ["collect"] = 0, ["gacha"] = 0, ["levelgroup"] = 0 });
 				case "activity/get_giftevent_data":
 					return Ok(new JsonObject { ["giftevent"] = new JsonArray() });
-				case "activity/get":
-					return Ok(new JsonObject { ["data"] = new JsonArray(), ["times"] = new JsonArray(), ["ids"] = new JsonArray(), ["quests"] = new JsonArray() });
 				case "player/syncOnlineTimes":
 				{
 					long start = Long(data, "start");
@@ -600,13 +604,16 @@ namespace GameServer
 			JsonObject attr = new JsonObject();
 			AddHomeAttrs(p, attr);
 			AddCardAttrs(p, attr);
+			AddShopAttrs(p, attr);
+			AddRewardAttrs(p, attr);
+			AddLevelAttrs(p, attr);
 			return new JsonObject
 			{
 				["account"] = p.Id, ["name"] = HexUtf8(p.Name), ["level"] = p.Level, ["exp"] = p.Exp,
-				["stamina"] = p.Stamina, ["staminaLastUpdateTime"] = p.StaminaTime, ["militarySaintLevel"] = 1,
+				["stamina"] = p.Stamina, ["staminaLastUpdateTime"] = p.StaminaTime, ["militarySaintLevel"] = p.SaintLevel,
 				["maxFriend"] = 10, ["maxCard"] = 10, ["silverCoin"] = p.Silver, ["goldCoin"] = p.Gold,
 				["friendshipValue"] = 0, ["elementType"] = p.Type, ["promotionTime"] = 0, ["cardGroupID"] = p.CardGroupId,
-				["onlineGiftReceiveTime"] = 0, ["onlineGiftStep"] = 0, ["onlineGiftStep_Vip"] = 0, ["onlineGift_Treasure"] = 0,
+				["onlineGiftReceiveTime"] = p.GiftTime, ["onlineGiftStep"] = p.GiftIndex, ["onlineGiftStep_Vip"] = p.GiftVipIndex, ["onlineGift_Treasure"] = p.GiftTreasure,
 				["accumulatedGold"] = 0, ["ticket"] = 0, ["honor"] = 0, ["fbid"] = "", ["inviteid"] = 0, ["invitefbid"] = "",
 				["accumulatedVipExp"] = 0, ["attr"] = attr,
 			};

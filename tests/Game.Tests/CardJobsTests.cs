@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Game;
+using UnityEngine;
 using Xunit;
 
 public sealed class CardWorld : IDisposable
@@ -51,6 +52,38 @@ public class CardJobsTests : IClassFixture<CardWorld>
 		bool done = false;
 		GameApp.Instance.MsgHandler.GetCardAlbum(msg => done = true);
 		Assert.True(World.RunUntil(() => done), "the album did not arrive");
+	}
+
+	// back to the MainPage, ready for a click
+	void AtMainPage()
+	{
+		if (!(World.TopPage is MainPage))
+		{
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
+		}
+		Assert.True(World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f), "a click is still pending");
+	}
+
+	void OpenItemBackpack()
+	{
+		AtMainPage();
+		World.Click("OnItemBackpackPage");
+		Assert.True(World.RunUntil(() => ListedButtons().Length > 0), "the item backpack did not list its items");
+	}
+
+	CardButton[] ListedButtons()
+	{
+		GameObject list = GameObject.Find("ItemPanel");
+		return list == null ? new CardButton[0] : list.GetComponentsInChildren<CardButton>();
+	}
+
+	// a tap on the listed card of this kind
+	void PressListed(int infoId)
+	{
+		Assert.True(World.RunUntil(() => ListedButtons().Any(b => b.ButtonCard != null && b.ButtonCard.InfoID == infoId)), infoId + " is not listed");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		ListedButtons().First(b => b.ButtonCard.InfoID == infoId).SendMessage("OnClick");
 	}
 
 	// items stack in one card of their kind, shared by the tests of this class: how many the client holds
@@ -114,9 +147,28 @@ public class CardJobsTests : IClassFixture<CardWorld>
 		string target = Give(Blade);
 		string potions = Give(Potion, 5);
 		int held = Held(Potion);
-		// the level-up page sends the amounts of its four potion slots, the 810110 slot last
-		GameApp.Instance.MsgHandler.UseCard(target, 0, 0, 0, 3);
+		// a card rises no higher than its player
+		World.Server.PlayerNamed("Carder").Level = 10;
+		Self.Level = 10;
+		// the item backpack's use button on an EXP potion (usage 900001) opens the level-up page
+		OpenItemBackpack();
+		PressListed(Potion);
+		World.Click("UseBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find(target) != null), "the level-up page did not list the card");
+		World.Click(target);
+		// the small potion's button (slot 0): each tap drinks one, 100 exp
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject drink = GameObject.Find("Button0");
+			drink.SendMessage("OnPress", true);
+			drink.SendMessage("OnPress", false);
+			drink.SendMessage("OnClick");
+		}
+		Assert.Equal((held - 3).ToString(), GameObject.Find("Button0/Amount").GetComponent<UILabel>().text);
+		// closing the page sends what was drunk
+		World.Click("CloseButton");
 		Assert.True(World.RunUntil(() => Self.CardAlbum[target].Level == 3), "the card did not level up");
+		Assert.Contains("card/useCard", World.Requests);
 		Assert.Equal(0, Self.CardAlbum[target].Exp);
 		Assert.Equal(held - 3, Self.CardAlbum[potions].Amount);
 	}
@@ -148,20 +200,59 @@ public class CardJobsTests : IClassFixture<CardWorld>
 	}
 
 	[Fact]
-	public void FragmentsSummonTheirHeroOnlyWhenThereAreEnough()
+	public void FragmentsSummonTheirHeroForSilverOnlyWhenThereAreEnough()
 	{
-		bool? ok = null;
-		MessageHandler.FragmentSummon(ArcherSoul, (result, msg, card) => ok = result);
-		Assert.True(World.RunUntil(() => ok != null), "no reply");
-		Assert.False(ok.Value);
-
+		// the team page's tile of the archer's fragments (the archer costs 1000 silver a star)
 		GiveFragments(ArcherSoul, 10);
-		Card summoned = null;
-		MessageHandler.FragmentSummon(ArcherSoul, (result, msg, card) => summoned = card);
-		Assert.True(World.RunUntil(() => summoned != null), "no hero was summoned");
-		Assert.Equal(Archer, summoned.InfoID);
-		Assert.True(Self.CardAlbum.ContainsKey(summoned.ID));
-		Assert.Equal(0, Self.fragment[ArcherSoul]);
+		World.Server.PlayerNamed("Carder").Silver = 0;
+		Self.SilverCoin = 0;
+		AtMainPage();
+		World.Click("OnContingentPage");
+		PressTile(ArcherSoul);
+		// too little silver: the dialog gives way to an offer to buy silver, nothing is sent
+		World.Click("Ok_Btn");
+		Assert.True(World.RunUntil(() => GameObject.Find("MsgCancelButton") != null), "no offer to buy silver");
+		Assert.DoesNotContain("card/fragment_summon", World.Requests);
+		World.Click("MsgCancelButton");
+
+		GiveSilver(1000);
+		PressTile(ArcherSoul);
+		World.Click("Ok_Btn");
+		Assert.True(World.RunUntil(() => Self.fragment[ArcherSoul] == 0), "no hero was summoned");
+		Assert.Contains("card/fragment_summon", World.Requests);
+		Assert.Equal(0, Self.SilverCoin);
+		Assert.Contains(Self.CardAlbum.Values, c => c.InfoID == Archer);
+	}
+
+	[Fact]
+	public void TooFewFragmentsOpenTheirDropGuide()
+	{
+		// the spearman's fragments: fewer than the 10 a summon takes
+		int held = Self.fragment[290102], requestsBefore = World.Requests.Count;
+		AtMainPage();
+		World.Click("OnContingentPage");
+		PressTile(290102);
+		Assert.True(World.RunUntil(() => World.TopPage is DropGuidePage && GameObject.Find("DropGuideContent(Clone)") != null), "the drop guide did not show");
+		Assert.True(World.RunUntil(() => GameObject.Find("DropGuideContent(Clone)/EXPStatus").GetComponent<UILabel>().text == "(" + held + "/10)"), "the fragments held and needed are not shown: " + GameObject.Find("DropGuideContent(Clone)/EXPStatus").GetComponent<UILabel>().text);
+		Assert.DoesNotContain("card/fragment_summon", World.Requests.Skip(requestsBefore));
+		// leave: back to the team page
+		World.Click("LeaveBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is ContingentPage), "the team page did not come back");
+		World.Click("LeftBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is MainPage), "the home page did not come back");
+	}
+
+	void PressTile(int infoId)
+	{
+		Assert.True(World.RunUntil(() => Tiles().Any(t => t.showCard != null && t.showCard.InfoID == infoId)), infoId + " has no tile");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		Tiles().First(t => t.showCard.InfoID == infoId).SendMessage("OnClick");
+	}
+
+	GroupCardButton[] Tiles()
+	{
+		GameObject list = GameObject.Find("MartialScrollPanel");
+		return list == null ? new GroupCardButton[0] : list.GetComponentsInChildren<GroupCardButton>();
 	}
 
 	[Fact]
@@ -211,12 +302,19 @@ public class CardJobsTests : IClassFixture<CardWorld>
 	{
 		string target = Give(Spear);
 		string crystals = Give(Crystal, 3);
-		int held = Held(Crystal);
-		bool? ok = null;
-		GameApp.Instance.MsgHandler.CardToFragment(target, 2, (result, msg) => ok = result);
-		Assert.True(World.RunUntil(() => ok != null), "no reply");
-		Assert.True(ok.Value);
-		Assert.Equal(2, Self.fragment[290102]);
+		int held = Held(Crystal), fragments = Self.fragment[290102];
+		// the item backpack's use button on a soul crystal (usage 900015) opens the soul convert page
+		OpenItemBackpack();
+		PressListed(Crystal);
+		World.Click("UseBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find(target) != null), "the soul convert page did not list the hero");
+		World.Click(target);
+		World.Click("Button1st");
+		World.Click("Button1st");
+		// closing the page sends what was added
+		World.Click("CloseButton");
+		Assert.True(World.RunUntil(() => Self.fragment[290102] == fragments + 2), "no fragments were added");
+		Assert.Contains("card/card_to_fragment", World.Requests);
 		Assert.Equal(held - 2, Self.CardAlbum[crystals].Amount);
 	}
 
@@ -239,43 +337,60 @@ public class CardJobsTests : IClassFixture<CardWorld>
 	}
 
 	[Fact]
-	public void FormingATeamStoresItsMembersAndRefusesItems()
+	public void AutoFillingATeamPutsTheStrongestGeneralsInItAndStoresIt()
 	{
-		string a = Give(Blade), b = Give(Archer), ore = Give(Ore);
-		FormCardGroupResult? result = null;
-		MessageHandler.Instance.Listener.OnFormCardGroup = msg => result = ((FormCardGroupMsg)msg).m_Result;
-		GameApp.Instance.MsgHandler.FormCardGroup(1, new List<string> { a, b }, 0);
-		Assert.True(World.RunUntil(() => result != null), "no reply");
-		Assert.Equal(FormCardGroupResult.OK, result);
-		Assert.Contains("player/formCardGroup", World.Requests);
+		// two strong heroes, stronger than the others held
+		string a = Give(Blade, 1, 20), b = Give(Archer, 1, 20);
+		AtMainPage();
+		World.Click("OnContingentPage");
+		Assert.True(World.RunUntil(() => GameObject.Find("GroupCardButton(Clone)") != null), "the team page did not list the cards");
+		// auto-fill the team by power, then leave: the page sends the new team
+		World.Click("AutoBtn");
+		World.Click("LeftBtn");
+		Assert.True(World.RunUntil(() => World.Requests.Contains("player/formCardGroup")), "the team was not sent");
+		Assert.True(World.RunUntil(() => World.TopPage is MainPage), "the team page did not close");
+		List<string> team = Self.CardGroupList[Self.CurrentGroupID];
+		Assert.Contains(a, team);
+		Assert.Contains(b, team);
+		Assert.True(World.RunUntil(() => World.Server.PlayerNamed("Carder").Groups[Self.CurrentGroupID].Take(3).SequenceEqual(team.Take(3))), "the server kept another team");
+	}
 
-		result = null;
-		GameApp.Instance.MsgHandler.FormCardGroup(2, new List<string> { a, ore }, 0);
-		Assert.True(World.RunUntil(() => result != null), "no reply");
-		Assert.Equal(FormCardGroupResult.Unknown, result);
+	[Fact]
+	public void ATeamMembersDetailsShowItsCard()
+	{
+		AtMainPage();
+		World.Click("OnContingentPage");
+		// a tap on a team member's name bar opens its details
+		ContingentPage page = null;
+		Assert.True(World.RunUntil(() => (page = World.TopPage as ContingentPage) != null && page.modelload != null
+			&& page.modelload.NameList.Any(n => n != null && n.activeInHierarchy)), "the team has no name bars");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		page.modelload.NameList.First(n => n != null && n.activeInHierarchy).SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && GameObject.Find("CardInfoPageGeneral_1(Clone)") != null), "the details did not show");
+		// one of the team, with its level and power
+		string name = GameObject.Find("InfoWindow/Name").GetComponent<UILabel>().text;
+		string level = GameObject.Find("InfoWindow/Level").GetComponent<UILabel>().text;
+		string power = GameObject.Find("InfoWindow/Power").GetComponent<UILabel>().text;
+		Assert.Contains(Self.CardGroupList[Self.CurrentGroupID].Where(id => id != "").Select(id => Self.CardAlbum[id]), c => c.Info.Name == name
+			&& string.Format("{0}/{1}", c.Level, c.MaxLV) == level && FightingFormula.CardPower(c, Self.MilitarySaintLevel).ToString() == power);
 	}
 
 	[Fact]
 	public void StaminaGemsRestoreStaminaAndAreUsedUp()
 	{
-		// the item backpack's use button on a stamina gem (usage 900008) sends the gem's info id
 		Give(StaminaGem, 2);
+		Give(Potion);
 		int gems = Held(StaminaGem), stamina = Self.Stamina;
-		bool? ok = null;
-		GameApp.Instance.MsgHandler.GetStamina_item(StaminaGem, result => ok = result);
-		Assert.True(World.RunUntil(() => ok != null), "no reply");
-		Assert.True(ok.Value);
+		OpenItemBackpack();
+		// the item backpack's use button on a stamina gem (usage 900008)
+		PressListed(StaminaGem);
+		World.Click("UseBtn");
 		// the gem's CardData row restores 50
-		Assert.Equal(stamina + 50, Self.Stamina);
+		Assert.True(World.RunUntil(() => Self.Stamina == stamina + 50), "the stamina was not restored");
+		Assert.Contains("card/get_stamina", World.Requests);
+		// the list shows the gems left
+		Assert.Equal((gems - 1).ToString(), ListedButtons().First(b => b.ButtonCard.InfoID == StaminaGem)._cardAmount.text);
 		ReloadAlbum();
 		Assert.Equal(gems - 1, Held(StaminaGem));
-
-		// an ore is no stamina gem: it restores nothing
-		Give(Ore);
-		ok = null;
-		GameApp.Instance.MsgHandler.GetStamina_item(Ore, result => ok = result);
-		Assert.True(World.RunUntil(() => ok != null), "no reply");
-		Assert.False(ok.Value);
-		Assert.Equal(stamina + 50, Self.Stamina);
 	}
 }

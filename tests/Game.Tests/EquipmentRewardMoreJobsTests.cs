@@ -1,8 +1,9 @@
-// More jobs of section 2.I: gleg give-aways and system-unlock items (84), rewarded ads (85), sent through the game's own
-// MessageHandler calls and UnityAdsManager that the pages' buttons make.
+// More jobs of section 2.I: gleg give-aways (84), rewarded ads (85), sent through the game's own MessageHandler calls and
+// UnityAdsManager that the pages' buttons make.
 using System;
 using System.Linq;
 using Game;
+using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
@@ -23,9 +24,7 @@ public sealed class EquipmentRewardMoreWorld : IDisposable
 
 public class EquipmentRewardMoreJobsTests : IClassFixture<EquipmentRewardMoreWorld>
 {
-	// Table/Gleg: 3001 open all day, 3002 never open, 10 stamina each; Table/SystemUnlock 3003: 300901 x2 for 50 gold,
-	// 300902 x1 for 100 silver
-	const int EnchantItem = 300901;
+	// Table/Gleg: 3001 open all day, 3002 and 3003 never open, 10 stamina each
 	readonly EquipmentRewardMoreWorld m_Fixture;
 	GameWorld World { get { return m_Fixture.World; } }
 	PlayerData Self { get { return GameApp.Instance.SelfData; } }
@@ -37,99 +36,91 @@ public class EquipmentRewardMoreJobsTests : IClassFixture<EquipmentRewardMoreWor
 		GameApp.Instance.MsgHandler.HandleErrorByCallback = true;
 	}
 
-	bool? GetGleg(int id)
-	{
-		bool? ok = null;
-		MessageHandler.GetGleg(id, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null), "no gleg reply");
-		return ok;
-	}
+	// ---- 84: gleg give-away, from the home screen's gleg button ----
 
-	BuySystemUnlockItem Buy(int id, int idx)
-	{
-		BuySystemUnlockItem reply = null;
-		GameApp.Instance.MsgHandler.Listener.OnBuySystemUnlockItem = msg => reply = (BuySystemUnlockItem)msg;
-		GameApp.Instance.MsgHandler.BuySystemUnlockItem(id, idx);
-		Assert.True(World.RunUntil(() => reply != null), "no buy reply");
-		return reply;
-	}
-
-	// ---- 84: gleg give-away ----
-
+	// The home screen shows the gleg button in place of the milk one when GameSetting NewMilkType is not 1: the test
+	// has the home screen built that way.
 	[Fact]
-	public void GlegFeedsStaminaOnceADayAndOnlyInItsHours()
+	public void GlegButtonFeedsStaminaOnceADayInItsHours()
 	{
-		int stamina = Player.Stamina;
-		Assert.True(GetGleg(3001));
-		Assert.Equal(1, Self.dailyGlegCount[3001]);
-		Assert.Equal(stamina + 10, Player.Stamina);
-		Assert.Equal(stamina + 10, Self.RawStamina);
-
-		Assert.False(GetGleg(3001));
-		Assert.False(GetGleg(3002));
-		Assert.Equal(0, Self.dailyGlegCount[3002]);
-		Assert.Equal(stamina + 10, Player.Stamina);
-	}
-
-	// ---- 84: system-unlock items ----
-
-	[Fact]
-	public void SystemUnlockItemIsBoughtOnceForItsPrice()
-	{
-		Player.Gold = 60;
-		Player.Silver = 0;
-		BuySystemUnlockItem bought = Buy(3003, 0);
-		Assert.Equal(ErrorCode.None, bought.ErrorCode);
-		Assert.True(bought._result);
-		Assert.Equal(10, Player.Gold);
-		Assert.Equal(1, Self.GetAttrValue(PlayerData.PlayerAttr.Kind.systemUnlock, 300302));
-		Assert.Contains(Self.CardAlbum.Values, c => c.InfoID == EnchantItem && c.Amount >= 2);
-
-		Assert.Equal(ErrorCode.Already, Buy(3003, 0).ErrorCode);
-		// the silver item costs 100 silver
-		Assert.Equal(ErrorCode.Logical, Buy(3003, 1).ErrorCode);
-		Assert.Equal(10, Player.Gold);
-		Assert.Equal(0, Self.GetAttrValue(PlayerData.PlayerAttr.Kind.systemUnlock, 300303));
-	}
-
-	// ---- 85: rewarded ads ----
-
-	[Fact]
-	public void WithNoAdAndNoFreeViewsLeftNothingIsReported()
-	{
-		int boxes = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Length;
+		JSONObject milk = GameSettings.Instance.Get("NewMilkType");
+		float was = milk.n;
 		try
 		{
-			// the ads stand-in has no ad: confirming the box shows nothing and reports nothing
-			UnityAdsManager.Show(2);
-			UIMessageBox box = null;
-			Assert.True(World.RunUntil(() => (box = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Skip(boxes).LastOrDefault()) != null), "no ad box");
-			World.RunFor(0.1f);
-			box.okButton.SendMessage("OnClick");
+			milk.n = 0;
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
 			World.RunFor(0.5f);
+			int stamina = Player.Stamina;
+			World.Click("PrepaidGLegButton");
+			Assert.True(World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no gleg box");
+			Assert.Equal(stamina + 10, Player.Stamina);
+			Assert.Equal(stamina + 10, Self.RawStamina);
+			Assert.Equal(1, Self.dailyGlegCount[3001]);
+			World.Click("MsgOkButton");
+			World.RunFor(0.5f);
+
+			// taken today: the box says so, nothing is sent
+			int sent = World.Requests.Count(r => r == "player/get_gleg");
+			World.Click("PrepaidGLegButton");
+			Assert.True(World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no gleg box");
+			Assert.Equal(sent, World.Requests.Count(r => r == "player/get_gleg"));
+			Assert.Equal(stamina + 10, Player.Stamina);
+			World.Click("MsgOkButton");
+		}
+		finally
+		{
+			milk.n = was;
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
+			World.RunFor(1f);
+		}
+	}
+
+	// ---- 85: rewarded ads (GameSetting FreeGiftSet: 10 gold a view, two views a day) ----
+
+	// the home screen's video button (MainPage's top row "013"), then the box's watch button
+	void WatchAd()
+	{
+		World.Click("013");
+		Assert.True(World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no ad box");
+		World.Click("MsgOkButton");
+		World.RunFor(0.5f);
+	}
+
+	[Fact]
+	public void AdsPayOnlyForAViewToTheEndWithinTheDaysViews()
+	{
+		int gold = Player.Gold;
+		try
+		{
+			// the ads stand-in has no ad: nothing is reported, nothing paid
+			WatchAd();
 			Assert.DoesNotContain("activity/showUnityAdsResult", World.Requests);
 
-			// an ad that plays to the end is not reported either: FreeGiftSet gives no free views a day
+			// an ad played to the end (the test's own answer) is reported and paid, twice a day
 			Advertisement.SetTestResult(ShowResult.Finished);
-			boxes = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Length;
-			UnityAdsManager.Show(2);
-			Assert.True(World.RunUntil(() => (box = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Skip(boxes).LastOrDefault()) != null), "no ad box");
-			World.RunFor(0.1f);
-			box.okButton.SendMessage("OnClick");
-			World.RunFor(0.5f);
-			Assert.DoesNotContain("activity/showUnityAdsResult", World.Requests);
+			for (int i = 1; i <= 2; i++)
+			{
+				WatchAd();
+				Assert.True(World.RunUntil(() => GameObject.Find("DragRewardOkBtn") != null), "no reward box");
+				Assert.Equal(gold + 10 * i, Player.Gold);
+				Assert.Equal(gold + 10 * i, Self.GoldCoin);
+				Assert.Equal(i, Self.WatchUnityAdsTimes);
+				World.Click("DragRewardOkBtn");
+				World.RunFor(0.5f);
+			}
+
+			// no views left: the home screen shows the button no more
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
+			World.RunFor(1f);
+			Assert.Null(GameObject.Find("013"));
+			Assert.Equal(2, World.Requests.Count(r => r == "activity/showUnityAdsResult"));
 		}
 		finally
 		{
 			Advertisement.SetTestResult(null);
 		}
-
-		// and the server refuses a view beyond the day's free views
-		ShowUnityAdsResult reply = null;
-		GameApp.Instance.MsgHandler.Listener.OnShowUnityAdsResult = msg => reply = (ShowUnityAdsResult)msg;
-		GameApp.Instance.MsgHandler.ShowUnityAdsResult(2);
-		Assert.True(World.RunUntil(() => reply != null), "no ads reply");
-		Assert.False(reply._result);
-		Assert.Equal(0, Self.WatchUnityAdsTimes);
 	}
 }

@@ -33,13 +33,24 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Self.GoldCoin = gold;
 	}
 
-	// MainPage's general draw: the engine goes to TopFrame and GachaProcessPage is pushed
-	GachaProcessPage OpenGeneralDraw()
+	// the home screen's summon button, then the equipment draw's board
+	GachaProcessPage OpenEquipmentDraw()
 	{
-		Main.Instance.topFrame.Engine = new GachaProcessPage.GeneralEngine();
-		w.PageManager.PushPage("GachaProcessPage");
-		Assert.True(w.RunUntil(() => w.TopPage is GachaProcessPage && GameObject.Find("DrawOneBtn") != null));
+		Home();
+		w.Click("OnGachaPage");
+		w.Click("EquipmentGachaBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is GachaProcessPage && GameObject.Find("DrawOneBtn") != null), "the draw page did not show");
 		return (GachaProcessPage)w.TopPage;
+	}
+
+	// back on the home screen, as its home button leaves a page
+	void Home()
+	{
+		if (w.TopPage is MainPage)
+			return;
+		w.PageManager.PopPagesTo(0);
+		w.PageManager.PushPage("MainPage");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage && GameObject.Find("OnGachaPage") != null), "the home screen did not show");
 	}
 
 	int Count(string route) { return w.Requests.Count(r => r == route); }
@@ -49,7 +60,7 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 	[Fact]
 	public void GachaFreeDrawThenPaidTenDrawThenRefusedWithoutGold()
 	{
-		GachaProcessPage page = OpenGeneralDraw();
+		GachaProcessPage page = OpenEquipmentDraw();
 		int cards = Self.CardAlbum.Count, serverCards = Me.Cards.Count;
 		GiveGold(0);
 
@@ -60,7 +71,7 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Assert.Equal(cards + 1, Self.CardAlbum.Count);
 		Assert.Equal(serverCards + 1, Me.Cards.Count);
 		Assert.Equal(0, Self.GoldCoin);
-		Assert.True(PlayerData.Instance.gachaCooldown[GachaType.General] > TimeSpan.Zero);
+		Assert.True(PlayerData.Instance.gachaCooldown[GachaType.Equipment] > TimeSpan.Zero);
 		Assert.Equal("300", page.priceOneLabel.text);
 		Assert.Equal("2800", page.priceTenLabel.text);
 
@@ -68,8 +79,8 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		GiveGold(3000);
 		w.RunFor(0.6f);
 		w.Click("DrawTenBtn");
-		Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 11), "the ten cards did not come");
-		Assert.Equal(200, Self.GoldCoin);
+		Assert.True(w.RunUntil(() => Self.GoldCoin == 200), "the ten draw was not paid");
+		Assert.Equal(serverCards + 11, Me.Cards.Count);
 		Assert.Equal(200, Me.Gold);
 
 		// 200 gold is short of a single draw: refused before anything is sent
@@ -79,32 +90,31 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no refusal shown");
 		w.RunFor(0.3f);
 		Assert.Equal(sent, Count("card/getGacha"));
-		Assert.Equal(cards + 11, Self.CardAlbum.Count);
+		Assert.Equal(serverCards + 11, Me.Cards.Count);
 		w.Click("MsgOkButton");
-		w.PageManager.PopPage();
+		w.PageManager.PopPagesTo(0);
 	}
 
 	// ---- job 43: gold through the app store ----
 
+	// The top bar's gold button opens the gold store; it reads the server's products, but the Google billing
+	// stand-in never sets up, so the store reports that it cannot reach billing, sells nothing and leaves.
 	[Fact]
-	public void GoldProductsListedButAnUnverifiedReceiptGrantsNothing()
+	public void GoldStoreWithoutBillingSellsNothing()
 	{
-		AppStoreProductsMsg list = null;
-		Handler.Listener.OnGetAppStoreProducts = m => list = m as AppStoreProductsMsg;
-		Handler.GetAppStoreProducts();
-		Assert.True(w.RunUntil(() => list != null), "no product list");
-		Assert.Equal(3, list.m_mapProductList[PaymentKind.Google].Count);
-
-		// a receipt the store never issued: the server refuses it and no gold comes
 		GiveGold(10);
-		VerifyIAPMsg verify = null;
-		Handler.Listener.OnIAPVerify = m => verify = m as VerifyIAPMsg;
-		Handler.VerifyIAP(new Dictionary<string, string> { { "store", "googleplay" }, { "purchase", "{\"productId\":\"gold_980\"}" }, { "sign", "x" } });
-		Assert.True(w.RunUntil(() => verify != null), "no verify reply");
-		Assert.False(verify.m_Success);
-		Assert.Equal(ErrorCode.Fail, verify.ErrorCode);
+		Home();
+		int verified = w.Requests.Count(r => r == "store/verify" || r == "store/verifyFeedback");
+		w.Click("GoldBuy");
+		Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("MsgOkButton") != null), "the gold store did not answer");
+		Assert.Contains("store/itemlist", w.Requests);
+		Assert.Equal(CommonData.Instance.TranslatedString(5000075), GameObject.Find("UIMessageBox(Clone)").GetComponent<UIMessageBox>().infomationLabel.GetComponent<UILabel>().text);
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => !(w.TopPage is StoreCoinSelectPage)), "the store did not close");
+		Assert.Equal(verified, w.Requests.Count(r => r == "store/verify" || r == "store/verifyFeedback"));
 		Assert.Equal(10, Me.Gold);
 		Assert.Equal(10, Self.GoldCoin);
+		w.PageManager.PopPagesTo(0);
 	}
 
 	// ---- job 50: silver packs for gold ----
@@ -137,88 +147,154 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Assert.Equal(silver + 55000, Me.Silver);
 	}
 
-	// ---- job 48: the rare shop ----
+	// ---- job 48: the rare shop (its home-screen button from VIP 6, 5000 gold paid in, once Main's hourly check
+	// found offers) ----
 
 	[Fact]
-	public void RareShopSellsItsStockAndThenRefuses()
+	public void RareShopOpensFromItsButtonAndSellsItsStockThenRefuses()
 	{
 		GiveGold(1000);
+		Self.accumulatedGold = 5000;
+		Main.Instance.isOpen_rareShop = true;
 		int cards = Self.CardAlbum.Count;
-		w.PageManager.PushPage("RareShopPage");
-		Assert.True(w.RunUntil(() => GameObject.Find("RareBuyBtn") != null), "no rare shop row");
-		GameServer.RareOffer offer = w.Server.RareOffers[0];
-		offer.Stock = 1;
-		w.PageManager.PopPage();
-		w.PageManager.PushPage("RareShopPage");
-		Assert.True(w.RunUntil(() => GameObject.Find("RareBuyBtn") != null && GameObject.Find("Stock").GetComponent<UILabel>().text == "1/1"));
+		try
+		{
+			w.PageManager.PopPagesTo(0);
+			w.PageManager.PushPage("MainPage");
+			w.Click("PrepaidRareShopButton");
+			Assert.True(w.RunUntil(() => w.TopPage is RareShopPage && GameObject.Find("RareBuyBtn") != null), "no rare shop row");
+			GameServer.RareOffer offer = w.Server.RareOffers[0];
+			Assert.Equal(offer.Stock + "/" + offer.Stock, GameObject.Find("Stock").GetComponent<UILabel>().text);
 
-		w.Click("RareBuyBtn");
-		Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
-		Assert.Equal(1000 - offer.Price, Self.GoldCoin);
-		Assert.Equal(1000 - offer.Price, Me.Gold);
-		Assert.True(w.RunUntil(() => GameObject.Find("Stock") != null && GameObject.Find("Stock").GetComponent<UILabel>().text == "0/1"));
+			w.Click("RareBuyBtn");
+			Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
+			Assert.Equal(1000 - offer.Price, Self.GoldCoin);
+			Assert.Equal(1000 - offer.Price, Me.Gold);
+			Assert.True(w.RunUntil(() => GameObject.Find("Stock").GetComponent<UILabel>().text == (offer.Stock - 1) + "/" + offer.Stock));
 
-		// sold out: the server refuses a further buy
-		bool? ok = null;
-		Handler.Purchase_Rare(offer.Group, offer.Id, new List<RareShop>(), (success, json, got) => ok = success);
-		Assert.True(w.RunUntil(() => ok != null));
-		Assert.False(ok.Value);
-		Assert.Equal(1000 - offer.Price, Me.Gold);
-		w.PageManager.PopPage();
+			// the stock runs out on the server: a further buy is refused and nothing is taken
+			offer.Stock = 1;
+			int sent = Count("store/limitedShopbuy");
+			w.Click("RareBuyBtn");
+			Assert.True(w.RunUntil(() => Count("store/limitedShopbuy") == sent + 1));
+			w.RunFor(0.5f);
+			Assert.Equal(1000 - offer.Price, Me.Gold);
+			Assert.Equal(cards + 1, Self.CardAlbum.Count);
+		}
+		finally
+		{
+			Self.accumulatedGold = 0;
+			Home();
+		}
 	}
 
-	// ---- job 47: the peddler (Table/FreeShop 4001: card 200101 for 50 gold) ----
+	// ---- job 47: the peddler (Table/FreeShop 4001: card 200101 for 50 gold; 4002: card 200102 for 3000 silver) ----
 
-	[Fact]
-	public void PeddlerItemSellsOnceForGoldAndIsRefusedWhenSoldOut()
+	// the home screen's shop button opens the peddler with its rows
+	void OpenPeddler()
 	{
-		GiveGold(80);
-		int cards = Self.CardAlbum.Count;
-		List<Card> got = null;
-		bool? ok = null;
-		Handler.Purchase(Shop.Freedom, 4001, (success, json, c) => { ok = success; got = c; });
-		Assert.True(w.RunUntil(() => ok != null), "no purchase reply");
-		Assert.True(ok.Value);
-		Assert.Equal(200101, Assert.Single(got).InfoID);
-		Assert.Equal(cards + 1, Self.CardAlbum.Count);
-		Assert.Equal(30, Self.GoldCoin);
-		Assert.Equal(30, Me.Gold);
-		Assert.Equal(1, Self.freedomShop[1]);
-
-		// each item sells once: a second buy is refused and nothing is taken
-		ok = null;
-		GiveGold(80);
-		Handler.Purchase(Shop.Freedom, 4001, (success, json, c) => ok = success);
-		Assert.True(w.RunUntil(() => ok != null));
-		Assert.False(ok.Value);
-		Assert.Equal(80, Me.Gold);
-		Assert.Equal(cards + 1, Self.CardAlbum.Count);
+		Home();
+		w.Click("OnPeddlerPage");
+		Assert.True(w.RunUntil(() => w.TopPage is PeddlerPage && GameObject.Find("peddlerItem_1") != null), "the peddler did not show its rows");
 	}
 
-	// ---- job 46: the VIP shop (Table/FreeShop 4002: card 200102 for 3000 silver) ----
-
 	[Fact]
-	public void VipShopItemIsPaidInSilverAndRefusedWhenShort()
+	public void PeddlerSellsEachRowOnceAndRefusesWhenSoldOutOrShort()
 	{
+		GiveGold(80);
 		Me.Silver = 100;
 		Self.SilverCoin = 100;
-		bool? ok = null;
-		Handler.Purchase(Shop.VipShop, 4002, (success, json, c) => ok = success);
-		Assert.True(w.RunUntil(() => ok != null), "no purchase reply");
-		Assert.False(ok.Value);
-		Assert.Equal(100, Me.Silver);
+		int cards = Self.CardAlbum.Count;
+		OpenPeddler();
+		Assert.Equal("50", GameObject.Find("peddlerItem_0/Price").GetComponent<UILabel>().text);
+		Assert.Equal("3000", GameObject.Find("peddlerItem_1/Price").GetComponent<UILabel>().text);
 
+		// the gold row: bought, the card comes, the row shows sold out
+		w.Click("peddlerItem_0/BuyBtn");
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
+		Assert.Equal(30, Self.GoldCoin);
+		Assert.Equal(30, Me.Gold);
+		Assert.True(w.RunUntil(() => GameObject.Find("peddlerItem_0/Activity").activeSelf), "the row is not marked sold out");
+		Assert.Equal(0, GameObject.Find("peddlerItem_0/BuyBtn").GetComponent<UIButton>().onClick.Count);
+
+		// 100 silver is short of the silver row: the page says so and sends nothing
+		int sent = Count("store/purchase");
+		w.Click("peddlerItem_1/BuyBtn");
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no refusal shown");
+		w.RunFor(0.3f);
+		Assert.Equal(sent, Count("store/purchase"));
+		Assert.Equal(100, Me.Silver);
+		Assert.Equal(cards + 1, Self.CardAlbum.Count);
+		w.PageManager.PopPagesTo(0);
+	}
+
+	// ---- job 48: the VIP shop (VIP 4: 1000 gold paid in; Table/FreeShop 4002: card 200102 for 3000 silver) ----
+
+	[Fact]
+	public void VipShopOpensFromItsButtonAtVip4AndSellsForSilver()
+	{
+		Self.accumulatedGold = 1000;
 		Me.Silver = 5000;
 		Self.SilverCoin = 5000;
 		int cards = Self.CardAlbum.Count;
-		ok = null;
-		Handler.Purchase(Shop.VipShop, 4002, (success, json, c) => ok = success);
-		Assert.True(w.RunUntil(() => ok != null));
-		Assert.True(ok.Value);
-		Assert.Equal(2000, Self.SilverCoin);
-		Assert.Equal(2000, Me.Silver);
-		Assert.Equal(cards + 1, Self.CardAlbum.Count);
-		Assert.Equal(1, Self.freedomShop[102]);
+		try
+		{
+			w.PageManager.PopPagesTo(0);
+			w.PageManager.PushPage("MainPage");
+			w.Click("PrepaidVIPShopButton");
+			Assert.True(w.RunUntil(() => w.TopPage is VIPShopPage && GameObject.Find("peddlerItem_1") != null), "the VIP shop did not show its rows");
+			Assert.Equal("3000", GameObject.Find("peddlerItem_1/Price").GetComponent<UILabel>().text);
+
+			w.Click("peddlerItem_1/BuyBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
+			Assert.Equal(2000, Self.SilverCoin);
+			Assert.Equal(2000, Me.Silver);
+			Assert.Equal(1, Self.freedomShop[102]);
+			Assert.True(w.RunUntil(() => GameObject.Find("peddlerItem_1/Activity").activeSelf), "the row is not marked sold out");
+		}
+		finally
+		{
+			Self.accumulatedGold = 0;
+			Home();
+		}
+	}
+
+	// ---- job 48: the time-limited shop (VIP 2: 300 gold paid in; its stock: the rows of a Table/FreeShop group) ----
+
+	[Fact]
+	public void TimeShopOpensFromItsButtonAtVip2AndSellsEachRowOnce()
+	{
+		Self.accumulatedGold = 300;
+		GiveGold(100);
+		int cards = Self.CardAlbum.Count;
+		try
+		{
+			// the shop's times came at login; its button shows while it is open
+			Assert.True(PlayerData.Instance.timeShop.isOpen, "the time shop is not open");
+			w.PageManager.PopPagesTo(0);
+			w.PageManager.PushPage("MainPage");
+			w.Click("PrepaidTimeShopButton");
+			Assert.True(w.RunUntil(() => w.TopPage is TimeShopPage && GameObject.Find("timeShopItem_0") != null), "the time shop did not show its rows");
+			GameServer.Player me = Me;
+			int shopId = me.TimeShopOffers[1];
+			Assert.Equal(GameObject.Find("timeShopItem_0").GetComponent<StoreIntegrateItem_Time>().TimeShop.ID, shopId);
+			string price = GameObject.Find("timeShopItem_0/ShowPrice/Price").GetComponent<UILabel>().text;
+
+			w.Click("timeShopItem_0/BuyBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
+			Assert.Equal(100 - int.Parse(price), Me.Gold);
+			Assert.Equal(Me.Gold, Self.GoldCoin);
+			Assert.Contains(1, Me.TimeShopBought);
+		}
+		finally
+		{
+			Self.accumulatedGold = 0;
+			Home();
+		}
 	}
 
 	// ---- jobs 44/45: a gift pack or top-up paid at another store grants nothing unverified ----

@@ -255,4 +255,159 @@ public class StartupTests
 			Assert.Equal("Davina", w.Server.FindPlayerNamed("Davina").Name);
 		}
 	}
+
+	// rename from the settings' information tab: the player's own name is refused by the server's check; the
+	// first rename is free, the second costs gold: without it the page says so, with it the gold of the reply is kept
+	[Fact]
+	public void RenameFromTheInformationTab()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			w.LoginNewPlayer("Hal");
+			w.Click("OnSystemPageNew");
+			Assert.True(w.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount == 4, 5f), "the settings did not show");
+			EngineLoop.RunFrames(2);
+			// the third tab of the title bar: information
+			GameObject.Find("AllBtns").transform.GetChild(2).gameObject.SendMessage("OnClick");
+			w.Click("renameBtn");
+			w.Click("MsgOkButton");
+			SetInput(w, "NameInput", "Hal");
+			w.Click("NameOkBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => Shows("already taken")), "the same name was not refused");
+			Assert.DoesNotContain("player/rename", w.Requests);
+			w.Click("MsgOkButton");
+			SetInput(w, "NameInput", "Hank");
+			w.Click("NameOkBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => PlayerData.Instance.Name == "Hank"), "not renamed");
+			Assert.Equal("Hank", w.Server.FindPlayerNamed("Hank").Name);
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => w.TopPage is SystemPageNew && GameObject.Find("renameBtn") != null), "the information tab did not show again");
+
+			// the second costs MoreNum 200201's second price: 100 gold
+			PlayerData.Instance.GoldCoin = 50;
+			w.Click("renameBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5001111))), "too little gold was not said");
+			Assert.IsNotType<UIPlayerNameInput>(w.TopPage);
+			w.Click("MsgCancelButton");
+
+			// with the gold: the server takes the price and the client keeps the gold the reply gives
+			GameServer.Player me = w.Server.FindPlayerNamed("Hank");
+			me.Gold = 150;
+			PlayerData.Instance.GoldCoin = 150;
+			w.Click("renameBtn");
+			w.Click("MsgOkButton");
+			SetInput(w, "NameInput", "Hugo");
+			w.Click("NameOkBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => PlayerData.Instance.Name == "Hugo"), "not renamed again");
+			Assert.Equal(50, me.Gold);
+			Assert.Equal(50, PlayerData.Instance.GoldCoin);
+			Assert.Equal(2, PlayerData.Instance.RenameTimes);
+		}
+	}
+
+	// the texts of the bulletins on the board (in the game the portal's and the game server's bulletins are both
+	// shown: the server stand-in is both, so each is there twice)
+	static string[] BulletinTexts()
+	{
+		return GameObject.Find("AnnouncementPageContents(Clone)/View").GetComponentsInChildren<UILabel>().Select(l => l.text).Distinct().ToArray();
+	}
+
+	// announcements: the running bulletins of the player's language show at the server choice and on entering
+	// the game (the ended one and another language's not); back goes on, the marquee's runs along the top bar,
+	// and the home screen's notice button shows them again
+	[Fact]
+	public void BulletinsShowAtTheStartAndFromTheNoticeButton()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			string lang = CommonData.lang.ToString();
+			w.Server.AddBulletin(lang, (int)Bulletin.Kind.Common, "new cards", now - 60, now + 3600);
+			w.Server.AddBulletin(lang, (int)Bulletin.Kind.Common, "old news", now - 7200, now - 3600);
+			w.Server.AddBulletin(lang == "EN" ? "TW" : "EN", (int)Bulletin.Kind.Common, "elsewhere", now - 60, now + 3600);
+			w.Server.AddBulletin(lang, (int)Bulletin.Kind.Marquee, "double drops today", now - 60, now + 3600);
+			w.Type("sendmsg StartPagePanelContents OnBtnClicked");
+			Assert.True(w.RunUntil(() => w.TopPage is OnlineAnnouncement && GameObject.Find("BackBtn") != null, 20f), "the bulletins did not show at the start");
+			Assert.Equal(new[] { "new cards" }, BulletinTexts());
+			w.Click("BackBtn");
+			w.Click("EnterBtn");
+			w.Click("NameOkBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => Application.loadedLevelName == "MainPage" && w.TopPage is OnlineAnnouncement && GameObject.Find("BackBtn") != null, 30f), "the bulletins did not show on entering");
+			Assert.Equal(new[] { "new cards" }, BulletinTexts());
+			w.Click("BackBtn");
+			Assert.True(w.RunUntil(() => w.TopPage is MainPage && GameObject.Find("BackBtn") == null), "back did not return home");
+			// the marquee bulletin runs along the top bar
+			UILabel marquee = GameObject.Find("MostTopInfoBar/Marquee/Info").GetComponent<UILabel>();
+			Assert.True(w.RunUntil(() => marquee.text == "double drops today"), "the marquee did not run");
+			w.Click("PrepaidNoticeButton");
+			Assert.True(w.RunUntil(() => w.TopPage is OnlineAnnouncement && GameObject.Find("BackBtn") != null), "the notice button did not show them");
+			Assert.Equal(new[] { "new cards" }, BulletinTexts());
+		}
+	}
+
+	// language: the settings' language tab switches the language; the home scene is loaded again in it
+	[Fact]
+	public void LanguageTabSwitchesTheLanguage()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			w.LoginNewPlayer("Ivy");
+			Main before = Main.Instance;
+			w.Click("OnSystemPageNew");
+			Assert.True(w.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount == 4, 5f), "the settings did not show");
+			EngineLoop.RunFrames(2);
+			// the fourth tab of the title bar: language
+			GameObject.Find("AllBtns").transform.GetChild(3).gameObject.SendMessage("OnClick");
+			w.Click("SimplifiedBtn");
+			Assert.Equal(CommonData.Lang.CN, CommonData.lang);
+			Assert.True(w.RunUntil(() => Main.Instance != before && w.TopPage is MainPage, 20f), "the home scene was not loaded again");
+		}
+	}
+
+	// the settings page on its first tab (sound and graphics)
+	static void OpenSoundTab(GameWorld w)
+	{
+		w.Click("OnSystemPageNew");
+		Assert.True(w.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount == 4, 5f), "the settings did not show");
+		EngineLoop.RunFrames(2);
+		GameObject.Find("AllBtns").transform.GetChild(0).gameObject.SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => GameObject.Find("QualityHigh") != null), "the sound tab did not show");
+	}
+
+	// graphics: a quality of the settings' sound tab sets the low-end mode and the resolution and loads the home
+	// scene again (high: the device's own resolution, here 720 high; low: at most 540)
+	[Fact]
+	public void QualitySetsTheResolution()
+	{
+		int mode = GameApp.lowEndMode;
+		using (GameWorld w = GameWorld.Start())
+		{
+			try
+			{
+				w.LoginNewPlayer("Jay");
+				Main before = Main.Instance;
+				OpenSoundTab(w);
+				w.Click("QualityHigh");
+				Assert.Equal(1, PlayerPrefs.GetInt("LowEndMode"));
+				Assert.True(w.RunUntil(() => Main.Instance != before && w.TopPage is MainPage, 20f), "the home scene was not loaded again");
+				Assert.True(Screen.height > 540, "the resolution stayed " + Screen.height);
+
+				before = Main.Instance;
+				OpenSoundTab(w);
+				w.Click("QualityLow");
+				Assert.Equal(3, PlayerPrefs.GetInt("LowEndMode"));
+				Assert.True(Screen.height <= 540, "the resolution stayed " + Screen.height);
+				Assert.True(w.RunUntil(() => Main.Instance != before && w.TopPage is MainPage, 20f), "the home scene was not loaded again");
+			}
+			finally
+			{
+				GameApp.lowEndMode = mode;
+			}
+		}
+	}
 }

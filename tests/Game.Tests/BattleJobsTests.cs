@@ -1,0 +1,141 @@
+// Jobs 55 and 56 (the battle): a stage's fight by the HUD's buttons, its result page and the way back to the MainPage.
+using System.Linq;
+using Game;
+using UnityEngine;
+using Xunit;
+
+public class BattleJobsTests : IClassFixture<LevelWorld>
+{
+	// stage 5002: two monsters 5001 (Enemy group 5002), 120 silver, drops card 200101
+	const int OneEnemy = 5001, TwoEnemies = 5002, Money = 120, DropCard = 200101;
+	readonly LevelWorld m_Fixture;
+	GameWorld World { get { return m_Fixture.World; } }
+
+	public BattleJobsTests(LevelWorld fixture)
+	{
+		m_Fixture = fixture;
+	}
+
+	// The stage's start from its page: the home screen's battle button, the stage on the map, its start
+	// (RaidsPage.EnterBattleEvent -> Main.EnterBattle, level/enterLevel), up to the fight.
+	TELRIRELMainController EnterLevel(int levelId)
+	{
+		m_Fixture.Player.Stamina = 30;
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 20f), "not in the MainPage");
+		World.Click("OnBattleRoundPage");
+		BattlePageItem stage = null;
+		Assert.True(World.RunUntil(() => (stage = Object.FindObjectsOfType<BattlePageItem>().FirstOrDefault(i => i.Level.m_ID == levelId)) != null), "the stage is not on the map");
+		EngineLoop.RunFrames(2);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		stage.button.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage), "the stage page did not show");
+		World.Click("Button_Image");
+		// a team of fewer than three asks first
+		if (World.RunUntil(() => GameObject.Find("MsgOkButton") != null, 2f))
+			World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage" && TELRIRELFightingState.Instance != null
+			&& TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing, 30f), "the fight did not start");
+		return TELRIRELMainController.Instance;
+	}
+
+	// The first stage cleared on the server, then out and in again: the map opens the second stage.
+	void FirstStageCleared()
+	{
+		if (PlayerData.Instance.IsLevelClear(OneEnemy))
+			return;
+		m_Fixture.Player.LevelRecords[OneEnemy] = new[] { 1, 3 };
+		GameApp.Instance.BackToLogin();
+		Assert.True(World.RunUntil(() => World.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
+		World.Type("sendmsg StartPagePanelContents OnBtnClicked");
+		World.Click("EnterBtn");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "the game did not show again");
+	}
+
+	static CharacterAttribute[] Enemies()
+	{
+		return GameObject.FindGameObjectsWithTag("enemy").Select(e => e.GetComponent<CharacterAttribute>()).ToArray();
+	}
+
+	[Fact]
+	public void AStageIsFoughtWithTheHudButtonsAndItsRewardsComeHome()
+	{
+		FirstStageCleared();
+		long silver = PlayerData.Instance.SilverCoin, exp = PlayerData.Instance.Exp;
+		int cards = PlayerData.Instance.CardAlbum.Count;
+		TELRIRELMainController battle = EnterLevel(TwoEnemies);
+		CharAnimation hero = battle.MainPC.GetComponent<CharAnimation>();
+		Assert.Equal(2, Enemies().Length);
+
+		World.Click("Btn2_Dodge");
+		Assert.True(World.RunUntil(() => hero.IsDodge(), 2f), "no dodge");
+		World.RunUntil(() => !hero.IsDodge(), 2f);
+		World.Click("Btn3_MainSkill");
+		Assert.True(World.RunUntil(() => hero.IsUsingAttackSkill(), 2f), "no skill");
+		// the monsters come at the hero; its attacks (BSC Hit frames) take their HP until both are dead
+		BeatTheMonsters();
+		Assert.All(Enemies(), e => Assert.Equal(0, e.HP));
+
+		// the result: three stars (nobody fell), the stage's money and its drop
+		Assert.True(World.RunUntil(() => GameObject.Find("back_Home") != null, 40f), "the result page did not offer the way home");
+		FightingFinish result = Object.FindObjectOfType<FightingFinish>();
+		Assert.True(result.Star_Three.activeSelf);
+		Assert.Equal(Money.ToString(), result.moneyValue.text);
+		World.Click("back_Home");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "not back in the MainPage");
+		Assert.Equal(silver + Money, PlayerData.Instance.SilverCoin);
+		Assert.True(PlayerData.Instance.Exp > exp || PlayerData.Instance.Level > 1);
+		Assert.Equal(cards + 1, PlayerData.Instance.CardAlbum.Count);
+		Assert.Contains(PlayerData.Instance.CardAlbum.Values, c => c.InfoID == DropCard);
+		System.Text.Json.Nodes.JsonObject left;
+		lock (World.Server.Received)
+			left = World.Server.Received.Last(r => r.Key == "level/leaveLevel").Value;
+		Assert.Equal("true", left["completed"].ToJsonString());
+		Assert.Equal(2, (int)left["killCount"]);
+		Assert.True((int)left["maxCombo"] > 0);
+	}
+
+	// Presses the attack button until the fight is won.
+	void BeatTheMonsters()
+	{
+		Assert.True(World.RunUntil(() =>
+		{
+			if (TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing)
+				World.Type("sendmsg Btn1_NormalAttack OnClick");
+			World.RunFor(0.2f);
+			return TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Win;
+		}, 40f), "the monsters were not beaten");
+	}
+
+	// Auto-fight (the autofight button, TELRIRELMainController.CanAutoFighting) opens with GameSetting AutoOpenLevel's
+	// stage cleared: before, the press is refused; that stage's win tells of it; then the hero fights alone.
+	[Fact]
+	public void AutoFightOpensWithItsStageClearedAndThenWinsAlone()
+	{
+		UIButton auto = null;
+		Assert.False(PlayerData.Instance.IsLevelClear(OneEnemy));
+		EnterLevel(OneEnemy);
+		auto = GameObject.Find("autofight").GetComponent<UIButton>();
+		World.Click("autofight");
+		World.RunFor(0.5f);
+		Assert.NotEqual("KF_HUD_p7n", auto.normalSprite);
+		BeatTheMonsters();
+		// the notice that auto-fight is open, then the way home
+		Assert.True(World.RunUntil(() => GameObject.Find("Tween") != null, 40f), "no notice");
+		// it takes a press after half a second (FightingFinish.lvUpEnableClickTime)
+		World.RunFor(1f);
+		World.Click("Tween");
+		Assert.True(World.RunUntil(() => GameObject.Find("back_Home") != null, 20f), "the result page did not offer the way home");
+		World.Click("back_Home");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "not back in the MainPage");
+		Assert.True(PlayerData.Instance.IsLevelClear(OneEnemy));
+
+		EnterLevel(TwoEnemies);
+		auto = GameObject.Find("autofight").GetComponent<UIButton>();
+		World.Click("autofight");
+		Assert.True(World.RunUntil(() => auto.normalSprite == "KF_HUD_p7n", 2f), "auto-fight did not start");
+		Assert.True(World.RunUntil(() => TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Win, 40f), "the hero did not win alone");
+		Assert.True(World.RunUntil(() => GameObject.Find("back_Home") != null, 40f), "the result page did not offer the way home");
+		World.Click("back_Home");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "not back in the MainPage");
+	}
+}

@@ -1,0 +1,272 @@
+// Jobs of section 2.D (equipment: wear, enhance, enchant, refine, surpass), sent through the game's own MessageHandler
+// calls that the pages' buttons make, for one logged-in player ("Forge").
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Game;
+using Xunit;
+
+public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
+{
+	public sealed class Forge : IDisposable
+	{
+		public readonly GameWorld Game = GameWorld.Start();
+		public Forge() { Game.LoginNewPlayer("Forge"); }
+		public void Dispose() { Game.Dispose(); }
+	}
+
+	// weapon 300101, armour 300201 (EquipEnhance rows of their own ids), enchant item 300901, star-up material 300902
+	const int Sword = 300101, Mail = 300201, EnchantItem = 300901, StarStone = 300902;
+	readonly Forge m_Fixture;
+	GameWorld World { get { return m_Fixture.Game; } }
+	PlayerData Self { get { return GameApp.Instance.SelfData; } }
+	GameServer.Player Player { get { return World.Server.PlayerNamed("Forge"); } }
+
+	public EquipmentJobsTests(Forge fixture)
+	{
+		m_Fixture = fixture;
+		GameApp.Instance.MsgHandler.HandleErrorByCallback = false;
+	}
+
+	// test set-up: the server gives a card, and the client reads its album afresh as it does at login
+	string Give(int infoId, int amount = 1)
+	{
+		string id = World.Server.GrantCard(Player, infoId, amount);
+		foreach (string old in Self.CardAlbum.Keys.ToList())
+			Self.RemoveCard(old);
+		bool done = false;
+		GameApp.Instance.MsgHandler.GetCardAlbum(msg => done = true);
+		Assert.True(World.RunUntil(() => done), "the album did not arrive");
+		return id;
+	}
+
+	void SetSilver(int silver)
+	{
+		Player.Silver = silver;
+		Self.SilverCoin = silver;
+	}
+
+	void SetLevel(int level)
+	{
+		Player.Level = level;
+		Self.Level = level;
+	}
+
+	string Hero { get { return Self.CardAlbum.Values.First(c => c.Info.Type == CardType.General).ID; } }
+
+	// the only sword of the backpack (first in its list), worn by the hero: the hero's weapon comes off, the other
+	// swords and the given materials go
+	string WornSword(params int[] materials)
+	{
+		if (!string.IsNullOrEmpty(Self.CardAlbum[Hero].EquipmentList[0]) && Self.CardAlbum[Hero].EquipmentList[0] != "0")
+			Equip(Hero, 1, string.Empty);
+		Player.Cards.RemoveAll(c => (int)c[2] / 100 == 3001 || materials.Contains((int)c[2]));
+		string sword = Give(Sword);
+		Equip(Hero, 1, sword);
+		return sword;
+	}
+
+	WebMsg Equip(string target, int slot, string equipment)
+	{
+		WebMsg reply = null;
+		GameApp.Instance.MsgHandler.Listener.OnEquipCard = msg => reply = msg;
+		GameApp.Instance.MsgHandler.EquipCard(target, slot, equipment);
+		Assert.True(World.RunUntil(() => reply != null), "no equip reply");
+		return reply;
+	}
+
+	// ---- 36: wear and take off equipment ----
+
+	[Fact]
+	public void EquipPutsTheWeaponOnTheHeroAndTakingItOffFreesIt()
+	{
+		string sword = Give(Sword);
+		string hero = Hero;
+
+		Equip(hero, 1, sword);
+		Assert.Contains("card/equipCard", World.Requests);
+		Assert.Equal(sword, Self.CardAlbum[hero].EquipmentList[0]);
+		Assert.Equal(hero, Self.CardAlbum[sword].OwnerID);
+
+		Equip(hero, 1, string.Empty);
+		Assert.True(string.IsNullOrEmpty(Self.CardAlbum[hero].EquipmentList[0]) || Self.CardAlbum[hero].EquipmentList[0] == "0");
+	}
+
+	[Fact]
+	public void ArmourDoesNotGoIntoTheWeaponSlot()
+	{
+		string mail = Give(Mail);
+		string hero = Hero;
+		GameApp.Instance.MsgHandler.HandleErrorByCallback = true;
+
+		WebMsg reply = Equip(hero, 1, mail);
+
+		Assert.NotEqual(ErrorCode.None, reply.ErrorCode);
+		Assert.NotEqual(mail, Self.CardAlbum[hero].EquipmentList[0]);
+	}
+
+	// ---- 37: enhance, from the equipment backpack (opened by the quest page's "go" of gotoPage 6) ----
+
+	// the backpack with the sword chosen, then its enhance button: the equipment page's enhance window
+	void OpenEnhance()
+	{
+		World.PageManager.PopPagesTo(0);
+		World.PageManager.PushPage("MainPage");
+		Assert.True(World.RunUntil(() => World.TopPage is MainPage));
+		World.PageManager.PushPage("WeaponBackpackPage");
+		World.Click("WeaponBackpackPagePanel/BackpackContents_v2(Clone)/RightWindow/ItemPanel/Grid/BackPackCardButton(Clone)");
+		World.Click("UseBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is StrengthenPage && UnityEngine.GameObject.Find("OnOnceBtn") != null), "the enhance window did not show");
+	}
+
+	string EnhanceLevel { get { return UnityEngine.GameObject.Find("StrengthenContents(Clone)/MaxLabel").GetComponent<UILabel>().text; } }
+
+	[Fact]
+	public void EnhanceOnceAndToTheLimitForSilverThenRefusedAtThePlayersLevel()
+	{
+		// worn by a hero, as the page reports the hero's power after each rise
+		string sword = WornSword();
+		SetLevel(4);
+		SetSilver(1000);
+		OpenEnhance();
+		Assert.Equal("100", UnityEngine.GameObject.Find("StrengthenContents(Clone)/Price").GetComponent<UILabel>().text);
+
+		// once: level 1 -> 2 for 100 silver
+		World.Click("OnOnceBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].Level == 2), "the sword did not rise");
+		Assert.Equal(900, Self.SilverCoin);
+		Assert.Equal(900, Player.Silver);
+
+		// to the limit: 2 -> 3 -> 4 for 200 and 300, then the player's level stops it
+		World.RunFor(2.5f);
+		World.Click("OnFiveBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].Level == 4), "the sword did not rise to the limit");
+		Assert.Equal(400, Player.Silver);
+
+		// at the player's level the page refuses and sends nothing
+		World.RunFor(2.5f);
+		int sent = World.Requests.Count(r => r == "card/equip_enhance");
+		World.Click("OnOnceBtn");
+		World.RunFor(0.5f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "card/equip_enhance"));
+		Assert.Equal(4, Self.CardAlbum[sword].Level);
+		World.PageManager.PopPagesTo(0);
+	}
+
+	// ---- 38: enchant, then keep or drop the roll ----
+
+	[Fact]
+	public void EnchantTakesItemAndSilverAndKeepsTheRollWhenAccepted()
+	{
+		string sword = Give(Sword);
+		string item = Give(EnchantItem, 2);
+		SetSilver(1000);
+		bool? ok = null;
+		MessageHandler.EnchantEquipmentResult roll = null;
+
+		GameApp.Instance.MsgHandler.EnchantEquipment(sword, false, 1, (r, m, saved, result) => { ok = r; roll = result; });
+		Assert.True(World.RunUntil(() => ok != null));
+		Assert.True(ok);
+		Assert.Equal(500, Self.SilverCoin);
+		Assert.Equal(1, Self.CardAlbum[item].Amount);
+		int[] maxes = { 100, 50, 50, 50 };
+		for (int i = 0; i < 4; i++)
+			Assert.InRange(roll.EnchantValue[i], 0, maxes[i]);
+
+		ok = null;
+		GameApp.Instance.MsgHandler.EnchantEquipReply(sword, true, (r, m) => ok = r);
+		Assert.True(World.RunUntil(() => ok != null));
+		Assert.True(ok);
+		Assert.Equal(roll.EnchantValue.Take(4), Self.CardAlbum[sword].EquipEnchantValue.Take(4));
+	}
+
+	[Fact]
+	public void EnchantWithoutTheItemIsRefusedAndADroppedRollIsNotKept()
+	{
+		string sword = Give(Sword);
+		SetSilver(1000);
+		Player.Cards.RemoveAll(c => (int)c[2] == EnchantItem);
+		bool? ok = null;
+		GameApp.Instance.MsgHandler.EnchantEquipment(sword, false, 1, (r, m, saved, result) => ok = r);
+		Assert.True(World.RunUntil(() => ok != null));
+		Assert.False(ok);
+		Assert.Equal(1000, Player.Silver);
+
+		Give(EnchantItem, 1);
+		ok = null;
+		GameApp.Instance.MsgHandler.EnchantEquipment(sword, false, 1, (r, m, saved, result) => ok = r);
+		Assert.True(World.RunUntil(() => ok != null));
+		ok = null;
+		GameApp.Instance.MsgHandler.EnchantEquipReply(sword, false, (r, m) => ok = r);
+		Assert.True(World.RunUntil(() => ok != null));
+		Assert.All(Self.CardAlbum[sword].EquipEnchantValue, v => Assert.Equal(0, v));
+	}
+
+	// ---- 39: refine (Table/Composite: sword 300101 -> 300102 for 5000 silver, two 296001 and one 296002), in the
+	// equipment page under the enhance window once the sword reaches GameSetting EquipRefineLVlimit (level 3) ----
+
+	[Fact]
+	public void RefineRanksTheSwordUpForItsMaterialsAndSilverFromThePage()
+	{
+		string sword = WornSword(296001, 296002);
+		Give(296001, 2);
+		Give(296002, 1);
+		Player.Cards.First(c => (string)c[1] == sword)[3] = 3;
+		Give(296001, 0);
+		SetLevel(4);
+
+		// 4000 silver is short of the 5000: the page says so and sends nothing
+		SetSilver(4000);
+		OpenEnhance();
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("Ok_Btn") != null), "the refine window did not show");
+		int sent = World.Requests.Count(r => r == "card/rankupCard");
+		World.Click("Ok_Btn");
+		World.RunFor(0.5f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "card/rankupCard"));
+
+		// with 6000 the sword becomes 300102 and the materials are used
+		SetSilver(6000);
+		OpenEnhance();
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("Ok_Btn") != null), "the refine window did not show");
+		World.Click("Ok_Btn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].InfoID == 300102), "the sword did not rank up");
+		Assert.Equal(1000, Player.Silver);
+		Assert.DoesNotContain(Self.CardAlbum.Values, c => c.InfoID == 296001 || c.InfoID == 296002);
+		World.PageManager.PopPagesTo(0);
+	}
+
+	// ---- 40: star up, the equipment page's star tab (Table/EquipSurpass of the wearer's star, ESurpassMaterial: two
+	// 300902 and 1000 silver) ----
+
+	[Fact]
+	public void StarUpFromTheStarTabTakesTheMaterialsAndSilverThenNoFurtherStar()
+	{
+		string sword = WornSword(StarStone);
+		Give(StarStone, 2);
+		// GameSetting EquipEnhanceLV 15 and EquipSurpassRankLimit 20 open the enchant and star tabs; stars count up
+		// to the settings' wake-up star limit (player/getSettings WakeupLimit)
+		SetLevel(20);
+		Self.WakeupStarLimit = 6;
+		SetSilver(1500);
+		OpenEnhance();
+		UIGeneralTopTitle title = UnityEngine.GameObject.Find("StrengthenPagePanel").GetComponentInChildren<UIGeneralTopTitle>();
+		Assert.True(World.RunUntil(() => title.AllBtns.transform.childCount == 3), "no star tab");
+		World.RunFor(0.7f);
+		title.AllBtns.transform.GetChild(2).gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("SurpassUpStar(Clone)/Ok_Btn") != null), "the star tab did not show");
+		World.Click("SurpassUpStar(Clone)/Ok_Btn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].SurpassTimes == 1), "no star came");
+		Assert.Equal(500, Player.Silver);
+		Assert.Null(Self.FindCardByInfoID(StarStone));
+
+		// the stones are used up: the next star is refused and nothing is sent
+		World.RunFor(2.5f);
+		int sent = World.Requests.Count(r => r == "card/equip_surpass");
+		if (UnityEngine.GameObject.Find("SurpassUpStar(Clone)/Ok_Btn") != null)
+			World.Click("SurpassUpStar(Clone)/Ok_Btn");
+		World.RunFor(0.5f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "card/equip_surpass"));
+		Assert.Equal(1, Self.CardAlbum[sword].SurpassTimes);
+		World.PageManager.PopPagesTo(0);
+	}
+}
