@@ -518,8 +518,9 @@ namespace GameServer
 		JsonNode PvpInviteWait(JsonObject data, Player player, Session session)
 		{
 			if (player.PvpInviteTo == 0 || player.PvpInviteTo != Long(data, "friendId"))
-				return new JsonObject { ["result"] = -1, ["msg"] = "no invitation" };
-			return new JsonObject { ["result"] = player.PvpInviteAnswer, ["msg"] = "" };
+				return new JsonObject { ["result"] = -1, ["msg"] = "no invitation", ["back_friendId"] = Text(data, "friendId") };
+			// the friend asked about, which the client matches with the invitation it waits on
+			return new JsonObject { ["result"] = player.PvpInviteAnswer, ["msg"] = "", ["back_friendId"] = Text(data, "friendId") };
 		}
 
 		[Route("pvpInvite/send_cancel")]

@@ -190,8 +190,7 @@ public sealed class PvpModesJobsTests : IClassFixture<PvpModesWorld>
 	}
 }
 
-// A friend's duel accepted (job 68) leaves for the battle, so it has a world of its own. The inviter's host is
-// played by the test on this machine: it answers the game's UDP search and takes its connection.
+// A friend's duel (job 68) leaves for the battle, so it has a world of its own.
 public sealed class PvpFriendDuelTests : IDisposable
 {
 	readonly GameWorld m_World;
@@ -202,54 +201,35 @@ public sealed class PvpFriendDuelTests : IDisposable
 		m_World.LoginNewPlayer("dueller");
 	}
 
+	// a duel's flags are the game's statics: the next app start begins without them
 	public void Dispose()
 	{
 		m_World.Dispose();
+		Pvp.IsFriendConnectBattle = Pvp.IsAskFriendBattle = Pvp.IsGetFriendBattle = false;
+		FightingFinish.LeaveBattleStageID = 0;
 	}
 
+	// The inviter's side: the hub's duel mode opens the friends page on its duel tab; a friend online is invited, and
+	// once he accepts the game is hosted on this machine and the battle starts.
 	[Fact]
-	public void Friend_duel_accepted_finds_the_inviters_game_and_enters_the_battle()
+	public void Friend_duel_invitation_accepted_hosts_the_game_and_enters_the_battle()
 	{
 		GameServer.Player me = m_World.Server.PlayerNamed("dueller");
-		GameServer.Player duo = m_World.Server.AddPlayer("Duo68b");
+		GameServer.Player duo = m_World.Server.AddPlayer("Duo68c");
 		duo.Friends.Add(me.Id);
 		me.Friends.Add(duo.Id);
-		WebMsg contacts = null;
-		GameApp.Instance.MsgHandler.GetContactList(m => contacts = m);
-		Assert.True(m_World.RunUntil(() => contacts != null), "no reply to contact/contactList");
-		me.PvpInviteFrom = duo.Id;
-		duo.PvpInviteTo = me.Id;
-		duo.PvpInviteAnswer = 1;
-
-		// the inviter's game: a host on 127.0.0.1 whose option names this player, found by the UDP search
-		System.Net.Sockets.TcpListener host = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		host.Start();
-		int port = ((System.Net.IPEndPoint)host.LocalEndpoint).Port;
-		string comment = "{\"pvp\":true,\"option\":{\"WifiType\":\"FriendConnectBattle\",\"FriendID\":\"" + me.Id + "\"},\"owner\":null}";
-		string hostData = "{\"comment\":" + System.Text.Json.JsonSerializer.Serialize(comment) + ",\"connectedPlayers\":1,\"gameName\":\"Duo68b\",\"gameType\":\"kfpvp\",\"guid\":\"127.0.0.1:" + port
-			+ "\",\"ip\":[\"127.0.0.1\"],\"passwordProtected\":false,\"playerLimit\":2,\"port\":" + port + ",\"useNat\":false}";
-		using (System.Net.Sockets.UdpClient advertiser = new System.Net.Sockets.UdpClient(8889))
-		{
-			Main.Instance.topFrame.AskFriendConnectBattleCoroutineEnable(true);
-			Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "the invitation was not shown");
-			m_World.Click("MsgOkButton");
-			Assert.True(m_World.RunUntil(() => duo.PvpInviteAnswer == 0), "the acceptance did not reach the server");
-
-			// ten seconds later the search goes out
-			System.Threading.Tasks.Task<System.Net.Sockets.UdpReceiveResult> search = advertiser.ReceiveAsync();
-			Assert.True(m_World.RunUntil(() => search.IsCompleted, 20f), "no search on the network");
-			byte[] answer = System.Text.Encoding.UTF8.GetBytes(hostData);
-			advertiser.Send(answer, answer.Length, search.Result.RemoteEndPoint);
-			System.Threading.Tasks.Task<System.Net.Sockets.TcpClient> joined = host.AcceptTcpClientAsync();
-			Assert.True(m_World.RunUntil(() => joined.IsCompleted, 10f), "no connection to the inviter's game");
-			System.IO.StreamWriter hello = new System.IO.StreamWriter(joined.Result.GetStream()) { AutoFlush = true };
-			hello.WriteLine("HELLO\t1");
-
-			Assert.True(m_World.RunUntil(() => Network.isClient && Application.loadedLevelName == "FightingPage", 20f), "the duel's battle did not start");
-			Assert.Contains("pvpInvite/end_invite_battle", m_World.Requests);
-			Assert.Equal(0, me.PvpInviteFrom);
-			joined.Result.Close();
-		}
-		host.Stop();
+		PvpBattleEntryTests.PressMode(m_World, 4);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is FriendsPage && GameObject.Find("DuelInviteBtn") != null), "the duel tab did not list the friend");
+		m_World.Click("DuelInviteBtn");
+		Assert.True(m_World.RunUntil(() => duo.PvpInviteFrom == me.Id), "the invitation did not reach the server");
+		// what the friend's acceptance leaves on the server (pvpInvite/invited_response)
+		duo.PvpInviteFrom = 0;
+		me.PvpInviteAnswer = 0;
+		Assert.True(m_World.RunUntil(() => Network.isServer && Application.loadedLevelName == "FightingPage", 20f), "the duel was not hosted");
+		Assert.Contains("pvpInvite/end_invite_battle", m_World.Requests);
+		// the game is left: its host stops advertising on the network
+		PvpController.Instance.orgLoadedLevel = -1;
+		Network.Disconnect();
+		m_World.RunFor(0.5f);
 	}
 }

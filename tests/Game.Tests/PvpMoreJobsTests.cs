@@ -202,9 +202,7 @@ public sealed class PvpCrossServerTests : IDisposable
 	public void Cross_server_page_opens_and_refuses_a_battle_without_both_squads()
 	{
 		PvpBattleEntryTests.LogInAgain(m_World, "crosser", me => me.Level = 41);
-		// the home screen's top button of the cross-server kind (MainPage SetBtnType 12)
-		m_World.Click("012");
-		Assert.True(m_World.RunUntil(() => m_World.TopPage is CrossPvpPage && GameObject.Find("CrossBattleBtn") != null), "the cross-server page did not show");
+		OpenCrossPage();
 		Assert.Contains("crossserver/pvp_get_data", m_World.Requests);
 		m_World.Click("CrossBattleBtn");
 		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no message about the squads");
@@ -228,8 +226,7 @@ public sealed class PvpCrossServerTests : IDisposable
 			rival.CrossForward = rival.Cards.Take(3).Select(c => c[1].GetValue<string>()).ToArray();
 			rival.CrossRear = rival.Cards.Skip(3).Take(3).Select(c => c[1].GetValue<string>()).ToArray();
 		});
-		m_World.Click("012");
-		Assert.True(m_World.RunUntil(() => m_World.TopPage is CrossPvpPage && GameObject.Find("CrossBattleBtn") != null), "the cross-server page did not show");
+		OpenCrossPage();
 		m_World.Click("CrossBattleBtn");
 		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "RealTimeScene" && UnityEngine.Object.FindObjectOfType<CrossPvpSearchEnemyPageContent>() != null, 15f), "the search did not show");
 		Assert.Equal("Cross67", PvpRankBattle.opponent.name);
@@ -240,6 +237,19 @@ public sealed class PvpCrossServerTests : IDisposable
 		GameApp.Instance.MsgHandler.cross_pvp_result(0);
 		Assert.True(m_World.RunUntil(() => reply != null), "no reply to crossserver/pvp_result");
 		Assert.Equal(20, m_World.Server.PlayerNamed("crosser").CrossScore);
+	}
+
+	// the home screen's top button of the cross-server kind (MainPage SetBtnType 12), pressed once the home screen
+	// has settled (its top buttons are made again as the login's replies come in)
+	void OpenCrossPage()
+	{
+		Assert.True(m_World.RunUntil(() =>
+		{
+			GameObject button = GameObject.Find("012");
+			if (button != null && !PlayerData.Instance.IsClickBtn && !(m_World.TopPage is CrossPvpPage))
+				button.SendMessage("OnClick");
+			return m_World.TopPage is CrossPvpPage && GameObject.Find("CrossBattleBtn") != null;
+		}, 20f), "the cross-server page did not show");
 	}
 
 	static JsonArray PvpCopy(JsonArray card, string id)
