@@ -128,6 +128,8 @@ namespace Host
 			while (view.transform.childCount > 0)
 				view.transform.GetChild(0).parent = camera;
 			UnityEngine.Object.Destroy(view);
+			// the player states start after their slots' status panels (HUDSpecialState), which they hide at their start
+			camera.Find("HUD_PlayerStats").gameObject.AddComponent<HUDPlayerState>();
 		}
 
 		// The battle's loading screen, whose widgets TELRIRELLoadingState.Awake takes from its collector by index:

@@ -139,3 +139,36 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "not back in the MainPage");
 	}
 }
+
+// The PvP rank battle in the same scene: challenged from the ladder, it fights by itself (GameSetting PVPAuto 3)
+// round after round until one side has no hero left, and reports its result (pvp/rank_battle_result).
+public sealed class BattlePvpTests : System.IDisposable
+{
+	readonly GameWorld m_World;
+
+	public BattlePvpTests()
+	{
+		m_World = GameWorld.Start();
+		m_World.LoginNewPlayer("pvpbattler");
+	}
+
+	public void Dispose()
+	{
+		m_World.Dispose();
+	}
+
+	[Fact]
+	public void ARankChallengeFightsToItsResult()
+	{
+		PvpBattleEntryTests.LogInAgain(m_World, "pvpbattler", me => me.Groups[5] = me.Groups[0].ToArray());
+		PvpBattleEntryTests.PressMode(m_World, 0);
+		Assert.True(m_World.RunUntil(() => Object.FindObjectsOfType<PvpItems>().Length == 4), "the ladder did not list its rivals");
+		m_World.Click("ChallengeBtn");
+		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage" && TELRIRELFightingState.Instance != null
+			&& TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing, 30f), "the fight did not start");
+		// the result (PvpWinResult) offers the way home, where the result is reported (Main: Pvp.EndRound)
+		Assert.True(m_World.RunUntil(() => GameObject.Find("HomeIcon") != null, 240f), "no result shown");
+		m_World.Click("HomeIcon");
+		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/rank_battle_result"), 60f), "the battle reported no result");
+	}
+}
