@@ -191,6 +191,18 @@ public sealed class PvpBattleEntryTests : IDisposable
 	public void Dispose()
 	{
 		m_World.Dispose();
+		ForgetBattle();
+	}
+
+	// What a PvP battle leaves in the game's statics (the battle under way, a duel's flags, the scenes' shared data):
+	// the next app start (the next world) begins without them.
+	public static void ForgetBattle()
+	{
+		Pvp.active = false;
+		Pvp.type = Pvp.PvpType.None;
+		Pvp.IsFriendConnectBattle = Pvp.IsAskFriendBattle = Pvp.IsGetFriendBattle = false;
+		FightingFinish.LeaveBattleStageID = 0;
+		CrossSceneDataModel.Instance.Clear();
 	}
 
 	// The player changed on the server (the PvP team set, a level reached, ...), then out and in again.

@@ -201,12 +201,10 @@ public sealed class PvpFriendDuelTests : IDisposable
 		m_World.LoginNewPlayer("dueller");
 	}
 
-	// a duel's flags are the game's statics: the next app start begins without them
 	public void Dispose()
 	{
 		m_World.Dispose();
-		Pvp.IsFriendConnectBattle = Pvp.IsAskFriendBattle = Pvp.IsGetFriendBattle = false;
-		FightingFinish.LeaveBattleStageID = 0;
+		PvpBattleEntryTests.ForgetBattle();
 	}
 
 	// The inviter's side: the hub's duel mode opens the friends page on its duel tab; a friend online is invited, and

@@ -74,6 +74,7 @@ public sealed class PvpBountyFightTests : IDisposable
 	public void Dispose()
 	{
 		m_World.Dispose();
+		PvpBattleEntryTests.ForgetBattle();
 	}
 
 	// The bounty challenge from the hub, open at level 20: its stages listed; a stage's fight refused while the
@@ -147,6 +148,7 @@ public sealed class PvpRealTimeTests : IDisposable
 	public void Dispose()
 	{
 		m_World.Dispose();
+		PvpBattleEntryTests.ForgetBattle();
 	}
 
 	// From the hub: the season page, then the search; no one answers on the network, so the server's opponent
@@ -195,6 +197,7 @@ public sealed class PvpCrossServerTests : IDisposable
 	public void Dispose()
 	{
 		m_World.Dispose();
+		PvpBattleEntryTests.ForgetBattle();
 	}
 
 	// The season's page with the player's standing; a battle is refused while the two squads (six cards) are not full.
