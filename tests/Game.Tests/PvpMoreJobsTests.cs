@@ -85,7 +85,7 @@ public sealed class PvpBountyFightTests : IDisposable
 		PvpBattleEntryTests.LogInAgain(m_World, "bountyfighter", me => me.Level = 20);
 		PvpBattleEntryTests.PressMode(m_World, 2);
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is BountyChallengePage && UnityEngine.Object.FindObjectsOfType<BountyItem>().Length > 0), "the bounty challenge did not show its stages");
-		Assert.Contains("pvp/get_rank_battle_money_surpass_data", m_World.Requests);
+		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/get_rank_battle_money_surpass_data")), "the bounty data was not asked for");
 		m_World.Click("BountyFightBtn");
 		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIMessageBox>() != null), "no message about the team");
 		Assert.DoesNotContain("pvp/rank_battle_money_select_target", m_World.Requests);
