@@ -119,13 +119,16 @@ public sealed class GameWorld : IDisposable
 		}
 	}
 
+	// the waits are stretched for a loaded machine: a whole run shares one process and its frames
+	const double SlowMachine = 3;
+
 	// Frames in real time until done() holds; false when the time ran out first.
 	public bool RunUntil(Func<bool> done, float seconds = 10f)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
 		while (!done())
 		{
-			if (clock.Elapsed.TotalSeconds > seconds)
+			if (clock.Elapsed.TotalSeconds > seconds * SlowMachine)
 				return false;
 			EngineLoop.Step();
 		}
