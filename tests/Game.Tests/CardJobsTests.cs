@@ -22,30 +22,28 @@ public sealed class CardWorld : IDisposable
 	}
 }
 
-public class CardJobsTests : IClassFixture<CardWorld>
+// the steps the card tests share: the fixture's world, cards given by the server, the item backpack's list
+public abstract class CardSteps : IClassFixture<CardWorld>
 {
-	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
-	const int Blade = 200101, BladeRank2 = 200102, Spear = 200201, Archer = 200301, BladeSoul = 290101, ArcherSoul = 290103;
-	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
-	readonly CardWorld m_Fixture;
-	GameWorld World { get { return m_Fixture.World; } }
-	PlayerData Self { get { return GameApp.Instance.SelfData; } }
-	long PlayerId { get { return long.Parse(Self.AccountID); } }
+	protected readonly CardWorld m_Fixture;
+	protected GameWorld World { get { return m_Fixture.World; } }
+	protected PlayerData Self { get { return GameApp.Instance.SelfData; } }
+	protected long PlayerId { get { return long.Parse(Self.AccountID); } }
 
-	public CardJobsTests(CardWorld fixture)
+	protected CardSteps(CardWorld fixture)
 	{
 		m_Fixture = fixture;
 	}
 
 	// test set-up: the server gives a card, and the client reads its album afresh as it does at login
-	string Give(int infoId, int amount = 1, int level = 1)
+	protected string Give(int infoId, int amount = 1, int level = 1)
 	{
 		string id = World.Server.GiveCard(PlayerId, infoId, amount, level);
 		ReloadAlbum();
 		return id;
 	}
 
-	void ReloadAlbum()
+	protected void ReloadAlbum()
 	{
 		foreach (string old in Self.CardAlbum.Keys.ToList())
 			Self.RemoveCard(old);
@@ -55,7 +53,7 @@ public class CardJobsTests : IClassFixture<CardWorld>
 	}
 
 	// back to the MainPage, ready for a click
-	void AtMainPage()
+	protected void AtMainPage()
 	{
 		if (!(World.TopPage is MainPage))
 		{
@@ -65,21 +63,21 @@ public class CardJobsTests : IClassFixture<CardWorld>
 		Assert.True(World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f), "a click is still pending");
 	}
 
-	void OpenItemBackpack()
+	protected void OpenItemBackpack()
 	{
 		AtMainPage();
 		World.Click("OnItemBackpackPage");
 		Assert.True(World.RunUntil(() => ListedButtons().Length > 0), "the item backpack did not list its items");
 	}
 
-	CardButton[] ListedButtons()
+	protected CardButton[] ListedButtons()
 	{
 		GameObject list = GameObject.Find("ItemPanel");
 		return list == null ? new CardButton[0] : list.GetComponentsInChildren<CardButton>();
 	}
 
 	// a tap on the listed card of this kind
-	void PressListed(int infoId)
+	protected void PressListed(int infoId)
 	{
 		Assert.True(World.RunUntil(() => ListedButtons().Any(b => b.ButtonCard != null && b.ButtonCard.InfoID == infoId)), infoId + " is not listed");
 		World.RunUntil(() => !Self.IsClickBtn, 2f);
@@ -87,9 +85,19 @@ public class CardJobsTests : IClassFixture<CardWorld>
 	}
 
 	// items stack in one card of their kind, shared by the tests of this class: how many the client holds
-	int Held(int infoId)
+	protected int Held(int infoId)
 	{
 		return Self.CardAlbum.Values.Where(c => c.InfoID == infoId).Sum(c => c.Amount);
+	}
+}
+
+public class CardJobsTests : CardSteps
+{
+	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
+	const int Blade = 200101, BladeRank2 = 200102, Spear = 200201, Archer = 200301, BladeSoul = 290101, ArcherSoul = 290103;
+	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
+	public CardJobsTests(CardWorld fixture) : base(fixture)
+	{
 	}
 
 	void GiveSilver(int silver)

@@ -7,75 +7,15 @@ using Game;
 using UnityEngine;
 using Xunit;
 
-public class CardMoreJobsTests : IClassFixture<CardWorld>
+public class CardMoreJobsTests : CardSteps
 {
 	// VIP gem 292002 (100 VIP exp), gift bag 292003 (Present: rewards 2001 = 500 silver + 2 ores, 2002 = 10 gold),
 	// speed mastery points 840231, mastery ball 10000100 (level 1: 3 points 100 silver, level 2: 5 points 200 silver)
 	const int Blade = 200101, Sword = 300101, VipGem = 292002, GiftBag = 292003, Ore = 296001, StaminaGem = 292001, SpeedPoints = 840231, Ball = 10000100;
 	// bodyguard 292005 (star 1: level 1 needs 100 exp, each level-1 shield fed gives 50, 2 silver an exp), unload ticket 889996
 	const int Shield = 292005, UnloadTicket = 889996;
-	readonly CardWorld m_Fixture;
-	GameWorld World { get { return m_Fixture.World; } }
-	PlayerData Self { get { return GameApp.Instance.SelfData; } }
-	long PlayerId { get { return long.Parse(Self.AccountID); } }
-
-	public CardMoreJobsTests(CardWorld fixture)
+	public CardMoreJobsTests(CardWorld fixture) : base(fixture)
 	{
-		m_Fixture = fixture;
-	}
-
-	// test set-up: the server gives a card, and the client reads its album afresh as it does at login
-	string Give(int infoId, int amount = 1)
-	{
-		string id = World.Server.GiveCard(PlayerId, infoId, amount);
-		ReloadAlbum();
-		return id;
-	}
-
-	void ReloadAlbum()
-	{
-		foreach (string old in Self.CardAlbum.Keys.ToList())
-			Self.RemoveCard(old);
-		bool done = false;
-		GameApp.Instance.MsgHandler.GetCardAlbum(msg => done = true);
-		Assert.True(World.RunUntil(() => done), "the album did not arrive");
-	}
-
-	// back to the MainPage, ready for a click
-	void AtMainPage()
-	{
-		if (!(World.TopPage is MainPage))
-		{
-			World.PageManager.PopPagesTo(0);
-			World.PageManager.PushPage("MainPage");
-		}
-		Assert.True(World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f), "a click is still pending");
-	}
-
-	void OpenItemBackpack()
-	{
-		AtMainPage();
-		World.Click("OnItemBackpackPage");
-		Assert.True(World.RunUntil(() => ListedButtons().Length > 0), "the item backpack did not list its items");
-	}
-
-	CardButton[] ListedButtons()
-	{
-		GameObject list = GameObject.Find("ItemPanel");
-		return list == null ? new CardButton[0] : list.GetComponentsInChildren<CardButton>();
-	}
-
-	// a tap on the listed card of this kind
-	void PressListed(int infoId)
-	{
-		Assert.True(World.RunUntil(() => ListedButtons().Any(b => b.ButtonCard != null && b.ButtonCard.InfoID == infoId)), infoId + " is not listed");
-		World.RunUntil(() => !Self.IsClickBtn, 2f);
-		ListedButtons().First(b => b.ButtonCard.InfoID == infoId).SendMessage("OnClick");
-	}
-
-	int Held(int infoId)
-	{
-		return Self.CardAlbum.Values.Where(c => c.InfoID == infoId).Sum(c => c.Amount);
 	}
 
 	[Fact]

@@ -128,9 +128,7 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 
 	void SetInput(string objectName, string text)
 	{
-		Assert.True(m_World.RunUntil(() => GameObject.Find(objectName) != null), objectName + " is not shown");
-		m_World.RunFor(0.1f);
-		GameObject.Find(objectName).GetComponent<UIInput>().value = text;
+		StartupTests.SetInput(m_World, objectName, text);
 	}
 
 	// a tab of the page's title bar, counted from 0

@@ -20,12 +20,6 @@ public class StartupMoreTests
 		return UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text.Contains(text));
 	}
 
-	static void StartToServerChoice(GameWorld w)
-	{
-		w.Type("sendmsg StartPagePanelContents OnBtnClicked");
-		Assert.True(w.RunUntil(() => GameObject.Find("EnterBtn") != null, 20f), "the server choice did not show");
-	}
-
 	// the dialog that says text: its OK (or Cancel) pressed, once it has started
 	static UIMessageBox Press(GameWorld w, string text, bool ok = true, string code = null)
 	{
@@ -223,7 +217,7 @@ public class StartupMoreTests
 		using (GameWorld w = GameWorld.Start("InviteCodeSwitch = true"))
 		{
 			GameServer.Account friend = w.Server.AddAccount("friend's device");
-			StartToServerChoice(w);
+			StartupTests.StartToServerChoice(w);
 			w.Click("EnterBtn");
 			Assert.True(w.RunUntil(() => w.Requests.Contains("login/getInviteCode")));
 			Assert.Equal(PlayerData.Instance.MyInviteCode, (string)w.Server.Received.Last(r => r.Key == "login/getInviteCode").Value["CodeToGet"]);
@@ -248,7 +242,7 @@ public class StartupMoreTests
 	{
 		using (GameWorld w = GameWorld.Start("InviteCodeSwitch = true"))
 		{
-			StartToServerChoice(w);
+			StartupTests.StartToServerChoice(w);
 			w.Click("EnterBtn");
 			EnterInviteCode(w, PlayerData.Instance.MyInviteCode);
 			Press(w, "This invite code is not valid.");

@@ -19,14 +19,14 @@ public class StartupTests
 	}
 
 	// the start button, then the server choice
-	static void StartToServerChoice(GameWorld w)
+	internal static void StartToServerChoice(GameWorld w)
 	{
 		w.Type("sendmsg StartPagePanelContents OnBtnClicked");
 		Assert.True(w.RunUntil(() => GameObject.Find("EnterBtn") != null, 20f), "the server choice did not show");
 	}
 
 	// typing into a shown field (once its form has started)
-	static void SetInput(GameWorld w, string objectName, string text)
+	internal static void SetInput(GameWorld w, string objectName, string text)
 	{
 		Assert.True(w.RunUntil(() => GameObject.Find(objectName) != null), objectName + " is not shown");
 		w.RunFor(0.1f);
