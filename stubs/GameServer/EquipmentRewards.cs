@@ -321,21 +321,29 @@ namespace GameServer
 			player.RewardedQuests.Add(id);
 			player.QuestKinds[id] = EqInt(quest, 1);
 			player.QuestRewardDays[id] = DateTime.Now.Date;
+			// Quest.Reward
+			JsonArray cards = RwGrantRow(player, quest, 4, 3);
+			return Ok(new JsonObject { ["detail"] = PlayerJson(player), ["cards"] = cards });
+		}
+
+		// Grants the rewards of a table row: count triples of kind, card, amount from column first on.
+		// Kinds: 1 silver, 2 gold, 3 exp, 5 card (none when its card is 0). The cards granted are returned.
+		JsonArray RwGrantRow(Player player, string[] row, int first, int count)
+		{
 			JsonArray cards = new JsonArray();
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < count; i++)
 			{
-				int kind = EqInt(quest, 4 + 3 * i), card = EqInt(quest, 5 + 3 * i), amount = EqInt(quest, 6 + 3 * i);
-				// Quest.Reward: 1 silver, 2 gold, 3 exp, 5 card
+				int kind = EqInt(row, first + 3 * i), card = EqInt(row, first + 1 + 3 * i), amount = EqInt(row, first + 2 + 3 * i);
 				if (kind == 1)
 					player.Silver += amount;
 				else if (kind == 2)
 					player.Gold += amount;
 				else if (kind == 3)
 					player.Exp += amount;
-				else if (kind == 5)
+				else if (kind == 5 && card != 0)
 					cards.Add(EqNamedCard(EqCardById(player, GrantCard(player, card, amount))));
 			}
-			return Ok(new JsonObject { ["detail"] = PlayerJson(player), ["cards"] = cards });
+			return cards;
 		}
 
 		// Quest.Target (column 19; its kind in column 20, the goal in column 21): 3 player level, 10 generals owned,
@@ -371,21 +379,8 @@ namespace GameServer
 				return new JsonObject { ["result"] = false, ["msg"] = "not unlocked" };
 			if (!player.UnlockRewards.Add(id))
 				return new JsonObject { ["result"] = false, ["msg"] = "already taken" };
-			JsonArray cards = new JsonArray();
-			for (int i = 0; i < 2; i++)
-			{
-				// reward kinds as SystemUnlockInfoBox reads them: 1 silver, 2 gold, 3 exp, 5 card
-				int kind = EqInt(unlock, 5 + 3 * i), card = EqInt(unlock, 6 + 3 * i), amount = EqInt(unlock, 7 + 3 * i);
-				if (kind == 1)
-					player.Silver += amount;
-				else if (kind == 2)
-					player.Gold += amount;
-				else if (kind == 3)
-					player.Exp += amount;
-				else if (kind == 5 && card != 0)
-					cards.Add(EqNamedCard(EqCardById(player, GrantCard(player, card, amount))));
-			}
-			return new JsonObject { ["result"] = true, ["cards"] = cards };
+			// reward kinds as SystemUnlockInfoBox reads them
+			return new JsonObject { ["result"] = true, ["cards"] = RwGrantRow(player, unlock, 5, 2) };
 		}
 
 		// id, idx: the paid item idx of the unlock row (item id, name, count, money type 1 gold / 2 silver, price, discount)

@@ -67,7 +67,7 @@ namespace GameServer
 		// ---- sign-in treasure chests (Table/OnlineGift_BOX: id, three times type/id/amount, day) ----
 
 		// id: 100000 + cycle * 100 + slot; a chest is taken in slot order once the sign-in days reach its day.
-		// Reward types: 1 silver, 2 gold, 3 exp, 5 card.
+		// Reward types as RwGrantRow grants them.
 		[Route("player/get_OnlineGiftTreasure")]
 		JsonNode RwGiftTreasure(JsonObject data, Player player, Session session)
 		{
@@ -78,19 +78,7 @@ namespace GameServer
 			if (player.GiftIndex + 1 < EqInt(box, 10))
 				return new JsonObject { ["result"] = false, ["msg"] = "its day is not reached" };
 			player.GiftTreasure++;
-			JsonArray cards = new JsonArray();
-			for (int i = 0; i < 3; i++)
-			{
-				int kind = EqInt(box, 1 + 3 * i), card = EqInt(box, 2 + 3 * i), amount = EqInt(box, 3 + 3 * i);
-				if (kind == 1)
-					player.Silver += amount;
-				else if (kind == 2)
-					player.Gold += amount;
-				else if (kind == 3)
-					player.Exp += amount;
-				else if (kind == 5)
-					cards.Add(EqNamedCard(EqCardById(player, GrantCard(player, card, amount))));
-			}
+			JsonArray cards = RwGrantRow(player, box, 1, 3);
 			return new JsonObject { ["result"] = true, ["treasureIndex"] = player.GiftTreasure, ["detail"] = PlayerJson(player), ["cards"] = cards };
 		}
 
