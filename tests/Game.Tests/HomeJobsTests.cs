@@ -276,6 +276,22 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.Contains("Usage: notification {add", CommandLine.log);
 	}
 
+	// job 87: the sound tab's notification switch turns the notifications off and on again (kept in the player's
+	// settings), and the remote notifier it registers answers the typed "push" command
+	[Fact]
+	public void NotificationSwitchOffAndOn()
+	{
+		OpenSettingsTab(0, "NotifySwitch");
+		w.Click("NotifySwitch");
+		Assert.True(w.RunUntil(() => !LocalNotificationManager.IsPushNotifyEnable), "still on");
+		Assert.Equal(0, PlayerPrefs.GetInt("NotificationState"));
+		w.Click("NotifySwitch");
+		Assert.True(w.RunUntil(() => LocalNotificationManager.IsPushNotifyEnable), "still off");
+		Assert.True(w.Type("push host"));
+		Assert.Contains("host = \"http://backend-game.example/android/register.php\"", CommandLine.log);
+		BackHome();
+	}
+
 	// job 86: on the settings' sound tab "-" lowers the music volume a step
 	[Fact]
 	public void SettingsLowerTheMusic()
@@ -362,6 +378,25 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		var report = w.Server.Received.Last(r => r.Key == "login/reportIssue").Value;
 		Assert.Equal("Homer", (string)report["userName"]);
 		Assert.True(w.RunUntil(() => EngineLoop.OpenedUrls.Any(u => u.EndsWith("?report=" + (reports + 1)))), "the report page was not opened");
+		BackHome();
+	}
+
+	// guild founding (job 73) with a name holding a word of Table/NameFilter: refused, the typed name cleared, nothing
+	// sent to the server
+	[Fact]
+	public void GuildNameWithAFilteredWordIsRefused()
+	{
+		w.Click("OnGuildPage");
+		Assert.True(w.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount > 1), "the guild page did not open");
+		WaitForClickLock();
+		GameObject.Find("AllBtns").transform.GetChild(1).gameObject.SendMessage("OnClick");
+		StartupTests.SetInput(w, "GuildNameInput", "admin73");
+		int sent = w.Requests.Count;
+		w.Click("GuildNameOkBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no refusal");
+		Assert.Equal(string.Empty, GameObject.Find("GuildNameInput").GetComponent<UIInput>().label.text);
+		Assert.Equal(sent, w.Requests.Count);
+		w.Click("MsgOkButton");
 		BackHome();
 	}
 }
