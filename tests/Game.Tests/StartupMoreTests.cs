@@ -161,7 +161,7 @@ public class StartupMoreTests
 			w.Click("BtnAgree");
 			Assert.True(w.RunUntil(() => w.Requests.Contains("status/publicInfo")), "no status check");
 			Assert.Equal(1, PlayerPrefs.GetInt("TermsOfUseAgreed"));
-			Assert.Null(GameObject.Find("BtnAgree"));
+			Assert.True(w.RunUntil(() => GameObject.Find("BtnAgree") == null), "the terms stayed shown");
 		}
 	}
 
