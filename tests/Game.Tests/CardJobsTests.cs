@@ -94,7 +94,7 @@ public abstract class CardSteps : IClassFixture<CardWorld>
 public class CardJobsTests : CardSteps
 {
 	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
-	const int Blade = 200101, BladeRank2 = 200102, Spear = 200201, Archer = 200301, BladeSoul = 290101, ArcherSoul = 290103;
+	const int Blade = 200101, BladeRank2 = 200102, Spear = 200201, Archer = 200301, Axe = 200401, BladeSoul = 290101, ArcherSoul = 290103;
 	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
 	public CardJobsTests(CardWorld fixture) : base(fixture)
 	{
@@ -361,6 +361,30 @@ public class CardJobsTests : CardSteps
 		Assert.Contains(a, team);
 		Assert.Contains(b, team);
 		Assert.True(World.RunUntil(() => World.Server.PlayerNamed("Carder").Groups[Self.CurrentGroupID].Take(3).SequenceEqual(team.Take(3))), "the server kept another team");
+	}
+
+	[Fact]
+	public void AHeroDraggedFromTheListOntoAPlaceJoinsTheTeam()
+	{
+		// a hero no other test puts in a team; the list finds it by its base id (200400)
+		string axe = Give(Axe, 1, 5);
+		AtMainPage();
+		World.Click("OnContingentPage");
+		Assert.True(World.RunUntil(() => Tiles().Any(t => t.showCard != null && t.showCard.ID == axe)), "the owned hero has no tile");
+		GroupCardButton tile = Tiles().First(t => t.showCard.ID == axe);
+		TeamRoleSelector places = UnityEngine.Object.FindObjectOfType<TeamRoleSelector>();
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		// press, drag, and let go over the second place (the engine's touch names the object under it)
+		tile.SendMessage("OnPress", true);
+		tile.SendMessage("OnDragStart");
+		Assert.True(places.TargetArray[1].activeSelf, "the places were not shown while dragging");
+		UICamera.hoveredObject = places.TargetArray[1];
+		tile.SendMessage("OnDragEnd");
+		Assert.Equal(axe, Self.CardGroupList[Self.CurrentGroupID][1]);
+		Assert.False(places.TargetArray[1].activeSelf);
+		// leaving sends the team
+		World.Click("LeftBtn");
+		Assert.True(World.RunUntil(() => World.Server.PlayerNamed("Carder").Groups[Self.CurrentGroupID][1] == axe), "the server did not keep the hero in the team");
 	}
 
 	[Fact]
