@@ -327,21 +327,36 @@ public class CardJobsTests : CardSteps
 	}
 
 	[Fact]
-	public void SellingPaysTheSalePriceAndTakesTheCards()
+	public void RecyclingItemsInTheItemBackpackPaysTheirPrice()
 	{
-		string hero = Give(Spear, 1, 2);
+		string potions = Give(Potion, 5);
+		int held = Held(Potion);
 		long silver = Self.SilverCoin;
-		GameApp.Instance.MsgHandler.SellCard(new List<string> { hero });
-		Assert.True(World.RunUntil(() => !Self.CardAlbum.ContainsKey(hero)), "the card was not sold");
-		// sale price 100 times level 2
-		Assert.Equal(silver + 200, Self.SilverCoin);
-
-		string ore = Give(Ore, 5);
-		int ores = Held(Ore);
-		silver = Self.SilverCoin;
-		GameApp.Instance.MsgHandler.SellCard(new List<string> { ore }, new List<int> { 2 });
-		Assert.True(World.RunUntil(() => Self.CardAlbum[ore].Amount == ores - 2), "the stack did not shrink");
-		Assert.Equal(silver + 100, Self.SilverCoin);
+		int sales = World.Requests.Count(r => r == "card/soldCardWithAmount");
+		OpenItemBackpack();
+		// the recycle button (it answers once the list has loaded): each tap on an item adds one of it to the sale
+		Assert.True(World.RunUntil(() => GameObject.Find("BreakBtn").GetComponent<UIButton>().enabled && !Self.IsClickBtn), "the recycle button stayed off");
+		World.Click("BreakBtn");
+		// nothing picked: nothing is sent
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		World.Click("OkBtn");
+		World.RunFor(0.5f);
+		Assert.Equal(sales, World.Requests.Count(r => r == "card/soldCardWithAmount"));
+		World.RunUntil(() => !Self.IsClickBtn, 5f);
+		for (int i = 0; i < 2; i++)
+		{
+			CardButton item = ListedButtons().First(b => b.ButtonCard.InfoID == Potion);
+			item.SendMessage("OnPress", true);
+			item.SendMessage("OnPress", false);
+			item.SendMessage("OnClick");
+		}
+		Assert.Equal(2, ListedButtons().First(b => b.ButtonCard.InfoID == Potion).chooseCount);
+		World.RunUntil(() => !Self.IsClickBtn, 5f);
+		World.Click("OkBtn");
+		// the ItemSell row pays 10 a potion
+		Assert.True(World.RunUntil(() => Self.SilverCoin == silver + 20), "the potions were not sold");
+		Assert.Equal(sales + 1, World.Requests.Count(r => r == "card/soldCardWithAmount"));
+		Assert.Equal(held - 2, Self.CardAlbum[potions].Amount);
 	}
 
 	[Fact]
