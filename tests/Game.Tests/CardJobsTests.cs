@@ -94,7 +94,7 @@ public abstract class CardSteps : IClassFixture<CardWorld>
 public class CardJobsTests : CardSteps
 {
 	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
-	const int Blade = 200101, BladeRank2 = 200102, Spear = 200201, Archer = 200301, Axe = 200401, BladeSoul = 290101, ArcherSoul = 290103;
+	const int Blade = 200101, BladeRank2 = 200102, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, BladeSoul = 290101, ArcherSoul = 290103;
 	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
 	public CardJobsTests(CardWorld fixture) : base(fixture)
 	{
@@ -250,6 +250,21 @@ public class CardJobsTests : CardSteps
 		Assert.True(World.RunUntil(() => World.TopPage is MainPage), "the home page did not come back");
 	}
 
+	// a hero's tile pressed, dragged and let go over a place of the team (the engine's touch names the object under it)
+	TeamRoleSelector DragOntoPlace(string cardId, int place)
+	{
+		Assert.True(World.RunUntil(() => Tiles().Any(t => t.showCard != null && t.showCard.ID == cardId)), "the owned hero has no tile");
+		GroupCardButton tile = Tiles().First(t => t.showCard.ID == cardId);
+		TeamRoleSelector places = UnityEngine.Object.FindObjectOfType<TeamRoleSelector>();
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		tile.SendMessage("OnPress", true);
+		tile.SendMessage("OnDragStart");
+		Assert.True(places.TargetArray[place].activeSelf, "the places were not shown while dragging");
+		UICamera.hoveredObject = places.TargetArray[place];
+		tile.SendMessage("OnDragEnd");
+		return places;
+	}
+
 	void PressTile(int infoId)
 	{
 		Assert.True(World.RunUntil(() => Tiles().Any(t => t.showCard != null && t.showCard.InfoID == infoId)), infoId + " has no tile");
@@ -287,22 +302,48 @@ public class CardJobsTests : CardSteps
 	}
 
 	[Fact]
-	public void SkillUpgradeRaisesTheSkillLevelForSilverAndScrolls()
+	public void ASkillRisesOnTheDetailsSkillListForSilverAndScrolls()
 	{
-		string target = Give(Blade);
-		Give(Scroll);
-		GiveSilver(100);
-		bool? ok = null;
-		MessageHandler.UpgradeSkill(target, new[] { 1, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, (result, msg) => ok = result);
-		Assert.True(World.RunUntil(() => ok != null), "no reply");
-		Assert.True(ok.Value);
-		Assert.Equal(2, Self.CardAlbum[target].SkillLevelList[0]);
+		// a hero no other test uses; its first skill (2001, up to level 5) at level 1 takes 100 silver and a scroll to rise
+		string monk = Give(Monk);
+		World.Server.PlayerNamed("Carder").Silver = 0;
+		Self.SilverCoin = 0;
+		// skills rise from player level 5 (GameSetting SkillOpenLevel)
+		World.Server.PlayerNamed("Carder").Level = 10;
+		Self.Level = 10;
+		AtMainPage();
+		World.Click("OnContingentPage");
+		// into the team's third place, then a tap on its name bar opens its details
+		DragOntoPlace(monk, 2);
+		ContingentPage page = World.TopPage as ContingentPage;
+		Assert.True(World.RunUntil(() => page.modelload.NameList[2] != null && page.modelload.NameList[2].activeInHierarchy && !Self.IsClickBtn), "the hero has no name bar");
+		page.modelload.NameList[2].SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && GameObject.Find("CardInfoPageGeneral_1(Clone)") != null), "the details did not show");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		World.Click("SkillButton");
+		SkillItems first = null;
+		Assert.True(World.RunUntil(() => (first = GameObject.Find("SkillGrid").GetComponentsInChildren<SkillItems>().FirstOrDefault(r => r.skillOrder == 0)) != null
+			&& first.upBtn.GetComponent<UIButtonMessage>() != null), "the skills were not listed");
+		// too little silver: the offer to buy some, nothing counted
+		first.upBtn.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => GameObject.Find("SilverCancelBtn") != null), "no offer to buy silver");
+		World.Click("SilverCancelBtn");
+		Assert.Equal(0, first.MessageSkill);
 
-		ok = null;
-		MessageHandler.UpgradeSkill(target, new[] { 1, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, (result, msg) => ok = result);
-		Assert.True(World.RunUntil(() => ok != null), "no reply");
-		Assert.False(ok.Value);
-		Assert.Equal(2, Self.CardAlbum[target].SkillLevelList[0]);
+		GiveSilver(100);
+		Give(Scroll);
+		int scrolls = Held(Scroll);
+		first = GameObject.Find("SkillGrid").GetComponentsInChildren<SkillItems>().First(r => r.skillOrder == 0);
+		first.upBtn.SendMessage("OnClick");
+		Assert.Equal(1, first.MessageSkill);
+		// leaving the details sends the levels raised
+		World.Click("BackBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[monk].SkillLevelList[0] == 2), "the skill did not rise");
+		Assert.Contains("card/upgrade_skill", World.Requests);
+		Assert.Equal(0, Self.SilverCoin);
+		ReloadAlbum();
+		Assert.Equal(2, Self.CardAlbum[monk].SkillLevelList[0]);
+		Assert.Equal(scrolls - 1, Held(Scroll));
 	}
 
 	[Fact]
@@ -385,18 +426,9 @@ public class CardJobsTests : CardSteps
 		string axe = Give(Axe, 1, 5);
 		AtMainPage();
 		World.Click("OnContingentPage");
-		Assert.True(World.RunUntil(() => Tiles().Any(t => t.showCard != null && t.showCard.ID == axe)), "the owned hero has no tile");
-		GroupCardButton tile = Tiles().First(t => t.showCard.ID == axe);
-		TeamRoleSelector places = UnityEngine.Object.FindObjectOfType<TeamRoleSelector>();
-		World.RunUntil(() => !Self.IsClickBtn, 2f);
-		// press, drag, and let go over the second place (the engine's touch names the object under it)
-		tile.SendMessage("OnPress", true);
-		tile.SendMessage("OnDragStart");
-		Assert.True(places.TargetArray[1].activeSelf, "the places were not shown while dragging");
-		UICamera.hoveredObject = places.TargetArray[1];
-		tile.SendMessage("OnDragEnd");
+		TeamRoleSelector places = DragOntoPlace(axe, 1);
 		Assert.Equal(axe, Self.CardGroupList[Self.CurrentGroupID][1]);
-		Assert.False(places.TargetArray[1].activeSelf);
+		Assert.False(places.TargetArray[1].activeSelf, "the places stayed shown");
 		// leaving sends the team
 		World.Click("LeftBtn");
 		Assert.True(World.RunUntil(() => World.Server.PlayerNamed("Carder").Groups[Self.CurrentGroupID][1] == axe), "the server did not keep the hero in the team");
