@@ -754,8 +754,9 @@ namespace GameServer
 		[Route("contact/getsurpassequipment")]
 		JsonNode GetSurpassEquipment(JsonObject data, Player player, Session session)
 		{
+			// the ranking and records send the account id, the friends' pages the contact id (the player's id)
 			long target = Long(data, "targetid");
-			Player other = m_Players.Find(p => p.AccountId == target && p.ServerId == player.ServerId);
+			Player other = m_Players.Find(p => (p.AccountId == target || p.Id == target) && p.ServerId == player.ServerId);
 			JsonArray card = other == null ? null : FindCard(other, Text(data, "surpassid"));
 			JsonObject equipment = new JsonObject();
 			if (card == null)

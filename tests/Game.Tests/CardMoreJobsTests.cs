@@ -1,6 +1,6 @@
 // More jobs of section 2.C: VIP-EXP items and gift bags of the item backpack, the military saint title, masteries,
-// bodyguards (shields) and viewing another player's card,
-// sent through the game's own MessageHandler calls that the pages' buttons make.
+// bodyguards (shields) and viewing another player's card, from their pages' buttons (wearing a bodyguard: through
+// the game's own MessageHandler calls, which no page of this code makes).
 using System.Collections.Generic;
 using System.Linq;
 using Game;
@@ -109,30 +109,34 @@ public class CardMoreJobsTests : CardSteps
 	}
 
 	[Fact]
-	public void ViewingAnotherPlayersCardFetchesTheEquipmentItWears()
+	public void AnotherPlayersCardFoundByTheFriendSearchShowsTheEquipmentItWears()
 	{
+		// the other player's first card is the one its contact shows
 		GameServer.Player other = World.Server.AddPlayer("Lender");
-		string hero = World.Server.GiveCard(other.Id, Blade);
+		string hero = World.Server.GiveCard(other.Id, Blade, 1, 7);
 		string sword = World.Server.GiveCard(other.Id, Sword, 1, 5);
 		other.Cards.Find(c => (string)c[1] == hero)[17] = sword;
-
-		// as UICardInfoPage.FriendCardInfo asks for it
-		getSurpassEquipment reply = null;
-		MessageHandler.Instance.getSurpassEquipment((uint)other.AccountId, hero);
-		MessageHandler.Instance.Listener.OngetSurpassEquipment = m => reply = m as getSurpassEquipment;
-		Assert.True(World.RunUntil(() => reply != null), "no reply");
+		AtMainPage();
+		World.Click("OnFriendsPage");
+		Assert.True(World.RunUntil(() => GameObject.Find("FriendSearchBtn") != null), "the friends page did not show");
+		World.Click("FriendSearchBtn");
+		StartupTests.SetInput(World, "FriendSearchInput", "Lender");
+		World.Click("FriendSearchGoBtn");
+		FriendsPageAddItem row = null;
+		Assert.True(World.RunUntil(() => (row = Object.FindObjectsOfType<FriendsPageAddItem>().FirstOrDefault(r => r.titleName.text == "Lender")) != null
+			&& row.GetComponentInChildren<CardButton>() != null), "the search did not show the player's card");
+		// a tap on the card: its details, with what it wears asked of the server
+		row.GetComponentInChildren<CardButton>().SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && GameObject.Find("Equipments/Weapon1") != null
+			&& GameObject.Find("Equipments/Weapon1").GetComponent<CardButton>().ButtonCard != null), "the card's details did not show");
 		Assert.Contains("contact/getsurpassequipment", World.Requests);
-		Assert.True(reply._result);
-		Assert.Equal(new[] { sword }, reply.friendEquipmentMap.Keys);
-		Assert.Equal(Sword, reply.friendEquipmentMap[sword].InfoID);
-		Assert.Equal(5, reply.friendEquipmentMap[sword].Level);
-
-		// a card the player does not own
-		reply = null;
-		MessageHandler.Instance.getSurpassEquipment((uint)other.AccountId, Give(Blade));
-		Assert.True(World.RunUntil(() => reply != null), "no reply");
-		Assert.False(reply._result);
-		Assert.Empty(reply.friendEquipmentMap);
+		Card shown = GameObject.Find("Equipments/Weapon1").GetComponent<CardButton>().ButtonCard;
+		Assert.Equal(Sword, shown.InfoID);
+		Assert.Equal(5, shown.Level);
+		Assert.Equal(CommonData.Instance.FindCardInfo(Blade).Name, GameObject.Find("InfoWindow/Name").GetComponent<UILabel>().text);
+		Assert.StartsWith("7/", GameObject.Find("InfoWindow/Level").GetComponent<UILabel>().text);
+		// not the player's own: no buttons to change it
+		Assert.False(GameObject.Find("CardInfoPageGeneral_1(Clone)").GetComponent<CardInfoPage>().Buttons.activeSelf);
 	}
 
 	[Fact]
