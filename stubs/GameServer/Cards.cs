@@ -758,6 +758,9 @@ namespace GameServer
 			long target = Long(data, "targetid");
 			Player other = m_Players.Find(p => (p.AccountId == target || p.Id == target) && p.ServerId == player.ServerId);
 			JsonArray card = other == null ? null : FindCard(other, Text(data, "surpassid"));
+			// a contact's card goes by the id contact/getInfo gives the player's first card
+			if (card == null && other != null && other.Cards.Count > 0 && Text(data, "surpassid") == new Guid((int)other.Id, 0, 0, new byte[8]).ToString())
+				card = other.Cards[0];
 			JsonObject equipment = new JsonObject();
 			if (card == null)
 				return new JsonObject { ["result"] = false, ["equipment"] = equipment };

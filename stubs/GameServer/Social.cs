@@ -181,10 +181,11 @@ namespace GameServer
 			if (c.Cards.Count > 0)
 			{
 				JsonArray leader = c.Cards[0];
-				// the card's own id (a GUID), which contact/getsurpassequipment looks up, and the equipment it wears
-				card["id"] = leader[1].DeepClone();
+				// the client takes a card id only in the form of a GUID
+				card["id"] = new Guid((int)c.Id, 0, 0, new byte[8]).ToString();
 				card["infoID"] = leader[2].DeepClone();
 				card["level"] = leader[3].DeepClone();
+				// the equipment it wears (a friend's card details show it, contact/getsurpassequipment)
 				for (int i = 0; i < 3; i++)
 					card["equipment" + (i + 1)] = leader[17 + i].DeepClone();
 				// the client reads the card's friend skills as a list (MsgHelper.SerializeCard)
