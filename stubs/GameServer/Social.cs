@@ -185,6 +185,9 @@ namespace GameServer
 				card["id"] = new Guid((int)c.Id, 0, 0, new byte[8]).ToString();
 				card["infoID"] = leader[2].DeepClone();
 				card["level"] = leader[3].DeepClone();
+				// the equipment it wears (a friend's card details show it, contact/getsurpassequipment)
+				for (int i = 0; i < 3; i++)
+					card["equipment" + (i + 1)] = leader[17 + i].DeepClone();
 				// the client reads the card's friend skills as a list (MsgHelper.SerializeCard)
 				card["friendSkill"] = new JsonArray();
 			}
