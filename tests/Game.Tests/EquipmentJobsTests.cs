@@ -75,21 +75,54 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		return reply;
 	}
 
-	// ---- 36: wear and take off equipment ----
+	// ---- 36: wear, replace and take off, from the equipment backpack's right button ----
+
+	// a tile of the backpack's list (the pieces, or the heroes while choosing a wearer), pressed as a user taps it
+	void ClickTile(string cardId)
+	{
+		CardButton tile = null;
+		Assert.True(World.RunUntil(() => (tile = UnityEngine.Object.FindObjectsOfType<CardButton>().FirstOrDefault(b => b.ButtonCard != null
+			&& b.ButtonCard.ID == cardId && b.transform.parent != null && b.transform.parent.name == "Grid")) != null), "no tile of " + cardId);
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		tile.gameObject.SendMessage("OnClick");
+	}
+
+	const string RightBtn = "BackpackContents_v2(Clone)/LeftViewPoint/RightBtn";
 
 	[Fact]
-	public void EquipPutsTheWeaponOnTheHeroAndTakingItOffFreesIt()
+	public void EquipReplaceAndTakeOffFromTheBackpacksButtons()
 	{
-		string sword = Give(Sword);
 		string hero = Hero;
-
-		Equip(hero, 1, sword);
-		Assert.Contains("card/equipCard", World.Requests);
-		Assert.Equal(sword, Self.CardAlbum[hero].EquipmentList[0]);
-		Assert.Equal(hero, Self.CardAlbum[sword].OwnerID);
-
+		string first = WornSword();
 		Equip(hero, 1, string.Empty);
-		Assert.True(string.IsNullOrEmpty(Self.CardAlbum[hero].EquipmentList[0]) || Self.CardAlbum[hero].EquipmentList[0] == "0");
+		string second = Give(Sword);
+		World.PageManager.PopPagesTo(0);
+		World.PageManager.PushPage("WeaponBackpackPage");
+
+		// equip: the free sword, "equip", the hero, "equip"
+		ClickTile(first);
+		World.Click(RightBtn);
+		ClickTile(hero);
+		World.Click(RightBtn);
+		Assert.True(World.RunUntil(() => Self.CardAlbum[hero].EquipmentList[0] == first), "the sword was not put on");
+		Assert.Equal(hero, Self.CardAlbum[first].OwnerID);
+
+		// replace: the other sword on the same hero asks first, and its OK swaps them
+		ClickTile(second);
+		World.Click(RightBtn);
+		ClickTile(hero);
+		World.Click(RightBtn);
+		World.Click("ChangeWeaponOkBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[hero].EquipmentList[0] == second), "the sword was not replaced");
+		Assert.True(string.IsNullOrEmpty(Self.CardAlbum[first].OwnerID) || Self.CardAlbum[first].OwnerID == "0");
+
+		// take off: the worn sword, "take off" at the top of the heroes, then the right button
+		ClickTile(second);
+		World.Click(RightBtn);
+		World.Click("TakeOffBtn(Clone)");
+		World.Click(RightBtn);
+		Assert.True(World.RunUntil(() => string.IsNullOrEmpty(Self.CardAlbum[hero].EquipmentList[0]) || Self.CardAlbum[hero].EquipmentList[0] == "0"), "the sword stayed on");
+		World.PageManager.PopPagesTo(0);
 	}
 
 	[Fact]
