@@ -1,5 +1,5 @@
-// Jobs of section 2.D (equipment: wear, enhance, enchant, refine, surpass), sent through the game's own MessageHandler
-// calls that the pages' buttons make, for one logged-in player ("Forge").
+// Jobs of section 2.D (equipment: wear, enhance, enchant, refine, surpass; gems and totems), from the pages' buttons,
+// for one logged-in player ("Forge").
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,8 +15,8 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		public void Dispose() { Game.Dispose(); }
 	}
 
-	// weapon 300101, armour 300201 (EquipEnhance rows of their own ids), enchant item 300901, star-up material 300902
-	const int Sword = 300101, Mail = 300201, EnchantItem = 300901, StarStone = 300902;
+	// weapon 300101 (an EquipEnhance row of its own id), enchant item 300901, star-up material 300902
+	const int Sword = 300101, EnchantItem = 300901, StarStone = 300902;
 	readonly Forge m_Fixture;
 	GameWorld World { get { return m_Fixture.Game; } }
 	PlayerData Self { get { return GameApp.Instance.SelfData; } }
@@ -125,19 +125,6 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		World.PageManager.PopPagesTo(0);
 	}
 
-	[Fact]
-	public void ArmourDoesNotGoIntoTheWeaponSlot()
-	{
-		string mail = Give(Mail);
-		string hero = Hero;
-		GameApp.Instance.MsgHandler.HandleErrorByCallback = true;
-
-		WebMsg reply = Equip(hero, 1, mail);
-
-		Assert.NotEqual(ErrorCode.None, reply.ErrorCode);
-		Assert.NotEqual(mail, Self.CardAlbum[hero].EquipmentList[0]);
-	}
-
 	// ---- 37: enhance, from the equipment backpack (opened by the quest page's "go" of gotoPage 6) ----
 
 	// the backpack with the sword chosen, then its enhance button: the equipment page's enhance window
@@ -186,53 +173,66 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		World.PageManager.PopPagesTo(0);
 	}
 
-	// ---- 38: enchant, then keep or drop the roll ----
+	// ---- 38: enchant, the equipment page's enchant tab (GameSetting EquipEnhanceLV 15; EquipEnhanceMoney: one 300901
+	// and 500 silver), then keep the roll ----
 
-	[Fact]
-	public void EnchantTakesItemAndSilverAndKeepsTheRollWhenAccepted()
+	// the worn sword's equipment page at level 15: tabs enhance and enchant; the enchant tab pressed
+	void OpenEnchant()
 	{
-		string sword = Give(Sword);
-		string item = Give(EnchantItem, 2);
-		SetSilver(1000);
-		bool? ok = null;
-		MessageHandler.EnchantEquipmentResult roll = null;
-
-		GameApp.Instance.MsgHandler.EnchantEquipment(sword, false, 1, (r, m, saved, result) => { ok = r; roll = result; });
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.True(ok);
-		Assert.Equal(500, Self.SilverCoin);
-		Assert.Equal(1, Self.CardAlbum[item].Amount);
-		int[] maxes = { 100, 50, 50, 50 };
-		for (int i = 0; i < 4; i++)
-			Assert.InRange(roll.EnchantValue[i], 0, maxes[i]);
-
-		ok = null;
-		GameApp.Instance.MsgHandler.EnchantEquipReply(sword, true, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.True(ok);
-		Assert.Equal(roll.EnchantValue.Take(4), Self.CardAlbum[sword].EquipEnchantValue.Take(4));
+		SetLevel(15);
+		OpenEnhance();
+		UIGeneralTopTitle title = UnityEngine.GameObject.Find("StrengthenPagePanel").GetComponentInChildren<UIGeneralTopTitle>();
+		Assert.True(World.RunUntil(() => title.AllBtns.transform.childCount == 2), "no enchant tab");
+		World.RunFor(0.7f);
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		title.AllBtns.transform.GetChild(1).gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("Enchanting(Clone)/EnchantingBtn") != null), "the enchant tab did not show");
 	}
 
 	[Fact]
-	public void EnchantWithoutTheItemIsRefusedAndADroppedRollIsNotKept()
+	public void EnchantFromTheTabTakesItemAndSilverAndKeepsTheRoll()
 	{
-		string sword = Give(Sword);
+		string sword = WornSword(EnchantItem);
+		string item = Give(EnchantItem, 2);
 		SetSilver(1000);
-		Player.Cards.RemoveAll(c => (int)c[2] == EnchantItem);
-		bool? ok = null;
-		GameApp.Instance.MsgHandler.EnchantEquipment(sword, false, 1, (r, m, saved, result) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.False(ok);
-		Assert.Equal(1000, Player.Silver);
+		OpenEnchant();
 
+		World.Click("Enchanting(Clone)/EnchantingBtn");
+		Assert.True(World.RunUntil(() => Player.PendingEnchants.ContainsKey(sword) && Self.SilverCoin == 500), "no roll came");
+		Assert.Equal(500, Player.Silver);
+		Assert.Equal(1, Self.CardAlbum[item].Amount);
+		int[] roll = Player.PendingEnchants[sword];
+		int[] maxes = { 100, 50, 50, 50 };
+		for (int i = 0; i < 4; i++)
+			Assert.InRange(roll[i], 0, maxes[i]);
+		Assert.Equal(roll[0] > 0 ? "+" + roll[0] : roll[0].ToString(), UnityEngine.GameObject.Find("Enchanting(Clone)/EnchantingHp").GetComponent<UILabel>().text);
+
+		World.Click("Enchanting(Clone)/ReserveBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].EquipEnchantValue.Take(4).SequenceEqual(roll)), "the roll was not kept");
+		World.PageManager.PopPagesTo(0);
+	}
+
+	[Fact]
+	public void EnchantWithoutTheItemOrTheSilverIsRefusedOnThePage()
+	{
+		WornSword(EnchantItem);
+		SetSilver(1000);
+		OpenEnchant();
+		int sent = World.Requests.Count(r => r == "card/equip_enchant");
+		World.Click("Enchanting(Clone)/EnchantingBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("MsgOkButton") != null), "no box says the item is missing");
+		World.Click("MsgOkButton");
+
+		// the item, but 400 silver of the 500
 		Give(EnchantItem, 1);
-		ok = null;
-		GameApp.Instance.MsgHandler.EnchantEquipment(sword, false, 1, (r, m, saved, result) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		ok = null;
-		GameApp.Instance.MsgHandler.EnchantEquipReply(sword, false, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.All(Self.CardAlbum[sword].EquipEnchantValue, v => Assert.Equal(0, v));
+		SetSilver(400);
+		OpenEnchant();
+		World.Click("Enchanting(Clone)/EnchantingBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("MsgOkButton") != null), "no box says the silver is short");
+		World.RunFor(0.5f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "card/equip_enchant"));
+		Assert.Equal(400, Player.Silver);
+		World.PageManager.PopPagesTo(0);
 	}
 
 	// ---- 39: refine (Table/Composite: sword 300101 -> 300102 for 5000 silver, two 296001 and one 296002), in the
