@@ -302,4 +302,87 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		Assert.Equal(1, Self.CardAlbum[sword].SurpassTimes);
 		World.PageManager.PopPagesTo(0);
 	}
+
+	// ---- 41: gems (CardData 400101, usage 900400: quality 1, top level 5; Composite to 400102 for 2000 silver; material
+	// 400901, 100 exp; GameSetting GemUpMoney 10 silver an exp, GemScore, ResonanceScore 30 first, GemResonanceMoney) ----
+
+	const int Gem = 400101, GemMaterial = 400901;
+
+	// a gem of the given level on the hero's first socket (server state), or unworn; the album read afresh
+	string GemOnHero(int level, bool worn = true)
+	{
+		// the album in the server's order first, so that Hero names the same card throughout
+		Give(GemMaterial, 0);
+		string gem = World.Server.GrantCard(Player, Gem);
+		System.Text.Json.Nodes.JsonArray c = Player.Cards.First(x => (string)x[1] == gem);
+		c[3] = level;
+		if (worn)
+		{
+			System.Text.Json.Nodes.JsonArray hero = Player.Cards.First(x => (string)x[1] == Hero);
+			hero[20] = gem;
+			c[23] = Hero;
+		}
+		Give(GemMaterial, 0);
+		return gem;
+	}
+
+	// the gem page from the home screen, the hero's tile dragged onto the page's Main
+	void OpenGems()
+	{
+		World.PageManager.PopPagesTo(0);
+		World.PageManager.PushPage("MainPage");
+		Assert.True(World.RunUntil(() => World.TopPage is MainPage));
+		World.Click("OnStrengthen");
+		World.Click("OnNewGemPage");
+		GemGroupCardButton tile = null;
+		Assert.True(World.RunUntil(() => (tile = UnityEngine.Object.FindObjectsOfType<GemGroupCardButton>().FirstOrDefault(b => b.showCard != null && b.showCard.ID == Hero)) != null), "no hero on the strip");
+		World.RunFor(0.5f);
+		tile.gameObject.SendMessage("OnPress", true);
+		UICamera.currentTouch.totalDelta = new UnityEngine.Vector2(0f, 80f);
+		UICamera.hoveredObject = UnityEngine.GameObject.Find("NewGemPageContent(Clone)/Window_Top/Main");
+		tile.gameObject.SendMessage("OnDragStart");
+		tile.gameObject.SendMessage("OnDragEnd");
+		UICamera.hoveredObject = null;
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("Window_Top/Gem1") != null), "the hero's gems did not show");
+	}
+
+	[Fact]
+	public void GemEnhanceAndResonanceFromTheGemPage()
+	{
+		string gem = GemOnHero(3);
+		Player.Cards.First(x => (string)x[1] == Hero)[27] = 0;
+		Give(GemMaterial, 4);
+		SetSilver(10000);
+		OpenGems();
+
+		// enhance: the socket, four materials fed (400 exp: level 3 takes 300, Table/CardLevelData), 4000 silver
+		World.Click("Window_Top/Gem1");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("GemUpgrade(Clone)/Content/BagScrollView/0") != null), "no material in the enhance window");
+		for (int i = 0; i < 4; i++)
+			World.Click("GemUpgrade(Clone)/Content/BagScrollView/0");
+		World.Click("NormalButtonGroup/GemEnhanceBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[gem].Level == 4), "the gem did not rise");
+		Assert.Equal(6000, Player.Silver);
+		Assert.Equal(6000, Self.SilverCoin);
+		Assert.Null(Self.FindCardByInfoID(GemMaterial));
+		World.Click("GemCloseBtn");
+
+		// resonance: level 4 of quality 1 scores 30, resonance level 1 (1500 silver); the hero's first skill is kept at once
+		World.Click("ChangeResonanceButton");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[Hero].TotemSkillID != 0 && Player.Silver == 4500), "no resonance");
+		Assert.InRange(Self.CardAlbum[Hero].TotemSkillID, 1, 6);
+		Assert.Equal(1, Self.CardAlbum[Hero].TotemSkillLv);
+
+		// again: the roll waits in the choice window until kept
+		World.RunUntil(() => UnityEngine.GameObject.Find("Resonance/Name") != null);
+		World.RunFor(3f);
+		World.Click("ChangeResonanceButton");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("GemResonanceWindow(Clone)/Content/ApplyButton") != null), "no choice window");
+		int[] roll = Player.PendingResonances[Hero];
+		World.Click("GemResonanceWindow(Clone)/Content/ApplyButton");
+		Assert.True(World.RunUntil(() => !Player.PendingResonances.ContainsKey(Hero)), "the roll was not kept");
+		Assert.Equal(roll[0], (int)Player.Cards.First(x => (string)x[1] == Hero)[27]);
+		Assert.Equal(3000, Player.Silver);
+		World.PageManager.PopPagesTo(0);
+	}
 }
