@@ -385,4 +385,66 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		Assert.Equal(3000, Player.Silver);
 		World.PageManager.PopPagesTo(0);
 	}
+
+	// the team page, the hero's name bar (its details), the first seal slot: the hero's gem window
+	void OpenGemWindow(string hero)
+	{
+		if (!(World.TopPage is MainPage))
+		{
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
+		}
+		Assert.True(World.RunUntil(() => World.TopPage is MainPage && !Self.IsClickBtn));
+		World.Click("OnContingentPage");
+		ContingentPage team = null;
+		Assert.True(World.RunUntil(() => (team = World.TopPage as ContingentPage) != null && team.modelload != null
+			&& team.modelload.NameList.Any(n => n != null && n.activeInHierarchy)), "the team has no name bars");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		int place = Self.CardGroupList[Self.CurrentGroupID].IndexOf(hero);
+		team.modelload.NameList[place].SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && UnityEngine.GameObject.Find("SealSlot1") != null), "the details did not show");
+		World.Click("SealSlot1");
+		Assert.True(World.RunUntil(() => World.TopPage is GemPage && UnityEngine.GameObject.Find("GemInfo/UpgradeButton") != null), "the gem window did not show");
+	}
+
+	[Fact]
+	public void GemRankUpFromTheTreasurePageTakesTheCopyAndSilverRefusedWhenShort()
+	{
+		// a gem at its top level on the hero, and an unworn copy
+		string gem = GemOnHero(5);
+		string copy = GemOnHero(5, false);
+		string hero = Hero;
+		SetSilver(1000);
+		OpenGemWindow(hero);
+
+		// upgrade: the treasure page, its rank-up tab, the copy chosen
+		World.Click("GemInfo/UpgradeButton");
+		UIGeneralTopTitle title = null;
+		Assert.True(World.RunUntil(() => World.TopPage is TreasurePage && (title = UnityEngine.GameObject.Find("TreasurePagePanel").GetComponentInChildren<UIGeneralTopTitle>()) != null
+			&& title.AllBtns.transform.childCount == 2), "the treasure page did not show");
+		World.RunFor(0.7f);
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		title.AllBtns.transform.GetChild(1).gameObject.SendMessage("OnClick");
+		TreasureBtn tile = null;
+		Assert.True(World.RunUntil(() => (tile = UnityEngine.Object.FindObjectsOfType<TreasureBtn>().FirstOrDefault(b => b.m_card != null && b.m_card.ID == copy
+			&& b.transform.parent.name == "BagScrollView")) != null), "the copy is not offered");
+		tile.gameObject.SendMessage("OnClick");
+
+		// 1000 silver of the 2000: refused on the page, nothing sent
+		World.Click("RiseInRankBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("MsgOkButton") != null), "no box says the silver is short");
+		World.Click("MsgOkButton");
+		Assert.DoesNotContain("card/totem_upgrade", World.Requests);
+
+		// with 2500: the gem and the copy become one 400102 in the gem's place
+		SetSilver(2500);
+		World.Click("RiseInRankBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("RiseInRankOkBtn") != null), "no rank-up box");
+		Assert.Equal(500, Player.Silver);
+		Assert.Equal(500, Self.SilverCoin);
+		Assert.False(Self.CardAlbum.ContainsKey(gem) || Self.CardAlbum.ContainsKey(copy));
+		Assert.Equal(400102, Self.CardAlbum[Self.CardAlbum[hero].TotemList[0]].InfoID);
+		World.Click("RiseInRankOkBtn");
+		World.PageManager.PopPagesTo(0);
+	}
 }
