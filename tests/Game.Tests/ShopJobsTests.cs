@@ -13,6 +13,8 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		public readonly GameWorld Game;
 		public World()
 		{
+			// the app store sets up once an app start (the table loading's end): this world's start is a new one
+			AppStoreManager.Instance.Initialized = false;
 			Game = GameWorld.Start();
 			Game.LoginNewPlayer("Shopper");
 		}
@@ -97,20 +99,26 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 
 	// ---- job 43: gold through the app store ----
 
-	// The top bar's gold button opens the gold store; it reads the server's products, but the Google billing
-	// stand-in never sets up, so the store reports that it cannot reach billing, sells nothing and leaves.
+	// The top bar's gold button opens the gold store with the server's products (store/itemlist), listed through
+	// the Google billing stand-in; a product pressed is not paid there: the store says so and grants nothing.
 	[Fact]
-	public void GoldStoreWithoutBillingSellsNothing()
+	public void GoldStoreListsProductsAndAPurchaseStaysUnpaid()
 	{
 		GiveGold(10);
 		Home();
 		int verified = w.Requests.Count(r => r == "store/verify" || r == "store/verifyFeedback");
 		w.Click("GoldBuy");
-		Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("MsgOkButton") != null), "the gold store did not answer");
+		Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("GoldItem_2/BuyBtn") != null), "the gold store did not list its products");
 		Assert.Contains("store/itemlist", w.Requests);
-		Assert.Equal(CommonData.Instance.TranslatedString(5000075), GameObject.Find("UIMessageBox(Clone)").GetComponent<UIMessageBox>().infomationLabel.GetComponent<UILabel>().text);
+		Assert.Null(GameObject.Find("MsgOkButton"));
+		Assert.Equal("gold_980", GameObject.Find("GoldItem_0").GetComponent<StoreCoinSelectItem>().ProductInfo.ID);
+		Assert.Equal("gold_60", GameObject.Find("GoldItem_2").GetComponent<StoreCoinSelectItem>().ProductInfo.ID);
+
+		w.Click("GoldItem_2/BuyBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "the store did not answer the purchase");
+		Assert.Equal(CommonData.Instance.TranslatedString(5000615), GameObject.Find("UIMessageBox(Clone)").GetComponent<UIMessageBox>().infomationLabel.GetComponent<UILabel>().text);
 		w.Click("MsgOkButton");
-		Assert.True(w.RunUntil(() => !(w.TopPage is StoreCoinSelectPage)), "the store did not close");
+		w.RunFor(0.3f);
 		Assert.Equal(verified, w.Requests.Count(r => r == "store/verify" || r == "store/verifyFeedback"));
 		Assert.Equal(10, Me.Gold);
 		Assert.Equal(10, Self.GoldCoin);
