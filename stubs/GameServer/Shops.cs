@@ -465,7 +465,7 @@ namespace GameServer
 		// PlayerAttr.Kind.freedomShop: -1 / 99 the groups, 0 / 100 the paid refreshes with the next free one, and
 		// 1-98 / 101-198 the items bought, of the peddler / VIP shop
 		// PlayerAttr.Kind.TimeShop
-		const int AttrFreedomShop = 2, AttrTimeShop = 33;
+		const int AttrFreedomShop = 2, AttrTimeShop = 33, AttrPvpShop = 10;
 
 		static void AddShopAttrs(Player p, JsonObject attr)
 		{
@@ -497,6 +497,19 @@ namespace GameServer
 				["-2"] = new JsonArray(0, UnixText(p.TimeShopOpen)), ["-1"] = new JsonArray(0, UnixText(p.TimeShopClose)),
 				["0"] = new JsonArray(p.TimeShopTurns, UnixText(p.TimeShopTurn)),
 			};
+
+			// the PvP-type shops (PvpShopType 1-5), 1000 slots each: -1 the stock's group (Table/PVPShop; 1, as pvp/reset_shop
+			// gives), 0 the paid restocks with the day's end (the stock turns then, as pvp/reset_shop says)
+			JsonObject pvpShop = new JsonObject();
+			long dayEnd = new DateTimeOffset(DateTime.Now.Date.AddDays(1)).ToUnixTimeSeconds();
+			for (int type = 1; type <= 5; type++)
+			{
+				int resets;
+				p.PvpShopResets.TryGetValue(type, out resets);
+				pvpShop[(type * 1000 - 1).ToString(CultureInfo.InvariantCulture)] = new JsonArray(1);
+				pvpShop[(type * 1000).ToString(CultureInfo.InvariantCulture)] = new JsonArray(resets, UnixText(dayEnd));
+			}
+			attr[AttrPvpShop.ToString(CultureInfo.InvariantCulture)] = pvpShop;
 		}
 
 		// ---- the time-limited shop (store/timeShoplist, store/timeShopbuy) ----

@@ -371,4 +371,48 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 			w.Server.Roulette = null;
 		}
 	}
+
+	// ---- job 49: the PvP currency shops (Table/PVPShop: ladder rows 6101, 6102 sell cards 200201, 200202 for 30 and 80
+	// ladder points) ----
+
+	[Fact]
+	public void LadderShopOpensFromTheLadderSellsForPointsAndRefusesWhenShort()
+	{
+		Me.PvpPoint = 100;
+		Self.pvpPoint[1] = 100;
+		int cards = Self.CardAlbum.Count;
+		Home();
+		w.Click("OnFightingPage");
+		Assert.True(w.RunUntil(() => GameObject.Find("FightingPagePanelContents") != null
+			&& GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>().Length > 0), "the PvP hub did not show its modes");
+		Assert.True(w.RunUntil(() => !Self.IsClickBtn, 5f));
+		GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>()[0].gameObject.SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => w.TopPage is PvpRankBattlePage && UnityEngine.Object.FindObjectsOfType<PvpItems>().Length == 4), "the ladder did not show");
+
+		// the ladder's shop button: the day's stock of its group (1, from login) with the player's points
+		w.Click("Redeem");
+		Assert.True(w.RunUntil(() => w.TopPage is PvpStorePage && GameObject.Find("pvpItem_1/BuyBtn") != null), "the ladder shop did not list its goods");
+		Assert.Equal("30", GameObject.Find("pvpItem_0/Price").GetComponent<UILabel>().text);
+		Assert.Equal("80", GameObject.Find("pvpItem_1/Price").GetComponent<UILabel>().text);
+		Assert.Equal("100", GameObject.Find("PvpStoreTop(Clone)/Integration/Value").GetComponent<UILabel>().text);
+
+		// 30 points for the first card
+		w.Click("pvpItem_0/BuyBtn");
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
+		Assert.Equal(70, Me.PvpPoint);
+		Assert.True(w.RunUntil(() => GameObject.Find("PvpStoreTop(Clone)/Integration/Value").GetComponent<UILabel>().text == "70"));
+		Assert.Contains(Self.CardAlbum.Values, c => c.InfoID == 200201);
+
+		// 70 points are short of the 80 the second costs: the page says so and sends nothing (the rows, refreshed after a
+		// purchase, are named as the peddler's)
+		int sent = Count("pvp/buy");
+		w.Click("peddlerItem_1/BuyBtn");
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text == MainUIGeneral.FormatString(5000274))), "no refusal shown");
+		w.RunFor(0.3f);
+		Assert.Equal(sent, Count("pvp/buy"));
+		Assert.Equal(70, Me.PvpPoint);
+		Home();
+	}
 }
