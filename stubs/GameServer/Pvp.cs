@@ -656,20 +656,31 @@ namespace GameServer
 		// ---- the PvP shops: Table/PVPShop rows (id, type, time, probability, group, card, name, amount, target, price)
 		// bought with the points of their mode ----
 
+		// the points a shop type (PvpShopType 1 ladder, 2 expedition, 3 bounty, 4 guild, 5 real-time) sells for
+		static ref int PvpShopPoints(Player p, int type)
+		{
+			switch (type)
+			{
+				case 1: return ref p.PvpPoint;
+				case 2: return ref p.PvpExpeditionPoint;
+				case 3: return ref p.PvpBountyCoin;
+				case 4: return ref p.GuildPoint;
+				default: return ref p.RtPoint;
+			}
+		}
+
 		[Route("pvp/buy")]
 		JsonNode PvpShopBuy(JsonObject data, Player player, Session session)
 		{
 			int type = (int)Long(data, "type"), id = (int)Long(data, "id");
 			int[] row = PvpTableRow("PVPShop", id);
-			if (row == null || row[1] != type || (type != 1 && type != 2))
+			if (row == null || row[1] != type || type < 1 || type > 5)
 				return new JsonObject { ["result"] = false, ["msg"] = "no such item" };
-			int points = type == 1 ? player.PvpPoint : player.PvpExpeditionPoint, price = row[9];
+			ref int points = ref PvpShopPoints(player, type);
+			int price = row[9];
 			if (points < price)
 				return new JsonObject { ["result"] = false, ["msg"] = "not enough points" };
-			if (type == 1)
-				player.PvpPoint -= price;
-			else
-				player.PvpExpeditionPoint -= price;
+			points -= price;
 			int bought;
 			player.PvpShopBought.TryGetValue(id, out bought);
 			player.PvpShopBought[id] = bought + 1;
@@ -680,22 +691,22 @@ namespace GameServer
 				// the card as stored text reads it (CardJson reads numbers parsed from JSON)
 				cards.Add(CardJson((JsonArray)JsonNode.Parse(player.Cards[player.Cards.Count - 1].ToJsonString())));
 			}
-			return Ok(new JsonObject { ["point"] = points - price, ["cards"] = cards });
+			return Ok(new JsonObject { ["point"] = points, ["cards"] = cards });
 		}
 
-		// a new choice of goods for the shop's points, for gold when asked (manual): Table/MoreNum rows 200001 (ladder shop) and
-		// 200002 (expedition shop) price the n-th reset
+		// a new choice of goods for the shop's points, for gold when asked (manual): Table/MoreNum rows 200001 (the ladder's and
+		// the other shops) and 200002 (expedition shop) price the n-th reset
 		[Route("pvp/reset_shop")]
 		JsonNode PvpShopReset(JsonObject data, Player player, Session session)
 		{
 			int type = (int)Long(data, "type");
-			if (type != 1 && type != 2)
+			if (type < 1 || type > 5)
 				return new JsonObject { ["result"] = false, ["msg"] = "no such shop" };
 			int resets;
 			player.PvpShopResets.TryGetValue(type, out resets);
 			if (data["manual"] != null && data["manual"].ToJsonString() == "true")
 			{
-				int[] prices = PvpTableRow("MoreNum", 200000 + type);
+				int[] prices = PvpTableRow("MoreNum", type == 2 ? 200002 : 200001);
 				int cost = prices == null ? 0 : prices[Math.Min(resets + 1, prices.Length - 1)];
 				if (player.Gold < cost)
 					return new JsonObject { ["result"] = false, ["msg"] = "not enough gold" };
@@ -710,7 +721,7 @@ namespace GameServer
 			}
 			return Ok(new JsonObject
 			{
-				["point"] = type == 1 ? player.PvpPoint : player.PvpExpeditionPoint, ["resetCount"] = resets, ["groupId"] = 1,
+				["point"] = PvpShopPoints(player, type), ["resetCount"] = resets, ["groupId"] = 1,
 				["deadline"] = DateTimeOffset.Now.Date.AddDays(1).ToString("o"), ["goldcoin"] = player.Gold,
 			});
 		}
