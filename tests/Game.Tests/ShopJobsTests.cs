@@ -415,4 +415,55 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Assert.Equal(70, Me.PvpPoint);
 		Home();
 	}
+
+	// ---- job 52: promo codes (the server knows the codes a test adds: WELCOME sends 100 gold by mail) ----
+
+	// the settings' information tab, then its promo code button
+	PromoCodeRedeemedPage OpenPromoCodePage()
+	{
+		Home();
+		w.Click("OnSystemPageNew");
+		Assert.True(w.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount == 4, 5f), "the settings did not show");
+		EngineLoop.RunFrames(2);
+		GameObject.Find("AllBtns").transform.GetChild(2).gameObject.SendMessage("OnClick");
+		w.Click("PromoCodeBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is PromoCodeRedeemedPage && GameObject.Find("PromoCodeOkBtn") != null), "the promo code page did not show");
+		return (PromoCodeRedeemedPage)w.TopPage;
+	}
+
+	// the message box showing that text, with its OK button pressed
+	void Answered(int textId)
+	{
+		Assert.True(w.RunUntil(() => GameObject.Find("UIMessageBox(Clone)") != null
+			&& GameObject.Find("UIMessageBox(Clone)").GetComponent<UIMessageBox>().infomationLabel.GetComponent<UILabel>().text == CommonData.Instance.TranslatedString(textId)), "no answer " + textId);
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => GameObject.Find("UIMessageBox(Clone)") == null));
+		// the page's OK button takes taps again once its double-tap guard (0.3 s) is over
+		Assert.True(w.RunUntil(() => GameObject.Find("PromoCodeOkBtn").GetComponent<BoxCollider>().enabled));
+	}
+
+	[Fact]
+	public void PromoCodeRedeemsOnceAndRefusesAnEmptyCode()
+	{
+		w.Server.PromoCodes["WELCOME"] = 100;
+		int mails = Me.Mails.Count;
+		OpenPromoCodePage();
+
+		// no code typed: refused on the page, nothing sent
+		w.Click("PromoCodeOkBtn");
+		Answered(5005009);
+		Assert.DoesNotContain("promo/redeemReward", w.Requests);
+
+		// a known code: redeemed, its gold comes by mail
+		GameObject.Find("PromoCodeInput").GetComponent<UIInput>().value = "WELCOME";
+		w.Click("PromoCodeOkBtn");
+		Answered(5005004);
+		Assert.Equal(mails + 1, Me.Mails.Count);
+
+		// the same code again: already redeemed, no second mail
+		w.Click("PromoCodeOkBtn");
+		Answered(5005009);
+		Assert.Equal(mails + 1, Me.Mails.Count);
+		Home();
+	}
 }
