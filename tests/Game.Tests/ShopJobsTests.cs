@@ -466,4 +466,52 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Assert.Equal(mails + 1, Me.Mails.Count);
 		Home();
 	}
+
+	// ---- job 46: VIP levels and their gift packs (Table/VIP: level n's pack 100 + n for 100 n gold) ----
+
+	// the VIP privileges tab's page of a level: its pack's price shown, the page at rest
+	bool VipPageShows(int price)
+	{
+		GameObject label = GameObject.Find("VIPInfoPref(Clone)/Price");
+		return label != null && label.GetComponent<UILabel>().text == price.ToString() && label.transform.parent.localPosition == Vector3.zero;
+	}
+
+	[Fact]
+	public void VipButtonShowsTheLevelsAndRefusesAPackAboveTheLevelOrShortOfGold()
+	{
+		GiveGold(50);
+		Self.accumulatedGold = 1000;
+		try
+		{
+			// the top bar's VIP button: the gold store on its VIP tab, at the player's level (2)
+			Home();
+			w.Click("VIP");
+			Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("VIPPrivilege") != null && VipPageShows(200)), "the VIP tab did not show level 2");
+
+			// the next level's pack is above the player's level: refused
+			w.Click("VIPPrivilege/Right_Btn");
+			Assert.True(w.RunUntil(() => VipPageShows(300)), "level 3 did not show");
+			w.Click("VIPInfoPref(Clone)/InfoBtn");
+			Assert.True(w.RunUntil(() => GameObject.Find("BagList(Clone)/Bag/Info") != null), "the pack did not open");
+			Assert.Equal(CommonData.Instance.TranslatedString(8000018) + "x40\n" + CommonData.Instance.TranslatedString(8000017) + "x20000\n", GameObject.Find("BagList(Clone)/Bag/Info").GetComponent<UILabel>().text);
+			w.Click("BagOkBtn");
+			Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text == MainUIGeneral.FormatString(8000016))), "no refusal for the VIP level");
+			w.Click("BagBackBtn");
+			Assert.True(w.RunUntil(() => GameObject.Find("BagList(Clone)") == null));
+
+			// the player's own level's pack costs 200 gold, more than the 50 held: refused, offering the gold store
+			w.Click("VIPPrivilege/Left_Btn");
+			Assert.True(w.RunUntil(() => VipPageShows(200)), "level 2 did not show again");
+			w.Click("VIPInfoPref(Clone)/InfoBtn");
+			w.Click("BagOkBtn");
+			Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text == MainUIGeneral.FormatString(5000624))), "no refusal for the gold");
+			Assert.Equal(50, Self.GoldCoin);
+			Assert.Equal(50, Me.Gold);
+		}
+		finally
+		{
+			Self.accumulatedGold = 0;
+			Home();
+		}
+	}
 }
