@@ -304,6 +304,7 @@ namespace GameServer
 						return Error(SessionError, "no session");
 					if (player == null)
 						return new JsonObject { ["exists"] = false, ["param"] = session.AccountId };
+					player.LoginTime = Now();
 					return new JsonObject { ["exists"] = true, ["param"] = PlayerJson(player), ["guild"] = new JsonArray(), ["member"] = MemberJson(player) };
 			}
 

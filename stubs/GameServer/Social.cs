@@ -30,6 +30,8 @@ namespace GameServer
 		public int DonateCount;
 		// invite-code rewards recorded as taken (login/updatePlayerRewardRecord), in order
 		public readonly List<int> InviteRewards = new List<int>();
+		// when the player last entered the game (player/getPlayer), as the guild's member lists show it
+		public long LoginTime;
 	}
 
 	public sealed class Mail
@@ -90,6 +92,8 @@ namespace GameServer
 		const int NotOpen = 2;
 		// vice presidents a guild may have (GuildMessageContent offers a third no more)
 		const int ViceLimit = 2;
+		// days a master is away before a member may take the guild over (UIMessageBox.ShowGuildInteraction offers it then)
+		const int MasterAwayDays = 3;
 
 		readonly List<Guild> m_Guilds = new List<Guild>();
 		long m_NextGuildId = 1;
@@ -512,7 +516,7 @@ namespace GameServer
 		{
 			return new JsonObject
 			{
-				["accountid"] = p.Id, ["playername"] = HexUtf8(p.Name), ["job"] = p.GuildJob, ["logintime"] = Now(), ["point"] = p.GuildPoint,
+				["accountid"] = p.Id, ["playername"] = HexUtf8(p.Name), ["job"] = p.GuildJob, ["logintime"] = p.LoginTime, ["point"] = p.GuildPoint,
 				["activitypoint"] = 0, ["level"] = p.Level, ["pvppower"] = 0, ["cardleader"] = CardLeaderJson(p),
 			};
 		}
@@ -781,6 +785,23 @@ namespace GameServer
 				player.GuildJob = JobVice;
 			}
 			target.GuildJob = job;
+			return GuildReply(true);
+		}
+
+		// a member takes over the guild of a master away for MasterAwayDays or more; the master becomes a member
+		[Route("guild/applicationmaster")]
+		JsonNode ApplyForMaster(JsonObject data, Player player, Session session)
+		{
+			Guild g = GuildOf(player);
+			if (g == null)
+				return GuildReply(false, ErrNoGuild);
+			Player master = PlayerById(g.Master);
+			if (master == player || (master != null && master.GuildId == g.Id && Now() - master.LoginTime < MasterAwayDays * 86400L))
+				return GuildReply(false, ErrNoPower);
+			if (master != null && master.GuildId == g.Id)
+				master.GuildJob = JobMember;
+			g.Master = player.Id;
+			player.GuildJob = JobMaster;
 			return GuildReply(true);
 		}
 

@@ -362,7 +362,52 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Click("removeMember");
 		Assert.True(m_World.RunUntil(() => !home.Members.Contains(m_S.Ken.Id)), "Ken was not removed");
 		Assert.Equal(0, m_S.Ken.GuildId);
+
+		// the members' notice (the pencil), then the flag tab of the manager page
+		ClickTab(0);
+		Click("EditIcon");
+		SetInput("MsgInput", "Members only");
+		Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => home.PrivateMessage == "Members only"), "the members' notice was not sent");
+		Click("GuildIcon");
+		ClickTab(1);
+		Click("FlagRBtn");
+		Click("FlagOkBtn");
+		Assert.True(m_World.RunUntil(() => home.FlagMid != "" && m_World.TopPage is GuildMainPage), "the new flag was not sent");
 		LeaveOwnGuild();
+	}
+
+	// a member may take over the guild of a master away three days or more: before that the member's actions on the
+	// master offer nothing of the kind
+	[Fact]
+	public void MemberTakesOverTheGuildOfAMasterLongAway()
+	{
+		GameServer.Guild guild = m_World.Server.AddGuild(m_S.Me, "Away74");
+		m_World.Server.JoinGuild(guild, m_S.Ken);
+		m_S.LogInAs(m_S.KenGuest);
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Away74"), "Ken's guild home did not show");
+		ClickTab(1);
+		Click("MemberActBtn");
+		Assert.True(m_World.RunUntil(() => Rows<GuildMessageContent>().Any()), "the member's actions did not show");
+		Assert.False(Rows<GuildMessageContent>().Single().removeBoss.activeSelf);
+		Click("MsgCancelButton");
+		Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "Ken did not go back home");
+
+		m_S.Me.LoginTime -= 4 * 86400;
+		OpenGuildPage();
+		ClickTab(1);
+		Click("MemberActBtn");
+		Click("removeBoss");
+		Assert.True(m_World.RunUntil(() => guild.Master == m_S.Ken.Id), "Ken did not take the guild over");
+		Assert.Equal(1, m_S.Ken.GuildJob);
+		Assert.Equal(3, m_S.Me.GuildJob);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && ((GuildMainPage)m_World.TopPage).Master == m_S.Ken.Id), "the guild home did not take Ken as master");
+		Click("LeftBtn");
+		m_World.Server.DropFromGuild(m_S.Me);
+		m_World.Server.DropFromGuild(m_S.Ken);
+		m_S.LogInAs(m_S.HanaGuest);
 	}
 
 		// ---- job 75: guild donations ----
