@@ -363,8 +363,12 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.True(m_World.RunUntil(() => !home.Members.Contains(m_S.Ken.Id)), "Ken was not removed");
 		Assert.Equal(0, m_S.Ken.GuildId);
 
-		// the members' notice (the pencil), then the flag tab of the manager page
+		// the guild's help, the members' notice (the pencil), then the flag tab of the manager page
 		ClickTab(0);
+		Click("InfoIcon");
+		Assert.True(m_World.RunUntil(() => Rows<PageQAInfo>().Any()), "the guild's help did not show");
+		Click("QAInfoBackBtn");
+		Assert.True(m_World.RunUntil(() => !Rows<PageQAInfo>().Any()), "the guild's help did not close");
 		Click("EditIcon");
 		SetInput("MsgInput", "Members only");
 		Click("MsgOkButton");
@@ -375,6 +379,28 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Click("FlagOkBtn");
 		Assert.True(m_World.RunUntil(() => home.FlagMid != "" && m_World.TopPage is GuildMainPage), "the new flag was not sent");
 		LeaveOwnGuild();
+	}
+
+	// a vice president's manager page has two tabs, the applications and the notice
+	[Fact]
+	public void VicePresidentSetsTheNoticeFromTheShorterManagerPage()
+	{
+		GameServer.Guild guild = m_World.Server.AddGuild(m_S.Ken, "Vice74");
+		m_World.Server.JoinGuild(guild, m_S.Me);
+		m_S.Me.GuildJob = 2;
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Vice74"), "the guild home did not show");
+		Click("GuildIcon");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildManagerPage && GameObject.Find("AllBtns") != null), "the manager page did not show");
+		Assert.Equal(2, GameObject.Find("AllBtns").transform.childCount);
+		ClickTab(1);
+		SetInput("MsgInput", "Vice notice");
+		Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => guild.PublicMessage == "Vice notice" && m_World.TopPage is GuildMainPage), "the vice president's notice was not sent");
+		Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "not back home");
+		m_World.Server.DropFromGuild(m_S.Me);
+		m_World.Server.DropFromGuild(m_S.Ken);
 	}
 
 	// a member may take over the guild of a master away three days or more: before that the member's actions on the
@@ -486,6 +512,45 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Click("LeftBtn");
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "not back home");
 		m_World.Server.DropFromGuild(m_S.Ken);
+		m_World.Server.DropFromGuild(m_S.Me);
+	}
+
+	// the raid map's reward button lists the gifts of the raid's open levels: the master asks for one, takes the request
+	// back, asks again and gives it from the list of who asked
+	[Fact]
+	public void RaidMapRewardPageAsksForAGiftAndGivesIt()
+	{
+		const int RaidGroup = 7001, Gift = 200101;
+		GameServer.Guild guild = m_World.Server.AddGuild(m_S.Me, "Raid76");
+		GameServer.GuildRaid raid = m_World.Server.RaidOf(guild.Id);
+		raid.Open[RaidGroup] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		raid.Levels[RaidGroup * 100 + 1] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + 1, GroupId = RaidGroup };
+		m_World.Server.AddGuildGift(guild, Gift, 1);
+		int cards = m_S.Me.Cards.Count;
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Raid76"), "the guild home did not show");
+		ClickTab(3);
+		Click("ChallengeBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is BattleRoundPage && GameObject.Find("GuildRewardButton") != null), "the raid map did not show");
+		Click("GuildRewardButton");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildRewardPage && Rows<GuildRewardSlot>().Count() == 1), "the raid's gifts did not show");
+		Assert.Equal(Gift, Rows<GuildRewardSlot>().Single().ItemID);
+
+		Click("RewardSlotApplyBtn");
+		Assert.True(m_World.RunUntil(() => guild.GiftApplications.ContainsKey(m_S.Me.Id) && GameObject.Find("RewardSlotAppliedBtn") != null), "the request was not sent");
+		Click("RewardSlotAppliedBtn");
+		Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => !guild.GiftApplications.ContainsKey(m_S.Me.Id) && GameObject.Find("RewardSlotApplyBtn") != null), "the request was not taken back");
+		Click("RewardSlotApplyBtn");
+		Assert.True(m_World.RunUntil(() => guild.GiftApplications.ContainsKey(m_S.Me.Id) && GameObject.Find("RewardSlotDetailBtn") != null), "the request was not sent again");
+		Click("RewardSlotDetailBtn");
+		Assert.True(m_World.RunUntil(() => Rows<GuildRewardDistributionItem>().Any()), "who asked did not show");
+		Click("GuildRewardGiveBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Me.Cards.Count == cards + 1), "the gift was not given");
+		Assert.Equal(0, guild.Gifts[Gift]);
+		Click("GuildRewardBackBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is BattleRoundPage), "the reward page did not close");
+		Home();
 		m_World.Server.DropFromGuild(m_S.Me);
 	}
 
