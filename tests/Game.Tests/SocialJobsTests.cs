@@ -588,6 +588,32 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 	}
 	// ---- job 78: share for rewards ----
 
+	// the team page's snapshot: the picture is taken and its share button asks for the Facebook sign-in, which the
+	// stand-in refuses, so nothing is shared or told to the server; the back button puts the picture away
+	[Fact]
+	public void SnapshotAsksForTheSignInAndSharesNothingWithout()
+	{
+		Home();
+		Click("OnContingentPage");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ContingentPage && GameObject.Find("OnTest") != null), "the team page did not show");
+		m_World.RunFor(0.2f);
+		Click("OnTest");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("OnTest/EnterBtn/Label").GetComponent<UILabel>().text == CommonData.Instance.TranslatedString(5069502)
+			&& GameObject.Find("PhotoTexture").GetComponent<UITexture>().mainTexture != null), "the snapshot was not taken");
+		m_World.RunUntil(() => !Self.IsClickBtn, 3f);
+		GameObject.Find("OnTest/EnterBtn").SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5069007))), "the sign-in was not offered");
+		Click("MsgOkButton");
+		m_World.RunFor(0.5f);
+		Assert.False(CDaemon<FacebookMediator>.Instance.IsFBLogin);
+		Assert.DoesNotContain("player/sharePIC", m_World.Requests);
+		m_World.RunUntil(() => !Self.IsClickBtn, 3f);
+		GameObject.Find("OnTest/BackBtn").SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("PhotoTexture").transform.localScale == Vector3.zero), "the picture was not put away");
+		Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "not back home");
+	}
+
 	// the reward centre's share tab lists the share quests' rewards (none is open without a share done)
 	[Fact]
 	public void ShareTabListsTheShareRewards()
