@@ -65,23 +65,7 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		m_World = s.World;
 	}
 
-	static MessageHandler Handler { get { return GameApp.Instance.MsgHandler; } }
 	static PlayerData Self { get { return GameApp.Instance.SelfData; } }
-
-	T Await<T>(Action<MsgListener.Callback> send) where T : WebMsg
-	{
-		WebMsg got = null;
-		send(m => got = m);
-		Assert.True(m_World.RunUntil(() => got != null), "no reply");
-		return (T)got;
-	}
-
-	void RefreshContacts()
-	{
-		WebMsg got = null;
-		Handler.GetContactList(m => got = m);
-		Assert.True(m_World.RunUntil(() => got != null));
-	}
 
 	// ---- as a user does it ----
 
