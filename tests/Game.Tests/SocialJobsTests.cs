@@ -398,6 +398,17 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		OpenGuildPage();
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Away74"), "Ken's guild home did not show");
 		ClickTab(1);
+		// the master's leader card opens its details, with what it wears
+		UIButtonMessageEx card = null;
+		Assert.True(m_World.RunUntil(() => (card = Rows<GuildMemberItem>().Where(r => r.AccountID == m_S.Me.Id).Select(r => r.GetComponentInChildren<UIButtonMessageEx>()).FirstOrDefault()) != null
+			&& card.functionName == "OnCardBtnClick"), "the master's card did not show");
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		card.gameObject.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is UICardInfoPage && GameObject.Find("CardInfoPageGeneral_1(Clone)") != null), "the master's card did not open");
+		Assert.Contains("contact/getsurpassequipment", m_World.Requests);
+		Click("CardInfoPageGeneral_1(Clone)/BackBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GameObject.Find("AllBtns") != null), "the guild home did not come back");
+		ClickTab(1);
 		Click("MemberActBtn");
 		Assert.True(m_World.RunUntil(() => Rows<GuildMessageContent>().Any()), "the member's actions did not show");
 		Assert.False(Rows<GuildMessageContent>().Single().removeBoss.activeSelf);
