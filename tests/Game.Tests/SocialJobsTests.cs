@@ -381,6 +381,13 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		SetInput("MsgInput", "Vice notice");
 		Click("MsgOkButton");
 		Assert.True(m_World.RunUntil(() => guild.PublicMessage == "Vice notice" && m_World.TopPage is GuildMainPage), "the vice president's notice was not sent");
+		// the manager page's back button sends the joining rules as they stand
+		int sent = m_World.Requests.Count(r => r == "guild/setnewaddrestriction");
+		Click("GuildIcon");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildManagerPage && GameObject.Find("AllBtns") != null), "the manager page did not show again");
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && m_World.Requests.Count(r => r == "guild/setnewaddrestriction") > sent), "the manager page's back button did not go back");
 		Click("LeftBtn");
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "not back home");
 		m_World.Server.DropFromGuild(m_S.Me);
