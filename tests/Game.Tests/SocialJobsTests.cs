@@ -538,14 +538,14 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildRewardPage && Rows<GuildRewardSlot>().Count() == 1), "the raid's gifts did not show");
 		Assert.Equal(Gift, Rows<GuildRewardSlot>().Single().ItemID);
 
-		Click("RewardSlotApplyBtn");
-		Assert.True(m_World.RunUntil(() => guild.GiftApplications.ContainsKey(m_S.Me.Id) && GameObject.Find("RewardSlotAppliedBtn") != null), "the request was not sent");
-		Click("RewardSlotAppliedBtn");
+		Click("GuildRewardAskBtn");
+		Assert.True(m_World.RunUntil(() => guild.GiftApplications.ContainsKey(m_S.Me.Id) && GameObject.Find("GuildRewardTakeBackBtn") != null), "the request was not sent");
+		Click("GuildRewardTakeBackBtn");
 		Click("MsgOkButton");
-		Assert.True(m_World.RunUntil(() => !guild.GiftApplications.ContainsKey(m_S.Me.Id) && GameObject.Find("RewardSlotApplyBtn") != null), "the request was not taken back");
-		Click("RewardSlotApplyBtn");
-		Assert.True(m_World.RunUntil(() => guild.GiftApplications.ContainsKey(m_S.Me.Id) && GameObject.Find("RewardSlotDetailBtn") != null), "the request was not sent again");
-		Click("RewardSlotDetailBtn");
+		Assert.True(m_World.RunUntil(() => !guild.GiftApplications.ContainsKey(m_S.Me.Id) && GameObject.Find("GuildRewardAskBtn") != null), "the request was not taken back");
+		Click("GuildRewardAskBtn");
+		Assert.True(m_World.RunUntil(() => guild.GiftApplications.ContainsKey(m_S.Me.Id) && GameObject.Find("GuildRewardDetailBtn") != null), "the request was not sent again");
+		Click("GuildRewardDetailBtn");
 		Assert.True(m_World.RunUntil(() => Rows<GuildRewardDistributionItem>().Any()), "who asked did not show");
 		Click("GuildRewardGiveBtn");
 		Assert.True(m_World.RunUntil(() => m_S.Me.Cards.Count == cards + 1), "the gift was not given");
