@@ -68,6 +68,7 @@ namespace GameServer
 				player.CardGroupId = groupId;
 
 			player.InLevel = levelId;
+			LegendEntered(player, levelId);
 			player.InLevelDrops = RollLevelDrops(levelId);
 			JsonObject instance = LevelInstanceJson(levelId, player.InLevelDrops);
 			instance["pvpType"] = Long(data, "pvpType");
@@ -278,6 +279,7 @@ namespace GameServer
 			foreach (int id in p.StarRewards)
 				taken[id.ToString(CultureInfo.InvariantCulture)] = new JsonArray(1);
 			attr[AttrStarReward.ToString(CultureInfo.InvariantCulture)] = taken;
+			AddLegendAttrs(p, attr);
 		}
 
 		// ---- the level's state ----

@@ -1,4 +1,5 @@
-// More jobs of section 2.F (PvE stages): the stage page a battle returns to.
+// More jobs of section 2.F (PvE stages): the stage page a battle returns to, the legend trials.
+using System.Collections.Generic;
 using System.Linq;
 using Game;
 using UnityEngine;
@@ -6,7 +7,7 @@ using Xunit;
 
 public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 {
-	const int Group = 50, First = 5001;
+	const int Group = 50, First = 5001, LegendFirst = 300101, LegendSecond = 300102;
 	readonly LevelWorld m_Fixture;
 	GameWorld World { get { return m_Fixture.World; } }
 
@@ -23,7 +24,7 @@ public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 	// Into the first stage by its start on the stage page (the map's first stage), then the pause menu's give-up.
 	void FightAndGiveUp()
 	{
-		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 20f), "not in the MainPage");
+		Relogin();
 		World.Click("OnBattleRoundPage");
 		BattlePageItem stage = null;
 		Assert.True(World.RunUntil(() => (stage = UnityEngine.Object.FindObjectsOfType<BattlePageItem>().FirstOrDefault(i => i.Level.m_ID == First)) != null), "the stage is not on the map");
@@ -65,5 +66,141 @@ public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 		Assert.Equal(24, PlayerData.Instance.Stamina);
 		// a level never cleared offers no sweep
 		Assert.False(((GameObject)widgets.collects[13]).activeSelf);
+	}
+
+	// Out to the start page and in again: the client loads the player's state anew.
+	void Relogin()
+	{
+		GameApp.Instance.BackToLogin();
+		Assert.True(World.RunUntil(() => World.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
+		World.Type("sendmsg StartPagePanelContents OnBtnClicked");
+		World.Click("EnterBtn");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "the game did not show again");
+	}
+
+	// The stage map's legend tab (the fourth of its title bar): the six groups of the LegendPVE activity (Table/Activity
+	// 4003: groups 3001-3006, all but the first opening at level 30).
+	LegendGroupInfoPanel OpenLegendTab()
+	{
+		World.Click("OnBattleRoundPage");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount > 3), "the stage map did not show");
+		World.RunFor(0.5f);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		GameObject.Find("AllBtns").transform.GetChild(3).gameObject.SendMessage("OnClick");
+		LegendGroupInfoPanel groups = null;
+		Assert.True(World.RunUntil(() => (groups = UnityEngine.Object.FindObjectOfType<LegendGroupInfoPanel>()) != null && groups.gameObject.activeInHierarchy), "the legend groups did not show");
+		return groups;
+	}
+
+	// The dialog shown, pressed OK.
+	void PressOk()
+	{
+		UIMessageBox box = null;
+		Assert.True(World.RunUntil(() => (box = UnityEngine.Object.FindObjectsOfType<UIMessageBox>().LastOrDefault()) != null), "no dialog");
+		World.RunFor(0.1f);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		box.okButton.SendMessage("OnClick");
+	}
+
+	// The legend groups' first chosen (asked first): the legend map of its stages and chests.
+	List<BattlePageItem> ChooseFirstLegendGroup(LegendGroupInfoPanel groups)
+	{
+		groups._LevelObjList[0].SendMessage("OnClick");
+		PressOk();
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length == 2 && UnityEngine.Object.FindObjectsOfType<LegendMapBox>().Length == 2), "the legend map did not show");
+		return UnityEngine.Object.FindObjectsOfType<BattlePageItem>().OrderBy(i => i.Level.m_ID).ToList();
+	}
+
+	[Fact]
+	public void TheLegendTabsFirstGroupShowsItsStagesAndAStageStartsWithTheLegendTeam()
+	{
+		GameServer.Player player = m_Fixture.Player;
+		player.Stamina = 30;
+		player.LevelRecords.Clear();
+		player.LegendGroupIndex = 0;
+		// the legend team (group 9): the player's leader
+		player.Groups[9][0] = player.Groups[0][0];
+		Relogin();
+		LegendGroupInfoPanel groups = OpenLegendTab();
+		Assert.Equal("Legends", groups._LevelTitleLabel.text);
+		// a group above the player's level: its lock, and a word of the level it needs; nothing is sent
+		Assert.False(groups.m_LevelLockSpriteList[0].gameObject.activeSelf);
+		Assert.True(groups.m_LevelLockSpriteList[1].gameObject.activeSelf);
+		int chosen = Count("activity/set_legendpve_select_group_index");
+		groups._LevelObjList[1].SendMessage("OnClick");
+		PressOk();
+		World.RunFor(0.5f);
+		Assert.Equal(chosen, Count("activity/set_legendpve_select_group_index"));
+		Assert.Equal(0, player.LegendGroupIndex);
+
+		// the first group: its map, the first stage open and the second locked behind it
+		List<BattlePageItem> stages = ChooseFirstLegendGroup(groups);
+		Assert.Equal(1, player.LegendGroupIndex);
+		Assert.Equal(new[] { LegendFirst, LegendSecond }, stages.Select(i => i.Level.m_ID));
+		Assert.True(stages[0].button.GetComponent<BoxCollider>().enabled);
+		Assert.False(stages[1].button.GetComponent<BoxCollider>().enabled);
+		EngineLoop.RunFrames(2);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		stages[0].button.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage && Count("activity/get_legendpve_used_card") > 0), "the legend stage page did not show");
+		World.RunFor(0.5f);
+		World.Click("Button_Image");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage", 20f), "the battle scene did not load");
+		lock (World.Server.Received)
+			Assert.Equal(LegendFirst.ToString(), World.Server.Received.Last(r => r.Key == "level/enterLevel").Value["levelID"].ToString());
+		// the legend team's hero is used for the day
+		Assert.Equal(new[] { player.Groups[9][0] }, player.LegendUsedCards);
+		Assert.True(World.RunUntil(() => TELRIRELMainController.Instance != null, 20f));
+		World.RunFor(1f);
+		TELRIRELMainController.Instance.SetGiveUpState(true);
+		TELRIRELMainController.Instance.QuitFighting(false);
+		// back on the legend stage's page, which asks again for the heroes used
+		int asked = Count("activity/get_legendpve_used_card");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is RaidsPage && Count("activity/get_legendpve_used_card") > asked, 20f), "not back on the stage page");
+		Assert.Equal(LegendFirst, Main.Instance.CurrentLevel.Info.m_ID);
+	}
+
+	[Fact]
+	public void ALegendStagesChestIsBoughtOnceItIsClearedAndGivesItsCards()
+	{
+		GameServer.Player player = m_Fixture.Player;
+		player.LevelRecords.Clear();
+		player.LevelRecords[LegendFirst] = new[] { 1, 3 };
+		player.LegendGroupIndex = 0;
+		player.LegendChests.Clear();
+		player.Gold = 100;
+		Relogin();
+		int cards = PlayerData.Instance.CardAlbum.Count;
+		ChooseFirstLegendGroup(OpenLegendTab());
+		LegendMapBox[] chests = UnityEngine.Object.FindObjectsOfType<LegendMapBox>().OrderBy(b => b.RewardID).ToArray();
+		// the second stage not cleared: its chest shows its cards, with no buy button
+		chests[1].transform.Find("ChestButton").gameObject.SendMessage("OnClick");
+		LegendRewardBox box = null;
+		Assert.True(World.RunUntil(() => (box = UnityEngine.Object.FindObjectOfType<LegendRewardBox>()) != null), "the chest did not show");
+		Assert.False(box.Button.activeSelf);
+		World.Click("LegendRewardCloseBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LegendRewardBox>() == null));
+		// the first stage cleared: its first chest free, its card (Table/LegendDrop)
+		World.RunFor(0.5f);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		chests[0].transform.Find("ChestButton").gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => (box = UnityEngine.Object.FindObjectOfType<LegendRewardBox>()) != null && box.Button.activeSelf), "the chest's buy did not show");
+		World.Click("LegendRewardBuyBtn");
+		ShowItemListPanel got = null;
+		Assert.True(World.RunUntil(() => (got = UnityEngine.Object.FindObjectOfType<ShowItemListPanel>()) != null), "the chest's cards did not show");
+		Assert.Equal(100, player.Gold);
+		Assert.Equal(1, player.LegendChests[LegendFirst]);
+		Assert.Equal(cards + 1, PlayerData.Instance.CardAlbum.Count);
+		Assert.Contains(PlayerData.Instance.CardAlbum.Values, c => c.InfoID == 200101);
+		// another one for gold: the price on its button (Table/MoreNum 100015: 20), asked first
+		Assert.Equal("20", got.Btn2NumLabel.text);
+		World.RunFor(0.5f);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		World.Click("ShowItemBtn2");
+		PressOk();
+		Assert.True(World.RunUntil(() => player.Gold == 80 && got.Btn2NumLabel.text == "40"), "the second chest was not bought");
+		Assert.Equal(80, PlayerData.Instance.GoldCoin);
+		Assert.Equal(2, PlayerData.Instance.dailyMiscCount[LegendFirst]);
+		Assert.Equal(cards + 2, PlayerData.Instance.CardAlbum.Count);
 	}
 }
