@@ -768,7 +768,9 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
         // two friends not yet used today are collected from the strongest down, and all the rest
         // follow in strength order.
         contactInfoList.Sort((x, y) => ForceGeneralSort(x, y));
-        // This assumes at least one helper. An empty list would fail at this index.
+        // With no helper offered there is nothing to sort (ShowFriendData then shows none).
+        if (contactInfoList.Count == 0)
+            return;
         selectDataList.Add(contactInfoList[contactInfoList.Count - 1]);
         contactInfoList.Remove(contactInfoList[contactInfoList.Count - 1]);
         for (int i = contactInfoList.Count - 1; i >= 0; i--)

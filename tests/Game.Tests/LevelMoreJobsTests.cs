@@ -7,7 +7,7 @@ using Xunit;
 
 public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 {
-	const int Group = 50, First = 5001, LegendFirst = 300101, LegendSecond = 300102;
+	const int Group = 50, First = 5001, LegendFirst = 300101, LegendSecond = 300102, EventGroup = 6001;
 	readonly LevelWorld m_Fixture;
 	GameWorld World { get { return m_Fixture.World; } }
 
@@ -202,5 +202,50 @@ public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 		Assert.Equal(80, PlayerData.Instance.GoldCoin);
 		Assert.Equal(2, PlayerData.Instance.dailyMiscCount[LegendFirst]);
 		Assert.Equal(cards + 2, PlayerData.Instance.CardAlbum.Count);
+	}
+
+	[Fact]
+	public void AnEventsCardOnTheStageMapShowsItsStagesAndTheOpenOneStarts()
+	{
+		GameServer.Player player = m_Fixture.Player;
+		player.Stamina = 30;
+		Relogin();
+		// the stage map's event tab (the third of its title bar): the running event of Table/Activity 6001
+		World.Click("OnBattleRoundPage");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount > 3), "the stage map did not show");
+		World.RunFor(0.5f);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		GameObject.Find("AllBtns").transform.GetChild(2).gameObject.SendMessage("OnClick");
+		BattlePageItem card = null;
+		Assert.True(World.RunUntil(() => (card = UnityEngine.Object.FindObjectsOfType<BattlePageItem>().FirstOrDefault(i => i.LevelGroup != null && i.LevelGroup.Info.m_ID == EventGroup)) != null), "the event did not show");
+		World.RunFor(0.5f);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		World.Click("EventButton");
+		LevelInfoPanel stages = null;
+		Assert.True(World.RunUntil(() => World.TopPage is LevelInfoPage && (stages = UnityEngine.Object.FindObjectOfType<LevelInfoPanel>()) != null), "the event's stages did not show");
+		// the day's challenges (the VIP table's maxActivityRound), the second stage locked below its level (Table/Level: 30)
+		Assert.Equal(CommonData.Instance.VipTable[PlayerData.Instance.vipLevel].maxActivityRound.ToString(), stages.m_LevelRetryAmountLabel.text);
+		Assert.False(stages.m_LevelLockSpriteList[0].gameObject.activeSelf);
+		Assert.True(stages.m_LevelLockSpriteList[1].gameObject.activeSelf);
+		World.Click("LevelInfoStage1");
+		PressOk();
+		World.RunFor(0.5f);
+		Assert.True(World.TopPage is LevelInfoPage);
+		World.Click("LevelInfoStage0");
+		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage), "the stage page did not show");
+		Assert.Equal(EventGroup * 100 + 1, Main.Instance.CurrentLevel.Info.m_ID);
+		World.RunFor(0.5f);
+		World.Click("Button_Image");
+		if (World.RunUntil(() => GameObject.Find("MsgOkButton") != null, 2f))
+			World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage", 20f), "the battle scene did not load");
+		lock (World.Server.Received)
+			Assert.Equal((EventGroup * 100 + 1).ToString(), World.Server.Received.Last(r => r.Key == "level/enterLevel").Value["levelID"].ToString());
+		Assert.True(World.RunUntil(() => TELRIRELMainController.Instance != null, 20f));
+		World.RunFor(1f);
+		TELRIRELMainController.Instance.SetGiveUpState(true);
+		TELRIRELMainController.Instance.QuitFighting(false);
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is RaidsPage, 20f), "not back on the stage page");
+		World.RunFor(1f);
 	}
 }
