@@ -18,6 +18,8 @@ namespace GameServer
 		public int GuildChallengesBought;
 		// the raid level entered and not yet left (0: none)
 		public int InGuildLevel;
+		// the activity points the member brought the guild (guild/donateguildmoney)
+		public long GuildActivityPoint;
 	}
 
 	public sealed class GuildRaid

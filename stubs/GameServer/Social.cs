@@ -513,7 +513,7 @@ namespace GameServer
 			return new JsonObject
 			{
 				["accountid"] = p.Id, ["playername"] = HexUtf8(p.Name), ["job"] = p.GuildJob, ["logintime"] = Now(), ["point"] = p.GuildPoint,
-				["activitypoint"] = 0, ["level"] = p.Level, ["pvppower"] = 0, ["cardleader"] = CardLeaderJson(p),
+				["activitypoint"] = p.GuildActivityPoint, ["level"] = p.Level, ["pvppower"] = 0, ["cardleader"] = CardLeaderJson(p),
 			};
 		}
 
@@ -951,6 +951,10 @@ namespace GameServer
 			g.DonateExp[id] = exp + Setting(kind, 0);
 			g.Exp += Setting(kind, 0);
 			player.GuildPoint += Setting(kind, 1);
+			// the points gained count for the member's and the guild's activity points (the guild's up to GameSetting
+			// GuildActivityAllLimit), which open the guild's raids
+			player.GuildActivityPoint += Setting(kind, 1);
+			g.ActivityPoint = Math.Max(g.ActivityPoint, Math.Min(g.ActivityPoint + Setting(kind, 1), Setting("GuildActivityAllLimit")));
 			player.DonateCount++;
 			return GuildReply(true);
 		}

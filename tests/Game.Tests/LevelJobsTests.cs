@@ -287,17 +287,40 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 	}
 
 	[Fact]
-	public void TheMasterOpensAGuildRaidWithActivityPointsAndItsFirstLevelEntersTheBattle()
+	public void TheMasterOpensAGuildRaidWithTheActivityPointsOfADonationAndItsFirstLevelEntersTheBattle()
 	{
 		GameServer.Player player = m_Fixture.Player;
 		player.Stamina = 30;
-		GameServer.Guild guild = OpenRaidTab(150);
-		// the raid group not open: its unlock (Guild_Instance_Limite_Reward: 100 points), asked first
+		// gold for a rich donation (GameSetting GuildRichDonate: 40 points for 150 gold), none made today
+		player.Gold = 150;
+		player.DonateCount = 0;
+		GameServer.Guild guild = OpenRaidTab(60);
+		// the raid group not open: its unlock needs 100 points (Guild_Instance_Limite_Reward); with 60 it is refused
+		int opens = Count("guild/startlevelgroup");
+		World.Click("ChallengeUnlockBtn");
+		PressOk();
+		World.RunFor(0.5f);
+		Assert.Equal(opens, Count("guild/startlevelgroup"));
+		// the donate tab: a rich donation brings the guild its 40 points
+		World.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		GameObject.Find("AllBtns").transform.GetChild(2).gameObject.SendMessage("OnClick");
+		World.Click("DonateBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GuildDonateExpItem>().Length == 3), "the donations did not show");
+		World.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		UnityEngine.Object.FindObjectsOfType<GuildDonateExpItem>().Single(i => i.choiceItemType == GuildDonateExpItem.choiceType.GuildRichDonate).btn.SendMessage("OnClick");
+		PressOk();
+		Assert.True(World.RunUntil(() => guild.ActivityPoint == 100), "the donation brought no points");
+		Assert.Equal(40, player.GuildActivityPoint);
+		// back on the raid tab (its points read anew), the unlock, asked first
+		World.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 2f);
+		GameObject.Find("AllBtns").transform.GetChild(3).gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => GameApp.Instance.SelfData.GuildData.ActivityPoint == 100 && GameObject.Find("ChallengeUnlockBtn") != null), "the raid tab did not show the points");
+		World.RunFor(0.5f);
 		World.Click("ChallengeUnlockBtn");
 		PressOk();
 		Assert.True(World.RunUntil(() => World.Server.RaidOf(guild.Id).Open.ContainsKey(RaidGroup) && GameObject.Find("ChallengeBtn") != null), "the raid did not open");
-		Assert.Equal(50, guild.ActivityPoint);
-		Assert.Equal(50, GameApp.Instance.SelfData.GuildData.ActivityPoint);
+		Assert.Equal(0, guild.ActivityPoint);
+		Assert.Equal(0, GameApp.Instance.SelfData.GuildData.ActivityPoint);
 
 		// into the raid's map: its first level open, the second locked behind it
 		World.Click("ChallengeBtn");
@@ -401,8 +424,34 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 	}
 
 	[Fact]
+	public void TheRaidMapsRewardsListTheCardsItsLevelsGiveAndTheMemberAsksForOne()
+	{
+		GameServer.Guild guild = OpenRaidTab(0, g =>
+		{
+			GameServer.GuildRaid raid = World.Server.RaidOf(g.Id);
+			raid.Open[RaidGroup] = 1;
+			for (int n = 1; n <= 2; n++)
+				raid.Levels[RaidGroup * 100 + n] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + n, GroupId = RaidGroup };
+			g.GiftApplications.Clear();
+		});
+		World.Click("ChallengeBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && GameObject.Find("GuildRewardButton") != null), "the raid map did not show");
+		World.Click("GuildRewardButton");
+		// the card of the raid's rounds (Table/Round's monsters' drop, Table/Drop 5001), not yet asked for
+		GuildRewardSlot slot = null;
+		Assert.True(World.RunUntil(() => World.TopPage is GuildRewardPage && (slot = UnityEngine.Object.FindObjectOfType<GuildRewardSlot>()) != null), "the raid's rewards did not show");
+		Assert.Equal(DropCard, slot.ItemID);
+		Assert.True(slot.m_NotApplyButton.activeSelf);
+		World.Click("GuildRewardAskBtn");
+		Assert.True(World.RunUntil(() => guild.GiftApplications.ContainsKey(m_Fixture.Player.Id) && (slot = UnityEngine.Object.FindObjectOfType<GuildRewardSlot>()) != null && slot.m_ApplyButton.activeSelf), "the card was not asked for");
+		Assert.Equal(DropCard, guild.GiftApplications[m_Fixture.Player.Id].Key);
+		Assert.True(GameApp.Instance.SelfData.GuildData.hasApply);
+	}
+
+	[Fact]
 	public void ARunningTimeLimitedBossOpensFromTheHomeScreenWithItsStageDetails()
 	{
+		m_Fixture.Player.Stamina = 30;
 		// no boss event running: the home screen has no boss button
 		List<GameServer.KingEvent> events = new List<GameServer.KingEvent>(World.Server.KingEvents);
 		World.Server.KingEvents.Clear();
@@ -429,5 +478,20 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		World.Click("STBFightBtn");
 		Assert.True(World.RunUntil(() => World.TopPage is STBContingentPage && GameObject.Find("STBStartBtn") != null), "the boss's team page did not show");
 		Assert.Equal("6", GameObject.Find("STBContingentPageContent(Clone)/MinaValue").GetComponent<UILabel>().text);
+		// its start: the team (the boss's card group, filled with the player's heroes) goes into the boss's level
+		World.RunFor(0.5f);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		World.Click("STBStartBtn");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage", 20f), "the boss battle did not load");
+		Assert.Equal((KingGroup * 100 + 1).ToString(), Sent("level/enterLevel")["levelID"].ToString());
+		Assert.Equal(Pvp.MoneyGroupId.ToString(), Sent("level/enterLevel")["cardGroupID"].ToString());
+		Assert.NotEqual("", m_Fixture.Player.Groups[Pvp.MoneyGroupId][0]);
+		Assert.True(World.RunUntil(() => TELRIRELMainController.Instance != null, 20f));
+		World.RunFor(1f);
+		TELRIRELMainController.Instance.SetGiveUpState(true);
+		TELRIRELMainController.Instance.QuitFighting(false);
+		// back on the boss's page
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is SpecialTimeBossMainPage, 20f), "the boss battle did not end");
+		World.RunFor(1f);
 	}
 }
