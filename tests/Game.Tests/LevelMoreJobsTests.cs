@@ -112,14 +112,16 @@ public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 	}
 
 	[Fact]
-	public void TheLegendTabsFirstGroupShowsItsStagesAndAStageStartsWithTheLegendTeam()
+	public void TheLegendTabsFirstGroupShowsItsStagesAndAStageStartsWithTheLegendTeamSetOnItsPage()
 	{
 		GameServer.Player player = m_Fixture.Player;
 		player.Stamina = 30;
 		player.LevelRecords.Clear();
 		player.LegendGroupIndex = 0;
-		// the legend team (group 9): the player's leader
-		player.Groups[9][0] = player.Groups[0][0];
+		player.LegendUsedCards.Clear();
+		for (int i = 0; i < 3; i++)
+			player.Groups[9][i] = "";
+		string leader = player.Groups[0][0];
 		Relogin();
 		LegendGroupInfoPanel groups = OpenLegendTab();
 		Assert.Equal("Legends", groups._LevelTitleLabel.text);
@@ -143,13 +145,28 @@ public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
 		stages[0].button.SendMessage("OnClick");
 		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage && Count("activity/get_legendpve_used_card") > 0), "the legend stage page did not show");
+		// the legend team (card group 9): its page, the leader dragged from the heroes onto the first place; leaving sends it
+		World.RunFor(0.5f);
+		World.Click("CardGroup");
+		RoleSelectorBtn tile = null;
+		Assert.True(World.RunUntil(() => World.TopPage is LegendContingentPage && (tile = UnityEngine.Object.FindObjectsOfType<RoleSelectorBtn>().FirstOrDefault(t => t.card != null && t.card.ID == leader)) != null), "the legend team's page did not show the heroes");
+		TeamRoleSelector places = UnityEngine.Object.FindObjectOfType<TeamRoleSelector>();
+		World.RunFor(0.5f);
+		tile.SendMessage("OnPress", true);
+		tile.SendMessage("OnDragStart");
+		UICamera.hoveredObject = places.TargetArray[0];
+		tile.SendMessage("OnDragEnd");
+		Assert.Equal(leader, PlayerData.Instance.CardGroupList[9][0]);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		World.Click("LeftBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage && player.Groups[9][0] == leader), "the legend team was not kept");
 		World.RunFor(0.5f);
 		World.Click("Button_Image");
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage", 20f), "the battle scene did not load");
 		lock (World.Server.Received)
 			Assert.Equal(LegendFirst.ToString(), World.Server.Received.Last(r => r.Key == "level/enterLevel").Value["levelID"].ToString());
 		// the legend team's hero is used for the day
-		Assert.Equal(new[] { player.Groups[9][0] }, player.LegendUsedCards);
+		Assert.Equal(new[] { leader }, player.LegendUsedCards);
 		Assert.True(World.RunUntil(() => TELRIRELMainController.Instance != null, 20f));
 		World.RunFor(1f);
 		TELRIRELMainController.Instance.SetGiveUpState(true);
