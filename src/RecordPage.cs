@@ -104,6 +104,9 @@ public class RecordPage : UIPageManager.UIPage
 					RecordItem Item = go.GetComponent<RecordItem>();
 					Item.parent = gameObject;
 					Item.Record = all_data[i];
+					// with the fight recorder on, a row's button plays its fight back
+					if (Game.FightingRecord.FightingRecordController.isActive)
+						MainUIGeneral.AddUIButtonMessage(Item.Button.gameObject, gameObject, "OnReplayBtnClick", UIButtonMessage.Trigger.OnClick);
 					targetList.Add(go);
 				}
 				
@@ -247,6 +250,20 @@ public class RecordPage : UIPageManager.UIPage
 	void OnBtnClicked(GameObject src)
 	{
 		
+	}
+
+	/// <summary>
+	/// Plays a fight of the list back from its first round: its teams were listed with the records
+	/// under the key the ladder's challenge made for them (PvpRankBattle.StartRound: the
+	/// ladder's id, the rule, both players and the fight's lock time, which the record's start_time
+	/// gives).
+	/// </summary>
+	void OnReplayBtnClick(GameObject src)
+	{
+		PvpRankBattle.Record record = src.GetComponentInParent<RecordItem>().Record;
+		Game.FightingRecord.FightingTeamKey key = new Game.FightingRecord.FightingTeamKey(PvpRankBattle.OneByOneId, (int)Pvp.PvpRule.OneByOne,
+			PlayerData.Instance.Account, record.player.accountId, record.start_time);
+		Game.FightingRecord.FightingRecordController.Instance.GetFightingRecordFrames(1, key.GetHashCode(), key, panel, record.Rank, record.TargetRank);
 	}
 	
 	void SetupArrow() {

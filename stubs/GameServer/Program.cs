@@ -27,6 +27,8 @@ namespace GameServer
 			string tables = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("GAME_SERVER_TABLES");
 
 			Server server = new Server(tables);
+			// GAME_SERVER_FIGHTING_RECORD=1: the setting FightingRecord on (rank battles recorded for replay)
+			server.FightingRecord = Environment.GetEnvironmentVariable("GAME_SERVER_FIGHTING_RECORD") == "1";
 			HttpListener listener = Listen(port);
 			Console.WriteLine("game server stand-in on http://127.0.0.1:" + port + "/" + (server.HasTables ? " (tables: " + tables + ")" : ""));
 			Console.CancelKeyPress += (s, e) => listener.Stop();
@@ -353,7 +355,7 @@ namespace GameServer
 				case "player/getSettings":
 					// WakeupLimit: star limit, quality and level a wake-up needs (values chosen); CrossServerPvp: the
 					// cross-server PvP button is offered (from level 41)
-					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "", ["WakeupLimit"] = new JsonArray(6, 0, 1), ["CrossServerPvp"] = true });
+					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "", ["WakeupLimit"] = new JsonArray(6, 0, 1), ["CrossServerPvp"] = true, ["FightingRecord"] = FightingRecord });
 				case "player/get_payoff":
 					return new JsonObject { ["result"] = false, ["msg"] = "nothing to claim" };
 				case "player/getOpenVersion":

@@ -19,6 +19,8 @@ namespace GameServer
 		public long PvpCooldownEnd;
 		public int PvpPoint;
 		public long PvpTarget;
+		// the rank challenge's lock time (when it began), which also names its recording
+		public long PvpLockTime;
 		public int PvpArenaScore;
 		public int PvpArenaDailyRound;
 		public int PvpArenaTotalRound;
@@ -59,6 +61,8 @@ namespace GameServer
 		const int PvpMaxRound = 5, PvpExtraRound = 1, PvpCooldownSeconds = 600;
 		const int PvpWinPoint = 20, PvpLosePoint = 5, PvpArenaWinScore = 10;
 		const int PvpCardGroup = 5;
+		// the ladder's battle as the client names it (PvpRankBattle.OneByOneId), the round of a recorded fight's teams
+		const int PvpLadderLevel = 999910;
 		// expedition floors: computer opponents 6101-6118
 		const int PvpFloorCount = 18, PvpFloorFirstId = 6101, PvpFloorSilver = 1000, PvpFloorPoint = 10;
 		const int PvpEscortRollLimit = 3, PvpEscortCarTypes = 4;
@@ -69,6 +73,8 @@ namespace GameServer
 		readonly List<object[]> m_PvpRecords = new List<object[]>();
 		// recorded battles as uploaded (LZMA + Base64 text), by their round key
 		readonly Dictionary<string, string> m_PvpReplays = new Dictionary<string, string>();
+		// the getSettings key FightingRecord: the client records its rank battles and uploads them with the result
+		public bool FightingRecord;
 
 		List<long> PvpLadder(Player p)
 		{
@@ -244,12 +250,51 @@ namespace GameServer
 				involved.Add((long)r[1]);
 			}
 			JsonArray teams = (JsonArray)PvpTeams(involved, player);
-			return Ok(new JsonObject
+			JsonArray sections = new JsonArray(records, teams[0].DeepClone(), teams[1].DeepClone());
+			if (FightingRecord)
 			{
-				["opponents"] = opponents,
-				["records"] = new JsonArray(records, teams[0].DeepClone(), teams[1].DeepClone()),
-				["timeout"] = 60,
-			});
+				// with the recorder on: the recorded fights' teams and their cards (FightingRecordController.ReadFightingTeam)
+				JsonArray recordedTeams = new JsonArray(), recordedCards = new JsonArray();
+				foreach (object[] r in m_PvpRecords.Where(r => (long)r[0] == player.Id && r[7] != null))
+					PvpRecordedTeams((JsonObject)r[7], (JsonArray)r[8], recordedTeams, recordedCards);
+				sections.Add(recordedTeams);
+				sections.Add(recordedCards);
+			}
+			return Ok(new JsonObject { ["opponents"] = opponents, ["records"] = sections, ["timeout"] = 60 });
+		}
+
+		// A recorded fight's team row (the round key, both sides' names, powers and members) and its cards' rows
+		// under the same key; each card row carries the names both of the client's card readers use.
+		static void PvpRecordedTeams(JsonObject key, JsonArray fought, JsonArray teams, JsonArray cards)
+		{
+			JsonObject me = (JsonObject)fought[0][0], rival = (JsonObject)fought[0][1];
+			JsonObject team = new JsonObject
+			{
+				["round"] = PvpLadderLevel, ["type"] = Long(key, "type"), ["Ltime"] = Text(key, "lock_time"),
+				["player_id"] = Long(key, "player_id"), ["opponent_id"] = Long(key, "opponent_id"),
+				["name"] = me["Name"].DeepClone(), ["pvpPower"] = me["PvpPower"].DeepClone(), ["saint"] = me["militarySaintLevel"].DeepClone(),
+				["opp_name"] = rival["Name"].DeepClone(), ["opp_pvpPower"] = rival["PvpPower"].DeepClone(), ["opp_saint"] = rival["militarySaintLevel"].DeepClone(),
+			};
+			for (int i = 0; i < 3; i++)
+			{
+				team["member" + i] = me["Member" + i].DeepClone();
+				team["opp_member" + i] = rival["Member" + i].DeepClone();
+			}
+			teams.Add(team);
+			foreach (JsonObject card in fought[1].AsArray().Cast<JsonObject>())
+			{
+				JsonObject row = (JsonObject)card.DeepClone();
+				foreach (KeyValuePair<string, JsonNode> cell in card)
+					row[char.ToLowerInvariant(cell.Key[0]) + cell.Key.Substring(1)] = cell.Value == null ? null : cell.Value.DeepClone();
+				row["round"] = team["round"].DeepClone();
+				row["type"] = team["type"].DeepClone();
+				row["Ltime"] = team["Ltime"].DeepClone();
+				row["account_id"] = card["AccountID"].DeepClone();
+				row["card_id"] = card["CardID"].DeepClone();
+				row["info_id"] = card["InfoID"].DeepClone();
+				row["friendskill"] = card["FriendSkill"].DeepClone();
+				cards.Add(row);
+			}
 		}
 
 		[Route("pvp/get_rank_battle_top")]
@@ -283,7 +328,9 @@ namespace GameServer
 			player.PvpDailyCount++;
 			player.PvpCooldownEnd = Now() + PvpCooldownSeconds;
 			player.PvpTarget = target;
-			return Ok(new JsonObject { ["spendGold"] = cost, ["cooldown"] = PvpTime(player.PvpCooldownEnd), ["locktime"] = NowText() });
+			player.PvpLockTime = Now();
+			// the lock time as the record's start_time reads before its zone (the recording's key)
+			return Ok(new JsonObject { ["spendGold"] = cost, ["cooldown"] = PvpTime(player.PvpCooldownEnd), ["locktime"] = PvpTime(player.PvpLockTime).Split('+')[0] });
 		}
 
 		// A win over a higher rank swaps the two places.
@@ -297,7 +344,9 @@ namespace GameServer
 			bool win = Long(data, "result") == 1;
 			List<long> ladder = PvpLadder(player);
 			int mine = ladder.IndexOf(player.Id), theirs = ladder.IndexOf(target);
-			m_PvpRecords.Add(new object[] { player.Id, target, mine + 1, theirs + 1, win, Now() - 1, Now() });
+			// both teams as they fought, kept for the recording's listing
+			JsonArray fought = (JsonArray)PvpTeams(new[] { player.Id, target }, player);
+			m_PvpRecords.Add(new object[] { player.Id, target, mine + 1, theirs + 1, win, player.PvpLockTime, Now(), null, fought });
 			if (win && theirs < mine)
 			{
 				ladder[theirs] = player.Id;
@@ -307,7 +356,11 @@ namespace GameServer
 			// the battle's recording, when the client's recorder uploads it with the result
 			string frames = Text(data, "frame_all");
 			if (frames.Length > 0)
-				m_PvpReplays[PvpReplayKey(PvpRoundKey(data["round_key"]))] = frames;
+			{
+				JsonObject key = PvpRoundKey(data["round_key"]);
+				m_PvpReplays[PvpReplayKey(key)] = frames;
+				m_PvpRecords[m_PvpRecords.Count - 1][7] = key;
+			}
 			return Ok(new JsonObject { ["point"] = player.PvpPoint, ["rank"] = ladder.IndexOf(player.Id) + 1 });
 		}
 
@@ -933,6 +986,82 @@ namespace GameServer
 			foreach (Player q in m_Players.Where(q => q.ServerId == player.ServerId).OrderByDescending(q => q.PvpPower))
 				rows.Add(new JsonObject { ["rankId"] = ++rank, ["AccountID"] = q.Id, ["Name"] = q.Name, ["Power"] = q.PvpPower, ["GuildName"] = "" });
 			return Ok(new JsonObject { ["leaderboarddata"] = rows, ["playerleader"] = new JsonArray() });
+		}
+
+		// the first card of a leaderboard row's team, as RBJsonData.ReadPlayerData reads it
+		JsonObject PvpLeaderCard(long id, Player viewer)
+		{
+			JsonArray players = new JsonArray(), cards = new JsonArray();
+			PvpEntry(id, 0, viewer, players, cards);
+			JsonObject card = cards.Count > 0 ? (JsonObject)cards[0].DeepClone() : new JsonObject { ["AccountID"] = id };
+			card["Owner"] = "";
+			return card;
+		}
+
+		// pvp_type 1: the ladder's top ten and the player, with their wins as challengers; 3: the bounty's coins
+		[Route("pvp/get_pvp_leaderboard_data")]
+		JsonNode PvpLeaderboard(JsonObject data, Player player, Session session)
+		{
+			int type = (int)Long(data, "pvp_type");
+			List<long> ladder = PvpLadder(player);
+			List<KeyValuePair<long, int>> board;
+			if (type == 1)
+				board = ladder.Select((id, i) => new KeyValuePair<long, int>(id, i + 1)).Where(e => e.Value <= PvpRivalCount || e.Key == player.Id).ToList();
+			else if (type == 3)
+				board = m_Players.Where(q => q.ServerId == player.ServerId).OrderByDescending(q => q.PvpBountyCoin).Select((q, i) => new KeyValuePair<long, int>(q.Id, i + 1)).ToList();
+			else
+				return new JsonObject { ["result"] = false, ["msg"] = "no such board" };
+			JsonArray rows = new JsonArray(), leaders = new JsonArray(), unused = new JsonArray();
+			foreach (KeyValuePair<long, int> e in board)
+			{
+				JsonObject entry = PvpEntry(e.Key, e.Value, player, new JsonArray(), unused);
+				Player owner = PvpIsRival(e.Key) ? null : PvpFind(e.Key);
+				rows.Add(new JsonObject
+				{
+					["rankId"] = e.Value, ["AccountID"] = e.Key, ["Name"] = entry["Name"].DeepClone(), ["Power"] = entry["PvpPower"].DeepClone(),
+					["WinCount"] = m_PvpRecords.Count(r => (long)r[0] == e.Key && (bool)r[4]), ["Point"] = owner == null ? 0 : owner.PvpBountyCoin,
+				});
+				leaders.Add(PvpLeaderCard(e.Key, player));
+			}
+			return Ok(new JsonObject { ["leaderboarddata"] = rows, ["playerleader"] = leaders });
+		}
+
+		// type 0: the guilds by their members' team power; 1: by guild level
+		[Route("pvp/get_guild_leaderboard_data")]
+		JsonNode PvpGuildLeaderboard(JsonObject data, Player player, Session session)
+		{
+			bool byLevel = Long(data, "type") == 1;
+			Func<Guild, long> power = g => g.Members.Sum(m => { Player q = PvpFind(m); return q == null ? 0L : q.PvpPower; });
+			JsonArray rows = new JsonArray(), flags = new JsonArray();
+			int rank = 0;
+			foreach (Guild g in m_Guilds.OrderByDescending(g => byLevel ? g.Level : power(g)))
+			{
+				Player master = PvpFind(g.Master);
+				rows.Add(new JsonObject
+				{
+					["RankId"] = ++rank, ["GuildID"] = g.Id, ["GuildName"] = g.Name, ["MasterID"] = g.Master, ["MasterName"] = master == null ? "" : master.Name,
+					["TotalPower"] = power(g), ["GuildBuildLevel"] = g.Level,
+				});
+				flags.Add(new JsonObject { ["GuildID"] = g.Id, ["FlagUp"] = g.FlagUp ?? "", ["FlagMid"] = g.FlagMid ?? "", ["FlagDown"] = g.FlagDown ?? "" });
+			}
+			return Ok(new JsonObject { ["leaderboarddata"] = rows, ["guildflag"] = flags });
+		}
+
+		// the lucky roulette's board (activity_type of the client's ActivityType.Roulette): the players by the points
+		// their spins won, while the roulette runs
+		[Route("pvp/get_activity_leaderboard_data")]
+		JsonNode PvpActivityLeaderboard(JsonObject data, Player player, Session session)
+		{
+			if (RunningRoulette() == null)
+				return new JsonObject { ["result"] = false, ["msg"] = "no event" };
+			JsonArray rows = new JsonArray(), leaders = new JsonArray();
+			int rank = 0;
+			foreach (Player q in m_Players.Where(q => q.ServerId == player.ServerId && q.RouletteCoin > 0).OrderByDescending(q => q.RouletteCoin))
+			{
+				rows.Add(new JsonObject { ["rankId"] = ++rank, ["AccountID"] = q.Id, ["Name"] = q.Name, ["Power"] = q.PvpPower, ["Point"] = q.RouletteCoin, ["GuildName"] = "" });
+				leaders.Add(PvpLeaderCard(q.Id, player));
+			}
+			return Ok(new JsonObject { ["leaderboarddata"] = rows, ["playerleader"] = leaders });
 		}
 	}
 }

@@ -175,6 +175,45 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 		RankingBoardRankItem first = UnityEngine.Object.FindObjectsOfType<RankingBoardRankItem>().First();
 		Assert.Equal("pvptester", first.guildMemberName.text);
 	}
+
+	// a tab of the leaderboards' title bar, by its place: personal, PvP, guild, challenge, activity, cross-server (the
+	// guild tabs whenever guild/ishaveguild answers)
+	void PressTab(int index)
+	{
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f), "a click is still pending");
+		UnityEngine.Object.FindObjectsOfType<UIGeneralTopTitle>().First(t => t.BtnObj != null && t.BtnObj.Count == 6).BtnObj[index].SendMessage("OnClick");
+	}
+
+	// Job 70 from the leaderboards' tabs: the PvP tab's top ten (RankTopPage's list), worshipped by a row's button once
+	// a day, then the ladder's board by wins; the lucky roulette's board is refused while no roulette runs.
+	[Fact]
+	public void Leaderboard_tabs_show_the_ladders_top_with_worship_and_its_board()
+	{
+		GameServer.Player me = m_World.Server.PlayerNamed("pvptester");
+		AtMainPage();
+		m_World.Click("OnRankingBoardHomePage");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is RankingBoardHomePage && UnityEngine.Object.FindObjectsOfType<UIGeneralTopTitle>().Any(t => t.BtnObj != null && t.BtnObj.Count == 6)), "the leaderboards did not show their tabs");
+
+		PressTab(1);
+		RankingBoardRankItem top = null;
+		Assert.True(m_World.RunUntil(() => (top = UnityEngine.Object.FindObjectsOfType<RankingBoardRankItem>().FirstOrDefault(i => i.purchase.activeInHierarchy && i.BattlePlayer != null && i.BattlePlayer.rank == 1)) != null), "the top ten offered no worship");
+		int point = me.PvpPoint;
+		top.purchase.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => me.PvpPoint > point && GameObject.Find("MsgOkButton") != null), "the worship was not counted");
+		Assert.Equal(point + CommonData.Instance.WorshipPointTable.Data[1].GetPoint, me.PvpPoint);
+		Assert.False(top.purchase.activeSelf);
+		m_World.Click("MsgOkButton");
+
+		UnityEngine.Object.FindObjectsOfType<RankingBoardFunItem>().First(f => f.btnCallBack != null && f.btnName.text == CommonData.Instance.TranslatedString(5066075)).btn.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/get_pvp_leaderboard_data")
+			&& UnityEngine.Object.FindObjectsOfType<RankingBoardRankItem>().Any(i => i.guildMemberName.text == "Rival1")), "the ladder's board did not show");
+
+		PressTab(4);
+		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/get_activity_leaderboard_data")), "the activity board was not asked for");
+		// the page opens on its last tab: the team power board again for the next visit
+		PressTab(0);
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<RankingBoardRankItem>().Any(i => i.guildMemberName.text == "pvptester")), "the team power board did not show again");
+	}
 }
 
 // Challenges leave for the battle scene, so they have a world of their own.

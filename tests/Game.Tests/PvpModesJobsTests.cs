@@ -42,78 +42,6 @@ public sealed class PvpModesJobsTests : IClassFixture<PvpModesWorld>
 		return m_World.Requests.Count(r => r == route);
 	}
 
-	// A ladder fight recorded by the battle's recorder goes up with the result (LZMA + Base64) and comes back
-	// through the replay request, frame by frame.
-	[Fact]
-	public void Replay_uploaded_with_the_ladder_result_comes_back_frame_by_frame()
-	{
-		bool done = false, ok = false;
-		PvpRankBattle.GetData((result, msg) => done = true);
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_rank_battle_data");
-		Pvp.Player rival = PvpRankBattle.AllOpponents.Cast<Pvp.Player>().OrderBy(o => o.rank).Last();
-		string lockTime = null;
-		GameApp.Instance.MsgHandler.Send("pvp/rank_battle_challenge", new { targetaccountid = rival.accountId, targetrank = rival.rank, spendmoney = false },
-			json => lockTime = new CJsonValue(json).Get<string>("locktime"));
-		Assert.True(m_World.RunUntil(() => lockTime != null), "no reply to pvp/rank_battle_challenge");
-
-		// what the battle records: one action and one sample of each side
-		FightingRecordController recorder = FightingRecordController.Instance;
-		long me = PlayerData.Instance.Account;
-		recorder.SetCurrentRecordKey(PvpRankBattle.OneByOneId, (int)Pvp.PvpRule.OneByOne, 1, me, rival.accountId, lockTime);
-		recorder.SetRecordStartFrame();
-		recorder.RecordKeyframeAction(true, Time.frameCount, new Vector3(1, 0, 2), Vector3.forward, GamePadAction.DoAttack, 90, 40, 0);
-		recorder.RecordKeyframeData(true, Time.frameCount, new Vector3(1, 0, 2), Vector3.forward, 3, 90, 40, 0, 60);
-		recorder.RecordKeyframeAction(false, Time.frameCount, new Vector3(-1, 0, -2), Vector3.back, GamePadAction.DoDodge, 70, 10, 0);
-		recorder.RecordKeyframeData(false, Time.frameCount, new Vector3(-1, 0, -2), Vector3.back, 2, 70, 10, 0, 60);
-
-		recorder.CallSaveRecord(rival.accountId, 1, 2, 3, rival.rank, (result, msg) => { done = true; ok = result; });
-		done = false;
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_result");
-		Assert.True(ok);
-		Assert.NotEqual("", m_World.Server.Received.Last(r => r.Key == "pvp/rank_battle_result").Value["frame_all"].ToString());
-
-		GetFightingRecord replay = null;
-		MessageHandler.Instance.getFightingRecord(new RoundKey(PvpRankBattle.OneByOneId, (int)Pvp.PvpRule.OneByOne, 1, me, rival.accountId, lockTime), msg => replay = msg);
-		Assert.True(m_World.RunUntil(() => replay != null), "no reply to record/get_fighting_record_frames");
-		Assert.True(replay.m_Result);
-		Assert.Equal(GamePadAction.DoAttack, replay.m_frame_action.Single().action);
-		Assert.Equal(new Vector3(1, 0, 2), replay.m_frame_action.Single().position);
-		Assert.Equal(90, replay.m_frame_data.Single().hp);
-		Assert.Equal(GamePadAction.DoDodge, replay.m_frame_opp_action.Single().action);
-		Assert.Equal(70, replay.m_frame_opp_data.Single().hp);
-
-		// another round has no recording
-		replay = null;
-		MessageHandler.Instance.getFightingRecord(new RoundKey(PvpRankBattle.OneByOneId, (int)Pvp.PvpRule.OneByOne, 2, me, rival.accountId, lockTime), msg => replay = msg);
-		Assert.True(m_World.RunUntil(() => replay != null));
-		Assert.False(replay.m_Result);
-		Assert.Empty(replay.m_frame_action);
-	}
-
-	// Worship of a player of the top ten, as RankTopPage's button sends it: the points of Table/WorshipPoint, once a day.
-	[Fact]
-	public void Worship_of_the_top_player_gives_the_tables_points_once_a_day()
-	{
-		bool done = false;
-		PvpRankBattle.GetTopList((result, msg) => done = true);
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/get_rank_battle_top");
-		Pvp.Player top = PvpRankBattle.topList.Cast<Pvp.Player>().First(p => p.rank == 1);
-		int before = m_S.Me.PvpPoint;
-
-		rank_battle_worshiper reply = null;
-		GameApp.Instance.MsgHandler.Listener.Onrank_battle_worshiper = msg => reply = (rank_battle_worshiper)msg;
-		GameApp.Instance.MsgHandler.rank_battle_worshiper(top.accountId, top.rank);
-		Assert.True(m_World.RunUntil(() => reply != null), "no reply to pvp/rank_battle_worshiper");
-		Assert.True(reply._result);
-		Assert.Equal(before + CommonData.Instance.WorshipPointTable.Data[1].GetPoint, m_S.Me.PvpPoint);
-
-		reply = null;
-		GameApp.Instance.MsgHandler.rank_battle_worshiper(top.accountId, top.rank);
-		Assert.True(m_World.RunUntil(() => reply != null));
-		Assert.False(reply._result);
-		Assert.Equal(before + CommonData.Instance.WorshipPointTable.Data[1].GetPoint, m_S.Me.PvpPoint);
-	}
-
 	// More bounty challenges for gold, as BountyChallengePage's reset sends it: priced by Table/MoreNum row 200003.
 	[Fact]
 	public void Bounty_reset_takes_the_price_and_clears_the_days_challenges()
@@ -229,5 +157,51 @@ public sealed class PvpFriendDuelTests : IDisposable
 		PvpController.Instance.orgLoadedLevel = -1;
 		Network.Disconnect();
 		m_World.RunFor(0.5f);
+	}
+}
+
+// Job 62's replays: with the server's setting FightingRecord on, a ladder fight is recorded as it is fought and goes up
+// with its result (LZMA + Base64); the ladder's record list plays it back in the battle scene.
+public sealed class PvpReplayTests : IDisposable
+{
+	readonly GameWorld m_World;
+
+	public PvpReplayTests()
+	{
+		m_World = GameWorld.Start();
+		m_World.Server.FightingRecord = true;
+		m_World.LoginNewPlayer("pvprecorder");
+	}
+
+	public void Dispose()
+	{
+		m_World.Dispose();
+		FightingRecordController.Instance.ResetModeState();
+		PvpBattleEntryTests.ForgetBattle();
+	}
+
+	[Fact]
+	public void A_recorded_ladder_fight_is_listed_and_plays_back()
+	{
+		PvpBattleEntryTests.LogInAgain(m_World, "pvprecorder", me => me.Groups[5] = me.Groups[0].ToArray());
+		PvpBattleEntryTests.PressMode(m_World, 0);
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<PvpItems>().Length == 4), "the ladder did not list its rivals");
+		m_World.Click("ChallengeBtn");
+		Assert.True(m_World.RunUntil(() => FightingRecordController.isRecordMode && FightingRecordController.recordState == RecordState.RecordIng, 60f), "the fight was not recorded");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("HomeIcon") != null, 240f), "no result shown");
+		m_World.Click("HomeIcon");
+		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/rank_battle_result"), 60f), "the battle reported no result");
+		Assert.NotEqual("", m_World.Server.Received.Last(r => r.Key == "pvp/rank_battle_result").Value["frame_all"].ToString());
+
+		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "MainPage" && m_World.TopPage is MainPage && !PlayerData.Instance.IsClickBtn, 30f), "not back at the MainPage");
+		PvpBattleEntryTests.PressMode(m_World, 0);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is PvpRankBattlePage && UnityEngine.Object.FindObjectsOfType<PvpItems>().Length > 0), "the ladder did not show");
+		m_World.Click("Record");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is RecordPage && UnityEngine.Object.FindObjectOfType<RecordItem>() != null), "the fights were not listed");
+		// its rounds were kept as they were recorded: no need to ask for them
+		UnityEngine.Object.FindObjectOfType<RecordItem>().Button.gameObject.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage" && FightingRecordController.isPlayMode
+			&& FightingRecordController.playState == PlayState.PlayIng, 60f), "the recording did not play");
+		Assert.True(GameObject.Find("HUD_Replay").activeSelf);
 	}
 }

@@ -1803,8 +1803,9 @@ public class FightingRecordController : MonoBehaviour
                         {
                             // The card category comes from the leading digit of InfoID divided by
                             // 100000. For example, 123456 / 100000 = 1. Category 1 is a member, 4
-                            // to 6 are equipment and 3 is a totem. Any other category is dropped.
-                            if (card.InfoID / 100000 == 1)
+                            // to 6 are equipment and 3 is a totem; a general card of another id
+                            // range is a member too. Any other category is dropped.
+                            if (card.InfoID / 100000 == 1 || card.Info.Type == CardType.General)
                             {
                                 f.MakeTeamCard(true, true, 
                                     card, MemberKey[f.fightingTeamKey.GetHashCode()]);
@@ -1830,7 +1831,7 @@ public class FightingRecordController : MonoBehaviour
                         else if (f.fightingTeamKey.roundNumber == round && f.fightingTeamKey.roundType == type &&
                             f.fightingTeamKey.lockTime == Ltime && f.fightingTeamKey.opponentID == player_id)
                         {
-                            if (card.InfoID / 100000 == 1)
+                            if (card.InfoID / 100000 == 1 || card.Info.Type == CardType.General)
                             {
                                 f.MakeTeamCard(false, true,
                                     card, MemberKey[f.fightingTeamKey.GetHashCode()]);
@@ -1863,13 +1864,15 @@ public class FightingRecordController : MonoBehaviour
 
             foreach (FightingTeam f in _fightingTeams.Values)
             {
+                // a team that wears no equipment has none to match
+                if (!EquipmentList.ContainsKey(f.fightingTeamKey.GetHashCode()))
+                    EquipmentList[f.fightingTeamKey.GetHashCode()] = new List<Card>();
                 for (int i = 0; i < f.playerMembers.Count; i++)
                 {
                     if (f.playerMembers[i] != null)//Set Player Equipments
                     {
                         // Equipment for player slot i goes to indices 3i to 3i+2. For example,
-                        // member 1, equipment slot 2 goes to index 5. A team with no equipment
-                        // rows throws on this lookup.
+                        // member 1, equipment slot 2 goes to index 5.
                         foreach (Card equip in EquipmentList[f.fightingTeamKey.GetHashCode()])
                         {
                             if (f.playerMembers[i].EquipmentList[0] == equip.ID)
