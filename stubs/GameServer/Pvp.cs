@@ -34,6 +34,15 @@ namespace GameServer
 		public int PvpExpeditionPoint;
 		public int PvpEscortRolls;
 		public int PvpEscortCar;
+		// escort: the cart sent out (its guards' counts, team, power, hit points and when it arrives), the cards that
+		// attacked carts today
+		public bool PvpEscortOut;
+		public string[] PvpEscortTeam = new string[0];
+		public int[] PvpEscortGuards = new int[0];
+		public int PvpEscortPower, PvpEscortHp, PvpEscortMaxHp;
+		public long PvpEscortEnd;
+		public List<string> PvpEscortAttackers = new List<string>();
+		public long PvpEscortTarget;
 		// the players worshipped today, and the worship gold received today
 		public HashSet<long> PvpWorshipped = new HashSet<long>();
 		public int PvpWorshipGold;
@@ -495,18 +504,96 @@ namespace GameServer
 		// ---- escort ----
 
 		// the player's cart (self) and the carts out on the road (enemies): none are out
+		// a cart's row as EscortPanelContents (the player's) and EscortItem (the road's) read it
+		JsonObject PvpEscortRow(Player p)
+		{
+			JsonArray lead = p.PvpEscortTeam.Length > 0 ? PvpFindCard(p, p.PvpEscortTeam[0]) : null;
+			return new JsonObject
+			{
+				["AccountID"] = p.Id, ["Name"] = p.Name, ["GuildName"] = "", ["Plyerlevel"] = p.Level, ["OnActivity"] = p.PvpEscortOut ? 1 : 0,
+				["CarRandCount"] = p.PvpEscortRolls, ["CarType"] = p.PvpEscortCar,
+				["EndTime"] = p.PvpEscortOut ? DateTimeOffset.FromUnixTimeSeconds(p.PvpEscortEnd).ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) : "",
+				["MaxHP"] = p.PvpEscortMaxHp, ["CarHP"] = p.PvpEscortHp, ["power"] = p.PvpEscortPower,
+				["CardID"] = lead == null ? "" : lead[1].GetValue<string>(), ["InfoID"] = lead == null ? 0 : PvpInt(lead[2]), ["CardLevel"] = lead == null ? 0 : PvpInt(lead[3]),
+				["SurpassTimes"] = 0,
+			};
+		}
+
+		// the player's cart, and the road: the other players' carts out (an arrived cart waits for its reward)
 		[Route("pvp/get_escort_data")]
 		JsonNode PvpEscortData(JsonObject data, Player player, Session session)
 		{
-			JsonArray self = new JsonArray(new JsonObject
-			{
-				["AccountID"] = player.Id, ["OnActivity"] = 0, ["CarRandCount"] = player.PvpEscortRolls, ["CarType"] = player.PvpEscortCar,
-				["EndTime"] = "", ["MaxHP"] = 0, ["CarHP"] = 0,
-			});
-			return Ok(new JsonObject { ["isfinish"] = 0, ["usecount"] = 0, ["escortdata"] = new JsonArray(self, new JsonArray()), ["buffuser"] = new JsonObject() });
+			JsonArray road = new JsonArray(m_Players.Where(q => q != player && q.ServerId == player.ServerId && q.PvpEscortOut && q.PvpEscortEnd > Now())
+				.Select(q => (JsonNode)PvpEscortRow(q)).ToArray());
+			JsonArray self = new JsonArray(PvpEscortRow(player));
+			return Ok(new JsonObject { ["isfinish"] = 0, ["usecount"] = 0, ["escortdata"] = new JsonArray(self, road), ["buffuser"] = new JsonObject() });
 		}
 
-		// a roll for a better cart, a few times a day: the first free, the n-th after it for Table/MoreNum row 200101 at n in gold
+		// the cards guarding the player's cart: none can guard another
+		[Route("pvp/get_escort_def_card_state")]
+		JsonNode PvpEscortDefCards(JsonObject data, Player player, Session session)
+		{
+			return Ok(new JsonObject { ["cardstate"] = new JsonArray((player.PvpEscortOut ? player.PvpEscortTeam : new string[0]).Select(id => (JsonNode)id).ToArray()) });
+		}
+
+		// the cards that attacked a cart today: each attacks once a day
+		[Route("pvp/get_escort_attack_card_state")]
+		JsonNode PvpEscortAttackCards(JsonObject data, Player player, Session session)
+		{
+			return Ok(new JsonObject { ["cardstate"] = new JsonArray(player.PvpEscortAttackers.Select(id => (JsonNode)id).ToArray()) });
+		}
+
+		// groupID, cardlist (the escort team), power, spcountlist (the guards of Table/BodyGuard taken): the cart goes
+		// out for GameSetting CarGuardTime seconds with hit points of its power (at least 1000 a cart type, chosen)
+		[Route("pvp/set_escort_start")]
+		JsonNode PvpEscortStart(JsonObject data, Player player, Session session)
+		{
+			JsonArray cards = data["cardlist"] as JsonArray;
+			string[] team = cards == null ? new string[0] : cards.Select(c => c == null ? "" : c.ToString()).ToArray();
+			if (player.PvpEscortOut)
+				return new JsonObject { ["result"] = false, ["error"] = 1, ["msg"] = "a cart is out already" };
+			if (team.Length == 0 || string.IsNullOrEmpty(team[0]) || PvpFindCard(player, team[0]) == null)
+				return new JsonObject { ["result"] = false, ["error"] = 0, ["msg"] = "no lead card" };
+			JsonArray guards = data["spcountlist"] as JsonArray;
+			player.PvpEscortOut = true;
+			player.PvpEscortTeam = team;
+			player.PvpEscortGuards = guards == null ? new int[0] : guards.Select(g => PvpInt(g)).ToArray();
+			player.PvpEscortPower = (int)Long(data, "power");
+			player.PvpEscortMaxHp = player.PvpEscortHp = Math.Max(player.PvpEscortPower, 1000 * (player.PvpEscortCar + 1));
+			player.PvpEscortEnd = Now() + PvpSetting("CarGuardTime", 600);
+			return Ok(new JsonObject { ["error"] = 0 });
+		}
+
+		// targetid, member0-2: a cart on the road attacked by cards that have not attacked today; the cart's team as
+		// the opponent
+		[Route("pvp/set_escort_challenge")]
+		JsonNode PvpEscortChallenge(JsonObject data, Player player, Session session)
+		{
+			Player target = PvpFind(Long(data, "targetid"));
+			string[] members = { Text(data, "member0"), Text(data, "member1"), Text(data, "member2") };
+			if (target == null || target == player || !target.PvpEscortOut || target.PvpEscortEnd <= Now() || target.PvpEscortHp <= 0)
+				return new JsonObject { ["result"] = false, ["msg"] = "no such cart on the road", ["cards"] = new JsonArray() };
+			if (members.All(string.IsNullOrEmpty) || members.Any(m => m.Length > 0 && (PvpFindCard(player, m) == null || player.PvpEscortAttackers.Contains(m))))
+				return new JsonObject { ["result"] = false, ["msg"] = "these cards cannot attack", ["cards"] = new JsonArray() };
+			player.PvpEscortAttackers.AddRange(members.Where(m => m.Length > 0));
+			player.PvpEscortTarget = target.Id;
+			JsonArray cards = new JsonArray();
+			JsonObject row = new JsonObject { ["SaintLevel"] = target.SaintLevel, ["Name"] = target.Name, ["power"] = target.PvpEscortPower, ["Level"] = target.Level };
+			for (int i = 0; i < 3; i++)
+			{
+				string id = i < target.PvpEscortTeam.Length ? target.PvpEscortTeam[i] : "";
+				JsonArray card = string.IsNullOrEmpty(id) ? null : PvpFindCard(target, id);
+				row["Member" + i] = card == null ? "" : id;
+				if (card != null)
+					cards.Add(PvpCardRow(target.Id, id, PvpInt(card[2]), PvpInt(card[3])));
+			}
+			row["securitypersonnel"] = new JsonArray(target.PvpEscortGuards.Select(g => (JsonNode)g).ToArray());
+			return Ok(new JsonObject
+			{
+				["cards"] = cards, ["target"] = row, ["usecount"] = 0, ["carhp"] = target.PvpEscortHp, ["maxcarhp"] = target.PvpEscortMaxHp, ["cartype"] = target.PvpEscortCar,
+			});
+		}
+
 		[Route("pvp/get_escort_randomcar")]
 		JsonNode PvpEscortRandomCar(JsonObject data, Player player, Session session)
 		{

@@ -1,6 +1,7 @@
 // More PvP jobs (jobs.md 2.G): the PvP shop's reset, the bounty challenge (job 63), real-time (66) and cross-server
 // PvP (67), from their pages where the views are in, else through the game's own models as their pages call them.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Game;
@@ -260,5 +261,78 @@ public sealed class PvpCrossServerTests : IDisposable
 		JsonArray copy = (JsonArray)JsonNode.Parse(card.ToJsonString());
 		copy[1] = id;
 		return copy;
+	}
+}
+
+// Job 65, escort, from the hub's mode 5: the player's cart sent out through the cart choice, its guards and its team
+// (refused while the team has no lead), then a cart of the road attacked.
+public sealed class PvpEscortTests : IDisposable
+{
+	readonly GameWorld m_World;
+	readonly System.Reflection.FieldInfo m_ApplyPeriod = typeof(GameSettings).GetField("carApplyPeriod", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
+	public PvpEscortTests()
+	{
+		m_World = GameWorld.Start();
+		m_World.LoginNewPlayer("escorter");
+	}
+
+	public void Dispose()
+	{
+		m_ApplyPeriod.SetValue(GameSettings.Instance, null);
+		m_World.Dispose();
+		PvpBattleEntryTests.ForgetBattle();
+	}
+
+	void PressWhenOn(string name)
+	{
+		Assert.True(m_World.RunUntil(() => GameObject.Find(name) != null && !PlayerData.Instance.IsClickBtn
+			&& (GameObject.Find(name).GetComponent<UIButton>() == null || GameObject.Find(name).GetComponent<UIButton>().isEnabled)), name + " is not there to press");
+		m_World.Click(name);
+	}
+
+	[Fact]
+	public void A_cart_goes_out_with_its_team_and_a_cart_of_the_road_is_attacked()
+	{
+		// another player's cart on the road
+		GameServer.Player me = m_World.Server.PlayerNamed("escorter");
+		GameServer.Player carter = m_World.Server.AddPlayer("Carter");
+		carter.Cards.AddRange(me.Cards.Select(c => { JsonArray copy = (JsonArray)JsonNode.Parse(c.ToJsonString()); copy[1] = Guid.NewGuid().ToString(); return copy; }));
+		carter.PvpEscortTeam = carter.Cards.Take(3).Select(c => c[1].GetValue<string>()).ToArray();
+		carter.PvpEscortOut = true;
+		carter.PvpEscortPower = carter.PvpEscortHp = carter.PvpEscortMaxHp = 1000;
+		carter.PvpEscortEnd = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 600;
+		// the sign-up hours (GameSetting CarApplyPeriod) all day long, for this test
+		m_ApplyPeriod.SetValue(GameSettings.Instance, new List<List<string>> { new List<string> { "00:00:00", "23:59:59" } });
+
+		PvpBattleEntryTests.PressMode(m_World, 5);
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<EscortItem>().Any(i => i.NameLabel.text == "Carter")), "the road did not show Carter's cart");
+		PressWhenOn("ProtectionSelectBtn");
+		// a roll for a better cart (the first is free), then on
+		PressWhenOn("EscortSelectBtn");
+		PressWhenOn("EscortNextBtn");
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<EscortTool>().Length == CommonData.Instance.BodyGuardTable.Data.Count), "the guards were not offered");
+		PressWhenOn("EscortToolsOKBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ContingentPage && GameObject.Find("FinishBtn") != null), "the escort team page did not show");
+		// no lead card: refused
+		PressWhenOn("FinishBtn");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no refusal without a lead");
+		Assert.DoesNotContain("pvp/set_escort_start", m_World.Requests);
+		m_World.Click("MsgOkButton");
+		PressWhenOn("AutoBtn");
+		PressWhenOn("FinishBtn");
+		Assert.True(m_World.RunUntil(() => me.PvpEscortOut && m_World.TopPage is EscortPage && UnityEngine.Object.FindObjectOfType<EscortPanelContents>() != null
+			&& UnityEngine.Object.FindObjectOfType<EscortPanelContents>().SelfCarState.activeSelf), "the cart did not go out");
+		Assert.Contains(me.Cards, c => c[1].GetValue<string>() == me.PvpEscortTeam[0]);
+
+		// Carter's cart attacked with a team of the team page
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<EscortItem>().Any(i => i.NameLabel.text == "Carter") && !PlayerData.Instance.IsClickBtn), "the road did not show Carter's cart again");
+		UnityEngine.Object.FindObjectsOfType<EscortItem>().First(i => i.NameLabel.text == "Carter").Btn.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ContingentPage && GameObject.Find("FinishBtn") != null), "the attack's team page did not show");
+		PressWhenOn("AutoBtn");
+		PressWhenOn("FinishBtn");
+		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 30f), "the attack did not start");
+		Assert.Equal(carter.Id, me.PvpEscortTarget);
+		Assert.Equal("Carter", Pvp.opponent.name);
 	}
 }
