@@ -594,6 +594,55 @@ namespace GameServer
 			});
 		}
 
+		// GameSetting CarMoney: the silver a cart of that type carries
+		int PvpEscortMoney(int carType)
+		{
+			JsonNode n;
+			JsonArray money = m_GameSetting.TryGetValue("CarMoney", out n) ? n as JsonArray : null;
+			return money == null || money.Count == 0 ? 0 : PvpInt(money[Math.Min(carType, money.Count - 1)]);
+		}
+
+		// the cart arrived: its silver, less the share its lost hit points took (GameSetting CarHPMoneyReward[1]);
+		// the player may send another
+		[Route("pvp/get_escort_car_reward")]
+		JsonNode PvpEscortCarReward(JsonObject data, Player player, Session session)
+		{
+			if (!player.PvpEscortOut || player.PvpEscortEnd > Now())
+				return new JsonObject { ["result"] = false, ["msg"] = "no cart has arrived", ["reward_silvercoin"] = 0, ["reward_item"] = new JsonArray() };
+			int money = PvpEscortMoney(player.PvpEscortCar);
+			double lostShare = player.PvpEscortMaxHp == 0 ? 0 : (player.PvpEscortMaxHp - player.PvpEscortHp) / (double)player.PvpEscortMaxHp;
+			int silver = (int)(money * (1 - lostShare * PvpSettingRate("CarHPMoneyReward", 1)));
+			player.Silver += silver;
+			player.PvpEscortOut = false;
+			player.PvpEscortTeam = new string[0];
+			player.PvpEscortRolls = 0;
+			player.PvpEscortCar = 0;
+			return Ok(new JsonObject { ["reward_silvercoin"] = silver, ["reward_item"] = new JsonArray() });
+		}
+
+		// the attack's end: damage (at most the cart's hit points left) taken from the cart, and the attacker's share of
+		// its silver by the damage (GameSetting CarHPMoneyReward[0])
+		[Route("pvp/get_escort_challenge_reward")]
+		JsonNode PvpEscortChallengeReward(JsonObject data, Player player, Session session)
+		{
+			Player target = PvpFind(Long(data, "targetid"));
+			if (target == null || target.Id != player.PvpEscortTarget || !target.PvpEscortOut)
+				return new JsonObject { ["result"] = false, ["msg"] = "no attack on this cart", ["reward_silvercoin"] = 0, ["reward_item"] = new JsonArray() };
+			player.PvpEscortTarget = 0;
+			int damage = (int)Math.Max(0, Math.Min(target.PvpEscortHp, Long(data, "damage")));
+			target.PvpEscortHp -= damage;
+			int silver = target.PvpEscortMaxHp == 0 ? 0 : (int)(PvpEscortMoney(target.PvpEscortCar) * damage / (double)target.PvpEscortMaxHp * PvpSettingRate("CarHPMoneyReward", 0));
+			player.Silver += silver;
+			return Ok(new JsonObject { ["reward_silvercoin"] = silver, ["reward_item"] = new JsonArray() });
+		}
+
+		double PvpSettingRate(string key, int index)
+		{
+			JsonNode n;
+			JsonArray rates = m_GameSetting.TryGetValue(key, out n) ? n as JsonArray : null;
+			return rates == null || rates.Count <= index ? 0 : rates[index].GetValue<double>();
+		}
+
 		[Route("pvp/get_escort_randomcar")]
 		JsonNode PvpEscortRandomCar(JsonObject data, Player player, Session session)
 		{

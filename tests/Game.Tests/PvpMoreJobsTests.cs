@@ -325,6 +325,20 @@ public sealed class PvpEscortTests : IDisposable
 			&& UnityEngine.Object.FindObjectOfType<EscortPanelContents>().SelfCarState.activeSelf), "the cart did not go out");
 		Assert.Contains(me.Cards, c => c[1].GetValue<string>() == me.PvpEscortTeam[0]);
 
+		// the cart's time is up (GameSetting CarGuardTime, here passed on the server): back on the page, the same
+		// button collects its silver (GameSetting CarMoney of its type)
+		me.PvpEscortEnd = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 1;
+		int silver = me.Silver;
+		m_World.PageManager.PopPagesTo(0);
+		m_World.PageManager.PushPage("MainPage");
+		PvpBattleEntryTests.PressMode(m_World, 5);
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectOfType<EscortPanelContents>() != null
+			&& UnityEngine.Object.FindObjectOfType<EscortPanelContents>().ProtectionSelectBtn.onClick.Count > 0), "escort did not show again");
+		PressWhenOn("ProtectionSelectBtn");
+		Assert.True(m_World.RunUntil(() => !me.PvpEscortOut), "the cart's silver was not collected");
+		Assert.True(me.Silver > silver);
+		Assert.True(m_World.RunUntil(() => GameObject.Find("DragRewardBox(Clone)") != null || UnityEngine.Object.FindObjectOfType<DragRewardBox>() != null), "the reward was not shown");
+
 		// Carter's cart attacked with a team of the team page
 		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<EscortItem>().Any(i => i.NameLabel.text == "Carter") && !PlayerData.Instance.IsClickBtn), "the road did not show Carter's cart again");
 		UnityEngine.Object.FindObjectsOfType<EscortItem>().First(i => i.NameLabel.text == "Carter").Btn.SendMessage("OnClick");
