@@ -771,7 +771,7 @@ public class TELRIRELFightingState : MonoBehaviour, IHUDControllerActor
 
 	void _CheckRoundMission()
 	{
-		if (_flow != Flow.Playing || Pvp.active)
+		if (_flow != Flow.Playing || Pvp.active || TELRIRELMainController.pvp)
 			return;
 
 		Enemies.RemoveAll(x => x == null || _IsDead(x));

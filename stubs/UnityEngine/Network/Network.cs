@@ -3,7 +3,8 @@
 // text; a receive thread hands each to the main loop, and the engine's messages (OnServerInitialized,
 // OnPlayerConnected, OnConnectedToServer, OnFailedToConnect, OnPlayerDisconnected, OnDisconnectedFromServer) go
 // to every object of the scene there. The server runs the RPCs meant for it and passes the others on; buffered
-// ones are kept for the clients that join later. Instantiate makes the object on this peer only.
+// ones are kept for the clients that join later. Instantiate makes the object on every peer with one view id (its
+// maker's: isMine there only), buffered as an RPC is; Destroy ends it on every peer.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -221,6 +222,16 @@ namespace UnityEngine
 				case "RPC":
 					NetworkView.Receive(f, line);
 					break;
+				case "INST":
+					Made(f);
+					if (s_PeerType == NetworkPeerType.Server)
+						Send(line, RPCMode.OthersBuffered, -1, from.Index);
+					break;
+				case "DESTROY":
+					Destroyed(int.Parse(f[1]));
+					if (s_PeerType == NetworkPeerType.Server)
+						Send(line, RPCMode.Others, -1, from.Index);
+					break;
 			}
 		}
 
@@ -310,26 +321,64 @@ namespace UnityEngine
 				s_Buffered.RemoveAll(l => l.Split('\t')[1] == viewID.id.ToString());
 		}
 
-		public static void DestroyPlayerObjects(NetworkPlayer playerID) { }
+		// the objects that player made by Instantiate, on every peer
+		public static void DestroyPlayerObjects(NetworkPlayer playerID)
+		{
+			foreach (NetworkView view in NetworkView.MadeBy(playerID.index))
+				Destroy(view.viewID);
+		}
 
 		public static void Destroy(NetworkViewID viewID)
 		{
-			NetworkView view = NetworkView.Find(viewID);
+			Destroyed(viewID.id);
+			if (isServer || isClient)
+				Send("DESTROY\t" + viewID.id, RPCMode.Others, -1, -1);
+		}
+
+		static void Destroyed(int id)
+		{
+			NetworkView view = NetworkView.Find(new NetworkViewID { id = id });
 			if (view != null)
 			{
 				Object.Destroy(view.gameObject);
 			}
 		}
 
+		// Made here; when connected, its view takes an id of this peer's own (NetworkViewID) and the other peers make it
+		// too, loading the prefab by its name from the top of Resources. The line (INST, view id, prefab, group,
+		// sender, position, rotation) is buffered as an RPC line is.
 		public static Object Instantiate(Object prefab, Vector3 position, Quaternion rotation, int group)
 		{
 			Object made = Object.Instantiate(prefab, position, rotation);
 			GameObject go = made as GameObject;
 			if (go != null && go.GetComponent<NetworkView>() != null)
 			{
-				go.GetComponent<NetworkView>().group = group;
+				NetworkView view = go.GetComponent<NetworkView>();
+				view.group = group;
+				if (isServer || isClient)
+				{
+					view.viewID = NetworkViewID.Allocate(s_Index);
+					Send(string.Join("\t", "INST", view.viewID.id, NetworkView.Arg(prefab.name), group, s_Index, NetworkView.Arg(position), NetworkView.Arg(rotation)),
+						RPCMode.OthersBuffered, -1, -1);
+				}
 			}
 			return made;
+		}
+
+		// another peer's Instantiate
+		static void Made(string[] f)
+		{
+			string name = (string)NetworkView.Unarg(f[2]);
+			GameObject prefab = Resources.Load(name) as GameObject;
+			if (prefab == null)
+			{
+				Debug.LogWarning("Network.Instantiate: no prefab " + name);
+				return;
+			}
+			GameObject go = (GameObject)Object.Instantiate(prefab, (Vector3)NetworkView.Unarg(f[5]), (Quaternion)NetworkView.Unarg(f[6]));
+			NetworkView view = go.GetComponent<NetworkView>();
+			view.viewID = new NetworkViewID { id = int.Parse(f[1]) };
+			view.group = int.Parse(f[3]);
 		}
 
 		// ---- sending ----

@@ -69,12 +69,22 @@ namespace UnityEngine
 		public override string ToString() { return index.ToString(); }
 	}
 
+	// A view's own number on this peer; a view made by Network.Instantiate takes one of its maker's (the maker's index
+	// + 1 above bit 20), the same on every peer, and is the maker's own (isMine) there only.
 	public struct NetworkViewID
 	{
 		internal int id;
+		static int s_Allocated;
 
-		public bool isMine { get { return true; } }
-		public NetworkPlayer owner { get { return Network.player; } }
+		internal int maker { get { return (id >> 20) - 1; } }
+
+		internal static NetworkViewID Allocate(int player)
+		{
+			return new NetworkViewID { id = ((player + 1) << 20) | ++s_Allocated };
+		}
+
+		public bool isMine { get { return maker < 0 || maker == Network.player.index; } }
+		public NetworkPlayer owner { get { return maker < 0 ? Network.player : new NetworkPlayer { index = maker }; } }
 		public override string ToString() { return string.Format("AllocatedID: {0}", id); }
 	}
 
