@@ -112,6 +112,21 @@ namespace Host
 			tutorial.enabled = false;
 			// the tutorial's arrow targets: the joystick's stick, which it watches every frame
 			tutorial._Btn_Joystick = hud.transform.Find("HUD_Joystick/JoystickNGUI").gameObject;
+			// the HUD parts its lines point at or hide (TELRIRELTutorialState._HUD), and the screen's tap that goes on
+			tutorial._HUD_PCHead = hud.transform.Find("HUD_PlayerStats").gameObject;
+			tutorial._Btn_NormalAttack = hud.transform.Find("HUD_GamePadButton/Btn1_NormalAttack").gameObject;
+			tutorial._Btn_Dodge = hud.transform.Find("HUD_GamePadButton/Btn2_Dodge").gameObject;
+			tutorial._Btn_MainSkill = hud.transform.Find("HUD_GamePadButton/Btn3_MainSkill").gameObject;
+			tutorial._Btn_GroupSkill = hud.transform.Find("HUD_GamePadButton/Btn4_GroupSkill").gameObject;
+			tutorial._Btn_Fever = hud.transform.Find("HUD_GamePadButton/Btn5_Fever").gameObject;
+			tutorial._Btn_LevelOption = hud.transform.Find("HUD_LevelOption").gameObject;
+			tutorial._HUD_Mission = hud.transform.Find("HUD_LevelInfo").gameObject;
+			tutorial._HUD_Drop = hud.transform.Find("HUD_Rewards").gameObject;
+			tutorial._Btn_AutoFight = hud.transform.Find("autofight").gameObject;
+			tutorial._HUD_AutoFight = hud.transform.Find("Label_AutoFighting").gameObject;
+			UIButtonMessage next = hud.transform.Find("AVG_Button").gameObject.AddComponent<UIButtonMessage>();
+			next.target = controller;
+			next.functionName = "NextScript";
 			controller.AddComponent<ABFHUDController>();
 			controller.AddComponent<TELRIRELTestMode>();
 			// the auto-fight button's message to the controller

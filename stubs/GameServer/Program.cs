@@ -518,7 +518,9 @@ namespace GameServer
 			}
 			Player p = new Player
 			{
-				Id = m_NextPlayerId++, AccountId = session.AccountId, ServerId = session.ServerId, Name = name,
+				// the player's id is its account's: the client keys its saved course step by the login's account id and
+				// reads it back by the player's
+				Id = session.AccountId, AccountId = session.AccountId, ServerId = session.ServerId, Name = name,
 				Type = (int)Long(data, "type"), Stamina = StartStamina, StaminaTime = Now(),
 			};
 			for (int i = 0; i < GroupCount; i++)
@@ -607,6 +609,7 @@ namespace GameServer
 			AddShopAttrs(p, attr);
 			AddRewardAttrs(p, attr);
 			AddLevelAttrs(p, attr);
+			AddLessonAttrs(p, attr);
 			return new JsonObject
 			{
 				["account"] = p.Id, ["name"] = HexUtf8(p.Name), ["level"] = p.Level, ["exp"] = p.Exp,
