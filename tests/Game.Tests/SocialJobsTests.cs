@@ -65,23 +65,7 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		m_World = s.World;
 	}
 
-	static MessageHandler Handler { get { return GameApp.Instance.MsgHandler; } }
 	static PlayerData Self { get { return GameApp.Instance.SelfData; } }
-
-	T Await<T>(Action<MsgListener.Callback> send) where T : WebMsg
-	{
-		WebMsg got = null;
-		send(m => got = m);
-		Assert.True(m_World.RunUntil(() => got != null), "no reply");
-		return (T)got;
-	}
-
-	void RefreshContacts()
-	{
-		WebMsg got = null;
-		Handler.GetContactList(m => got = m);
-		Assert.True(m_World.RunUntil(() => got != null));
-	}
 
 	// ---- as a user does it ----
 
@@ -362,7 +346,96 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Click("removeMember");
 		Assert.True(m_World.RunUntil(() => !home.Members.Contains(m_S.Ken.Id)), "Ken was not removed");
 		Assert.Equal(0, m_S.Ken.GuildId);
+
+		// the guild's help, the members' notice (the pencil), then the flag tab of the manager page
+		ClickTab(0);
+		Click("InfoIcon");
+		Assert.True(m_World.RunUntil(() => Rows<PageQAInfo>().Any()), "the guild's help did not show");
+		Click("QAInfoBackBtn");
+		Assert.True(m_World.RunUntil(() => !Rows<PageQAInfo>().Any()), "the guild's help did not close");
+		Click("EditIcon");
+		SetInput("MsgInput", "Members only");
+		Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => home.PrivateMessage == "Members only"), "the members' notice was not sent");
+		Click("GuildIcon");
+		ClickTab(1);
+		Click("FlagRBtn");
+		Click("FlagOkBtn");
+		Assert.True(m_World.RunUntil(() => home.FlagMid != "" && m_World.TopPage is GuildMainPage), "the new flag was not sent");
 		LeaveOwnGuild();
+	}
+
+	// a vice president's manager page has two tabs, the applications and the notice
+	[Fact]
+	public void VicePresidentSetsTheNoticeFromTheShorterManagerPage()
+	{
+		GameServer.Guild guild = m_World.Server.AddGuild(m_S.Ken, "Vice74");
+		m_World.Server.JoinGuild(guild, m_S.Me);
+		m_S.Me.GuildJob = 2;
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Vice74"), "the guild home did not show");
+		Click("GuildIcon");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildManagerPage && GameObject.Find("AllBtns") != null), "the manager page did not show");
+		Assert.Equal(2, GameObject.Find("AllBtns").transform.childCount);
+		ClickTab(1);
+		SetInput("MsgInput", "Vice notice");
+		Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => guild.PublicMessage == "Vice notice" && m_World.TopPage is GuildMainPage), "the vice president's notice was not sent");
+		// the manager page's back button sends the joining rules as they stand
+		int sent = m_World.Requests.Count(r => r == "guild/setnewaddrestriction");
+		Click("GuildIcon");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildManagerPage && GameObject.Find("AllBtns") != null), "the manager page did not show again");
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && m_World.Requests.Count(r => r == "guild/setnewaddrestriction") > sent), "the manager page's back button did not go back");
+		Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "not back home");
+		m_World.Server.DropFromGuild(m_S.Me);
+		m_World.Server.DropFromGuild(m_S.Ken);
+	}
+
+	// a member may take over the guild of a master away three days or more: before that the member's actions on the
+	// master offer nothing of the kind
+	[Fact]
+	public void MemberTakesOverTheGuildOfAMasterLongAway()
+	{
+		GameServer.Guild guild = m_World.Server.AddGuild(m_S.Me, "Away74");
+		m_World.Server.JoinGuild(guild, m_S.Ken);
+		m_S.LogInAs(m_S.KenGuest);
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Away74"), "Ken's guild home did not show");
+		ClickTab(1);
+		// the master's leader card opens its details, with what it wears
+		UIButtonMessageEx card = null;
+		Assert.True(m_World.RunUntil(() => (card = Rows<GuildMemberItem>().Where(r => r.AccountID == m_S.Me.Id).Select(r => r.GetComponentInChildren<UIButtonMessageEx>()).FirstOrDefault()) != null
+			&& card.functionName == "OnCardBtnClick"), "the master's card did not show");
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		card.gameObject.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is UICardInfoPage && GameObject.Find("CardInfoPageGeneral_1(Clone)") != null), "the master's card did not open");
+		Assert.Contains("contact/getsurpassequipment", m_World.Requests);
+		Click("CardInfoPageGeneral_1(Clone)/BackBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GameObject.Find("AllBtns") != null), "the guild home did not come back");
+		ClickTab(1);
+		Click("MemberActBtn");
+		Assert.True(m_World.RunUntil(() => Rows<GuildMessageContent>().Any()), "the member's actions did not show");
+		Assert.False(Rows<GuildMessageContent>().Single().removeBoss.activeSelf);
+		Click("MsgCancelButton");
+		Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "Ken did not go back home");
+
+		m_S.Me.LoginTime -= 4 * 86400;
+		OpenGuildPage();
+		ClickTab(1);
+		Click("MemberActBtn");
+		Click("removeBoss");
+		Assert.True(m_World.RunUntil(() => guild.Master == m_S.Ken.Id), "Ken did not take the guild over");
+		Assert.Equal(1, m_S.Ken.GuildJob);
+		Assert.Equal(3, m_S.Me.GuildJob);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && ((GuildMainPage)m_World.TopPage).Master == m_S.Ken.Id), "the guild home did not take Ken as master");
+		Click("LeftBtn");
+		m_World.Server.DropFromGuild(m_S.Me);
+		m_World.Server.DropFromGuild(m_S.Ken);
+		m_S.LogInAs(m_S.HanaGuest);
 	}
 
 		// ---- job 75: guild donations ----
@@ -444,6 +517,45 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		m_World.Server.DropFromGuild(m_S.Me);
 	}
 
+	// the raid map's reward button lists the gifts of the raid's open levels: the master asks for one, takes the request
+	// back, asks again and gives it from the list of who asked
+	[Fact]
+	public void RaidMapRewardPageAsksForAGiftAndGivesIt()
+	{
+		const int RaidGroup = 7001, Gift = 200101;
+		GameServer.Guild guild = m_World.Server.AddGuild(m_S.Me, "Raid76");
+		GameServer.GuildRaid raid = m_World.Server.RaidOf(guild.Id);
+		raid.Open[RaidGroup] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		raid.Levels[RaidGroup * 100 + 1] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + 1, GroupId = RaidGroup };
+		m_World.Server.AddGuildGift(guild, Gift, 1);
+		int cards = m_S.Me.Cards.Count;
+		OpenGuildPage();
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildMainPage && GuildLabel("GuildName") == "Raid76"), "the guild home did not show");
+		ClickTab(3);
+		Click("ChallengeBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is BattleRoundPage && GameObject.Find("GuildRewardButton") != null), "the raid map did not show");
+		Click("GuildRewardButton");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is GuildRewardPage && Rows<GuildRewardSlot>().Count() == 1), "the raid's gifts did not show");
+		Assert.Equal(Gift, Rows<GuildRewardSlot>().Single().ItemID);
+
+		Click("GuildRewardAskBtn");
+		Assert.True(m_World.RunUntil(() => guild.GiftApplications.ContainsKey(m_S.Me.Id) && GameObject.Find("GuildRewardTakeBackBtn") != null), "the request was not sent");
+		Click("GuildRewardTakeBackBtn");
+		Click("MsgOkButton");
+		Assert.True(m_World.RunUntil(() => !guild.GiftApplications.ContainsKey(m_S.Me.Id) && GameObject.Find("GuildRewardAskBtn") != null), "the request was not taken back");
+		Click("GuildRewardAskBtn");
+		Assert.True(m_World.RunUntil(() => guild.GiftApplications.ContainsKey(m_S.Me.Id) && GameObject.Find("GuildRewardDetailBtn") != null), "the request was not sent again");
+		Click("GuildRewardDetailBtn");
+		Assert.True(m_World.RunUntil(() => Rows<GuildRewardDistributionItem>().Any()), "who asked did not show");
+		Click("GuildRewardGiveBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Me.Cards.Count == cards + 1), "the gift was not given");
+		Assert.Equal(0, guild.Gifts[Gift]);
+		Click("GuildRewardBackBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is BattleRoundPage), "the reward page did not close");
+		Home();
+		m_World.Server.DropFromGuild(m_S.Me);
+	}
+
 	// ---- job 77: Facebook invitations, not signed in ----
 
 	// the reward centre's invitation tab: with no Facebook sign-in the buttons say so; the rewards and the (empty) invited
@@ -477,6 +589,32 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.DoesNotContain("player/getFBInviter", m_World.Requests);
 	}
 	// ---- job 78: share for rewards ----
+
+	// the team page's snapshot: the picture is taken and its share button asks for the Facebook sign-in, which the
+	// stand-in refuses, so nothing is shared or told to the server; the back button puts the picture away
+	[Fact]
+	public void SnapshotAsksForTheSignInAndSharesNothingWithout()
+	{
+		Home();
+		Click("OnContingentPage");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ContingentPage && GameObject.Find("OnTest") != null), "the team page did not show");
+		m_World.RunFor(0.2f);
+		Click("OnTest");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("OnTest/EnterBtn/Label").GetComponent<UILabel>().text == CommonData.Instance.TranslatedString(5069502)
+			&& GameObject.Find("PhotoTexture").GetComponent<UITexture>().mainTexture != null), "the snapshot was not taken");
+		m_World.RunUntil(() => !Self.IsClickBtn, 3f);
+		GameObject.Find("OnTest/EnterBtn").SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5069007))), "the sign-in was not offered");
+		Click("MsgOkButton");
+		m_World.RunFor(0.5f);
+		Assert.False(CDaemon<FacebookMediator>.Instance.IsFBLogin);
+		Assert.DoesNotContain("player/sharePIC", m_World.Requests);
+		m_World.RunUntil(() => !Self.IsClickBtn, 3f);
+		GameObject.Find("OnTest/BackBtn").SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("PhotoTexture").transform.localScale == Vector3.zero), "the picture was not put away");
+		Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage), "not back home");
+	}
 
 	// the reward centre's share tab lists the share quests' rewards (none is open without a share done)
 	[Fact]
