@@ -703,5 +703,26 @@ namespace GameServer
 		{
 			return new JsonObject { ["result"] = true, ["msg"] = "", ["roulettecoin"] = player.RouletteCoin };
 		}
+
+		// The roulette's exchange: a Table/FreeShop row of group 3001 (id, ..., card 4, amount 6, price 8) for the coins the
+		// spins scored.
+		const int RouletteShopGroup = 3001;
+
+		[Route("activity/purchase_luckyrouletteShop")]
+		JsonNode RouletteShopBuy(JsonObject data, Player player, Session session)
+		{
+			RouletteEvent r = RunningRoulette();
+			string[] row = HomeRow("FreeShop", (int)Long(data, "shopItem_id"));
+			if (r == null || Long(data, "activity_id") != r.Id || row == null || Cell(row, 3) != RouletteShopGroup)
+				return new JsonObject { ["result"] = false, ["msg"] = "no such item", ["roulettecoin"] = player.RouletteCoin };
+			int price = Cell(row, 8);
+			if (player.RouletteCoin < price)
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough coins", ["roulettecoin"] = player.RouletteCoin };
+			player.RouletteCoin -= price;
+			AddCard(player, Cell(row, 4));
+			JsonArray card = player.Cards.Last();
+			card[16] = Math.Max(1, Cell(row, 6));
+			return new JsonObject { ["result"] = true, ["msg"] = "", ["roulettecoin"] = player.RouletteCoin, ["cards"] = new JsonArray(CardKeyed(card)) };
+		}
 	}
 }
