@@ -225,6 +225,13 @@ namespace GameServer
 			};
 			for (int i = 0; i < 4; i++)
 				o["skillLevel" + (i + 1)] = c[5 + i].DeepClone();
+			// what it wears: equipment 17-19, totems 20-22 and 24-26
+			for (int i = 0; i < 3; i++)
+			{
+				o["equipment" + (i + 1)] = c[17 + i].DeepClone();
+				o["totem" + (i + 1)] = c[20 + i].DeepClone();
+				o["totem" + (i + 4)] = c[24 + i].DeepClone();
+			}
 			return o;
 		}
 

@@ -16,6 +16,8 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 			// the app store sets up once an app start (the table loading's end): this world's start is a new one
 			AppStoreManager.Instance.Initialized = false;
 			Game = GameWorld.Start();
+			// a lucky roulette runs (the server stand-in runs none by default)
+			Game.Server.Roulette = new GameServer.RouletteEvent();
 			Game.LoginNewPlayer("Shopper");
 		}
 		public void Dispose() { Game.Dispose(); }
@@ -318,57 +320,71 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 			Handler.HandleErrorByCallback = false;
 		}
 		Assert.Equal(ErrorCode.Fail, reply.ErrorCode);
-		Assert.Equal("store/verifyFeedback", w.Requests.Last(r => r.StartsWith("store/")));
+		Assert.Contains("store/verifyFeedback", w.Requests);
 		Assert.Equal(10, Me.Gold);
-		Assert.Equal(10, Self.GoldCoin);
+		// (the time shop's list, asked for now and then, also reports the server's gold)
+		Assert.True(w.RunUntil(() => Self.GoldCoin == 10), "the client's gold changed");
 	}
 
-	// ---- job 51: the lucky roulette ----
+	// ---- job 51: the lucky roulette and its exchange (Table/FreeShop group 3001: cards 200701, 200702 for 5 and 30 coins) ----
 
 	[Fact]
-	public void RouletteSpinIsPaidInGoldAndRefusedWhenShort()
+	public void RouletteSpinsForGoldAndItsShopExchangesTheCoins()
 	{
-		w.Server.Roulette = new GameServer.RouletteEvent();
+		Home();
 		try
 		{
-			GetLuckyRouletteDataMsg ev = null;
-			Handler.Listener.Onget_luckyroulette_data = m => ev = m as GetLuckyRouletteDataMsg;
-			Handler.GetLuckyrouletteData();
-			Assert.True(w.RunUntil(() => ev != null), "no roulette data");
-			Assert.True(ev._result);
-			Assert.Equal(12, ev._luckyroulette_event.GetField("Reward").list.Count);
-			int id = (int)ev._luckyroulette_event.GetField("ID").n;
+			// the roulette runs from before the login (the World's); the home screen's top row shows a few buttons at
+			// a time: dragged along, it brings the roulette's (010) into view
+			ScrollPanel row = GameObject.Find("TopBtnGrid(Clone)").GetComponent<ScrollPanel>();
+			Assert.True(w.RunUntil(() => row.ScrollObjChild.Any(o => o != null && o.name == "010")), "no roulette button");
+			int place = row.ScrollObjChild.FindIndex(o => o != null && o.name == "010");
+			Assert.True(w.RunUntil(() => !Self.IsClickBtn, 5f));
+			row.ScrollView.MoveRelative(new Vector3(0, place * row.ObjGride.cellHeight, 0));
+			GameObject.Find("010").SendMessage("OnClick");
+			Assert.True(w.RunUntil(() => w.TopPage is RoulettePage && GameObject.Find("Wheel/Slot11/Icon") != null, 20f), "the roulette did not show its prizes");
+			Assert.Equal("100", GameObject.Find("TurnOneBtn/Cost").GetComponent<UILabel>().text);
 
-			// one spin: its cost in gold, a slot's card and score
+			// one spin: its cost in gold, a prize
 			GiveGold(150);
 			int cards = Me.Cards.Count;
-			GetLuckyRouletteRewardMsg spin = null;
-			Handler.Listener.Onget_luckyroulette_reward = m => spin = m as GetLuckyRouletteRewardMsg;
-			Handler.GetLuckyrouletteReward(id, 1);
-			Assert.True(w.RunUntil(() => spin != null), "no spin reply");
-			Assert.True(spin._result);
-			Assert.Single(spin._reward.list);
-			Assert.Equal(50, Me.Gold);
-			Assert.Equal(cards + 1, Me.Cards.Count);
-			Assert.True(Me.RouletteCoin > 0);
-
-			// 50 gold is short of ten spins: refused, nothing taken
-			spin = null;
-			Handler.GetLuckyrouletteReward(id, 10);
-			Assert.True(w.RunUntil(() => spin != null));
-			Assert.False(spin._result);
-			Assert.Equal(50, Me.Gold);
+			w.Click("TurnOneBtn");
+			Assert.True(w.RunUntil(() => Me.Gold == 50 && Self.GoldCoin == 50), "the spin was not paid");
 			Assert.Equal(cards + 1, Me.Cards.Count);
 
-			// the roulette shop shows the coins won
-			int? coin = null;
-			Handler.GetCoin_RouletteShop(id, (ok, c) => coin = c);
-			Assert.True(w.RunUntil(() => coin != null));
-			Assert.Equal(Me.RouletteCoin, coin.Value);
+			// 50 gold is short of ten spins (900): refused on the page, nothing sent
+			int sent = Count("activity/get_luckyroulette_reward");
+			GameObject.Find("TurnTenBtn").SendMessage("OnClick");
+			Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text == CommonData.Instance.TranslatedString(5001111))), "no refusal shown");
+			Assert.Equal(sent, Count("activity/get_luckyroulette_reward"));
+			w.Click("MsgCancelButton");
+
+			// the exchange with 20 coins: the 5-coin card, then the 30-coin one refused
+			Me.RouletteCoin = 20;
+			w.Click("RouletteExchangeBtn");
+			Assert.True(w.RunUntil(() => w.TopPage is RouletteShopPage && GameObject.Find("pvpItem_1/BuyBtn") != null
+				&& GameObject.Find("PvpStoreTop(Clone)/Integration/Value").GetComponent<UILabel>().text == "20"), "the roulette shop did not show");
+			Assert.Equal("5", GameObject.Find("pvpItem_0/Price").GetComponent<UILabel>().text);
+			Assert.Equal("30", GameObject.Find("pvpItem_1/Price").GetComponent<UILabel>().text);
+			int own = Self.CardAlbum.Count;
+			w.Click("pvpItem_0/BuyBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => Self.CardAlbum.Count == own + 1), "the card did not come");
+			Assert.Equal(15, Me.RouletteCoin);
+			Assert.Contains(Self.CardAlbum.Values, c => c.InfoID == 200701);
+			Assert.True(w.RunUntil(() => GameObject.Find("PvpStoreTop(Clone)/Integration/Value").GetComponent<UILabel>().text == "15"));
+
+			sent = Count("activity/purchase_luckyrouletteShop");
+			w.Click("MsgOkButton");
+			w.Click("pvpItem_1/BuyBtn");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text == MainUIGeneral.FormatString((int)TextForMatID.CoinNotEnough))), "no refusal shown");
+			Assert.Equal(sent, Count("activity/purchase_luckyrouletteShop"));
+			Assert.Equal(15, Me.RouletteCoin);
 		}
 		finally
 		{
-			w.Server.Roulette = null;
+			Home();
 		}
 	}
 
