@@ -841,7 +841,7 @@ public class NewGemPage : UIPageManager.UIPage
                 // entry means the socket has no gem at all.
                 if (CardGemList[i] != 0)
                 {
-                    Card GemCard = MainUIGeneral.GenerateDefaultCard(CardGemList[i]);
+                    Card GemCard = MainUIGeneral.GenerateDefaultCard(CardGemList[i] * 100 + 10);
                     NewGemPageContent.GemTexture[i].mainTexture = Resources.Load("Texture/Icon/" + GemCard.Info.Appearance.HeadIcon) as Texture;
                     NewGemPageContent.GemTexture[i].gameObject.SetActive(true);
                 }

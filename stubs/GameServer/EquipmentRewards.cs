@@ -74,17 +74,19 @@ namespace GameServer
 			JsonArray target = EqCardById(player, Text(data, "targetCardId"));
 			int slot = (int)Long(data, "equipSlot");
 			string equipId = Text(data, "equipCardId");
-			if (target == null || EqInfoType(target) != EqGeneral || slot < 1 || slot > 3)
+			if (target == null || EqInfoType(target) != EqGeneral || slot < 1 || slot > 9)
 				return Error(EqLogical, "no such card or slot");
+			// slots 4-9 are the six gem sockets (Card.SetWeapon), at their places of the card
+			int at = slot <= 3 ? EqSlot + slot - 1 : new[] { 20, 21, 22, 24, 25, 26 }[slot - 4];
 			JsonArray equip = null;
 			if (equipId != "" && equipId != "0")
 			{
 				equip = EqCardById(player, equipId);
-				// the slot takes its own kind: 1 weapon (usage 9001xx), 2 armour (9002xx), 3 accessory (9003xx)
-				if (equip == null || EqInfoType(equip) != EqEquipment || EqInt(EqRow("CardData", (int)equip[EqInfo]), EqDUsage) / 100 != 9000 + slot)
+				// the slot takes its own kind: 1 weapon (usage 9001xx), 2 armour (9002xx), 3 accessory (9003xx), 4-9 gem (9004xx)
+				if (equip == null || EqInfoType(equip) != EqEquipment || EqInt(EqRow("CardData", (int)equip[EqInfo]), EqDUsage) / 100 != 9000 + Math.Min(slot, 4))
 					return Error(EqLogical, "not equipment for this slot");
 			}
-			string removed = (string)target[EqSlot + slot - 1];
+			string removed = (string)target[at];
 			JsonArray previous = EqWorn(removed) ? EqCardById(player, removed) : null;
 			if (previous != null)
 				previous[EqOwner] = "0";
@@ -93,10 +95,10 @@ namespace GameServer
 				string owner = (string)equip[EqOwner];
 				JsonArray holder = EqWorn(owner) ? EqCardById(player, owner) : null;
 				if (holder != null)
-					holder[EqSlot + slot - 1] = "0";
+					holder[at] = "0";
 				equip[EqOwner] = target[EqId].DeepClone();
 			}
-			target[EqSlot + slot - 1] = equip != null ? (string)equip[EqId] : "";
+			target[at] = equip != null ? (string)equip[EqId] : "";
 			// no "card": the client moves the equipment itself from the request (MessageHandler._OnEquipCard reads the
 			// slot's old equipment and the equipment's old owner after adding the reply's card)
 			return new JsonObject { ["reward_cards"] = new JsonArray(), ["remove_card_id"] = previous != null ? removed : "" };

@@ -220,8 +220,8 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		OpenEnchant();
 		int sent = World.Requests.Count(r => r == "card/equip_enchant");
 		World.Click("Enchanting(Clone)/EnchantingBtn");
-		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("MsgOkButton") != null), "no box says the item is missing");
-		World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("MsgCancelButton") != null), "no box says the item is missing");
+		World.Click("MsgCancelButton");
 
 		// the item, but 400 silver of the 500
 		Give(EnchantItem, 1);
@@ -302,6 +302,49 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		Assert.Equal(1, Self.CardAlbum[sword].SurpassTimes);
 		World.PageManager.PopPagesTo(0);
 	}
+}
+
+// Job 41 of section 2.D (gems and totems), from the pages' buttons, for a player of its own ("Jeweler"): the team page's
+// heroes open their details (and so the gem window) only in a world where no other page has made their models first.
+public class GemJobsTests : IClassFixture<GemJobsTests.Jeweler>
+{
+	public sealed class Jeweler : IDisposable
+	{
+		public readonly GameWorld Game = GameWorld.Start();
+		public Jeweler() { Game.LoginNewPlayer("Jeweler"); }
+		public void Dispose() { Game.Dispose(); }
+	}
+
+	readonly Jeweler m_Fixture;
+	GameWorld World { get { return m_Fixture.Game; } }
+	PlayerData Self { get { return GameApp.Instance.SelfData; } }
+	GameServer.Player Player { get { return World.Server.PlayerNamed("Jeweler"); } }
+
+	public GemJobsTests(Jeweler fixture)
+	{
+		m_Fixture = fixture;
+		GameApp.Instance.MsgHandler.HandleErrorByCallback = false;
+	}
+
+	// test set-up: the server gives a card, and the client reads its album afresh as it does at login
+	string Give(int infoId, int amount = 1)
+	{
+		string id = World.Server.GrantCard(Player, infoId, amount);
+		foreach (string old in Self.CardAlbum.Keys.ToList())
+			Self.RemoveCard(old);
+		bool done = false;
+		GameApp.Instance.MsgHandler.GetCardAlbum(msg => done = true);
+		Assert.True(World.RunUntil(() => done), "the album did not arrive");
+		return id;
+	}
+
+	void SetSilver(int silver)
+	{
+		Player.Silver = silver;
+		Self.SilverCoin = silver;
+	}
+
+	string Hero { get { return Self.CardAlbum.Values.First(c => c.Info.Type == CardType.General).ID; } }
 
 	// ---- 41: gems (CardData 400101, usage 900400: quality 1, top level 5; Composite to 400102 for 2000 silver; material
 	// 400901, 100 exp; GameSetting GemUpMoney 10 silver an exp, GemScore, ResonanceScore 30 first, GemResonanceMoney) ----
@@ -386,8 +429,8 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		World.PageManager.PopPagesTo(0);
 	}
 
-	// the team page, the hero's name bar (its details), the first seal slot: the hero's gem window
-	void OpenGemWindow(string hero)
+	// the team page, a member's name bar (its details), the first seal slot: that hero's gem window
+	void OpenGemWindow()
 	{
 		if (!(World.TopPage is MainPage))
 		{
@@ -400,22 +443,38 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		Assert.True(World.RunUntil(() => (team = World.TopPage as ContingentPage) != null && team.modelload != null
 			&& team.modelload.NameList.Any(n => n != null && n.activeInHierarchy)), "the team has no name bars");
 		World.RunUntil(() => !Self.IsClickBtn, 2f);
-		int place = Self.CardGroupList[Self.CurrentGroupID].IndexOf(hero);
-		team.modelload.NameList[place].SendMessage("OnClick");
+		team.modelload.NameList.First(n => n != null && n.activeInHierarchy).SendMessage("OnClick");
 		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && UnityEngine.GameObject.Find("SealSlot1") != null), "the details did not show");
 		World.Click("SealSlot1");
-		Assert.True(World.RunUntil(() => World.TopPage is GemPage && UnityEngine.GameObject.Find("GemInfo/UpgradeButton") != null), "the gem window did not show");
+		Assert.True(World.RunUntil(() => World.TopPage is GemPage && UnityEngine.GameObject.Find("GemWindow(Clone)/Content/Sockets/0") != null), "the gem window did not show");
 	}
 
 	[Fact]
-	public void GemRankUpFromTheTreasurePageTakesTheCopyAndSilverRefusedWhenShort()
+	public void GemIntoASocketThenRankUpWithItsCopyRefusedWhenShortOfSilver()
 	{
-		// a gem at its top level on the hero, and an unworn copy
-		string gem = GemOnHero(5);
+		// two unworn gems at their top level, the heroes' first sockets empty
+		string gem = GemOnHero(5, false);
 		string copy = GemOnHero(5, false);
-		string hero = Hero;
+		foreach (System.Text.Json.Nodes.JsonArray c in Player.Cards.Where(x => (int)x[2] / 100000 == 2))
+			c[20] = "";
+		Give(GemMaterial, 0);
 		SetSilver(1000);
-		OpenGemWindow(hero);
+		OpenGemWindow();
+
+		// the empty socket opens the replace page: a gem chosen, then "wear"
+		World.Click("Sockets/0");
+		Assert.True(World.RunUntil(() => World.TopPage is ReplaceWeaponPage), "the replace page did not show");
+		TreasureBtn choice = null;
+		Assert.True(World.RunUntil(() => (choice = UnityEngine.Object.FindObjectsOfType<TreasureBtn>().FirstOrDefault(b => b.m_card != null && b.m_card.ID == gem
+			&& b.transform.parent.name == "Grid")) != null), "the gem is not listed");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		choice.gameObject.SendMessage("OnClick");
+		World.Click("ReplaceWeaponContents(Clone)/LeftViewPoint/MidBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is GemPage && Self.CardAlbum[gem].OwnerID != "" && Self.CardAlbum[gem].OwnerID != "0"), "the gem was not put in");
+		string hero = Self.CardAlbum[gem].OwnerID;
+		Assert.Equal(gem, Self.CardAlbum[hero].TotemList[0]);
+		Assert.Equal(gem, (string)Player.Cards.First(x => (string)x[1] == hero)[20]);
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("GemInfo/UpgradeButton") != null), "the gem window did not show the gem");
 
 		// upgrade: the treasure page, its rank-up tab, the copy chosen
 		World.Click("GemInfo/UpgradeButton");
