@@ -27,6 +27,8 @@ namespace GameServer
 			string tables = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("GAME_SERVER_TABLES");
 
 			Server server = new Server(tables);
+			// GAME_SERVER_FIGHTING_RECORD=1: the setting FightingRecord on (rank battles recorded for replay)
+			server.FightingRecord = Environment.GetEnvironmentVariable("GAME_SERVER_FIGHTING_RECORD") == "1";
 			HttpListener listener = Listen(port);
 			Console.WriteLine("game server stand-in on http://127.0.0.1:" + port + "/" + (server.HasTables ? " (tables: " + tables + ")" : ""));
 			Console.CancelKeyPress += (s, e) => listener.Stop();
@@ -304,6 +306,7 @@ namespace GameServer
 						return Error(SessionError, "no session");
 					if (player == null)
 						return new JsonObject { ["exists"] = false, ["param"] = session.AccountId };
+					player.LoginTime = Now();
 					return new JsonObject { ["exists"] = true, ["param"] = PlayerJson(player), ["guild"] = new JsonArray(), ["member"] = MemberJson(player) };
 			}
 
@@ -353,7 +356,7 @@ namespace GameServer
 				case "player/getSettings":
 					// WakeupLimit: star limit, quality and level a wake-up needs (values chosen); CrossServerPvp: the
 					// cross-server PvP button is offered (from level 41)
-					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "", ["WakeupLimit"] = new JsonArray(6, 0, 1), ["CrossServerPvp"] = true });
+					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "", ["WakeupLimit"] = new JsonArray(6, 0, 1), ["CrossServerPvp"] = true, ["FightingRecord"] = FightingRecord });
 				case "player/get_payoff":
 					return new JsonObject { ["result"] = false, ["msg"] = "nothing to claim" };
 				case "player/getOpenVersion":
@@ -518,7 +521,9 @@ namespace GameServer
 			}
 			Player p = new Player
 			{
-				Id = m_NextPlayerId++, AccountId = session.AccountId, ServerId = session.ServerId, Name = name,
+				// the player's id is its account's: the client keys its saved course step by the login's account id and
+				// reads it back by the player's
+				Id = session.AccountId, AccountId = session.AccountId, ServerId = session.ServerId, Name = name,
 				Type = (int)Long(data, "type"), Stamina = StartStamina, StaminaTime = Now(),
 			};
 			for (int i = 0; i < GroupCount; i++)
@@ -607,6 +612,7 @@ namespace GameServer
 			AddShopAttrs(p, attr);
 			AddRewardAttrs(p, attr);
 			AddLevelAttrs(p, attr);
+			AddLessonAttrs(p, attr);
 			return new JsonObject
 			{
 				["account"] = p.Id, ["name"] = HexUtf8(p.Name), ["level"] = p.Level, ["exp"] = p.Exp,

@@ -13,6 +13,8 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		public readonly GameWorld Game;
 		public World()
 		{
+			// the app store sets up once an app start (the table loading's end): this world's start is a new one
+			AppStoreManager.Instance.Initialized = false;
 			Game = GameWorld.Start();
 			Game.LoginNewPlayer("Shopper");
 		}
@@ -97,20 +99,26 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 
 	// ---- job 43: gold through the app store ----
 
-	// The top bar's gold button opens the gold store; it reads the server's products, but the Google billing
-	// stand-in never sets up, so the store reports that it cannot reach billing, sells nothing and leaves.
+	// The top bar's gold button opens the gold store with the server's products (store/itemlist), listed through
+	// the Google billing stand-in; a product pressed is not paid there: the store says so and grants nothing.
 	[Fact]
-	public void GoldStoreWithoutBillingSellsNothing()
+	public void GoldStoreListsProductsAndAPurchaseStaysUnpaid()
 	{
 		GiveGold(10);
 		Home();
 		int verified = w.Requests.Count(r => r == "store/verify" || r == "store/verifyFeedback");
 		w.Click("GoldBuy");
-		Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("MsgOkButton") != null), "the gold store did not answer");
+		Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("GoldItem_2/BuyBtn") != null), "the gold store did not list its products");
 		Assert.Contains("store/itemlist", w.Requests);
-		Assert.Equal(CommonData.Instance.TranslatedString(5000075), GameObject.Find("UIMessageBox(Clone)").GetComponent<UIMessageBox>().infomationLabel.GetComponent<UILabel>().text);
+		Assert.Null(GameObject.Find("MsgOkButton"));
+		Assert.Equal("gold_980", GameObject.Find("GoldItem_0").GetComponent<StoreCoinSelectItem>().ProductInfo.ID);
+		Assert.Equal("gold_60", GameObject.Find("GoldItem_2").GetComponent<StoreCoinSelectItem>().ProductInfo.ID);
+
+		w.Click("GoldItem_2/BuyBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "the store did not answer the purchase");
+		Assert.Equal(CommonData.Instance.TranslatedString(5000615), GameObject.Find("UIMessageBox(Clone)").GetComponent<UIMessageBox>().infomationLabel.GetComponent<UILabel>().text);
 		w.Click("MsgOkButton");
-		Assert.True(w.RunUntil(() => !(w.TopPage is StoreCoinSelectPage)), "the store did not close");
+		w.RunFor(0.3f);
 		Assert.Equal(verified, w.Requests.Count(r => r == "store/verify" || r == "store/verifyFeedback"));
 		Assert.Equal(10, Me.Gold);
 		Assert.Equal(10, Self.GoldCoin);
@@ -361,6 +369,149 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		finally
 		{
 			w.Server.Roulette = null;
+		}
+	}
+
+	// ---- job 49: the PvP currency shops (Table/PVPShop: ladder rows 6101, 6102 sell cards 200201, 200202 for 30 and 80
+	// ladder points) ----
+
+	[Fact]
+	public void LadderShopOpensFromTheLadderSellsForPointsAndRefusesWhenShort()
+	{
+		Me.PvpPoint = 100;
+		Self.pvpPoint[1] = 100;
+		int cards = Self.CardAlbum.Count;
+		Home();
+		w.Click("OnFightingPage");
+		Assert.True(w.RunUntil(() => GameObject.Find("FightingPagePanelContents") != null
+			&& GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>().Length > 0), "the PvP hub did not show its modes");
+		Assert.True(w.RunUntil(() => !Self.IsClickBtn, 5f));
+		GameObject.Find("FightingPagePanelContents").GetComponentsInChildren<PvpButton>()[0].gameObject.SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => w.TopPage is PvpRankBattlePage && UnityEngine.Object.FindObjectsOfType<PvpItems>().Length == 4), "the ladder did not show");
+
+		// the ladder's shop button: the day's stock of its group (1, from login) with the player's points
+		w.Click("Redeem");
+		Assert.True(w.RunUntil(() => w.TopPage is PvpStorePage && GameObject.Find("pvpItem_1/BuyBtn") != null), "the ladder shop did not list its goods");
+		Assert.Equal("30", GameObject.Find("pvpItem_0/Price").GetComponent<UILabel>().text);
+		Assert.Equal("80", GameObject.Find("pvpItem_1/Price").GetComponent<UILabel>().text);
+		Assert.Equal("100", GameObject.Find("PvpStoreTop(Clone)/Integration/Value").GetComponent<UILabel>().text);
+
+		// 30 points for the first card
+		w.Click("pvpItem_0/BuyBtn");
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => Self.CardAlbum.Count == cards + 1), "the card did not come");
+		Assert.Equal(70, Me.PvpPoint);
+		Assert.True(w.RunUntil(() => GameObject.Find("PvpStoreTop(Clone)/Integration/Value").GetComponent<UILabel>().text == "70"));
+		Assert.Contains(Self.CardAlbum.Values, c => c.InfoID == 200201);
+
+		// 70 points are short of the 80 the second costs: the page says so and sends nothing (the rows, refreshed after a
+		// purchase, are named as the peddler's)
+		int sent = Count("pvp/buy");
+		w.Click("peddlerItem_1/BuyBtn");
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text == MainUIGeneral.FormatString(5000274))), "no refusal shown");
+		w.RunFor(0.3f);
+		Assert.Equal(sent, Count("pvp/buy"));
+		Assert.Equal(70, Me.PvpPoint);
+		Home();
+	}
+
+	// ---- job 52: promo codes (the server knows the codes a test adds: WELCOME sends 100 gold by mail) ----
+
+	// the settings' information tab, then its promo code button
+	PromoCodeRedeemedPage OpenPromoCodePage()
+	{
+		Home();
+		w.Click("OnSystemPageNew");
+		Assert.True(w.RunUntil(() => GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount == 4, 5f), "the settings did not show");
+		EngineLoop.RunFrames(2);
+		GameObject.Find("AllBtns").transform.GetChild(2).gameObject.SendMessage("OnClick");
+		w.Click("PromoCodeBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is PromoCodeRedeemedPage && GameObject.Find("PromoCodeOkBtn") != null), "the promo code page did not show");
+		return (PromoCodeRedeemedPage)w.TopPage;
+	}
+
+	// the message box showing that text, with its OK button pressed
+	void Answered(int textId)
+	{
+		Assert.True(w.RunUntil(() => GameObject.Find("UIMessageBox(Clone)") != null
+			&& GameObject.Find("UIMessageBox(Clone)").GetComponent<UIMessageBox>().infomationLabel.GetComponent<UILabel>().text == CommonData.Instance.TranslatedString(textId)), "no answer " + textId);
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => GameObject.Find("UIMessageBox(Clone)") == null));
+		// the page's OK button takes taps again once its double-tap guard (0.3 s) is over
+		Assert.True(w.RunUntil(() => GameObject.Find("PromoCodeOkBtn").GetComponent<BoxCollider>().enabled));
+	}
+
+	[Fact]
+	public void PromoCodeRedeemsOnceAndRefusesAnEmptyCode()
+	{
+		w.Server.PromoCodes["WELCOME"] = 100;
+		int mails = Me.Mails.Count;
+		OpenPromoCodePage();
+
+		// no code typed: refused on the page, nothing sent
+		w.Click("PromoCodeOkBtn");
+		Answered(5005009);
+		Assert.DoesNotContain("promo/redeemReward", w.Requests);
+
+		// a known code: redeemed, its gold comes by mail
+		GameObject.Find("PromoCodeInput").GetComponent<UIInput>().value = "WELCOME";
+		w.Click("PromoCodeOkBtn");
+		Answered(5005004);
+		Assert.Equal(mails + 1, Me.Mails.Count);
+
+		// the same code again: already redeemed, no second mail
+		w.Click("PromoCodeOkBtn");
+		Answered(5005009);
+		Assert.Equal(mails + 1, Me.Mails.Count);
+		Home();
+	}
+
+	// ---- job 46: VIP levels and their gift packs (Table/VIP: level n's pack 100 + n for 100 n gold) ----
+
+	// the VIP privileges tab's page of a level: its pack's price shown, the page at rest
+	bool VipPageShows(int price)
+	{
+		GameObject label = GameObject.Find("VIPInfoPref(Clone)/Price");
+		return label != null && label.GetComponent<UILabel>().text == price.ToString() && label.transform.parent.localPosition == Vector3.zero;
+	}
+
+	[Fact]
+	public void VipButtonShowsTheLevelsAndRefusesAPackAboveTheLevelOrShortOfGold()
+	{
+		GiveGold(50);
+		Self.accumulatedGold = 1000;
+		try
+		{
+			// the top bar's VIP button: the gold store on its VIP tab, at the player's level (2)
+			Home();
+			w.Click("VIP");
+			Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("VIPPrivilege") != null && VipPageShows(200)), "the VIP tab did not show level 2");
+
+			// the next level's pack is above the player's level: refused
+			w.Click("VIPPrivilege/Right_Btn");
+			Assert.True(w.RunUntil(() => VipPageShows(300)), "level 3 did not show");
+			w.Click("VIPInfoPref(Clone)/InfoBtn");
+			Assert.True(w.RunUntil(() => GameObject.Find("BagList(Clone)/Bag/Info") != null), "the pack did not open");
+			Assert.Equal(CommonData.Instance.TranslatedString(8000018) + "x40\n" + CommonData.Instance.TranslatedString(8000017) + "x20000\n", GameObject.Find("BagList(Clone)/Bag/Info").GetComponent<UILabel>().text);
+			w.Click("BagOkBtn");
+			Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text == MainUIGeneral.FormatString(8000016))), "no refusal for the VIP level");
+			w.Click("BagBackBtn");
+			Assert.True(w.RunUntil(() => GameObject.Find("BagList(Clone)") == null));
+
+			// the player's own level's pack costs 200 gold, more than the 50 held: refused, offering the gold store
+			w.Click("VIPPrivilege/Left_Btn");
+			Assert.True(w.RunUntil(() => VipPageShows(200)), "level 2 did not show again");
+			w.Click("VIPInfoPref(Clone)/InfoBtn");
+			w.Click("BagOkBtn");
+			Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text == MainUIGeneral.FormatString(5000624))), "no refusal for the gold");
+			Assert.Equal(50, Self.GoldCoin);
+			Assert.Equal(50, Me.Gold);
+		}
+		finally
+		{
+			Self.accumulatedGold = 0;
+			Home();
 		}
 	}
 }
