@@ -1,5 +1,5 @@
-// Jobs of section 2.D (equipment: wear, enhance, enchant, refine, surpass; gems and totems), from the pages' buttons,
-// for one logged-in player ("Forge").
+// Jobs of section 2.D (equipment: wear, enhance, enchant, refine, surpass), from the pages' buttons, for one
+// logged-in player ("Forge"); the gems (job 41) are in GemJobsTests below.
 using System;
 using System.Collections.Generic;
 using System.Linq;
