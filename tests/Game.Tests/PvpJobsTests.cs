@@ -6,19 +6,50 @@ using Game;
 using UnityEngine;
 using Xunit;
 
-public sealed class PvpJobsWorld : IDisposable
+// A world with one new player, shared by a class's tests (IClassFixture).
+public abstract class PvpWorld : IDisposable
 {
 	public readonly GameWorld World;
+	readonly string m_Name;
 
-	public PvpJobsWorld()
+	protected PvpWorld(string name)
 	{
+		m_Name = name;
 		World = GameWorld.Start();
-		World.LoginNewPlayer("pvptester");
+		World.LoginNewPlayer(name);
 	}
+
+	public GameServer.Player Me { get { return World.Server.PlayerNamed(m_Name); } }
 
 	public void Dispose()
 	{
 		World.Dispose();
+	}
+}
+
+public sealed class PvpJobsWorld : PvpWorld
+{
+	public PvpJobsWorld() : base("pvptester") { }
+}
+
+// A world of the test's own, with one new player, for a test that leaves for a battle: the next world begins without
+// what the battle leaves in the game's statics.
+public abstract class PvpBattleWorldTests : IDisposable
+{
+	protected readonly GameWorld m_World;
+
+	protected PvpBattleWorldTests(string name, Action<GameWorld> beforeLogin = null)
+	{
+		m_World = GameWorld.Start();
+		if (beforeLogin != null)
+			beforeLogin(m_World);
+		m_World.LoginNewPlayer(name);
+	}
+
+	public virtual void Dispose()
+	{
+		m_World.Dispose();
+		PvpBattleEntryTests.ForgetBattle();
 	}
 }
 
@@ -217,21 +248,9 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 }
 
 // Challenges leave for the battle scene, so they have a world of their own.
-public sealed class PvpBattleEntryTests : IDisposable
+public sealed class PvpBattleEntryTests : PvpBattleWorldTests
 {
-	readonly GameWorld m_World;
-
-	public PvpBattleEntryTests()
-	{
-		m_World = GameWorld.Start();
-		m_World.LoginNewPlayer("pvpfighter");
-	}
-
-	public void Dispose()
-	{
-		m_World.Dispose();
-		ForgetBattle();
-	}
+	public PvpBattleEntryTests() : base("pvpfighter") { }
 
 	// What a PvP battle leaves in the game's statics (the battle under way, a duel's flags, the scenes' shared data):
 	// the next app start (the next world) begins without them.

@@ -7,22 +7,9 @@ using Game.FightingRecord;
 using UnityEngine;
 using Xunit;
 
-public sealed class PvpModesWorld : IDisposable
+public sealed class PvpModesWorld : PvpWorld
 {
-	public readonly GameWorld World;
-
-	public PvpModesWorld()
-	{
-		World = GameWorld.Start();
-		World.LoginNewPlayer("pvpmodes");
-	}
-
-	public GameServer.Player Me { get { return World.Server.PlayerNamed("pvpmodes"); } }
-
-	public void Dispose()
-	{
-		World.Dispose();
-	}
+	public PvpModesWorld() : base("pvpmodes") { }
 }
 
 public sealed class PvpModesJobsTests : IClassFixture<PvpModesWorld>
@@ -119,21 +106,9 @@ public sealed class PvpModesJobsTests : IClassFixture<PvpModesWorld>
 }
 
 // A friend's duel (job 68) leaves for the battle, so it has a world of its own.
-public sealed class PvpFriendDuelTests : IDisposable
+public sealed class PvpFriendDuelTests : PvpBattleWorldTests
 {
-	readonly GameWorld m_World;
-
-	public PvpFriendDuelTests()
-	{
-		m_World = GameWorld.Start();
-		m_World.LoginNewPlayer("dueller");
-	}
-
-	public void Dispose()
-	{
-		m_World.Dispose();
-		PvpBattleEntryTests.ForgetBattle();
-	}
+	public PvpFriendDuelTests() : base("dueller") { }
 
 	// The inviter's side: the hub's duel mode opens the friends page on its duel tab; a friend online is invited, and
 	// once he accepts the game is hosted on this machine and the battle starts.
@@ -162,22 +137,14 @@ public sealed class PvpFriendDuelTests : IDisposable
 
 // Job 62's replays: with the server's setting FightingRecord on, a ladder fight is recorded as it is fought and goes up
 // with its result (LZMA + Base64); the ladder's record list plays it back in the battle scene.
-public sealed class PvpReplayTests : IDisposable
+public sealed class PvpReplayTests : PvpBattleWorldTests
 {
-	readonly GameWorld m_World;
+	public PvpReplayTests() : base("pvprecorder", w => w.Server.FightingRecord = true) { }
 
-	public PvpReplayTests()
+	public override void Dispose()
 	{
-		m_World = GameWorld.Start();
-		m_World.Server.FightingRecord = true;
-		m_World.LoginNewPlayer("pvprecorder");
-	}
-
-	public void Dispose()
-	{
-		m_World.Dispose();
 		FightingRecordController.Instance.ResetModeState();
-		PvpBattleEntryTests.ForgetBattle();
+		base.Dispose();
 	}
 
 	[Fact]

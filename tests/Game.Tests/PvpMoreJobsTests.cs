@@ -8,22 +8,9 @@ using Game;
 using UnityEngine;
 using Xunit;
 
-public sealed class PvpMoreWorld : IDisposable
+public sealed class PvpMoreWorld : PvpWorld
 {
-	public readonly GameWorld World;
-
-	public PvpMoreWorld()
-	{
-		World = GameWorld.Start();
-		World.LoginNewPlayer("pvpmore");
-	}
-
-	public GameServer.Player Me { get { return World.Server.PlayerNamed("pvpmore"); } }
-
-	public void Dispose()
-	{
-		World.Dispose();
-	}
+	public PvpMoreWorld() : base("pvpmore") { }
 }
 
 public sealed class PvpMoreJobsTests : IClassFixture<PvpMoreWorld>
@@ -62,21 +49,9 @@ public sealed class PvpMoreJobsTests : IClassFixture<PvpMoreWorld>
 	}
 }
 
-public sealed class PvpBountyFightTests : IDisposable
+public sealed class PvpBountyFightTests : PvpBattleWorldTests
 {
-	readonly GameWorld m_World;
-
-	public PvpBountyFightTests()
-	{
-		m_World = GameWorld.Start();
-		m_World.LoginNewPlayer("bountyfighter");
-	}
-
-	public void Dispose()
-	{
-		m_World.Dispose();
-		PvpBattleEntryTests.ForgetBattle();
-	}
+	public PvpBountyFightTests() : base("bountyfighter") { }
 
 	// The bounty challenge from the hub, open at level 20: its stages listed; a stage's fight refused while the
 	// bounty team (group 7) is not set.
@@ -136,21 +111,9 @@ public sealed class PvpBountyFightTests : IDisposable
 }
 
 // Real-time ranked PvP (job 66) leaves for its own scene and then the battle, so it has a world of its own.
-public sealed class PvpRealTimeTests : IDisposable
+public sealed class PvpRealTimeTests : PvpBattleWorldTests
 {
-	readonly GameWorld m_World;
-
-	public PvpRealTimeTests()
-	{
-		m_World = GameWorld.Start();
-		m_World.LoginNewPlayer("realtimer");
-	}
-
-	public void Dispose()
-	{
-		m_World.Dispose();
-		PvpBattleEntryTests.ForgetBattle();
-	}
+	public PvpRealTimeTests() : base("realtimer") { }
 
 	// From the hub: the season page, then the search; no one answers on the network, so the server's opponent
 	// comes as the code's fallback; the roles are picked (auto, OK) round by round up to the battle, whose end
@@ -185,21 +148,9 @@ public sealed class PvpRealTimeTests : IDisposable
 }
 
 // Cross-server PvP (job 67) from the home screen's button, offered from level 41.
-public sealed class PvpCrossServerTests : IDisposable
+public sealed class PvpCrossServerTests : PvpBattleWorldTests
 {
-	readonly GameWorld m_World;
-
-	public PvpCrossServerTests()
-	{
-		m_World = GameWorld.Start();
-		m_World.LoginNewPlayer("crosser");
-	}
-
-	public void Dispose()
-	{
-		m_World.Dispose();
-		PvpBattleEntryTests.ForgetBattle();
-	}
+	public PvpCrossServerTests() : base("crosser") { }
 
 	// The season's page with the player's standing; a battle is refused while the two squads (six cards) are not full.
 	[Fact]
@@ -266,22 +217,16 @@ public sealed class PvpCrossServerTests : IDisposable
 
 // Job 65, escort, from the hub's mode 5: the player's cart sent out through the cart choice, its guards and its team
 // (refused while the team has no lead), then a cart of the road attacked.
-public sealed class PvpEscortTests : IDisposable
+public sealed class PvpEscortTests : PvpBattleWorldTests
 {
-	readonly GameWorld m_World;
 	readonly System.Reflection.FieldInfo m_ApplyPeriod = typeof(GameSettings).GetField("carApplyPeriod", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
-	public PvpEscortTests()
-	{
-		m_World = GameWorld.Start();
-		m_World.LoginNewPlayer("escorter");
-	}
+	public PvpEscortTests() : base("escorter") { }
 
-	public void Dispose()
+	public override void Dispose()
 	{
 		m_ApplyPeriod.SetValue(GameSettings.Instance, null);
-		m_World.Dispose();
-		PvpBattleEntryTests.ForgetBattle();
+		base.Dispose();
 	}
 
 	void PressWhenOn(string name)
