@@ -306,6 +306,7 @@ namespace GameServer
 						return Error(SessionError, "no session");
 					if (player == null)
 						return new JsonObject { ["exists"] = false, ["param"] = session.AccountId };
+					player.LoginTime = Now();
 					return new JsonObject { ["exists"] = true, ["param"] = PlayerJson(player), ["guild"] = new JsonArray(), ["member"] = MemberJson(player) };
 			}
 
@@ -520,7 +521,9 @@ namespace GameServer
 			}
 			Player p = new Player
 			{
-				Id = m_NextPlayerId++, AccountId = session.AccountId, ServerId = session.ServerId, Name = name,
+				// the player's id is its account's: the client keys its saved course step by the login's account id and
+				// reads it back by the player's
+				Id = session.AccountId, AccountId = session.AccountId, ServerId = session.ServerId, Name = name,
 				Type = (int)Long(data, "type"), Stamina = StartStamina, StaminaTime = Now(),
 			};
 			for (int i = 0; i < GroupCount; i++)
@@ -609,6 +612,7 @@ namespace GameServer
 			AddShopAttrs(p, attr);
 			AddRewardAttrs(p, attr);
 			AddLevelAttrs(p, attr);
+			AddLessonAttrs(p, attr);
 			return new JsonObject
 			{
 				["account"] = p.Id, ["name"] = HexUtf8(p.Name), ["level"] = p.Level, ["exp"] = p.Exp,

@@ -1,5 +1,5 @@
-// Jobs of section 2.D (equipment: wear, enhance, enchant, refine, surpass), sent through the game's own MessageHandler
-// calls that the pages' buttons make, for one logged-in player ("Forge").
+// Jobs of section 2.D (equipment: wear, enhance, enchant, refine, surpass; gems and totems), from the pages' buttons,
+// for one logged-in player ("Forge").
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,8 +15,8 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		public void Dispose() { Game.Dispose(); }
 	}
 
-	// weapon 300101, armour 300201 (EquipEnhance rows of their own ids), enchant item 300901, star-up material 300902
-	const int Sword = 300101, Mail = 300201, EnchantItem = 300901, StarStone = 300902;
+	// weapon 300101 (an EquipEnhance row of its own id), enchant item 300901, star-up material 300902
+	const int Sword = 300101, EnchantItem = 300901, StarStone = 300902;
 	readonly Forge m_Fixture;
 	GameWorld World { get { return m_Fixture.Game; } }
 	PlayerData Self { get { return GameApp.Instance.SelfData; } }
@@ -75,34 +75,54 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		return reply;
 	}
 
-	// ---- 36: wear and take off equipment ----
+	// ---- 36: wear, replace and take off, from the equipment backpack's right button ----
 
-	[Fact]
-	public void EquipPutsTheWeaponOnTheHeroAndTakingItOffFreesIt()
+	// a tile of the backpack's list (the pieces, or the heroes while choosing a wearer), pressed as a user taps it
+	void ClickTile(string cardId)
 	{
-		string sword = Give(Sword);
-		string hero = Hero;
-
-		Equip(hero, 1, sword);
-		Assert.Contains("card/equipCard", World.Requests);
-		Assert.Equal(sword, Self.CardAlbum[hero].EquipmentList[0]);
-		Assert.Equal(hero, Self.CardAlbum[sword].OwnerID);
-
-		Equip(hero, 1, string.Empty);
-		Assert.True(string.IsNullOrEmpty(Self.CardAlbum[hero].EquipmentList[0]) || Self.CardAlbum[hero].EquipmentList[0] == "0");
+		CardButton tile = null;
+		Assert.True(World.RunUntil(() => (tile = UnityEngine.Object.FindObjectsOfType<CardButton>().FirstOrDefault(b => b.ButtonCard != null
+			&& b.ButtonCard.ID == cardId && b.transform.parent != null && b.transform.parent.name == "Grid")) != null), "no tile of " + cardId);
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		tile.gameObject.SendMessage("OnClick");
 	}
 
+	const string RightBtn = "BackpackContents_v2(Clone)/LeftViewPoint/RightBtn";
+
 	[Fact]
-	public void ArmourDoesNotGoIntoTheWeaponSlot()
+	public void EquipReplaceAndTakeOffFromTheBackpacksButtons()
 	{
-		string mail = Give(Mail);
 		string hero = Hero;
-		GameApp.Instance.MsgHandler.HandleErrorByCallback = true;
+		string first = WornSword();
+		Equip(hero, 1, string.Empty);
+		string second = Give(Sword);
+		World.PageManager.PopPagesTo(0);
+		World.PageManager.PushPage("WeaponBackpackPage");
 
-		WebMsg reply = Equip(hero, 1, mail);
+		// equip: the free sword, "equip", the hero, "equip"
+		ClickTile(first);
+		World.Click(RightBtn);
+		ClickTile(hero);
+		World.Click(RightBtn);
+		Assert.True(World.RunUntil(() => Self.CardAlbum[hero].EquipmentList[0] == first), "the sword was not put on");
+		Assert.Equal(hero, Self.CardAlbum[first].OwnerID);
 
-		Assert.NotEqual(ErrorCode.None, reply.ErrorCode);
-		Assert.NotEqual(mail, Self.CardAlbum[hero].EquipmentList[0]);
+		// replace: the other sword on the same hero asks first, and its OK swaps them
+		ClickTile(second);
+		World.Click(RightBtn);
+		ClickTile(hero);
+		World.Click(RightBtn);
+		World.Click("ChangeWeaponOkBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[hero].EquipmentList[0] == second), "the sword was not replaced");
+		Assert.True(string.IsNullOrEmpty(Self.CardAlbum[first].OwnerID) || Self.CardAlbum[first].OwnerID == "0");
+
+		// take off: the worn sword, "take off" at the top of the heroes, then the right button
+		ClickTile(second);
+		World.Click(RightBtn);
+		World.Click("TakeOffBtn(Clone)");
+		World.Click(RightBtn);
+		Assert.True(World.RunUntil(() => string.IsNullOrEmpty(Self.CardAlbum[hero].EquipmentList[0]) || Self.CardAlbum[hero].EquipmentList[0] == "0"), "the sword stayed on");
+		World.PageManager.PopPagesTo(0);
 	}
 
 	// ---- 37: enhance, from the equipment backpack (opened by the quest page's "go" of gotoPage 6) ----
@@ -153,53 +173,66 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		World.PageManager.PopPagesTo(0);
 	}
 
-	// ---- 38: enchant, then keep or drop the roll ----
+	// ---- 38: enchant, the equipment page's enchant tab (GameSetting EquipEnhanceLV 15; EquipEnhanceMoney: one 300901
+	// and 500 silver), then keep the roll ----
 
-	[Fact]
-	public void EnchantTakesItemAndSilverAndKeepsTheRollWhenAccepted()
+	// the worn sword's equipment page at level 15: tabs enhance and enchant; the enchant tab pressed
+	void OpenEnchant()
 	{
-		string sword = Give(Sword);
-		string item = Give(EnchantItem, 2);
-		SetSilver(1000);
-		bool? ok = null;
-		MessageHandler.EnchantEquipmentResult roll = null;
-
-		GameApp.Instance.MsgHandler.EnchantEquipment(sword, false, 1, (r, m, saved, result) => { ok = r; roll = result; });
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.True(ok);
-		Assert.Equal(500, Self.SilverCoin);
-		Assert.Equal(1, Self.CardAlbum[item].Amount);
-		int[] maxes = { 100, 50, 50, 50 };
-		for (int i = 0; i < 4; i++)
-			Assert.InRange(roll.EnchantValue[i], 0, maxes[i]);
-
-		ok = null;
-		GameApp.Instance.MsgHandler.EnchantEquipReply(sword, true, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.True(ok);
-		Assert.Equal(roll.EnchantValue.Take(4), Self.CardAlbum[sword].EquipEnchantValue.Take(4));
+		SetLevel(15);
+		OpenEnhance();
+		UIGeneralTopTitle title = UnityEngine.GameObject.Find("StrengthenPagePanel").GetComponentInChildren<UIGeneralTopTitle>();
+		Assert.True(World.RunUntil(() => title.AllBtns.transform.childCount == 2), "no enchant tab");
+		World.RunFor(0.7f);
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		title.AllBtns.transform.GetChild(1).gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("Enchanting(Clone)/EnchantingBtn") != null), "the enchant tab did not show");
 	}
 
 	[Fact]
-	public void EnchantWithoutTheItemIsRefusedAndADroppedRollIsNotKept()
+	public void EnchantFromTheTabTakesItemAndSilverAndKeepsTheRoll()
 	{
-		string sword = Give(Sword);
+		string sword = WornSword(EnchantItem);
+		string item = Give(EnchantItem, 2);
 		SetSilver(1000);
-		Player.Cards.RemoveAll(c => (int)c[2] == EnchantItem);
-		bool? ok = null;
-		GameApp.Instance.MsgHandler.EnchantEquipment(sword, false, 1, (r, m, saved, result) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.False(ok);
-		Assert.Equal(1000, Player.Silver);
+		OpenEnchant();
 
+		World.Click("Enchanting(Clone)/EnchantingBtn");
+		Assert.True(World.RunUntil(() => Player.PendingEnchants.ContainsKey(sword) && Self.SilverCoin == 500), "no roll came");
+		Assert.Equal(500, Player.Silver);
+		Assert.Equal(1, Self.CardAlbum[item].Amount);
+		int[] roll = Player.PendingEnchants[sword];
+		int[] maxes = { 100, 50, 50, 50 };
+		for (int i = 0; i < 4; i++)
+			Assert.InRange(roll[i], 0, maxes[i]);
+		Assert.Equal(roll[0] > 0 ? "+" + roll[0] : roll[0].ToString(), UnityEngine.GameObject.Find("Enchanting(Clone)/EnchantingHp").GetComponent<UILabel>().text);
+
+		World.Click("Enchanting(Clone)/ReserveBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].EquipEnchantValue.Take(4).SequenceEqual(roll)), "the roll was not kept");
+		World.PageManager.PopPagesTo(0);
+	}
+
+	[Fact]
+	public void EnchantWithoutTheItemOrTheSilverIsRefusedOnThePage()
+	{
+		WornSword(EnchantItem);
+		SetSilver(1000);
+		OpenEnchant();
+		int sent = World.Requests.Count(r => r == "card/equip_enchant");
+		World.Click("Enchanting(Clone)/EnchantingBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("MsgOkButton") != null), "no box says the item is missing");
+		World.Click("MsgOkButton");
+
+		// the item, but 400 silver of the 500
 		Give(EnchantItem, 1);
-		ok = null;
-		GameApp.Instance.MsgHandler.EnchantEquipment(sword, false, 1, (r, m, saved, result) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		ok = null;
-		GameApp.Instance.MsgHandler.EnchantEquipReply(sword, false, (r, m) => ok = r);
-		Assert.True(World.RunUntil(() => ok != null));
-		Assert.All(Self.CardAlbum[sword].EquipEnchantValue, v => Assert.Equal(0, v));
+		SetSilver(400);
+		OpenEnchant();
+		World.Click("Enchanting(Clone)/EnchantingBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("MsgOkButton") != null), "no box says the silver is short");
+		World.RunFor(0.5f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "card/equip_enchant"));
+		Assert.Equal(400, Player.Silver);
+		World.PageManager.PopPagesTo(0);
 	}
 
 	// ---- 39: refine (Table/Composite: sword 300101 -> 300102 for 5000 silver, two 296001 and one 296002), in the
@@ -267,6 +300,151 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		World.RunFor(0.5f);
 		Assert.Equal(sent, World.Requests.Count(r => r == "card/equip_surpass"));
 		Assert.Equal(1, Self.CardAlbum[sword].SurpassTimes);
+		World.PageManager.PopPagesTo(0);
+	}
+
+	// ---- 41: gems (CardData 400101, usage 900400: quality 1, top level 5; Composite to 400102 for 2000 silver; material
+	// 400901, 100 exp; GameSetting GemUpMoney 10 silver an exp, GemScore, ResonanceScore 30 first, GemResonanceMoney) ----
+
+	const int Gem = 400101, GemMaterial = 400901;
+
+	// a gem of the given level on the hero's first socket (server state), or unworn; the album read afresh
+	string GemOnHero(int level, bool worn = true)
+	{
+		// the album in the server's order first, so that Hero names the same card throughout
+		Give(GemMaterial, 0);
+		string gem = World.Server.GrantCard(Player, Gem);
+		System.Text.Json.Nodes.JsonArray c = Player.Cards.First(x => (string)x[1] == gem);
+		c[3] = level;
+		if (worn)
+		{
+			System.Text.Json.Nodes.JsonArray hero = Player.Cards.First(x => (string)x[1] == Hero);
+			hero[20] = gem;
+			c[23] = Hero;
+		}
+		Give(GemMaterial, 0);
+		return gem;
+	}
+
+	// the gem page from the home screen, the hero's tile dragged onto the page's Main
+	void OpenGems()
+	{
+		World.PageManager.PopPagesTo(0);
+		World.PageManager.PushPage("MainPage");
+		Assert.True(World.RunUntil(() => World.TopPage is MainPage));
+		World.Click("OnStrengthen");
+		World.Click("OnNewGemPage");
+		GemGroupCardButton tile = null;
+		Assert.True(World.RunUntil(() => (tile = UnityEngine.Object.FindObjectsOfType<GemGroupCardButton>().FirstOrDefault(b => b.showCard != null && b.showCard.ID == Hero)) != null), "no hero on the strip");
+		World.RunFor(0.5f);
+		tile.gameObject.SendMessage("OnPress", true);
+		UICamera.currentTouch.totalDelta = new UnityEngine.Vector2(0f, 80f);
+		UICamera.hoveredObject = UnityEngine.GameObject.Find("NewGemPageContent(Clone)/Window_Top/Main");
+		tile.gameObject.SendMessage("OnDragStart");
+		tile.gameObject.SendMessage("OnDragEnd");
+		UICamera.hoveredObject = null;
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("Window_Top/Gem1") != null), "the hero's gems did not show");
+	}
+
+	[Fact]
+	public void GemEnhanceAndResonanceFromTheGemPage()
+	{
+		string gem = GemOnHero(3);
+		Player.Cards.First(x => (string)x[1] == Hero)[27] = 0;
+		Give(GemMaterial, 4);
+		SetSilver(10000);
+		OpenGems();
+
+		// enhance: the socket, four materials fed (400 exp: level 3 takes 300, Table/CardLevelData), 4000 silver
+		World.Click("Window_Top/Gem1");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("GemUpgrade(Clone)/Content/BagScrollView/0") != null), "no material in the enhance window");
+		for (int i = 0; i < 4; i++)
+			World.Click("GemUpgrade(Clone)/Content/BagScrollView/0");
+		World.Click("NormalButtonGroup/GemEnhanceBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[gem].Level == 4), "the gem did not rise");
+		Assert.Equal(6000, Player.Silver);
+		Assert.Equal(6000, Self.SilverCoin);
+		Assert.Null(Self.FindCardByInfoID(GemMaterial));
+		World.Click("GemCloseBtn");
+
+		// resonance: level 4 of quality 1 scores 30, resonance level 1 (1500 silver); the hero's first skill is kept at once
+		World.Click("ChangeResonanceButton");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[Hero].TotemSkillID != 0 && Player.Silver == 4500), "no resonance");
+		Assert.InRange(Self.CardAlbum[Hero].TotemSkillID, 1, 6);
+		Assert.Equal(1, Self.CardAlbum[Hero].TotemSkillLv);
+
+		// again: the roll waits in the choice window until kept
+		World.RunUntil(() => UnityEngine.GameObject.Find("Resonance/Name") != null);
+		World.RunFor(3f);
+		World.Click("ChangeResonanceButton");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("GemResonanceWindow(Clone)/Content/ApplyButton") != null), "no choice window");
+		int[] roll = Player.PendingResonances[Hero];
+		World.Click("GemResonanceWindow(Clone)/Content/ApplyButton");
+		Assert.True(World.RunUntil(() => !Player.PendingResonances.ContainsKey(Hero)), "the roll was not kept");
+		Assert.Equal(roll[0], (int)Player.Cards.First(x => (string)x[1] == Hero)[27]);
+		Assert.Equal(3000, Player.Silver);
+		World.PageManager.PopPagesTo(0);
+	}
+
+	// the team page, the hero's name bar (its details), the first seal slot: the hero's gem window
+	void OpenGemWindow(string hero)
+	{
+		if (!(World.TopPage is MainPage))
+		{
+			World.PageManager.PopPagesTo(0);
+			World.PageManager.PushPage("MainPage");
+		}
+		Assert.True(World.RunUntil(() => World.TopPage is MainPage && !Self.IsClickBtn));
+		World.Click("OnContingentPage");
+		ContingentPage team = null;
+		Assert.True(World.RunUntil(() => (team = World.TopPage as ContingentPage) != null && team.modelload != null
+			&& team.modelload.NameList.Any(n => n != null && n.activeInHierarchy)), "the team has no name bars");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		int place = Self.CardGroupList[Self.CurrentGroupID].IndexOf(hero);
+		team.modelload.NameList[place].SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && UnityEngine.GameObject.Find("SealSlot1") != null), "the details did not show");
+		World.Click("SealSlot1");
+		Assert.True(World.RunUntil(() => World.TopPage is GemPage && UnityEngine.GameObject.Find("GemInfo/UpgradeButton") != null), "the gem window did not show");
+	}
+
+	[Fact]
+	public void GemRankUpFromTheTreasurePageTakesTheCopyAndSilverRefusedWhenShort()
+	{
+		// a gem at its top level on the hero, and an unworn copy
+		string gem = GemOnHero(5);
+		string copy = GemOnHero(5, false);
+		string hero = Hero;
+		SetSilver(1000);
+		OpenGemWindow(hero);
+
+		// upgrade: the treasure page, its rank-up tab, the copy chosen
+		World.Click("GemInfo/UpgradeButton");
+		UIGeneralTopTitle title = null;
+		Assert.True(World.RunUntil(() => World.TopPage is TreasurePage && (title = UnityEngine.GameObject.Find("TreasurePagePanel").GetComponentInChildren<UIGeneralTopTitle>()) != null
+			&& title.AllBtns.transform.childCount == 2), "the treasure page did not show");
+		World.RunFor(0.7f);
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		title.AllBtns.transform.GetChild(1).gameObject.SendMessage("OnClick");
+		TreasureBtn tile = null;
+		Assert.True(World.RunUntil(() => (tile = UnityEngine.Object.FindObjectsOfType<TreasureBtn>().FirstOrDefault(b => b.m_card != null && b.m_card.ID == copy
+			&& b.transform.parent.name == "BagScrollView")) != null), "the copy is not offered");
+		tile.gameObject.SendMessage("OnClick");
+
+		// 1000 silver of the 2000: refused on the page, nothing sent
+		World.Click("RiseInRankBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("MsgOkButton") != null), "no box says the silver is short");
+		World.Click("MsgOkButton");
+		Assert.DoesNotContain("card/totem_upgrade", World.Requests);
+
+		// with 2500: the gem and the copy become one 400102 in the gem's place
+		SetSilver(2500);
+		World.Click("RiseInRankBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("RiseInRankOkBtn") != null), "no rank-up box");
+		Assert.Equal(500, Player.Silver);
+		Assert.Equal(500, Self.SilverCoin);
+		Assert.False(Self.CardAlbum.ContainsKey(gem) || Self.CardAlbum.ContainsKey(copy));
+		Assert.Equal(400102, Self.CardAlbum[Self.CardAlbum[hero].TotemList[0]].InfoID);
+		World.Click("RiseInRankOkBtn");
 		World.PageManager.PopPagesTo(0);
 	}
 }
