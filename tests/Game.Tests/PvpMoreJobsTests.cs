@@ -54,7 +54,7 @@ public sealed class PvpBountyFightTests : PvpBattleWorldTests
 	public PvpBountyFightTests() : base("bountyfighter") { }
 
 	// The bounty challenge from the hub, open at level 20: its stages listed; a stage's fight refused while the
-	// bounty team (group 7) is not set.
+	// bounty team (group 7) is not set; the team set on its page (BCContingentPage), then refused for the stake.
 	[Fact]
 	public void Bounty_opens_from_the_hub_and_refuses_a_stage_without_a_team()
 	{
@@ -64,6 +64,25 @@ public sealed class PvpBountyFightTests : PvpBattleWorldTests
 		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/get_rank_battle_money_surpass_data")), "the bounty data was not asked for");
 		m_World.Click("BountyFightBtn");
 		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIMessageBox>() != null), "no message about the team");
+		Assert.DoesNotContain("pvp/rank_battle_money_select_target", m_World.Requests);
+		m_World.Click("MsgOkButton");
+
+		// the team button: the bounty team page (BCContingentPage), its auto-fill, and back (the team saved)
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn && UnityEngine.Object.FindObjectOfType<UIMessageBox>() == null, 5f), "the message stayed");
+		m_World.Click("EditPvpBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is BCContingentPage && GameObject.Find("AutoBtn") != null), "the bounty team page did not show");
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
+		m_World.Click("AutoBtn");
+		Assert.True(m_World.RunUntil(() => PlayerData.Instance.CardGroupList[Pvp.MoneyGroupId][0] != string.Empty), "the team was not filled");
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
+		m_World.Click("LeftBtn");
+		GameServer.Player me = m_World.Server.PlayerNamed("bountyfighter");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is BountyChallengePage && me.Groups[Pvp.MoneyGroupId][0] != ""), "the team was not saved");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("BountyFightBtn") != null && !PlayerData.Instance.IsClickBtn), "the bounty page did not come back");
+		// the team is set: the stage is refused for its stake now (no bounty coins yet)
+		m_World.Click("BountyFightBtn");
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIMessageBox>() != null
+			&& UnityEngine.Object.FindObjectOfType<UIMessageBox>().infomationLabel.GetComponent<UILabel>().text == CommonData.Instance.TranslatedString(5001713)), "no message about the stake");
 		Assert.DoesNotContain("pvp/rank_battle_money_select_target", m_World.Requests);
 	}
 
