@@ -94,7 +94,7 @@ public abstract class CardSteps : IClassFixture<CardWorld>
 public class CardJobsTests : CardSteps
 {
 	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
-	const int Blade = 200101, BladeRank2 = 200102, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, BladeSoul = 290101, ArcherSoul = 290103;
+	const int Blade = 200101, BladeRank2 = 200102, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, BladeSoul = 290101, ArcherSoul = 290103;
 	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
 	public CardJobsTests(CardWorld fixture) : base(fixture)
 	{
@@ -114,18 +114,40 @@ public class CardJobsTests : CardSteps
 	}
 
 	[Fact]
-	public void LockingACardMarksItOnBothSidesAndKeepsItFromSale()
+	public void ALockedPieceCannotBeRecycledAndLeavingTheBackpackSendsTheLock()
 	{
-		string id = Give(Spear);
-		GameApp.Instance.MsgHandler.LockCard(new List<string> { id }, new List<bool> { true });
-		Assert.True(World.RunUntil(() => Self.CardAlbum[id].Valuable), "the card was not locked");
-		Assert.Contains("card/lockCard", World.Requests);
-
-		long silver = Self.SilverCoin;
-		GameApp.Instance.MsgHandler.SellCard(new List<string> { id }, new List<int> { 1 });
-		World.RunFor(1f);
-		Assert.True(Self.CardAlbum.ContainsKey(id), "a locked card was sold");
-		Assert.Equal(silver, Self.SilverCoin);
+		// the equipment backpack (opened by the quest page's "go", as the equipment jobs open it)
+		string sword = Give(Sword);
+		AtMainPage();
+		World.PageManager.PushPage("WeaponBackpackPage");
+		CardButton piece = null;
+		Assert.True(World.RunUntil(() => (piece = GameObject.Find("WeaponBackpackPagePanel").GetComponentsInChildren<CardButton>().FirstOrDefault(b => b.ButtonCard != null && b.ButtonCard.ID == sword)) != null
+			&& !Self.IsClickBtn), "the sword is not listed");
+		piece.SendMessage("OnClick");
+		World.RunUntil(() => !Self.IsClickBtn, 5f);
+		World.Click("LockBtn");
+		Assert.True(Self.CardAlbum[sword].Valuable);
+		// recycling: the locked piece does not join the sale, nothing is sent
+		int sales = World.Requests.Count(r => r == "card/soldCardWithAmount");
+		Assert.True(World.RunUntil(() => GameObject.Find("BreakBtn").GetComponent<UIButton>().enabled && !Self.IsClickBtn), "the recycle button stayed off");
+		World.Click("BreakBtn");
+		World.RunUntil(() => !Self.IsClickBtn, 5f);
+		piece = GameObject.Find("WeaponBackpackPagePanel").GetComponentsInChildren<CardButton>().First(b => b.ButtonCard != null && b.ButtonCard.ID == sword);
+		piece.SendMessage("OnPress", true);
+		piece.SendMessage("OnPress", false);
+		piece.SendMessage("OnClick");
+		Assert.Equal(0, piece.chooseCount);
+		World.RunUntil(() => !Self.IsClickBtn, 5f);
+		World.Click("OkBtn");
+		World.RunFor(0.5f);
+		Assert.Equal(sales, World.Requests.Count(r => r == "card/soldCardWithAmount"));
+		Assert.True(Self.CardAlbum.ContainsKey(sword));
+		// leaving the backpack sends the lock
+		World.RunUntil(() => !Self.IsClickBtn, 5f);
+		GameObject.Find("Ani_Top").GetComponent<UIGeneralTopTitle>().LeftBtn.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.Requests.Contains("card/lockCard") && World.TopPage is MainPage), "the lock was not sent");
+		ReloadAlbum();
+		Assert.True(Self.CardAlbum[sword].Valuable, "the server did not keep the lock");
 	}
 
 	[Fact]
