@@ -19,6 +19,8 @@ namespace GameServer
 		public long PvpCooldownEnd;
 		public int PvpPoint;
 		public long PvpTarget;
+		// the rank challenge's lock time (when it began), which also names its recording
+		public long PvpLockTime;
 		public int PvpArenaScore;
 		public int PvpArenaDailyRound;
 		public int PvpArenaTotalRound;
@@ -32,6 +34,15 @@ namespace GameServer
 		public int PvpExpeditionPoint;
 		public int PvpEscortRolls;
 		public int PvpEscortCar;
+		// escort: the cart sent out (its guards' counts, team, power, hit points and when it arrives), the cards that
+		// attacked carts today
+		public bool PvpEscortOut;
+		public string[] PvpEscortTeam = new string[0];
+		public int[] PvpEscortGuards = new int[0];
+		public int PvpEscortPower, PvpEscortHp, PvpEscortMaxHp;
+		public long PvpEscortEnd;
+		public List<string> PvpEscortAttackers = new List<string>();
+		public long PvpEscortTarget;
 		// the players worshipped today, and the worship gold received today
 		public HashSet<long> PvpWorshipped = new HashSet<long>();
 		public int PvpWorshipGold;
@@ -59,6 +70,8 @@ namespace GameServer
 		const int PvpMaxRound = 5, PvpExtraRound = 1, PvpCooldownSeconds = 600;
 		const int PvpWinPoint = 20, PvpLosePoint = 5, PvpArenaWinScore = 10;
 		const int PvpCardGroup = 5;
+		// the ladder's battle as the client names it (PvpRankBattle.OneByOneId), the round of a recorded fight's teams
+		const int PvpLadderLevel = 999910;
 		// expedition floors: computer opponents 6101-6118
 		const int PvpFloorCount = 18, PvpFloorFirstId = 6101, PvpFloorSilver = 1000, PvpFloorPoint = 10;
 		const int PvpEscortRollLimit = 3, PvpEscortCarTypes = 4;
@@ -69,6 +82,8 @@ namespace GameServer
 		readonly List<object[]> m_PvpRecords = new List<object[]>();
 		// recorded battles as uploaded (LZMA + Base64 text), by their round key
 		readonly Dictionary<string, string> m_PvpReplays = new Dictionary<string, string>();
+		// the getSettings key FightingRecord: the client records its rank battles and uploads them with the result
+		public bool FightingRecord;
 
 		List<long> PvpLadder(Player p)
 		{
@@ -244,12 +259,51 @@ namespace GameServer
 				involved.Add((long)r[1]);
 			}
 			JsonArray teams = (JsonArray)PvpTeams(involved, player);
-			return Ok(new JsonObject
+			JsonArray sections = new JsonArray(records, teams[0].DeepClone(), teams[1].DeepClone());
+			if (FightingRecord)
 			{
-				["opponents"] = opponents,
-				["records"] = new JsonArray(records, teams[0].DeepClone(), teams[1].DeepClone()),
-				["timeout"] = 60,
-			});
+				// with the recorder on: the recorded fights' teams and their cards (FightingRecordController.ReadFightingTeam)
+				JsonArray recordedTeams = new JsonArray(), recordedCards = new JsonArray();
+				foreach (object[] r in m_PvpRecords.Where(r => (long)r[0] == player.Id && r[7] != null))
+					PvpRecordedTeams((JsonObject)r[7], (JsonArray)r[8], recordedTeams, recordedCards);
+				sections.Add(recordedTeams);
+				sections.Add(recordedCards);
+			}
+			return Ok(new JsonObject { ["opponents"] = opponents, ["records"] = sections, ["timeout"] = 60 });
+		}
+
+		// A recorded fight's team row (the round key, both sides' names, powers and members) and its cards' rows
+		// under the same key; each card row carries the names both of the client's card readers use.
+		static void PvpRecordedTeams(JsonObject key, JsonArray fought, JsonArray teams, JsonArray cards)
+		{
+			JsonObject me = (JsonObject)fought[0][0], rival = (JsonObject)fought[0][1];
+			JsonObject team = new JsonObject
+			{
+				["round"] = PvpLadderLevel, ["type"] = Long(key, "type"), ["Ltime"] = Text(key, "lock_time"),
+				["player_id"] = Long(key, "player_id"), ["opponent_id"] = Long(key, "opponent_id"),
+				["name"] = me["Name"].DeepClone(), ["pvpPower"] = me["PvpPower"].DeepClone(), ["saint"] = me["militarySaintLevel"].DeepClone(),
+				["opp_name"] = rival["Name"].DeepClone(), ["opp_pvpPower"] = rival["PvpPower"].DeepClone(), ["opp_saint"] = rival["militarySaintLevel"].DeepClone(),
+			};
+			for (int i = 0; i < 3; i++)
+			{
+				team["member" + i] = me["Member" + i].DeepClone();
+				team["opp_member" + i] = rival["Member" + i].DeepClone();
+			}
+			teams.Add(team);
+			foreach (JsonObject card in fought[1].AsArray().Cast<JsonObject>())
+			{
+				JsonObject row = (JsonObject)card.DeepClone();
+				foreach (KeyValuePair<string, JsonNode> cell in card)
+					row[char.ToLowerInvariant(cell.Key[0]) + cell.Key.Substring(1)] = cell.Value == null ? null : cell.Value.DeepClone();
+				row["round"] = team["round"].DeepClone();
+				row["type"] = team["type"].DeepClone();
+				row["Ltime"] = team["Ltime"].DeepClone();
+				row["account_id"] = card["AccountID"].DeepClone();
+				row["card_id"] = card["CardID"].DeepClone();
+				row["info_id"] = card["InfoID"].DeepClone();
+				row["friendskill"] = card["FriendSkill"].DeepClone();
+				cards.Add(row);
+			}
 		}
 
 		[Route("pvp/get_rank_battle_top")]
@@ -283,7 +337,9 @@ namespace GameServer
 			player.PvpDailyCount++;
 			player.PvpCooldownEnd = Now() + PvpCooldownSeconds;
 			player.PvpTarget = target;
-			return Ok(new JsonObject { ["spendGold"] = cost, ["cooldown"] = PvpTime(player.PvpCooldownEnd), ["locktime"] = NowText() });
+			player.PvpLockTime = Now();
+			// the lock time as the record's start_time reads before its zone (the recording's key)
+			return Ok(new JsonObject { ["spendGold"] = cost, ["cooldown"] = PvpTime(player.PvpCooldownEnd), ["locktime"] = PvpTime(player.PvpLockTime).Split('+')[0] });
 		}
 
 		// A win over a higher rank swaps the two places.
@@ -297,7 +353,9 @@ namespace GameServer
 			bool win = Long(data, "result") == 1;
 			List<long> ladder = PvpLadder(player);
 			int mine = ladder.IndexOf(player.Id), theirs = ladder.IndexOf(target);
-			m_PvpRecords.Add(new object[] { player.Id, target, mine + 1, theirs + 1, win, Now() - 1, Now() });
+			// both teams as they fought, kept for the recording's listing
+			JsonArray fought = (JsonArray)PvpTeams(new[] { player.Id, target }, player);
+			m_PvpRecords.Add(new object[] { player.Id, target, mine + 1, theirs + 1, win, player.PvpLockTime, Now(), null, fought });
 			if (win && theirs < mine)
 			{
 				ladder[theirs] = player.Id;
@@ -307,7 +365,11 @@ namespace GameServer
 			// the battle's recording, when the client's recorder uploads it with the result
 			string frames = Text(data, "frame_all");
 			if (frames.Length > 0)
-				m_PvpReplays[PvpReplayKey(PvpRoundKey(data["round_key"]))] = frames;
+			{
+				JsonObject key = PvpRoundKey(data["round_key"]);
+				m_PvpReplays[PvpReplayKey(key)] = frames;
+				m_PvpRecords[m_PvpRecords.Count - 1][7] = key;
+			}
 			return Ok(new JsonObject { ["point"] = player.PvpPoint, ["rank"] = ladder.IndexOf(player.Id) + 1 });
 		}
 
@@ -442,18 +504,145 @@ namespace GameServer
 		// ---- escort ----
 
 		// the player's cart (self) and the carts out on the road (enemies): none are out
+		// a cart's row as EscortPanelContents (the player's) and EscortItem (the road's) read it
+		JsonObject PvpEscortRow(Player p)
+		{
+			JsonArray lead = p.PvpEscortTeam.Length > 0 ? PvpFindCard(p, p.PvpEscortTeam[0]) : null;
+			return new JsonObject
+			{
+				["AccountID"] = p.Id, ["Name"] = p.Name, ["GuildName"] = "", ["Plyerlevel"] = p.Level, ["OnActivity"] = p.PvpEscortOut ? 1 : 0,
+				["CarRandCount"] = p.PvpEscortRolls, ["CarType"] = p.PvpEscortCar,
+				["EndTime"] = p.PvpEscortOut ? DateTimeOffset.FromUnixTimeSeconds(p.PvpEscortEnd).ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) : "",
+				["MaxHP"] = p.PvpEscortMaxHp, ["CarHP"] = p.PvpEscortHp, ["power"] = p.PvpEscortPower,
+				["CardID"] = lead == null ? "" : lead[1].GetValue<string>(), ["InfoID"] = lead == null ? 0 : PvpInt(lead[2]), ["CardLevel"] = lead == null ? 0 : PvpInt(lead[3]),
+				["SurpassTimes"] = 0,
+			};
+		}
+
+		// the player's cart, and the road: the other players' carts out (an arrived cart waits for its reward)
 		[Route("pvp/get_escort_data")]
 		JsonNode PvpEscortData(JsonObject data, Player player, Session session)
 		{
-			JsonArray self = new JsonArray(new JsonObject
-			{
-				["AccountID"] = player.Id, ["OnActivity"] = 0, ["CarRandCount"] = player.PvpEscortRolls, ["CarType"] = player.PvpEscortCar,
-				["EndTime"] = "", ["MaxHP"] = 0, ["CarHP"] = 0,
-			});
-			return Ok(new JsonObject { ["isfinish"] = 0, ["usecount"] = 0, ["escortdata"] = new JsonArray(self, new JsonArray()), ["buffuser"] = new JsonObject() });
+			JsonArray road = new JsonArray(m_Players.Where(q => q != player && q.ServerId == player.ServerId && q.PvpEscortOut && q.PvpEscortEnd > Now())
+				.Select(q => (JsonNode)PvpEscortRow(q)).ToArray());
+			JsonArray self = new JsonArray(PvpEscortRow(player));
+			return Ok(new JsonObject { ["isfinish"] = 0, ["usecount"] = 0, ["escortdata"] = new JsonArray(self, road), ["buffuser"] = new JsonObject() });
 		}
 
-		// a roll for a better cart, a few times a day: the first free, the n-th after it for Table/MoreNum row 200101 at n in gold
+		// the cards guarding the player's cart: none can guard another
+		[Route("pvp/get_escort_def_card_state")]
+		JsonNode PvpEscortDefCards(JsonObject data, Player player, Session session)
+		{
+			return Ok(new JsonObject { ["cardstate"] = new JsonArray((player.PvpEscortOut ? player.PvpEscortTeam : new string[0]).Select(id => (JsonNode)id).ToArray()) });
+		}
+
+		// the cards that attacked a cart today: each attacks once a day
+		[Route("pvp/get_escort_attack_card_state")]
+		JsonNode PvpEscortAttackCards(JsonObject data, Player player, Session session)
+		{
+			return Ok(new JsonObject { ["cardstate"] = new JsonArray(player.PvpEscortAttackers.Select(id => (JsonNode)id).ToArray()) });
+		}
+
+		// groupID, cardlist (the escort team), power, spcountlist (the guards of Table/BodyGuard taken): the cart goes
+		// out for GameSetting CarGuardTime seconds with hit points of its power (at least 1000 a cart type, chosen)
+		[Route("pvp/set_escort_start")]
+		JsonNode PvpEscortStart(JsonObject data, Player player, Session session)
+		{
+			JsonArray cards = data["cardlist"] as JsonArray;
+			string[] team = cards == null ? new string[0] : cards.Select(c => c == null ? "" : c.ToString()).ToArray();
+			if (player.PvpEscortOut)
+				return new JsonObject { ["result"] = false, ["error"] = 1, ["msg"] = "a cart is out already" };
+			if (team.Length == 0 || string.IsNullOrEmpty(team[0]) || PvpFindCard(player, team[0]) == null)
+				return new JsonObject { ["result"] = false, ["error"] = 0, ["msg"] = "no lead card" };
+			JsonArray guards = data["spcountlist"] as JsonArray;
+			player.PvpEscortOut = true;
+			player.PvpEscortTeam = team;
+			player.PvpEscortGuards = guards == null ? new int[0] : guards.Select(g => PvpInt(g)).ToArray();
+			player.PvpEscortPower = (int)Long(data, "power");
+			player.PvpEscortMaxHp = player.PvpEscortHp = Math.Max(player.PvpEscortPower, 1000 * (player.PvpEscortCar + 1));
+			player.PvpEscortEnd = Now() + PvpSetting("CarGuardTime", 600);
+			return Ok(new JsonObject { ["error"] = 0 });
+		}
+
+		// targetid, member0-2: a cart on the road attacked by cards that have not attacked today; the cart's team as
+		// the opponent
+		[Route("pvp/set_escort_challenge")]
+		JsonNode PvpEscortChallenge(JsonObject data, Player player, Session session)
+		{
+			Player target = PvpFind(Long(data, "targetid"));
+			string[] members = { Text(data, "member0"), Text(data, "member1"), Text(data, "member2") };
+			if (target == null || target == player || !target.PvpEscortOut || target.PvpEscortEnd <= Now() || target.PvpEscortHp <= 0)
+				return new JsonObject { ["result"] = false, ["msg"] = "no such cart on the road", ["cards"] = new JsonArray() };
+			if (members.All(string.IsNullOrEmpty) || members.Any(m => m.Length > 0 && (PvpFindCard(player, m) == null || player.PvpEscortAttackers.Contains(m))))
+				return new JsonObject { ["result"] = false, ["msg"] = "these cards cannot attack", ["cards"] = new JsonArray() };
+			player.PvpEscortAttackers.AddRange(members.Where(m => m.Length > 0));
+			player.PvpEscortTarget = target.Id;
+			JsonArray cards = new JsonArray();
+			JsonObject row = new JsonObject { ["SaintLevel"] = target.SaintLevel, ["Name"] = target.Name, ["power"] = target.PvpEscortPower, ["Level"] = target.Level };
+			for (int i = 0; i < 3; i++)
+			{
+				string id = i < target.PvpEscortTeam.Length ? target.PvpEscortTeam[i] : "";
+				JsonArray card = string.IsNullOrEmpty(id) ? null : PvpFindCard(target, id);
+				row["Member" + i] = card == null ? "" : id;
+				if (card != null)
+					cards.Add(PvpCardRow(target.Id, id, PvpInt(card[2]), PvpInt(card[3])));
+			}
+			row["securitypersonnel"] = new JsonArray(target.PvpEscortGuards.Select(g => (JsonNode)g).ToArray());
+			return Ok(new JsonObject
+			{
+				["cards"] = cards, ["target"] = row, ["usecount"] = 0, ["carhp"] = target.PvpEscortHp, ["maxcarhp"] = target.PvpEscortMaxHp, ["cartype"] = target.PvpEscortCar,
+			});
+		}
+
+		// GameSetting CarMoney: the silver a cart of that type carries
+		int PvpEscortMoney(int carType)
+		{
+			JsonNode n;
+			JsonArray money = m_GameSetting.TryGetValue("CarMoney", out n) ? n as JsonArray : null;
+			return money == null || money.Count == 0 ? 0 : PvpInt(money[Math.Min(carType, money.Count - 1)]);
+		}
+
+		// the cart arrived: its silver, less the share its lost hit points took (GameSetting CarHPMoneyReward[1]);
+		// the player may send another
+		[Route("pvp/get_escort_car_reward")]
+		JsonNode PvpEscortCarReward(JsonObject data, Player player, Session session)
+		{
+			if (!player.PvpEscortOut || player.PvpEscortEnd > Now())
+				return new JsonObject { ["result"] = false, ["msg"] = "no cart has arrived", ["reward_silvercoin"] = 0, ["reward_item"] = new JsonArray() };
+			int money = PvpEscortMoney(player.PvpEscortCar);
+			double lostShare = player.PvpEscortMaxHp == 0 ? 0 : (player.PvpEscortMaxHp - player.PvpEscortHp) / (double)player.PvpEscortMaxHp;
+			int silver = (int)(money * (1 - lostShare * PvpSettingRate("CarHPMoneyReward", 1)));
+			player.Silver += silver;
+			player.PvpEscortOut = false;
+			player.PvpEscortTeam = new string[0];
+			player.PvpEscortRolls = 0;
+			player.PvpEscortCar = 0;
+			return Ok(new JsonObject { ["reward_silvercoin"] = silver, ["reward_item"] = new JsonArray() });
+		}
+
+		// the attack's end: damage (at most the cart's hit points left) taken from the cart, and the attacker's share of
+		// its silver by the damage (GameSetting CarHPMoneyReward[0])
+		[Route("pvp/get_escort_challenge_reward")]
+		JsonNode PvpEscortChallengeReward(JsonObject data, Player player, Session session)
+		{
+			Player target = PvpFind(Long(data, "targetid"));
+			if (target == null || target.Id != player.PvpEscortTarget || !target.PvpEscortOut)
+				return new JsonObject { ["result"] = false, ["msg"] = "no attack on this cart", ["reward_silvercoin"] = 0, ["reward_item"] = new JsonArray() };
+			player.PvpEscortTarget = 0;
+			int damage = (int)Math.Max(0, Math.Min(target.PvpEscortHp, Long(data, "damage")));
+			target.PvpEscortHp -= damage;
+			int silver = target.PvpEscortMaxHp == 0 ? 0 : (int)(PvpEscortMoney(target.PvpEscortCar) * damage / (double)target.PvpEscortMaxHp * PvpSettingRate("CarHPMoneyReward", 0));
+			player.Silver += silver;
+			return Ok(new JsonObject { ["reward_silvercoin"] = silver, ["reward_item"] = new JsonArray() });
+		}
+
+		double PvpSettingRate(string key, int index)
+		{
+			JsonNode n;
+			JsonArray rates = m_GameSetting.TryGetValue(key, out n) ? n as JsonArray : null;
+			return rates == null || rates.Count <= index ? 0 : rates[index].GetValue<double>();
+		}
+
 		[Route("pvp/get_escort_randomcar")]
 		JsonNode PvpEscortRandomCar(JsonObject data, Player player, Session session)
 		{
@@ -656,20 +845,31 @@ namespace GameServer
 		// ---- the PvP shops: Table/PVPShop rows (id, type, time, probability, group, card, name, amount, target, price)
 		// bought with the points of their mode ----
 
+		// the points a shop type (PvpShopType 1 ladder, 2 expedition, 3 bounty, 4 guild, 5 real-time) sells for
+		static ref int PvpShopPoints(Player p, int type)
+		{
+			switch (type)
+			{
+				case 1: return ref p.PvpPoint;
+				case 2: return ref p.PvpExpeditionPoint;
+				case 3: return ref p.PvpBountyCoin;
+				case 4: return ref p.GuildPoint;
+				default: return ref p.RtPoint;
+			}
+		}
+
 		[Route("pvp/buy")]
 		JsonNode PvpShopBuy(JsonObject data, Player player, Session session)
 		{
 			int type = (int)Long(data, "type"), id = (int)Long(data, "id");
 			int[] row = PvpTableRow("PVPShop", id);
-			if (row == null || row[1] != type || (type != 1 && type != 2))
+			if (row == null || row[1] != type || type < 1 || type > 5)
 				return new JsonObject { ["result"] = false, ["msg"] = "no such item" };
-			int points = type == 1 ? player.PvpPoint : player.PvpExpeditionPoint, price = row[9];
+			ref int points = ref PvpShopPoints(player, type);
+			int price = row[9];
 			if (points < price)
 				return new JsonObject { ["result"] = false, ["msg"] = "not enough points" };
-			if (type == 1)
-				player.PvpPoint -= price;
-			else
-				player.PvpExpeditionPoint -= price;
+			points -= price;
 			int bought;
 			player.PvpShopBought.TryGetValue(id, out bought);
 			player.PvpShopBought[id] = bought + 1;
@@ -680,22 +880,22 @@ namespace GameServer
 				// the card as stored text reads it (CardJson reads numbers parsed from JSON)
 				cards.Add(CardJson((JsonArray)JsonNode.Parse(player.Cards[player.Cards.Count - 1].ToJsonString())));
 			}
-			return Ok(new JsonObject { ["point"] = points - price, ["cards"] = cards });
+			return Ok(new JsonObject { ["point"] = points, ["cards"] = cards });
 		}
 
-		// a new choice of goods for the shop's points, for gold when asked (manual): Table/MoreNum rows 200001 (ladder shop) and
-		// 200002 (expedition shop) price the n-th reset
+		// a new choice of goods for the shop's points, for gold when asked (manual): Table/MoreNum rows 200001 (the ladder's and
+		// the other shops) and 200002 (expedition shop) price the n-th reset
 		[Route("pvp/reset_shop")]
 		JsonNode PvpShopReset(JsonObject data, Player player, Session session)
 		{
 			int type = (int)Long(data, "type");
-			if (type != 1 && type != 2)
+			if (type < 1 || type > 5)
 				return new JsonObject { ["result"] = false, ["msg"] = "no such shop" };
 			int resets;
 			player.PvpShopResets.TryGetValue(type, out resets);
 			if (data["manual"] != null && data["manual"].ToJsonString() == "true")
 			{
-				int[] prices = PvpTableRow("MoreNum", 200000 + type);
+				int[] prices = PvpTableRow("MoreNum", type == 2 ? 200002 : 200001);
 				int cost = prices == null ? 0 : prices[Math.Min(resets + 1, prices.Length - 1)];
 				if (player.Gold < cost)
 					return new JsonObject { ["result"] = false, ["msg"] = "not enough gold" };
@@ -710,7 +910,7 @@ namespace GameServer
 			}
 			return Ok(new JsonObject
 			{
-				["point"] = type == 1 ? player.PvpPoint : player.PvpExpeditionPoint, ["resetCount"] = resets, ["groupId"] = 1,
+				["point"] = PvpShopPoints(player, type), ["resetCount"] = resets, ["groupId"] = 1,
 				["deadline"] = DateTimeOffset.Now.Date.AddDays(1).ToString("o"), ["goldcoin"] = player.Gold,
 			});
 		}
@@ -933,6 +1133,82 @@ namespace GameServer
 			foreach (Player q in m_Players.Where(q => q.ServerId == player.ServerId).OrderByDescending(q => q.PvpPower))
 				rows.Add(new JsonObject { ["rankId"] = ++rank, ["AccountID"] = q.Id, ["Name"] = q.Name, ["Power"] = q.PvpPower, ["GuildName"] = "" });
 			return Ok(new JsonObject { ["leaderboarddata"] = rows, ["playerleader"] = new JsonArray() });
+		}
+
+		// the first card of a leaderboard row's team, as RBJsonData.ReadPlayerData reads it
+		JsonObject PvpLeaderCard(long id, Player viewer)
+		{
+			JsonArray players = new JsonArray(), cards = new JsonArray();
+			PvpEntry(id, 0, viewer, players, cards);
+			JsonObject card = cards.Count > 0 ? (JsonObject)cards[0].DeepClone() : new JsonObject { ["AccountID"] = id };
+			card["Owner"] = "";
+			return card;
+		}
+
+		// pvp_type 1: the ladder's top ten and the player, with their wins as challengers; 3: the bounty's coins
+		[Route("pvp/get_pvp_leaderboard_data")]
+		JsonNode PvpLeaderboard(JsonObject data, Player player, Session session)
+		{
+			int type = (int)Long(data, "pvp_type");
+			List<long> ladder = PvpLadder(player);
+			List<KeyValuePair<long, int>> board;
+			if (type == 1)
+				board = ladder.Select((id, i) => new KeyValuePair<long, int>(id, i + 1)).Where(e => e.Value <= PvpRivalCount || e.Key == player.Id).ToList();
+			else if (type == 3)
+				board = m_Players.Where(q => q.ServerId == player.ServerId).OrderByDescending(q => q.PvpBountyCoin).Select((q, i) => new KeyValuePair<long, int>(q.Id, i + 1)).ToList();
+			else
+				return new JsonObject { ["result"] = false, ["msg"] = "no such board" };
+			JsonArray rows = new JsonArray(), leaders = new JsonArray(), unused = new JsonArray();
+			foreach (KeyValuePair<long, int> e in board)
+			{
+				JsonObject entry = PvpEntry(e.Key, e.Value, player, new JsonArray(), unused);
+				Player owner = PvpIsRival(e.Key) ? null : PvpFind(e.Key);
+				rows.Add(new JsonObject
+				{
+					["rankId"] = e.Value, ["AccountID"] = e.Key, ["Name"] = entry["Name"].DeepClone(), ["Power"] = entry["PvpPower"].DeepClone(),
+					["WinCount"] = m_PvpRecords.Count(r => (long)r[0] == e.Key && (bool)r[4]), ["Point"] = owner == null ? 0 : owner.PvpBountyCoin,
+				});
+				leaders.Add(PvpLeaderCard(e.Key, player));
+			}
+			return Ok(new JsonObject { ["leaderboarddata"] = rows, ["playerleader"] = leaders });
+		}
+
+		// type 0: the guilds by their members' team power; 1: by guild level
+		[Route("pvp/get_guild_leaderboard_data")]
+		JsonNode PvpGuildLeaderboard(JsonObject data, Player player, Session session)
+		{
+			bool byLevel = Long(data, "type") == 1;
+			Func<Guild, long> power = g => g.Members.Sum(m => { Player q = PvpFind(m); return q == null ? 0L : q.PvpPower; });
+			JsonArray rows = new JsonArray(), flags = new JsonArray();
+			int rank = 0;
+			foreach (Guild g in m_Guilds.OrderByDescending(g => byLevel ? g.Level : power(g)))
+			{
+				Player master = PvpFind(g.Master);
+				rows.Add(new JsonObject
+				{
+					["RankId"] = ++rank, ["GuildID"] = g.Id, ["GuildName"] = g.Name, ["MasterID"] = g.Master, ["MasterName"] = master == null ? "" : master.Name,
+					["TotalPower"] = power(g), ["GuildBuildLevel"] = g.Level,
+				});
+				flags.Add(new JsonObject { ["GuildID"] = g.Id, ["FlagUp"] = g.FlagUp ?? "", ["FlagMid"] = g.FlagMid ?? "", ["FlagDown"] = g.FlagDown ?? "" });
+			}
+			return Ok(new JsonObject { ["leaderboarddata"] = rows, ["guildflag"] = flags });
+		}
+
+		// the lucky roulette's board (activity_type of the client's ActivityType.Roulette): the players by the points
+		// their spins won, while the roulette runs
+		[Route("pvp/get_activity_leaderboard_data")]
+		JsonNode PvpActivityLeaderboard(JsonObject data, Player player, Session session)
+		{
+			if (RunningRoulette() == null)
+				return new JsonObject { ["result"] = false, ["msg"] = "no event" };
+			JsonArray rows = new JsonArray(), leaders = new JsonArray();
+			int rank = 0;
+			foreach (Player q in m_Players.Where(q => q.ServerId == player.ServerId && q.RouletteCoin > 0).OrderByDescending(q => q.RouletteCoin))
+			{
+				rows.Add(new JsonObject { ["rankId"] = ++rank, ["AccountID"] = q.Id, ["Name"] = q.Name, ["Power"] = q.PvpPower, ["Point"] = q.RouletteCoin, ["GuildName"] = "" });
+				leaders.Add(PvpLeaderCard(q.Id, player));
+			}
+			return Ok(new JsonObject { ["leaderboarddata"] = rows, ["playerleader"] = leaders });
 		}
 	}
 }
