@@ -94,7 +94,7 @@ public abstract class CardSteps : IClassFixture<CardWorld>
 public class CardJobsTests : CardSteps
 {
 	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
-	const int Blade = 200101, BladeRank2 = 200102, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, BladeSoul = 290101, ArcherSoul = 290103;
+	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, BladeSoul = 290101, ArcherSoul = 290103;
 	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
 	public CardJobsTests(CardWorld fixture) : base(fixture)
 	{
@@ -204,29 +204,53 @@ public class CardJobsTests : CardSteps
 	}
 
 	[Fact]
-	public void RankingUpTurnsTheCardIntoTheNextRankForMaterialsAndSilver()
+	public void RankingUpFromTheDetailsTurnsTheCardIntoTheNextRankForMaterialsAndSilver()
 	{
-		string target = Give(Blade);
+		// a hero no other test uses (the team list shows one card of each kind), of the same quality after its rank up (chosen rows)
+		string target = Give(Ranker);
+		GiveSilver(5000);
+		OpenDetails(target);
+		World.Click("RankUpButton");
+		Assert.True(World.RunUntil(() => GameObject.Find("RankUpStartBtn") != null && !Self.IsClickBtn), "the rank-up page did not show");
+		// no materials held: a tip, nothing sent
+		World.Click("RankUpStartBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("WaringPos/AllTipLabel(Clone)") != null), "no tip about the materials");
+		Assert.DoesNotContain("card/rankupCard", World.Requests);
+		World.Click("RankUpBackBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && !Self.IsClickBtn), "the details did not come back");
+
 		string ore = Give(Ore, 2), jade = Give(Jade);
 		int ores = Held(Ore), jades = Held(Jade);
-		GiveSilver(5000);
 		long silver = Self.SilverCoin;
-		GameApp.Instance.MsgHandler.CardRankup(target, new List<string> { ore, jade }, BladeRank2, false);
-		Assert.True(World.RunUntil(() => Self.CardAlbum[target].InfoID == BladeRank2), "the card did not rank up");
+		World.Click("RankUpButton");
+		Assert.True(World.RunUntil(() => GameObject.Find("RankUpStartBtn") != null && !Self.IsClickBtn), "the rank-up page did not show");
+		World.Click("RankUpStartBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[target].InfoID == RankerRank2), "the card did not rank up");
 		Assert.Equal(silver - 5000, Self.SilverCoin);
 		// the Composite row takes two ores and one jade
 		Assert.Equal(ores - 2, Held(Ore));
 		Assert.Equal(jades - 1, Held(Jade));
+		// the card shown after the reply: its steps (the skill-up panel, the gains), then a tap closes it
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/NewSkillBtn") != null && !Self.IsClickBtn, 20f), "the rank-up was not shown");
+		World.Click("NewSkillBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("NewSkillBtn") != null && GameObject.Find("NewSkillBtn").GetComponent<UIButtonMessage>().functionName == "OnShowRankUpJumpUpLabelClick" && !Self.IsClickBtn, 10f), "no gains to show");
+		World.Click("NewSkillBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/Screen") != null && !Self.IsClickBtn, 10f), "the shown card cannot be closed");
+		World.Click("Screen");
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)") == null && World.TopPage is UICardInfoPage, 10f), "the details did not come back");
 	}
 
-	[Fact]
-	public void RankingUpWithoutTheMaterialsIsRefused()
+	// the hero into the team's third place, then a tap on its name bar opens its details
+	void OpenDetails(string cardId)
 	{
-		string target = Give(Blade);
-		GiveSilver(5000);
-		GameApp.Instance.MsgHandler.CardRankup(target, new List<string>(), BladeRank2, false);
-		World.RunFor(1f);
-		Assert.Equal(Blade, Self.CardAlbum[target].InfoID);
+		AtMainPage();
+		World.Click("OnContingentPage");
+		DragOntoPlace(cardId, 2);
+		ContingentPage page = World.TopPage as ContingentPage;
+		Assert.True(World.RunUntil(() => page.modelload.NameList[2] != null && page.modelload.NameList[2].activeInHierarchy && !Self.IsClickBtn), "the hero has no name bar");
+		page.modelload.NameList[2].SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && GameObject.Find("CardInfoPageGeneral_1(Clone)") != null), "the details did not show");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
 	}
 
 	[Fact]
