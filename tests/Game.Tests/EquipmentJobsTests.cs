@@ -31,12 +31,17 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 	// test set-up: the server gives a card, and the client reads its album afresh as it does at login
 	string Give(int infoId, int amount = 1)
 	{
-		string id = World.Server.GrantCard(Player, infoId, amount);
-		foreach (string old in Self.CardAlbum.Keys.ToList())
-			Self.RemoveCard(old);
+		return Give(World, Player, infoId, amount);
+	}
+
+	internal static string Give(GameWorld world, GameServer.Player player, int infoId, int amount)
+	{
+		string id = world.Server.GrantCard(player, infoId, amount);
+		foreach (string old in GameApp.Instance.SelfData.CardAlbum.Keys.ToList())
+			GameApp.Instance.SelfData.RemoveCard(old);
 		bool done = false;
 		GameApp.Instance.MsgHandler.GetCardAlbum(msg => done = true);
-		Assert.True(World.RunUntil(() => done), "the album did not arrive");
+		Assert.True(world.RunUntil(() => done), "the album did not arrive");
 		return id;
 	}
 
@@ -326,16 +331,10 @@ public class GemJobsTests : IClassFixture<GemJobsTests.Jeweler>
 		GameApp.Instance.MsgHandler.HandleErrorByCallback = false;
 	}
 
-	// test set-up: the server gives a card, and the client reads its album afresh as it does at login
+	// test set-up as the equipment tests'
 	string Give(int infoId, int amount = 1)
 	{
-		string id = World.Server.GrantCard(Player, infoId, amount);
-		foreach (string old in Self.CardAlbum.Keys.ToList())
-			Self.RemoveCard(old);
-		bool done = false;
-		GameApp.Instance.MsgHandler.GetCardAlbum(msg => done = true);
-		Assert.True(World.RunUntil(() => done), "the album did not arrive");
-		return id;
+		return EquipmentJobsTests.Give(World, Player, infoId, amount);
 	}
 
 	void SetSilver(int silver)
