@@ -352,8 +352,9 @@ namespace GameServer
 					return new JsonArray();
 				case "player/getSettings":
 					// WakeupLimit: star limit, quality and level a wake-up needs (values chosen); CrossServerPvp: the
-					// cross-server PvP button is offered (from level 41)
-					return Ok(new JsonObject { ["Flags"] = new JsonArray(), ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "", ["WakeupLimit"] = new JsonArray(6, 0, 1), ["CrossServerPvp"] = true });
+					// cross-server PvP button is offered (from level 41); FirstBuyGoldCount: the first-purchase offer's gold
+					// (none unless set), its daily pop-up off (a chosen flag)
+					return Ok(new JsonObject { ["Flags"] = new JsonArray("DailyShowFirstBuyGoldOff"), ["FirstBuyGoldCount"] = FirstBuyGoldCount, ["OfficialWebsite"] = "", ["NightNotification"] = new JsonArray(), ["FBFeedContent"] = "", ["WakeupLimit"] = new JsonArray(6, 0, 1), ["CrossServerPvp"] = true });
 				case "player/get_payoff":
 					return new JsonObject { ["result"] = false, ["msg"] = "nothing to claim" };
 				case "player/getOpenVersion":

@@ -101,6 +101,9 @@ namespace GameServer
 		// The running lucky roulette; none by default. With no slots set, its 12 slots are the first generals of
 		// Table/CardData, one each, scoring 1 to 12.
 		public RouletteEvent Roulette;
+		// The first-purchase offer (player/getSettings FirstBuyGoldCount): offered while a player's topped-up gold is
+		// below it. None by default (0).
+		public int FirstBuyGoldCount;
 
 		// ---- gacha ----
 

@@ -18,6 +18,8 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 			Game = GameWorld.Start();
 			// a lucky roulette runs (the server stand-in runs none by default)
 			Game.Server.Roulette = new GameServer.RouletteEvent();
+			// a first-purchase offer runs below 60 gold topped up (none by default)
+			Game.Server.FirstBuyGoldCount = 60;
 			Game.LoginNewPlayer("Shopper");
 		}
 		public void Dispose() { Game.Dispose(); }
@@ -301,29 +303,39 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		}
 	}
 
-	// ---- jobs 44/45: a gift pack or top-up paid at another store grants nothing unverified ----
+	// ---- job 44: the first-purchase bonus (GameSetting FirstNightPresent: hero 200101, 100 gold, 50000 silver) ----
 
+	// Below the server's FirstBuyGoldCount of topped-up gold the home screen's top row offers the first purchase: the
+	// offer shows its hero and coins, and its buy button leads to the gold store, where a purchase stays unpaid.
 	[Fact]
-	public void UnverifiedStoreOrderGrantsNoGoldOrGiftPack()
+	public void FirstPurchaseOfferShowsItsBonusAndLeadsToTheGoldStore()
 	{
 		GiveGold(10);
-		VerifyFeedbackMsg reply = null;
-		Handler.Listener.OnVerifyFeedback = m => reply = m as VerifyFeedbackMsg;
-		Handler.HandleErrorByCallback = true;
-		try
-		{
-			Handler.VerifyFeedback(new Dictionary<string, string> { { "store", "MyCard" }, { "orderId", "1" } });
-			Assert.True(w.RunUntil(() => reply != null), "no verify reply");
-		}
-		finally
-		{
-			Handler.HandleErrorByCallback = false;
-		}
-		Assert.Equal(ErrorCode.Fail, reply.ErrorCode);
-		Assert.Contains("store/verifyFeedback", w.Requests);
+		Home();
+		int verified = w.Requests.Count(r => r == "store/verify" || r == "store/verifyFeedback");
+		w.Click("003");
+		Assert.True(w.RunUntil(() => GameObject.Find("FirstBuyGold(Clone)") != null), "the offer did not show");
+		FirstBuyGold offer = GameObject.Find("FirstBuyGold(Clone)").GetComponent<FirstBuyGold>();
+		Assert.True(w.RunUntil(() => offer.btnMsg.target != null), "the offer's hero did not show");
+		Assert.Equal("X1", offer.Item[0].InfoLabel.text);
+		Assert.Equal(200101, offer.Item[0].IconPos.GetComponentInChildren<CardButton>().ButtonCard.Info.ID);
+		Assert.Equal("X100", offer.Item[1].InfoLabel.text);
+		Assert.Equal("kf_n1_p006", offer.Item[1].coinSprite.spriteName);
+		Assert.Equal("X50000", offer.Item[2].InfoLabel.text);
+		Assert.Equal("kf_n1_p005", offer.Item[2].coinSprite.spriteName);
+		// opened from its button, the offer has no "not again today"
+		Assert.False(offer.ToDayBtn.gameObject.activeSelf);
+
+		w.Click("FirstBuyBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("GoldItem_2/BuyBtn") != null), "the gold store did not open");
+		Assert.Null(GameObject.Find("FirstBuyGold(Clone)"));
+		w.Click("GoldItem_2/BuyBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "the store did not answer the purchase");
+		w.Click("MsgOkButton");
+		w.RunFor(0.3f);
+		Assert.Equal(verified, w.Requests.Count(r => r == "store/verify" || r == "store/verifyFeedback"));
 		Assert.Equal(10, Me.Gold);
-		// (the time shop's list, asked for now and then, also reports the server's gold)
-		Assert.True(w.RunUntil(() => Self.GoldCoin == 10), "the client's gold changed");
+		w.PageManager.PopPagesTo(0);
 	}
 
 	// ---- job 51: the lucky roulette and its exchange (Table/FreeShop group 3001: cards 200701, 200702 for 5 and 30 coins) ----
