@@ -70,6 +70,8 @@ public sealed class GameWorld : IDisposable
 		// a new app start: what the game keeps in statics as it goes starts over
 		WebService.CWebService.portalUrl = null;
 		UIPlayerNameInput.nowType = UIPlayerNameInput.showType.newPlayer;
+		// the buttons' click lock, which a world ended within its release (a frames' callback) leaves set
+		Game.GameApp.Instance.SelfData.IsClickBtn = false;
 		// the game's settings are read once a process: a second world points the game at its own server
 		if (Game.GameApp.Instance.Initialized)
 		{
