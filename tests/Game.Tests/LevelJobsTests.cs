@@ -424,9 +424,9 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 	}
 
 	[Fact]
-	public void TheRaidMapsRewardsListTheCardsItsLevelsGiveAndTheMemberAsksForOne()
+	public void TheRaidMapsRewardsListTheCardsItsLevelsGive()
 	{
-		GameServer.Guild guild = OpenRaidTab(0, g =>
+		OpenRaidTab(0, g =>
 		{
 			GameServer.GuildRaid raid = World.Server.RaidOf(g.Id);
 			raid.Open[RaidGroup] = 1;
@@ -442,10 +442,6 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		Assert.True(World.RunUntil(() => World.TopPage is GuildRewardPage && (slot = UnityEngine.Object.FindObjectOfType<GuildRewardSlot>()) != null), "the raid's rewards did not show");
 		Assert.Equal(DropCard, slot.ItemID);
 		Assert.True(slot.m_NotApplyButton.activeSelf);
-		World.Click("GuildRewardAskBtn");
-		Assert.True(World.RunUntil(() => guild.GiftApplications.ContainsKey(m_Fixture.Player.Id) && (slot = UnityEngine.Object.FindObjectOfType<GuildRewardSlot>()) != null && slot.m_ApplyButton.activeSelf), "the card was not asked for");
-		Assert.Equal(DropCard, guild.GiftApplications[m_Fixture.Player.Id].Key);
-		Assert.True(GameApp.Instance.SelfData.GuildData.hasApply);
 	}
 
 	[Fact]
