@@ -94,7 +94,7 @@ public abstract class CardSteps : IClassFixture<CardWorld>
 public class CardJobsTests : CardSteps
 {
 	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
-	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, BladeSoul = 290101, ArcherSoul = 290103;
+	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, Seventh = 200701, BladeSoul = 290101, ArcherSoul = 290103;
 	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
 	public CardJobsTests(CardWorld fixture) : base(fixture)
 	{
@@ -151,24 +151,38 @@ public class CardJobsTests : CardSteps
 	}
 
 	[Fact]
-	public void FeedingConsumesTheMaterialsRaisesTheLevelAndTakesTheFee()
+	public void FeedingFromTheDetailsConsumesTheAutoChosenCardsRaisesTheLevelAndTakesTheFee()
 	{
-		string target = Give(Blade);
-		List<string> mats = new List<string> { Give(Spear), Give(Spear) };
-		GiveSilver(100);
-		long silver = Self.SilverCoin;
-		Card before = Self.CardAlbum[target];
-		int expected = Card.CalculateFeedExp(before, mats.Select(m => Self.CardAlbum[m]).ToList());
-		int fee = Card.CalculateFeedFee(before, mats.Select(m => Self.CardAlbum[m]).ToList());
+		// a hero no other test uses (the team list shows one card of each kind)
+		string target = Give(Seventh);
+		GiveSilver(1000);
+		OpenDetails(target);
+		World.Click("ExpButton");
+		Assert.True(World.RunUntil(() => GameObject.Find("FeedStartBtn") != null && !Self.IsClickBtn), "the feeding page did not show");
+		// nothing chosen to eat: a box says so, nothing is sent
+		World.Click("FeedStartBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no box about the missing cards");
+		Assert.DoesNotContain("card/feedCard", World.Requests);
+		World.Click("MsgOkButton");
 
-		GameApp.Instance.MsgHandler.FeedCard(target, mats, false);
-		Assert.True(World.RunUntil(() => !Self.CardAlbum.ContainsKey(mats[0])), "the fed cards stayed");
-		Assert.False(Self.CardAlbum.ContainsKey(mats[1]));
-		// 200 exp: level 1 needs 100, level 2 needs 200
-		Assert.Equal(200, expected);
-		Assert.Equal(2, Self.CardAlbum[target].Level);
-		Assert.Equal(100, Self.CardAlbum[target].Exp);
+		// the auto button fills the places with cards neither in a team nor locked
+		World.Click("AutoFeedBtn");
+		FeedCardPage page = UnityEngine.Object.FindObjectOfType<FeedCardPage>();
+		List<Card> eaten = page.FeedCards.Where(c => c != null).ToList();
+		Assert.NotEmpty(eaten);
+		Card before = Self.CardAlbum[target].Clone();
+		int exp = Card.CalculateFeedExp(before, eaten), fee = Card.CalculateFeedFee(before, eaten);
+		long silver = Self.SilverCoin;
+		World.Click("FeedStartBtn");
+		Assert.True(World.RunUntil(() => eaten.All(c => !Self.CardAlbum.ContainsKey(c.ID) || Self.CardAlbum[c.ID].Amount < c.Amount)), "the eaten cards stayed");
+		Assert.Contains("card/feedCard", World.Requests);
 		Assert.Equal(silver - fee, Self.SilverCoin);
+		Card after = Self.CardAlbum[target];
+		Assert.True(after.Level > before.Level || after.Exp == before.Exp + exp, "the card gained no exp");
+		// the animation, then the reckoning; its back button returns to the feeding page
+		Assert.True(World.RunUntil(() => GameObject.Find("FeedCaculateBackBtn") != null, 20f), "no reckoning shown");
+		World.Click("FeedCaculateBackBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("FeedCaculatePage_1(Clone)") == null && GameObject.Find("FeedStartBtn") != null), "the feeding page did not come back");
 	}
 
 	[Fact]
@@ -240,13 +254,20 @@ public class CardJobsTests : CardSteps
 		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)") == null && World.TopPage is UICardInfoPage, 10f), "the details did not come back");
 	}
 
-	// the hero into the team's third place, then a tap on its name bar opens its details
+	// the hero into the team's third place (leaving the team page sends the team), then back on the team page a tap on its
+	// name bar opens its details
 	void OpenDetails(string cardId)
 	{
 		AtMainPage();
 		World.Click("OnContingentPage");
 		DragOntoPlace(cardId, 2);
-		ContingentPage page = World.TopPage as ContingentPage;
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		World.Click("LeftBtn");
+		Assert.True(World.RunUntil(() => World.Server.PlayerNamed("Carder").Groups[Self.CurrentGroupID][2] == cardId), "the server did not keep the team");
+		AtMainPage();
+		World.Click("OnContingentPage");
+		ContingentPage page = null;
+		Assert.True(World.RunUntil(() => (page = World.TopPage as ContingentPage) != null && page.modelload != null), "the team page did not show");
 		Assert.True(World.RunUntil(() => page.modelload.NameList[2] != null && page.modelload.NameList[2].activeInHierarchy && !Self.IsClickBtn), "the hero has no name bar");
 		page.modelload.NameList[2].SendMessage("OnClick");
 		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && GameObject.Find("CardInfoPageGeneral_1(Clone)") != null), "the details did not show");
