@@ -94,7 +94,7 @@ public abstract class CardSteps : IClassFixture<CardWorld>
 public class CardJobsTests : CardSteps
 {
 	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
-	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, Seventh = 200701, BladeSoul = 290101, ArcherSoul = 290103;
+	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, Seventh = 200701, Twelfth = 201201, TwelfthSoul = 290112, BladeSoul = 290101, ArcherSoul = 290103;
 	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
 	public CardJobsTests(CardWorld fixture) : base(fixture)
 	{
@@ -346,22 +346,46 @@ public class CardJobsTests : CardSteps
 	}
 
 	[Fact]
-	public void SurpassAndWakeUpSpendSoulFragments()
+	public void SurpassingFromTheDetailsSpendsSoulsAndSilverForAStar()
+	{
+		// a hero no other test uses, its souls 290112 (chosen rows); a star takes 10 souls
+		string target = Give(Twelfth);
+		GiveFragments(TwelfthSoul, 5);
+		GiveSilver(2000);
+		OpenDetails(target);
+		World.Click("SurpassButton");
+		Assert.True(World.RunUntil(() => GameObject.Find("SurpassStartBtn") != null && !Self.IsClickBtn), "the surpass page did not show");
+		// too few souls: a tip, nothing sent
+		World.Click("SurpassStartBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("WaringPos/AllTipLabel(Clone)") != null), "no tip about the souls");
+		Assert.DoesNotContain("card/fragment_surpass", World.Requests);
+		World.Click("SurpassCloseBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && !Self.IsClickBtn), "the details did not come back");
+
+		GiveFragments(TwelfthSoul, 10);
+		World.Click("SurpassButton");
+		Assert.True(World.RunUntil(() => GameObject.Find("SurpassStartBtn") != null && !Self.IsClickBtn), "the surpass page did not show");
+		World.Click("SurpassStartBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[target].SurpassTimes == 1), "the card did not surpass");
+		Assert.Equal(5, Self.fragment[TwelfthSoul]);
+		// the card shown after the reply: the gains, then a tap closes it and the surpass page shows the next star
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/NewSkillBtn") != null && !Self.IsClickBtn, 20f), "the surpass was not shown");
+		World.Click("NewSkillBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/Screen") != null && !Self.IsClickBtn, 10f), "the shown card cannot be closed");
+		World.Click("Screen");
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)") == null && GameObject.Find("SurpassStartBtn") != null, 10f), "the surpass page did not come back");
+	}
+
+	[Fact]
+	public void WakingUpSpendsSoulsAScrollAndSilver()
 	{
 		string target = Give(Blade);
 		string scroll = Give(Scroll);
 		int scrolls = Held(Scroll);
-		GiveFragments(BladeSoul, 15);
-		GiveSilver(3000);
+		GiveFragments(BladeSoul, 5);
+		GiveSilver(2000);
 
-		bool? surpassed = null;
-		MessageHandler.FragmentSurpass(Self.CardAlbum[target], (result, msg) => surpassed = result);
-		Assert.True(World.RunUntil(() => surpassed != null), "no reply to the surpass");
-		Assert.True(surpassed.Value);
-		Assert.Equal(1, Self.CardAlbum[target].SurpassTimes);
-		Assert.Equal(5, Self.fragment[BladeSoul]);
-
-		// wake-up step 0 of the hero: 5 souls, one scroll, 2000 silver
+		// wake-up step 0 of the hero: 5 souls, one scroll, 2000 silver (the wake-up page has no view yet)
 		GameApp.Instance.MsgHandler.CardWakeup(target, new List<string> { scroll });
 		Assert.True(World.RunUntil(() => Self.CardAlbum[target].Wakeup == 1), "the card did not wake up");
 		Assert.Equal(0, Self.fragment[BladeSoul]);
