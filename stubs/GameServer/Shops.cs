@@ -225,6 +225,13 @@ namespace GameServer
 			};
 			for (int i = 0; i < 4; i++)
 				o["skillLevel" + (i + 1)] = c[5 + i].DeepClone();
+			// what it wears: equipment 17-19, totems 20-22 and 24-26
+			for (int i = 0; i < 3; i++)
+			{
+				o["equipment" + (i + 1)] = c[17 + i].DeepClone();
+				o["totem" + (i + 1)] = c[20 + i].DeepClone();
+				o["totem" + (i + 4)] = c[24 + i].DeepClone();
+			}
 			return o;
 		}
 
@@ -702,6 +709,27 @@ namespace GameServer
 		JsonNode RouletteCoin(JsonObject data, Player player, Session session)
 		{
 			return new JsonObject { ["result"] = true, ["msg"] = "", ["roulettecoin"] = player.RouletteCoin };
+		}
+
+		// The roulette's exchange: a Table/FreeShop row of group 3001 (id, ..., card 4, amount 6, price 8) for the coins the
+		// spins scored.
+		const int RouletteShopGroup = 3001;
+
+		[Route("activity/purchase_luckyrouletteShop")]
+		JsonNode RouletteShopBuy(JsonObject data, Player player, Session session)
+		{
+			RouletteEvent r = RunningRoulette();
+			string[] row = HomeRow("FreeShop", (int)Long(data, "shopItem_id"));
+			if (r == null || Long(data, "activity_id") != r.Id || row == null || Cell(row, 3) != RouletteShopGroup)
+				return new JsonObject { ["result"] = false, ["msg"] = "no such item", ["roulettecoin"] = player.RouletteCoin };
+			int price = Cell(row, 8);
+			if (player.RouletteCoin < price)
+				return new JsonObject { ["result"] = false, ["msg"] = "not enough coins", ["roulettecoin"] = player.RouletteCoin };
+			player.RouletteCoin -= price;
+			AddCard(player, Cell(row, 4));
+			JsonArray card = player.Cards.Last();
+			card[16] = Math.Max(1, Cell(row, 6));
+			return new JsonObject { ["result"] = true, ["msg"] = "", ["roulettecoin"] = player.RouletteCoin, ["cards"] = new JsonArray(CardKeyed(card)) };
 		}
 	}
 }
