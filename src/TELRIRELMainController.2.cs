@@ -89,7 +89,8 @@ public partial class TELRIRELMainController : MonoBehaviour
 		_pHUDReplay = GameObject.Find("HUD_Replay");
 		_pHUDReplay.SetActive(false);
 		_pHUDSkillDemo = GameObject.Find("HUD_SkillDemo");
-		_pHUDSkillDemo.SetActive(false);
+		// the skill preview's bar is shown only in a skill demo (its buttons are the demo's way out)
+		_pHUDSkillDemo.SetActive(CharacterSkillDemo.instance.isActive);
 		_pHUDNetworkPing = GameObject.Find("HUD_NetworkPing");
 		_pHUDNetworkPing.SetActive(false);
 		
