@@ -162,4 +162,65 @@ public class TutorialJobsTests
 			GameSettings.IsDemoMode = false;
 		}
 	}
+
+	// The money-money PvP demo (PVP1) fights by itself, round by round, to its result: the coins counted up to
+	// twice the demo's spend (15210) on a win, minus the spend on a loss; the leave button shown after it starts
+	// the demo again.
+	[Fact]
+	public void TheMoneyMoneyDemoEndsOnItsResultAndStartsAgain()
+	{
+		using (GameWorld w = GameWorld.Start())
+		try
+		{
+			w.Click("Dev(Clone)/DevBtn");
+			w.Click("DemoScreen(Clone)/PVP1");
+			Assert.True(w.RunUntil(() => GameObject.Find("PVPFinish_EN(Clone)/LeaveButton") != null
+				|| GameObject.Find("PVPLose_EN(Clone)/LeaveButton") != null, 300f), "the PvP demo showed no result to leave");
+			bool won = GameObject.Find("PVPFinish_EN(Clone)") != null;
+			string result = won ? "PVPFinish_EN(Clone)" : "PVPLose_EN(Clone)";
+			UILabel money = GameObject.Find(result + "/MoneyLabel").GetComponent<UILabel>();
+			string coins = won ? (15210 * 2).ToString("N0") : "-" + 15210.ToString("N0");
+			Assert.True(w.RunUntil(() => money.text == coins, 20f), "the coins counted to " + money.text);
+			TELRIRELMainController ended = TELRIRELMainController.Instance;
+			w.Click(result + "/LeaveButton");
+			// the battle scene loads again with the demo's battle (its data as the battle left it)
+			Assert.True(w.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance != ended
+				&& BattleLevel() != 0, 60f), "the PvP demo did not start again");
+			Assert.True(Pvp.IsMoneyMoney);
+		}
+		finally
+		{
+			GameSettings.IsDemoMode = false;
+			PvpBattleEntryTests.ForgetBattle();
+		}
+	}
+
+	// The skill preview (CSD): the default hero (117113) alone against level 991001's enemies, with the skill demo's
+	// bar: its AI button stops the enemies' AI, its leave button asks first and on OK the preview starts over.
+	[Fact]
+	public void TheSkillPreviewRunsWithItsBarAndStartsOverOnLeaving()
+	{
+		using (GameWorld w = GameWorld.Start())
+		try
+		{
+			w.Click("Dev(Clone)/DevBtn");
+			w.Click("DemoScreen(Clone)/CSD");
+			Assert.True(w.RunUntil(() => BattleLevel() == 991001 && TELRIRELFightingState.Instance != null
+				&& TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing, 60f), "the skill preview did not start");
+			Assert.Equal(new[] { 117113 }, TELRIRELMainController.Instance.BattleData.Characters.Where(c => c != null).Select(c => c.InfoID));
+			w.Click("HUD_SkillDemo/AIBtn");
+			Assert.True(w.RunUntil(() => GameObject.Find("HUD_SkillDemo/AIBtn/AIOpen") == null, 5f), "the AI mark stayed on");
+			Assert.False(GameObject.Find("HUD_SkillDemo").GetComponent<HUDSkillDemo>().AI);
+			TELRIRELMainController left = TELRIRELMainController.Instance;
+			w.Click("HUD_SkillDemo/BackBtn");
+			w.Click("HUD_RecheckQuitGame/OKBtn");
+			Assert.True(w.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance != left
+				&& BattleLevel() == 991001 && GameObject.Find("HUD_SkillDemo/BackBtn") != null, 60f), "the skill preview did not start over");
+		}
+		finally
+		{
+			GameSettings.IsDemoMode = false;
+			CharacterSkillDemo.instance.ResetValue();
+		}
+	}
 }
