@@ -162,4 +162,36 @@ public class TutorialJobsTests
 			GameSettings.IsDemoMode = false;
 		}
 	}
+
+	// The money-money PvP demo (PVP1) fights by itself, round by round, to its result: the coins counted up to
+	// twice the demo's spend (15210) on a win, minus the spend on a loss; the leave button shown after it starts
+	// the demo again.
+	[Fact]
+	public void TheMoneyMoneyDemoEndsOnItsResultAndStartsAgain()
+	{
+		using (GameWorld w = GameWorld.Start())
+		try
+		{
+			w.Click("Dev(Clone)/DevBtn");
+			w.Click("DemoScreen(Clone)/PVP1");
+			Assert.True(w.RunUntil(() => GameObject.Find("PVPFinish_EN(Clone)/LeaveButton") != null
+				|| GameObject.Find("PVPLose_EN(Clone)/LeaveButton") != null, 300f), "the PvP demo showed no result to leave");
+			bool won = GameObject.Find("PVPFinish_EN(Clone)") != null;
+			string result = won ? "PVPFinish_EN(Clone)" : "PVPLose_EN(Clone)";
+			UILabel money = GameObject.Find(result + "/MoneyLabel").GetComponent<UILabel>();
+			string coins = won ? (15210 * 2).ToString("N0") : "-" + 15210.ToString("N0");
+			Assert.True(w.RunUntil(() => money.text == coins, 20f), "the coins counted to " + money.text);
+			TELRIRELMainController ended = TELRIRELMainController.Instance;
+			w.Click(result + "/LeaveButton");
+			// the battle scene loads again with the demo's battle (its data as the battle left it)
+			Assert.True(w.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance != ended
+				&& BattleLevel() != 0, 60f), "the PvP demo did not start again");
+			Assert.True(Pvp.IsMoneyMoney);
+		}
+		finally
+		{
+			GameSettings.IsDemoMode = false;
+			PvpBattleEntryTests.ForgetBattle();
+		}
+	}
 }
