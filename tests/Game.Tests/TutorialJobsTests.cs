@@ -194,4 +194,33 @@ public class TutorialJobsTests
 			PvpBattleEntryTests.ForgetBattle();
 		}
 	}
+
+	// The skill preview (CSD): the default hero (117113) alone against level 991001's enemies, with the skill demo's
+	// bar: its AI button stops the enemies' AI, its leave button asks first and on OK the preview starts over.
+	[Fact]
+	public void TheSkillPreviewRunsWithItsBarAndStartsOverOnLeaving()
+	{
+		using (GameWorld w = GameWorld.Start())
+		try
+		{
+			w.Click("Dev(Clone)/DevBtn");
+			w.Click("DemoScreen(Clone)/CSD");
+			Assert.True(w.RunUntil(() => BattleLevel() == 991001 && TELRIRELFightingState.Instance != null
+				&& TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing, 60f), "the skill preview did not start");
+			Assert.Equal(new[] { 117113 }, TELRIRELMainController.Instance.BattleData.Characters.Where(c => c != null).Select(c => c.InfoID));
+			w.Click("HUD_SkillDemo/AIBtn");
+			Assert.True(w.RunUntil(() => GameObject.Find("HUD_SkillDemo/AIBtn/AIOpen") == null, 5f), "the AI mark stayed on");
+			Assert.False(GameObject.Find("HUD_SkillDemo").GetComponent<HUDSkillDemo>().AI);
+			TELRIRELMainController left = TELRIRELMainController.Instance;
+			w.Click("HUD_SkillDemo/BackBtn");
+			w.Click("HUD_RecheckQuitGame/OKBtn");
+			Assert.True(w.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance != left
+				&& BattleLevel() == 991001 && GameObject.Find("HUD_SkillDemo/BackBtn") != null, 60f), "the skill preview did not start over");
+		}
+		finally
+		{
+			GameSettings.IsDemoMode = false;
+			CharacterSkillDemo.instance.ResetValue();
+		}
+	}
 }
