@@ -223,7 +223,8 @@ public class StartupTests
 			string account = PlayerData.Instance.AccountID;
 			GameApp.Instance.BackToLogin();
 			Assert.True(w.RunUntil(() => Application.loadedLevelName == "UpdatePage" && w.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
-			Assert.Contains("login/logout", w.Requests);
+			// the logout is sent as the start page comes back: its request may land a frame or two later
+			Assert.True(w.RunUntil(() => w.Requests.Contains("login/logout"), 10f), "no logout was sent");
 			int created = w.Requests.Count(r => r == "player/createPlayer");
 			StartToServerChoice(w);
 			w.Click("EnterBtn");
