@@ -1,0 +1,57 @@
+// Job 31's atlas (AtlasPage2, from the team page) and the skill preview's change-hero gallery (HUDSkillDemo), which
+// show the same contents (AtlasPanelContents, atlastypeitem, AtlasItem), each from where its user starts.
+using System.Linq;
+using Game;
+using UnityEngine;
+using Xunit;
+
+public class AtlasJobsTests : CardSteps
+{
+	public AtlasJobsTests(CardWorld fixture) : base(fixture)
+	{
+	}
+
+	static string Counted()
+	{
+		return GameObject.Find("AtlasPanelContents/ShowNumber").GetComponent<UILabel>().text;
+	}
+
+	// The heroes 2001-2010 (Collection rows 200114 ... 201014): owned and unowned counted on the "all" tab, the other
+	// tabs a camp each, and a tap on a tile opens that hero's details.
+	[Fact]
+	public void TheAtlasCountsTheHeroesFoundAndOpensAHerosDetails()
+	{
+		Give(200101);
+		int found = Self.CardAlbum.Values.Select(c => c.InfoID / 100 * 100).Where(b => b >= 200100 && b <= 201000).Distinct().Count();
+		Assert.InRange(found, 1, 9);
+		AtMainPage();
+		World.Click("OnContingentPage");
+		Assert.True(World.RunUntil(() => World.TopPage is ContingentPage && !Self.IsClickBtn), "the team page did not show");
+		World.Click("AtlasBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is AtlasPage2 && GameObject.Find("AtlasPanelContents/ShowNumber") != null), "the atlas did not show");
+		// the first tab lists the heroes flagged new: none
+		Assert.Equal("Heroes found: 0/0", Counted());
+		// the title bar's second tab: all, in one block of the series
+		GameObject.Find("AtlasPanel/Ani_Top/AllBtns").transform.GetChild(1).SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => Counted() == "Heroes found: " + found + "/10"), "the heroes were not counted: " + Counted());
+		Assert.True(World.RunUntil(() => GameObject.Find("ScrollViewPanel/atlastypeitem(Clone)/Title").GetComponent<UILabel>().text == "Heroes"), "the series has no title");
+		// the contents' attack tab: the heroes of camp 1 (2001, 2004, 2007, 2010)
+		World.Click("AttackTab");
+		Assert.True(World.RunUntil(() => Counted().EndsWith("/4")), "the attack heroes were not listed: " + Counted());
+		// an owned hero's tile hides the fragments' bar; a tap on an unowned one opens its details
+		AtlasItem[] tiles = Object.FindObjectsOfType<AtlasItem>();
+		Assert.False(tiles.First(t => t.CardBtn.GetComponent<CardButton>().ButtonCard.InfoID == 200114).ScrapEXP.gameObject.activeSelf);
+		AtlasItem unowned = tiles.First(t => !Self.CardAlbum.Values.Any(c => c.InfoID / 100 == t.CardBtn.GetComponent<CardButton>().ButtonCard.InfoID / 100));
+		string name = unowned.CardBtn.GetComponent<CardButton>().ButtonCard.Info.Name;
+		unowned.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && GameObject.Find("CardInfoPageGeneral_1(Clone)") != null), "the details did not show");
+		Assert.Equal(name, GameObject.Find("InfoWindow/Name").GetComponent<UILabel>().text);
+		// back to the atlas on the same tab, and out of it to the team page
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		World.Click("CardInfoPageGeneral_1(Clone)/BackBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is AtlasPage2 && GameObject.Find("AtlasPanel/Ani_Top/LeftBtn") != null && Counted().EndsWith("/4")), "the atlas did not come back");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		World.Click("AtlasPanel/Ani_Top/LeftBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is ContingentPage), "the team page did not come back");
+	}
+}
