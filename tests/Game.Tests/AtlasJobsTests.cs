@@ -55,3 +55,40 @@ public class AtlasJobsTests : CardSteps
 		Assert.True(World.RunUntil(() => World.TopPage is ContingentPage), "the team page did not come back");
 	}
 }
+
+public class SkillPreviewAtlasJobsTests
+{
+	// The skill preview (the demo screen's CSD, hero 117113): its bar's change-hero button opens the gallery of the
+	// Collection's heroes; a hero picked and confirmed takes the preview hero's place.
+	[Fact]
+	public void AHeroChosenInTheSkillPreviewsGalleryTakesThePreviewHerosPlace()
+	{
+		using (GameWorld w = GameWorld.Start())
+		try
+		{
+			w.Click("Dev(Clone)/DevBtn");
+			w.Click("DemoScreen(Clone)/CSD");
+			Assert.True(w.RunUntil(() => Application.loadedLevelName == "FightingPage" && TELRIRELFightingState.Instance != null
+				&& TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing && GameObject.Find("HUD_SkillDemo/ChangeCharacterBtn") != null, 60f), "the skill preview did not start");
+			Assert.Equal(117113, TELRIRELMainController.Instance.BattleData.Characters[0].InfoID);
+			w.Click("HUD_SkillDemo/ChangeCharacterBtn");
+			Assert.True(w.RunUntil(() => GameObject.Find("AtlasPanelContents/ShowNumber") != null), "the gallery did not show");
+			// no player signed in: none of the ten heroes found
+			Assert.Equal("Heroes found: 0/10", GameObject.Find("AtlasPanelContents/ShowNumber").GetComponent<UILabel>().text);
+			UIButton ok = GameObject.Find("AtlasOkBtn").GetComponent<UIButton>();
+			Assert.False(ok.isEnabled);
+			Object.FindObjectsOfType<AtlasItem>().First(t => t.CardBtn.GetComponent<CardButton>().ButtonCard.InfoID == 200414).SendMessage("OnClick");
+			Assert.True(ok.isEnabled);
+			w.Click("AtlasOkBtn");
+			Assert.True(w.RunUntil(() => TELRIRELMainController.Instance.BattleData.Characters[0].InfoID == 200414
+				&& TELRIRELMainController.Instance.MainPC != null && TELRIRELMainController.Instance.MainPC.name == "model_2004"), "the hero was not changed");
+			Assert.Equal(200414, CharacterSkillDemo.instance.defaultCard.InfoID);
+			Assert.Null(GameObject.Find("AtlasPanel"));
+		}
+		finally
+		{
+			GameSettings.IsDemoMode = false;
+			CharacterSkillDemo.instance.ResetValue();
+		}
+	}
+}
