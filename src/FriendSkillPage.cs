@@ -126,10 +126,10 @@ public class FriendSkillPage : UIPageManager.UIPage
 		m_BCModelLoad = null;
 		m_STBModelLoad = null;
 		// Unlike the other SetUp variants, the raw groupIndex is passed to the panel here, not
-		// m_CurGroupIndex, and the click handler is the friend variant that rebuilds without a
-		// model reload.
+		// m_CurGroupIndex, with the friend's card, and the click handler is the friend variant that
+		// rebuilds without a model reload.
 		FriendSkillViewerPanel friendSkillPanel = widgetCollector.gameObject.GetComponent<FriendSkillViewerPanel>();
-		friendSkillPanel.SetUp( groupIndex, isPVPMode );
+		friendSkillPanel.SetUp( groupIndex, friendCardID, isPVPMode );
 		friendSkillPanel.m_EventSlotGroupButtonClick = OnPanelSlotGroupButtonClickForFriend;
 		friendSkillPanel.m_EventCardViewerClicked = OnPanelCardViewerClicked;
 	}
