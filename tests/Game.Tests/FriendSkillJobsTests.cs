@@ -60,4 +60,32 @@ public class FriendSkillJobsTests
 			Assert.Empty(Object.FindObjectsOfType<FriendSkillViewerSlot>());
 		}
 	}
+	// The bounty team page's question button (BCContingentPage, level 20): the same skills, met by the player's heroes alone.
+	[Fact]
+	public void TheBountyTeamPagesQuestionButtonShowsTheSkillsTheHeroesHeldMeet()
+	{
+		using (GameWorld world = GameWorld.Start())
+		{
+			world.LoginNewPlayer("BountyFriend");
+			PvpBattleEntryTests.LogInAgain(world, "BountyFriend", me =>
+			{
+				me.Level = 20;
+				world.Server.GiveCard(me.Id, 117700);
+				world.Server.GiveCard(me.Id, 117800);
+			});
+			PvpBattleEntryTests.PressMode(world, 2);
+			Assert.True(world.RunUntil(() => world.TopPage is BountyChallengePage && GameObject.Find("EditPvpBtn") != null), "the bounty challenge did not show");
+			world.Click("EditPvpBtn");
+			Assert.True(world.RunUntil(() => world.TopPage is BCContingentPage && GameObject.Find("QandA_Btn") != null), "the bounty team page did not show");
+
+			world.Click("QandA_Btn");
+			Assert.True(world.RunUntil(() => world.TopPage is FriendSkillPage && Object.FindObjectsOfType<FriendSkillViewerSlot>().Length == 3), "the friend skills did not show");
+			FriendSkillViewerSlot[] slots = Object.FindObjectsOfType<FriendSkillViewerSlot>().OrderBy(s => s.name).ToArray();
+			Assert.Equal(new[] { 2, 1, 3 }, slots.Select(s => s.Entry.m_FriendSkillID));
+			Assert.Equal(new[] { true, false, false }, slots.Select(s => s.m_UISkillActived.activeSelf));
+
+			world.Click("FriendSkillBackBtn");
+			Assert.True(world.RunUntil(() => world.TopPage is BCContingentPage && Object.FindObjectsOfType<FriendSkillViewerSlot>().Length == 0), "the bounty team page did not come back");
+		}
+	}
 }
