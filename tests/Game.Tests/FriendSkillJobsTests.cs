@@ -8,7 +8,7 @@ using Xunit;
 public class FriendSkillJobsTests
 {
 	// Table/FriendSkill (chosen): 1 = 117700 with 117900 (HP +10%), 2 = 117700 with 117800 (ATK +10%, INT +10%),
-	// 3 = 117800 with 118000 (SP +15%);
+	// 3 = 117800 with 118000 (SP +15%):
 	// the player holds 117700 and 117800, the helper leads with 117900
 	[Fact]
 	public void TheStagePagesFriendSkillsShowWhichAreMetByTheHeroesAndTheHelper()
@@ -60,32 +60,35 @@ public class FriendSkillJobsTests
 			Assert.Empty(Object.FindObjectsOfType<FriendSkillViewerSlot>());
 		}
 	}
-	// The bounty team page's question button (BCContingentPage, level 20): the same skills, met by the player's heroes alone.
+}
+
+// The bounty team page's question button (BCContingentPage, from level 20): the same skills, met by the player's heroes
+// alone (the page leaves the PvP hub's mode behind it: a world of its own).
+public sealed class FriendSkillBountyTests : PvpBattleWorldTests
+{
+	public FriendSkillBountyTests() : base("BountyFriend") { }
+
 	[Fact]
 	public void TheBountyTeamPagesQuestionButtonShowsTheSkillsTheHeroesHeldMeet()
 	{
-		using (GameWorld world = GameWorld.Start())
+		PvpBattleEntryTests.LogInAgain(m_World, "BountyFriend", me =>
 		{
-			world.LoginNewPlayer("BountyFriend");
-			PvpBattleEntryTests.LogInAgain(world, "BountyFriend", me =>
-			{
-				me.Level = 20;
-				world.Server.GiveCard(me.Id, 117700);
-				world.Server.GiveCard(me.Id, 117800);
-			});
-			PvpBattleEntryTests.PressMode(world, 2);
-			Assert.True(world.RunUntil(() => world.TopPage is BountyChallengePage && GameObject.Find("EditPvpBtn") != null), "the bounty challenge did not show");
-			world.Click("EditPvpBtn");
-			Assert.True(world.RunUntil(() => world.TopPage is BCContingentPage && GameObject.Find("QandA_Btn") != null), "the bounty team page did not show");
+			me.Level = 20;
+			m_World.Server.GiveCard(me.Id, 117700);
+			m_World.Server.GiveCard(me.Id, 117800);
+		});
+		PvpBattleEntryTests.PressMode(m_World, 2);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is BountyChallengePage && GameObject.Find("EditPvpBtn") != null), "the bounty challenge did not show");
+		m_World.Click("EditPvpBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is BCContingentPage && GameObject.Find("QandA_Btn") != null), "the bounty team page did not show");
 
-			world.Click("QandA_Btn");
-			Assert.True(world.RunUntil(() => world.TopPage is FriendSkillPage && Object.FindObjectsOfType<FriendSkillViewerSlot>().Length == 3), "the friend skills did not show");
-			FriendSkillViewerSlot[] slots = Object.FindObjectsOfType<FriendSkillViewerSlot>().OrderBy(s => s.name).ToArray();
-			Assert.Equal(new[] { 2, 1, 3 }, slots.Select(s => s.Entry.m_FriendSkillID));
-			Assert.Equal(new[] { true, false, false }, slots.Select(s => s.m_UISkillActived.activeSelf));
+		m_World.Click("QandA_Btn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is FriendSkillPage && Object.FindObjectsOfType<FriendSkillViewerSlot>().Length == 3), "the friend skills did not show");
+		FriendSkillViewerSlot[] slots = Object.FindObjectsOfType<FriendSkillViewerSlot>().OrderBy(s => s.name).ToArray();
+		Assert.Equal(new[] { 2, 1, 3 }, slots.Select(s => s.Entry.m_FriendSkillID));
+		Assert.Equal(new[] { true, false, false }, slots.Select(s => s.m_UISkillActived.activeSelf));
 
-			world.Click("FriendSkillBackBtn");
-			Assert.True(world.RunUntil(() => world.TopPage is BCContingentPage && Object.FindObjectsOfType<FriendSkillViewerSlot>().Length == 0), "the bounty team page did not come back");
-		}
+		m_World.Click("FriendSkillBackBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is BCContingentPage && Object.FindObjectsOfType<FriendSkillViewerSlot>().Length == 0), "the bounty team page did not come back");
 	}
 }
