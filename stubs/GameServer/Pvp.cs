@@ -526,7 +526,7 @@ namespace GameServer
 			JsonArray road = new JsonArray(m_Players.Where(q => q != player && q.ServerId == player.ServerId && q.PvpEscortOut && q.PvpEscortEnd > Now())
 				.Select(q => (JsonNode)PvpEscortRow(q)).ToArray());
 			JsonArray self = new JsonArray(PvpEscortRow(player));
-			return Ok(new JsonObject { ["isfinish"] = 0, ["usecount"] = 0, ["escortdata"] = new JsonArray(self, road), ["buffuser"] = new JsonObject() });
+			return Ok(new JsonObject { ["isfinish"] = 0, ["usecount"] = PvpBlessingsOf(player.ServerId).Total, ["escortdata"] = new JsonArray(self, road), ["buffuser"] = PvpBlessingUser(player.ServerId) });
 		}
 
 		// the cards guarding the player's cart: none can guard another
@@ -561,6 +561,7 @@ namespace GameServer
 			player.PvpEscortPower = (int)Long(data, "power");
 			player.PvpEscortMaxHp = player.PvpEscortHp = Math.Max(player.PvpEscortPower, 1000 * (player.PvpEscortCar + 1));
 			player.PvpEscortEnd = Now() + PvpSetting("CarGuardTime", 600);
+			player.PvpEscortAttacks.Clear();
 			return Ok(new JsonObject { ["error"] = 0 });
 		}
 
@@ -590,7 +591,7 @@ namespace GameServer
 			row["securitypersonnel"] = new JsonArray(target.PvpEscortGuards.Select(g => (JsonNode)g).ToArray());
 			return Ok(new JsonObject
 			{
-				["cards"] = cards, ["target"] = row, ["usecount"] = 0, ["carhp"] = target.PvpEscortHp, ["maxcarhp"] = target.PvpEscortMaxHp, ["cartype"] = target.PvpEscortCar,
+				["cards"] = cards, ["target"] = row, ["usecount"] = PvpBlessingsOf(player.ServerId).Total, ["carhp"] = target.PvpEscortHp, ["maxcarhp"] = target.PvpEscortMaxHp, ["cartype"] = target.PvpEscortCar,
 			});
 		}
 
@@ -621,7 +622,7 @@ namespace GameServer
 		}
 
 		// the attack's end: damage (at most the cart's hit points left) taken from the cart, and the attacker's share of
-		// its silver by the damage (GameSetting CarHPMoneyReward[0])
+		// its silver by the damage (GameSetting CarHPMoneyReward[0]), raised by the day's blessings; the cart's record keeps it
 		[Route("pvp/get_escort_challenge_reward")]
 		JsonNode PvpEscortChallengeReward(JsonObject data, Player player, Session session)
 		{
@@ -631,8 +632,9 @@ namespace GameServer
 			player.PvpEscortTarget = 0;
 			int damage = (int)Math.Max(0, Math.Min(target.PvpEscortHp, Long(data, "damage")));
 			target.PvpEscortHp -= damage;
-			int silver = target.PvpEscortMaxHp == 0 ? 0 : (int)(PvpEscortMoney(target.PvpEscortCar) * damage / (double)target.PvpEscortMaxHp * PvpSettingRate("CarHPMoneyReward", 0));
+			int silver = target.PvpEscortMaxHp == 0 ? 0 : (int)(PvpEscortMoney(target.PvpEscortCar) * damage / (double)target.PvpEscortMaxHp * PvpSettingRate("CarHPMoneyReward", 0) * PvpBlessingRate(player.ServerId));
 			player.Silver += silver;
+			PvpEscortRecordAttack(player, target, Text(data, "member0"), damage, silver);
 			return Ok(new JsonObject { ["reward_silvercoin"] = silver, ["reward_item"] = new JsonArray() });
 		}
 
