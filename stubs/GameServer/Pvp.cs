@@ -621,8 +621,8 @@ namespace GameServer
 			return Ok(new JsonObject { ["reward_silvercoin"] = silver, ["reward_item"] = new JsonArray() });
 		}
 
-		// the attack's end: damage (at most the cart's hit points left) taken from the cart, and the attacker's share of
-		// its silver by the damage (GameSetting CarHPMoneyReward[0]), raised by the day's blessings; the cart's record keeps it
+		// the attack's end: damage (at most the cart's hit points left) taken from the cart, and the attacker's silver as
+		// the result shows it (PvpEscortAttackSilver); the cart's record keeps it
 		[Route("pvp/get_escort_challenge_reward")]
 		JsonNode PvpEscortChallengeReward(JsonObject data, Player player, Session session)
 		{
@@ -632,7 +632,7 @@ namespace GameServer
 			player.PvpEscortTarget = 0;
 			int damage = (int)Math.Max(0, Math.Min(target.PvpEscortHp, Long(data, "damage")));
 			target.PvpEscortHp -= damage;
-			int silver = target.PvpEscortMaxHp == 0 ? 0 : (int)(PvpEscortMoney(target.PvpEscortCar) * damage / (double)target.PvpEscortMaxHp * PvpSettingRate("CarHPMoneyReward", 0) * PvpBlessingRate(player.ServerId));
+			int silver = PvpEscortAttackSilver(player, target, damage);
 			player.Silver += silver;
 			PvpEscortRecordAttack(player, target, Text(data, "member0"), damage, silver);
 			return Ok(new JsonObject { ["reward_silvercoin"] = silver, ["reward_item"] = new JsonArray() });

@@ -1,5 +1,5 @@
 // Stands in for the game server's escort records and blessing: the attacks on a player's cart (the cart's battle
-// record), the day's blessings of a server (bought with gold, each raising the attackers' share of a cart's silver)
+// record), the day's blessings of a server (bought with gold, each raising the silver of an attack on a cart)
 // and their blessers' record.
 //
 // Chosen: a blessing is the day's purchase Table/MoreNum 300001 (PurchaseType.CARGOD, the first free), limited by
@@ -54,13 +54,23 @@ namespace GameServer
 			return b;
 		}
 
-		// the attackers' share multiplied by 1 + GameSetting CarGodBonus a blessing, up to CarGodLimit blessings
-		double PvpBlessingRate(int serverId)
+		// the attacker's silver as the attack's result (ItemListBattleResult) shows it: GameSetting CarRewardHP's quadratic
+		// in the damage's percent of the cart's hit points (at least 0.1), times CarRewardType of the cart, CarRewardRK's
+		// quadratic in the levels the cart's owner is above the attacker, and 1 + CarGodBonus a blessing of the day (up to
+		// CarGodLimit)
+		int PvpEscortAttackSilver(Player attacker, Player target, int damage)
 		{
+			float x = target.PvpEscortMaxHp == 0 ? 0 : (float)damage / target.PvpEscortMaxHp * 100;
+			x = x > 0.1f ? x : 0.1f;
+			int num = (int)((float)PvpSettingRate("CarRewardHP", 0) * x * x + (float)PvpSettingRate("CarRewardHP", 1) * x + (float)PvpSettingRate("CarRewardHP", 2));
+			float type = (float)PvpSettingRate("CarRewardType", target.PvpEscortCar);
+			float gap = target.Level - attacker.Level;
+			float level = gap > 0 ? (float)PvpSettingRate("CarRewardRK", 0) * gap * gap + (float)PvpSettingRate("CarRewardRK", 1) * gap + (float)PvpSettingRate("CarRewardRK", 2) : 1;
 			JsonNode bonus, limit;
-			double each = m_GameSetting.TryGetValue("CarGodBonus", out bonus) ? bonus.GetValue<double>() : 0;
+			float each = m_GameSetting.TryGetValue("CarGodBonus", out bonus) ? bonus.GetValue<float>() : 0;
 			int most = m_GameSetting.TryGetValue("CarGodLimit", out limit) ? PvpInt(limit) : 0;
-			return 1 + Math.Min(PvpBlessingsOf(serverId).Total, most) * each;
+			float blessing = 1 + Math.Min(PvpBlessingsOf(attacker.ServerId).Total, most) * each;
+			return (int)Math.Round(num * type * level * blessing, MidpointRounding.AwayFromZero);
 		}
 
 		// the lead card of a player's first team

@@ -235,7 +235,7 @@ public sealed class PvpCrossServerTests : PvpBattleWorldTests
 }
 
 // Job 65, escort, from the hub's mode 5: the player's cart sent out through the cart choice, its guards and its team
-// (refused while the team has no lead), then a cart of the road attacked.
+// (refused while the team has no lead), then a cart of the road attacked and the attack's result.
 public sealed class PvpEscortTests : PvpBattleWorldTests
 {
 	readonly System.Reflection.FieldInfo m_ApplyPeriod = typeof(GameSettings).GetField("carApplyPeriod", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
@@ -312,5 +312,17 @@ public sealed class PvpEscortTests : PvpBattleWorldTests
 		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 30f), "the attack did not start");
 		Assert.Equal(carter.Id, me.PvpEscortTarget);
 		Assert.Equal("Carter", Pvp.opponent.name);
+
+		// the battle's end (the fight itself is the battle's job: its result's step, as the fight's end calls it) sends the
+		// damage; the result (ItemListBattleResult) shows the silver the server gave, and its back button returns to the road
+		silver = me.Silver;
+		Assert.True(m_World.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELFightingState.Instance != null, 30f), "the battle did not load");
+		TELRIRELMainController.Instance.SendMessage("ShowFightingResult");
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ItemListBattleResult>() != null), "the attack's result did not show");
+		Assert.True(me.Silver > silver);
+		Assert.Equal((me.Silver - silver).ToString(), UnityEngine.Object.FindObjectOfType<ItemListBattleResult>().pTotalCount.text);
+		Assert.Contains(carter.PvpEscortAttacks, a => a.Attacker == me.Id);
+		m_World.Click("EscortResultBackBtn");
+		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "MainPage" && m_World.TopPage is EscortPage, 30f), "not back on the road");
 	}
 }
