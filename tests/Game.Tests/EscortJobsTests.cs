@@ -32,9 +32,9 @@ public sealed class EscortJobsTests : PvpBattleWorldTests
 	}
 
 	// The day's first blessing is free (Table/MoreNum 300001): the road shows its bonus; the second costs 20 gold,
-	// which a new player lacks: the offer to buy gold, nothing sent.
+	// which a new player lacks: the offer to buy gold, nothing sent; past the day's count: refused.
 	[Fact]
-	public void A_blessing_is_bought_free_and_the_next_refused_for_want_of_gold()
+	public void A_blessing_is_bought_free_the_next_refused_for_want_of_gold_and_past_the_days_count()
 	{
 		EscortPanelContents road = OpenEscort();
 		Assert.False(road.GoldBuffBg.activeSelf);
@@ -49,6 +49,20 @@ public sealed class EscortJobsTests : PvpBattleWorldTests
 		m_World.RunFor(0.5f);
 		Assert.Single(m_World.Requests.Where(r => r == "pvp/set_escort_buff"));
 		Assert.Equal(1, Me.DailyPurchases[PurchaseType.CARGOD]);
+
+		// with the gold (out and in again: the day's count comes back with the login) the second is bought; the third
+		// is over the VIP row's CarGod (2 a day at VIP 0): refused, nothing sent
+		PvpBattleEntryTests.LogInAgain(m_World, "blesser", me => me.Gold = 20);
+		Assert.Equal(1, PlayerData.Instance.dailyPurchaseCount[PurchaseType.CARGOD]);
+		OpenEscort();
+		Bless();
+		Assert.True(m_World.RunUntil(() => ((EscortPage)m_World.TopPage).bonusCount == 2 && UnityEngine.Object.FindObjectOfType<EscortBuffBox>() == null), "the second blessing was not bought");
+		Assert.Equal(0, Me.Gold);
+		Assert.Equal(0, PlayerData.Instance.GoldCoin);
+		Bless();
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Length == 1 && GameObject.Find("MsgOkButton") != null), "no word of the daily limit");
+		m_World.RunFor(0.5f);
+		Assert.Equal(2, m_World.Requests.Count(r => r == "pvp/set_escort_buff"));
 	}
 
 	// The blessing box's list button: the day's blessers, this player with his lead card.
