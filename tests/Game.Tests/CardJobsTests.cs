@@ -94,7 +94,7 @@ public abstract class CardSteps : IClassFixture<CardWorld>
 public class CardJobsTests : CardSteps
 {
 	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
-	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, Seventh = 200701, Twelfth = 201201, TwelfthSoul = 290112, BladeSoul = 290101, ArcherSoul = 290103;
+	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, Seventh = 200701, Twelfth = 201201, TwelfthSoul = 290112, Eighth = 200801, EighthSoul = 290108, ArcherSoul = 290103;
 	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
 	public CardJobsTests(CardWorld fixture) : base(fixture)
 	{
@@ -377,19 +377,42 @@ public class CardJobsTests : CardSteps
 	}
 
 	[Fact]
-	public void WakingUpSpendsSoulsAScrollAndSilver()
+	public void WakingUpFromTheDetailsSpendsSoulsAScrollAndSilver()
 	{
-		string target = Give(Blade);
-		string scroll = Give(Scroll);
+		// a hero no other test uses; its first wake-up (WakeBase 200800) takes 5 souls, a scroll and 2000 silver
+		string target = Give(Eighth);
+		Give(Scroll);
 		int scrolls = Held(Scroll);
-		GiveFragments(BladeSoul, 5);
+		GiveFragments(EighthSoul, 3);
 		GiveSilver(2000);
+		long silver = Self.SilverCoin;
+		OpenDetails(target);
+		World.Click("WakeUpButton");
+		Assert.True(World.RunUntil(() => GameObject.Find("WakeUpStartBtn") != null && !Self.IsClickBtn), "the wake-up page did not show");
+		Assert.Equal("[EE0000]3[EEEEEE]/5", GameObject.Find("Amounts/Amount0").GetComponent<UILabel>().text);
+		// too few souls: a tip, nothing sent
+		World.Click("WakeUpStartBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("TipPos/AllTipLabel(Clone)") != null), "no tip about the souls");
+		Assert.DoesNotContain("card/wakeupCard", World.Requests);
+		World.Click("WakeUpCloseBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && !Self.IsClickBtn), "the details did not come back");
 
-		// wake-up step 0 of the hero: 5 souls, one scroll, 2000 silver (the wake-up page has no view yet)
-		GameApp.Instance.MsgHandler.CardWakeup(target, new List<string> { scroll });
+		GiveFragments(EighthSoul, 2);
+		World.Click("WakeUpButton");
+		Assert.True(World.RunUntil(() => GameObject.Find("WakeUpStartBtn") != null && !Self.IsClickBtn), "the wake-up page did not show");
+		World.Click("WakeUpStartBtn");
 		Assert.True(World.RunUntil(() => Self.CardAlbum[target].Wakeup == 1), "the card did not wake up");
-		Assert.Equal(0, Self.fragment[BladeSoul]);
+		Assert.Equal(0, Self.fragment[EighthSoul]);
 		Assert.Equal(scrolls - 1, Held(Scroll));
+		Assert.Equal(silver - 2000, Self.SilverCoin);
+		// the card shown after the reply: the gains, then a tap closes it; the page shows its first point and the next wake-up's silver
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/NewSkillBtn") != null && !Self.IsClickBtn, 20f), "the wake-up was not shown");
+		World.Click("NewSkillBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/Screen") != null && !Self.IsClickBtn, 10f), "the shown card cannot be closed");
+		World.Click("Screen");
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)") == null && GameObject.Find("WakeUpStartBtn") != null, 10f), "the wake-up page did not come back");
+		Assert.NotNull(GameObject.Find("Points/Point0/Point"));
+		Assert.Equal("4000", GameObject.Find("WakeUpContent(Clone)/Contents/Silver").GetComponent<UILabel>().text);
 	}
 
 	[Fact]
