@@ -94,7 +94,7 @@ public abstract class CardSteps : IClassFixture<CardWorld>
 public class CardJobsTests : CardSteps
 {
 	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
-	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, Seventh = 200701, Twelfth = 201201, TwelfthSoul = 290112, Eighth = 200801, EighthSoul = 290108, ArcherSoul = 290103;
+	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, Seventh = 200701, Twelfth = 201201, TwelfthSoul = 290112, Eighth = 200801, EighthSoul = 290108, Sixth = 200601, SixthRank2 = 200602, ArcherSoul = 290103;
 	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
 	public CardJobsTests(CardWorld fixture) : base(fixture)
 	{
@@ -249,6 +249,34 @@ public class CardJobsTests : CardSteps
 		World.Click("NewSkillBtn");
 		Assert.True(World.RunUntil(() => GameObject.Find("NewSkillBtn") != null && GameObject.Find("NewSkillBtn").GetComponent<UIButtonMessage>().functionName == "OnShowRankUpJumpUpLabelClick" && !Self.IsClickBtn, 10f), "no gains to show");
 		World.Click("NewSkillBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/Screen") != null && !Self.IsClickBtn, 10f), "the shown card cannot be closed");
+		World.Click("Screen");
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)") == null && World.TopPage is UICardInfoPage, 10f), "the details did not come back");
+	}
+
+	[Fact]
+	public void RankingUpAStartingHeroShowsTheSkillItsNewQualityOpens()
+	{
+		// a starting hero no other test uses: its rank up (200602) raises its quality from 2 to 3, which opens its fourth skill (2002)
+		string target = Give(Sixth);
+		Give(Ore, 2);
+		Give(Jade);
+		GiveSilver(5000);
+		OpenDetails(target);
+		World.Click("RankUpButton");
+		Assert.True(World.RunUntil(() => GameObject.Find("RankUpStartBtn") != null && !Self.IsClickBtn), "the rank-up page did not show");
+		World.Click("RankUpStartBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[target].InfoID == SixthRank2), "the card did not rank up");
+		// the card shown: the new skill first, then the skill-up panel and the gains, then a tap closes it
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/NewSkillBtn") != null && !Self.IsClickBtn, 20f), "the rank-up was not shown");
+		World.Click("NewSkillBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("NewSkill/Slide/Name") != null), "the new skill was not shown");
+		Assert.Equal("Whirlwind", GameObject.Find("NewSkill/Slide/Name").GetComponent<UILabel>().text);
+		foreach (string step in new[] { "OnShowSkillUpClick", "OnShowRankUpJumpUpLabelClick" })
+		{
+			Assert.True(World.RunUntil(() => GameObject.Find("NewSkillBtn") != null && GameObject.Find("NewSkillBtn").GetComponent<UIButtonMessage>().functionName == step && !Self.IsClickBtn, 10f), "no step " + step);
+			World.Click("NewSkillBtn");
+		}
 		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/Screen") != null && !Self.IsClickBtn, 10f), "the shown card cannot be closed");
 		World.Click("Screen");
 		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)") == null && World.TopPage is UICardInfoPage, 10f), "the details did not come back");
