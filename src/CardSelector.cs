@@ -700,6 +700,7 @@ public class CardSelector : UIPageControl
         {
             m_Class = LastBagPageID;
         }
+        SetupAniTop();
 
         if (isBag && isFeed == false)
         {

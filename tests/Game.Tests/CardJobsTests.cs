@@ -151,10 +151,11 @@ public class CardJobsTests : CardSteps
 	}
 
 	[Fact]
-	public void FeedingFromTheDetailsConsumesTheAutoChosenCardsRaisesTheLevelAndTakesTheFee()
+	public void FeedingFromTheDetailsConsumesTheChosenCardsRaisesTheLevelAndTakesTheFee()
 	{
 		// a hero no other test uses (the team list shows one card of each kind)
 		string target = Give(Seventh);
+		Give(Potion);
 		GiveSilver(1000);
 		OpenDetails(target);
 		World.Click("ExpButton");
@@ -165,9 +166,22 @@ public class CardJobsTests : CardSteps
 		Assert.DoesNotContain("card/feedCard", World.Requests);
 		World.Click("MsgOkButton");
 
-		// the auto button fills the places with cards neither in a team nor locked
+		// the add button opens the picker (the items that give exp): a potion chosen by hand, its fee and exp shown, OK
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		World.Click("AddFeedBtn");
+		CardButton potion = null;
+		Assert.True(World.RunUntil(() => (potion = PickerButtons().FirstOrDefault(b => b.ButtonCard != null && b.ButtonCard.InfoID == Potion)) != null && !Self.IsClickBtn), "the picker did not list the potion");
+		potion.SendMessage("OnClick");
+		Assert.True(potion.stater.activeSelf, "the potion was not marked chosen");
+		Assert.Equal("Fee: " + Card.CalculateFeedFee(Self.CardAlbum[target], new List<Card> { potion.ButtonCard }), GameObject.Find("Ani_Bottom/LeftSmallLabel").GetComponent<UILabel>().text);
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		World.Click("Button_OK");
+		FeedCardPage page = null;
+		Assert.True(World.RunUntil(() => GameObject.Find("CardSelector(Clone)") == null && (page = UnityEngine.Object.FindObjectOfType<FeedCardPage>()) != null), "the feeding page did not come back");
+		Assert.Contains(page.FeedCards, c => c != null && c.InfoID == Potion);
+		// the auto button fills the other places with cards neither in a team nor locked
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
 		World.Click("AutoFeedBtn");
-		FeedCardPage page = UnityEngine.Object.FindObjectOfType<FeedCardPage>();
 		List<Card> eaten = page.FeedCards.Where(c => c != null).ToList();
 		Assert.NotEmpty(eaten);
 		Card before = Self.CardAlbum[target].Clone();
@@ -183,6 +197,12 @@ public class CardJobsTests : CardSteps
 		Assert.True(World.RunUntil(() => GameObject.Find("FeedCaculateBackBtn") != null, 20f), "no reckoning shown");
 		World.Click("FeedCaculateBackBtn");
 		Assert.True(World.RunUntil(() => GameObject.Find("FeedCaculatePage_1(Clone)") == null && GameObject.Find("FeedStartBtn") != null), "the feeding page did not come back");
+	}
+
+	CardButton[] PickerButtons()
+	{
+		GameObject picker = GameObject.Find("CardSelector(Clone)");
+		return picker == null ? new CardButton[0] : picker.GetComponentsInChildren<CardButton>();
 	}
 
 	[Fact]
