@@ -438,6 +438,12 @@ public class CardJobsTests : CardSteps
 		World.Click("WakeUpButton");
 		Assert.True(World.RunUntil(() => GameObject.Find("WakeUpStartBtn") != null && !Self.IsClickBtn), "the wake-up page did not show");
 		Assert.Equal("[EE0000]3[EEEEEE]/5", GameObject.Find("Amounts/Amount0").GetComponent<UILabel>().text);
+		// the scroll's place opens its guide (the count held), closed again
+		World.Click("Material1");
+		Assert.True(World.RunUntil(() => GameObject.Find("MaterialGuide(Clone)/MatNumber") != null), "the scroll's guide did not show");
+		Assert.Equal(scrolls.ToString(), GameObject.Find("MaterialGuide(Clone)/MatNumber").GetComponent<UILabel>().text);
+		World.Click("MaterialGuideCloseBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("MaterialGuide(Clone)") == null && !Self.IsClickBtn), "the guide stayed");
 		// too few souls: a tip, nothing sent
 		World.Click("WakeUpStartBtn");
 		Assert.True(World.RunUntil(() => GameObject.Find("TipPos/AllTipLabel(Clone)") != null), "no tip about the souls");
