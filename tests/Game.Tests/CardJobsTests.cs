@@ -94,7 +94,7 @@ public abstract class CardSteps : IClassFixture<CardWorld>
 public class CardJobsTests : CardSteps
 {
 	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
-	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, Seventh = 200701, Twelfth = 201201, TwelfthSoul = 290112, BladeSoul = 290101, ArcherSoul = 290103;
+	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, Seventh = 200701, Twelfth = 201201, TwelfthSoul = 290112, Eighth = 200801, EighthSoul = 290108, Sixth = 200601, SixthRank2 = 200602, ArcherSoul = 290103;
 	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
 	public CardJobsTests(CardWorld fixture) : base(fixture)
 	{
@@ -151,10 +151,11 @@ public class CardJobsTests : CardSteps
 	}
 
 	[Fact]
-	public void FeedingFromTheDetailsConsumesTheAutoChosenCardsRaisesTheLevelAndTakesTheFee()
+	public void FeedingFromTheDetailsConsumesTheChosenCardsRaisesTheLevelAndTakesTheFee()
 	{
 		// a hero no other test uses (the team list shows one card of each kind)
 		string target = Give(Seventh);
+		Give(Potion);
 		GiveSilver(1000);
 		OpenDetails(target);
 		World.Click("ExpButton");
@@ -165,9 +166,22 @@ public class CardJobsTests : CardSteps
 		Assert.DoesNotContain("card/feedCard", World.Requests);
 		World.Click("MsgOkButton");
 
-		// the auto button fills the places with cards neither in a team nor locked
+		// the add button opens the picker (the items that give exp): a potion chosen by hand, its fee and exp shown, OK
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		World.Click("AddFeedBtn");
+		CardButton potion = null;
+		Assert.True(World.RunUntil(() => (potion = PickerButtons().FirstOrDefault(b => b.ButtonCard != null && b.ButtonCard.InfoID == Potion)) != null && !Self.IsClickBtn), "the picker did not list the potion");
+		potion.SendMessage("OnClick");
+		Assert.True(potion.stater.activeSelf, "the potion was not marked chosen");
+		Assert.Equal("Fee: " + Card.CalculateFeedFee(Self.CardAlbum[target], new List<Card> { potion.ButtonCard }), GameObject.Find("Ani_Bottom/LeftSmallLabel").GetComponent<UILabel>().text);
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		World.Click("Button_OK");
+		FeedCardPage page = null;
+		Assert.True(World.RunUntil(() => GameObject.Find("CardSelector(Clone)") == null && (page = UnityEngine.Object.FindObjectOfType<FeedCardPage>()) != null), "the feeding page did not come back");
+		Assert.Contains(page.FeedCards, c => c != null && c.InfoID == Potion);
+		// the auto button fills the other places with cards neither in a team nor locked
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
 		World.Click("AutoFeedBtn");
-		FeedCardPage page = UnityEngine.Object.FindObjectOfType<FeedCardPage>();
 		List<Card> eaten = page.FeedCards.Where(c => c != null).ToList();
 		Assert.NotEmpty(eaten);
 		Card before = Self.CardAlbum[target].Clone();
@@ -183,6 +197,12 @@ public class CardJobsTests : CardSteps
 		Assert.True(World.RunUntil(() => GameObject.Find("FeedCaculateBackBtn") != null, 20f), "no reckoning shown");
 		World.Click("FeedCaculateBackBtn");
 		Assert.True(World.RunUntil(() => GameObject.Find("FeedCaculatePage_1(Clone)") == null && GameObject.Find("FeedStartBtn") != null), "the feeding page did not come back");
+	}
+
+	CardButton[] PickerButtons()
+	{
+		GameObject picker = GameObject.Find("CardSelector(Clone)");
+		return picker == null ? new CardButton[0] : picker.GetComponentsInChildren<CardButton>();
 	}
 
 	[Fact]
@@ -249,6 +269,34 @@ public class CardJobsTests : CardSteps
 		World.Click("NewSkillBtn");
 		Assert.True(World.RunUntil(() => GameObject.Find("NewSkillBtn") != null && GameObject.Find("NewSkillBtn").GetComponent<UIButtonMessage>().functionName == "OnShowRankUpJumpUpLabelClick" && !Self.IsClickBtn, 10f), "no gains to show");
 		World.Click("NewSkillBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/Screen") != null && !Self.IsClickBtn, 10f), "the shown card cannot be closed");
+		World.Click("Screen");
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)") == null && World.TopPage is UICardInfoPage, 10f), "the details did not come back");
+	}
+
+	[Fact]
+	public void RankingUpAStartingHeroShowsTheSkillItsNewQualityOpens()
+	{
+		// a starting hero no other test uses: its rank up (200602) raises its quality from 2 to 3, which opens its fourth skill (2002)
+		string target = Give(Sixth);
+		Give(Ore, 2);
+		Give(Jade);
+		GiveSilver(5000);
+		OpenDetails(target);
+		World.Click("RankUpButton");
+		Assert.True(World.RunUntil(() => GameObject.Find("RankUpStartBtn") != null && !Self.IsClickBtn), "the rank-up page did not show");
+		World.Click("RankUpStartBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[target].InfoID == SixthRank2), "the card did not rank up");
+		// the card shown: the new skill first, then the skill-up panel and the gains, then a tap closes it
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/NewSkillBtn") != null && !Self.IsClickBtn, 20f), "the rank-up was not shown");
+		World.Click("NewSkillBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("NewSkill/Slide/Name") != null), "the new skill was not shown");
+		Assert.Equal("Whirlwind", GameObject.Find("NewSkill/Slide/Name").GetComponent<UILabel>().text);
+		foreach (string step in new[] { "OnShowSkillUpClick", "OnShowRankUpJumpUpLabelClick" })
+		{
+			Assert.True(World.RunUntil(() => GameObject.Find("NewSkillBtn") != null && GameObject.Find("NewSkillBtn").GetComponent<UIButtonMessage>().functionName == step && !Self.IsClickBtn, 10f), "no step " + step);
+			World.Click("NewSkillBtn");
+		}
 		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/Screen") != null && !Self.IsClickBtn, 10f), "the shown card cannot be closed");
 		World.Click("Screen");
 		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)") == null && World.TopPage is UICardInfoPage, 10f), "the details did not come back");
@@ -377,19 +425,48 @@ public class CardJobsTests : CardSteps
 	}
 
 	[Fact]
-	public void WakingUpSpendsSoulsAScrollAndSilver()
+	public void WakingUpFromTheDetailsSpendsSoulsAScrollAndSilver()
 	{
-		string target = Give(Blade);
-		string scroll = Give(Scroll);
+		// a hero no other test uses; its first wake-up (WakeBase 200800) takes 5 souls, a scroll and 2000 silver
+		string target = Give(Eighth);
+		Give(Scroll);
 		int scrolls = Held(Scroll);
-		GiveFragments(BladeSoul, 5);
+		GiveFragments(EighthSoul, 3);
 		GiveSilver(2000);
+		long silver = Self.SilverCoin;
+		OpenDetails(target);
+		World.Click("WakeUpButton");
+		Assert.True(World.RunUntil(() => GameObject.Find("WakeUpStartBtn") != null && !Self.IsClickBtn), "the wake-up page did not show");
+		Assert.Equal("[EE0000]3[EEEEEE]/5", GameObject.Find("Amounts/Amount0").GetComponent<UILabel>().text);
+		// the scroll's place opens its guide (the count held), closed again
+		World.Click("Material1");
+		Assert.True(World.RunUntil(() => GameObject.Find("MaterialGuide(Clone)/MatNumber") != null), "the scroll's guide did not show");
+		Assert.Equal(scrolls.ToString(), GameObject.Find("MaterialGuide(Clone)/MatNumber").GetComponent<UILabel>().text);
+		World.Click("MaterialGuideCloseBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("MaterialGuide(Clone)") == null && !Self.IsClickBtn), "the guide stayed");
+		// too few souls: a tip, nothing sent
+		World.Click("WakeUpStartBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("TipPos/AllTipLabel(Clone)") != null), "no tip about the souls");
+		Assert.DoesNotContain("card/wakeupCard", World.Requests);
+		World.Click("WakeUpCloseBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && !Self.IsClickBtn), "the details did not come back");
 
-		// wake-up step 0 of the hero: 5 souls, one scroll, 2000 silver (the wake-up page has no view yet)
-		GameApp.Instance.MsgHandler.CardWakeup(target, new List<string> { scroll });
+		GiveFragments(EighthSoul, 2);
+		World.Click("WakeUpButton");
+		Assert.True(World.RunUntil(() => GameObject.Find("WakeUpStartBtn") != null && !Self.IsClickBtn), "the wake-up page did not show");
+		World.Click("WakeUpStartBtn");
 		Assert.True(World.RunUntil(() => Self.CardAlbum[target].Wakeup == 1), "the card did not wake up");
-		Assert.Equal(0, Self.fragment[BladeSoul]);
+		Assert.Equal(0, Self.fragment[EighthSoul]);
 		Assert.Equal(scrolls - 1, Held(Scroll));
+		Assert.Equal(silver - 2000, Self.SilverCoin);
+		// the card shown after the reply: the gains, then a tap closes it; the page shows its first point and the next wake-up's silver
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/NewSkillBtn") != null && !Self.IsClickBtn, 20f), "the wake-up was not shown");
+		World.Click("NewSkillBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/Screen") != null && !Self.IsClickBtn, 10f), "the shown card cannot be closed");
+		World.Click("Screen");
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)") == null && GameObject.Find("WakeUpStartBtn") != null, 10f), "the wake-up page did not come back");
+		Assert.NotNull(GameObject.Find("Points/Point0/Point"));
+		Assert.Equal("4000", GameObject.Find("WakeUpContent(Clone)/Contents/Silver").GetComponent<UILabel>().text);
 	}
 
 	[Fact]
