@@ -575,7 +575,8 @@ namespace GameServer
 		[Route("guild/ishaveguild")]
 		JsonNode HasGuild(JsonObject data, Player player, Session session)
 		{
-			return new JsonObject { ["result"] = true, ["ishaveguild"] = GuildOf(player) != null, ["locktime"] = player.GuildLockTime };
+			// result too answers "in a guild": the leaderboards, shops and GuildMainPage read it so
+			return new JsonObject { ["result"] = GuildOf(player) != null, ["ishaveguild"] = GuildOf(player) != null, ["locktime"] = player.GuildLockTime };
 		}
 
 		// result true: the name is taken

@@ -207,12 +207,12 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 		Assert.Equal("pvptester", first.guildMemberName.text);
 	}
 
-	// a tab of the leaderboards' title bar, by its place: personal, PvP, guild, challenge, activity, cross-server (the
-	// guild tabs whenever guild/ishaveguild answers)
+	// a tab of the leaderboards' title bar, by its place: personal, PvP, challenge, activity, cross-server (a guild's
+	// member has the guild tab third)
 	void PressTab(int index)
 	{
 		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f), "a click is still pending");
-		UnityEngine.Object.FindObjectsOfType<UIGeneralTopTitle>().First(t => t.BtnObj != null && t.BtnObj.Count == 6).BtnObj[index].SendMessage("OnClick");
+		UnityEngine.Object.FindObjectsOfType<UIGeneralTopTitle>().First(t => t.BtnObj != null && t.BtnObj.Count == 5).BtnObj[index].SendMessage("OnClick");
 	}
 
 	// Job 70 from the leaderboards' tabs: the PvP tab's top ten (RankTopPage's list), worshipped by a row's button once
@@ -223,7 +223,7 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 		GameServer.Player me = m_World.Server.PlayerNamed("pvptester");
 		AtMainPage();
 		m_World.Click("OnRankingBoardHomePage");
-		Assert.True(m_World.RunUntil(() => m_World.TopPage is RankingBoardHomePage && UnityEngine.Object.FindObjectsOfType<UIGeneralTopTitle>().Any(t => t.BtnObj != null && t.BtnObj.Count == 6)), "the leaderboards did not show their tabs");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is RankingBoardHomePage && UnityEngine.Object.FindObjectsOfType<UIGeneralTopTitle>().Any(t => t.BtnObj != null && t.BtnObj.Count == 5)), "the leaderboards did not show their tabs");
 
 		PressTab(1);
 		RankingBoardRankItem top = null;
@@ -239,7 +239,7 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/get_pvp_leaderboard_data")
 			&& UnityEngine.Object.FindObjectsOfType<RankingBoardRankItem>().Any(i => i.guildMemberName.text == "Rival1")), "the ladder's board did not show");
 
-		PressTab(4);
+		PressTab(3);
 		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/get_activity_leaderboard_data")), "the activity board was not asked for");
 		// the page opens on its last tab: the team power board again for the next visit
 		PressTab(0);
