@@ -663,7 +663,8 @@ namespace GameServer
 		[Route("crossserver/pvp_get_data")]
 		JsonNode PvpCrossData(JsonObject data, Player player, Session session)
 		{
-			string[] team = PvpTeam(player);
+			// the squads saved on the team page (crossserver/pvp_save_group), before any the PvP team
+			string[] team = player.CrossForward.Length + player.CrossRear.Length > 0 ? player.CrossForward.Concat(player.CrossRear).ToArray() : PvpTeam(player);
 			JsonArray forward = new JsonArray(), rear = new JsonArray();
 			for (int i = 0; i < 3; i++)
 			{
@@ -988,7 +989,8 @@ namespace GameServer
 		JsonNode PvpCrossSaveGroup(JsonObject data, Player player, Session session)
 		{
 			string[] forward = PvpIds(data, "for_card_ids"), rear = PvpIds(data, "rea_card_ids");
-			if (forward.Length + rear.Length == 0 || forward.Concat(rear).Any(id => PvpFindCard(player, id) == null))
+			// an empty place comes as ""
+			if (forward.Length + rear.Length == 0 || forward.Concat(rear).Any(id => id != "" && PvpFindCard(player, id) == null))
 				return new JsonObject { ["result"] = false, ["msg"] = "no such card" };
 			player.CrossForward = forward;
 			player.CrossRear = rear;
@@ -1011,7 +1013,7 @@ namespace GameServer
 			player.CrossDaily++;
 			player.CrossTarget = target.Id;
 			JsonArray cards = new JsonArray();
-			foreach (string id in target.CrossForward.Concat(target.CrossRear))
+			foreach (string id in target.CrossForward.Concat(target.CrossRear).Where(id => id != ""))
 				cards.Add(PvpCrossCard(target, PvpFindCard(target, id)));
 			return Ok(new JsonObject
 			{

@@ -34,3 +34,54 @@ public sealed class PvpGuildBoardTests : PvpBattleWorldTests
 		Assert.Equal("Alpha70", UnityEngine.Object.FindObjectOfType<SelfRankingBoardRankItem>().guildMemberName.text);
 	}
 }
+
+// Job 67's team page, from the cross-server page's team button: a hero dragged from the strip onto a place, the
+// auto-fill, and the squads saved on leaving (crossserver/pvp_save_group) and shown again by the cross-server page.
+public sealed class PvpCrossTeamTests : PvpBattleWorldTests
+{
+	public PvpCrossTeamTests() : base("crossteam") { }
+
+	[Fact]
+	public void Cross_team_page_takes_a_dragged_hero_and_the_auto_fill_and_saves_the_squads()
+	{
+		PvpBattleEntryTests.LogInAgain(m_World, "crossteam", me => me.Level = 41);
+		PvpCrossServerTests.OpenCrossPage(m_World);
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
+		m_World.Click("CrossCardGroupBtn");
+		GroupCardButton[] tiles = null;
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is CrossPvpContingenPage
+			&& (tiles = UnityEngine.Object.FindObjectsOfType<CrossPvpDragRoleBtn>().Select(b => b.groupCardButton).Where(t => t != null && t.showCard != null).ToArray()).Length > 0), "the team page did not show the heroes");
+		CrossPvpPage cross = UnityEngine.Object.FindObjectOfType<CrossPvpPage>();
+
+		// a hero onto the rear squad's second place
+		GroupCardButton tile = tiles[0];
+		try
+		{
+			tile.SendMessage("OnPress", true);
+			UICamera.currentTouch.totalDelta = new Vector2(0f, 80f);
+			tile.SendMessage("OnDragStart");
+			UICamera.hoveredObject = GameObject.Find("CrossPvpContingenPageContent(Clone)/RearguardTeam/Places/02");
+			tile.SendMessage("OnDragEnd");
+		}
+		finally
+		{
+			UICamera.hoveredObject = null;
+			UICamera.currentTouch.totalDelta = Vector2.zero;
+		}
+		Assert.Equal(tile.showCard.ID, cross.GetRearguardTeam()[1].ID);
+		Assert.True(m_World.RunUntil(() => GameObject.Find("CrossPvpContingenPageContent(Clone)/RearguardTeam/Places/02").GetComponentInChildren<CardButton>() != null), "the place did not show the hero");
+
+		// the auto-fill: the heroes by power, the forward squad first
+		m_World.Click("AutoBtn");
+		Assert.NotNull(cross.GetForwardTeam()[0]);
+		string[] forward = cross.GetForwardTeam().Select(c => c == null ? "" : c.ID).ToArray(), rear = cross.GetRearguardTeam().Select(c => c == null ? "" : c.ID).ToArray();
+
+		// back: the squads saved, and the cross-server page shows them again from crossserver/pvp_get_data
+		GameObject.Find("CrossPvpContingenPagePanel").GetComponentInChildren<UIGeneralTopTitle>().LeftBtn.SendMessage("OnClick");
+		GameServer.Player me = m_World.Server.PlayerNamed("crossteam");
+		Assert.True(m_World.RunUntil(() => me.CrossForward.Length == 3), "the squads were not saved");
+		Assert.Equal(forward, me.CrossForward);
+		Assert.Equal(rear, me.CrossRear);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is CrossPvpPage && cross.GetForwardTeam()[0] != null && cross.GetForwardTeam()[0].ID == forward[0]), "the cross-server page did not show the saved squads");
+	}
+}

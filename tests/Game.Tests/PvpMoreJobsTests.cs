@@ -176,7 +176,7 @@ public sealed class PvpCrossServerTests : PvpBattleWorldTests
 	public void Cross_server_page_opens_and_refuses_a_battle_without_both_squads()
 	{
 		PvpBattleEntryTests.LogInAgain(m_World, "crosser", me => me.Level = 41);
-		OpenCrossPage();
+		OpenCrossPage(m_World);
 		Assert.Contains("crossserver/pvp_get_data", m_World.Requests);
 		m_World.Click("CrossBattleBtn");
 		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no message about the squads");
@@ -200,7 +200,7 @@ public sealed class PvpCrossServerTests : PvpBattleWorldTests
 			rival.CrossForward = rival.Cards.Take(3).Select(c => c[1].GetValue<string>()).ToArray();
 			rival.CrossRear = rival.Cards.Skip(3).Take(3).Select(c => c[1].GetValue<string>()).ToArray();
 		});
-		OpenCrossPage();
+		OpenCrossPage(m_World);
 		m_World.Click("CrossBattleBtn");
 		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "RealTimeScene" && UnityEngine.Object.FindObjectOfType<CrossPvpSearchEnemyPageContent>() != null, 15f), "the search did not show");
 		Assert.Equal("Cross67", PvpRankBattle.opponent.name);
@@ -215,14 +215,14 @@ public sealed class PvpCrossServerTests : PvpBattleWorldTests
 
 	// the home screen's top button of the cross-server kind (MainPage SetBtnType 12), pressed once the home screen
 	// has settled (its top buttons are made again as the login's replies come in)
-	void OpenCrossPage()
+	public static void OpenCrossPage(GameWorld world)
 	{
-		Assert.True(m_World.RunUntil(() =>
+		Assert.True(world.RunUntil(() =>
 		{
 			GameObject button = GameObject.Find("012");
-			if (button != null && !PlayerData.Instance.IsClickBtn && !(m_World.TopPage is CrossPvpPage))
+			if (button != null && !PlayerData.Instance.IsClickBtn && !(world.TopPage is CrossPvpPage))
 				button.SendMessage("OnClick");
-			return m_World.TopPage is CrossPvpPage && GameObject.Find("CrossBattleBtn") != null;
+			return world.TopPage is CrossPvpPage && GameObject.Find("CrossBattleBtn") != null;
 		}, 20f), "the cross-server page did not show");
 	}
 
