@@ -614,6 +614,7 @@ namespace GameServer
 			AddRewardAttrs(p, attr);
 			AddLevelAttrs(p, attr);
 			AddLessonAttrs(p, attr);
+			AddPvpAttrs(p, attr);
 			return new JsonObject
 			{
 				["account"] = p.Id, ["name"] = HexUtf8(p.Name), ["level"] = p.Level, ["exp"] = p.Exp,

@@ -846,6 +846,18 @@ namespace GameServer
 		// ---- the PvP shops: Table/PVPShop rows (id, type, time, probability, group, card, name, amount, target, price)
 		// bought with the points of their mode ----
 
+		// PlayerAttr.Kind.pvpPoint at login: the points of the modes by their shop type (the guild's, 4, come with the
+		// player's data as GuildCoin)
+		const int AttrPvpPoint = 9;
+
+		static void AddPvpAttrs(Player p, JsonObject attr)
+		{
+			JsonObject points = new JsonObject();
+			foreach (int type in new[] { 1, 2, 3, 5 })
+				points[type.ToString(CultureInfo.InvariantCulture)] = new JsonArray(PvpShopPoints(p, type));
+			attr[AttrPvpPoint.ToString(CultureInfo.InvariantCulture)] = points;
+		}
+
 		// the points a shop type (PvpShopType 1 ladder, 2 expedition, 3 bounty, 4 guild, 5 real-time) sells for
 		static ref int PvpShopPoints(Player p, int type)
 		{

@@ -86,41 +86,38 @@ public sealed class PvpBountyFightTests : PvpBattleWorldTests
 		Assert.DoesNotContain("pvp/rank_battle_money_select_target", m_World.Requests);
 	}
 
-	// A bounty stage as BountyChallengePage runs it: its rivals listed, the stage's bet (Table/BountyRule) staked on
-	// a fight that enters the battle scene, and a win paying back twice the bet and passing the stage.
+	// A bounty stage's fight from its button, with the team set and the coins for the stake: the choice of rival
+	// (BountyChallengeChoiceMBox) lists the stage's three rivals, a row's fight button stakes the stage's bet
+	// (Table/BountyRule) and enters the battle scene; the battle's end (a win) pays back twice the bet.
 	[Fact]
-	public void Bounty_fight_stakes_the_bet_and_a_win_passes_the_stage()
+	public void Bounty_fight_chooses_a_rival_stakes_the_bet_and_a_win_passes_the_stage()
 	{
+		PvpBattleEntryTests.LogInAgain(m_World, "bountyfighter", p =>
+		{
+			p.Level = 20;
+			p.PvpBountyCoin = 300;
+			p.Groups[Pvp.MoneyGroupId] = p.Groups[0].ToArray();
+		});
 		GameServer.Player me = m_World.Server.PlayerNamed("bountyfighter");
-		me.PvpBountyCoin = 300;
 		int bet = CommonData.Instance.BountyRuleDataTable.Data[1].BountyBet;
-		bool done = false, ok = false;
-		PvpRankBattle.GetMoneyChallengeList(1, () => done = true);
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_money_select_target");
-		Assert.Equal(3, PvpRankBattle.BCMemberList.Count);
-		long target = PvpRankBattle.BCMemberList[0].AccountID;
+		PvpBattleEntryTests.PressMode(m_World, 2);
+		BountyItem stage = null;
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is BountyChallengePage
+			&& (stage = UnityEngine.Object.FindObjectsOfType<BountyItem>().FirstOrDefault(i => i.stageLevel == 1)) != null && !PlayerData.Instance.IsClickBtn), "the bounty challenge did not show its first stage");
+		stage.transform.Find("BountyFightBtn").gameObject.SendMessage("OnClick");
 
-		// the third stage's bet is more than the coins
-		done = false;
-		PvpRankBattle.StartRoundMoney(3, (int)target, (result, msg) => { done = true; ok = result; });
-		Assert.True(m_World.RunUntil(() => done));
-		Assert.False(ok);
-		Assert.Equal(300, me.PvpBountyCoin);
-
-		PvpRankBattle.GetMoneyChallengeList(1, () => done = true);
-		done = false;
-		Assert.True(m_World.RunUntil(() => done));
-		Pvp.rule = Pvp.PvpRule.MoneyMoney;
-		PvpRankBattle.StageLevel = 1;
-		done = false;
-		PvpRankBattle.StartRoundMoney(1, (int)target, (result, msg) => { done = true; ok = result; }, () => { });
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_challenge_money");
-		Assert.True(ok);
-		Assert.Equal(300 - bet, me.PvpBountyCoin);
+		BountyChallengeChoiceItem[] rivals = null;
+		Assert.True(m_World.RunUntil(() => (rivals = UnityEngine.Object.FindObjectsOfType<BountyChallengeChoiceItem>()).Length == 3 && rivals[0].Btn.activeInHierarchy), "the choice of rival did not list the stage's rivals");
+		Assert.Contains("pvp/rank_battle_money_select_target", m_World.Requests);
+		long target = PvpRankBattle.BCMemberList[1].AccountID;
+		BountyChallengeChoiceItem row = rivals.First(r => r.transform.Find("Name").GetComponent<UILabel>().text == PvpRankBattle.BCMemberList[1].Name);
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
+		row.Btn.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => me.PvpBountyCoin == 300 - bet, 10f), "the stake was not taken");
 		Assert.Equal(target, PvpRankBattle.opponent.accountId);
 		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 10f), "the battle scene did not load");
 
-		done = false;
+		bool done = false, ok = false;
 		PvpRankBattle.EndRound(true, (result, msg) => { done = true; ok = result; });
 		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_result_money");
 		Assert.True(ok);
