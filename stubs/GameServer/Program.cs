@@ -307,7 +307,7 @@ namespace GameServer
 					if (player == null)
 						return new JsonObject { ["exists"] = false, ["param"] = session.AccountId };
 					player.LoginTime = Now();
-					return new JsonObject { ["exists"] = true, ["param"] = PlayerJson(player), ["guild"] = GuildOf(player) != null ? GuildJson(GuildOf(player)) : new JsonArray(), ["member"] = MemberJson(player) };
+					return new JsonObject { ["exists"] = true, ["param"] = PlayerJson(player), ["guild"] = GuildOf(player) != null ? PlayerGuildJson(GuildOf(player)) : new JsonArray(), ["member"] = MemberJson(player) };
 			}
 
 			// the rest needs a player

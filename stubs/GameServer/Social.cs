@@ -514,6 +514,16 @@ namespace GameServer
 			};
 		}
 
+		// the player's guild as player/getPlayer sends it: PlayerData.DeserializeGuildFromJson takes the names as they are
+		JsonObject PlayerGuildJson(Guild g)
+		{
+			JsonObject j = GuildJson(g);
+			Player master = PlayerById(g.Master);
+			j["Name"] = g.Name;
+			j["MasterName"] = master != null ? master.Name : "";
+			return j;
+		}
+
 		// a member as the guild's lists show it (Guild.cs reads these keys)
 		JsonObject GuildMemberJson(Player p)
 		{

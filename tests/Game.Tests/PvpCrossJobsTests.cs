@@ -32,6 +32,8 @@ public sealed class PvpGuildBoardTests : PvpBattleWorldTests
 		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<RankingBoardRankItem>().Count(i => i.guildMemberName.text.EndsWith("70")) == 2), "the guilds were not listed");
 		Assert.Contains("pvp/get_guild_leaderboard_data", m_World.Requests);
 		Assert.Equal("Alpha70", UnityEngine.Object.FindObjectOfType<SelfRankingBoardRankItem>().guildMemberName.text);
+		// the player's guild from the login (player/getPlayer), by its name
+		Assert.Equal("Alpha70", PlayerData.Instance.GuildData.GetGuildName);
 	}
 }
 
