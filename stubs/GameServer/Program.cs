@@ -307,7 +307,7 @@ namespace GameServer
 					if (player == null)
 						return new JsonObject { ["exists"] = false, ["param"] = session.AccountId };
 					player.LoginTime = Now();
-					return new JsonObject { ["exists"] = true, ["param"] = PlayerJson(player), ["guild"] = new JsonArray(), ["member"] = MemberJson(player) };
+					return new JsonObject { ["exists"] = true, ["param"] = PlayerJson(player), ["guild"] = GuildOf(player) != null ? PlayerGuildJson(GuildOf(player)) : new JsonArray(), ["member"] = MemberJson(player) };
 			}
 
 			// the rest needs a player
@@ -614,6 +614,7 @@ namespace GameServer
 			AddRewardAttrs(p, attr);
 			AddLevelAttrs(p, attr);
 			AddLessonAttrs(p, attr);
+			AddPvpAttrs(p, attr);
 			return new JsonObject
 			{
 				["account"] = p.Id, ["name"] = HexUtf8(p.Name), ["level"] = p.Level, ["exp"] = p.Exp,

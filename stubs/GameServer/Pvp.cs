@@ -665,7 +665,8 @@ namespace GameServer
 		[Route("crossserver/pvp_get_data")]
 		JsonNode PvpCrossData(JsonObject data, Player player, Session session)
 		{
-			string[] team = PvpTeam(player);
+			// the squads saved on the team page (crossserver/pvp_save_group), before any the PvP team
+			string[] team = player.CrossForward.Length + player.CrossRear.Length > 0 ? player.CrossForward.Concat(player.CrossRear).ToArray() : PvpTeam(player);
 			JsonArray forward = new JsonArray(), rear = new JsonArray();
 			for (int i = 0; i < 3; i++)
 			{
@@ -847,6 +848,18 @@ namespace GameServer
 		// ---- the PvP shops: Table/PVPShop rows (id, type, time, probability, group, card, name, amount, target, price)
 		// bought with the points of their mode ----
 
+		// PlayerAttr.Kind.pvpPoint at login: the points of the modes by their shop type (the guild's, 4, come with the
+		// player's data as GuildCoin)
+		const int AttrPvpPoint = 9;
+
+		static void AddPvpAttrs(Player p, JsonObject attr)
+		{
+			JsonObject points = new JsonObject();
+			foreach (int type in new[] { 1, 2, 3, 5 })
+				points[type.ToString(CultureInfo.InvariantCulture)] = new JsonArray(PvpShopPoints(p, type));
+			attr[AttrPvpPoint.ToString(CultureInfo.InvariantCulture)] = points;
+		}
+
 		// the points a shop type (PvpShopType 1 ladder, 2 expedition, 3 bounty, 4 guild, 5 real-time) sells for
 		static ref int PvpShopPoints(Player p, int type)
 		{
@@ -990,7 +1003,8 @@ namespace GameServer
 		JsonNode PvpCrossSaveGroup(JsonObject data, Player player, Session session)
 		{
 			string[] forward = PvpIds(data, "for_card_ids"), rear = PvpIds(data, "rea_card_ids");
-			if (forward.Length + rear.Length == 0 || forward.Concat(rear).Any(id => PvpFindCard(player, id) == null))
+			// an empty place comes as ""
+			if (forward.Length + rear.Length == 0 || forward.Concat(rear).Any(id => id != "" && PvpFindCard(player, id) == null))
 				return new JsonObject { ["result"] = false, ["msg"] = "no such card" };
 			player.CrossForward = forward;
 			player.CrossRear = rear;
@@ -1013,7 +1027,7 @@ namespace GameServer
 			player.CrossDaily++;
 			player.CrossTarget = target.Id;
 			JsonArray cards = new JsonArray();
-			foreach (string id in target.CrossForward.Concat(target.CrossRear))
+			foreach (string id in target.CrossForward.Concat(target.CrossRear).Where(id => id != ""))
 				cards.Add(PvpCrossCard(target, PvpFindCard(target, id)));
 			return Ok(new JsonObject
 			{

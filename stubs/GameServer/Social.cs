@@ -514,6 +514,16 @@ namespace GameServer
 			};
 		}
 
+		// the player's guild as player/getPlayer sends it: PlayerData.DeserializeGuildFromJson takes the names as they are
+		JsonObject PlayerGuildJson(Guild g)
+		{
+			JsonObject j = GuildJson(g);
+			Player master = PlayerById(g.Master);
+			j["Name"] = g.Name;
+			j["MasterName"] = master != null ? master.Name : "";
+			return j;
+		}
+
 		// a member as the guild's lists show it (Guild.cs reads these keys)
 		JsonObject GuildMemberJson(Player p)
 		{
@@ -575,7 +585,8 @@ namespace GameServer
 		[Route("guild/ishaveguild")]
 		JsonNode HasGuild(JsonObject data, Player player, Session session)
 		{
-			return new JsonObject { ["result"] = true, ["ishaveguild"] = GuildOf(player) != null, ["locktime"] = player.GuildLockTime };
+			// result too answers "in a guild": the leaderboards, shops and GuildMainPage read it so
+			return new JsonObject { ["result"] = GuildOf(player) != null, ["ishaveguild"] = GuildOf(player) != null, ["locktime"] = player.GuildLockTime };
 		}
 
 		// result true: the name is taken

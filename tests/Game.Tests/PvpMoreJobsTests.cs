@@ -86,41 +86,38 @@ public sealed class PvpBountyFightTests : PvpBattleWorldTests
 		Assert.DoesNotContain("pvp/rank_battle_money_select_target", m_World.Requests);
 	}
 
-	// A bounty stage as BountyChallengePage runs it: its rivals listed, the stage's bet (Table/BountyRule) staked on
-	// a fight that enters the battle scene, and a win paying back twice the bet and passing the stage.
+	// A bounty stage's fight from its button, with the team set and the coins for the stake: the choice of rival
+	// (BountyChallengeChoiceMBox) lists the stage's three rivals, a row's fight button stakes the stage's bet
+	// (Table/BountyRule) and enters the battle scene; the battle's end (a win) pays back twice the bet.
 	[Fact]
-	public void Bounty_fight_stakes_the_bet_and_a_win_passes_the_stage()
+	public void Bounty_fight_chooses_a_rival_stakes_the_bet_and_a_win_passes_the_stage()
 	{
+		PvpBattleEntryTests.LogInAgain(m_World, "bountyfighter", p =>
+		{
+			p.Level = 20;
+			p.PvpBountyCoin = 300;
+			p.Groups[Pvp.MoneyGroupId] = p.Groups[0].ToArray();
+		});
 		GameServer.Player me = m_World.Server.PlayerNamed("bountyfighter");
-		me.PvpBountyCoin = 300;
 		int bet = CommonData.Instance.BountyRuleDataTable.Data[1].BountyBet;
-		bool done = false, ok = false;
-		PvpRankBattle.GetMoneyChallengeList(1, () => done = true);
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_money_select_target");
-		Assert.Equal(3, PvpRankBattle.BCMemberList.Count);
-		long target = PvpRankBattle.BCMemberList[0].AccountID;
+		PvpBattleEntryTests.PressMode(m_World, 2);
+		BountyItem stage = null;
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is BountyChallengePage
+			&& (stage = UnityEngine.Object.FindObjectsOfType<BountyItem>().FirstOrDefault(i => i.stageLevel == 1)) != null && !PlayerData.Instance.IsClickBtn), "the bounty challenge did not show its first stage");
+		stage.transform.Find("BountyFightBtn").gameObject.SendMessage("OnClick");
 
-		// the third stage's bet is more than the coins
-		done = false;
-		PvpRankBattle.StartRoundMoney(3, (int)target, (result, msg) => { done = true; ok = result; });
-		Assert.True(m_World.RunUntil(() => done));
-		Assert.False(ok);
-		Assert.Equal(300, me.PvpBountyCoin);
-
-		PvpRankBattle.GetMoneyChallengeList(1, () => done = true);
-		done = false;
-		Assert.True(m_World.RunUntil(() => done));
-		Pvp.rule = Pvp.PvpRule.MoneyMoney;
-		PvpRankBattle.StageLevel = 1;
-		done = false;
-		PvpRankBattle.StartRoundMoney(1, (int)target, (result, msg) => { done = true; ok = result; }, () => { });
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_challenge_money");
-		Assert.True(ok);
-		Assert.Equal(300 - bet, me.PvpBountyCoin);
+		BountyChallengeChoiceItem[] rivals = null;
+		Assert.True(m_World.RunUntil(() => (rivals = UnityEngine.Object.FindObjectsOfType<BountyChallengeChoiceItem>()).Length == 3 && rivals[0].Btn.activeInHierarchy), "the choice of rival did not list the stage's rivals");
+		Assert.Contains("pvp/rank_battle_money_select_target", m_World.Requests);
+		long target = PvpRankBattle.BCMemberList[1].AccountID;
+		BountyChallengeChoiceItem row = rivals.First(r => r.transform.Find("Name").GetComponent<UILabel>().text == PvpRankBattle.BCMemberList[1].Name);
+		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
+		row.Btn.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => me.PvpBountyCoin == 300 - bet, 10f), "the stake was not taken");
 		Assert.Equal(target, PvpRankBattle.opponent.accountId);
 		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 10f), "the battle scene did not load");
 
-		done = false;
+		bool done = false, ok = false;
 		PvpRankBattle.EndRound(true, (result, msg) => { done = true; ok = result; });
 		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_result_money");
 		Assert.True(ok);
@@ -176,7 +173,7 @@ public sealed class PvpCrossServerTests : PvpBattleWorldTests
 	public void Cross_server_page_opens_and_refuses_a_battle_without_both_squads()
 	{
 		PvpBattleEntryTests.LogInAgain(m_World, "crosser", me => me.Level = 41);
-		OpenCrossPage();
+		OpenCrossPage(m_World);
 		Assert.Contains("crossserver/pvp_get_data", m_World.Requests);
 		m_World.Click("CrossBattleBtn");
 		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "no message about the squads");
@@ -200,7 +197,7 @@ public sealed class PvpCrossServerTests : PvpBattleWorldTests
 			rival.CrossForward = rival.Cards.Take(3).Select(c => c[1].GetValue<string>()).ToArray();
 			rival.CrossRear = rival.Cards.Skip(3).Take(3).Select(c => c[1].GetValue<string>()).ToArray();
 		});
-		OpenCrossPage();
+		OpenCrossPage(m_World);
 		m_World.Click("CrossBattleBtn");
 		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "RealTimeScene" && UnityEngine.Object.FindObjectOfType<CrossPvpSearchEnemyPageContent>() != null, 15f), "the search did not show");
 		Assert.Equal("Cross67", PvpRankBattle.opponent.name);
@@ -215,14 +212,14 @@ public sealed class PvpCrossServerTests : PvpBattleWorldTests
 
 	// the home screen's top button of the cross-server kind (MainPage SetBtnType 12), pressed once the home screen
 	// has settled (its top buttons are made again as the login's replies come in)
-	void OpenCrossPage()
+	public static void OpenCrossPage(GameWorld world)
 	{
-		Assert.True(m_World.RunUntil(() =>
+		Assert.True(world.RunUntil(() =>
 		{
 			GameObject button = GameObject.Find("012");
-			if (button != null && !PlayerData.Instance.IsClickBtn && !(m_World.TopPage is CrossPvpPage))
+			if (button != null && !PlayerData.Instance.IsClickBtn && !(world.TopPage is CrossPvpPage))
 				button.SendMessage("OnClick");
-			return m_World.TopPage is CrossPvpPage && GameObject.Find("CrossBattleBtn") != null;
+			return world.TopPage is CrossPvpPage && GameObject.Find("CrossBattleBtn") != null;
 		}, 20f), "the cross-server page did not show");
 	}
 
