@@ -29,6 +29,9 @@ namespace GameServer
 			Server server = new Server(tables);
 			// GAME_SERVER_FIGHTING_RECORD=1: the setting FightingRecord on (rank battles recorded for replay)
 			server.FightingRecord = Environment.GetEnvironmentVariable("GAME_SERVER_FIGHTING_RECORD") == "1";
+			// GAME_SERVER_PREPAID_EVENT=1: a top-up reward event runs (PrepaidEvent.Chosen)
+			if (Environment.GetEnvironmentVariable("GAME_SERVER_PREPAID_EVENT") == "1")
+				server.PrepaidEvents.Add(PrepaidEvent.Chosen());
 			HttpListener listener = Listen(port);
 			Console.WriteLine("game server stand-in on http://127.0.0.1:" + port + "/" + (server.HasTables ? " (tables: " + tables + ")" : ""));
 			Console.CancelKeyPress += (s, e) => listener.Stop();
@@ -349,8 +352,6 @@ namespace GameServer
 					return Bulletins(data);
 				case "store/getEvents":
 				case "store/getEventRecord":
-				case "store/gatPrepaidEvent":
-				case "store/getPrepaidRecord":
 					// these replies are bare lists; none are running
 					return new JsonArray();
 				case "player/getSettings":

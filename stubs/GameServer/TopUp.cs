@@ -1,0 +1,110 @@
+// Stands in for the game server's top-up reward events (store/gatPrepaidEvent, store/getPrepaidRecord): an event's six
+// thresholds of gold topped up and the rewards of each, and each player's gold topped up in it. The rewards of a
+// threshold come by mail as the gold passes it.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public sealed partial class Player
+	{
+		// top-up event id -> gold topped up in it
+		public readonly Dictionary<string, int> PrepaidGold = new Dictionary<string, int>();
+	}
+
+	// A top-up event: six thresholds of gold, each with its rewards (AttachmentKind, id, amount: as a mail's).
+	public sealed class PrepaidEvent
+	{
+		public string Id = "1";
+		public DateTimeOffset Start = DateTimeOffset.Now.AddDays(-1);
+		public DateTimeOffset End = DateTimeOffset.Now.AddDays(30);
+		public int[] Thresholds = new int[6];
+		// [threshold index 1-6, kind, id, amount]
+		public readonly List<int[]> Rewards = new List<int[]>();
+
+		// The chosen event the host's server runs (GAME_SERVER_PREPAID_EVENT=1): 100 ... 3000 gold; silver, a hero,
+		// gold, friendship points, a hero, gold.
+		public static PrepaidEvent Chosen()
+		{
+			PrepaidEvent e = new PrepaidEvent { Thresholds = new[] { 100, 300, 600, 1000, 2000, 3000 } };
+			e.Rewards.Add(new[] { 1, 3, 0, 10000 });
+			e.Rewards.Add(new[] { 2, 1, 200101, 1 });
+			e.Rewards.Add(new[] { 3, 4, 0, 50 });
+			e.Rewards.Add(new[] { 4, 2, 0, 500 });
+			e.Rewards.Add(new[] { 5, 1, 200102, 1 });
+			e.Rewards.Add(new[] { 6, 4, 0, 300 });
+			return e;
+		}
+	}
+
+	public sealed partial class Server
+	{
+		// The top-up events; none by default.
+		public readonly List<PrepaidEvent> PrepaidEvents = new List<PrepaidEvent>();
+
+		// Gold topped up by a player in the running events: the billing stand-in takes no payment, so only a test's
+		// own call gives any. Each threshold passed sends its rewards by mail.
+		public void TopUp(Player player, int gold)
+		{
+			foreach (PrepaidEvent e in PrepaidEvents.Where(x => x.Start <= DateTimeOffset.Now && DateTimeOffset.Now < x.End))
+			{
+				int before;
+				player.PrepaidGold.TryGetValue(e.Id, out before);
+				player.PrepaidGold[e.Id] = before + gold;
+				for (int i = 0; i < e.Thresholds.Length; i++)
+				{
+					if (before < e.Thresholds[i] && before + gold >= e.Thresholds[i])
+					{
+						foreach (int[] r in e.Rewards.Where(x => x[0] == i + 1))
+							Post(player, "Top-up reward", "Topped up " + e.Thresholds[i] + " gold", r[1], r[2], r[3]);
+					}
+				}
+			}
+		}
+
+		// the events as the client reads them (GetPrepaidEventsMsg)
+		[Route("store/gatPrepaidEvent")]
+		JsonNode PrepaidEventList(JsonObject data, Player player, Session session)
+		{
+			JsonArray list = new JsonArray();
+			foreach (PrepaidEvent e in PrepaidEvents)
+			{
+				JsonObject o = new JsonObject
+				{
+					["eventID"] = e.Id,
+					["start_time"] = e.Start.ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture),
+					["end_time"] = e.End.ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture),
+				};
+				for (int i = 0; i < 6; i++)
+					o["threshold" + (i + 1)] = e.Thresholds[i];
+				o["rewards"] = new JsonArray(e.Rewards.Select(r => (JsonNode)new JsonObject
+				{
+					["BelongThresholdIndex"] = r[0], ["SenderID"] = SystemSender, ["ReceiverID"] = player.Id, ["Title"] = "Top-up reward",
+					["Context"] = "", ["AttachmentType"] = r[1], ["AttachmentID"] = r[2], ["AttachmentAmount"] = r[3],
+				}).ToArray());
+				list.Add(o);
+			}
+			return list;
+		}
+
+		// the player's gold topped up in each event and the rewards of the thresholds passed (1: sent)
+		[Route("store/getPrepaidRecord")]
+		JsonNode PrepaidRecords(JsonObject data, Player player, Session session)
+		{
+			JsonArray list = new JsonArray();
+			foreach (PrepaidEvent e in PrepaidEvents)
+			{
+				int gold;
+				player.PrepaidGold.TryGetValue(e.Id, out gold);
+				JsonObject o = new JsonObject { ["eventID"] = e.Id, ["goldPrepaid"] = gold };
+				for (int i = 0; i < 6; i++)
+					o["giftRecord" + (i + 1)] = gold >= e.Thresholds[i] ? 1 : 0;
+				list.Add(o);
+			}
+			return list;
+		}
+	}
+}

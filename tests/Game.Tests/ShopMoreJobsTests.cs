@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Game;
+using UnityEngine;
+using Xunit;
+
+// Jobs of top-up rewards and paid offers, for one logged-in player ("Topper") while a top-up event runs.
+public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
+{
+	public sealed class World : IDisposable
+	{
+		public readonly GameWorld Game;
+		public World()
+		{
+			Game = GameWorld.Start();
+			// a top-up event runs (the server stand-in runs none by default): 100 ... 3000 gold
+			Game.Server.PrepaidEvents.Add(GameServer.PrepaidEvent.Chosen());
+			Game.LoginNewPlayer("Topper");
+		}
+		public void Dispose() { Game.Dispose(); }
+	}
+
+	readonly GameWorld w;
+	public ShopMoreJobsTests(World world) { w = world.Game; }
+
+	GameServer.Player Me { get { return w.Server.PlayerNamed("Topper"); } }
+
+	// back on the home screen, as its home button leaves a page
+	void Home()
+	{
+		if (w.TopPage is MainPage)
+			return;
+		w.PageManager.PopPagesTo(0);
+		w.PageManager.PushPage("MainPage");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage && GameObject.Find("OnGachaPage") != null), "the home screen did not show");
+	}
+
+	void Relogin()
+	{
+		GameApp.Instance.BackToLogin();
+		Assert.True(w.RunUntil(() => w.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
+		w.Type("sendmsg StartPagePanelContents OnBtnClicked");
+		w.Click("EnterBtn");
+		Assert.True(w.RunUntil(() => Application.loadedLevelName == "MainPage" && w.TopPage is MainPage, 30f), "the game did not show again");
+	}
+
+	StoreGiftPageContents OpenTopUpRewards()
+	{
+		Home();
+		w.Click("PrepaidGiftButton");
+		Assert.True(w.RunUntil(() => w.TopPage is StoreGiftPage && GameObject.Find("StoreGiftPageContents(Clone)/return") != null), "the top-up rewards did not show " + w.TopPage + " " + GameObject.Find("StoreGiftPageContents(Clone)"));
+		return GameObject.Find("StoreGiftPageContents(Clone)").GetComponent<StoreGiftPageContents>();
+	}
+
+	static string Label(string path) { return GameObject.Find("StoreGiftPageContents(Clone)/" + path).GetComponent<UILabel>().text; }
+
+	// ---- job 45: the top-up rewards (GameServer.PrepaidEvent.Chosen: 100 gold silver 10000, 300 hero 200101, 600 gold
+	// 50, ...) ----
+
+	// The home screen's gift button shows the event's six thresholds and their rewards; nothing topped up, none is
+	// taken and the receive button does not show; the gold store's button leads to the store, where a purchase stays
+	// unpaid. Gold topped up (a test's own call) sends the rewards of the thresholds passed by mail; the page shows them
+	// taken and counts to the next threshold.
+	[Fact]
+	public void TopUpRewardsShowTheirThresholdsAndTheRewardsTakenOnlyAfterATopUp()
+	{
+		OpenTopUpRewards();
+		Assert.Equal(new[] { "100", "300", "600", "1000", "2000", "3000" }, Enumerable.Range(0, 6).Select(i => Label("Refill" + i)));
+		Assert.Equal(string.Format(MainUIGeneral.FormatString(5001254), 100), Label("Countdown"));
+		List<GameObject> boxes = UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.name == "amount").Select(l => l.transform.parent.gameObject).ToList();
+		Assert.Equal(6, boxes.Count);
+		Assert.Contains(boxes, b => b.transform.Find("amount").GetComponent<UILabel>().text == "x10000");
+		CardButton hero = UnityEngine.Object.FindObjectsOfType<CardButton>().Single(c => c.transform.parent != null && c.transform.parent.Find("amount") != null && c.ButtonCard.Info.ID == 200101);
+		Assert.False(hero.stater != null && hero.stater.activeSelf);
+		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<UISprite>(), s => s.name == "CheckMark" && s.enabled);
+		Assert.Null(GameObject.Find("receive"));
+
+		// the gold store: a purchase stays unpaid
+		w.Click("button_store");
+		Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("GoldItem_2/BuyBtn") != null), "the gold store did not open");
+		w.Click("GoldItem_2/BuyBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "the store did not answer the purchase");
+		w.Click("MsgOkButton");
+		Assert.Empty(Me.PrepaidGold.Where(p => p.Value > 0));
+		Assert.Empty(Me.Mails);
+
+		// 350 gold topped up: the rewards of 100 and 300 come by mail, shown taken after the next login
+		w.Server.TopUp(Me, 350);
+		Assert.Equal(new[] { 3, 1 }, Me.Mails.Select(m => m.Kind));
+		Assert.Equal(200101, Me.Mails[1].ItemId);
+		Home();
+		Relogin();
+		OpenTopUpRewards();
+		Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UISprite>().Count(s => s.name == "CheckMark" && s.enabled) == 1), "the silver was not shown taken");
+		hero = UnityEngine.Object.FindObjectsOfType<CardButton>().Single(c => c.transform.parent != null && c.transform.parent.Find("amount") != null && c.ButtonCard.Info.ID == 200101);
+		Assert.True(hero.stater.activeSelf);
+		Assert.Equal(string.Format(MainUIGeneral.FormatString(5001254), 250), Label("Countdown"));
+
+		// return: the home screen
+		w.Click("StoreGiftPageContents(Clone)/return");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the page did not go back home");
+	}
+}
