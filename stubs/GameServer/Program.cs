@@ -32,6 +32,8 @@ namespace GameServer
 			// GAME_SERVER_PREPAID_EVENT=1: a top-up reward event runs (PrepaidEvent.Chosen)
 			if (Environment.GetEnvironmentVariable("GAME_SERVER_PREPAID_EVENT") == "1")
 				server.PrepaidEvents.Add(PrepaidEvent.Chosen());
+			// GAME_SERVER_PAID_OFFERS=1: the growth fund and the IAP gift bag run
+			server.PaidOffers = Environment.GetEnvironmentVariable("GAME_SERVER_PAID_OFFERS") == "1";
 			HttpListener listener = Listen(port);
 			Console.WriteLine("game server stand-in on http://127.0.0.1:" + port + "/" + (server.HasTables ? " (tables: " + tables + ")" : ""));
 			Console.CancelKeyPress += (s, e) => listener.Stop();

@@ -107,7 +107,7 @@ namespace GameServer
 			string file = string.IsNullOrEmpty(m_TablesFolder) ? null : Path.Combine(m_TablesFolder, "Activity.txt");
 			if (file != null && File.Exists(file))
 			{
-				foreach (string line in File.ReadAllLines(file))
+				foreach (string line in File.ReadAllLines(file).Concat(PaidOfferRows()))
 				{
 					List<string> cells = RwCells(line);
 					int id;

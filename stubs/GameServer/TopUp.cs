@@ -1,6 +1,7 @@
 // Stands in for the game server's top-up reward events (store/gatPrepaidEvent, store/getPrepaidRecord): an event's six
 // thresholds of gold topped up and the rewards of each, and each player's gold topped up in it. The rewards of a
-// threshold come by mail as the gold passes it.
+// threshold come by mail as the gold passes it. Also the paid offers' activities: the growth fund and the IAP gift
+// bag (activity/get's rows of types 14 and 15).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -44,6 +45,22 @@ namespace GameServer
 	{
 		// The top-up events; none by default.
 		public readonly List<PrepaidEvent> PrepaidEvents = new List<PrepaidEvent>();
+
+		// The paid offers run (the host's GAME_SERVER_PAID_OFFERS=1, or a test's own call); none by default. Their
+		// activities, as Table/Activity's rows (chosen): the growth fund (type 14: its quests 3401-3403, Table/Quest) and
+		// the IAP gift bag (type 15: quest 3411), all day every day.
+		public bool PaidOffers;
+		static readonly string[] PaidOfferActivities =
+		{
+			"4101,14,,,0,24,,3401;3402;3403,100,,,,\"{\"\"icon\"\":\"\"\"\",\"\"title\"\":\"\"Growth fund\"\",\"\"text\"\":\"\"Gold as you grow\"\",\"\"taget\"\":\"\"\"\",\"\"days\"\":\"\"\"\"}\"",
+			"4102,15,,,0,24,,3411,100,,,,\"{\"\"icon\"\":\"\"\"\",\"\"title\"\":\"\"Gift bag\"\",\"\"text\"\":\"\"A bag of gifts\"\",\"\"taget\"\":\"\"\"\",\"\"days\"\":\"\"\"\"}\"",
+		};
+
+		// activity/get's rows besides the table's
+		IEnumerable<string> PaidOfferRows()
+		{
+			return PaidOffers ? PaidOfferActivities : Enumerable.Empty<string>();
+		}
 
 		// Gold topped up by a player in the running events: the billing stand-in takes no payment, so only a test's
 		// own call gives any. Each threshold passed sends its rewards by mail.

@@ -16,6 +16,8 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 			Game = GameWorld.Start();
 			// a top-up event runs (the server stand-in runs none by default): 100 ... 3000 gold
 			Game.Server.PrepaidEvents.Add(GameServer.PrepaidEvent.Chosen());
+			// the growth fund and the IAP gift bag run (none by default)
+			Game.Server.PaidOffers = true;
 			Game.LoginNewPlayer("Topper");
 		}
 		public void Dispose() { Game.Dispose(); }
@@ -43,6 +45,20 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 		w.Type("sendmsg StartPagePanelContents OnBtnClicked");
 		w.Click("EnterBtn");
 		Assert.True(w.RunUntil(() => Application.loadedLevelName == "MainPage" && w.TopPage is MainPage, 30f), "the game did not show again");
+	}
+
+	// the home screen's top row shows a few buttons at a time: dragged along, it brings the one asked for into view
+	void ClickTopRow(string name)
+	{
+		Home();
+		ScrollPanel row = GameObject.Find("TopBtnGrid(Clone)").GetComponent<ScrollPanel>();
+		// the row is laid out (its scrolling set up) a frame after the home screen shows
+		Assert.True(w.RunUntil(() => row.ScrollObjChild.Any(o => o != null && o.name == name) && row.Panel.onClipMove != null),
+			"no " + name + " in the top row: " + string.Join(" ", row.ScrollObjChild.Where(o => o != null).Select(o => o.name)) + " " + string.Join(" ", GameApp.Instance.ActivityData.Activities.Keys));
+		Assert.True(w.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 5f));
+		int place = row.ScrollObjChild.FindIndex(o => o != null && o.name == name);
+		row.ScrollView.MoveRelative(new Vector3(-place * row.ObjGride.cellWidth, 0, 0));
+		GameObject.Find(name).SendMessage("OnClick");
 	}
 
 	StoreGiftPageContents OpenTopUpRewards()
@@ -100,5 +116,43 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 		// return: the home screen
 		w.Click("StoreGiftPageContents(Clone)/return");
 		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the page did not go back home");
+	}
+
+	// ---- job 45: the growth fund (activity 4101 of the server's paid offers: quests 3401-3403; GameSetting GrowthFund1-5)
+	// and the IAP gift bag (activity 4102: quest 3411; GameSetting OneYuan10: hero 200101, 100 gold, 50000 silver) ----
+
+	// The top row's growth fund button shows the fund's activity and, its first quest (buying the fund) not done, the
+	// offer with GameSetting's figures; its button leads to the gold store, where a purchase stays unpaid.
+	[Fact]
+	public void GrowthFundShowsItsOfferAndLeadsToTheGoldStore()
+	{
+		ClickTopRow("002");
+		Assert.True(w.RunUntil(() => w.TopPage is GrowthFundPage && GameObject.Find("GrowthFundBuyGoldBtn") != null), "the growth fund did not show its offer");
+		Assert.Equal("Growth fund", UnityEngine.Object.FindObjectOfType<ComplexActivityItem>().itemName.text);
+		Assert.Equal("Buy the fund for 1000 gold", GameObject.Find("ComplexActivityContent(Clone)/Countdown").GetComponent<UILabel>().text);
+		Assert.Equal(new[] { "500", "1000", "2000" }, new[] { 6, 7, 8 }.Select(i => GameObject.Find("GrowthFundContent(Clone)/Info" + i).GetComponent<UILabel>().text));
+		Assert.Equal("The fund costs 1000 gold", GameObject.Find("GrowthFundContent(Clone)/Info0").GetComponent<UILabel>().text);
+
+		w.Click("GrowthFundBuyGoldBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("GoldItem_0/BuyBtn") != null), "the gold store did not open");
+		Home();
+	}
+
+	// The top row's gift bag button shows the bag's three rewards (a hero, gold, silver) while it is not bought; its
+	// close button goes home.
+	[Fact]
+	public void GiftBagShowsItsRewardsAndClosesHome()
+	{
+		ClickTopRow("IAPGiftBagBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is IAPGiftBagPage && GameObject.Find("GiftBagBuyGoldBtn") != null), "the gift bag did not show its offer");
+		IAPGiftBagContent bag = UnityEngine.Object.FindObjectOfType<IAPGiftBagContent>();
+		Assert.True(w.RunUntil(() => bag.Item[0].IconPos.GetComponentInChildren<CardButton>() != null), "the bag's hero did not show");
+		Assert.Equal(200101, bag.Item[0].IconPos.GetComponentInChildren<CardButton>().ButtonCard.Info.ID);
+		Assert.Equal("x100", bag.Item[1].InfoLabel.text);
+		Assert.Equal("kf_n1_p005", bag.Item[2].coinSprite.spriteName);
+		Assert.Equal("x50000", bag.Item[2].InfoLabel.text);
+
+		w.Click("ActivityCloseBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the gift bag did not close home");
 	}
 }
