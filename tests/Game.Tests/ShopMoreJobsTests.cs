@@ -155,4 +155,31 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 		w.Click("ActivityCloseBtn");
 		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the gift bag did not close home");
 	}
+
+	// ---- selling equipment (Table/ItemSell 300101: 300 silver, as the server's sale price of CardData at level 1) ----
+
+	// In the equipment backpack's break mode a sword (with its ItemSell row) can be chosen, and "sell" sells it: the
+	// sword goes and the silver comes.
+	[Fact]
+	public void EquipmentBackpackBreaksASwordForItsSilver()
+	{
+		string sword = EquipmentJobsTests.Give(w, Me, 300101, 1);
+		Home();
+		int silver = Me.Silver;
+		w.PageManager.PushPage("WeaponBackpackPage");
+		CardButton tile = null;
+		Assert.True(w.RunUntil(() => (tile = UnityEngine.Object.FindObjectsOfType<CardButton>().FirstOrDefault(b => b.ButtonCard != null && b.ButtonCard.ID == sword
+			&& b.transform.parent != null && b.transform.parent.name == "Grid")) != null), "the backpack did not show the sword");
+		// the break button takes taps once it has slid in
+		Assert.True(w.RunUntil(() => GameObject.Find("BackpackContents_v2(Clone)/BreakBtn").GetComponent<UIButton>().collider.enabled), "the break button did not come in");
+		w.Click("BackpackContents_v2(Clone)/BreakBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("SellBreakView/OkBtn") != null), "the break mode did not show");
+		Assert.True(w.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 5f));
+		tile.gameObject.SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => GameObject.Find("SellBreakView/TotalCoin/CoinLabel").GetComponent<UILabel>().text == "300"), "the sword's price did not show");
+		w.Click("SellBreakView/OkBtn");
+		Assert.True(w.RunUntil(() => !GameApp.Instance.SelfData.CardAlbum.ContainsKey(sword)), "the sword was not sold");
+		Assert.Equal(silver + 300, Me.Silver);
+		Home();
+	}
 }
