@@ -32,8 +32,10 @@ namespace GameServer
 			// GAME_SERVER_PREPAID_EVENT=1: a top-up reward event runs (PrepaidEvent.Chosen)
 			if (Environment.GetEnvironmentVariable("GAME_SERVER_PREPAID_EVENT") == "1")
 				server.PrepaidEvents.Add(PrepaidEvent.Chosen());
-			// GAME_SERVER_PAID_OFFERS=1: the growth fund and the IAP gift bag run
+			// GAME_SERVER_PAID_OFFERS=1: the growth fund, the IAP gift bag and a gift pack run
 			server.PaidOffers = Environment.GetEnvironmentVariable("GAME_SERVER_PAID_OFFERS") == "1";
+			if (server.PaidOffers)
+				server.GiftPackEvents.Add(GiftPackEvent.Chosen());
 			HttpListener listener = Listen(port);
 			Console.WriteLine("game server stand-in on http://127.0.0.1:" + port + "/" + (server.HasTables ? " (tables: " + tables + ")" : ""));
 			Console.CancelKeyPress += (s, e) => listener.Stop();
@@ -312,6 +314,7 @@ namespace GameServer
 					if (player == null)
 						return new JsonObject { ["exists"] = false, ["param"] = session.AccountId };
 					player.LoginTime = Now();
+					OfferGiftPacks(player);
 					return new JsonObject { ["exists"] = true, ["param"] = PlayerJson(player), ["guild"] = new JsonArray(), ["member"] = MemberJson(player) };
 			}
 
@@ -365,8 +368,6 @@ namespace GameServer
 					return new JsonObject { ["result"] = false, ["msg"] = "nothing to claim" };
 				case "player/getOpenVersion":
 					return Ok(new JsonObject { ["freeshop"] = 0, ["pvpshop"] = 0, ["collect"] = 0, ["gacha"] = 0, ["levelgroup"] = 0 });
-				case "activity/get_giftevent_data":
-					return Ok(new JsonObject { ["giftevent"] = new JsonArray() });
 				case "player/syncOnlineTimes":
 				{
 					long start = Long(data, "start");
@@ -617,6 +618,7 @@ namespace GameServer
 			AddRewardAttrs(p, attr);
 			AddLevelAttrs(p, attr);
 			AddLessonAttrs(p, attr);
+			AddGiftPackAttrs(p, attr);
 			return new JsonObject
 			{
 				["account"] = p.Id, ["name"] = HexUtf8(p.Name), ["level"] = p.Level, ["exp"] = p.Exp,

@@ -277,6 +277,8 @@ namespace GameServer
 					["ProductID"] = (string)p[0], ["number"] = (int)p[1], ["price"] = (int)p[2], ["type"] = (int)p[3], ["icon"] = "", ["property"] = new JsonObject(),
 				});
 			}
+			foreach (JsonObject p in GiftPackProducts())
+				list.Add(p);
 			return new JsonObject { ["list"] = list };
 		}
 

@@ -18,6 +18,8 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 			Game.Server.PrepaidEvents.Add(GameServer.PrepaidEvent.Chosen());
 			// the growth fund and the IAP gift bag run (none by default)
 			Game.Server.PaidOffers = true;
+			// a gift pack is on offer (none by default): hero 200101, 100 of type 2, 50000 of type 3, twice, for 90
+			Game.Server.GiftPackEvents.Add(GameServer.GiftPackEvent.Chosen());
 			Game.LoginNewPlayer("Topper");
 		}
 		public void Dispose() { Game.Dispose(); }
@@ -48,17 +50,27 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 	}
 
 	// the home screen's top row shows a few buttons at a time: dragged along, it brings the one asked for into view
+	// (the row is laid out, its scrolling set up, a frame after the home screen shows; a row built anew is dragged anew)
 	void ClickTopRow(string name)
 	{
 		Home();
-		ScrollPanel row = GameObject.Find("TopBtnGrid(Clone)").GetComponent<ScrollPanel>();
-		// the row is laid out (its scrolling set up) a frame after the home screen shows
-		Assert.True(w.RunUntil(() => row.ScrollObjChild.Any(o => o != null && o.name == name) && row.Panel.onClipMove != null),
-			"no " + name + " in the top row: " + string.Join(" ", row.ScrollObjChild.Where(o => o != null).Select(o => o.name)) + " " + string.Join(" ", GameApp.Instance.ActivityData.Activities.Keys));
-		Assert.True(w.RunUntil(() => !GameApp.Instance.SelfData.IsClickBtn, 5f));
-		int place = row.ScrollObjChild.FindIndex(o => o != null && o.name == name);
-		row.ScrollView.MoveRelative(new Vector3(-place * row.ObjGride.cellWidth, 0, 0));
-		GameObject.Find(name).SendMessage("OnClick");
+		ScrollPanel moved = null;
+		GameObject button = null;
+		Assert.True(w.RunUntil(() =>
+		{
+			GameObject grid = GameObject.Find("TopBtnGrid(Clone)");
+			ScrollPanel row = grid == null ? null : grid.GetComponent<ScrollPanel>();
+			int place = row == null ? -1 : row.ScrollObjChild.FindIndex(o => o != null && o.name == name);
+			if (place < 0 || row.Panel.onClipMove == null)
+				return false;
+			if (row != moved)
+			{
+				row.ScrollView.MoveRelative(new Vector3(-place * row.ObjGride.cellWidth, 0, 0));
+				moved = row;
+			}
+			return (button = GameObject.Find(name)) != null && !GameApp.Instance.SelfData.IsClickBtn;
+		}), "no " + name + " in the top row");
+		button.SendMessage("OnClick");
 	}
 
 	StoreGiftPageContents OpenTopUpRewards()
@@ -181,5 +193,40 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 		Assert.True(w.RunUntil(() => !GameApp.Instance.SelfData.CardAlbum.ContainsKey(sword)), "the sword was not sold");
 		Assert.Equal(silver + 300, Me.Silver);
 		Home();
+	}
+
+	// ---- job 44: the event gift packs (GameServer.GiftPackEvent.Chosen: pack 9101, package 91, 2 to buy, app store
+	// product giftpack_1 for 90) ----
+
+	// The top row's gift packs button lists the pack on offer with its rewards, the packs left and its price from the
+	// app store's product; buying it orders it (activity/buy_giftevent_iap) and the billing stand-in takes no
+	// payment: refused, nothing granted; the back button goes home.
+	[Fact]
+	public void GiftPacksListThePackAndABuyStaysUnpaid()
+	{
+		ClickTopRow("011");
+		Assert.True(w.RunUntil(() => w.TopPage is EventGiftListPage && GameObject.Find("9101") != null), "the gift packs did not show");
+		EventGiftListItem pack = UnityEngine.Object.FindObjectOfType<EventGiftListItem>();
+		Assert.Equal("Starter pack", pack.GiftName.text);
+		Assert.Equal("Left to buy: 2", pack.BuyLimit.text);
+		Assert.EndsWith("90", pack.GiftPrice.text);
+		List<EventGiftItem> rewards = pack.Grid.GetComponentsInChildren<EventGiftItem>().ToList();
+		Assert.Equal(3, rewards.Count);
+		Assert.Equal(200101, rewards[0].MatBtn.m_card.InfoID);
+		Assert.Equal("Gold * 100", rewards[1].Amount.text);
+		Assert.Equal("Silver * 50000", rewards[2].Amount.text);
+
+		int cards = Me.Cards.Count, gold = Me.Gold;
+		w.Click("9101");
+		Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text == CommonData.Instance.TranslatedString(5000615))), "the purchase was not refused");
+		Assert.Contains("activity/buy_giftevent_iap", w.Requests);
+		Assert.DoesNotContain("store/verify", w.Requests);
+		Assert.Equal(new long[] { 2 }, new[] { Me.GiftPacks[91][0] });
+		Assert.Equal(cards, Me.Cards.Count);
+		Assert.Equal(gold, Me.Gold);
+		w.Click("MsgOkButton");
+
+		w.Click("EventGiftBackBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the gift packs did not close home");
 	}
 }
