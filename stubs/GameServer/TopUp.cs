@@ -20,10 +20,11 @@ namespace GameServer
 	}
 
 	// An event gift pack, as a row of the client's GiftPackageEvent (columns 0-38, then its app store products): offered
-	// to each player once (OpenType 0: on the home screen's button only; Target_Type 0: no condition) for Hours.
+	// to each player once (Target_Type 0: no condition) for Hours; OpenType 0: on the home screen's button only, 1: also
+	// shown by itself as the home screen opens.
 	public sealed class GiftPackEvent
 	{
-		public int QuestId = 1, PackageId = 1, Limit = 1, Hours = 72, Tip, VipExp, Discount = 50, Price = 90;
+		public int QuestId = 1, PackageId = 1, Limit = 1, Hours = 72, Tip, VipExp, Discount = 50, Price = 90, OpenType;
 		public string Icon = "";
 		// [type, id, count] x up to 6 (type 5: a card; with id 0 the type alone: 1 silver, 2 and 3 as the page names them)
 		public int[] Rewards = new int[18];
@@ -171,7 +172,7 @@ namespace GameServer
 			JsonArray rows = new JsonArray();
 			foreach (GiftPackEvent e in GiftPackEvents)
 			{
-				List<object> cells = new List<object> { e.QuestId, 0, e.Hours, e.Limit, e.Icon, 0, 0, 0, 0, 0, 0, e.Tip, 0, e.PackageId, "", "None", "None", 0 };
+				List<object> cells = new List<object> { e.QuestId, 0, e.Hours, e.Limit, e.Icon, 0, 0, 0, 0, 0, 0, e.Tip, 0, e.PackageId, "", "None", "None", e.OpenType };
 				cells.AddRange(e.Rewards.Cast<object>());
 				cells.AddRange(new object[] { e.VipExp, e.Discount, "" });
 				cells.AddRange(e.Products);

@@ -13,6 +13,8 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 		public readonly GameWorld Game;
 		public World()
 		{
+			// the app store sets up once an app start (the table loading's end): this world's start is a new one
+			AppStoreManager.Instance.Initialized = false;
 			Game = GameWorld.Start();
 			// a top-up event runs (the server stand-in runs none by default): 100 ... 3000 gold
 			Game.Server.PrepaidEvents.Add(GameServer.PrepaidEvent.Chosen());
@@ -228,5 +230,72 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 
 		w.Click("EventGiftBackBtn");
 		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the gift packs did not close home");
+	}
+}
+
+// A gift pack shown by itself as the home screen opens, for another player ("Popper").
+public class ShopPopupJobsTests : IClassFixture<ShopPopupJobsTests.World>
+{
+	public sealed class World : IDisposable
+	{
+		public readonly GameWorld Game;
+		public World()
+		{
+			// the app store sets up once an app start (the table loading's end): this world's start is a new one
+			AppStoreManager.Instance.Initialized = false;
+			Game = GameWorld.Start();
+			Game.LoginNewPlayer("Popper");
+		}
+		public void Dispose() { Game.Dispose(); }
+	}
+
+	readonly GameWorld w;
+	public ShopPopupJobsTests(World world) { w = world.Game; }
+
+	GameServer.Player Me { get { return w.Server.PlayerNamed("Popper"); } }
+
+	// ---- job 44: a gift pack of OpenType 1 (GameServer.GiftPackEvent.Chosen's) ----
+
+	// On offer, the pack shows by itself as the home screen opens after a login: its rewards and packs left; its tip
+	// explains, its buy is refused by the billing stand-in (nothing granted), "not again today" is marked, and its
+	// close button asks first, then goes home.
+	[Fact]
+	public void GiftPackShowsItselfAtTheHomeScreenAndClosesOnConfirm()
+	{
+		GameServer.GiftPackEvent pack = GameServer.GiftPackEvent.Chosen();
+		pack.OpenType = 1;
+		w.Server.GiftPackEvents.Add(pack);
+		try
+		{
+			GameApp.Instance.BackToLogin();
+			Assert.True(w.RunUntil(() => w.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
+			w.Type("sendmsg StartPagePanelContents OnBtnClicked");
+			w.Click("EnterBtn");
+			Assert.True(w.RunUntil(() => w.TopPage is EventGiftListPage && GameObject.Find("EventGiftBuyBtn") != null, 30f), "the pack did not show itself");
+			EventGiftContent shown = UnityEngine.Object.FindObjectOfType<EventGiftContent>();
+			Assert.Equal("Starter pack", shown.GiftName.text);
+			Assert.Equal("Left to buy: 2", shown.GiftBuyLimit.text);
+			Assert.Equal(3, shown.Grid.GetComponentsInChildren<EventGiftItem>().Length);
+
+			w.Click("EventGiftTipBtn");
+			w.Click("MsgOkButton");
+			int cards = Me.Cards.Count;
+			w.Click("EventGiftBuyBtn");
+			Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text == CommonData.Instance.TranslatedString(5000615))), "the purchase was not refused");
+			w.Click("MsgOkButton");
+			Assert.Equal(cards, Me.Cards.Count);
+			Assert.Equal(2, Me.GiftPacks[pack.PackageId][0]);
+
+			w.Click("EventGiftTodayBtn");
+			Assert.True(w.RunUntil(() => shown.OkorNo.enabled), "not marked for today");
+			w.Click("EventGiftCloseBtn");
+			Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "the close was not asked");
+			w.Click("MsgOkButton");
+			Assert.True(w.RunUntil(() => w.TopPage is MainPage), "the pack did not close home");
+		}
+		finally
+		{
+			w.Server.GiftPackEvents.Clear();
+		}
 	}
 }
