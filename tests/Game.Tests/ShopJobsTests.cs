@@ -52,6 +52,11 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 	// back on the home screen, as its home button leaves a page
 	void Home()
 	{
+		Home(w);
+	}
+
+	internal static void Home(GameWorld w)
+	{
 		if (w.TopPage is MainPage)
 			return;
 		w.PageManager.PopPagesTo(0);

@@ -32,23 +32,16 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 
 	GameServer.Player Me { get { return w.Server.PlayerNamed("Topper"); } }
 
-	// back on the home screen, as its home button leaves a page
-	void Home()
-	{
-		if (w.TopPage is MainPage)
-			return;
-		w.PageManager.PopPagesTo(0);
-		w.PageManager.PushPage("MainPage");
-		Assert.True(w.RunUntil(() => w.TopPage is MainPage && GameObject.Find("OnGachaPage") != null), "the home screen did not show");
-	}
+	void Home() { ShopJobsTests.Home(w); }
 
-	void Relogin()
+	// out to the start page and in again, until shown() holds
+	internal static void Relogin(GameWorld w, Func<bool> shown)
 	{
 		GameApp.Instance.BackToLogin();
 		Assert.True(w.RunUntil(() => w.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
 		w.Type("sendmsg StartPagePanelContents OnBtnClicked");
 		w.Click("EnterBtn");
-		Assert.True(w.RunUntil(() => Application.loadedLevelName == "MainPage" && w.TopPage is MainPage, 30f), "the game did not show again");
+		Assert.True(w.RunUntil(shown, 30f), "the game did not show again");
 	}
 
 	// the home screen's top row shows a few buttons at a time: dragged along, it brings the one asked for into view
@@ -120,7 +113,7 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 		Assert.Equal(new[] { 3, 1 }, Me.Mails.Select(m => m.Kind));
 		Assert.Equal(200101, Me.Mails[1].ItemId);
 		Home();
-		Relogin();
+		Relogin(w, () => Application.loadedLevelName == "MainPage" && w.TopPage is MainPage);
 		OpenTopUpRewards();
 		Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UISprite>().Count(s => s.name == "CheckMark" && s.enabled) == 1), "the silver was not shown taken");
 		hero = UnityEngine.Object.FindObjectsOfType<CardButton>().Single(c => c.transform.parent != null && c.transform.parent.Find("amount") != null && c.ButtonCard.Info.ID == 200101);
@@ -267,11 +260,7 @@ public class ShopPopupJobsTests : IClassFixture<ShopPopupJobsTests.World>
 		w.Server.GiftPackEvents.Add(pack);
 		try
 		{
-			GameApp.Instance.BackToLogin();
-			Assert.True(w.RunUntil(() => w.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
-			w.Type("sendmsg StartPagePanelContents OnBtnClicked");
-			w.Click("EnterBtn");
-			Assert.True(w.RunUntil(() => w.TopPage is EventGiftListPage && GameObject.Find("EventGiftBuyBtn") != null, 30f), "the pack did not show itself");
+			ShopMoreJobsTests.Relogin(w, () => w.TopPage is EventGiftListPage && GameObject.Find("EventGiftBuyBtn") != null);
 			EventGiftContent shown = UnityEngine.Object.FindObjectOfType<EventGiftContent>();
 			Assert.Equal("Starter pack", shown.GiftName.text);
 			Assert.Equal("Left to buy: 2", shown.GiftBuyLimit.text);
