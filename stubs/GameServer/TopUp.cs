@@ -26,12 +26,13 @@ namespace GameServer
 	{
 		public int QuestId = 1, PackageId = 1, Limit = 1, Hours = 72, Tip, VipExp, Discount = 50, Price = 90, OpenType;
 		public string Icon = "";
-		// [type, id, count] x up to 6 (type 5: a card; with id 0 the type alone: 1 silver, 2 and 3 as the page names them)
+		// [type, id, count] x up to 6 (type 5: a card; with id 0 the type alone names it: 2 gold, 3 silver, as the chosen
+		// UIContent 5013011, 5013010 say)
 		public int[] Rewards = new int[18];
 		public string[] Products = new string[0];
 
-		// The chosen pack the host's server runs (GAME_SERVER_PAID_OFFERS=1): hero 200101, 100 and 50000 of types 2
-		// and 3, twice in 72 hours, product giftpack_1 for 90.
+		// The chosen pack the host's server runs (GAME_SERVER_PAID_OFFERS=1): hero 200101, 100 gold and 50000 silver,
+		// twice in 72 hours, product giftpack_1 for 90.
 		public static GiftPackEvent Chosen()
 		{
 			return new GiftPackEvent { QuestId = 9101, PackageId = 91, Limit = 2, Tip = 5013101, VipExp = 90, Rewards = new[] { 5, 200101, 1, 2, 0, 100, 3, 0, 50000, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, Products = new[] { "giftpack_1" } };

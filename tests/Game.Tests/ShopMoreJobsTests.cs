@@ -20,7 +20,7 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 			Game.Server.PrepaidEvents.Add(GameServer.PrepaidEvent.Chosen());
 			// the growth fund and the IAP gift bag run (none by default)
 			Game.Server.PaidOffers = true;
-			// a gift pack is on offer (none by default): hero 200101, 100 of type 2, 50000 of type 3, twice, for 90
+			// a gift pack is on offer (none by default): hero 200101, 100 gold, 50000 silver, twice, for 90
 			Game.Server.GiftPackEvents.Add(GameServer.GiftPackEvent.Chosen());
 			Game.LoginNewPlayer("Topper");
 		}
