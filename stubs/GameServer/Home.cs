@@ -221,11 +221,11 @@ namespace GameServer
 				return FreeShopPurchase(shop, id, player);
 			int coinId = SettingInt("MainpageBuyCoin", -1), staminaId = SettingInt("MainpageBuyStamina", -1);
 			string[] item = HomeRow("NormalShop", id);
-			if (shop != NormalShopKind || item == null || (id != coinId && id != staminaId))
+			if (shop != NormalShopKind || item == null || (id != coinId && id != staminaId && id != PvpBountyCoinShopId))
 				return Failed("not sold");
 			int amount = Cell(item, 6), priceId = Cell(item, 8);
 			string[] vip = VipRow(player);
-			int max = vip == null ? 0 : Cell(vip, id == coinId ? 6 : 5);
+			int max = vip == null ? 0 : Cell(vip, id == coinId ? 6 : id == staminaId ? 5 : PvpBountyCoinVipColumn);
 
 			if (player.PurchaseDay != DateTime.Now.Date)
 			{
@@ -257,6 +257,11 @@ namespace GameServer
 				reply["addSilver"] = amount * num;
 				for (int i = 0; i < num; i++)
 					silverList.Add(amount);
+			}
+			else if (id == PvpBountyCoinShopId)
+			{
+				player.PvpBountyCoin += amount * num;
+				reply["addMoneyBattleCoins"] = amount * num;
 			}
 			else
 			{

@@ -933,6 +933,8 @@ namespace GameServer
 		// ---- bounty challenge: Table/BountyRule rows (stage, bet, ...) name the stages; three rivals a stage ----
 
 		const int PvpBountyRivals = 3, PvpBountyDailyLimit = 5;
+		// the bounty page's coins for gold (store/purchase): NormalShop row 20006, a day up to the VIP row's maxBountyCoinPurchase
+		const int PvpBountyCoinShopId = 20006, PvpBountyCoinVipColumn = 26;
 
 		// the rivals of a stage (targetaccountid is the stage)
 		[Route("pvp/rank_battle_money_select_target")]
