@@ -265,6 +265,9 @@ public sealed class PvpEscortTests : PvpBattleWorldTests
 		carter.PvpEscortTeam = carter.Cards.Take(3).Select(c => c[1].GetValue<string>()).ToArray();
 		carter.PvpEscortOut = true;
 		carter.PvpEscortPower = carter.PvpEscortHp = carter.PvpEscortMaxHp = 1000;
+		// a count a guard of Table/BodyGuard, as a cart sent from the page has them (here none hired); the attack's battle
+		// reads them (PreloadEnemy)
+		carter.PvpEscortGuards = new int[CommonData.Instance.BodyGuardTable.Data.Count];
 		carter.PvpEscortEnd = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 600;
 		// the sign-up hours (GameSetting CarApplyPeriod) all day long, for this test
 		m_ApplyPeriod.SetValue(GameSettings.Instance, new List<List<string>> { new List<string> { "00:00:00", "23:59:59" } });
@@ -313,12 +316,11 @@ public sealed class PvpEscortTests : PvpBattleWorldTests
 		Assert.Equal(carter.Id, me.PvpEscortTarget);
 		Assert.Equal("Carter", Pvp.opponent.name);
 
-		// the battle's end (the fight itself is the battle's job: its result's step, as the fight's end calls it) sends the
-		// damage; the result (ItemListBattleResult) shows the silver the server gave, and its back button returns to the road
+		// the battle's own end sends the damage; the result (ItemListBattleResult) shows the silver the server gave, and
+		// its back button returns to the road
 		silver = me.Silver;
 		Assert.True(m_World.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELFightingState.Instance != null, 30f), "the battle did not load");
-		TELRIRELMainController.Instance.SendMessage("ShowFightingResult");
-		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ItemListBattleResult>() != null), "the attack's result did not show");
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ItemListBattleResult>() != null, 60f), "the attack's result did not show");
 		Assert.True(me.Silver > silver);
 		Assert.Equal((me.Silver - silver).ToString(), UnityEngine.Object.FindObjectOfType<ItemListBattleResult>().pTotalCount.text);
 		Assert.Contains(carter.PvpEscortAttacks, a => a.Attacker == me.Id);
