@@ -72,6 +72,10 @@ public sealed class GameWorld : IDisposable
 		UIPlayerNameInput.nowType = UIPlayerNameInput.showType.newPlayer;
 		// the buttons' click lock, which a world ended within its release (a frames' callback) leaves set
 		Game.GameApp.Instance.SelfData.IsClickBtn = false;
+		// the PvP mode a page or battle of the last world left on (Pvp.active, which the MainPage clears): the demo screen
+		// and a new player's tutorial go to their battle without the MainPage, which then loads as a PvP battle and stalls
+		PvpBattleEntryTests.ForgetBattle();
+		TELRIRELMainController.pvp = TELRIRELMainController.multiplayer = false;
 		// the game's settings are read once a process: a second world points the game at its own server
 		if (Game.GameApp.Instance.Initialized)
 		{
