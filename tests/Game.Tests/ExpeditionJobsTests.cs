@@ -1,0 +1,31 @@
+// The expedition (job 64): its fight button opens the expedition's team page (ExpeditionContingentPage) with the
+// player's heroes, from the page opened by the hub's button; the team page's start button enters the battle.
+using System.Linq;
+using Game;
+using UnityEngine;
+using Xunit;
+
+public sealed class ExpeditionJobsTests : PvpBattleWorldTests
+{
+	public ExpeditionJobsTests() : base("expeditioner") { }
+
+	// The team page fills the empty expedition team with the heroes, its auto button fills it again, and its start
+	// button saves it (the expedition group) and loads the battle against the floor's opponent.
+	[Fact]
+	public void Fight_button_opens_the_team_page_whose_start_enters_the_battle()
+	{
+		PvpBattleEntryTests.PressMode(m_World, 1);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && m_World.Requests.Contains("pvp/get_expedition_battle_state")
+			&& GameObject.Find("StartBtn") != null && !PlayerData.Instance.IsClickBtn), "the expedition did not show");
+		m_World.Click("StartBtn");
+		int heroes = MainUIGeneral.GetCardAlbumList().Count(c => c.Info.Type == CardType.General);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionContingentPage
+			&& Object.FindObjectsOfType<ExpeditionGroupCardButton>().Length == heroes), "the team page did not show the heroes");
+		m_World.Click("AutoBtn");
+		Assert.True(m_World.RunUntil(() => PlayerData.Instance.CardGroupList[Pvp.ExpeditionID][0] != string.Empty), "the team was not filled");
+		m_World.Click("StartBtn");
+		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 30f), "the battle did not load");
+		Assert.Equal(PlayerData.Instance.CardGroupList[Pvp.ExpeditionID][0], m_World.Server.PlayerNamed("expeditioner").Groups[Pvp.ExpeditionID][0]);
+		Assert.Equal(Pvp.PvpType.Expedition, Pvp.type);
+	}
+}
