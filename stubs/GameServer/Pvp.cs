@@ -474,11 +474,11 @@ namespace GameServer
 			return Ok(PvpExpeditionOpponents(player));
 		}
 
-		// the player's cards at full strength: no expedition battle has hurt them
+		// the player's cards as the expedition's battles left them (pvp/set_expedition_battle_state)
 		[Route("pvp/get_expedition_battle_state")]
 		JsonNode PvpExpeditionState(JsonObject data, Player player, Session session)
 		{
-			return Ok(new JsonObject { ["state"] = new JsonArray() });
+			return Ok(new JsonObject { ["state"] = PvpExpeditionStateRows(player) });
 		}
 
 		[Route("pvp/end_expedition_battle")]
@@ -495,6 +495,7 @@ namespace GameServer
 			player.Silver += silver;
 			player.PvpExpeditionPoint += point;
 			player.PvpExpeditionCleared = 0;
+			player.PvpExpeditionStates.Clear();
 			JsonObject reply = PvpExpeditionOpponents(player);
 			reply["silver"] = silver;
 			reply["expeditionpoint"] = point;

@@ -1,5 +1,6 @@
 // The expedition (job 64): its fight button opens the expedition's team page (ExpeditionContingentPage) with the
-// player's heroes, from the page opened by the hub's button; the team page's start button enters the battle.
+// player's heroes, from the page opened by the hub's button; the team page's start button enters the battle, whose end
+// keeps the heroes' health (pvp/set_expedition_battle_state).
 using System.Linq;
 using Game;
 using UnityEngine;
@@ -10,7 +11,8 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 	public ExpeditionJobsTests() : base("expeditioner") { }
 
 	// The team page fills the empty expedition team with the heroes, its auto button fills it again, and its start
-	// button saves it (the expedition group) and loads the battle against the floor's opponent.
+	// button saves it (the expedition group) and loads the battle against the floor's opponent; its end keeps the heroes'
+	// health and, won, clears the floor.
 	[Fact]
 	public void Fight_button_opens_the_team_page_whose_start_enters_the_battle()
 	{
@@ -27,5 +29,21 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 30f), "the battle did not load");
 		Assert.Equal(PlayerData.Instance.CardGroupList[Pvp.ExpeditionID][0], m_World.Server.PlayerNamed("expeditioner").Groups[Pvp.ExpeditionID][0]);
 		Assert.Equal(Pvp.PvpType.Expedition, Pvp.type);
+		// the battle runs by itself to its end, which sends the heroes' health and the opponents' (a floor cleared
+		// when none of them is left); back on the tower, the heroes' health comes back from the server
+		int won = -1;
+		Assert.True(m_World.RunUntil(() =>
+		{
+			if (CrossSceneDataModel.Instance.intTable.ContainsKey("ExpeditionResult"))
+				won = CrossSceneDataModel.Instance.intTable["ExpeditionResult"];
+			return m_World.Requests.Contains("pvp/set_expedition_battle_state") && won >= 0;
+		}, 240f), "the battle's end was not sent");
+		GameServer.Player me = m_World.Server.PlayerNamed("expeditioner");
+		Assert.True(m_World.RunUntil(() => me.PvpExpeditionStates.Count > 0), "no heroes' health kept");
+		Assert.Equal(won, me.PvpExpeditionCleared);
+		string lead = PlayerData.Instance.CardGroupList[Pvp.ExpeditionID][0];
+		Assert.True(me.PvpExpeditionStates.ContainsKey(lead));
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && PvpRankBattle.ExpeditionStates().ContainsKey(lead), 60f), "not back on the tower with the heroes' health");
+		Assert.Equal(me.PvpExpeditionStates[lead][1], PvpRankBattle.ExpeditionStates()[lead].State);
 	}
 }
