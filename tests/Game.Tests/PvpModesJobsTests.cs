@@ -122,7 +122,8 @@ public sealed class PvpFriendDuelTests : PvpBattleWorldTests
 		PvpBattleEntryTests.PressMode(m_World, 4);
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is FriendsPage && GameObject.Find("DuelInviteBtn") != null), "the duel tab did not list the friend");
 		m_World.Click("DuelInviteBtn");
-		Assert.True(m_World.RunUntil(() => duo.PvpInviteFrom == me.Id), "the invitation did not reach the server");
+		// the server marks the friend invited, then the inviter waiting: the acceptance below must come after both
+		Assert.True(m_World.RunUntil(() => duo.PvpInviteFrom == me.Id && me.PvpInviteAnswer == 1), "the invitation did not reach the server");
 		// what the friend's acceptance leaves on the server (pvpInvite/invited_response)
 		duo.PvpInviteFrom = 0;
 		me.PvpInviteAnswer = 0;
