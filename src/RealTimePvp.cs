@@ -118,7 +118,7 @@ public class RealTimePvp : CDaemon<RealTimePvp> {
 		// The receive callback runs on a socket thread and only sets responseData; the coroutine
 		// polls it on the main thread until it arrives or 1.5 seconds pass. A receive ended by the
 		// socket's close sets nothing.
-		udpClient.BeginReceive(result => { try { responseData = udpClient.EndReceive(result, ref serverEndPoint); } catch (ObjectDisposedException) { } }, null);
+		udpClient.BeginReceive(result => { try { responseData = udpClient.EndReceive(result, ref serverEndPoint); } catch (ObjectDisposedException) { } catch (SocketException) { } }, null);
 		while ((responseData == null) && (Time.realtimeSinceStartup < expiredTime)) yield return null; 
 
 		var response = string.Empty;
@@ -154,7 +154,7 @@ public class RealTimePvp : CDaemon<RealTimePvp> {
 		while (manualMatch) {
 			byte[] recvData = null;
 			var serverEndPoint = new IPEndPoint(IPAddress.Any, 0);
-			socket.BeginReceive(result => { try { recvData = socket.EndReceive(result, ref serverEndPoint); } catch (ObjectDisposedException) { } }, null);
+			socket.BeginReceive(result => { try { recvData = socket.EndReceive(result, ref serverEndPoint); } catch (ObjectDisposedException) { } catch (SocketException) { } }, null);
 			while ((recvData == null) && (manualMatch)) yield return null;
 
 			if (recvData != null) {
@@ -205,7 +205,7 @@ public class RealTimePvp : CDaemon<RealTimePvp> {
 		while (Network.isServer && !opponentEntered) {
 			var clientEndPoint = new IPEndPoint(IPAddress.Any, 0);
 			byte[] clientRequestData = null;
-			udpServer.BeginReceive(result => { try { clientRequestData = udpServer.EndReceive(result, ref clientEndPoint); } catch (ObjectDisposedException) { } }, null);
+			udpServer.BeginReceive(result => { try { clientRequestData = udpServer.EndReceive(result, ref clientEndPoint); } catch (ObjectDisposedException) { } catch (SocketException) { } }, null);
 			while ((clientRequestData == null) && (Network.isServer && !opponentEntered)) yield return null;
 
 			if (clientRequestData != null) {
