@@ -463,7 +463,7 @@ namespace GameServer
 			{
 				JsonObject row = PvpEntry(PvpFloorFirstId + i, i + 1, player, players, cards);
 				row["Clear"] = i < player.PvpExpeditionCleared ? "True" : "False";
-				row["CountBuyBounes"] = 0;
+				row["CountBuyBounes"] = PvpExpeditionBonusCount(player, i + 1);
 			}
 			return new JsonObject { ["opponents"] = new JsonArray(players, cards), ["timeout"] = 60 };
 		}
@@ -487,7 +487,7 @@ namespace GameServer
 			return Ok(new JsonObject { ["records"] = new JsonArray(), ["timeout"] = 60 });
 		}
 
-		// A reset starts the tower again and pays for the floors cleared.
+		// A reset starts the tower again (its floor bonuses can be bought again) and pays for the floors cleared.
 		[Route("pvp/reset_expedition_battle")]
 		JsonNode PvpExpeditionReset(JsonObject data, Player player, Session session)
 		{
@@ -496,6 +496,7 @@ namespace GameServer
 			player.PvpExpeditionPoint += point;
 			player.PvpExpeditionCleared = 0;
 			player.PvpExpeditionStates.Clear();
+			player.PvpExpeditionBonuses.Clear();
 			JsonObject reply = PvpExpeditionOpponents(player);
 			reply["silver"] = silver;
 			reply["expeditionpoint"] = point;
