@@ -1,7 +1,7 @@
 // Stands in for the game server's expedition floor bonus (pvp/buy_expedition_levelclear_bounes): a cleared floor's
 // bonus bought for gold. Table/DeathPvpBuy row 100000 + floor names it (switch, MoreNum price row, three item and amount
 // pairs, purchases allowed, -1 for no limit); the n-th purchase of a floor costs the price row's n-th value.
-// Chosen: rows 100001-100018 (items 300901 x floor and 300902 x1, three purchases), MoreNum row 200007 (50, 100, 200).
+// Chosen: rows 100001-100018 (items 300901 x floor and 300902 x1, three purchases), MoreNum row 200007 (the first free, then 20 and 50).
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;

@@ -48,32 +48,37 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 	}
 
 	// A cleared floor's buy button offers its bonus (DPVPBuyBounusMessageBox), whose buy button buys it
-	// (pvp/buy_expedition_levelclear_bounes: the price of the floor's MoreNum row taken, the bonus's items given and
-	// shown, the purchase counted); the floor's next purchase, dearer, short of gold by one, offers gold and sends nothing.
+	// (pvp/buy_expedition_levelclear_bounes: the price of the floor's MoreNum row at its purchases + 1 taken, the bonus's
+	// items given and shown, the purchase counted); the third purchase, short of gold by one, offers gold and sends nothing.
 	[Fact]
 	public void A_cleared_floors_buy_button_buys_its_bonus_for_gold()
 	{
 		DeathPvpBuy bonus = CommonData.Instance.DeathPvpBuyTable.Data[100001];
 		MoreNum prices = CommonData.Instance.MoreNumTable.GetMoreNumData(bonus.MoreNumID);
-		PvpBattleEntryTests.LogInAgain(m_World, "expeditioner", p => { p.PvpExpeditionCleared = 1; p.Gold = prices[1] + prices[2] - 1; });
+		int gold = prices[1] + prices[2] + prices[3] - 1;
+		PvpBattleEntryTests.LogInAgain(m_World, "expeditioner", p => { p.PvpExpeditionCleared = 1; p.Gold = gold; });
 		PvpBattleEntryTests.PressMode(m_World, 1);
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && GameObject.Find("Floor1/1") != null && !PlayerData.Instance.IsClickBtn), "the cleared floor offered no bonus");
 		System.Func<int, int> held = id => MainUIGeneral.GetCardAlbumList().Where(c => c.InfoID == id).Sum(c => c.Amount);
 		int before = held(bonus.ItemID1);
-		m_World.Click("Floor1/1");
-		m_World.Click("BuyBounusOKBtn");
-		Assert.True(m_World.RunUntil(() => Object.FindObjectsOfType<UIExpeditionRewardItem>().Length == 2), "the bonus was not shown");
 		GameServer.Player me = m_World.Server.PlayerNamed("expeditioner");
-		Assert.Equal(prices[2] - 1, me.Gold);
-		Assert.Equal(me.Gold, PlayerData.Instance.GoldCoin);
-		Assert.Equal(1, me.PvpExpeditionBonuses[1]);
-		Assert.Equal(before + bonus.ItemAmout1, held(bonus.ItemID1));
+		for (int n = 1; n <= 2; n++)
+		{
+			m_World.Click("Floor1/1");
+			m_World.Click("BuyBounusOKBtn");
+			Assert.True(m_World.RunUntil(() => Object.FindObjectsOfType<UIExpeditionRewardItem>().Length == 2 * n), "the bonus was not shown");
+			gold -= prices[n];
+			Assert.Equal(gold, me.Gold);
+			Assert.Equal(gold, PlayerData.Instance.GoldCoin);
+			Assert.Equal(n, me.PvpExpeditionBonuses[1]);
+			Assert.Equal(before + n * bonus.ItemAmout1, held(bonus.ItemID1));
+		}
 
 		int sent = m_World.Requests.Count(r => r == "pvp/buy_expedition_levelclear_bounes");
 		m_World.Click("Floor1/1");
 		m_World.Click("BuyBounusOKBtn");
 		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "short of gold, no gold was offered");
 		Assert.Equal(sent, m_World.Requests.Count(r => r == "pvp/buy_expedition_levelclear_bounes"));
-		Assert.Equal(prices[2] - 1, me.Gold);
+		Assert.Equal(gold, me.Gold);
 	}
 }
