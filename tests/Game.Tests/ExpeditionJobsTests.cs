@@ -58,13 +58,13 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 		int gold = prices[1] + prices[2] + prices[3] - 1;
 		PvpBattleEntryTests.LogInAgain(m_World, "expeditioner", p => { p.PvpExpeditionCleared = 1; p.Gold = gold; });
 		PvpBattleEntryTests.PressMode(m_World, 1);
-		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && GameObject.Find("Floor1/1") != null && !PlayerData.Instance.IsClickBtn), "the cleared floor offered no bonus");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && GameObject.Find("1/1") != null && !PlayerData.Instance.IsClickBtn), "the cleared floor offered no bonus");
 		System.Func<int, int> held = id => MainUIGeneral.GetCardAlbumList().Where(c => c.InfoID == id).Sum(c => c.Amount);
 		int before = held(bonus.ItemID1);
 		GameServer.Player me = m_World.Server.PlayerNamed("expeditioner");
 		for (int n = 1; n <= 2; n++)
 		{
-			m_World.Click("Floor1/1");
+			m_World.Click("1/1");
 			m_World.Click("BuyBounusOKBtn");
 			Assert.True(m_World.RunUntil(() => Object.FindObjectsOfType<UIExpeditionRewardItem>().Length == 2 * n), "the bonus was not shown");
 			gold -= prices[n];
@@ -75,7 +75,7 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 		}
 
 		int sent = m_World.Requests.Count(r => r == "pvp/buy_expedition_levelclear_bounes");
-		m_World.Click("Floor1/1");
+		m_World.Click("1/1");
 		m_World.Click("BuyBounusOKBtn");
 		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgOkButton") != null), "short of gold, no gold was offered");
 		Assert.Equal(sent, m_World.Requests.Count(r => r == "pvp/buy_expedition_levelclear_bounes"));
