@@ -211,6 +211,19 @@ namespace GameServer
 
 		// ---- the top bar: silver and stamina for gold (normal shop) ----
 
+		// a day's purchases of an item (Table/MoreNum prices the n-th at its column n); the count starts again each day
+		static int DailyPurchaseCount(Player player, int key)
+		{
+			if (player.PurchaseDay != DateTime.Now.Date)
+			{
+				player.PurchaseDay = DateTime.Now.Date;
+				player.DailyPurchases.Clear();
+			}
+			int count;
+			player.DailyPurchases.TryGetValue(key, out count);
+			return count;
+		}
+
 		[Route("store/purchase")]
 		JsonNode Purchase(JsonObject data, Player player, Session session)
 		{
@@ -227,13 +240,7 @@ namespace GameServer
 			string[] vip = VipRow(player);
 			int max = vip == null ? 0 : Cell(vip, id == coinId ? 6 : id == staminaId ? 5 : PvpBountyCoinVipColumn);
 
-			if (player.PurchaseDay != DateTime.Now.Date)
-			{
-				player.PurchaseDay = DateTime.Now.Date;
-				player.DailyPurchases.Clear();
-			}
-			int count;
-			player.DailyPurchases.TryGetValue(id, out count);
+			int count = DailyPurchaseCount(player, id);
 			if (num < 1 || count + num > max)
 				return Failed("daily limit");
 			string[] prices = HomeRow("MoreNum", priceId);

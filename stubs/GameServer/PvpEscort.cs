@@ -95,13 +95,7 @@ namespace GameServer
 		[Route("pvp/set_escort_buff")]
 		JsonNode PvpEscortBuff(JsonObject data, Player player, Session session)
 		{
-			if (player.PurchaseDay != DateTime.Now.Date)
-			{
-				player.PurchaseDay = DateTime.Now.Date;
-				player.DailyPurchases.Clear();
-			}
-			int count;
-			player.DailyPurchases.TryGetValue(PvpBlessingKey, out count);
+			int count = DailyPurchaseCount(player, PvpBlessingKey);
 			string[] vip = VipRow(player);
 			if (count >= (vip == null ? 0 : Cell(vip, PvpBlessingVipColumn)))
 				return Failed("no blessings left today");

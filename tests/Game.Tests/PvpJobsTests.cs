@@ -263,15 +263,16 @@ public sealed class PvpBattleEntryTests : PvpBattleWorldTests
 		CrossSceneDataModel.Instance.Clear();
 	}
 
-	// The player changed on the server (the PvP team set, a level reached, ...), then out and in again.
-	public static void LogInAgain(GameWorld world, string name, Action<GameServer.Player> change)
+	// The player changed on the server (the PvP team set, a level reached, ...), then out and in again, until shown()
+	// holds (by default, the MainPage).
+	public static void LogInAgain(GameWorld world, string name, Action<GameServer.Player> change, Func<bool> shown = null)
 	{
 		change(world.Server.PlayerNamed(name));
 		GameApp.Instance.BackToLogin();
 		Assert.True(world.RunUntil(() => world.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f));
 		world.Type("sendmsg StartPagePanelContents OnBtnClicked");
 		world.Click("EnterBtn");
-		Assert.True(world.RunUntil(() => Application.loadedLevelName == "MainPage" && world.TopPage is MainPage, 30f), "not back at the MainPage");
+		Assert.True(world.RunUntil(shown ?? (() => Application.loadedLevelName == "MainPage" && world.TopPage is MainPage), 30f), "not back in the game");
 	}
 
 	// the hub's mode of that place in GameSetting PvpFightSort, pressed from the home screen

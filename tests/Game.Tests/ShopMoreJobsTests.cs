@@ -34,16 +34,6 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 
 	void Home() { ShopJobsTests.Home(w); }
 
-	// out to the start page and in again, until shown() holds
-	internal static void Relogin(GameWorld w, Func<bool> shown)
-	{
-		GameApp.Instance.BackToLogin();
-		Assert.True(w.RunUntil(() => w.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
-		w.Type("sendmsg StartPagePanelContents OnBtnClicked");
-		w.Click("EnterBtn");
-		Assert.True(w.RunUntil(shown, 30f), "the game did not show again");
-	}
-
 	// the home screen's top row shows a few buttons at a time: dragged along, it brings the one asked for into view
 	// (the row is laid out, its scrolling set up, a frame after the home screen shows; a row built anew is dragged anew)
 	void ClickTopRow(string name)
@@ -113,7 +103,7 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 		Assert.Equal(new[] { 3, 1 }, Me.Mails.Select(m => m.Kind));
 		Assert.Equal(200101, Me.Mails[1].ItemId);
 		Home();
-		Relogin(w, () => Application.loadedLevelName == "MainPage" && w.TopPage is MainPage);
+		PvpBattleEntryTests.LogInAgain(w, "Topper", me => { });
 		OpenTopUpRewards();
 		Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UISprite>().Count(s => s.name == "CheckMark" && s.enabled) == 1), "the silver was not shown taken");
 		hero = UnityEngine.Object.FindObjectsOfType<CardButton>().Single(c => c.transform.parent != null && c.transform.parent.Find("amount") != null && c.ButtonCard.Info.ID == 200101);
@@ -260,7 +250,7 @@ public class ShopPopupJobsTests : IClassFixture<ShopPopupJobsTests.World>
 		w.Server.GiftPackEvents.Add(pack);
 		try
 		{
-			ShopMoreJobsTests.Relogin(w, () => w.TopPage is EventGiftListPage && GameObject.Find("EventGiftBuyBtn") != null);
+			PvpBattleEntryTests.LogInAgain(w, "Popper", me => { }, () => w.TopPage is EventGiftListPage && GameObject.Find("EventGiftBuyBtn") != null);
 			EventGiftContent shown = UnityEngine.Object.FindObjectOfType<EventGiftContent>();
 			Assert.Equal("Starter pack", shown.GiftName.text);
 			Assert.Equal("Left to buy: 2", shown.GiftBuyLimit.text);
