@@ -21,6 +21,7 @@ namespace Host
 			input.Start();
 
 			EngineLoop.LoadFirstScene();
+			CommandLine.commandHandler += Touch;
 			while (!EngineLoop.QuitRequested)
 				EngineLoop.Step();
 			return 0;
@@ -53,6 +54,87 @@ namespace Host
 					});
 			}
 			EngineLoop.Post(Application.Quit);
+		}
+
+		// ---- the touch screen ----
+
+		// Typed touches on objects named as sendmsg names them, handed on as NGUI's UICamera hands on a real touch: the
+		// touched object and the place (UICamera.hoveredObject, currentTouch, lastWorldPosition, lastTouchPosition), then
+		// OnPress(true); lifted, OnPress(false) and OnClick; dragged, OnDragStart, OnDrag onto the other object,
+		// OnDragEnd, OnPress(false) and OnDrop on the object under its end.
+		static bool Touch(string[] command)
+		{
+			string name = command[0].ToLower();
+			if (name == "?")
+			{
+				CommandLine.Help("press", "Touch an object and hold: press <object> [x y] (a place in the object's own units).");
+				CommandLine.Help("release", "Lift the held touch (OnPress false, OnClick).");
+				CommandLine.Help("tap", "Touch an object and lift: tap <object> [x y].");
+				CommandLine.Help("drag", "Drag an object onto another: drag <object> <onto object>.");
+				return true;
+			}
+			if (name == "release")
+				Release();
+			else if (name != "press" && name != "tap" && name != "drag")
+				return false;
+			else if (command.Length < (name == "drag" ? 3 : 2) || GameObject.Find(command[1]) == null)
+				Debug.Log("Usage: press | tap <object> [x y], drag <object> <onto object> (the object shown)");
+			else
+			{
+				GameObject touched = GameObject.Find(command[1]);
+				Vector3 place = command.Length > 3 && name != "drag" ? new Vector3(float.Parse(command[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(command[3], System.Globalization.CultureInfo.InvariantCulture), 0f) : Vector3.zero;
+				TouchAt(touched, touched.transform.TransformPoint(place));
+				UICamera.currentTouch.pressed = touched;
+				UICamera.currentTouch.totalDelta = Vector2.zero;
+				touched.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				if (name == "tap")
+					Release();
+				else if (name == "drag")
+					Drag(touched, command[2]);
+			}
+			return true;
+		}
+
+		// The touch over an object at a place of the world (the screen's point through the UI camera).
+		static void TouchAt(GameObject go, Vector3 place)
+		{
+			UICamera.hoveredObject = UICamera.currentTouch.current = go;
+			UICamera.lastWorldPosition = place;
+			UICamera.lastTouchPosition = UICamera.currentTouch.pos = UICamera.currentCamera != null ? (Vector2)UICamera.currentCamera.WorldToScreenPoint(place) : (Vector2)place;
+		}
+
+		static void Release()
+		{
+			GameObject pressed = UICamera.currentTouch.pressed;
+			UICamera.currentTouch.pressed = null;
+			if (pressed == null)
+				return;
+			pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			if (pressed == UICamera.currentTouch.current)
+				pressed.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		}
+
+		// The object under the drag's end is looked up once the drag started (the pages show their places then).
+		static void Drag(GameObject dragged, string ontoName)
+		{
+			UICamera.isDragging = true;
+			dragged.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+			GameObject onto = GameObject.Find(ontoName);
+			Vector2 start = UICamera.currentTouch.pos;
+			if (onto != null)
+				TouchAt(onto, onto.transform.position);
+			else
+				UICamera.hoveredObject = UICamera.currentTouch.current = null;
+			UICamera.currentTouch.delta = UICamera.currentTouch.totalDelta = UICamera.currentTouch.pos - start;
+			dragged.SendMessage("OnDrag", UICamera.currentTouch.delta, SendMessageOptions.DontRequireReceiver);
+			dragged.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+			UICamera.isDragging = false;
+			// a dragged copy (UIDragDropItem.cloneOnDrag) holds the touch from its start
+			GameObject pressed = UICamera.currentTouch.pressed;
+			UICamera.currentTouch.pressed = null;
+			pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			if (onto != null)
+				onto.SendMessage("OnDrop", pressed, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// ---- the scenes ----

@@ -58,6 +58,9 @@ namespace UnityEngine
 
 		internal static object Convert(object value, Type t)
 		{
+			// the words typed after a console's sendmsg come as a sequence: its first word is the value
+			if (value is IEnumerable<string> words && !(value is string) && !t.IsInstanceOfType(value))
+				value = System.Linq.Enumerable.FirstOrDefault(words);
 			if (value == null)
 				return t.IsValueType ? Activator.CreateInstance(t) : null;
 			if (t.IsInstanceOfType(value))
