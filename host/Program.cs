@@ -58,7 +58,7 @@ namespace Host
 
 		// ---- the touch screen ----
 
-		// Typed touches on objects named as sendmsg names them, handed on as NGUI's UICamera hands on a real touch: the
+		// Typed touches on objects named as sendmsg names them (or t, the console's last value), handed on as NGUI's UICamera hands on a real touch: the
 		// touched object and the place (UICamera.hoveredObject, currentTouch, lastWorldPosition, lastTouchPosition), then
 		// OnPress(true); lifted, OnPress(false) and OnClick; dragged, OnDragStart, OnDrag onto the other object,
 		// OnDragEnd, OnPress(false) and OnDrop on the object under its end.
@@ -67,21 +67,21 @@ namespace Host
 			string name = command[0].ToLower();
 			if (name == "?")
 			{
-				CommandLine.Help("press", "Touch an object and hold: press <object> [x y] (a place in the object's own units).");
+				CommandLine.Help("press", "Touch an object and hold: press <object | t> [x y] (a place in the object's own units).");
 				CommandLine.Help("release", "Lift the held touch (OnPress false, OnClick).");
-				CommandLine.Help("tap", "Touch an object and lift: tap <object> [x y].");
-				CommandLine.Help("drag", "Drag an object onto another: drag <object> <onto object>.");
+				CommandLine.Help("tap", "Touch an object and lift: tap <object | t> [x y].");
+				CommandLine.Help("drag", "Drag an object onto another: drag <object | t> <onto object>.");
 				return true;
 			}
 			if (name == "release")
 				Release();
 			else if (name != "press" && name != "tap" && name != "drag")
 				return false;
-			else if (command.Length < (name == "drag" ? 3 : 2) || GameObject.Find(command[1]) == null)
-				Debug.Log("Usage: press | tap <object> [x y], drag <object> <onto object> (the object shown)");
+			else if (command.Length < (name == "drag" ? 3 : 2) || Touched(command[1]) == null)
+				Debug.Log("Usage: press | tap <object | t> [x y], drag <object | t> <onto object> (the object shown)");
 			else
 			{
-				GameObject touched = GameObject.Find(command[1]);
+				GameObject touched = Touched(command[1]);
 				Vector3 place = command.Length > 3 && name != "drag" ? new Vector3(float.Parse(command[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(command[3], System.Globalization.CultureInfo.InvariantCulture), 0f) : Vector3.zero;
 				TouchAt(touched, touched.transform.TransformPoint(place));
 				UICamera.currentTouch.pressed = touched;
@@ -93,6 +93,13 @@ namespace Host
 					Drag(touched, command[2]);
 			}
 			return true;
+		}
+
+		// The object shown of that name, or of the console's last value (t: a GameObject or a component)
+		static GameObject Touched(string name)
+		{
+			Component component = CommandLine.target as Component;
+			return name != "t" ? GameObject.Find(name) : component != null ? component.gameObject : CommandLine.target as GameObject;
 		}
 
 		// The touch over an object at a place of the world (the screen's point through the UI camera).
