@@ -2,7 +2,7 @@
 // objects each scene starts with (the components the game starts from, with their bound fields), runs the
 // frame loop in real time from the first scene, and hands each line typed on standard input to the game's
 // own console (CommandLine.Execute: sendmsg, call, goto, ? ...) on the main loop, as the keyboard reaches
-// CommandLineUI. End of input quits.
+// CommandLineUI; the touch screen's part is typed too (press, release, tap, drag). End of input quits.
 using System;
 using System.Threading;
 using UnityEngine;
@@ -58,10 +58,10 @@ namespace Host
 
 		// ---- the touch screen ----
 
-		// Typed touches on objects named as sendmsg names them (or t, the console's last value), handed on as NGUI's UICamera hands on a real touch: the
-		// touched object and the place (UICamera.hoveredObject, currentTouch, lastWorldPosition, lastTouchPosition), then
-		// OnPress(true); lifted, OnPress(false) and OnClick; dragged, OnDragStart, OnDrag onto the other object,
-		// OnDragEnd, OnPress(false) and OnDrop on the object under its end.
+		// Typed touches on objects named as sendmsg names them (or t, the console's last value), handed on as NGUI's
+		// UICamera hands on a real touch: the touched object and the place (UICamera.hoveredObject, currentTouch,
+		// lastWorldPosition, lastTouchPosition), then OnPress(true); lifted, OnPress(false) and OnClick; dragged,
+		// OnDragStart, OnDrag onto the other object, OnDragEnd, OnPress(false) and OnDrop on the object under its end.
 		static bool Touch(string[] command)
 		{
 			string name = command[0].ToLower();
@@ -131,7 +131,10 @@ namespace Host
 			if (onto != null)
 				TouchAt(onto, onto.transform.position);
 			else
+			{
+				Debug.Log(string.Format("GameObjectName \"{0}\" not found", ontoName));
 				UICamera.hoveredObject = UICamera.currentTouch.current = null;
+			}
 			UICamera.currentTouch.delta = UICamera.currentTouch.totalDelta = UICamera.currentTouch.pos - start;
 			dragged.SendMessage("OnDrag", UICamera.currentTouch.delta, SendMessageOptions.DontRequireReceiver);
 			dragged.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
