@@ -127,14 +127,14 @@ namespace Host
 			UICamera.isDragging = true;
 			dragged.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
 			GameObject onto = GameObject.Find(ontoName);
-			Vector2 start = UICamera.currentTouch.pos;
-			if (onto != null)
-				TouchAt(onto, onto.transform.position);
-			else
+			if (onto == null)
 			{
+				// not shown: the touch goes back onto the dragged object
 				Debug.Log(string.Format("GameObjectName \"{0}\" not found", ontoName));
-				UICamera.hoveredObject = UICamera.currentTouch.current = null;
+				onto = dragged;
 			}
+			Vector2 start = UICamera.currentTouch.pos;
+			TouchAt(onto, onto.transform.position);
 			UICamera.currentTouch.delta = UICamera.currentTouch.totalDelta = UICamera.currentTouch.pos - start;
 			dragged.SendMessage("OnDrag", UICamera.currentTouch.delta, SendMessageOptions.DontRequireReceiver);
 			dragged.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
@@ -143,8 +143,7 @@ namespace Host
 			GameObject pressed = UICamera.currentTouch.pressed;
 			UICamera.currentTouch.pressed = null;
 			pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			if (onto != null)
-				onto.SendMessage("OnDrop", pressed, SendMessageOptions.DontRequireReceiver);
+			onto.SendMessage("OnDrop", pressed, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// ---- the scenes ----
