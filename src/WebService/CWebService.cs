@@ -38,8 +38,11 @@ namespace WebService
 		/// <summary>The portal's address; GameApp.PortalURL when not set.</summary>
 		public static string portalUrl;
 
-		/// <summary>The CHttp implementation requests go through.</summary>
-		public static Type HttpImpType = typeof(CHttpImp_HttpWebRequest);
+		/// <summary>
+		/// The CHttp implementation requests go through: CHttpImp_WWW, which fills the reply's bytes and
+		/// answers on the main thread, as the start page's area table reads them.
+		/// </summary>
+		public static Type HttpImpType = typeof(CHttpImp_WWW);
 
 		/// <summary>Logs each request's route and data.</summary>
 		public static bool DebugParam { get; set; }
@@ -83,8 +86,7 @@ namespace WebService
 			CDaemon pump = s_Pump;
 			CHttp.Request(HttpImpType, url, post, "POST", string.Empty, true, (CHttpImp http) =>
 			{
-				// CHttpImp_HttpWebRequest answers on a worker thread: the reply waits for the
-				// main thread's next frame.
+				// The reply waits for the main thread's next frame.
 				CWebServiceResult result = new CWebServiceResult(http, userData);
 				Post(() =>
 				{

@@ -159,6 +159,19 @@ namespace GameServer
 				}));
 		}
 
+		// The bulletins of the host's announcements file, running from now for 30 days: "<language>,<kind>,<message>" a
+		// line (kind the client's Bulletin.Kind: 0 common, 6 marquee: it runs along the top bar).
+		public void AddAnnouncements(IEnumerable<string> lines)
+		{
+			long now = Now();
+			foreach (string line in lines)
+			{
+				string[] cols = line.Split(',');
+				if (cols.Length > 2)
+					AddBulletin(cols[0], int.Parse(cols[1], CultureInfo.InvariantCulture), string.Join(",", cols.Skip(2)), now - 60, now + 30 * 24 * 3600L);
+			}
+		}
+
 		// Answered before sign-in too (the portal asks for them): a bare list of the bulletins of the language.
 		JsonNode Bulletins(JsonObject data)
 		{
@@ -304,7 +317,7 @@ namespace GameServer
 				return new JsonObject { ["result"] = 3 };
 			if (!player.PromoClaimed.Add(activity))
 				return new JsonObject { ["result"] = 1 };
-			Post(player, "Thank you", "A reward for your support.", MailGold, 0, PromoGold);
+			Post(player, "Thank you", "A reward for your support.", MailGold, 0, PromoGold, null, true);
 			return new JsonObject { ["result"] = 0 };
 		}
 

@@ -36,6 +36,22 @@ namespace GameServer
 			server.PaidOffers = Environment.GetEnvironmentVariable("GAME_SERVER_PAID_OFFERS") == "1";
 			if (server.PaidOffers)
 				server.GiftPackEvents.Add(GiftPackEvent.Chosen());
+			// GAME_SERVER_ANNOUNCEMENTS=<file>: bulletins ("<language>,<kind>,<message>" a line) running for 30 days from the start
+			string announcements = Environment.GetEnvironmentVariable("GAME_SERVER_ANNOUNCEMENTS");
+			if (!string.IsNullOrEmpty(announcements))
+				server.AddAnnouncements(File.ReadAllLines(announcements));
+			// GAME_SERVER_ROULETTE=1: a lucky roulette runs (RouletteEvent's defaults)
+			if (Environment.GetEnvironmentVariable("GAME_SERVER_ROULETTE") == "1")
+				server.Roulette = new RouletteEvent();
+			// GAME_SERVER_PROMO_CODES=CODE:gold,...: the promo codes and the gold each sends by mail
+			string codes = Environment.GetEnvironmentVariable("GAME_SERVER_PROMO_CODES");
+			if (!string.IsNullOrEmpty(codes))
+				foreach (string code in codes.Split(','))
+					server.PromoCodes[code.Split(':')[0]] = int.Parse(code.Split(':')[1], CultureInfo.InvariantCulture);
+			// GAME_SERVER_FIRST_BUY_GOLD=<gold>: the first-purchase offer's FirstBuyGoldCount
+			string firstBuy = Environment.GetEnvironmentVariable("GAME_SERVER_FIRST_BUY_GOLD");
+			if (!string.IsNullOrEmpty(firstBuy))
+				server.FirstBuyGoldCount = int.Parse(firstBuy, CultureInfo.InvariantCulture);
 			HttpListener listener = Listen(port);
 			Console.WriteLine("game server stand-in on http://127.0.0.1:" + port + "/" + (server.HasTables ? " (tables: " + tables + ")" : ""));
 			Console.CancelKeyPress += (s, e) => listener.Stop();

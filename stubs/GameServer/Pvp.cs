@@ -762,9 +762,11 @@ namespace GameServer
 			}
 		}
 
+		// a fight's recording is looked up by the fight (rule, both players, lock time): the upload's key names the
+		// battle's level and last round, the listing's the ladder and the first round
 		static string PvpReplayKey(JsonObject key)
 		{
-			return string.Join("|", Long(key, "round"), Long(key, "type"), Long(key, "pvp_round"), Long(key, "player_id"), Long(key, "opponent_id"), Text(key, "lock_time"));
+			return string.Join("|", Long(key, "type"), Long(key, "player_id"), Long(key, "opponent_id"), Text(key, "lock_time"));
 		}
 
 		[Route("record/get_fighting_record_frames")]
@@ -1165,14 +1167,14 @@ namespace GameServer
 			return card;
 		}
 
-		// pvp_type 1: the ladder's top ten and the player, with their wins as challengers; 3: the bounty's coins
+		// pvp_type 8 (the client's OneByOne): the ladder's top ten and the player, with their wins as challengers; 3: the bounty's coins
 		[Route("pvp/get_pvp_leaderboard_data")]
 		JsonNode PvpLeaderboard(JsonObject data, Player player, Session session)
 		{
 			int type = (int)Long(data, "pvp_type");
 			List<long> ladder = PvpLadder(player);
 			List<KeyValuePair<long, int>> board;
-			if (type == 1)
+			if (type == 8)
 				board = ladder.Select((id, i) => new KeyValuePair<long, int>(id, i + 1)).Where(e => e.Value <= PvpRivalCount || e.Key == player.Id).ToList();
 			else if (type == 3)
 				board = m_Players.Where(q => q.ServerId == player.ServerId).OrderByDescending(q => q.PvpBountyCoin).Select((q, i) => new KeyValuePair<long, int>(q.Id, i + 1)).ToList();

@@ -621,7 +621,7 @@ namespace GameServer
 				return new JsonObject { ["message"] = 5 };
 			if (!player.RedeemedCodes.Add(code))
 				return new JsonObject { ["message"] = 1 };
-			Post(player, "Promo code", code, 4, 0, gold);
+			Post(player, "Promo code", code, 4, 0, gold, null, true);
 			return new JsonObject { ["message"] = 0 };
 		}
 

@@ -102,7 +102,7 @@ namespace GameServer
 					if (before < e.Thresholds[i] && before + gold >= e.Thresholds[i])
 					{
 						foreach (int[] r in e.Rewards.Where(x => x[0] == i + 1))
-							Post(player, "Top-up reward", "Topped up " + e.Thresholds[i] + " gold", r[1], r[2], r[3]);
+							Post(player, "Top-up reward", "Topped up " + e.Thresholds[i] + " gold", r[1], r[2], r[3], null, true);
 					}
 				}
 			}

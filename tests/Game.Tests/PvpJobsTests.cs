@@ -236,7 +236,7 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 		m_World.Click("MsgOkButton");
 
 		UnityEngine.Object.FindObjectsOfType<RankingBoardFunItem>().First(f => f.btnCallBack != null && f.btnName.text == CommonData.Instance.TranslatedString(5066075)).btn.SendMessage("OnClick");
-		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/get_pvp_leaderboard_data")
+		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/get_pvp_leaderboard_data") && RBMyData.persionOneByOneData != null
 			&& UnityEngine.Object.FindObjectsOfType<RankingBoardRankItem>().Any(i => i.guildMemberName.text == "Rival1")), "the ladder's board did not show");
 
 		PressTab(3);

@@ -181,8 +181,7 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		OpenFriendsPage();
 		Assert.True(m_World.RunUntil(() => Rows<FriendsPageItem>().Any(r => r.titleName.text == "Hana")), "Ken's friends did not show Hana");
 		Click("FriendGiftBtn");
-		Assert.True(m_World.RunUntil(() => m_S.Ken.Friendship == friendship + 10), "the gift was not taken");
-		Assert.Equal(m_S.Ken.Friendship, Self.FriendshipValue);
+		Assert.True(m_World.RunUntil(() => m_S.Ken.Friendship == friendship + 10 && Self.FriendshipValue == m_S.Ken.Friendship), "the gift was not taken");
 		Click("FriendDeleteBtn");
 		Click("MsgOkButton");
 		Assert.True(m_World.RunUntil(() => !m_S.Ken.Friends.Contains(m_S.Me.Id) && !Rows<FriendsPageItem>().Any()), "Hana was not removed");

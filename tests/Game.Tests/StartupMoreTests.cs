@@ -110,20 +110,7 @@ public class StartupMoreTests
 			+ "default,1,Area One,{url}one/,Asia\r\n"
 			+ "default,2,Area Two,{url}two/,Europe\r\n"))
 		{
-			// the area callback reads the reply's bytes on the main thread, as CHttpImp_WWW gives them (the
-			// web service's CHttpImp_HttpWebRequest fills no bytes and answers on a worker thread)
-			Type imp = CWebService.HttpImpType;
-			CWebService.HttpImpType = typeof(CHttpImp_WWW);
-			GameWorld world;
-			try
-			{
-				world = GameWorld.Start("AreaURL = " + host.Url + "area.txt");
-			}
-			finally
-			{
-				CWebService.HttpImpType = imp;
-			}
-			using (GameWorld w = world)
+			using (GameWorld w = GameWorld.Start("AreaURL = " + host.Url + "area.txt"))
 			{
 				Assert.True(w.RunUntil(() => PlayerPrefs.GetString("AreaName") == "Area One"), "no area taken");
 				Assert.True(host.Asked("/area.txt"));
