@@ -25,6 +25,8 @@ namespace GameServer
 	{
 		// ids of the client's PlayerAttr.Kind
 		const int AttrDailyPurchaseCount = 3, AttrMilk = 37, MilkAttrType = 10;
+		// MilkMax: the free-stamina drinks in stock at most, the count the client's window and home button cap it at
+		// (MilkMessage.ShowData, MilkItem.ShowData: two drink icons)
 		const int MilkMax = 2, StaminaMax = 32767, NormalShopKind = 0, ChatWorld = 0, ChatGuild = 1;
 		const int LogicalError = 4;
 		const int ChatKeep = 100;
@@ -160,7 +162,7 @@ namespace GameServer
 		}
 
 		// The bulletins of the host's announcements file, running from now for 30 days: "<language>,<kind>,<message>" a
-		// line (kind the client's Bulletin.Kind: 0 common, 6 marquee: it runs along the top bar).
+		// line (kind the client's Bulletin.Kind: 0 common, 6 marquee: it runs along the top bar, 8 the home screen's pop-up).
 		public void AddAnnouncements(IEnumerable<string> lines)
 		{
 			long now = Now();
