@@ -7,7 +7,6 @@ using System.Text;
 using System.Threading;
 using Game;
 using UnityEngine;
-using WebProtocol;
 using WebService;
 using Xunit;
 
