@@ -2157,7 +2157,7 @@ public class FightingRecordController : MonoBehaviour
                 {
                     SetupSeedChangeFrameBuff(_frameBuffRange);
      
-                    PauseController.Instance.SetTimeScaleValue(CommonData.Instance.GameSettings.PVPSpeed(2));
+                    PauseController.Instance.SetTimeScaleValue(CommonData.Instance.GameSettings.PVPSpeed(1));
 
                     _isTwoTimeMode = true;
 
