@@ -6,8 +6,8 @@ using Xunit;
 
 public class BattleJobsTests : IClassFixture<LevelWorld>
 {
-	// stage 5002: two monsters 5001 (Enemy group 5002), 120 silver, drops card 200101
-	const int OneEnemy = 5001, TwoEnemies = 5002, Money = 120, DropCard = 200101;
+	// stage 5002: two monsters 5001 (Enemy group 5002), 120 silver, 20 EXP, drops card 200101
+	const int OneEnemy = 5001, TwoEnemies = 5002, Money = 120, StageExp = 20, DropCard = 200101;
 	readonly LevelWorld m_Fixture;
 	GameWorld World { get { return m_Fixture.World; } }
 
@@ -29,6 +29,8 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
 		stage.button.SendMessage("OnClick");
 		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage), "the stage page did not show");
+		// the first helper offered (contact/helperList), if another player of the server has one, is taken
+		World.RunUntil(() => Main.Instance.HelperInfo != null, 2f);
 		World.Click("Button_Image");
 		// a team of fewer than three asks first
 		if (World.RunUntil(() => GameObject.Find("MsgOkButton") != null, 2f))
@@ -44,6 +46,12 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		if (PlayerData.Instance.IsLevelClear(OneEnemy))
 			return;
 		m_Fixture.Player.LevelRecords[OneEnemy] = new[] { 1, 3 };
+		LogInAgain();
+	}
+
+	// Out and in again: the client loads the player's state from the server anew.
+	void LogInAgain()
+	{
 		GameApp.Instance.BackToLogin();
 		Assert.True(World.RunUntil(() => World.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
 		World.Type("sendmsg StartPagePanelContents OnBtnClicked");
@@ -56,15 +64,26 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		return GameObject.FindGameObjectsWithTag("enemy").Select(e => e.GetComponent<CharacterAttribute>()).ToArray();
 	}
 
+	// The stage's win levels the player up (the server's EXP set just short of level 2, as the next login loads it), with
+	// another player of the server, not yet a friend, as the helper: the result's rank-up banner and box, then Add_Friend.
 	[Fact]
 	public void AStageIsFoughtWithTheHudButtonsAndItsRewardsComeHome()
 	{
 		FirstStageCleared();
-		long silver = PlayerData.Instance.SilverCoin, exp = PlayerData.Instance.Exp;
+		GameServer.Player helper = World.Server.PlayerNamed("Helper56") ?? World.Server.AddPlayer("Helper56");
+		if (helper.Cards.Count == 0)
+			World.Server.GiveCard(helper.Id, DropCard);
+		m_Fixture.Player.Level = 1;
+		m_Fixture.Player.Exp = CommonData.Instance.PlayerLevelDataTable.m_PlayerLevelData[1].m_RequiredExp - StageExp;
+		LogInAgain();
+		long silver = PlayerData.Instance.SilverCoin;
 		int cards = PlayerData.Instance.CardAlbum.Count;
 		TELRIRELMainController battle = EnterLevel(TwoEnemies);
 		CharAnimation hero = battle.MainPC.GetComponent<CharAnimation>();
 		Assert.Equal(2, Enemies().Length);
+		// the starting leader is a fever card: its fever button is not locked
+		Assert.True(battle.MainPCCard.Info.IsFeverCard);
+		Assert.Null(GameObject.Find("Btn5_Fever/Fever_Lock"));
 
 		World.Click("Btn2_Dodge");
 		Assert.True(World.RunUntil(() => hero.IsDodge(), 2f), "no dodge");
@@ -75,15 +94,32 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		BeatTheMonsters();
 		Assert.All(Enemies(), e => Assert.Equal(0, e.HP));
 
-		// the result: three stars (nobody fell), the stage's money and its drop
-		Assert.True(World.RunUntil(() => GameObject.Find("back_Home") != null, 40f), "the result page did not offer the way home");
+		// the result: the rank-up banner (FightingFinish.DisplayLVUpSFX), then its box, a press after half a second
+		Assert.True(World.RunUntil(() => GameObject.Find("rank_up_in_en(Clone)") != null, 40f), "no rank-up banner");
+		Assert.True(World.RunUntil(() => GameObject.Find("Tween") != null, 10f), "no rank-up box");
+		World.RunFor(1f);
+		World.Click("Tween");
+		// three stars (nobody fell), the stage's money and its drop
+		Assert.True(World.RunUntil(() => GameObject.Find("back_Home") != null, 20f), "the result page did not offer the way home");
 		FightingFinish result = Object.FindObjectOfType<FightingFinish>();
 		Assert.True(result.Star_Three.activeSelf);
 		Assert.Equal(Money.ToString(), result.moneyValue.text);
+		// the helper's page: its name, and its OK sends the friend request
+		World.Click("Add_Friend");
+		Assert.True(World.RunUntil(() => GameObject.Find("HelperOkBtn") != null), "no helper's page");
+		UILabel helperName = Object.FindObjectOfType<BattleHelperPage>().playerName.GetComponent<UILabel>();
+		Assert.True(World.RunUntil(() => helperName.text == "Helper56"), "the helper's name is not shown");
+		World.Click("HelperOkBtn");
+		Assert.True(World.RunUntil(() => World.Requests.Contains("contact/invite") && GameObject.Find("MsgOkButton") != null, 10f), "the friend request was not answered");
+		lock (World.Server.Received)
+			Assert.Equal(helper.Id.ToString(), World.Server.Received.Last(r => r.Key == "contact/invite").Value["invitee"].ToString().Trim('"'));
+		Assert.False(result.Add_Friend.GetComponent<UIButton>().isEnabled);
+		World.Click("MsgOkButton");
 		World.Click("back_Home");
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is MainPage, 30f), "not back in the MainPage");
 		Assert.Equal(silver + Money, PlayerData.Instance.SilverCoin);
-		Assert.True(PlayerData.Instance.Exp > exp || PlayerData.Instance.Level > 1);
+		Assert.Equal(2, PlayerData.Instance.Level);
+		Assert.Equal(0, PlayerData.Instance.Exp);
 		Assert.Equal(cards + 1, PlayerData.Instance.CardAlbum.Count);
 		Assert.Contains(PlayerData.Instance.CardAlbum.Values, c => c.InfoID == DropCard);
 		System.Text.Json.Nodes.JsonObject left;
