@@ -171,5 +171,11 @@ public sealed class PvpReplayTests : PvpBattleWorldTests
 		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage" && FightingRecordController.isPlayMode
 			&& FightingRecordController.playState == PlayState.PlayIng, 60f), "the recording did not play");
 		Assert.True(GameObject.Find("HUD_Replay").activeSelf);
+		// its speed button: twice as fast (GameSetting PVPSpeed's second value), then back to 1x
+		UILabel speed = GameObject.Find("HUD_Replay").GetComponent<HUDReplay>().SpeedLabel;
+		m_World.Click("ReplaySpeed");
+		Assert.True(m_World.RunUntil(() => Time.timeScale == 2f && speed.text == "2x", 20f), "the replay did not go twice as fast");
+		m_World.Click("ReplaySpeed");
+		Assert.True(m_World.RunUntil(() => Time.timeScale == 1f && speed.text == "1x", 20f), "the replay did not go back to 1x");
 	}
 }
