@@ -698,6 +698,8 @@ public class DemoScreen : MonoBehaviour
 		}
 		
 		GameSettings.IsDemoMode = true;
+		// A PvP demo started before leaves its PvP state set; the skill preview is no PvP battle.
+		Pvp.active = false;
 		// The skill preview is set up before the battle data; the data holds only a level ID and
 		// no characters, leaving the teams to the skill demo.
 		CharacterSkillDemo.instance.Initialize(

@@ -195,14 +195,19 @@ public class TutorialJobsTests
 		}
 	}
 
-	// The skill preview (CSD): the default hero (117113) alone against level 991001's enemies, with the skill demo's
-	// bar: its AI button stops the enemies' AI, its leave button asks first and on OK the preview starts over.
+	// The skill preview (CSD), entered after a PvP demo (PVP1, left by the console's reset): the default hero (117113)
+	// alone against level 991001's enemies, with the skill demo's bar: its AI button stops the enemies' AI, its leave
+	// button asks first and on OK the preview starts over.
 	[Fact]
 	public void TheSkillPreviewRunsWithItsBarAndStartsOverOnLeaving()
 	{
 		using (GameWorld w = GameWorld.Start())
 		try
 		{
+			w.Click("Dev(Clone)/DevBtn");
+			w.Click("DemoScreen(Clone)/PVP1");
+			Assert.True(w.RunUntil(() => BattleLevel() != 0, 60f), "the PvP demo did not start");
+			Assert.True(w.Type("reset"));
 			w.Click("Dev(Clone)/DevBtn");
 			w.Click("DemoScreen(Clone)/CSD");
 			Assert.True(w.RunUntil(() => BattleLevel() == 991001 && TELRIRELFightingState.Instance != null
@@ -221,6 +226,7 @@ public class TutorialJobsTests
 		{
 			GameSettings.IsDemoMode = false;
 			CharacterSkillDemo.instance.ResetValue();
+			PvpBattleEntryTests.ForgetBattle();
 		}
 	}
 }
