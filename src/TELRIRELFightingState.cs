@@ -637,7 +637,7 @@ public class TELRIRELFightingState : MonoBehaviour, IHUDControllerActor
 		if (Pvp.IsOneByOne || Pvp.IsMoneyMoney || Pvp.IsRealTime)
 		{
 			m_pMainController._PvpScore[0]++;
-			_EndPvpRound(_AliveCount(_Players()) > 0);
+			_EndPvpRound(m_pMainController.CanChangeRankBattlePlayer(true));
 			return;
 		}
 
@@ -655,8 +655,8 @@ public class TELRIRELFightingState : MonoBehaviour, IHUDControllerActor
 	}
 
 	/// <summary>
-	/// KO of one fighter in a round-based match: the next round follows while both sides still
-	/// have someone, otherwise the match is decided.
+	/// KO of one fighter in a round-based match: the next round follows while the fallen side has a
+	/// fighter after the fallen one, otherwise the match is decided.
 	/// </summary>
 	void _EndPvpRound(bool bNextRound)
 	{

@@ -88,9 +88,10 @@ public sealed class PvpBountyFightTests : PvpBattleWorldTests
 
 	// A bounty stage's fight from its button, with the team set and the coins for the stake: the choice of rival
 	// (BountyChallengeChoiceMBox) lists the stage's three rivals, a row's fight button stakes the stage's bet
-	// (Table/BountyRule) and enters the battle scene; the battle's end (a win) pays back twice the bet.
+	// (Table/BountyRule) and enters the battle scene; the heroes fight a round each, both sides changing fighters,
+	// to the result (three rounds), whose leave button sends it: a win pays back twice the bet and passes the stage.
 	[Fact]
-	public void Bounty_fight_chooses_a_rival_stakes_the_bet_and_a_win_passes_the_stage()
+	public void Bounty_fight_chooses_a_rival_stakes_the_bet_and_is_fought_to_its_result()
 	{
 		PvpBattleEntryTests.LogInAgain(m_World, "bountyfighter", p =>
 		{
@@ -117,12 +118,17 @@ public sealed class PvpBountyFightTests : PvpBattleWorldTests
 		Assert.Equal(target, PvpRankBattle.opponent.accountId);
 		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 10f), "the battle scene did not load");
 
-		bool done = false, ok = false;
-		PvpRankBattle.EndRound(true, (result, msg) => { done = true; ok = result; });
-		Assert.True(m_World.RunUntil(() => done), "no reply to pvp/rank_battle_result_money");
-		Assert.True(ok);
-		Assert.Equal(300 + bet, PlayerData.Instance.pvpPoint[(int)ServerPointType.MoneyMoney]);
-		Assert.Equal(1, PlayerData.Instance.unResetPvpValue[(int)ServerPointType.MoneyMoney]);
+		Assert.True(m_World.RunUntil(() => GameObject.Find("PVPFinish_EN(Clone)/LeaveButton") != null
+			|| GameObject.Find("PVPLose_EN(Clone)/LeaveButton") != null, 300f), "the bounty fight showed no result to leave");
+		int[] score = TELRIRELMainController.Instance._PvpScore;
+		Assert.Equal(3, score[0] + score[1]);
+		bool won = GameObject.Find("PVPFinish_EN(Clone)") != null;
+		Assert.Equal(won, score[0] < score[1]);
+		m_World.Click((won ? "PVPFinish_EN(Clone)" : "PVPLose_EN(Clone)") + "/LeaveButton");
+		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/rank_battle_result_money"), 60f), "the fight's result was not sent");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is BountyChallengePage, 60f), "the bounty page did not come back");
+		Assert.Equal(won ? 300 + bet : 300 - bet, me.PvpBountyCoin);
+		Assert.Equal(won ? 1 : 0, me.PvpBountyPassed);
 	}
 }
 
