@@ -154,7 +154,7 @@ namespace GameServer
 		}
 
 		// A ladder entry as player rows and card rows (Pvp.ReadPlayer): a player's own team, or a rival's
-		// copy of the viewer's team.
+		// copy of the viewer's team (a low expedition floor's, of its first places only).
 		JsonObject PvpEntry(long id, int rank, Player viewer, JsonArray players, JsonArray cards)
 		{
 			JsonObject row = new JsonObject { ["AccountID"] = id, ["rank"] = rank, ["militarySaintLevel"] = 1 };
@@ -183,7 +183,10 @@ namespace GameServer
 				row["score"] = 0;
 				row["Level"] = viewer.Level;
 				string[] team = PvpTeam(viewer);
-				for (int i = 0; i < members.Length && i < team.Length; i++)
+				// an expedition floor's opponent takes as many of the team's places as the floor's number (floor 1
+				// a single hero, floor 2 two), so a new player's team can beat the first floors
+				int places = id >= PvpFloorFirstId ? rank : members.Length;
+				for (int i = 0; i < places && i < members.Length && i < team.Length; i++)
 				{
 					JsonArray card = string.IsNullOrEmpty(team[i]) ? null : PvpFindCard(viewer, team[i]);
 					if (card == null)

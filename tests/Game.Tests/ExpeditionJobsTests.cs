@@ -11,8 +11,8 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 	public ExpeditionJobsTests() : base("expeditioner") { }
 
 	// The team page fills the empty expedition team with the heroes, its auto button fills it again, and its start
-	// button saves it (the expedition group) and loads the battle against the floor's opponent; its end keeps the heroes'
-	// health and, won, clears the floor.
+	// button saves it (the expedition group) and loads the battle against the floor's opponent (floor 1: a single hero
+	// of the team's copy); its end keeps the heroes' health and, won, clears the floor, whose bonus is then bought.
 	[Fact]
 	public void Fight_button_opens_the_team_page_whose_start_enters_the_battle()
 	{
@@ -29,6 +29,7 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 30f), "the battle did not load");
 		Assert.Equal(PlayerData.Instance.CardGroupList[Pvp.ExpeditionID][0], m_World.Server.PlayerNamed("expeditioner").Groups[Pvp.ExpeditionID][0]);
 		Assert.Equal(Pvp.PvpType.Expedition, Pvp.type);
+		Assert.Single(Pvp.opponent.cards.Take(3).Where(c => c != null));
 		// the battle runs by itself to its end, which sends the heroes' health and the opponents' (a floor cleared
 		// when none of them is left); back on the tower, the heroes' health comes back from the server
 		int won = -1;
@@ -40,11 +41,18 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 		}, 240f), "the battle's end was not sent");
 		GameServer.Player me = m_World.Server.PlayerNamed("expeditioner");
 		Assert.True(m_World.RunUntil(() => me.PvpExpeditionStates.Count > 0), "no heroes' health kept");
-		Assert.Equal(won, me.PvpExpeditionCleared);
+		Assert.Equal(1, won);
+		Assert.Equal(1, me.PvpExpeditionCleared);
 		string lead = PlayerData.Instance.CardGroupList[Pvp.ExpeditionID][0];
 		Assert.True(me.PvpExpeditionStates.ContainsKey(lead));
+		// the won floor's result leads back to the tower, where the floor's bonus is bought (the first free)
+		m_World.Click("MapIcon");
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && PvpRankBattle.ExpeditionStates().ContainsKey(lead), 60f), "not back on the tower with the heroes' health");
 		Assert.Equal(me.PvpExpeditionStates[lead][1], PvpRankBattle.ExpeditionStates()[lead].State);
+		Assert.True(m_World.RunUntil(() => GameObject.Find("1/1") != null && !PlayerData.Instance.IsClickBtn), "the won floor offered no bonus");
+		m_World.Click("1/1");
+		m_World.Click("BuyBounusOKBtn");
+		Assert.True(m_World.RunUntil(() => me.PvpExpeditionBonuses.ContainsKey(1) && me.PvpExpeditionBonuses[1] == 1), "the floor's bonus was not bought");
 	}
 
 	// A cleared floor's buy button offers its bonus (DPVPBuyBounusMessageBox), whose buy button buys it
