@@ -34,7 +34,7 @@ public class FriendsPage : UIPageManager.UIPage
     private GameObject contents;
     public GameObject anitop;
     private List<ContactInfo> contactInfoList;
-    private List<ContactInfo> SuggestList;
+    private List<ContactInfo> SuggestList = new List<ContactInfo>();
     private List<GameObject> FriendsData;
     private int friendCount;
     private DateTimeOffset ResetFriendListTime;

@@ -347,11 +347,14 @@ public class WeaponBackpackPage : UIPageManager.UIPage
         OnSelectCardButton = null;
         fromIntensifyBack = false;
         // Lock toggles are collected locally and sent in one batch when the page is cleaned up.
-        // OnLockCard empties the batch when the server replies.
+        // The message keeps the batch it was sent with and the page starts a new one, so a second
+        // clean-up before the reply (leaving runs CleanUp, then Hide runs it again) sends nothing.
         if (OnLockCardList.Count > 0)
         {
             Game.GameApp.Instance.MsgHandler.Listener.OnLockCard = OnLockCard;
             Game.GameApp.Instance.MsgHandler.LockCard(OnLockCardList, OnLockCardValue);
+            OnLockCardList = new List<string>();
+            OnLockCardValue = new List<bool>();
         }
         IsEquipmentMode = false;
         IsSellMode = false;
@@ -748,12 +751,13 @@ public class WeaponBackpackPage : UIPageManager.UIPage
     /// </summary>
     private void SetRightView()
     {
-        // Only the button references are dropped here. The old GameObjects in ObjList are replaced
-        // by what backpackinit returns.
+        // The button references are dropped and the old tiles destroyed (and their card swap
+        // stopped) before backpackinit builds the new ones, as the item backpack does.
         if (ScrollPanelItem.Count > 0)
         {
             ScrollPanelItem.Clear();
         }
+        _scrollPanel.Clear();
         GameObject CardPrefab = Resources.Load("UILocal/Prefabs/BackPackCardButton") as GameObject;
         // backpackinit calls InputData(int) for each index to fill the pooled buttons.
         ObjList = _scrollPanel.backpackinit(GetDataList().Count, CardPrefab, UIScrollView.Movement.Vertical, UIWidget.Pivot.Top, true, InputData);

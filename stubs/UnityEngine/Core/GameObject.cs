@@ -360,10 +360,11 @@ namespace UnityEngine
 		{
 			if (m_Destroyed)
 				return;
-			// children first, then own components, as the engine does
+			// own components first, then the children, as the engine does: a parent's OnDestroy
+			// still finds its children
+			Lifecycle.DisableAndDestroy(this);
 			foreach (Transform child in m_Transform.m_Children.ToArray())
 				child.m_GameObject.DestroyNow();
-			Lifecycle.DisableAndDestroy(this);
 			if ((object)m_Transform.m_Parent != null)
 				m_Transform.m_Parent.m_Children.Remove(m_Transform);
 			else
