@@ -126,11 +126,13 @@ namespace GameServer
 			return m_CardTypes;
 		}
 
-		// The cards a kind of draw gives: equipment draws give equipment cards (type 1), the others generals (type 0).
+		// The cards a kind of draw gives: equipment draws give equipment cards (type 1), the others the generals (type 0)
+		// that start a rank-up path (a Table/Composite row): the heroes' first ranks, not the other generals of the tables
+		// (the tutorial's, the atlas's base and preview cards, a top rank), whose pages lack their rows.
 		List<int> GachaPool(int gachaId)
 		{
 			int type = gachaId == EquipmentGacha ? 1 : 0;
-			List<int> pool = CardTypes().Where(c => c.Value == type).Select(c => c.Key).ToList();
+			List<int> pool = CardTypes().Where(c => c.Value == type && (type == 1 || CardTable(ref m_CompositeRows, "Composite").ContainsKey(c.Key))).Select(c => c.Key).ToList();
 			if (pool.Count == 0)
 				pool = CardTypes().Where(c => c.Value == 0 || c.Value == 1).Select(c => c.Key).ToList();
 			return pool;

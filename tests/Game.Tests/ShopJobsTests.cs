@@ -78,7 +78,7 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		// the first single draw is free: one card, nothing charged, the cooldown starts
 		Assert.Equal("0", page.priceOneLabel.text);
 		w.Click("DrawOneBtn");
-		Assert.True(w.RunUntil(() => GameObject.Find("ReceiveCardDialog(Clone)") != null || Self.CardAlbum.Count > cards), "no card came");
+		Assert.True(w.RunUntil(() => GameObject.Find("ReceiveCardDialog(Clone)/Grid") != null && GameObject.Find("ReceiveCardDialog(Clone)/Grid").transform.childCount == 1), "the dialog listed no card");
 		Assert.Equal(cards + 1, Self.CardAlbum.Count);
 		Assert.Equal(serverCards + 1, Me.Cards.Count);
 		Assert.Equal(0, Self.GoldCoin);
