@@ -146,6 +146,9 @@ public class GachaProcessPage : UIPageManager.UIPage
         GameApp.Instance.MsgHandler.Listener.OnBuyGacha = (msg) => { };
         CloseDialog();
         gameObject.SetActive(false);
+        // The manager keeps this page for the next visit: out of the draw page's panel, which its
+        // Hide destroys.
+        transform.parent = null;
     }
 
     /// <summary>
