@@ -49,19 +49,20 @@ namespace GameServer
 		{
 			string[] info = EqRow("CardData", infoId);
 			int type = info != null ? EqInt(info, EqDType) : -1;
-			JsonArray stack = type > EqEquipment ? EqCardOfInfo(p, infoId) : null;
+			JsonArray stack = type != EqGeneral && !CardOwnEntry(infoId) ? EqCardOfInfo(p, infoId) : null;
 			if (stack != null)
 			{
 				stack[EqAmount] = (int)stack[EqAmount] + amount;
 				return (string)stack[EqId];
 			}
-			if (type != EqEquipment)
+			if (!CardOwnEntry(infoId))
 				return GiveCard(p.Id, infoId, amount);
 			string id = null;
 			for (int i = 0; i < amount; i++)
 			{
 				id = AddCard(p, infoId);
-				EqCardById(p, id)[EqOwner] = "0";
+				if (type == EqEquipment)
+					EqCardById(p, id)[EqOwner] = "0";
 			}
 			return id;
 		}
@@ -342,8 +343,28 @@ namespace GameServer
 					player.Gold += amount;
 				else if (kind == 3)
 					player.Exp += amount;
+				else if (kind == 5 && EqInt(EqRow("CardData", card), EqDType) == CardFragment)
+				{
+					// souls count in the player's fragments; the client adds a soul card's fragment amount
+					player.CardFragments[card] = CardFragmentCount(player, card) + amount;
+					AddCard(player, card);
+					JsonArray soul = player.Cards[player.Cards.Count - 1];
+					player.Cards.Remove(soul);
+					soul[15] = amount;
+					cards.Add(EqNamedCard(soul));
+				}
 				else if (kind == 5 && card != 0)
-					cards.Add(EqNamedCard(EqCardById(player, GrantCard(player, card, amount))));
+				{
+					// a card each of its own (generals, equipment, bodyguards), else the amount added to the stack, as the client adds them
+					int held = player.Cards.Count;
+					JsonObject got = EqNamedCard(EqCardById(player, GrantCard(player, card, amount)));
+					got["amount"] = amount;
+					if (player.Cards.Count > held + 1)
+						foreach (JsonArray c in player.Cards.Skip(held))
+							cards.Add(EqNamedCard(c));
+					else
+						cards.Add(got);
+				}
 			}
 			return cards;
 		}

@@ -609,7 +609,7 @@ namespace GameServer
 			return id;
 		}
 
-		static JsonObject PlayerJson(Player p)
+		JsonObject PlayerJson(Player p)
 		{
 			JsonObject attr = new JsonObject();
 			AddHomeAttrs(p, attr);

@@ -33,13 +33,14 @@ namespace GameServer
 
 		// The player attributes this file keeps, in the client's form: kind -> type -> [value]. The player's data is
 		// loaded at sign-in, so the day counts as signed in. Targets (Quest.TargetId = target * 1000000): 3 player level,
-		// 29 days signed in (today: 1), 31 seconds online in past sessions.
-		static void AddRewardAttrs(Player p, JsonObject attr)
+		// 11 equipment owned, 29 days signed in (today: 1), 31 seconds online in past sessions.
+		void AddRewardAttrs(Player p, JsonObject attr)
 		{
 			p.SeenDays.Add(DateTime.Now.Date);
 			JsonObject targets = new JsonObject
 			{
-				["3000000"] = new JsonArray(p.Level), ["29000000"] = new JsonArray(p.SeenDays.Count), ["31000000"] = new JsonArray(p.OnlineTotal),
+				["3000000"] = new JsonArray(p.Level), ["11000000"] = new JsonArray(p.Cards.Count(c => EqInfoType(c) == EqEquipment)),
+				["29000000"] = new JsonArray(p.SeenDays.Count), ["31000000"] = new JsonArray(p.OnlineTotal),
 			};
 			foreach (KeyValuePair<int, int> t in p.ReportedTargets)
 				targets[(t.Key * 1000000).ToString()] = new JsonArray(t.Value);
