@@ -1217,6 +1217,7 @@ public class LoginPage : UIPageManager.UIPage
                     h.GetLevelRecord,
                     h.GetInstance,
                     h.GetNewbieGachaRecord,
+                    h.GetContactList,
                     h.GetPersonalInbox,
                     h.GetActivityReward,
                     h.GetGameBulletins,

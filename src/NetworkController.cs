@@ -127,7 +127,8 @@ public class NetworkController : MonoBehaviour
         WebService.MasterServer.UnregisterHost();
         WebService.MasterServer.ClearHostList();
         Network.Disconnect();
-        Instance = null;
+        if (Instance == this)
+            Instance = null;
     }
 
     void Start()

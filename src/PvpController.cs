@@ -46,7 +46,6 @@ public class PvpController : MonoBehaviour
 		{
 			gameObject.AddComponent<NetworkView>();
 		}
-		DontDestroyOnLoad(gameObject);
 	}
 
 	void OnDestroy()
