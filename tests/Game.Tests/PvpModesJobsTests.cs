@@ -78,23 +78,20 @@ public sealed class PvpModesJobsTests : IClassFixture<PvpModesWorld>
 		Assert.Equal(15, m_S.Me.PvpPoint);
 	}
 
-	// A friend's invitation to a live duel, as the TopFrame's poll finds it; the player declines.
+	// A friend's invitation to a live duel, as the TopFrame's poll finds it when the MainPage scene loads at login (the
+	// friend list, loaded with the account's data, names the friend); the player declines.
 	[Fact]
-	public void Friend_duel_invitation_shows_and_a_refusal_answers_the_friend()
+	public void Friend_duel_invitation_at_login_shows_and_a_refusal_answers_the_friend()
 	{
 		GameServer.Player duo = m_World.Server.AddPlayer("Duo68");
-		duo.Friends.Add(m_S.Me.Id);
-		m_S.Me.Friends.Add(duo.Id);
-		WebMsg contacts = null;
-		GameApp.Instance.MsgHandler.GetContactList(m => contacts = m);
-		Assert.True(m_World.RunUntil(() => contacts != null), "no reply to contact/contactList");
-		// Duo68 invites (what his client's send_invitation leaves on the server)
-		m_S.Me.PvpInviteFrom = duo.Id;
-		duo.PvpInviteTo = m_S.Me.Id;
-		duo.PvpInviteAnswer = 1;
-
-		Main.Instance.topFrame.AskFriendConnectBattleCoroutineEnable(true);
-		Assert.True(m_World.RunUntil(() => GameObject.Find("MsgCancelButton") != null), "the invitation was not shown");
+		// Duo68, a friend, invites (what his client's send_invitation leaves on the server)
+		PvpBattleEntryTests.LogInAgain(m_World, "pvpmodes", me => {
+			duo.Friends.Add(me.Id);
+			me.Friends.Add(duo.Id);
+			me.PvpInviteFrom = duo.Id;
+			duo.PvpInviteTo = me.Id;
+			duo.PvpInviteAnswer = 1;
+		}, () => Application.loadedLevelName == "MainPage" && GameObject.Find("MsgCancelButton") != null);
 		Assert.Contains("pvpInvite/ask_invitation", m_World.Requests);
 		Assert.Contains("Duo68", GameObject.Find("MsgCancelButton").transform.parent.Find("Info").GetComponent<UILabel>().text);
 
