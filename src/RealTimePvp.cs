@@ -727,6 +727,9 @@ public class RealTimePvp : CDaemon<RealTimePvp> {
 				CDaemon<CDaemon>.Instance.StartCoroutine<bool>(StartRound(node.Get<int>("StartRound"), timesUp));
 			} else if (node.Get<bool>("GameOver")) {
 				pelvoNoOver = true;
+				// The game is over: both peers leave the battle on purpose, so a dropped connection
+				// no longer sends play back.
+				PvpController.Instance.orgLoadedLevel = -1;
 				if (timesUp) {
 					TELRIRELMainController.Instance.ShowTimesUp();
 					CDaemon.DelayCall(2f, TELRIRELMainController.Instance.DestroyFightObj);
