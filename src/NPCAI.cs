@@ -1640,7 +1640,7 @@ public class NPCAI : MonoBehaviour
             if (TELRIRELMainController.pvp && !Pvp.IsRealTime || 
                 Pvp.IsRealTime && Pvp.IsUsingWifi)
             {
-                enemyies = enemyies.Concat(GameObject.FindGameObjectsWithTag("player").Where(x => x.transform.root.networkView && !x.transform.root.networkView.isMine));
+                enemyies = enemyies.Concat(GameObject.FindGameObjectsWithTag("player").Where(x => !x.transform.root.networkView.isMine));
             }
 
             foreach (GameObject enemy in enemyies)
