@@ -342,7 +342,8 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		// given up: the level is free again for the other members, its boss not beaten
 		TELRIRELMainController.Instance.SetGiveUpState(true);
 		TELRIRELMainController.Instance.QuitFighting(false);
-		Assert.True(World.RunUntil(() => Count("level/leaveguildlevel") > 0 && Application.loadedLevelName == "MainPage" && Main.Instance != null, 20f), "the raid battle did not end");
+		// its reply handled: the level's instance dropped and the page the battle leaves to (Main.LeaveFighting) shown
+		Assert.True(World.RunUntil(() => Count("level/leaveguildlevel") > 0 && Application.loadedLevelName == "MainPage" && PlayerData.Instance.LevelInstance == null, 20f), "the raid battle did not end");
 		Assert.Equal(0, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].Locker);
 		Assert.Equal(0, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].StartCount);
 	}
@@ -460,7 +461,9 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		World.Server.KingEvents.AddRange(events);
 		Relogin();
 		World.Click("009");
-		Assert.True(World.RunUntil(() => World.TopPage is SpecialTimeBossChoicePage && GameObject.Find("STBChallengeBtn") != null), "the boss choice did not show");
+		// the button is set up (its caption, its click) once the reply of activity/get_kingbefall_data fills the page
+		Assert.True(World.RunUntil(() => World.TopPage is SpecialTimeBossChoicePage && GameObject.Find("STBChallengeBtn/Label") != null
+			&& GameObject.Find("STBChallengeBtn/Label").GetComponent<UILabel>().text == CommonData.Instance.TranslatedString(5120509)), "the boss choice did not show");
 		World.Click("STBChallengeBtn");
 		Assert.True(World.RunUntil(() => World.TopPage is SpecialTimeBossMainPage && GameObject.Find("STBFightBtn") != null), "the boss page did not show");
 		Assert.Equal(KingGroup, SpecialTimeBossChoicePage.ShowLevelGroup);

@@ -115,8 +115,8 @@ public sealed class PvpBountyFightTests : PvpBattleWorldTests
 		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
 		row.Btn.SendMessage("OnClick");
 		Assert.True(m_World.RunUntil(() => me.PvpBountyCoin == 300 - bet, 10f), "the stake was not taken");
-		Assert.Equal(target, PvpRankBattle.opponent.accountId);
 		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage", 10f), "the battle scene did not load");
+		Assert.Equal(target, PvpRankBattle.opponent.accountId);
 
 		Assert.True(m_World.RunUntil(() => GameObject.Find("PVPFinish_EN(Clone)/LeaveButton") != null
 			|| GameObject.Find("PVPLose_EN(Clone)/LeaveButton") != null, 300f), "the bounty fight showed no result to leave");
