@@ -1029,7 +1029,8 @@ namespace GameServer
 			long power = Long(data, "update_power");
 			if (power >= 0)
 				player.CrossPower = power;
-			Player target = m_Players.Where(q => q != player && q.CrossForward.Length + q.CrossRear.Length > 0)
+			// a rival whose squads are whole (the client finds each of their ids among the rival's cards)
+			Player target = m_Players.Where(q => q != player && q.CrossForward.Length + q.CrossRear.Length > 0 && !q.CrossForward.Concat(q.CrossRear).Contains(""))
 				.OrderBy(q => Math.Abs(q.CrossScore - player.CrossScore)).FirstOrDefault();
 			if (target == null)
 				return Ok(new JsonObject { ["search_no_target"] = true, ["target_data"] = new JsonObject(), ["target_battle_group"] = new JsonObject(), ["target_cards"] = new JsonArray() });
