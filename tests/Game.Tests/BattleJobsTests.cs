@@ -81,9 +81,10 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		TELRIRELMainController battle = EnterLevel(TwoEnemies);
 		CharAnimation hero = battle.MainPC.GetComponent<CharAnimation>();
 		Assert.Equal(2, Enemies().Length);
-		// the starting leader is a fever card: its fever button is not locked
+		// the starting leader is a fever card: its fever button is not locked, and its fever (Skill 2002, no energy cost) waits for a full SP
 		Assert.True(battle.MainPCCard.Info.IsFeverCard);
 		Assert.Null(GameObject.Find("Btn5_Fever/Fever_Lock"));
+		Assert.False(battle.CanUseFeverSkill());
 
 		World.Click("Btn2_Dodge");
 		Assert.True(World.RunUntil(() => hero.IsDodge(), 2f), "no dodge");
