@@ -157,7 +157,7 @@ namespace GameServer
 				if (amounts[i] == 0)
 					continue;
 				JsonArray potion = player.Cards.Find(c => CardInt(c, 2) == s_ExpPotions[i]);
-				CardGainExp(target, CardCol(CardInfoRow(s_ExpPotions[i]), 39) * amounts[i]);
+				CardGainExp(target, CardCol(CardInfoRow(s_ExpPotions[i]), 39) * amounts[i], player.Level);
 				CardSpend(player, potion, amounts[i]);
 			}
 			// version 1 sends the card as JSON text
@@ -527,15 +527,16 @@ namespace GameServer
 			}
 		}
 
-		// adds exp and levels up along Table/CardLevelData (row = level, column = the card's exp type; 0 ends the list)
-		void CardGainExp(JsonArray c, int exp)
+		// adds exp and levels up along Table/CardLevelData (row = level, column = the card's exp type; 0 ends the list),
+		// no higher than levelCap (the potions: the player's level, where the client's UILevelUpPage stops a card)
+		void CardGainExp(JsonArray c, int exp, int levelCap = int.MaxValue)
 		{
 			string[] info = CardInfoRow(CardInt(c, 2));
 			int type = CardCol(info, 37), maxLevel = CardCol(info, 10);
 			int level = CardInt(c, 3);
 			exp += CardInt(c, 4);
 			List<string[]> rows = CardLevelRows();
-			while (level < maxLevel && level < rows.Count)
+			while (level < maxLevel && level < levelCap && level < rows.Count)
 			{
 				int need = CardCol(rows[level], type);
 				if (need == 0 || exp < need)
