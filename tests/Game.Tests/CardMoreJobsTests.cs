@@ -114,7 +114,7 @@ public class CardMoreJobsTests : CardSteps
 		// the other player's first card is the one its contact shows
 		GameServer.Player other = World.Server.AddPlayer("Lender");
 		string hero = World.Server.GiveCard(other.Id, Blade, 1, 7);
-		string sword = World.Server.GiveCard(other.Id, Sword, 1, 5);
+		string sword = World.Server.GiveCard(other.Id, Sword, 1, 3);
 		other.Cards.Find(c => (string)c[1] == hero)[17] = sword;
 		AtMainPage();
 		World.Click("OnFriendsPage");
@@ -132,7 +132,7 @@ public class CardMoreJobsTests : CardSteps
 		Assert.Contains("contact/getsurpassequipment", World.Requests);
 		Card shown = GameObject.Find("Equipments/Weapon1").GetComponent<CardButton>().ButtonCard;
 		Assert.Equal(Sword, shown.InfoID);
-		Assert.Equal(5, shown.Level);
+		Assert.Equal(3, shown.Level);
 		Assert.Equal(CommonData.Instance.FindCardInfo(Blade).Name, GameObject.Find("InfoWindow/Name").GetComponent<UILabel>().text);
 		Assert.StartsWith("7/", GameObject.Find("InfoWindow/Level").GetComponent<UILabel>().text);
 		// not the player's own: no buttons to change it

@@ -151,7 +151,7 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 	{
 		// worn by a hero, as the page reports the hero's power after each rise
 		string sword = WornSword();
-		SetLevel(4);
+		SetLevel(3);
 		SetSilver(1000);
 		OpenEnhance();
 		Assert.Equal("100", UnityEngine.GameObject.Find("StrengthenContents(Clone)/Price").GetComponent<UILabel>().text);
@@ -162,11 +162,12 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		Assert.Equal(900, Self.SilverCoin);
 		Assert.Equal(900, Player.Silver);
 
-		// to the limit: 2 -> 3 -> 4 for 200 and 300, then the player's level stops it
+		// to the limit: 2 -> 3 for 200, the player's level and the sword's top level (CardData 3, where its refine comes)
 		World.RunFor(2.5f);
 		World.Click("OnFiveBtn");
-		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].Level == 4), "the sword did not rise to the limit");
-		Assert.Equal(400, Player.Silver);
+		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].Level == 3), "the sword did not rise to the limit");
+		Assert.Equal(700, Player.Silver);
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("Ok_Btn") != null), "the refine window did not show");
 
 		// at the player's level the page refuses and sends nothing
 		World.RunFor(2.5f);
@@ -174,7 +175,7 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 		World.Click("OnOnceBtn");
 		World.RunFor(0.5f);
 		Assert.Equal(sent, World.Requests.Count(r => r == "card/equip_enhance"));
-		Assert.Equal(4, Self.CardAlbum[sword].Level);
+		Assert.Equal(3, Self.CardAlbum[sword].Level);
 		World.PageManager.PopPagesTo(0);
 	}
 
