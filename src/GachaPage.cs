@@ -702,6 +702,7 @@ public class GachaPage : UIPageManager.UIPage, GachaProcessPage.GachaCaller
         float posX = topframe.GetGameeScreenSize().x/2- 160;
 
         CheckShowGacha();
+        SetupBtn(GeneralGachaBtn, 5000742, "general");
         // With a single draw, its fixed button sits at x = 0. Both fixed buttons are hidden first,
         // and only the one to show is enabled again.
         if (showCount == 1)
