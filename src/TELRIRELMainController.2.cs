@@ -51,7 +51,8 @@ public partial class TELRIRELMainController : MonoBehaviour
 		_pHUDPlayerState = GameObject.Find("HUD_PlayerStats").GetComponent<HUDPlayerState>();
 		
 		_pHUDAlterPlayerState = GameObject.Find("HUD_AlterPlayerStates").GetComponent<HUDAlterPlayerStates>();
-		_pHUDAlterPlayerState.gameObject.SetActive(false);
+		// the reserves' portraits, which cross PvP's loading finds by name and fills
+		_pHUDAlterPlayerState.gameObject.SetActive(Pvp.IsCrossPvp);
 		
 		_pHUDGamePad = GameObject.Find("HUD_GamePadButton").GetComponent<HUDGamepadButton>();
 		_pHUDJoysticCtrl = GameObject.Find("HUD_Joystick").GetComponent<HUDJoystickSizeCtrl>();

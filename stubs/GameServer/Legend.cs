@@ -55,6 +55,9 @@ namespace GameServer
 			misc["0"] = new JsonArray(p.LegendGroupIndex);
 			foreach (KeyValuePair<int, int> c in p.LegendChests)
 				misc[c.Key.ToString(CultureInfo.InvariantCulture)] = new JsonArray(c.Value);
+			// the cross-server fights of the day and those bought (CrossPvpPage reads them at its start)
+			misc["11"] = new JsonArray(p.CrossDaily);
+			misc["12"] = new JsonArray(p.CrossBought);
 			attr[kind] = misc;
 		}
 

@@ -187,7 +187,8 @@ public sealed class PvpCrossServerTests : PvpBattleWorldTests
 	}
 
 	// With both squads set (six cards) and a rival of another server with his, a battle: the rival is found, the
-	// RealTimeScene's search page shows both squads and the battle starts; its end (a win) raises the score.
+	// RealTimeScene's search page shows both squads and the heroes fight it by themselves to its result, which is
+	// sent and shown (a win raises the score by 20).
 	[Fact]
 	public void Cross_server_battle_finds_a_rival_and_reaches_the_battle()
 	{
@@ -209,11 +210,11 @@ public sealed class PvpCrossServerTests : PvpBattleWorldTests
 		Assert.Equal("Cross67", PvpRankBattle.opponent.name);
 		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectOfType<TELRIRELMainController>() != null, 30f), "the battle did not start");
 
-		WebMsg reply = null;
-		GameApp.Instance.MsgHandler.Listener.OnCrossPvpResult = m => reply = m;
-		GameApp.Instance.MsgHandler.cross_pvp_result(0);
-		Assert.True(m_World.RunUntil(() => reply != null), "no reply to crossserver/pvp_result");
-		Assert.Equal(20, m_World.Server.PlayerNamed("crosser").CrossScore);
+		Assert.True(m_World.RunUntil(() => GameObject.Find("CrossPvpInfo/Score") != null, 300f), "the battle showed no result");
+		Assert.Contains("crossserver/pvp_result", m_World.Requests);
+		GameServer.Player me = m_World.Server.PlayerNamed("crosser");
+		Assert.Equal(1, me.CrossWins + me.CrossLosses);
+		Assert.Equal(me.CrossWins == 1 ? "20" : "0", GameObject.Find("CrossPvpInfo/Score").GetComponent<UILabel>().text);
 	}
 
 	// the home screen's top button of the cross-server kind (MainPage SetBtnType 12), pressed once the home screen
