@@ -127,8 +127,28 @@ public class NetworkController : MonoBehaviour
         WebService.MasterServer.UnregisterHost();
         WebService.MasterServer.ClearHostList();
         Network.Disconnect();
+        SyncFighters(false);
         if (Instance == this)
             Instance = null;
+    }
+
+    /// <summary>
+    /// While this peer is in a network game, each fighter it makes (hero, monster, summon) is put under a
+    /// network sync object (PvpNetworkView) that makes its twin on the other peers.
+    /// </summary>
+    static void SyncFighters(bool connected)
+    {
+        CharacterMaker.onPlayerCreated -= PvpNetworkView.CreateLocalPlayer;
+        CharacterMaker.onNpcCreated -= PvpNetworkView.CreateLocalNpc;
+        CharacterMaker.onNpcReset -= PvpNetworkView.ResetLocalNpc;
+        CharacterMaker.onSummonCreated -= PvpNetworkView.CreateLocalSummon;
+        if (connected)
+        {
+            CharacterMaker.onPlayerCreated += PvpNetworkView.CreateLocalPlayer;
+            CharacterMaker.onNpcCreated += PvpNetworkView.CreateLocalNpc;
+            CharacterMaker.onNpcReset += PvpNetworkView.ResetLocalNpc;
+            CharacterMaker.onSummonCreated += PvpNetworkView.CreateLocalSummon;
+        }
     }
 
     void Start()
@@ -386,6 +406,7 @@ public class NetworkController : MonoBehaviour
         registerHostOption = null;
         if (registerHost)
             WebService.MasterServer.RegisterHost(gameType, gameName, Json.Serialize(comment), allowNat);
+        SyncFighters(true);
     }
 
     void OnConnectedToServer()
@@ -394,6 +415,7 @@ public class NetworkController : MonoBehaviour
         guiHandler = null;
         lastHost = null;
         connecting = false;
+        SyncFighters(true);
     }
 
     void OnDisconnectedFromServer(NetworkDisconnection info)
@@ -401,6 +423,7 @@ public class NetworkController : MonoBehaviour
         Debug.Log(string.Format("Disconnected from server: {0}", info));
         guiHandler = null;
         lastHost = null;
+        SyncFighters(false);
     }
 
     void OnPlayerDisconnected(NetworkPlayer player)

@@ -799,6 +799,10 @@ public partial class TELRIRELMainController : MonoBehaviour
 		_pRoundEnemyPool.Clear();
 		_liLoadedBoss.Clear();
 		_liLoadedSobj.Clear();
+		// The fighters' network sync objects outlive scene loads (a client gets them before its battle scene
+		// loads); they end with the battle at once, each with its fighter, so none runs in the next scene.
+		foreach (GameObject syncObject in PvpNetworkView.pvpNetworkViewList.ToArray())
+			DestroyImmediate(syncObject);
 
 		MRelease.ClearAllObjectPoint(this);
 		
