@@ -115,16 +115,19 @@ namespace UnityEngine
 			}
 			if (localTime >= end)
 			{
-				Fire(from, end, true);
+				// A clamped state holds its last frame and plays on, its time running past the end
+				// (normalizedTime above 1), as the engine's does; the events up to the end fire once.
 				if (mode == WrapMode.ClampForever)
 				{
-					localTime = end;
+					if (from < end)
+					{
+						Fire(from, end, true);
+					}
+					return;
 				}
-				else
-				{
-					playing = false;
-					localTime = 0f;
-				}
+				Fire(from, end, true);
+				playing = false;
+				localTime = 0f;
 				return;
 			}
 			Fire(from, localTime, false);
