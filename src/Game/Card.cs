@@ -1627,7 +1627,7 @@ namespace Game
 			JSONObject eList = new JSONObject(JSONObject.Type.ARRAY);
 			for(int i=0; i<EquipmentList.Length; i++)
 			{
-				eList.AddField(SkillExpList[i]);
+				eList.AddField(EquipmentList[i]);
 			}
 			jsobj.AddField("EList", eList);
 			JSONObject ench = new JSONObject(JSONObject.Type.ARRAY);

@@ -9,7 +9,7 @@ public class JSONObject
 	public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL }
 
 	public Type type = Type.NULL;
-	public List<JSONObject> list;
+	public List<JSONObject> list = new List<JSONObject>();
 	public List<string> keys;
 	public string str;
 	public float n;
