@@ -213,6 +213,13 @@ public class EquipmentJobsTests : IClassFixture<EquipmentJobsTests.Forge>
 			Assert.InRange(roll[i], 0, maxes[i]);
 		Assert.Equal(roll[0] > 0 ? "+" + roll[0] : roll[0].ToString(), UnityEngine.GameObject.Find("Enchanting(Clone)/EnchantingHp").GetComponent<UILabel>().text);
 
+		// a roll not kept: the next enchant asks first (its tick shown), and its OK rolls again
+		World.Click("Enchanting(Clone)/EnchantingBtn");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("TipCheckBox") != null), "no box asks about the roll");
+		World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => Self.SilverCoin == 0), "no second roll came");
+		roll = Player.PendingEnchants[sword];
+
 		World.Click("Enchanting(Clone)/ReserveBtn");
 		Assert.True(World.RunUntil(() => Self.CardAlbum[sword].EquipEnchantValue.Take(4).SequenceEqual(roll)), "the roll was not kept");
 		World.PageManager.PopPagesTo(0);
