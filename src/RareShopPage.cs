@@ -185,7 +185,8 @@ public class RareShopPage : UIPageManager.UIPage
     {
         if (!buying)
         {
-            manager.PopPage();
+            manager.PopPagesTo(0);
+            manager.PushPage("MainPage");
         }
     }
 

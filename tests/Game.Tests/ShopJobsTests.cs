@@ -198,6 +198,10 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 			w.Click("MsgOkButton");
 			Assert.Equal(1000 - offer.Price, Me.Gold);
 			Assert.Equal(cards + 1, Self.CardAlbum.Count);
+
+			// its back button: the home screen again
+			w.Click("RareShopPage(Clone)/BackBtn");
+			Assert.True(w.RunUntil(() => w.TopPage is MainPage && GameObject.Find("OnGachaPage") != null), "the home screen did not come back");
 		}
 		finally
 		{
