@@ -87,11 +87,17 @@ public class CardInfoPage : UIPageControl
     }
 
     /// <summary>
-    /// Takes the card over without redrawing; UICardInfoPage redraws it next.
+    /// Takes the card over without redrawing; UICardInfoPage redraws it next. The card stands in
+    /// for its copy in the arrows' list (a rank up or surpass puts a new copy in the album).
     /// </summary>
     public void RenewCardInfo(Card card)
     {
         _card = card;
+        int index = _cardList == null ? -1 : _cardList.FindIndex(c => c.ID == card.ID);
+        if (index >= 0)
+        {
+            _cardList[index] = card;
+        }
     }
 
     /// <summary>
@@ -115,6 +121,8 @@ public class CardInfoPage : UIPageControl
             _cardButton.ShowNonLabelButton(_card, string.Empty, false, 0);
         }
         SetActive(RankUpInfoButton, IsEnableRankUpInfo);
+        // a card without a Composite row (its top rank) has no rank up, as on the sample info page
+        SetActive(RankUpButton, CommonData.Instance.RankupDataTable.GetFirstRankupData(_card.InfoID) != null);
         SetActive(Buttons, IsEnableCardEvent);
         UpdateArrows();
         if (reloadModel)

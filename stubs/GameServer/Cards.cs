@@ -298,9 +298,10 @@ namespace GameServer
 			int times = CardInt(target, 14);
 			if (times >= CardCol(surpass, 2))
 				return new JsonObject { ["result"] = false, ["msg"] = "max stars" };
-			// the star after this surpass: rank + times + 1 (GameSetting SurpassFragment)
-			int need = SettingList("SurpassFragment", CardCol(CardInfoRow(CardInt(target, 2)), 7) + times + 1 - 2);
-			int silver = CardCol(surpass, 3);
+			// the star after this surpass: rank + times + 1 (GameSetting SurpassFragment); the silver is CardSurpass's cost a star of it, as the surpass page shows
+			int star = CardCol(CardInfoRow(CardInt(target, 2)), 7) + times + 1;
+			int need = SettingList("SurpassFragment", star - 2);
+			int silver = CardCol(surpass, 3) * star;
 			int fragmentId = CardCol(surpass, 1);
 			if (CardFragmentCount(player, fragmentId) < need || player.Silver < silver)
 				return new JsonObject { ["result"] = false, ["msg"] = "not enough fragments" };

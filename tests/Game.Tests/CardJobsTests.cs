@@ -94,7 +94,7 @@ public abstract class CardSteps : IClassFixture<CardWorld>
 public class CardJobsTests : CardSteps
 {
 	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
-	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, Seventh = 200701, Twelfth = 201201, TwelfthSoul = 290112, Eighth = 200801, EighthSoul = 290108, Sixth = 200601, SixthRank2 = 200602, ArcherSoul = 290103;
+	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, RankerRank3 = 201103, Seventh = 200701, Ninth = 200901, NinthSoul = 290109, Eighth = 200801, EighthSoul = 290108, Sixth = 200601, SixthRank2 = 200602, ArcherSoul = 290103;
 	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
 	public CardJobsTests(CardWorld fixture) : base(fixture)
 	{
@@ -238,11 +238,11 @@ public class CardJobsTests : CardSteps
 	}
 
 	[Fact]
-	public void RankingUpFromTheDetailsTurnsTheCardIntoTheNextRankForMaterialsAndSilver()
+	public void RankingUpFromTheDetailsTwiceTurnsTheCardIntoTheNextRanksForMaterialsAndSilver()
 	{
-		// a hero no other test uses (the team list shows one card of each kind), of the same quality after its rank up (chosen rows)
+		// a hero no other test uses (the team list shows one card of each kind), of the same quality after its rank ups (chosen rows)
 		string target = Give(Ranker);
-		GiveSilver(5000);
+		GiveSilver(15000);
 		OpenDetails(target);
 		World.Click("RankUpButton");
 		Assert.True(World.RunUntil(() => GameObject.Find("RankUpStartBtn") != null && !Self.IsClickBtn), "the rank-up page did not show");
@@ -253,8 +253,10 @@ public class CardJobsTests : CardSteps
 		World.Click("RankUpBackBtn");
 		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && !Self.IsClickBtn), "the details did not come back");
 
-		string ore = Give(Ore, 2), jade = Give(Jade);
-		int ores = Held(Ore), jades = Held(Jade);
+		Give(Ore, 4);
+		Give(Jade, 2);
+		Give(Scroll);
+		int ores = Held(Ore), jades = Held(Jade), scrolls = Held(Scroll);
 		long silver = Self.SilverCoin;
 		World.Click("RankUpButton");
 		Assert.True(World.RunUntil(() => GameObject.Find("RankUpStartBtn") != null && !Self.IsClickBtn), "the rank-up page did not show");
@@ -272,6 +274,30 @@ public class CardJobsTests : CardSteps
 		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/Screen") != null && !Self.IsClickBtn, 10f), "the shown card cannot be closed");
 		World.Click("Screen");
 		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)") == null && World.TopPage is UICardInfoPage, 10f), "the details did not come back");
+
+		// the arrows away and back show the ranked card, which ranks up again by the second rank's Composite row
+		foreach (string arrow in new[] { "ArrowRight", "ArrowLeft" })
+		{
+			World.Click(arrow);
+			World.RunUntil(() => !Self.IsClickBtn, 2f);
+		}
+		World.Click("RankUpButton");
+		Assert.True(World.RunUntil(() => GameObject.Find("RankUpStartBtn") != null && !Self.IsClickBtn), "the rank-up page did not show");
+		World.Click("RankUpStartBtn");
+		Assert.True(World.RunUntil(() => Self.CardAlbum[target].InfoID == RankerRank3), "the card did not rank up again");
+		Assert.Equal(silver - 15000, Self.SilverCoin);
+		Assert.Equal(ores - 4, Held(Ore));
+		Assert.Equal(scrolls - 1, Held(Scroll));
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/NewSkillBtn") != null && !Self.IsClickBtn, 20f), "the second rank-up was not shown");
+		foreach (string step in new[] { "OnShowSkillUpClick", "OnShowRankUpJumpUpLabelClick" })
+		{
+			Assert.True(World.RunUntil(() => GameObject.Find("NewSkillBtn") != null && GameObject.Find("NewSkillBtn").GetComponent<UIButtonMessage>().functionName == step && !Self.IsClickBtn, 10f), "no step " + step);
+			World.Click("NewSkillBtn");
+		}
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/Screen") != null && !Self.IsClickBtn, 10f), "the shown card cannot be closed");
+		World.Click("Screen");
+		// the top rank (no Composite row): no rank up
+		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)") == null && World.TopPage is UICardInfoPage && GameObject.Find("RankUpButton") == null, 10f), "the rank up is still offered");
 	}
 
 	[Fact]
@@ -394,12 +420,12 @@ public class CardJobsTests : CardSteps
 	}
 
 	[Fact]
-	public void SurpassingFromTheDetailsSpendsSoulsAndSilverForAStar()
+	public void SurpassingFromTheDetailsSpendsSoulsAndSilverForEachStar()
 	{
-		// a hero no other test uses, its souls 290112 (chosen rows); a star takes 10 souls
-		string target = Give(Twelfth);
-		GiveFragments(TwelfthSoul, 5);
-		GiveSilver(2000);
+		// a hero no other test uses, its souls 290109; the second star takes 10 souls and 2000 silver, the third 20 and 3000
+		string target = Give(Ninth);
+		GiveFragments(NinthSoul, 5);
+		GiveSilver(5000);
 		OpenDetails(target);
 		World.Click("SurpassButton");
 		Assert.True(World.RunUntil(() => GameObject.Find("SurpassStartBtn") != null && !Self.IsClickBtn), "the surpass page did not show");
@@ -410,18 +436,27 @@ public class CardJobsTests : CardSteps
 		World.Click("SurpassCloseBtn");
 		Assert.True(World.RunUntil(() => World.TopPage is UICardInfoPage && !Self.IsClickBtn), "the details did not come back");
 
-		GiveFragments(TwelfthSoul, 10);
+		GiveFragments(NinthSoul, 10);
+		long silver = Self.SilverCoin;
 		World.Click("SurpassButton");
 		Assert.True(World.RunUntil(() => GameObject.Find("SurpassStartBtn") != null && !Self.IsClickBtn), "the surpass page did not show");
-		World.Click("SurpassStartBtn");
-		Assert.True(World.RunUntil(() => Self.CardAlbum[target].SurpassTimes == 1), "the card did not surpass");
-		Assert.Equal(5, Self.fragment[TwelfthSoul]);
-		// the card shown after the reply: the gains, then a tap closes it and the surpass page shows the next star
-		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/NewSkillBtn") != null && !Self.IsClickBtn, 20f), "the surpass was not shown");
-		World.Click("NewSkillBtn");
-		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/Screen") != null && !Self.IsClickBtn, 10f), "the shown card cannot be closed");
-		World.Click("Screen");
-		Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)") == null && GameObject.Find("SurpassStartBtn") != null, 10f), "the surpass page did not come back");
+		for (int star = 1; star <= 2; star++)
+		{
+			// the silver the page shows is the silver taken
+			int cost = int.Parse(GameObject.Find("Right/Money").GetComponent<UILabel>().text);
+			World.Click("SurpassStartBtn");
+			Assert.True(World.RunUntil(() => Self.CardAlbum[target].SurpassTimes == star), "the card did not surpass");
+			Assert.Equal(1000 * (star + 1), cost);
+			Assert.Equal(silver -= cost, Self.SilverCoin);
+			Assert.Equal(star == 1 ? 5 : 0, Self.fragment[NinthSoul]);
+			GiveFragments(NinthSoul, 15);
+			// the card shown after the reply: the gains, then a tap closes it and the surpass page shows the next star
+			Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/NewSkillBtn") != null && !Self.IsClickBtn, 20f), "the surpass was not shown");
+			World.Click("NewSkillBtn");
+			Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)/Screen") != null && !Self.IsClickBtn, 10f), "the shown card cannot be closed");
+			World.Click("Screen");
+			Assert.True(World.RunUntil(() => GameObject.Find("CardTextureDisplay(Clone)") == null && GameObject.Find("SurpassStartBtn") != null && !Self.IsClickBtn, 10f), "the surpass page did not come back");
+		}
 	}
 
 	[Fact]
