@@ -164,7 +164,7 @@ public class FirstBuyGold : MonoBehaviour
 		// GotoBuy destroy nothing.
 		UICharacter.Create(GameSettings.Instance.FirstNightPresent("RewardID1"), data, delegate(UICharacter uiCharacter)
 		{
-			uiCharacter.Pose(doSkill: false);
+			uiCharacter.Pose(true, false, false);
 			model = uiCharacter.gameObject;
 			btnMsg.target = model;
 			Vector3 vector = Main.Instance.topFrame.GUI_Camera.WorldToScreenPoint(RoleObj.transform.position);

@@ -321,7 +321,8 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		w.Click("003");
 		Assert.True(w.RunUntil(() => GameObject.Find("FirstBuyGold(Clone)") != null), "the offer did not show");
 		FirstBuyGold offer = GameObject.Find("FirstBuyGold(Clone)").GetComponent<FirstBuyGold>();
-		Assert.True(w.RunUntil(() => offer.btnMsg.target != null), "the offer's hero did not show");
+		// the hero strikes its skill's pose (a clip of its filter) a moment after it shows
+		Assert.True(w.RunUntil(() => offer.btnMsg.target != null && offer.btnMsg.target.GetComponentInChildren<CharAnimation>().IsUsingAttackSkill()), "the offer's hero was not posed");
 		Assert.Equal("X1", offer.Item[0].InfoLabel.text);
 		Assert.Equal(200101, offer.Item[0].IconPos.GetComponentInChildren<CardButton>().ButtonCard.Info.ID);
 		Assert.Equal("X100", offer.Item[1].InfoLabel.text);
