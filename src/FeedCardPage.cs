@@ -222,7 +222,7 @@ public class FeedCardPage : UIPageControl
     public void ShowNoFeedCardsBox()
     {
         GameAudioManager.PlaySound("Sound/UI/UI_fail");
-        UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5000201), MainUIGeneral.FormatString(5000142), MainUIGeneral.FormatString(5000014), null);
+        UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5000201), MainUIGeneral.FormatString(5000157), MainUIGeneral.FormatString(5000014), null);
     }
 
     public void ShowMoneyNotEnoughMsgBox()
