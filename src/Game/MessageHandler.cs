@@ -617,7 +617,7 @@ namespace Game
                     Instance.DropInfo drop = new Instance.DropInfo();
                     drop.m_CardID = (int)jsonDrop.list[0].n;
                     drop.m_CardLv = (int)jsonDrop.list[1].n;
-                    drop.m_RoundID = (int)jsonDrop.list[2].n;
+                    drop.m_RoundID = (int)jsonDrop.list[2].l;
                     drops.Add(drop);
                 }
                 dropList.Add(drops);

@@ -193,7 +193,8 @@ namespace GameServer
 			};
 		}
 
-		// The fight's end: the damage counts for the member, the mobs keep the hp left; a beaten boss clears the level.
+		// The fight's end: the damage counts for the member, the mobs keep the hp left; a beaten boss clears the level and
+		// the drops picked up go to the guild.
 		[Route("level/leaveguildlevel")]
 		JsonNode LeaveGuildLevel(JsonObject data, Player player, Session session)
 		{
@@ -202,6 +203,7 @@ namespace GameServer
 			GuildRaidLevel level = null;
 			if (guild == null || levelId == 0 || !RaidOf(guild.Id).Levels.TryGetValue(levelId, out level))
 				return new JsonObject { ["result"] = false };
+			List<int[]>[] drops = player.InLevelDrops;
 			player.InGuildLevel = 0;
 			player.InLevelDrops = null;
 			level.Locker = 0;
@@ -221,6 +223,15 @@ namespace GameServer
 				coin = LevelInt(row, LevelMoney);
 				player.Silver += coin;
 				GainLevelExp(player, LevelInt(row, LevelExp));
+				// the drops picked up (the indices of the mob drops, chest drops and random mob drops, as level/leaveLevel reads
+				// them) are the guild's: gifts its master gives out (the result page lists them as the guild's reward)
+				JsonArray picked = data["dropList"] as JsonArray;
+				int[] kinds = { 1, 0, 2 };
+				for (int k = 0; picked != null && drops != null && k < picked.Count && k < kinds.Length; k++)
+					if (picked[k] is JsonArray indices)
+						foreach (int index in indices.Select(n => (int)n.GetValue<double>()).Distinct())
+							if (index >= 0 && index < drops[kinds[k]].Count)
+								AddGuildGift(guild, drops[kinds[k]][index][0], 1);
 			}
 			return new JsonObject
 			{

@@ -287,7 +287,7 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 	}
 
 	[Fact]
-	public void TheMasterOpensAGuildRaidWithTheActivityPointsOfADonationAndItsFirstLevelEntersTheBattle()
+	public void TheMasterOpensAGuildRaidWithTheActivityPointsOfADonationAndWinsItsFirstLevelAndTheGuildsGift()
 	{
 		GameServer.Player player = m_Fixture.Player;
 		player.Stamina = 30;
@@ -337,15 +337,23 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		Assert.Equal(1, player.GuildChallenges[RaidGroup]);
 		Assert.Equal(24, player.Stamina);
 		Assert.Equal(player.Id, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].Locker);
-		Assert.True(World.RunUntil(() => TELRIRELMainController.Instance != null, 20f));
-		World.RunFor(1f);
-		// given up: the level is free again for the other members, its boss not beaten
-		TELRIRELMainController.Instance.SetGiveUpState(true);
-		TELRIRELMainController.Instance.QuitFighting(false);
-		// its reply handled: the level's instance dropped and the page the battle leaves to (Main.LeaveFighting) shown
-		Assert.True(World.RunUntil(() => Count("level/leaveguildlevel") > 0 && Application.loadedLevelName == "MainPage" && PlayerData.Instance.LevelInstance == null, 20f), "the raid battle did not end");
+		// fought to the boss's end: the raid's result page (GuildFightingFinish) with the drop the guild won
+		Assert.True(World.RunUntil(() =>
+		{
+			if (TELRIRELFightingState.Instance != null && TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing)
+				World.Type("sendmsg Btn1_NormalAttack OnClick");
+			World.RunFor(0.2f);
+			return GameObject.Find("GuildFightingFinish(Clone)/Panel/GuildReward/Grid") is GameObject grid && grid.transform.childCount == 1;
+		}, 60f), "the raid's result did not show the guild's reward");
+		World.Click("MapBtn");
+		// its reply handled: the level's instance dropped and the raid map the battle leaves to (Main.LeaveFighting) shown
+		Assert.True(World.RunUntil(() => Count("level/leaveguildlevel") > 0 && World.TopPage is BattleRoundPage && PlayerData.Instance.LevelInstance == null, 20f), "the raid battle did not end");
+		Assert.Equal("true", Sent("level/leaveguildlevel")["completed"].ToJsonString());
 		Assert.Equal(0, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].Locker);
-		Assert.Equal(0, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].StartCount);
+		Assert.Equal(1, World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].StartCount);
+		Assert.True(World.Server.RaidOf(guild.Id).Levels[RaidGroup * 100 + 1].Damage[player.Id] > 0);
+		// the boss's drop is the guild's gift, for the master to give out (job 76)
+		Assert.Equal(1, guild.Gifts[DropCard]);
 	}
 
 	[Fact]
