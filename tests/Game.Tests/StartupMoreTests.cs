@@ -38,13 +38,14 @@ public class StartupMoreTests
 		Press(w, "invite code of the friend", true, code);
 	}
 
-	// The area table's host: serves the table as the game's area server does (UTF-16 text), and answers 404 to
-	// the rest; the paths asked for are kept.
+	// The areas' portals' host: answers 404, the paths asked for are kept; the area table (UTF-16 text, as the
+	// game's area server serves it) is a file, read by file:// as in the README's line.
 	sealed class AreaHost : IDisposable
 	{
 		readonly HttpListener m_Listener = new HttpListener();
 		public readonly List<string> Paths = new List<string>();
 		public readonly string Url;
+		public readonly string Table = new Uri(System.IO.Path.GetTempFileName()).AbsoluteUri;
 
 		public AreaHost(string table)
 		{
@@ -55,7 +56,7 @@ public class StartupMoreTests
 			Url = "http://127.0.0.1:" + port + "/";
 			m_Listener.Prefixes.Add(Url);
 			m_Listener.Start();
-			byte[] body = Encoding.Unicode.GetPreamble().Concat(Encoding.Unicode.GetBytes(table.Replace("{url}", Url))).ToArray();
+			System.IO.File.WriteAllBytes(new Uri(Table).LocalPath, Encoding.Unicode.GetPreamble().Concat(Encoding.Unicode.GetBytes(table.Replace("{url}", Url))).ToArray());
 			new Thread(() =>
 			{
 				while (m_Listener.IsListening)
@@ -73,10 +74,7 @@ public class StartupMoreTests
 						Paths.Add(ctx.Request.Url.AbsolutePath);
 					try
 					{
-						if (ctx.Request.Url.AbsolutePath == "/area.txt")
-							ctx.Response.OutputStream.Write(body, 0, body.Length);
-						else
-							ctx.Response.StatusCode = 404;
+						ctx.Response.StatusCode = 404;
 						ctx.Response.Close();
 					}
 					catch (Exception) when (!m_Listener.IsListening)
@@ -96,6 +94,7 @@ public class StartupMoreTests
 		{
 			m_Listener.Stop();
 			m_Listener.Close();
+			System.IO.File.Delete(new Uri(Table).LocalPath);
 		}
 	}
 
@@ -109,10 +108,9 @@ public class StartupMoreTests
 			+ "default,1,Area One,{url}one/,Asia\r\n"
 			+ "default,2,Area Two,{url}two/,Europe\r\n"))
 		{
-			using (GameWorld w = GameWorld.Start("AreaURL = " + host.Url + "area.txt"))
+			using (GameWorld w = GameWorld.Start("AreaURL = " + host.Table))
 			{
 				Assert.True(w.RunUntil(() => PlayerPrefs.GetString("AreaName") == "Area One"), "no area taken");
-				Assert.True(host.Asked("/area.txt"));
 				Assert.Equal("Area One", GameObject.Find("AreaLabel").GetComponent<UILabel>().text);
 				Assert.Equal("1", PlayerPrefs.GetString("lastArea"));
 				Assert.Equal(host.Url + "one/", GameApp.Instance.PortalURL);

@@ -1,4 +1,4 @@
-// Stands in for the engine's WWW: a real HTTP GET/POST (or file:// read) run in the background; coroutines wait until isDone.
+// Stands in for the engine's WWW: a real HTTP GET/POST (or file:// read) run in the background; coroutines wait until isDone, at least to the next frame, as the engine's do.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +18,7 @@ namespace UnityEngine
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		readonly Dictionary<string, string> received = new Dictionary<string, string>();
 		volatile bool done;
+		readonly int frame = Time.frameCount;
 		byte[] result;
 		string failure;
 		Texture2D image;
@@ -44,7 +45,7 @@ namespace UnityEngine
 		public string url { get; private set; }
 		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1f : 0f; } }
-		public override bool keepWaiting { get { return !done; } }
+		public override bool keepWaiting { get { return !done || Time.frameCount == frame; } }
 
 		/// <summary>Null while loading or when it succeeded, else what went wrong.</summary>
 		public string error { get { return done ? failure : null; } }
