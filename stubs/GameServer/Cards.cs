@@ -426,7 +426,10 @@ namespace GameServer
 					slots[i] = g.Value[i] == null ? "" : (string)g.Value[i];
 				player.Groups[g.Key] = slots;
 			}
-			player.CardGroupId = (int)Long(data, "groupID");
+			// the player's own teams (0-4) are the current one; from PvpCardGroup on they are the modes' (ladder 5, expedition
+			// 6, bounty 7, escort 8, legend 9), as the client's CurrentGroupID takes none of those
+			if (Long(data, "groupID") < PvpCardGroup)
+				player.CardGroupId = (int)Long(data, "groupID");
 			return new JsonObject { ["result"] = 0 };
 		}
 

@@ -174,14 +174,16 @@ namespace GameServer
 			}
 		}
 
-		// Answered before sign-in too (the portal asks for them): a bare list of the bulletins of the language.
-		JsonNode Bulletins(JsonObject data)
+		// A bare list of the bulletins of the language. The client shows the game server's and the portal's on one
+		// board: the game server answers the board's (kind 0, shown on entering), the portal the others (the marquee,
+		// the pop-ups; it is asked before sign-in too).
+		JsonNode Bulletins(JsonObject data, bool game)
 		{
 			string language = Text(data, "language");
 			JsonArray list = new JsonArray();
 			lock (m_Bulletins)
 				foreach (KeyValuePair<string, JsonObject> b in m_Bulletins)
-					if (b.Key == language)
+					if (b.Key == language && ((int)b.Value["kind"] == 0) == game)
 						list.Add(b.Value.DeepClone());
 			return list;
 		}

@@ -43,6 +43,7 @@ namespace GameServer
 		Dictionary<int, string[]> m_MoreNumRows;
 		Dictionary<int, string[]> m_StarRewardRows;
 		List<int> m_RequiredExp;
+		List<string[]> m_PlayerLevelRows;
 		readonly Random m_LevelRandom = new Random();
 
 		// ---- routes ----
@@ -337,7 +338,8 @@ namespace GameServer
 			};
 		}
 
-		// Exp is kept within the level: Table/PlayerLevelData row n holds the exp from level n to n + 1.
+		// Exp is kept within the level: Table/PlayerLevelData row n holds the exp from level n to n + 1, and the stamina
+		// reaching level n gives (lvUpStaminaRecovery, its eighth column).
 		void GainLevelExp(Player player, int exp)
 		{
 			LoadLevelTables();
@@ -346,6 +348,7 @@ namespace GameServer
 			{
 				player.Exp -= m_RequiredExp[player.Level];
 				player.Level++;
+				player.Stamina += LevelInt(m_PlayerLevelRows[player.Level], 7);
 			}
 		}
 
@@ -401,7 +404,8 @@ namespace GameServer
 			m_MoreNumRows = ReadLevelTable("MoreNum");
 			m_StarRewardRows = ReadLevelTable("Starsreward");
 			m_RequiredExp = new List<int>();
-			foreach (string[] row in ReadLevelRows("PlayerLevelData"))
+			m_PlayerLevelRows = ReadLevelRows("PlayerLevelData").ToList();
+			foreach (string[] row in m_PlayerLevelRows)
 				m_RequiredExp.Add(LevelInt(row, 0));
 		}
 

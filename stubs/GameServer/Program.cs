@@ -220,6 +220,10 @@ namespace GameServer
 		public void Handle(HttpListenerContext ctx)
 		{
 			string route = ctx.Request.Url.AbsolutePath.Trim('/');
+			// the game server's routes come under game/ (the url of login/select_server), the portal's at the root
+			bool game = route.StartsWith("game/");
+			if (game)
+				route = route.Substring("game/".Length);
 			JsonObject data = ReadRequest(ctx.Request);
 			lock (Received)
 				Received.Add(new KeyValuePair<string, JsonObject>(route, data));
@@ -232,7 +236,7 @@ namespace GameServer
 			JsonNode reply;
 			try
 			{
-				reply = Answer(route, data, ref session, baseUrl);
+				reply = Answer(route, data, ref session, baseUrl, game);
 			}
 			catch (Exception e)
 			{
@@ -281,7 +285,7 @@ namespace GameServer
 			return fields;
 		}
 
-		JsonNode Answer(string route, JsonObject data, ref Session session, string baseUrl)
+		JsonNode Answer(string route, JsonObject data, ref Session session, string baseUrl, bool game)
 		{
 			Player player = session != null ? FindPlayer(session.AccountId, session.ServerId) : null;
 			switch (route)
@@ -370,7 +374,7 @@ namespace GameServer
 				case "promo/getActivityReward":
 					return new JsonObject { ["maillist"] = new JsonArray() };
 				case "bulletin/getBulletins":
-					return Bulletins(data);
+					return Bulletins(data, game);
 				case "store/getEvents":
 				case "store/getEventRecord":
 					// these replies are bare lists; none are running
@@ -468,7 +472,7 @@ namespace GameServer
 				return new JsonObject { ["result"] = false, ["msg"] = "no such server" };
 			string code = Guid.NewGuid().ToString("N");
 			m_Codes[code] = new KeyValuePair<long, int>(session.AccountId, serverId);
-			return new JsonObject { ["result"] = true, ["msg"] = "", ["url"] = baseUrl, ["code"] = code };
+			return new JsonObject { ["result"] = true, ["msg"] = "", ["url"] = baseUrl + "game/", ["code"] = code };
 		}
 
 		Session NewSession(long accountId, int serverId)

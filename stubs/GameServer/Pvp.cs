@@ -52,8 +52,9 @@ namespace GameServer
 		public Dictionary<int, int> PvpShopBought = new Dictionary<int, int>();
 		// the PvP shops' resets: shop type -> resets bought
 		public Dictionary<int, int> PvpShopResets = new Dictionary<int, int>();
-		// the bounty challenge: its coins, the stages passed, the stage and rival being fought
+		// the bounty challenge: its coins, the stages passed, the fights won, the stage and rival being fought
 		public int PvpBountyCoin;
+		public int PvpBountyWins;
 		public int PvpBountyPassed;
 		public int PvpBountyStage;
 		public long PvpBountyTarget;
@@ -211,9 +212,11 @@ namespace GameServer
 			return new JsonArray(players, cards);
 		}
 
+		// in UTC: the client keeps a record's start_time before the '+' of its zone (the replay's lock_time), which a
+		// zone west of UTC ("-04:00") has not
 		static string PvpTime(long unix)
 		{
-			return DateTimeOffset.FromUnixTimeSeconds(unix).ToLocalTime().ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture);
+			return DateTimeOffset.FromUnixTimeSeconds(unix).ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture);
 		}
 
 		// ---- the hub ----
@@ -993,6 +996,7 @@ namespace GameServer
 			if (Long(data, "result") == 1)
 			{
 				player.PvpBountyCoin += 2 * rule[1];
+				player.PvpBountyWins++;
 				player.PvpBountyPassed = Math.Max(player.PvpBountyPassed, stage);
 			}
 			return Ok(new JsonObject { ["point"] = player.PvpBountyCoin, ["passlevel"] = player.PvpBountyPassed });
@@ -1192,7 +1196,7 @@ namespace GameServer
 				rows.Add(new JsonObject
 				{
 					["rankId"] = e.Value, ["AccountID"] = e.Key, ["Name"] = entry["Name"].DeepClone(), ["Power"] = entry["PvpPower"].DeepClone(),
-					["WinCount"] = m_PvpRecords.Count(r => (long)r[0] == e.Key && (bool)r[4]), ["Point"] = owner == null ? 0 : owner.PvpBountyCoin,
+					["WinCount"] = type == 3 ? (owner == null ? 0 : owner.PvpBountyWins) : m_PvpRecords.Count(r => (long)r[0] == e.Key && (bool)r[4]), ["Point"] = owner == null ? 0 : owner.PvpBountyCoin,
 				});
 				leaders.Add(PvpLeaderCard(e.Key, player));
 			}

@@ -254,7 +254,6 @@ public class StartupMoreTests
 			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			w.Server.AddBulletin(CommonData.lang.ToString(), (int)Bulletin.Kind.Common, "news", now - 60, now + 3600);
 			w.Type("sendmsg StartPagePanelContents OnBtnClicked");
-			w.Click("BackBtn");
 			w.Click("EnterBtn");
 			Press(w, "invite code of the friend", false);
 			Press(w, "No invite code was entered.");

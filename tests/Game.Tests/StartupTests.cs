@@ -310,16 +310,15 @@ public class StartupTests
 		}
 	}
 
-	// the texts of the bulletins on the board (in the game the portal's and the game server's bulletins are both
-	// shown: the server stand-in is both, so each is there twice)
+	// the texts of the bulletins on the board (the game server's and the portal's, each once)
 	static string[] BulletinTexts()
 	{
-		return GameObject.Find("AnnouncementPageContents(Clone)/View").GetComponentsInChildren<UILabel>().Select(l => l.text).Distinct().ToArray();
+		return GameObject.Find("AnnouncementPageContents(Clone)/View").GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();
 	}
 
-	// announcements: the running bulletins of the player's language show at the server choice and on entering
-	// the game (the ended one and another language's not); back goes on, the marquee's runs along the top bar,
-	// and the home screen's notice button shows them again
+	// announcements: the running bulletins of the player's language show on entering the game (the ended one and
+	// another language's not; the board's are the game server's, not shown at the server choice); back goes on, the
+	// marquee's (the portal's) runs along the top bar, and the home screen's notice button shows them again
 	[Fact]
 	public void BulletinsShowAtTheStartAndFromTheNoticeButton()
 	{
@@ -332,9 +331,7 @@ public class StartupTests
 			w.Server.AddBulletin(lang == "EN" ? "TW" : "EN", (int)Bulletin.Kind.Common, "elsewhere", now - 60, now + 3600);
 			w.Server.AddBulletin(lang, (int)Bulletin.Kind.Marquee, "double drops today", now - 60, now + 3600);
 			w.Type("sendmsg StartPagePanelContents OnBtnClicked");
-			Assert.True(w.RunUntil(() => w.TopPage is OnlineAnnouncement && GameObject.Find("BackBtn") != null, 20f), "the bulletins did not show at the start");
-			Assert.Equal(new[] { "new cards" }, BulletinTexts());
-			w.Click("BackBtn");
+			Assert.True(w.RunUntil(() => w.TopPage is ServerEnterPage && GameObject.Find("EnterBtn") != null, 20f), "no server choice");
 			w.Click("EnterBtn");
 			w.Click("NameOkBtn");
 			w.Click("MsgOkButton");
