@@ -121,6 +121,8 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		Assert.Equal(silver + Money, PlayerData.Instance.SilverCoin);
 		Assert.Equal(2, PlayerData.Instance.Level);
 		Assert.Equal(0, PlayerData.Instance.Exp);
+		// the new level's stamina (PlayerLevelData 2: 32) added to what the stage left
+		Assert.Equal(30 - CommonData.Instance.LevelTable.Data[TwoEnemies].m_StaminaCost + CommonData.Instance.PlayerLevelDataTable.Get(2).lvUpStaminaRecovery, PlayerData.Instance.Stamina);
 		Assert.Equal(cards + 1, PlayerData.Instance.CardAlbum.Count);
 		Assert.Contains(PlayerData.Instance.CardAlbum.Values, c => c.InfoID == DropCard);
 		System.Text.Json.Nodes.JsonObject left;

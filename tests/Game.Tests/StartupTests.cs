@@ -148,7 +148,7 @@ public class StartupTests
 			var gameLogin = w.Server.Received.Last(r => r.Key == "login/login").Value;
 			Assert.Equal(10000, (int)gameLogin["kind"]);
 			Assert.Equal(LoginPage.portalAccountId, (long)gameLogin["account_id"]);
-			Assert.Equal(w.Url, GameApp.Instance.GameURL);
+			Assert.Equal(w.Url + "game/", GameApp.Instance.GameURL);
 			Assert.Equal(1, PlayerPrefs.GetInt(LoginPage.portalAccountId + "_ServerID"));
 		}
 	}
