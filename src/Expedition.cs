@@ -251,8 +251,9 @@ public class Expedition : Pvp
 			else if (cardGroup [ExpeditionIdx] [i] != null)
 			{
 				// A hero with no saved expedition state starts at full HP from the power formula,
-				// and that value is written back to the card.
-				cardGroup[ExpeditionIdx][i].State = FightingFormula.GetCardPower (cardGroup [ExpeditionIdx] [i], null, Game.GameApp.Instance.SelfData.MilitarySaintLevel).Hp;
+				// and that value is written back to the card
+				// as both its state and its maximum.
+				cardGroup[ExpeditionIdx][i].MaxState = cardGroup[ExpeditionIdx][i].State = FightingFormula.GetCardPower (cardGroup [ExpeditionIdx] [i], null, Game.GameApp.Instance.SelfData.MilitarySaintLevel).Hp;
 				data.Add (cardGroup[ExpeditionIdx][i].State);
 			}
 			else

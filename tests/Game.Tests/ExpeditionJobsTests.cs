@@ -44,7 +44,7 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 		Assert.Equal(1, won);
 		Assert.Equal(1, me.PvpExpeditionCleared);
 		string lead = PlayerData.Instance.CardGroupList[Pvp.ExpeditionID][0];
-		Assert.True(me.PvpExpeditionStates.ContainsKey(lead));
+		Assert.All(PlayerData.Instance.CardGroupList[Pvp.ExpeditionID].Take(3), id => Assert.True(me.PvpExpeditionStates[id][1] > 0));
 		// the won floor's result leads back to the tower, where the floor's bonus is bought (the first free)
 		m_World.Click("MapIcon");
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && PvpRankBattle.ExpeditionStates().ContainsKey(lead), 60f), "not back on the tower with the heroes' health");
