@@ -319,7 +319,7 @@ public class CharacterMaker : MonoBehaviour
 
     /// <summary>
     /// Friend helpers reuse the robot path and then get very high defence and resistances; the
-    /// object starts inactive until the caller enables it.
+    /// object goes inactive after its first frame until the caller enables it.
     /// </summary>
     public void InitFriendPC(BattleInputData battleData, int index, float damageRate, string friendName = "")
     {
@@ -335,7 +335,10 @@ public class CharacterMaker : MonoBehaviour
         attr.SleepResistace = 1000;
         attr._bSkillSP = attr._bFeverSkillSP = true;
 
-        gameObject.SetActive(false);
+        // Deactivated a frame later, as the reserve heroes are, so that its scripts have started
+        // (CharAnimation.Start sets charAttr and the render controller) before a hit can reach it.
+        var go = gameObject;
+        CDaemon.CallAfterOneFrame(() => { go.SetActive(false); });
     }
 
     public void InitRobotPC(int cardInfoId, bool enemy = false, string pcName = null, int ai = 19992, float damageRate = 1.0f, int monsterId = 0)
