@@ -1676,7 +1676,7 @@ public class CardButton : MonoBehaviour
         if (_getError && _timeRetry > 0)
         {
             _timeRetry--;
-            _GetCardIconAsset(nameTemp);
+            _GetCardIconAsset(System.IO.Path.GetFileName(nameTemp));
             return;
         }
         _OnCardIconGet(assetModel.GetAsset(nameTemp));

@@ -1,6 +1,6 @@
 // The expedition (job 64): its fight button opens the expedition's team page (ExpeditionContingentPage) with the
 // player's heroes, from the page opened by the hub's button; the team page's start button enters the battle, whose end
-// keeps the heroes' health (pvp/set_expedition_battle_state).
+// keeps the heroes' health (pvp/set_expedition_battle_state) for the next floor's battle.
 using System.Linq;
 using Game;
 using UnityEngine;
@@ -12,7 +12,8 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 
 	// The team page fills the empty expedition team with the heroes, its auto button fills it again, and its start
 	// button saves it (the expedition group) and loads the battle against the floor's opponent (floor 1: a single hero
-	// of the team's copy); its end keeps the heroes' health and, won, clears the floor, whose bonus is then bought.
+	// of the team's copy); its end keeps the heroes' health and, won, clears the floor; the next floor's battle starts
+	// with the health kept.
 	[Fact]
 	public void Fight_button_opens_the_team_page_whose_start_enters_the_battle()
 	{
@@ -45,14 +46,22 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 		Assert.Equal(1, me.PvpExpeditionCleared);
 		string lead = PlayerData.Instance.CardGroupList[Pvp.ExpeditionID][0];
 		Assert.All(PlayerData.Instance.CardGroupList[Pvp.ExpeditionID].Take(3), id => Assert.True(me.PvpExpeditionStates[id][1] > 0));
-		// the won floor's result leads back to the tower, where the floor's bonus is bought (the first free)
+		// the won floor's result leads back to the tower, whose next floor is fought with the health each hero kept
 		m_World.Click("MapIcon");
-		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && PvpRankBattle.ExpeditionStates().ContainsKey(lead), 60f), "not back on the tower with the heroes' health");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && PvpRankBattle.ExpeditionStates().ContainsKey(lead)
+			&& GameObject.Find("StartBtn") != null && !PlayerData.Instance.IsClickBtn, 60f), "not back on the tower with the heroes' health");
 		Assert.Equal(me.PvpExpeditionStates[lead][1], PvpRankBattle.ExpeditionStates()[lead].State);
-		Assert.True(m_World.RunUntil(() => GameObject.Find("1/1") != null && !PlayerData.Instance.IsClickBtn), "the won floor offered no bonus");
-		m_World.Click("1/1");
-		m_World.Click("BuyBounusOKBtn");
-		Assert.True(m_World.RunUntil(() => me.PvpExpeditionBonuses.ContainsKey(1) && me.PvpExpeditionBonuses[1] == 1), "the floor's bonus was not bought");
+		m_World.Click("StartBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionContingentPage && GameObject.Find("AutoBtn") != null), "the team page did not show");
+		m_World.Click("AutoBtn");
+		m_World.Click("StartBtn");
+		TELRIRELMainController battle = null;
+		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage" && (battle = TELRIRELMainController.Instance) != null
+			&& battle.MainPCAttr != null && battle.SndPCAttr != null && battle.TrdPCAttr != null, 30f), "the second floor's battle did not load");
+		CharacterAttribute[] fighters = { battle.MainPCAttr, battle.SndPCAttr, battle.TrdPCAttr };
+		string[] team = PlayerData.Instance.CardGroupList[Pvp.ExpeditionID].Take(3).ToArray();
+		Assert.Equal(team.Select(id => me.PvpExpeditionStates[id][1]), fighters.Select(h => h.HP));
+		Assert.Contains(fighters, h => h.HP < h.MaxHP);
 	}
 
 	// A cleared floor's buy button offers its bonus (DPVPBuyBounusMessageBox), whose buy button buys it
