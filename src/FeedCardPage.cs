@@ -439,7 +439,7 @@ public class FeedCardPage : UIPageControl
 
     /// <summary>
     /// Fills the empty slots with the bag's cheapest fodder: not the target, not in a group, not
-    /// valuable, of a type the target can eat; lowest rank and level first.
+    /// valuable, not worn, of a type the target can eat; lowest rank and level first.
     /// </summary>
     private void OnAutoFeedCardClick(GameObject go)
     {
@@ -449,7 +449,7 @@ public class FeedCardPage : UIPageControl
         }
         List<Card> candidates = MainUIGeneral.GetCardAlbumList().FindAll((Card card) =>
         {
-            if (card == null || card.ID == _incressCard.ID || _feedCards.Contains(card) || card.Valuable)
+            if (card == null || card.ID == _incressCard.ID || _feedCards.Contains(card) || card.Valuable || (card.OwnerID != string.Empty && card.OwnerID != "0"))
             {
                 return false;
             }

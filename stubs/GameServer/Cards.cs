@@ -99,8 +99,8 @@ namespace GameServer
 			List<JsonArray> mats = CardList(player, data["matIDs"] as JsonArray);
 			if (target == null || mats == null || mats.Count == 0 || mats.Contains(target))
 				return Error(1, "no such card");
-			if (mats.Any(m => CardBool(m, 9)) || mats.Any(m => InGroup(player, CardId(m))))
-				return Error(1, "locked or in a team");
+			if (mats.Any(m => CardBool(m, 9)) || mats.Any(m => InGroup(player, CardId(m))) || mats.Any(m => EqWorn((string)m[23])))
+				return Error(1, "locked, in a team or worn");
 			string[] info = CardInfoRow(CardInt(target, 2));
 			// fee: (rank·a + (quality+1)·b)·level·c for each material (GameSetting FeedCostFactor)
 			double[] f = SettingNumbers("FeedCostFactor");

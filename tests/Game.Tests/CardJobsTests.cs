@@ -157,6 +157,12 @@ public class CardJobsTests : CardSteps
 		string target = Give(Seventh);
 		Give(Potion);
 		GiveSilver(1000);
+		// a sword the hero wears (put on as the equipment backpack does): the auto pick leaves it
+		string sword = Give(Sword);
+		bool worn = false;
+		GameApp.Instance.MsgHandler.Listener.OnEquipCard = msg => worn = true;
+		GameApp.Instance.MsgHandler.EquipCard(target, 1, sword);
+		Assert.True(World.RunUntil(() => worn) && Self.CardAlbum[sword].OwnerID == target, "the sword was not put on");
 		OpenDetails(target);
 		World.Click("ExpButton");
 		Assert.True(World.RunUntil(() => GameObject.Find("FeedStartBtn") != null && !Self.IsClickBtn), "the feeding page did not show");
@@ -179,11 +185,12 @@ public class CardJobsTests : CardSteps
 		FeedCardPage page = null;
 		Assert.True(World.RunUntil(() => GameObject.Find("CardSelector(Clone)") == null && (page = UnityEngine.Object.FindObjectOfType<FeedCardPage>()) != null), "the feeding page did not come back");
 		Assert.Contains(page.FeedCards, c => c != null && c.InfoID == Potion);
-		// the auto button fills the other places with cards neither in a team nor locked
+		// the auto button fills the other places with cards neither in a team, nor locked, nor worn
 		World.RunUntil(() => !Self.IsClickBtn, 2f);
 		World.Click("AutoFeedBtn");
 		List<Card> eaten = page.FeedCards.Where(c => c != null).ToList();
 		Assert.NotEmpty(eaten);
+		Assert.DoesNotContain(eaten, c => c.ID == sword);
 		Card before = Self.CardAlbum[target].Clone();
 		int exp = Card.CalculateFeedExp(before, eaten), fee = Card.CalculateFeedFee(before, eaten);
 		long silver = Self.SilverCoin;
@@ -193,6 +200,7 @@ public class CardJobsTests : CardSteps
 		Assert.Equal(silver - fee, Self.SilverCoin);
 		Card after = Self.CardAlbum[target];
 		Assert.True(after.Level > before.Level || after.Exp == before.Exp + exp, "the card gained no exp");
+		Assert.Equal(target, Self.CardAlbum[sword].OwnerID);
 		// the animation, then the reckoning; its back button returns to the feeding page
 		Assert.True(World.RunUntil(() => GameObject.Find("FeedCaculateBackBtn") != null, 20f), "no reckoning shown");
 		World.Click("FeedCaculateBackBtn");
