@@ -438,7 +438,9 @@ public class FeedCardPage : UIPageControl
     }
 
     /// <summary>
-    /// Fills the empty slots with the bag's cheapest fodder: not the target, not in a group, not
+    /// Fills the empty slots with the bag's cheapest fodder, the cards the hand picker (AddFeedBtn)
+    /// offers un-greyed: of its tab's list (a hero's target: the items of the feedCardType's usage,
+    /// the EXP potions; an equipment target: usage RankUp), not the target, not in a group, not
     /// valuable, not worn, of a type the target can eat; lowest rank and level first.
     /// </summary>
     private void OnAutoFeedCardClick(GameObject go)
@@ -454,6 +456,17 @@ public class FeedCardPage : UIPageControl
                 return false;
             }
             if (GameApp.Instance.SelfData.CheckIDInCardGroup(card.ID))
+            {
+                return false;
+            }
+            // The picker's tab and list, as FeedCardManager.ShowMSCardPage (NumberTab) and
+            // CardSelector.GeneralInitialize build them.
+            bool equipmentTab = _incressCard.Info.Type == CardType.Equipment || (_incressCard.Info.Type != CardType.General && CardSelector.LastBagPageID == 0);
+            if (card.Info.Type == CardType.General || (card.Info.Usage == UsageType.RankUp) != equipmentTab)
+            {
+                return false;
+            }
+            if (!equipmentTab && feedCardType != CardSelector.FeedCardType.Normal && card.Info.Usage != (feedCardType == CardSelector.FeedCardType.LevelUp ? UsageType.LevelUp : UsageType.SkillUp))
             {
                 return false;
             }

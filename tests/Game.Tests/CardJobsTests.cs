@@ -95,7 +95,7 @@ public class CardJobsTests : CardSteps
 {
 	// heroes 20xx01 (rank 1) and 20xx02, their souls 2901xx, materials 296001-296003, EXP potion 810110, soul crystal 810000
 	const int Blade = 200101, Spear = 200201, Archer = 200301, Axe = 200401, Monk = 200501, Sword = 300101, Ranker = 201101, RankerRank2 = 201102, RankerRank3 = 201103, Seventh = 200701, Ninth = 200901, NinthSoul = 290109, Eighth = 200801, EighthSoul = 290108, Sixth = 200601, SixthRank2 = 200602, ArcherSoul = 290103;
-	const int Ore = 296001, Jade = 296002, Scroll = 296003, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
+	const int Ore = 296001, Jade = 296002, Scroll = 296003, EnchantStone = 300901, Potion = 810110, Crystal = 810000, StaminaGem = 292001;
 	public CardJobsTests(CardWorld fixture) : base(fixture)
 	{
 	}
@@ -157,7 +157,10 @@ public class CardJobsTests : CardSteps
 		string target = Give(Seventh);
 		Give(Potion);
 		GiveSilver(1000);
-		// a sword the hero wears (put on as the equipment backpack does): the auto pick leaves it
+		// a bigger potion the auto pick takes; an enchant stone (no exp) and a sword the hero wears (put on as the
+		// equipment backpack does), which the picker does not offer and the auto pick leaves
+		Give(Potion + 1);
+		string stone = Give(EnchantStone);
 		string sword = Give(Sword);
 		bool worn = false;
 		GameApp.Instance.MsgHandler.Listener.OnEquipCard = msg => worn = true;
@@ -185,12 +188,13 @@ public class CardJobsTests : CardSteps
 		FeedCardPage page = null;
 		Assert.True(World.RunUntil(() => GameObject.Find("CardSelector(Clone)") == null && (page = UnityEngine.Object.FindObjectOfType<FeedCardPage>()) != null), "the feeding page did not come back");
 		Assert.Contains(page.FeedCards, c => c != null && c.InfoID == Potion);
-		// the auto button fills the other places with cards neither in a team, nor locked, nor worn
+		// the auto button fills the other places with what the picker offers: the items that give exp, neither in a team,
+		// nor locked, nor worn
 		World.RunUntil(() => !Self.IsClickBtn, 2f);
 		World.Click("AutoFeedBtn");
 		List<Card> eaten = page.FeedCards.Where(c => c != null).ToList();
-		Assert.NotEmpty(eaten);
-		Assert.DoesNotContain(eaten, c => c.ID == sword);
+		Assert.Contains(eaten, c => c.InfoID == Potion + 1);
+		Assert.All(eaten, c => Assert.Equal(UsageType.LevelUp, c.Info.Usage));
 		Card before = Self.CardAlbum[target].Clone();
 		int exp = Card.CalculateFeedExp(before, eaten), fee = Card.CalculateFeedFee(before, eaten);
 		long silver = Self.SilverCoin;
@@ -201,6 +205,7 @@ public class CardJobsTests : CardSteps
 		Card after = Self.CardAlbum[target];
 		Assert.True(after.Level > before.Level || after.Exp == before.Exp + exp, "the card gained no exp");
 		Assert.Equal(target, Self.CardAlbum[sword].OwnerID);
+		Assert.True(Self.CardAlbum.ContainsKey(stone), "the enchant stone was eaten");
 		// the animation, then the reckoning; its back button returns to the feeding page
 		Assert.True(World.RunUntil(() => GameObject.Find("FeedCaculateBackBtn") != null, 20f), "no reckoning shown");
 		World.Click("FeedCaculateBackBtn");
