@@ -438,8 +438,10 @@ public class FeedCardPage : UIPageControl
     }
 
     /// <summary>
-    /// Fills the empty slots with the bag's cheapest fodder: not the target, not in a group, not
-    /// valuable, of a type the target can eat; lowest rank and level first.
+    /// Fills the empty slots with the bag's cheapest fodder, the cards the hand picker (AddFeedBtn)
+    /// offers un-greyed: of its tab's list (a hero's target: the items of the feedCardType's usage,
+    /// the EXP potions; an equipment target: usage RankUp), not the target, not in a group, not
+    /// valuable, not worn, of a type the target can eat; lowest rank and level first.
     /// </summary>
     private void OnAutoFeedCardClick(GameObject go)
     {
@@ -449,11 +451,22 @@ public class FeedCardPage : UIPageControl
         }
         List<Card> candidates = MainUIGeneral.GetCardAlbumList().FindAll((Card card) =>
         {
-            if (card == null || card.ID == _incressCard.ID || _feedCards.Contains(card) || card.Valuable)
+            if (card == null || card.ID == _incressCard.ID || _feedCards.Contains(card) || card.Valuable || (card.OwnerID != string.Empty && card.OwnerID != "0"))
             {
                 return false;
             }
             if (GameApp.Instance.SelfData.CheckIDInCardGroup(card.ID))
+            {
+                return false;
+            }
+            // The picker's tab and list, as FeedCardManager.ShowMSCardPage (NumberTab) and
+            // CardSelector.GeneralInitialize build them.
+            bool equipmentTab = _incressCard.Info.Type == CardType.Equipment || (_incressCard.Info.Type != CardType.General && CardSelector.LastBagPageID == 0);
+            if (card.Info.Type == CardType.General || (card.Info.Usage == UsageType.RankUp) != equipmentTab)
+            {
+                return false;
+            }
+            if (!equipmentTab && feedCardType != CardSelector.FeedCardType.Normal && card.Info.Usage != (feedCardType == CardSelector.FeedCardType.LevelUp ? UsageType.LevelUp : UsageType.SkillUp))
             {
                 return false;
             }
