@@ -22,6 +22,11 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 			Game.Server.PaidOffers = true;
 			// a gift pack is on offer (none by default): hero 200101, 100 gold, 50000 silver, twice, for 90
 			Game.Server.GiftPackEvents.Add(GameServer.GiftPackEvent.Chosen());
+			// the README's other settings of jobs 44, 45 and 51, whose buttons share the top row: the first-purchase offer
+			// (while below 1000 topped-up gold, as the top-up test's 350 stays), a roulette, a promo code
+			Game.Server.FirstBuyGoldCount = 1000;
+			Game.Server.Roulette = new GameServer.RouletteEvent();
+			Game.Server.PromoCodes["GIFT"] = 100;
 			Game.LoginNewPlayer("Topper");
 		}
 		public void Dispose() { Game.Dispose(); }
@@ -34,27 +39,26 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 
 	void Home() { ShopJobsTests.Home(w); }
 
-	// the home screen's top row shows a few buttons at a time: dragged along, it brings the one asked for into view
-	// (the row is laid out, its scrolling set up, a frame after the home screen shows; a row built anew is dragged anew)
+	// the home screen's top row (laid out, its scrolling set up, a frame after the home screen shows) holds every
+	// button on and within its clip, the one asked for among them
 	void ClickTopRow(string name)
 	{
 		Home();
-		ScrollPanel moved = null;
+		ScrollPanel row = null;
 		GameObject button = null;
 		Assert.True(w.RunUntil(() =>
 		{
 			GameObject grid = GameObject.Find("TopBtnGrid(Clone)");
-			ScrollPanel row = grid == null ? null : grid.GetComponent<ScrollPanel>();
-			int place = row == null ? -1 : row.ScrollObjChild.FindIndex(o => o != null && o.name == name);
-			if (place < 0 || row.Panel.onClipMove == null)
-				return false;
-			if (row != moved)
-			{
-				row.ScrollView.MoveRelative(new Vector3(-place * row.ObjGride.cellWidth, 0, 0));
-				moved = row;
-			}
-			return (button = GameObject.Find(name)) != null && !GameApp.Instance.SelfData.IsClickBtn;
+			row = grid == null ? null : grid.GetComponent<ScrollPanel>();
+			button = row == null ? null : row.ScrollObjChild.Find(o => o != null && o.name == name);
+			return button != null && row.Panel.onClipMove != null && !row.ObjGride.enabled && !GameApp.Instance.SelfData.IsClickBtn;
 		}), "no " + name + " in the top row");
+		Vector4 clip = row.Panel.finalClipRegion;
+		foreach (Transform b in row.ObjGride.transform)
+		{
+			Assert.True(b.gameObject.activeSelf, b.name + " is off");
+			Assert.InRange(b.localPosition.x, clip.x - clip.z / 2, clip.x + clip.z / 2);
+		}
 		button.SendMessage("OnClick");
 	}
 
@@ -183,12 +187,18 @@ public class ShopMoreJobsTests : IClassFixture<ShopMoreJobsTests.World>
 	// ---- job 44: the event gift packs (GameServer.GiftPackEvent.Chosen: pack 9101, package 91, 2 to buy, app store
 	// product giftpack_1 for 90) ----
 
-	// The top row's gift packs button lists the pack on offer with its rewards, the packs left and its price from the
-	// app store's product; buying it orders it (activity/buy_giftevent_iap) and the billing stand-in takes no
-	// payment: refused, nothing granted; the back button goes home.
+	// With the README's settings of jobs 44, 45 and 51 all on, the top row's first-purchase button shows its offer and
+	// its gift packs button lists the pack on offer with its rewards, the packs left and its price from the app store's
+	// product; buying it orders it (activity/buy_giftevent_iap) and the billing stand-in takes no payment: refused,
+	// nothing granted; the back button goes home.
 	[Fact]
 	public void GiftPacksListThePackAndABuyStaysUnpaid()
 	{
+		ClickTopRow("003");
+		Assert.True(w.RunUntil(() => GameObject.Find("FirstBuyCloseBtn") != null), "the first-purchase offer did not show");
+		w.Click("FirstBuyCloseBtn");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage && GameObject.Find("FirstBuyGold(Clone)") == null), "the offer did not close home");
+
 		ClickTopRow("011");
 		Assert.True(w.RunUntil(() => w.TopPage is EventGiftListPage && GameObject.Find("9101") != null), "the gift packs did not show");
 		EventGiftListItem pack = UnityEngine.Object.FindObjectOfType<EventGiftListItem>();
