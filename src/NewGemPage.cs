@@ -537,7 +537,7 @@ public class NewGemPage : UIPageManager.UIPage
         {
             NewGemPageContent.ResonanceLight.SetActive(false);
             NewGemPageContent.FirstResonanceButton.enabled = false;
-            NewGemPageContent.ResonanceTip.transform.FindChild("Info1").GetComponent<UILabel>().text = CommonData.Instance.TranslatedString(5063507);
+            NewGemPageContent.ResonanceTip.transform.FindChild("Info1").GetComponent<UILabel>().text = CommonData.Instance.TranslatedString(5063508);
             
         }
     }

@@ -587,7 +587,7 @@ public class UISurpassCardPage : UIPageManager.UIPage
         }
         else if (HaveFragment < NeedFragment)
         {
-            SetupBtn(_surpassContent.button, 5020025, "Start");
+            SetupBtn(_surpassContent.button, 5020035, "Start");
             _surpassContent.money.color = Color.white;
 
             _surpassContent.button.GetComponentInChildren<UILabel>().effectColor = Color.red;
