@@ -76,6 +76,8 @@ public sealed class GameWorld : IDisposable
 		// and a new player's tutorial go to their battle without the MainPage, which then loads as a PvP battle and stalls
 		PvpBattleEntryTests.ForgetBattle();
 		TELRIRELMainController.pvp = TELRIRELMainController.multiplayer = false;
+		// the expedition's health display (a dead card takes no tap in the pickers), left on by a world ended in an expedition
+		CardButton.ShowBlood = false;
 		// the game's settings are read once a process: a second world points the game at its own server
 		if (Game.GameApp.Instance.Initialized)
 		{
