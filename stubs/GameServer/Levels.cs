@@ -21,6 +21,8 @@ namespace GameServer
 		// each drop is { card info id, level, round id }
 		public int InLevel;
 		public List<int[]>[] InLevelDrops;
+		// revives bought in the level entered
+		public int InLevelRevives;
 		// level group -> challenges bought today
 		public Dictionary<int, int> ChallengesBought = new Dictionary<int, int>();
 		// star rewards (Table/Starsreward ids) taken
@@ -71,6 +73,7 @@ namespace GameServer
 			player.InLevel = levelId;
 			LegendEntered(player, levelId);
 			player.InLevelDrops = RollLevelDrops(levelId);
+			player.InLevelRevives = 0;
 			JsonObject instance = LevelInstanceJson(levelId, player.InLevelDrops);
 			instance["pvpType"] = Long(data, "pvpType");
 			JsonObject reply = new JsonObject
@@ -88,6 +91,21 @@ namespace GameServer
 				reply["helper"] = contact;
 			}
 			return reply;
+		}
+
+		// a revive in the level entered (store/purchaseProduct, ProductType Revive): the n-th costs GameSetting ReviveFee's
+		// MoreNum row at column n (at most 10), as the client's revive box shows it
+		JsonNode Revive(Player player, int type)
+		{
+			string[] prices = player.InLevel == 0 ? null : HomeRow("MoreNum", SettingList("ReviveFee", 1));
+			int price = prices == null ? 0 : Cell(prices, Math.Min(Math.Min(player.InLevelRevives + 1, 10), prices.Length - 1));
+			if (prices == null)
+				return new JsonObject { ["result"] = ProductError, ["type"] = type, ["price"] = 0, ["msg"] = "no level entered" };
+			if (player.Gold < price)
+				return new JsonObject { ["result"] = ProductNotEnough, ["type"] = type, ["price"] = 0, ["msg"] = "not enough gold" };
+			player.Gold -= price;
+			player.InLevelRevives++;
+			return new JsonObject { ["result"] = ProductOk, ["type"] = type, ["price"] = price, ["msg"] = "" };
 		}
 
 		[Route("level/leaveLevel")]

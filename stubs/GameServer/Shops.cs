@@ -423,8 +423,8 @@ namespace GameServer
 
 		// ---- refreshing the peddler and VIP shop (store/purchaseProduct) ----
 
-		// ProductType: ResetShop 6 (peddler), ResetShop_Vip 7 (VIP shop); the other products are not sold here
-		const int ResetShopProduct = 6, ResetVipShopProduct = 7;
+		// ProductType: Revive 4 (a lost fight's revive, Levels.cs), ResetShop 6 (peddler), ResetShop_Vip 7 (VIP shop); the other products are not sold here
+		const int ReviveProduct = 4, ResetShopProduct = 6, ResetVipShopProduct = 7;
 		// PurchaseProductResult
 		const int ProductOk = 0, ProductNotEnough = 1, ProductError = -1;
 		// a free refresh comes every this long (chosen)
@@ -436,6 +436,8 @@ namespace GameServer
 		JsonNode PurchaseProduct(JsonObject data, Player player, Session session)
 		{
 			int type = (int)Long(data, "type");
+			if (type == ReviveProduct)
+				return Revive(player, type);
 			if (type != ResetShopProduct && type != ResetVipShopProduct)
 				return new JsonObject { ["result"] = ProductError, ["type"] = type, ["price"] = 0, ["msg"] = "not sold" };
 			int shop = type == ResetShopProduct ? FreedomShopKind : VipShopKind;

@@ -258,11 +258,20 @@ public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage", 20f), "the battle scene did not load");
 		lock (World.Server.Received)
 			Assert.Equal((EventGroup * 100 + 1).ToString(), World.Server.Received.Last(r => r.Key == "level/enterLevel").Value["levelID"].ToString());
-		Assert.True(World.RunUntil(() => TELRIRELMainController.Instance != null, 20f));
-		World.RunFor(1f);
-		TELRIRELMainController.Instance.SetGiveUpState(true);
-		TELRIRELMainController.Instance.QuitFighting(false);
-		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is RaidsPage, 20f), "not back on the stage page");
+		// not attacking, the five monsters beat the three heroes in turn: the lost fight's page (FightingContinue), whose
+		// map button, once its check is answered, reports the loss (level/leaveLevel) and goes back to the event's stages
+		Assert.True(World.RunUntil(() => TELRIRELFightingState.Instance != null && TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing, 20f), "the fight did not start");
+		World.Type("ts 4");
+		Assert.True(World.RunUntil(() => GameObject.Find("FightingContinue(Clone)") != null, 120f), "the lost fight's page did not show");
+		World.Type("ts 1");
+		Assert.Equal(TELRIRELFightingState.Flow.Lose, TELRIRELFightingState.Instance.flow);
+		int left = Count("level/leaveLevel");
+		World.Click("back_Map");
+		World.Click("HUD_RecheckQuitGame/OKBtn");
+		Assert.True(World.RunUntil(() => Count("level/leaveLevel") > left, 20f), "the loss was not reported");
+		lock (World.Server.Received)
+			Assert.Equal("false", World.Server.Received.Last(r => r.Key == "level/leaveLevel").Value["completed"].ToJsonString());
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is LevelInfoPage, 20f), "not back on the event's stages");
 		World.RunFor(1f);
 	}
 }
