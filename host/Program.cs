@@ -191,6 +191,11 @@ namespace Host
 			hud.transform.parent = new GameObject("UI Root (2D)").AddComponent<UIRoot>().transform;
 			BuildBattleHud(hud.transform);
 			BuildBattleLoadingPage(hud.transform);
+			// the battle's page root (UIMain): the pages a battle opens, e.g. the gold store of a lost fight's revive
+			// (HUDAskBuyGems.OnBuy), and its connecting and error boxes
+			GameObject pages = new GameObject("UIMain");
+			pages.transform.parent = hud.transform;
+			pages.AddComponent<UIMain>().rootPanel = pages.AddComponent<UIPanel>();
 			// the characters look the controller up by this name (CharAnimation, PvpNetworkView, RealTimeSelectRolePage)
 			GameObject controller = new GameObject("MainController");
 			controller.tag = "main_control";
