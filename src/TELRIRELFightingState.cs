@@ -641,8 +641,13 @@ public class TELRIRELFightingState : MonoBehaviour, IHUDControllerActor
 			return;
 		}
 
+		// The expedition's lead passes to the next hero standing (no one takes damage while the lead is dead).
 		if (_AliveCount(_Players()) > 0)
+		{
+			if (Pvp.IsExpedition)
+				m_pMainController.ChangeRankBattlePlayer(false);
 			return;
+		}
 
 		if (Pvp.IsCrossPvp)
 		{

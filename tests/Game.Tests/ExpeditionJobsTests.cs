@@ -13,7 +13,7 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 	// The team page fills the empty expedition team with the heroes, its auto button fills it again, and its start
 	// button saves it (the expedition group) and loads the battle against the floor's opponent (floor 1: a single hero
 	// of the team's copy); its end keeps the heroes' health and, won, clears the floor; the next floor's battle starts
-	// with the health kept.
+	// with the health kept, and so on to floor 3's end, where a fallen lead passes the lead to a hero still standing.
 	[Fact]
 	public void Fight_button_opens_the_team_page_whose_start_enters_the_battle()
 	{
@@ -46,22 +46,35 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 		Assert.Equal(1, me.PvpExpeditionCleared);
 		string lead = PlayerData.Instance.CardGroupList[Pvp.ExpeditionID][0];
 		Assert.All(PlayerData.Instance.CardGroupList[Pvp.ExpeditionID].Take(3), id => Assert.True(me.PvpExpeditionStates[id][1] > 0));
-		// the won floor's result leads back to the tower, whose next floor is fought with the health each hero kept
-		m_World.Click("MapIcon");
-		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && PvpRankBattle.ExpeditionStates().ContainsKey(lead)
-			&& GameObject.Find("StartBtn") != null && !PlayerData.Instance.IsClickBtn, 60f), "not back on the tower with the heroes' health");
-		Assert.Equal(me.PvpExpeditionStates[lead][1], PvpRankBattle.ExpeditionStates()[lead].State);
-		m_World.Click("StartBtn");
-		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionContingentPage && GameObject.Find("AutoBtn") != null), "the team page did not show");
-		m_World.Click("AutoBtn");
-		m_World.Click("StartBtn");
-		TELRIRELMainController battle = null;
-		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage" && (battle = TELRIRELMainController.Instance) != null
-			&& battle.MainPCAttr != null && battle.SndPCAttr != null && battle.TrdPCAttr != null, 30f), "the second floor's battle did not load");
-		CharacterAttribute[] fighters = { battle.MainPCAttr, battle.SndPCAttr, battle.TrdPCAttr };
-		string[] team = PlayerData.Instance.CardGroupList[Pvp.ExpeditionID].Take(3).ToArray();
-		Assert.Equal(team.Select(id => me.PvpExpeditionStates[id][1]), fighters.Select(h => h.HP));
-		Assert.Contains(fighters, h => h.HP < h.MaxHP);
+		// the won floor's result leads back to the tower, whose next floor is fought with the health each hero kept, to its
+		// end; on floor 3 (the whole team's copy) the lead falls while a hero still stands, who takes the lead
+		bool passed = false;
+		for (int floor = 2; floor <= 3; floor++)
+		{
+			m_World.Click("MapIcon");
+			Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && PvpRankBattle.ExpeditionStates().ContainsKey(lead)
+				&& GameObject.Find("StartBtn") != null && !PlayerData.Instance.IsClickBtn, 60f), "not back on the tower with the heroes' health");
+			Assert.Equal(me.PvpExpeditionStates[lead][1], PvpRankBattle.ExpeditionStates()[lead].State);
+			m_World.Click("StartBtn");
+			Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionContingentPage && GameObject.Find("AutoBtn") != null), "the team page did not show");
+			m_World.Click("AutoBtn");
+			m_World.Click("StartBtn");
+			TELRIRELMainController battle = null;
+			Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "FightingPage" && (battle = TELRIRELMainController.Instance) != null
+				&& battle.MainPCAttr != null && battle.SndPCAttr != null && battle.TrdPCAttr != null, 30f), "the next floor's battle did not load");
+			CharacterAttribute[] fighters = { battle.MainPCAttr, battle.SndPCAttr, battle.TrdPCAttr };
+			string[] team = PlayerData.Instance.CardGroupList[Pvp.ExpeditionID].Take(3).ToArray();
+			Assert.Equal(team.Select(id => me.PvpExpeditionStates[id][1]), fighters.Select(h => h.HP));
+			Assert.Contains(fighters, h => h.HP < h.MaxHP);
+			GameObject first = battle.MainPC;
+			passed = false;
+			Assert.True(m_World.RunUntil(() =>
+			{
+				passed |= battle.MainPC != first;
+				return m_World.Requests.Count(r => r == "pvp/set_expedition_battle_state") == floor;
+			}, 240f), "the floor's end was not sent");
+		}
+		Assert.True(passed, "the fallen lead did not pass to a hero still standing");
 	}
 
 	// A cleared floor's buy button offers its bonus (DPVPBuyBounusMessageBox), whose buy button buys it
