@@ -98,9 +98,9 @@ namespace GameServer
 		JsonNode Revive(Player player, int type)
 		{
 			string[] prices = player.InLevel == 0 ? null : HomeRow("MoreNum", SettingList("ReviveFee", 1));
-			int price = prices == null ? 0 : Cell(prices, Math.Min(Math.Min(player.InLevelRevives + 1, 10), prices.Length - 1));
 			if (prices == null)
 				return new JsonObject { ["result"] = ProductError, ["type"] = type, ["price"] = 0, ["msg"] = "no level entered" };
+			int price = Cell(prices, Math.Min(Math.Min(player.InLevelRevives + 1, 10), prices.Length - 1));
 			if (player.Gold < price)
 				return new JsonObject { ["result"] = ProductNotEnough, ["type"] = type, ["price"] = 0, ["msg"] = "not enough gold" };
 			player.Gold -= price;
