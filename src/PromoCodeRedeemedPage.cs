@@ -230,7 +230,7 @@ public class PromoCodeRedeemedPage : UIPageManager.UIPage {
 			break;
 		}
 		}	
-		UIMessageBox.Show(PagePanel,5000031, iTextID, 5005003, null);	
+		UIMessageBox.Show(PagePanel,5000031, iTextID, 5005008, null);	
 	}
 	
 	private void FakeHiding () {

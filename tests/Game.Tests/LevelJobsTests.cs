@@ -385,8 +385,8 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 			GameServer.GuildRaid raid = World.Server.RaidOf(g.Id);
 			raid.Open[RaidGroup] = 1;
 			raid.Levels[RaidGroup * 100 + 1] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + 1, GroupId = RaidGroup };
-			// GameSetting GuildStagePlayturns: three a day, all fought
-			player.GuildChallenges[RaidGroup] = 3;
+			// GameSetting GuildStagePlayturns: two a day, all fought
+			player.GuildChallenges[RaidGroup] = 2;
 		});
 		World.Click("ChallengeBtn");
 		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length == 2), "the raid map did not show");
