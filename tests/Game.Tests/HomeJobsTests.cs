@@ -71,6 +71,22 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		}
 	}
 
+	// job 10: a day passed (DayPassPage.debug, as at midnight) has a home page push the day-pass page; its OK
+	// refetches the account data, one request after another, and the closing box returns home
+	[Fact]
+	public void DayPassRefetchesAndReturnsHome()
+	{
+		DayPassPage.debug = true;
+		w.Click("OnFightingPage");
+		Assert.True(w.RunUntil(() => w.TopPage is DayPassPage), "no day-pass page");
+		int before = Count("player/getOpenVersion");
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => Count("player/getOpenVersion") > before && GameObject.Find("MsgOkButton") != null), "the requests did not run through");
+		DayPassPage.debug = false;
+		w.Click("MsgOkButton");
+		Assert.True(w.RunUntil(() => w.TopPage is MainPage), "not back home");
+	}
+
 	// job 16: stamina for gold from the top bar: the price of the day's first buy is taken, the stamina added
 	[Fact]
 	public void BuyStaminaWithGold()
