@@ -510,6 +510,7 @@ public class ExpeditionContingentPage : UIPageManager.UIPage
 
         CourseManager.Instance.NextStepForSendMessage();
 
+        global::CardButton.ShowBlood = false;
         manager.PopPagesTo(0);
         manager.PushPage("MainPage");
     }
@@ -1396,6 +1397,7 @@ public class ExpeditionContingentPage : UIPageManager.UIPage
             // page open with its changes.
             GameApp.Instance.SelfData.IsCardGroupListDirty = false;
 
+            global::CardButton.ShowBlood = false;
             manager.PopPage();
             isPopPage = false;
         }

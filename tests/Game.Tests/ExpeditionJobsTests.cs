@@ -24,6 +24,17 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 		int heroes = MainUIGeneral.GetCardAlbumList().Count(c => c.Info.Type == CardType.General);
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionContingentPage
 			&& Object.FindObjectsOfType<ExpeditionGroupCardButton>().Length == heroes), "the team page did not show the heroes");
+		// left by its back, the team page leaves the expedition's mode: at home the feeding page's hand picker takes a
+		// potion (its fee shown); then the team page opened again
+		m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		m_World.Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && !PlayerData.Instance.IsClickBtn), "the team page's back did not lead to the tower");
+		PickAPotionOnTheFeedingPage();
+		PvpBattleEntryTests.PressMode(m_World, 1);
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionPage && GameObject.Find("StartBtn") != null && !PlayerData.Instance.IsClickBtn), "the expedition did not show again");
+		m_World.Click("StartBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is ExpeditionContingentPage
+			&& Object.FindObjectsOfType<ExpeditionGroupCardButton>().Length == heroes), "the team page did not show the heroes again");
 		m_World.Click("AutoBtn");
 		Assert.True(m_World.RunUntil(() => PlayerData.Instance.CardGroupList[Pvp.ExpeditionID][0] != string.Empty), "the team was not filled");
 		m_World.Click("StartBtn");
@@ -75,6 +86,47 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 			}, 240f), "the floor's end was not sent");
 		}
 		Assert.True(passed, "the fallen lead did not pass to a hero still standing");
+	}
+
+	// from the tower home (its back, then the hub's): a potion given by the server, the team's lead's details, its feeding
+	// page, whose hand picker takes the potion (its fee shown) into a place; then home again
+	void PickAPotionOnTheFeedingPage()
+	{
+		const int Potion = 810110;
+		m_World.Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is FightingPage && !PlayerData.Instance.IsClickBtn), "the tower's back did not lead to the hub");
+		m_World.Click("LeftBtn");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage && !PlayerData.Instance.IsClickBtn), "the hub's back did not lead home");
+		// the home page takes its models back 0.1 s after it shows (MainPage.ShowModel)
+		m_World.RunFor(1f);
+		m_World.Server.GiveCard(long.Parse(PlayerData.Instance.AccountID), Potion);
+		bool loaded = false;
+		GameApp.Instance.MsgHandler.GetCardAlbum(msg => loaded = true);
+		Assert.True(m_World.RunUntil(() => loaded && !PlayerData.Instance.IsClickBtn), "the album did not arrive");
+		m_World.Click("OnContingentPage");
+		ContingentPage team = null;
+		Assert.True(m_World.RunUntil(() => (team = m_World.TopPage as ContingentPage) != null && team.modelload != null
+			&& team.modelload.NameList[0] != null && team.modelload.NameList[0].activeInHierarchy && !PlayerData.Instance.IsClickBtn), "the team page did not show");
+		team.modelload.NameList[0].SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is UICardInfoPage && GameObject.Find("ExpButton") != null), "the details did not show");
+		m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		m_World.Click("ExpButton");
+		Assert.True(m_World.RunUntil(() => GameObject.Find("AddFeedBtn") != null && !PlayerData.Instance.IsClickBtn), "the feeding page did not show");
+		m_World.Click("AddFeedBtn");
+		CardButton potion = null;
+		Assert.True(m_World.RunUntil(() => GameObject.Find("CardSelector(Clone)") != null && (potion = GameObject.Find("CardSelector(Clone)").GetComponentsInChildren<CardButton>()
+			.FirstOrDefault(b => b.ButtonCard != null && b.ButtonCard.InfoID == Potion)) != null && !PlayerData.Instance.IsClickBtn), "the picker did not list the potion");
+		potion.SendMessage("OnClick");
+		Assert.True(potion.stater.activeSelf, "the potion was not taken");
+		Assert.NotEqual("Fee: 0", GameObject.Find("Ani_Bottom/LeftSmallLabel").GetComponent<UILabel>().text);
+		m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		m_World.Click("Button_OK");
+		FeedCardPage page = null;
+		Assert.True(m_World.RunUntil(() => GameObject.Find("CardSelector(Clone)") == null && (page = Object.FindObjectOfType<FeedCardPage>()) != null), "the feeding page did not come back");
+		Assert.Contains(page.FeedCards, c => c != null && c.InfoID == Potion);
+		m_World.PageManager.PopPagesTo(0);
+		m_World.PageManager.PushPage("MainPage");
+		Assert.True(m_World.RunUntil(() => m_World.TopPage is MainPage && !PlayerData.Instance.IsClickBtn, 5f), "not back home");
 	}
 
 	// A cleared floor's buy button offers its bonus (DPVPBuyBounusMessageBox), whose buy button buys it
