@@ -844,11 +844,11 @@ public class UISurpassCardPage : UIPageManager.UIPage
                 // At the star limit, 999 keeps HaveFragment < NeedFragment true. ChangeBtnLabel
                 // tests the limit first, so this value is only a fallback.
                 NeedFragment = 999;
-                _surpassContent.matLVValue.text = MainUIGeneral.FormatString(5000328) + string.Format("{0}/{1}", HaveFragment, "MAX");
+                _surpassContent.matLVValue.text = MainUIGeneral.FormatString(5020036) + string.Format("{0}/{1}", HaveFragment, "MAX");
             }
             else
             {
-                _surpassContent.matLVValue.text = MainUIGeneral.FormatString(5000328) + string.Format("{0}/{1}", HaveFragment, NeedFragment);
+                _surpassContent.matLVValue.text = MainUIGeneral.FormatString(5020036) + string.Format("{0}/{1}", HaveFragment, NeedFragment);
 
                 // With no fragments the bar is hidden rather than drawn at zero width.
                 if (HaveFragment == 0)
