@@ -75,7 +75,7 @@ public class BagList : MonoBehaviour
 
         }
 
-        SetupBtn(okBtn, 8000001, "ok");
+        SetupBtn(okBtn, 5040288, "ok");
         SetupBtn(backBtn, 5000023, "back");
         
         if (Bag.animation != null)

@@ -568,7 +568,7 @@ public class MasteriesPage : UIPageManager.UIPage {
 			}
 			if(Game.PlayerData.Instance.SilverCoin < masteriesTable.Data[nowMasteriesBallID+nextSkillLv].SilverCost){
 				UIMessageBox.Show(PagePanel,  CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5066643),
-				                  CommonData.Instance.TranslatedString(8000001), 
+				                  CommonData.Instance.TranslatedString(5000608), 
 				                    ()=> {
 									Main.Instance.topFrame.BuyMoneyMessage(()=>{
 											Main.Instance.topFrame.Refresh();

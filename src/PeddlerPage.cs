@@ -485,7 +485,7 @@ public class PeddlerPage : UIPageManager.UIPage
 		} else if (itemData.Money == 2) {
 			if (itemData.Price > GameApp.Instance.SelfData.SilverCoin) {
 				UIMessageBox.Show (PagePanel,
-					CommonData.Instance.TranslatedString (5000031), CommonData.Instance.TranslatedString (5066643), CommonData.Instance.TranslatedString (8000001), delegate {
+					CommonData.Instance.TranslatedString (5000031), CommonData.Instance.TranslatedString (5066643), CommonData.Instance.TranslatedString (5000608), delegate {
 						Main.Instance.topFrame.BuyMoneyMessage(null);
 					}, CommonData.Instance.TranslatedString (5000661), delegate{
 				});

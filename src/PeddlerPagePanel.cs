@@ -175,7 +175,7 @@ public class PeddlerPagePanel:MonoBehaviour
             UIMessageBox.Show(
             PagePanel,
             CommonData.Instance.TranslatedString(5000031),
-            CommonData.Instance.TranslatedString(8000001) + "[FF0000]" + CardName.text + "[-]" + "\n\n" + CommonData.Instance.TranslatedString(8000002) + CardPrice.text,
+            CommonData.Instance.TranslatedString(8000006) + "[FF0000]" + CardName.text + "[-]" + "\n\n" + CommonData.Instance.TranslatedString(5000212) + CardPrice.text,
             CommonData.Instance.TranslatedString(5000660),
             delegate
             {

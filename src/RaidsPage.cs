@@ -963,7 +963,7 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
         {
             SetupBtn(Button_10, 5000343, "button_1");
         }
-        SetupBtn(Button_BuyTime, 8000001, "button_buytime");
+        SetupBtn(Button_BuyTime, 8000005, "button_buytime");
         // Each element flag fills the next slot only when it is set, but attributeID grows either
         // way. So each element keeps its fixed slot: fire 0, water 1, wind 2, lightning 3.
         if (Main.Instance.CurrentLevel.Info.m_Fire == 1)
