@@ -57,7 +57,7 @@ public class DemolitionCheck : MonoBehaviour {
         else
             soulWarning.gameObject.SetActive(false);
 
-        explainTop.text = CommonData.Instance.TranslatedString(5020024);
+        explainTop.text = CommonData.Instance.TranslatedString(5020039);
         explainDown.text = CommonData.Instance.TranslatedString(5020025);
         money.text = string.Format("{0} : {1}", CommonData.Instance.TranslatedString(5000176), UseMoney);
 

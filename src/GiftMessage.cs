@@ -66,7 +66,7 @@ public class GiftMessage : MonoBehaviour {
     {
         SFX_Win.SetActive(false);
         TweenScale.Begin(gameObject, 0.2f, Vector3.one);
-        title.text = CommonData.Instance.TranslatedString(5040123);
+        title.text = CommonData.Instance.TranslatedString(506019);
         BtnLabel.text = CommonData.Instance.TranslatedString(5000014);
 
         SetupBtn(BtnOk, "DailyMessage");

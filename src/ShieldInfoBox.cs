@@ -660,7 +660,7 @@ public class ShieldInfoBox : MonoBehaviour
                 UIMessageBox.Show(Main.Instance.topFrame.PagePanel,
                 MainUIGeneral.FormatString(CommonData.Instance.TranslatedString(5000031)),
                 MainUIGeneral.FormatString(CommonData.Instance.TranslatedString(5063621)),
-                MainUIGeneral.FormatString(CommonData.Instance.TranslatedString(5040122)),
+                MainUIGeneral.FormatString(CommonData.Instance.TranslatedString(5000608)),
                 () =>
                 {
                     Main.Instance.topFrame.BuyMoneyMessage(null);
@@ -734,7 +734,7 @@ public class ShieldInfoBox : MonoBehaviour
                 UIMessageBox.Show(Main.Instance.topFrame.PagePanel,
                 MainUIGeneral.FormatString(CommonData.Instance.TranslatedString(5000031)),
                 MainUIGeneral.FormatString(CommonData.Instance.TranslatedString(5063621)),
-                MainUIGeneral.FormatString(CommonData.Instance.TranslatedString(5040122)),
+                MainUIGeneral.FormatString(CommonData.Instance.TranslatedString(5000608)),
                 () =>
                 {
                     Main.Instance.topFrame.BuyMoneyMessage(null);
