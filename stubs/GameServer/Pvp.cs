@@ -1004,7 +1004,7 @@ namespace GameServer
 
 		// ---- cross-server PvP: the players of every server who saved a team meet; 2 fights a day, more for gold ----
 
-		const int PvpCrossDaily = 2, PvpCrossBuyCost = 10, PvpCrossWinScore = 20, PvpCrossLoseScore = 5;
+		const int PvpCrossDaily = 2, PvpCrossWinScore = 20, PvpCrossLoseScore = 5;
 
 		static string[] PvpIds(JsonObject data, string key)
 		{
@@ -1128,9 +1128,10 @@ namespace GameServer
 		[Route("crossserver/pvp_buy_count")]
 		JsonNode PvpCrossBuyCount(JsonObject data, Player player, Session session)
 		{
-			if (player.Gold < PvpCrossBuyCost)
+			int cost = PvpSetting("ResetPvpCooldownCost", 0);
+			if (player.Gold < cost)
 				return new JsonObject { ["result"] = false, ["msg"] = "not enough gold" };
-			player.Gold -= PvpCrossBuyCost;
+			player.Gold -= cost;
 			player.CrossBought++;
 			return Ok(new JsonObject { ["buy_count"] = player.CrossBought });
 		}

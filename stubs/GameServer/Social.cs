@@ -78,9 +78,9 @@ namespace GameServer
 		const int ContactFriend = 1, ContactInviter = 2, ContactStranger = 3;
 		const int InviteOk = 0, InviteIsFriend = 1, InviterTooMany = 2, InviteeTooMany = 3, InviteFailed = -1;
 		const int ReplyOk = 0, ReplyInviterTooMany = 1, ReplyInviteeTooMany = 2, ReplyFailed = -1;
-		// friend slots of a new player (level table row 1) and friend gifts one may collect a day (VIP 0)
-		const int FriendLimit = 30, GiftLimit = 20;
-		const int GiftFriendship = 10, SuggestCount = 10;
+		// friend slots of a new player (level table row 1) and the VIP row's column of friend gifts one may collect a day (FriendGift)
+		const int FriendLimit = 30, GiftVipColumn = 28;
+		const int SuggestCount = 10;
 		// guild: members at most, jobs (GuildJob), the wait after leaving, the creation price when GameSetting has none
 		const int GuildSize = 30, JobMaster = 1, JobVice = 2, JobMember = 3, GuildLeaveWait = 24 * 3600, GuildPrice = 200;
 		// a mail with no sending player comes from the system: the client's Table/SystemMail row 7001 (minus the sender id),
@@ -323,7 +323,7 @@ namespace GameServer
 			return Ok();
 		}
 
-		// one friend's gift (Type 0) or all of them (Type 1): each gives friendship, up to the day's limit
+		// one friend's gift (Type 0) or all of them (Type 1): each gives GameSetting FriendgiftCount's friendship, up to the VIP row's day limit
 		[Route("contact/recvGift")]
 		JsonNode RecvGift(JsonObject data, Player player, Session session)
 		{
@@ -336,16 +336,18 @@ namespace GameServer
 			List<long> from = all ? player.GiftWaiting.Where(player.Friends.Contains).ToList() : new List<long> { Long(data, "ContactId") };
 			if (!all && !player.GiftWaiting.Contains(from[0]))
 				return Error(0, "no gift");
-			if (!all && player.GiftsReceived >= GiftLimit)
+			string[] vip = VipRow(player);
+			int giftLimit = vip == null ? 0 : Cell(vip, GiftVipColumn);
+			if (!all && player.GiftsReceived >= giftLimit)
 				return Error(0, "limit");
 			JsonArray received = new JsonArray(), sent = new JsonArray();
 			foreach (long id in from)
 			{
-				if (player.GiftsReceived >= GiftLimit)
+				if (player.GiftsReceived >= giftLimit)
 					break;
 				player.GiftWaiting.Remove(id);
 				player.GiftsReceived++;
-				player.Friendship += GiftFriendship;
+				player.Friendship += Setting("FriendgiftCount");
 				received.Add(id);
 			}
 			JsonObject detail = PlayerJson(player);
