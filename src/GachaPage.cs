@@ -621,7 +621,7 @@ public class GachaPage : UIPageManager.UIPage, GachaProcessPage.GachaCaller
 
         // The left button goes back through OnBackPage and the right button goes to the main page.
         sp = UIGeneralTopTitle.ShowTop(contents,
-                      CommonData.Instance.TranslatedString(5000006),
+                      CommonData.Instance.TranslatedString(5000708),
                       OnBackPage,
                       GotoMainPage,
                       null, null,

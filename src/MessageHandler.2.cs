@@ -103,8 +103,8 @@ public partial class MessageHandler
                         // amount is 0, and then no box is shown.
                         message.AppendFormat(point > 0 ? "{0}\n" : string.Empty, string.Format(MainUIGeneral.FormatString(5000257), point));
                         message.AppendFormat(roundBonus > 0 ? "{0}\n" : string.Empty, string.Format(MainUIGeneral.FormatString(5000269), roundBonus));
-                        message.AppendFormat(silver > 0 ? "{0}\n" : string.Empty, string.Format(MainUIGeneral.FormatString(5000259), silver));
-                        message.AppendFormat(_gold > 0 ? "{0}\n" : string.Empty, string.Format(MainUIGeneral.FormatString(5000260), _gold));
+                        message.AppendFormat(silver > 0 ? "{0}\n" : string.Empty, string.Format(MainUIGeneral.FormatString(5000059), silver));
+                        message.AppendFormat(_gold > 0 ? "{0}\n" : string.Empty, string.Format(MainUIGeneral.FormatString(5000060), _gold));
 
                         // Silver and gold are credited for every battle type, but the summary box
                         // is queued only for tournament rewards.

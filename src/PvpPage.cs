@@ -179,7 +179,7 @@ public class PvpPage : UIPageManager.UIPage, PvpMessagePage.Caller, PvpSelectPag
 
 	void SetupBtnWidget()
 	{
-		SetupBtn(editGroupBtn.gameObject, MainUIGeneral.FormatString(5000243), "TeamCompiled");
+		SetupBtn(editGroupBtn.gameObject, MainUIGeneral.FormatString(5000161), "TeamCompiled");
 		SetupBtn(resetBtn.gameObject, MainUIGeneral.FormatString(5000244), "StormRankings");
 		SetupBtn(editGroupBtn1.gameObject, MainUIGeneral.FormatString(5000245), "RandomChallenge");
 		SetupBtn(resetBtn1.gameObject, MainUIGeneral.FormatString(5000246), "RulesReward");

@@ -194,7 +194,7 @@ public class PvpResultPage : UIPageManager.UIPage
     private void showViewAnimation () {
         NGUITools.SetActive(this.ViewLabel.gameObject, true);
         NGUITools.SetActive(this.ViewValue.gameObject, true);
-        this.ViewLabel.text = string.Format("{0}{1}", CommonData.Instance.TranslatedString(5000255), Format(PvpArena.winCombo,false));
+        this.ViewLabel.text = string.Format("{0}{1}", CommonData.Instance.TranslatedString(5000266), Format(PvpArena.winCombo,false));
         this.ViewValue.text = Format(comboBounus,true);
 
         if (Skip && !OkBtn) {

@@ -107,7 +107,7 @@ public class SaleCardConfirm : UIPageControl {
 	/// </summary>
 	private void ShowStringContent(){
 		if(titleLabel != null && titleLabel.GetComponent<UILabel>() != null){
-			titleLabel.GetComponent<UILabel>().text = CommonData.Instance.TranslatedString(5000231);
+			titleLabel.GetComponent<UILabel>().text = CommonData.Instance.TranslatedString(5000145);
 		}
 		if(infoLabel != null && infoLabel.GetComponent<UILabel>() != null){
 			infoLabel.GetComponent<UILabel>().text = string.Empty;
