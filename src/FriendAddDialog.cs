@@ -50,7 +50,7 @@ public class FriendAddDialog : MonoBehaviour
 	/// Holds the text IDs for OK, Cancel, Title and Info, indexed by LabelKind; Total is the count
 	/// and has no slot of its own.
 	/// </summary>
-	private int[] labelsTextID = new int[4] { 5000014, 5000023, 5000924, 5000926 };
+	private int[] labelsTextID = new int[4] { 5000014, 5000023, 5000061, 5000926 };
 
 	private Vector3 friendDataPosition = new Vector3(0f, 17f, 0f);
 

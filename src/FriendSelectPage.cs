@@ -169,7 +169,7 @@ public class FriendSelectPage : UIPageManager.UIPage
             if (src.name == "Accept")
             {
                 FriendAddDialog dlg = FriendAddDialog.Show(this.contents, src.transform.parent.GetComponent<FriendSelectItem>().ContactInfo, new FriendAddDialog.BtnClicked(this.AcceptFriend));
-                dlg.SetLabelTextID(FriendAddDialog.LabelKind.Info, 5000926);
+                dlg.SetLabelTextID(FriendAddDialog.LabelKind.Info, 5000932);
             }
             else
             {

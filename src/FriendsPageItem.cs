@@ -186,7 +186,7 @@ public class FriendsPageItem : MonoBehaviour {
 	void OnBtnDelet()
 	{
 		UIMessageBox.Show (friendsPage.panel.GetComponent<UIPanel> (), CommonData.Instance.TranslatedString (5000031), 
-		                   MainUIGeneral.FormatString(5000913),
+		                   MainUIGeneral.FormatString(5000914),
 		                   CommonData.Instance.TranslatedString(5000014), Delet, CommonData.Instance.TranslatedString(5000023), null);
 	}
 

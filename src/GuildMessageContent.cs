@@ -192,7 +192,7 @@ public class GuildMessageContent : MonoBehaviour {
                 {
                     msgBox.GetComponent<UIMessageBox>().CancelFunction();
                 }
-                UIMessageBox.Show(parent.GetComponent<GuildMemberItem>().parent.GetComponent<GuildMainPage>().PagePanel, CommonData.Instance.TranslatedString(5000031), MainUIGeneral.FormatString(5000913), CommonData.Instance.TranslatedString(5000014), Delet, CommonData.Instance.TranslatedString(5000023));
+                UIMessageBox.Show(parent.GetComponent<GuildMemberItem>().parent.GetComponent<GuildMainPage>().PagePanel, CommonData.Instance.TranslatedString(5000031), MainUIGeneral.FormatString(5000914), CommonData.Instance.TranslatedString(5000014), Delet, CommonData.Instance.TranslatedString(5000023));
             }
             else if(src == removeMember)
             {

@@ -151,7 +151,7 @@ public class MailPresentViewerPanel : MonoBehaviour
 		if(!has ) 
 		{
 			m_EmptyMailLabel.gameObject.SetActive(true);
-			m_EmptyMailLabel.text = CommonData.Instance.TranslatedString(5001311);
+			m_EmptyMailLabel.text = CommonData.Instance.TranslatedString(5000920);
 
 		}
 		else

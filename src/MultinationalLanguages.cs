@@ -91,7 +91,7 @@ public class MultinationalLanguages : MonoBehaviour
 		// marked on open.
 		changelanguage=my_language;
 		
-		title.text=CommonData.Instance.TranslatedString(5001242);
+		title.text=CommonData.Instance.TranslatedString(5001205);
 		RefreshBtnState();
 		PlayAnimation("enter",null);
 	}

@@ -889,7 +889,7 @@ public partial class StoreGiftPageContents : MonoBehaviour
 	{
 		(widgets.collects[(int)WidgetList.button_receive] as GameObject).GetComponent<UIButton>().isEnabled = enable;
 		(widgets.collects[(int)WidgetList.button_receive] as GameObject).gameObject.SetActive(enable);
-		(widgets.collects[(int)WidgetList.button_receive_label] as GameObject).GetComponent<UILabel>().text = enable ? CommonData.Instance.TranslatedString(5001256) : CommonData.Instance.TranslatedString(5001257);
+		(widgets.collects[(int)WidgetList.button_receive_label] as GameObject).GetComponent<UILabel>().text = enable ? CommonData.Instance.TranslatedString(5001256) : CommonData.Instance.TranslatedString(5001258);
 		(widgets.collects[(int)WidgetList.button_receive_label] as GameObject).GetComponent<UILabel>().color = enable ? new Color(1.0f, 1.0f, 1.0f, 1.0f) : new Color(150.0f/255.0f, 0.0f/255.0f, 0.0f/255.0f, 1.0f);
 		(widgets.collects[(int)WidgetList.button_receive_bg] as GameObject).GetComponent<UISprite>().color = enable ? new Color(1.0f, 1.0f, 1.0f, 1.0f) : new Color(150.0f/255.0f, 150.0f/255.0f, 150.0f/255.0f, 1.0f);
 		(widgets.collects[(int)WidgetList.point_flag] as GameObject).gameObject.SetActive(enable);

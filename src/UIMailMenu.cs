@@ -8,7 +8,7 @@ public class UIMailMenu : UIPageManager.UIPage
     private GameObject contents;
     private string titleStr = CommonData.Instance.TranslatedString(5000801);
     private string readBtnStr = CommonData.Instance.TranslatedString(5000802);
-    private string writeBtnStr = CommonData.Instance.TranslatedString(5000803);
+    private string writeBtnStr = CommonData.Instance.TranslatedString(5000804);
 
     private int _currentGroup = 0;
     private GameObject _readMailBtn = null;
