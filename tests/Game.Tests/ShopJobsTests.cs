@@ -252,6 +252,24 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		w.PageManager.PopPagesTo(0);
 	}
 
+	// ---- the shop list (issue 51: every shop page's list button lists ShopManager's shops) ----
+
+	// The peddler's list button lists the shops with their names; the PvP shop's icon opens the PvP shop.
+	[Fact]
+	public void ShopListOpensFromAShopAndAnIconOpensAnotherShop()
+	{
+		OpenPeddler();
+		w.Click("ShopManagerBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("ShopList(Clone)/List/Grid") != null), "the shop list did not show");
+		ShopListIcon[] icons = GameObject.Find("ShopList(Clone)/List/Grid").GetComponentsInChildren<ShopListIcon>();
+		Assert.Equal(new[] { "Shop", "VIP shop", "PvP shop", "Expedition shop", "Bounty shop", "Real-time shop", "Guild shop", "Time-limited shop", "Rare shop", "Roulette shop" },
+			icons.Select(i => i.NameLabel.text));
+		EngineLoop.RunFrames(2);
+		icons[2].gameObject.SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => w.TopPage is PvpStorePage && GameObject.Find("pvpItem_1") != null), "the PvP shop did not open");
+		Home();
+	}
+
 	// ---- job 48: the VIP shop (VIP 4: 3000 gold paid in; Table/FreeShop 4002: card 200102 for 3000 silver) ----
 
 	[Fact]
