@@ -2090,7 +2090,7 @@ public class FightingFinish : MonoBehaviour
         StringBuilder sb = new StringBuilder();
 
         // title row
-        sb.Append(string.Format(MainUIGeneral.FormatString(5040158), newLevel, oldLevel));
+        sb.Append(string.Format(MainUIGeneral.FormatString(5040128), newLevel, oldLevel));
         sb.Append("\n");
 
         PlayerLevelData oldLevelData = CommonData.Instance.PlayerLevelDataTable.Get(oldLevel);

@@ -99,6 +99,7 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		Assert.True(World.RunUntil(() => GameObject.Find("rank_up_in_en(Clone)") != null, 40f), "no rank-up banner");
 		Assert.True(World.RunUntil(() => GameObject.Find("Tween") != null, 10f), "no rank-up box");
 		World.RunFor(1f);
+		Assert.StartsWith("Level up! Lv.1 to Lv.2\n", GameObject.Find("Tween/Info").GetComponent<UILabel>().text);
 		World.Click("Tween");
 		// three stars (nobody fell), the stage's money and its drop
 		Assert.True(World.RunUntil(() => GameObject.Find("back_Home") != null, 20f), "the result page did not offer the way home");
