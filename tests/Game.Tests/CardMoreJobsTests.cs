@@ -44,6 +44,9 @@ public class CardMoreJobsTests : CardSteps
 		PressListed(GiftBag);
 		// more than one bag: the player picks how many to open
 		World.Click("UseBtn");
+		// below one: a tip, above the picker (depth 49)
+		World.Click("MinusBtn");
+		Assert.True(World.RunUntil(() => Object.FindObjectsOfType<AllTip>().Any(t => t.InfoLabel.text == CommonData.Instance.TranslatedString(5090022) && t.GetComponent<UIPanel>().depth == 50)), "no tip of the count");
 		World.Click("PlusBtn");
 		World.Click("MsgOkButton");
 		Assert.True(World.RunUntil(() => Self.SilverCoin == silver + 1000), "the bags gave no silver");

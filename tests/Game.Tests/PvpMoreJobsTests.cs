@@ -283,6 +283,9 @@ public sealed class PvpEscortTests : PvpBattleWorldTests
 		PressWhenOn("EscortSelectBtn");
 		PressWhenOn("EscortNextBtn");
 		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<EscortTool>().Length == CommonData.Instance.BodyGuardTable.Data.Count), "the guards were not offered");
+		// no tokens: a guard's add button says so in a tip above the list
+		PressWhenOn("AddBtn");
+		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<AllTip>().Any(t => t.InfoLabel.text == CommonData.Instance.TranslatedString(5068211) && t.GetComponent<UIPanel>().depth == 50)), "no tip of the tokens");
 		PressWhenOn("EscortToolsOKBtn");
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is ContingentPage && GameObject.Find("FinishBtn") != null), "the escort team page did not show");
 		// no lead card: refused
