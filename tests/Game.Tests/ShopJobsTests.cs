@@ -109,7 +109,8 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 	// ---- job 43: gold through the app store ----
 
 	// The top bar's gold button opens the gold store with the server's products (store/itemlist), listed through
-	// the Google billing stand-in; a product pressed is not paid there: the store says so and grants nothing.
+	// the Google billing stand-in, the monthly passes first; a product pressed is not paid there: the store says so
+	// and grants nothing.
 	[Fact]
 	public void GoldStoreListsProductsAndAPurchaseStaysUnpaid()
 	{
@@ -117,13 +118,12 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Home();
 		int verified = w.Requests.Count(r => r == "store/verify" || r == "store/verifyFeedback");
 		w.Click("GoldBuy");
-		Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("GoldItem_2/BuyBtn") != null), "the gold store did not list its products");
+		Assert.True(w.RunUntil(() => w.TopPage is StoreCoinSelectPage && GameObject.Find("GoldItem_4/BuyBtn") != null), "the gold store did not list its products");
 		Assert.Contains("store/itemlist", w.Requests);
 		Assert.Null(GameObject.Find("MsgOkButton"));
-		Assert.Equal("gold_980", GameObject.Find("GoldItem_0").GetComponent<StoreCoinSelectItem>().ProductInfo.ID);
-		Assert.Equal("gold_60", GameObject.Find("GoldItem_2").GetComponent<StoreCoinSelectItem>().ProductInfo.ID);
+		Assert.Equal(new[] { "month_card_hero", "month_card", "gold_980", "gold_300", "gold_60" }, Enumerable.Range(0, 5).Select(i => GameObject.Find("GoldItem_" + i).GetComponent<StoreCoinSelectItem>().ProductInfo.ID));
 
-		w.Click("GoldItem_2/BuyBtn");
+		w.Click("GoldItem_4/BuyBtn");
 		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "the store did not answer the purchase");
 		Assert.Equal(CommonData.Instance.TranslatedString(5000615), GameObject.Find("UIMessageBox(Clone)").GetComponent<UIMessageBox>().infomationLabel.GetComponent<UILabel>().text);
 		w.Click("MsgOkButton");
