@@ -640,12 +640,14 @@ namespace GameServer
 			AddLessonAttrs(p, attr);
 			AddPvpAttrs(p, attr);
 			AddGiftPackAttrs(p, attr);
+			if (p.GiftDay == Today())
+				attr[AttrDailyGlegCount.ToString()] = new JsonObject { [FriendGiftAttrType.ToString()] = new JsonArray(p.GiftsReceived) };
 			return new JsonObject
 			{
 				["account"] = p.Id, ["name"] = HexUtf8(p.Name), ["level"] = p.Level, ["exp"] = p.Exp,
 				["stamina"] = p.Stamina, ["staminaLastUpdateTime"] = p.StaminaTime, ["militarySaintLevel"] = p.SaintLevel,
 				["maxFriend"] = 10, ["maxCard"] = 10, ["silverCoin"] = p.Silver, ["goldCoin"] = p.Gold,
-				["friendshipValue"] = 0, ["elementType"] = p.Type, ["promotionTime"] = 0, ["cardGroupID"] = p.CardGroupId,
+				["friendshipValue"] = p.Friendship, ["elementType"] = p.Type, ["promotionTime"] = 0, ["cardGroupID"] = p.CardGroupId,
 				["onlineGiftReceiveTime"] = p.GiftTime, ["onlineGiftStep"] = p.GiftIndex, ["onlineGiftStep_Vip"] = p.GiftVipIndex, ["onlineGift_Treasure"] = p.GiftTreasure,
 				["accumulatedGold"] = 0, ["ticket"] = 0, ["honor"] = 0, ["fbid"] = "", ["inviteid"] = 0, ["invitefbid"] = "",
 				["accumulatedVipExp"] = 0, ["attr"] = attr,

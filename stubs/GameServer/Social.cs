@@ -80,6 +80,8 @@ namespace GameServer
 		const int ReplyOk = 0, ReplyInviterTooMany = 1, ReplyInviteeTooMany = 2, ReplyFailed = -1;
 		// friend slots of a new player (level table row 1) and the VIP row's column of friend gifts one may collect a day (FriendGift)
 		const int FriendLimit = 30, GiftVipColumn = 28;
+		// the day's friend gifts taken, as the client keeps them: attribute kind dailyGlegCount, type 1000000 (PlayerData.GetReceivedFriendGiftCount)
+		const int AttrDailyGlegCount = 11, FriendGiftAttrType = 1000000;
 		const int SuggestCount = 10;
 		// guild: members at most, jobs (GuildJob), the wait after leaving, the creation price when GameSetting has none
 		const int GuildSize = 30, JobMaster = 1, JobVice = 2, JobMember = 3, GuildLeaveWait = 24 * 3600, GuildPrice = 200;
@@ -351,7 +353,6 @@ namespace GameServer
 				received.Add(id);
 			}
 			JsonObject detail = PlayerJson(player);
-			detail["friendshipValue"] = player.Friendship;
 			detail["ticket"] = player.Ticket;
 			return Ok(new JsonObject { ["detail"] = detail, ["totalReceivedCount"] = player.GiftsReceived, ["received"] = received, ["sent"] = sent });
 		}

@@ -189,6 +189,35 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		m_S.LogInAs(m_S.HanaGuest);
 	}
 
+	// six friends' gifts wait; Hana takes all, the day's limit of them; logged in again, the page shows her friendship and
+	// the gifts taken, and refuses the sixth itself
+	[Fact]
+	public void FriendGiftsTakenTodayShowAfterLoggingInAgain()
+	{
+		int friendship = m_S.Me.Friendship, limit = CommonData.Instance.VipTable[Self.vipLevel].FriendGift;
+		for (int i = 0; i <= limit; i++)
+		{
+			GameServer.Player giver = m_World.Server.AddPlayer("Giver71" + i);
+			giver.Friends.Add(m_S.Me.Id);
+			m_S.Me.Friends.Add(giver.Id);
+			m_S.Me.GiftWaiting.Add(giver.Id);
+		}
+		m_S.LogInAs(m_S.HanaGuest);
+		OpenFriendsPage();
+		Click("FriendGetAllBtn");
+		Assert.True(m_World.RunUntil(() => m_S.Me.GiftsReceived == limit), "the gifts were not taken");
+
+		m_S.LogInAs(m_S.HanaGuest);
+		OpenFriendsPage();
+		Assert.Equal(friendship + limit * CommonData.Instance.GameSettings.FriendgiftCount, Self.FriendshipValue);
+		Assert.EndsWith(limit + "/" + limit, GameObject.Find("GetNumber").GetComponent<UILabel>().text);
+		Assert.True(m_World.RunUntil(() => Rows<FriendsPageItem>().Any(r => r.titleName.text == "Giver71" + limit)), "the sixth friend did not show");
+		Rows<FriendsPageItem>().Single(r => r.titleName.text == "Giver71" + limit).GiftBtn.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => Shows(MainUIGeneral.FormatString(5000918))), "the sixth gift was not refused");
+		Click("MsgOkButton");
+		Assert.Equal(limit, m_S.Me.GiftsReceived);
+	}
+
 	// ---- job 72: mail ----
 
 	// the mail button: a gift opened and taken (and so deleted), the other gifts taken together; on the letter tab a letter
