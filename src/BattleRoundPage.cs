@@ -953,6 +953,8 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
         RoundPageContent = contents;
         contents.name = "MapContents";
         contents.transform.localPosition = new Vector3(0f, 0f, 50);
+        // The guild part's buy-retries button (collects 19) sends its message to this page.
+        (widgetCollector.collects[19] as GameObject).GetComponent<UIButtonMessage>().target = gameObject;
 
         // Mode and data setup is deferred one frame, most likely so the instantiated prefab's
         // components have initialised before the collects slots are read.
