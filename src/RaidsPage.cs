@@ -2294,9 +2294,9 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
                 }
                 int buypvpchallenge = GameApp.Instance.SelfData.buyPvpchallenge[40000];
                 int maxbuypvpchallenge = CommonData.Instance.GameSettings.GuildStagePlayturns;
-                // Once the local challenge count reaches GuildStagePlayturns, every button on the
-                // page stops here with a tip, including the prev/next buttons.
-                if (challengeTimeLocal >= maxbuypvpchallenge)
+                // Once the local challenge count reaches GuildStagePlayturns and the tries bought,
+                // every button on the page stops here with a tip, including the prev/next buttons.
+                if (challengeTimeLocal >= maxbuypvpchallenge + buypvpchallenge)
                 {
                     Tip = NGUITools.AddChild(widgetCollector.gameObject, Resources.Load("UILocal/Prefabs/AllTipLabel") as GameObject);
                     Tip.GetComponent<AllTip>().ShowTip(CommonData.Instance.TranslatedString(5061087));
