@@ -51,6 +51,8 @@ namespace GameServer
 			RaidLevelClear = 8, RaidLevelBusy = 6, RaidNoChallenge = 4;
 		// a member who entered a level holds it this long
 		const int RaidLockSeconds = 600;
+		// Table/MoreNum's row of the bought challenges' prices; Table/VIP's GuildTimes column
+		const int RaidChallengePrice = 100014, VipGuildTimes = 31;
 
 		readonly Dictionary<long, GuildRaid> m_GuildRaids = new Dictionary<long, GuildRaid>();
 		Dictionary<int, string[]> m_RaidPrices;
@@ -137,14 +139,18 @@ namespace GameServer
 			return GuildReply(true);
 		}
 
-		// More raid challenges for the day; the client works out the gold price (Table/MoreNum) and sends it.
+		// More raid challenges for the day, as the client prices them (BattleRoundPage.GuildAddRetryButtonClick): the VIP row's
+		// GuildTimes at most, each for Table/MoreNum row 100014 at the count bought so far plus one (its last column past it).
 		[Route("guild/guildleveltimecharged")]
 		JsonNode GuildLevelTimeCharged(JsonObject data, Player player, Session session)
 		{
-			int money = (int)Long(data, "money");
 			if (GuildOf(player) == null)
 				return GuildReply(false, RaidNoGuild);
-			if (money < 0 || player.Gold < money)
+			string[] vip = VipRow(player), prices = HomeRow("MoreNum", RaidChallengePrice);
+			if (vip == null || prices == null || player.GuildChallengesBought >= Cell(vip, VipGuildTimes))
+				return GuildReply(false, RaidNoChallenge);
+			int money = Cell(prices, Math.Min(player.GuildChallengesBought + 1, prices.Length - 1));
+			if (player.Gold < money)
 				return GuildReply(false, RaidNoGold);
 			player.Gold -= money;
 			player.GuildChallengesBought++;
