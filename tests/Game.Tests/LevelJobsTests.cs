@@ -384,9 +384,12 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		{
 			GameServer.GuildRaid raid = World.Server.RaidOf(g.Id);
 			raid.Open[RaidGroup] = 1;
-			raid.Levels[RaidGroup * 100 + 1] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + 1, GroupId = RaidGroup };
-			// GameSetting GuildStagePlayturns: two a day, all fought
+			// its boss (monster 5001) at full hp, as the fight reads it
+			raid.Levels[RaidGroup * 100 + 1] = new GameServer.GuildRaidLevel { LevelId = RaidGroup * 100 + 1, GroupId = RaidGroup, TargetHp = new System.Text.Json.Nodes.JsonArray(new System.Text.Json.Nodes.JsonArray(300)) };
+			// GameSetting GuildStagePlayturns: two a day, all fought; none bought, gold for one (Table/MoreNum 100014: 20)
 			player.GuildChallenges[RaidGroup] = 2;
+			player.GuildChallengesBought = 0;
+			player.Gold = 20;
 		});
 		World.Click("ChallengeBtn");
 		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length == 2), "the raid map did not show");
@@ -398,6 +401,25 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		Assert.Equal(entered, Count("level/enterguildlevel"));
 		Assert.Equal("MainPage", Application.loadedLevelName);
 		Assert.Equal(30, player.Stamina);
+		// back on the map, its buy button buys one (the VIP row's GuildTimes: 1), asked first: the third fight is let through
+		World.Click("LeftBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Length == 2), "the raid map did not show again");
+		World.Click("GuildAddRetryButton");
+		PressOk();
+		Assert.True(World.RunUntil(() => player.GuildChallengesBought == 1), "no try was bought");
+		Assert.Equal(0, player.Gold);
+		OpenStage(UnityEngine.Object.FindObjectsOfType<BattlePageItem>().OrderBy(i => i.Level.m_ID).First());
+		World.Click("Button_Image");
+		if (World.RunUntil(() => GameObject.Find("MsgOkButton") != null, 2f))
+			World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => TELRIRELFightingState.Instance != null && TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing, 20f), "the third fight was not let through");
+		Assert.Equal(entered + 1, Count("level/enterguildlevel"));
+		// given up, back on the raid map
+		int left = Count("level/leaveguildlevel");
+		World.Click("HUD_LevelOption");
+		World.Click("GiveUpBtn");
+		World.Click("OKBtn");
+		Assert.True(World.RunUntil(() => Count("level/leaveguildlevel") > left && World.TopPage is BattleRoundPage && PlayerData.Instance.LevelInstance == null, 20f), "the fight did not end");
 	}
 
 	[Fact]
