@@ -7,7 +7,7 @@ using Xunit;
 
 public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 {
-	const int Group = 50, First = 5001, LegendFirst = 300101, LegendSecond = 300102, EventGroup = 6001;
+	const int Group = 50, First = 5001, LegendFirst = 300101, LegendSecond = 300102, EventGroup = 6001, EliteGroup = 5001, EliteFirst = 500101;
 	readonly LevelWorld m_Fixture;
 	GameWorld World { get { return m_Fixture.World; } }
 
@@ -219,6 +219,54 @@ public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 		Assert.Equal(80, PlayerData.Instance.GoldCoin);
 		Assert.Equal(2, PlayerData.Instance.dailyMiscCount[LegendFirst]);
 		Assert.Equal(cards + 2, PlayerData.Instance.CardAlbum.Count);
+	}
+
+	// The stage map's elite tab (the second of its title bar): the first elite group's map, its first stage fought and won.
+	[Fact]
+	public void TheEliteTabShowsItsGroupsMapAndAStageWonThereShowsCleared()
+	{
+		m_Fixture.Player.Stamina = 30;
+		m_Fixture.Player.LevelRecords.Clear();
+		Relogin();
+		World.Click("OnBattleRoundPage");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount > 3), "the stage map did not show");
+		World.RunFor(0.5f);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		GameObject.Find("AllBtns").transform.GetChild(1).gameObject.SendMessage("OnClick");
+		// its stage icons are laid out after its star chests (Table/Starsreward)
+		BattlePageItem[] stages = null;
+		System.Func<bool> eliteMap = () => Main.Instance.CurrentLevelGroup.Info.m_ID == EliteGroup
+			&& (stages = UnityEngine.Object.FindObjectsOfType<BattlePageItem>().OrderBy(i => i.Level.m_ID).ToArray()).Length == 2 && stages[0].Level.m_ID == EliteFirst;
+		Assert.True(World.RunUntil(eliteMap), "the elite group's map did not show");
+		Assert.False(stages[1].button.GetComponent<BoxCollider>().enabled);
+		EngineLoop.RunFrames(2);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		stages[0].button.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage), "the stage page did not show");
+		World.RunFor(0.5f);
+		World.Click("Button_Image");
+		if (World.RunUntil(() => GameObject.Find("MsgOkButton") != null, 2f))
+			World.Click("MsgOkButton");
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "FightingPage" && TELRIRELFightingState.Instance != null
+			&& TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing, 30f), "the fight did not start");
+		Assert.True(World.RunUntil(() =>
+		{
+			if (TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Playing)
+				World.Type("sendmsg Btn1_NormalAttack OnClick");
+			World.RunFor(0.2f);
+			return TELRIRELFightingState.Instance.flow == TELRIRELFightingState.Flow.Win;
+		}, 40f), "the monsters were not beaten");
+		Assert.True(World.RunUntil(() => GameObject.Find("back_Map") != null, 40f), "the result page did not offer the map");
+		World.Click("back_Map");
+		// back on the elite map: the stage cleared with its stars, the next one open
+		Assert.True(World.RunUntil(() => Application.loadedLevelName == "MainPage" && World.TopPage is BattleRoundPage && eliteMap() && stages[1].button.GetComponent<BoxCollider>().enabled, 30f), "the map did not show the stage cleared");
+		Assert.Equal(new[] { 1, 3 }, m_Fixture.Player.LevelRecords[EliteFirst]);
+		Assert.All(stages[0].Stars, star => Assert.Equal("kf_k01_p15a", star.GetComponent<UISprite>().spriteName));
+		// the story tab again, for the map the other tests open
+		World.RunFor(0.5f);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		GameObject.Find("AllBtns").transform.GetChild(0).gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => Main.Instance.CurrentLevelGroup.Info.m_ID == Group), "the story map did not show");
 	}
 
 	[Fact]
