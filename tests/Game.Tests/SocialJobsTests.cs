@@ -25,6 +25,8 @@ public sealed class SocialWorld : IDisposable
 
 	void BackToStart()
 	{
+		// the requests still in flight answered first: one answered after the log-out ("no player") shows the session box
+		World.RunFor(1f);
 		GameApp.Instance.BackToLogin();
 		Assert.True(World.RunUntil(() => Application.loadedLevelName == "UpdatePage" && World.TopPage is StartPage && GameObject.Find("StartPagePanelContents") != null, 20f), "not back at the start");
 	}
