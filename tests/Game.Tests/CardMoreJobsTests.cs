@@ -46,7 +46,7 @@ public class CardMoreJobsTests : CardSteps
 		World.Click("UseBtn");
 		// below one: a tip, above the picker (depth 49)
 		World.Click("MinusBtn");
-		Assert.True(World.RunUntil(() => Object.FindObjectsOfType<AllTip>().Any(t => t.InfoLabel.text == CommonData.Instance.TranslatedString(5090022) && t.GetComponent<UIPanel>().depth == 50)), "no tip of the count");
+		Assert.True(World.RunUntil(() => Object.FindObjectsOfType<AllTip>().Any(t => t.InfoLabel.text == CommonData.Instance.TranslatedString(5090022) && t.InfoLabel.text == "The count cannot go below 1." && t.GetComponent<UIPanel>().depth == 50)), "no tip of the count");
 		World.Click("PlusBtn");
 		World.Click("MsgOkButton");
 		Assert.True(World.RunUntil(() => Self.SilverCoin == silver + 1000), "the bags gave no silver");
