@@ -92,12 +92,13 @@ namespace GameServer
 			new object[] { "gold_300", 300, 150, 2 },
 			new object[] { "gold_980", 980, 450, 2 },
 		};
-		// the monthly passes among them: product, gold, price, PaymentKind, then the property's gold a day and days, and
-		// the count of its reward card (0 none; the card is the general draw's first hero, named by Table/CardDetail)
+		// the monthly passes among them: product, gold, price, PaymentKind, then the property's daily payoff and days, and
+		// the count and Table/CardData id of its reward (0 none: the payoff is gold; else the payoff is of the reward,
+		// here Iron ore, an item the rank-ups use)
 		static readonly object[][] s_Passes =
 		{
-			new object[] { "month_card", 300, 250, 2, 100, 30, 0 },
-			new object[] { "month_card_hero", 600, 500, 2, 100, 30, 1 },
+			new object[] { "month_card", 300, 250, 2, 100, 30, 0, 0 },
+			new object[] { "month_card_hero", 600, 500, 2, 10, 30, 5, 296001 },
 		};
 
 		// The rare shop's offers; by default one: the first general card of Table/CardData for 100 gold, 5 in stock.
@@ -290,7 +291,7 @@ namespace GameServer
 			{
 				JsonObject property = new JsonObject { ["daily"] = (int)p[4], ["days"] = (int)p[5] };
 				if ((int)p[6] > 0)
-					property["reward"] = new JsonObject { ["id"] = GachaPool(GeneralGacha).FirstOrDefault(), ["num"] = (int)p[6] };
+					property["reward"] = new JsonObject { ["id"] = (int)p[7], ["num"] = (int)p[6] };
 				list.Add(new JsonObject { ["ProductID"] = (string)p[0], ["number"] = (int)p[1], ["price"] = (int)p[2], ["type"] = (int)p[3], ["icon"] = "", ["property"] = property });
 			}
 			foreach (JsonObject p in GiftPackProducts())

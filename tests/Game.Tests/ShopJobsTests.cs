@@ -122,6 +122,9 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Assert.Contains("store/itemlist", w.Requests);
 		Assert.Null(GameObject.Find("MsgOkButton"));
 		Assert.Equal(new[] { "month_card_hero", "month_card", "gold_980", "gold_300", "gold_60" }, Enumerable.Range(0, 5).Select(i => GameObject.Find("GoldItem_" + i).GetComponent<StoreCoinSelectItem>().ProductInfo.ID));
+		// the pass with a reward: 5 Iron ore now and 10 a day for 30 days, counted in the reward
+		Assert.Equal("Month card: Iron ore", GameObject.Find("GoldItem_0/NoGoldTitle").GetComponent<UILabel>().text);
+		Assert.Equal("305 Iron ore in all", GameObject.Find("GoldItem_0/ActivityInfo").GetComponent<UILabel>().text);
 
 		w.Click("GoldItem_4/BuyBtn");
 		Assert.True(w.RunUntil(() => GameObject.Find("MsgOkButton") != null), "the store did not answer the purchase");
