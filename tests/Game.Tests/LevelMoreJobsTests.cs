@@ -221,6 +221,31 @@ public class LevelMoreJobsTests : IClassFixture<LevelWorld>
 		Assert.Equal(cards + 2, PlayerData.Instance.CardAlbum.Count);
 	}
 
+	// At level 30 the second legend group (3002) opens: its map with its own stage and chests (Table/Starsreward
+	// 30021-30023 at 1, 2 and 3 stars, Map_Box).
+	[Fact]
+	public void AtLevel30TheSecondLegendGroupShowsItsMapWithItsStageAndChests()
+	{
+		GameServer.Player player = m_Fixture.Player;
+		player.LegendGroupIndex = 0;
+		Relogin();
+		PlayerData.Instance.Level = 30;
+		LegendGroupInfoPanel groups = OpenLegendTab();
+		Assert.False(groups.m_LevelLockSpriteList[1].gameObject.activeSelf);
+		groups._LevelObjList[1].SendMessage("OnClick");
+		PressOk();
+		BattlePageItem[] stages = null;
+		LegendMapBox[] chests = null;
+		Assert.True(World.RunUntil(() => Main.Instance.CurrentLevelGroup.Info.m_ID == 3002
+			&& (stages = UnityEngine.Object.FindObjectsOfType<BattlePageItem>()).Length == 1
+			&& (chests = UnityEngine.Object.FindObjectsOfType<LegendMapBox>()).Length == 1), "the legend map did not show");
+		Assert.Equal(2, player.LegendGroupIndex);
+		Assert.Equal(300201, stages[0].Level.m_ID);
+		Assert.Equal("Legend trial 2-1", stages[0].labelTitle.text);
+		Assert.Equal(300201, chests[0].RewardID);
+		Assert.Equal(new[] { "1", "2", "3" }, new[] { "Number_1", "Number_2", "Number_3" }.Select(n => GameObject.Find(n).GetComponent<UILabel>().text));
+	}
+
 	// The stage map's elite tab (the second of its title bar): the first elite group's map, its first stage fought and won.
 	[Fact]
 	public void TheEliteTabShowsItsGroupsMapAndAStageWonThereShowsCleared()
