@@ -100,8 +100,8 @@ public class AIStateEntry : GUtEntry
             {
                 if (m_iTargetMonsterID == pliDeadTargets[i])
                 {
-                    // This call needs m_pCodition to be set whenever a target monster is set.
-                    return m_pCodition.CheckCondition(-1, first, time);
+                    // With no condition set, a dead target counts as satisfied.
+                    return m_pCodition == null || m_pCodition.CheckCondition(-1, first, time);
                 }
             }
             return false;
