@@ -484,8 +484,8 @@ public class ActivityPage : UIPageManager.UIPage
     }
 
     /// <summary>
-    /// data must hold at least as many entries as the pooled items. A click handler is added on
-    /// every call, so calling again for the same items adds it a second time.
+    /// data must hold at least as many entries as the pooled items. A click handler is added only
+    /// once per item, so calling again for the same items does not add it a second time.
     /// </summary>
     private void MakeItem(object[] data)
     {
@@ -500,8 +500,8 @@ public class ActivityPage : UIPageManager.UIPage
                     string.Format("prePaidGiftBtn_{0}", i)
                     );
 
-            item.GetComponentInChildren<UIButton>().onClick.Add(
-                new EventDelegate(new EventDelegate.Callback(OnBtnClicked))
+            EventDelegate.Add(item.GetComponentInChildren<UIButton>().onClick,
+                new EventDelegate.Callback(OnBtnClicked)
                 );
             MainUIGeneral.AddUIButtonSoundPlayer(item.button.gameObject, MainUIGeneral.SoundAgree);
             MainUIGeneral.AddDoubleClickPreventer(item.button.gameObject);
