@@ -107,6 +107,14 @@ public class AndroidStoreManger
                 {
                     SearhcItemByList(lstProductID);
                 }
+                else
+                {
+                    QueryProductSuccess(PayWith, string.Empty);
+                }
+            }
+            else
+            {
+                QueryProductSuccess(PayWith, string.Empty);
             }
         }
         else
@@ -315,7 +323,7 @@ public class AndroidStoreManger
                     // The localized price is expected to begin with the currency text, which is
                     // cut off before parsing. Example: "USD1.99" with "USD" gives "1.99", which
                     // parses to 1.99.
-                    string testPriceString = splitList[1].Substring(splitList[2].Length);
+                    string testPriceString = splitList[1].Length >= splitList[2].Length ? splitList[1].Substring(splitList[2].Length) : splitList[1];
                     try
                     {
                         Price = double.Parse(testPriceString, style);
@@ -360,7 +368,7 @@ public class AndroidStoreManger
             else
             {
                 NumberStyles style = NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowLeadingSign;
-                string testPriceString = splitList[1].Substring(splitList[2].Length);
+                string testPriceString = splitList[1].Length >= splitList[2].Length ? splitList[1].Substring(splitList[2].Length) : splitList[1];
                 try
                 {
                     Price = double.Parse(testPriceString, style);

@@ -427,7 +427,7 @@ public class AppStore : MonoBehaviour, IAppStore {
 					| NumberStyles.AllowTrailingWhite;   // trim space on tail
 				// Cuts the prefix by the length of the third field, e.g. "a:T30.00:T" gives
 				// "30.00". Parsing uses the current culture, as the simulated formatting does.
-				string priceString = splitList[1].Substring(splitList[2].Length);
+				string priceString = splitList[1].Length >= splitList[2].Length ? splitList[1].Substring(splitList[2].Length) : splitList[1];
 				try {
 					localPrice = double.Parse(priceString, styles);
 				} catch (FormatException) {
