@@ -465,7 +465,7 @@ public class AnimationHandler : MonoBehaviour
 			bool bRegisterSoul = false;
 			for (int i = 0; i < soulList.Count; i++)
 			{
-				if (soulList[i] == null)
+				if ((soulList[i] as GameObject) == null)
 				{
 					soulList[i] = sfx;
 					bRegisterSoul = true;
