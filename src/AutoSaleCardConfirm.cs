@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
 using System;
 using Game;
@@ -237,11 +238,10 @@ public class AutoSaleCardConfirm : UIPageControl
         CardsOnSelect = cardOnSelect;
         CardTotle = totle;
         AddCardButtonIntoGrid(titleCard);
-        AddLabelAmount(totle);
-        // Asks the grid to lay out the new card buttons. The amount labels were already placed at
-        // each button's position before this, so they sit at the position set on creation rather
-        // than the one after the grid moves the buttons.
+        // Asks the grid to lay out the new card buttons. The amount labels are placed a frame later,
+        // at each button's position after the grid has moved the buttons.
         UiGridEx.repositionNow = true;
+        StartCoroutine(AddLabelAmountAfterLayout(totle));
 
         int perSalePrice = 0;
         foreach (var card in CardsOnSelect)
@@ -266,6 +266,12 @@ public class AutoSaleCardConfirm : UIPageControl
             CardPos.Add(chd);
 
         }
+    }
+
+    private IEnumerator AddLabelAmountAfterLayout(List<int> totle)
+    {
+        yield return null;
+        AddLabelAmount(totle);
     }
 
     void AddLabelAmount(List<int> totle)
