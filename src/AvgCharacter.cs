@@ -83,9 +83,17 @@ public class AvgCharacter: MonoBehaviour
 		{
 			this.animation.Play(sActionName);
 		}
+		else if(this.animation.GetClip(sWaitName) != null)
+		{
+			this.animation.Play(sWaitName);
+		}
 		if(this.animation.GetClip(sActionFace) != null)
 		{
 			this.animation.Blend(sActionFace);
+		}
+		else if(this.animation.GetClip(sWaitFace) != null)
+		{
+			this.animation.Blend(sWaitFace);
 		}
 
 		string[] sfxNames = GameSettings.LowMemoryMode ? null : sfxName.Split(';');
