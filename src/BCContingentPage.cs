@@ -932,6 +932,10 @@ public class BCContingentPage : UIPageManager.UIPage
                     {
                         roleBtn = martialList[i].AddComponent<BCDragRoleBtn>();
                     }
+                    else
+                    {
+                        roleBtn = martialList[i].GetComponent<BCDragRoleBtn>();
+                    }
                     roleBtn.groupCardButton = martialList[i].GetComponent<BCGroupCardButton>();
                     roleBtn.cardData = CallList[i];
                     roleBtn.teamRoleSelector = widgetCollector.gameObject.GetComponent<TeamRoleSelector>();
@@ -1034,9 +1038,9 @@ public class BCContingentPage : UIPageManager.UIPage
                     List<int> leastRankUpCard = new List<int>();
                     List<int> leastRankUpTearCard = new List<int>();
                     List<int> leastDismantleCard = new List<int>();
-                    leastRankUpCard.AddRange(this.leastRankUpCard);
-                    leastRankUpTearCard.AddRange(this.leastRankUpTearCard);
-                    leastDismantleCard.AddRange(this.leastDismantleCard);
+                    leastRankUpCard.AddRange(this.leastRankUpCard ?? new List<int>());
+                    leastRankUpTearCard.AddRange(this.leastRankUpTearCard ?? new List<int>());
+                    leastDismantleCard.AddRange(this.leastDismantleCard ?? new List<int>());
                     bool needItemsSet = true;
                     bool needTearItem = true;
                     for (int i = 0; i < CourseNeedCardList.Count; i++)
