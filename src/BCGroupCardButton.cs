@@ -64,6 +64,11 @@ public class BCGroupCardButton : MonoBehaviour
         bool cardIsLife = CheckCardLife();
         if (cardIsLife)
         {
+            BCDragRoleBtn dragBtn = this.gameObject.GetComponent<BCDragRoleBtn>();
+            if (dragBtn != null)
+            {
+                dragBtn.enabled = true;
+            }
             cardBtn.ShowCardButton(prop, false);
         }
         else
