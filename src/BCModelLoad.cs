@@ -443,8 +443,7 @@ public class BCModelLoad : MonoBehaviour
         this.Basemap = NGUITools.AddChild(base.gameObject.transform.parent.gameObject, (Resources.Load("UILocal/Prefabs/Basemap") as GameObject));
         this.Basemap.name = "Basemap";
         this.Basemap.transform.localPosition = new Vector3(0f, -145f, 0f);
-		// The PvP view reads the group at Pvp.cardGroupId, while the label text below uses
-		// Pvp.MoneyGroupId.
+		// The PvP view and the label text below both use the group at Pvp.cardGroupId.
 		this.cards = Game.GameApp.Instance.SelfData.CardGroupDataList[Pvp.cardGroupId];
 
         foreach (Game.Card current in this.cards)
@@ -478,8 +477,8 @@ public class BCModelLoad : MonoBehaviour
         UILabel componentInChildren = this.Combat.GetComponentInChildren<UILabel>();
         UISprite component = this.Combat.transform.FindChild("Sprite").GetComponent<UISprite>();
         component.enabled = false;
-        // The group number is shown 1-based: MoneyGroupId 0 shows as 1.
-        componentInChildren.text = CommonData.Instance.TranslatedString(5000113) + (Pvp.MoneyGroupId + 1) + "\n" + string.Format(MainUIGeneral.FormatString(5000263), FightingFormula.CardGroupPower(Pvp.MoneyGroupId));
+        // The group number is shown 1-based: cardGroupId 0 shows as 1.
+        componentInChildren.text = CommonData.Instance.TranslatedString(5000113) + (Pvp.cardGroupId + 1) + "\n" + string.Format(MainUIGeneral.FormatString(5000263), FightingFormula.CardGroupPower(Pvp.cardGroupId));
         this.Combat.transform.parent = this.teamtransform;
         this.Combat.transform.localPosition = Vector3.zero;
         this.Combat.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -1667,14 +1666,14 @@ public class BCModelLoad : MonoBehaviour
                 if (i == 0)
                 {
                     component.text = CommonData.Instance.TranslatedString(5000214)
-                        + this.cards[i].Level;
-                    component.color = array[this.cards[i].Info.Quality];
+                        + this.cards[this.CardSlot(i)].Level;
+                    component.color = array[this.cards[this.CardSlot(i)].Info.Quality];
                 }
                 else if (i == 1 && this.cards[1] != null)
                 {
                     component.text = CommonData.Instance.TranslatedString(5000214)
-                        + this.cards[i].Level;
-                    component.color = array[this.cards[i].Info.Quality];
+                        + this.cards[this.CardSlot(i)].Level;
+                    component.color = array[this.cards[this.CardSlot(i)].Info.Quality];
                     component.effectColor = Color.black;
                 }
                 else if (i == 2 || this.cards[1] == null)
@@ -1709,13 +1708,13 @@ public class BCModelLoad : MonoBehaviour
                 };
                 if (i == 0)
                 {
-                    component.text = this.cards[i].Info.Name;
-                    component.color = array[this.cards[i].Info.Quality];
+                    component.text = this.cards[this.CardSlot(i)].Info.Name;
+                    component.color = array[this.cards[this.CardSlot(i)].Info.Quality];
                 }
                 else if (i == 1 && this.cards[1] != null)
                 {
-                    component.text = this.cards[i].Info.Name;
-                    component.color = array[this.cards[i].Info.Quality];
+                    component.text = this.cards[this.CardSlot(i)].Info.Name;
+                    component.color = array[this.cards[this.CardSlot(i)].Info.Quality];
                     component.effectColor = Color.black;
                 }
                 else if (i == 2 || this.cards[1] == null)
@@ -1758,6 +1757,26 @@ public class BCModelLoad : MonoBehaviour
                 this.NameList[i].AddComponent<SpinWithSwipe>().target = this.modelList[i].transform;
             }
         }
+    }
+
+    /// <summary>
+    /// Returns the slot in cards of the model at the given list index, counting only filled slots.
+    /// </summary>
+    private int CardSlot(int index)
+    {
+        int n = index;
+        for (int k = 0; k < this.cards.Count; k++)
+        {
+            if (this.cards[k] != null)
+            {
+                if (n == 0)
+                {
+                    return k;
+                }
+                n--;
+            }
+        }
+        return index;
     }
 
     /// <summary>
