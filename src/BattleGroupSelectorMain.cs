@@ -31,8 +31,8 @@ public class BattleGroupSelectorMain : MonoBehaviour
     void Start()
     {
         modelload = gameObject.transform.parent.parent.GetComponent<ModelLoad>();
-        // Only the field is set here, so the start does not rewrite SelfData; currentGroup is not
-        // updated afterwards when paging is forwarded.
+        // Only the field is set here, so the start does not rewrite SelfData; each swipe first
+        // takes the selector's group, which its arrows may have changed.
         currentGroup = GameApp.Instance.SelfData.CurrentGroupID;
         battleGroupSelector = gameObject.transform.parent.parent.GetComponentInChildren<BattleGroupSelector>();
     }
@@ -55,6 +55,7 @@ public class BattleGroupSelectorMain : MonoBehaviour
             // are dropped.
             if (onDragging && Time.realtimeSinceStartup - startDragTime < 1)
             {
+                currentGroup = battleGroupSelector.CurrentGroup;
                 if (draggedDist.x > teamWidth / 15)
                 {
                     if (currentGroup != 0)
