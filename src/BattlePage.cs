@@ -272,9 +272,6 @@ public class BattlePage : UIPageManager.UIPage {
 			else {
 				GameAudioManager.PlaySound("Sound/UI/UI_agree");
 				levelGroupSelected = src.transform.parent.GetComponent<BattlePageItem>().LevelGroup;
-				// This overwrites the clicked group with the first entry of BattleData, so the
-				// group that is entered is always BattleData[0].
-				levelGroupSelected = BattleData[0] as LevelGroup;
 				// A group with no activity id goes straight to nextPage after 5 frames; otherwise
 				// the level info page opens first.
 				if (levelGroupSelected.OpenActivityID == 0) {
