@@ -1845,7 +1845,7 @@ public class BattleResultPage : UIPageControl {
 		}
 		
 		if (_msgBox != null) {
-			Destroy (_msgBox);
+			Destroy (_msgBox.gameObject);
 			_msgBox = null;
 		}
 	}
@@ -1941,7 +1941,7 @@ public class BattleResultPage : UIPageControl {
 		}
 		
 		if (_msgBox != null) {
-			Destroy (_msgBox);
+			Destroy (_msgBox.gameObject);
 			_msgBox = null;
 		}
 	}
@@ -2132,6 +2132,7 @@ public class BattleResultPage : UIPageControl {
 	public void OutOfBag()
 	{
 		
+		Time.timeScale = 1;
 		LeaveFunction (OutBagOk, animationDuration);
 	}
 	
@@ -2142,6 +2143,7 @@ public class BattleResultPage : UIPageControl {
 	
 	public void OnLeaveCompleted3()
 	{
+		Time.timeScale = 1;
 		LeaveFunction (OnPageVIPOK, animationDuration);
 	}
 	
