@@ -29,6 +29,13 @@ public class BeHurtDisplay : MonoBehaviour {
 	}
 
 	//---------------------------------------------
+	void OnDisable() {
+		if (bShow) {
+			hide();
+		}
+	}
+
+	//---------------------------------------------
 	void Start () {
 		originalRen = transform.GetComponentsInChildren<SkinnedMeshRenderer>();
 		originalMat = new Material[ originalRen.Length ];
