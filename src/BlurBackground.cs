@@ -49,8 +49,8 @@ public class BlurBackground : MonoBehaviour {
 			// bEnable.
 			if(renderer.material)
 			{
-				DestroyImmediate(renderer.material);
 				Debug.Log("mat name = " + renderer.material.name);
+				DestroyImmediate(renderer.material);
 			}
 			Shader shader = Shader.Find("Particles/Alpha Blended");
 			if(shader == null)
@@ -307,7 +307,7 @@ public class BlurBackground : MonoBehaviour {
 		if(_uiCam)
 		{
 			_cam.CopyFrom(_uiCam);
-			_cam.cullingMask &= (1 << (gameObject.layer & 31)) ^ 0xFFFF;
+			_cam.cullingMask &= ~(1 << (gameObject.layer & 31));
 			_cam.targetTexture = rt2;
 			_cam.Render();
 		}
