@@ -120,11 +120,10 @@ public class BountyChallengeChoiceItem : MonoBehaviour
 			CardButton btn = CardBtn.GetComponent<CardButton>();	
 			if (maxCard!=null)
 			{
-				// The shown card takes its level and ID from the first list entry, not from the
-				// strongest card's own data. This throws if the list is empty, but maxCard is only
-				// set when at least one card exists.
-				maxCard.Level = cardList[0].Level;
-				maxCard.ID = cardList[0].CardID;	
+				// The shown card takes its level and ID from the strongest card's own data, which
+				// is always set together with maxCard.
+				maxCard.Level = maxCardData.Level;
+				maxCard.ID = maxCardData.CardID;	
 				btn.ShowGuildMemberCardButton(maxCard , true);
 				// Rerouting the button's click to the parent is delayed half a second, after the
 				// button has been set up by the call above.

@@ -110,6 +110,12 @@ public sealed class PvpBountyFightTests : PvpBattleWorldTests
 		BountyChallengeChoiceItem[] rivals = null;
 		Assert.True(m_World.RunUntil(() => (rivals = UnityEngine.Object.FindObjectsOfType<BountyChallengeChoiceItem>()).Length == 3 && rivals[0].Btn.activeInHierarchy), "the choice of rival did not list the stage's rivals");
 		Assert.Contains("pvp/rank_battle_money_select_target", m_World.Requests);
+		// each row shows its rival's strongest card under that card's own id
+		foreach (BountyChallengeChoiceItem r in rivals)
+		{
+			Card shown = r.CardBtn.GetComponent<CardButton>().ButtonCard;
+			Assert.Equal(shown.InfoID, PvpRankBattle.DicBCMember.Values.SelectMany(l => l).First(d => d != null && d.CardID == shown.ID).InfoID);
+		}
 		long target = PvpRankBattle.BCMemberList[1].AccountID;
 		BountyChallengeChoiceItem row = rivals.First(r => r.transform.Find("Name").GetComponent<UILabel>().text == PvpRankBattle.BCMemberList[1].Name);
 		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
