@@ -2383,8 +2383,9 @@ public class BountyChallengePage : UIPageManager.UIPage , PvpMessagePage.Caller,
     {
         if (loadingBox != null)
         {
-            GameObject.Destroy(loadingBox);
+            GameObject.Destroy(loadingBox.gameObject);
         }
+        loadingBox = null;
     }
 
     public void ShowCardStateErrorMsg()
