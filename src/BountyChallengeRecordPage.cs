@@ -252,6 +252,7 @@ public class BountyChallengeRecordPage : UIPageManager.UIPage
     void GotoMainPage()
     {
         CourseManager.Instance.NextStepForSendMessage();
+        useCardInfo = false;
         manager.PopPagesTo(0);
         manager.PushPage("MainPage");
     }
