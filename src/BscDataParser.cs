@@ -515,9 +515,9 @@ public class BscDataParser
 		}
 		bool success = true;
 		mTempFullData = new BscFullData();
-		// The extra -1 drops the character just before '=', on the assumption that it is a space,
-		// as in "name = {". With "name={" the name loses its last letter.
-		mTempFullData.mActionName = text.Substring(stIndex, equalIndex - stIndex - 1).Trim();
+		// The name runs up to '=' and is trimmed, so both "name = {" and "name={" give the full
+		// name.
+		mTempFullData.mActionName = text.Substring(stIndex, equalIndex - stIndex).Trim();
 		int scopeBeginIndex = 0;
 		int scopeEndIndex = 0;
 		if (!_FindScopeEnd(text, equalIndex + 1, ref scopeBeginIndex, ref scopeEndIndex))
@@ -535,9 +535,10 @@ public class BscDataParser
 			bool b = false;
 			for (int x = stIndex1; x < scopeEndIndex; x++)
 			{
-				// Blank space up to the closing brace ends the loop. Spaces and tabs are not
-				// skipped here, so trailing spaces before '}' still trigger another _ParseOneData.
-				if (text[x] != '\n' && text[x] != '}' && text[x] != '\r' && text[x] != '\n')
+				// Blank space up to the closing brace ends the loop. Spaces and tabs are
+				// skipped here too, so trailing whitespace before '}' does not trigger another
+				// _ParseOneData.
+				if (text[x] != '\n' && text[x] != '}' && text[x] != '\r' && text[x] != ' ' && text[x] != '\t')
 				{
 					b = true;
 					break;
@@ -565,9 +566,9 @@ public class BscDataParser
 		bool bo = false;
 		while (index < text.Length)
 		{
-			// Returns true if any character other than newline, CR, tab or NUL appears from
-			// stIndex on, so trailing spaces still start another parse.
-			if (text[index] != '\n' && text[index] != '\n' && text[index] != '\0' && text[index] != '\r' && text[index] != '\t')
+			// Returns true if any character other than newline, space, CR, tab or NUL appears
+			// from stIndex on, so trailing whitespace does not start another parse.
+			if (text[index] != '\n' && text[index] != ' ' && text[index] != '\0' && text[index] != '\r' && text[index] != '\t')
 			{
 				bo = true;
 			}
@@ -668,14 +669,19 @@ public class BscDataParser
 				if (mFullDataList.ContainsKey(item.Key)) {
 					Debug.LogError(string.Format("Duplicate bsc key: {0}", item.Key));
 				} else {
-					// The action is registered before its contents are checked, so after a "goto
-					// fail" a partly filled entry stays in mFullDataList.
-					var fullData = mFullDataList[item.Key] = new BscFullData{mActionName = item.Key};
+					// The action is registered only after all its contents parse, so after a
+					// "goto fail" no partly filled entry stays in mFullDataList.
+					var fullData = new BscFullData{mActionName = item.Key};
 					foreach (var data in item.Value as Dictionary<string, object>) {
 						// Type names match enum names case-insensitively, so "hit" and "Hit" both
-						// work. An unknown name throws ArgumentException, which this method does
-						// not catch.
-						var type = (BscDataType)System.Enum.Parse(typeof(BscDataType), data.Key, true);
+						// work. An unknown name fails the parse.
+						BscDataType type;
+						try {
+							type = (BscDataType)System.Enum.Parse(typeof(BscDataType), data.Key, true);
+						} catch (System.ArgumentException) {
+							err = "bad type";
+							goto fail;
+						}
 						var bscData = new BscData{mDataType = type};
 						fullData.mDataList.Add(bscData);
 						// A Take whose value is a plain string becomes one frame holding only SP1
@@ -703,6 +709,7 @@ public class BscDataParser
 							}
 						}
 					}
+					mFullDataList[item.Key] = fullData;
 				}
 			}
 			return true;
