@@ -126,10 +126,14 @@ public sealed class CDaemon : CDaemon<CDaemon>
 		add {
 			// Added actions run once on the next Update, then the list is cleared. Their
 			// exceptions are swallowed.
-			mainThreadActions.Add( value );
+			lock (mainThreadActions) {
+				mainThreadActions.Add( value );
+			}
 		}
 		remove {
-			mainThreadActions.Remove( value );
+			lock (mainThreadActions) {
+				mainThreadActions.Remove( value );
+			}
 		}
 	}
 	void Update()
@@ -141,13 +145,17 @@ public sealed class CDaemon : CDaemon<CDaemon>
 		else {
 			frameCount += 1;
 		}
-		foreach (var act in mainThreadActions) {
+		Action[] acts;
+		lock (mainThreadActions) {
+			acts = mainThreadActions.ToArray();
+			mainThreadActions.Clear();
+		}
+		foreach (var act in acts) {
 			if (act != null) {
 				try { act(); }
 				catch {}
 			}
 		}
-		mainThreadActions.Clear();
 	}
 	static List<Action> mainThreadActions = new List<Action>();
 	#endregion, Callback
