@@ -294,9 +294,8 @@ public class CameraFadeInOut : MonoBehaviour
 
             if (renderTexture != null)
             {
-                // The texture came from GetTemporary, yet it is destroyed here instead of being
-                // released.
-                Destroy(renderTexture);
+                // The texture came from GetTemporary, so it is released back to the pool.
+                RenderTexture.ReleaseTemporary(renderTexture);
                 renderTexture = null;
             }
         }
