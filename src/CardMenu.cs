@@ -955,6 +955,8 @@ public class CardMenu : UIPageControl
         CurrentGroup = index;
 
         HideCurrentGroup(prevGroup < index);
+        NewGroupShow(null);
+        TweenNewGroupFinish(null);
 
         UpdateChangeGroupBtnState();
 
