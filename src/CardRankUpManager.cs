@@ -503,6 +503,9 @@ public class CardRankUpManager : MonoBehaviour {
 			Main.Instance.RefreshUserInfo();
 			FinishRankUp();
 		}
+		else if( null != cardRankUpPage ) {
+			cardRankUpPage.EnableAllButton( true );
+		}
 	}
 
 	private void OnDestroy() {

@@ -273,6 +273,14 @@ public class CardJobsTests : CardSteps
 		long silver = Self.SilverCoin;
 		World.Click("RankUpButton");
 		Assert.True(World.RunUntil(() => GameObject.Find("RankUpStartBtn") != null && !Self.IsClickBtn), "the rank-up page did not show");
+		// refused by the server (its silver short): the page's buttons work again
+		GameServer.Player me = World.Server.PlayerNamed("Carder");
+		int kept = me.Silver;
+		me.Silver = 0;
+		World.Click("RankUpStartBtn");
+		Assert.True(World.RunUntil(() => World.Requests.Contains("card/rankupCard") && GameObject.Find("RankUpBackBtn").GetComponent<UIImageButton>().isEnabled), "the refused rank-up left the back button off");
+		me.Silver = kept;
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
 		World.Click("RankUpStartBtn");
 		Assert.True(World.RunUntil(() => Self.CardAlbum[target].InfoID == RankerRank2), "the card did not rank up");
 		Assert.Equal(silver - 5000, Self.SilverCoin);
