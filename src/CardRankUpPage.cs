@@ -1594,7 +1594,6 @@ public class CardRankUpPage : UIPageControl
             if (this.aFCardName != null && this.aFCardName.GetComponent<UILabel>() != null)
             {
                 this.aFCardName.GetComponent<UILabel>().text = IsDisplayed ? "???" : card.Info.Name;
-                this.aFCardName.GetComponent<UILabel>().text = card.Info.Name;
                 Color[] color1 = new Color[]
                 {
                     new Color(1f, 1f, 1f), //白
@@ -1894,6 +1893,10 @@ public class CardRankUpPage : UIPageControl
     int GetMaterialCount(Card card)
     {
 			int number = 0;
+			if (card == null)
+			{
+				return number;
+			}
 			Card owncard = GameApp.Instance.SelfData.CardAlbum.Values.FirstOrDefault(X => X.InfoID == card.InfoID);
 			if (owncard != null)
 			{
