@@ -111,7 +111,7 @@ public class CardSampleInfoPage : UIPageControl
 		{
 			titleLabel.GetComponent<UILabel>().text = CommonData.Instance.TranslatedString(5000152);
 		}
-		if (cardInfoBtn != null && cardInfoBtn.GetComponentInChildren<UILabel>() != null)
+		if (cardSkillUpBtn != null && cardSkillUpBtn.GetComponentInChildren<UILabel>() != null)
 		{
 			// The parent's object name chooses the text of the skill-up button, so renaming the
 			// CardSurpassPanel object changes this branch.
@@ -136,7 +136,7 @@ public class CardSampleInfoPage : UIPageControl
 					CommonData.Instance.TranslatedString(5000022);
 			}
 		}
-		else
+		else if (okBtn != null && okBtn.GetComponentInChildren<UILabel>() != null)
 		{
 			okBtn.GetComponentInChildren<UILabel>().text = m_sOkLabel;
 		}
