@@ -1649,10 +1649,10 @@ public class CardSelector : UIPageControl
             InsertUsingCardToFront();
         }
 
-        if (!_isMultiSelect && singleProp.hasRemove)
+        if (!_isMultiSelect && singleProp.hasRemove && CardListShow.Count > 0)
         {
             // The remove entry is a placeholder card built from the first shown card with the
-            // remove ID put in. The list must be non-empty here.
+            // remove ID put in. It is added only when the list is non-empty.
             Card removeBtnData = MainUIGeneral.GenerateDefaultCard(CardListShow[0].InfoID);
             removeBtnData.ID = removeBtnID;
 
