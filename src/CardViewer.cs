@@ -136,6 +136,7 @@ public class CardViewer : MonoBehaviour
 
         m_LastCardID = cardID;
         m_LoadHasError = false;
+        m_CurTexture = null;
         string texPath = CommonData.Instance.CardAppearanceTable.Data[cardID].HeadIcon;
         string fullPath = "Texture/Icon/";
 
@@ -147,7 +148,7 @@ public class CardViewer : MonoBehaviour
         listener.onLoadError = _LoadIconTextureError;
 
         List<string> loadList = new List<string>();
-        loadList.Add(texPath);
+        loadList.Add(m_LastLoadPath);
         s_AssetModel.InceptTask(loadList, listener, false);
 
         UIButton uiButton = gameObject.GetComponent<UIButton>();
