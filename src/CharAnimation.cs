@@ -1373,8 +1373,8 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         }
         else
         {
-            Vector3 vOldPos = apControl.position;
-            apControl.position = gameObject.transform.position;
+            Vector3 vOldPos = gameObject.transform.position;
+            apControl.position = vOldPos;
             gameObject.transform.position = vOldPos;
         }
         // Zeroing last leaves APControl at the root in both branches, ready for the next clip's
@@ -1869,8 +1869,9 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         {
             if (transformTGP.childCount > 0)
             {
-                foreach (Transform trans in transformTGP)
+                for (int i = transformTGP.childCount - 1; i >= 0; i--)
                 {
+                    Transform trans = transformTGP.GetChild(i);
                     if (trans.name != "T_GP")
                     {
                         trans.transform.parent = null;
