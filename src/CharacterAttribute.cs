@@ -52,13 +52,13 @@ public class CharacterAttribute : MonoBehaviour
 	
 	public void Awake()
 	{
-		// Check values start at -1 so that no kind is compared until its property has been set
-		// once.
+		// Check values start at -1 so that no kind is compared until a value has been recorded
+		// for it.
 		for(int i = 0; i < (int)Kind.Max; i++)
 		{
 			lastValues[i] = -1;
 		}
-		// ResetAttribute writes through SetAntiCheatValue and leaves the check values alone.
+		// ResetAttribute writes through SetAntiCheatValue and records the check values of the kinds it clears.
 		ResetAttribute();
 		
 		// These settings replace the field defaults once the component wakes.
@@ -456,8 +456,8 @@ public class CharacterAttribute : MonoBehaviour
 	
 	public void ResetAttribute()
 	{
-		// These writes skip UpdateCheckValue, so for a kind already set through its property the
-		// next set through it will see a difference.
+		// Each write is followed by UpdateCheckValue, so the next set through a property sees no
+		// difference.
 		for(Kind i = Kind.HP; i < Kind.Max; i++)
 		{
 			// HP, SP and DS keep their current values across a reset; every other kind goes back
@@ -465,6 +465,7 @@ public class CharacterAttribute : MonoBehaviour
 			if(i != Kind.HP && i != Kind.SP && i != Kind.DS)
 			{
 				SetAntiCheatValue(i, 0);
+				UpdateCheckValue(i);
 			}
 		}
 		
@@ -504,19 +505,20 @@ public class CharacterAttribute : MonoBehaviour
 	
 	public void ResetDefrence()
 	{
-		// Clears Defence and every kind after it in the enum, Invincible included, without
-		// touching the check values.
+		// Clears Defence and every kind after it in the enum, Invincible included, and
+		// records the new check values.
 		for(Kind i = Kind.Defence; i < Kind.Max; i++)
 		{
 			SetAntiCheatValue(i, 0);
+			UpdateCheckValue(i);
 		}
 	}
 	
 	/// <summary>
 	/// Compares the decrypted value with the one recorded after the last property set; a difference
 	/// means the slot changed outside the setters and the kind is flagged on the main controller. A
-	/// last value of -1 means nothing has been recorded yet, so the first set of each kind is never
-	/// flagged.
+	/// last value of -1 means nothing has been recorded yet, so the kind is not compared until a
+	/// value has been recorded.
 	/// </summary>
 	private void CheckCheat(Kind kind)
 	{
@@ -732,6 +734,7 @@ public class CharacterAttribute : MonoBehaviour
 					continue;
 				}
 				this.SetAntiCheatValue(kind, iv);
+				this.UpdateCheckValue(kind);
 			}
 		}
 
