@@ -98,6 +98,7 @@ public class CharacterInfoViewerPage : UIPageManager.UIPage
         // Relies on Show having set topframe in the build branch; otherwise this dereferences
         // null.
         topframe.infomodelcamera.enabled = false;
+        topframe.modelCamera.enabled = true;
         
         Destroy(panel);
 
