@@ -351,7 +351,7 @@ public class CharacterMaker : MonoBehaviour
 
         inputData.Characters[0] = MainUIGeneral.GenerateDefaultCard(cardInfoId, false);
 
-        InitRobotPC(inputData, 0, enemy, 0, pcName, ai, damageRate);
+        InitRobotPC(inputData, 0, enemy, 0, pcName, ai, damageRate, monsterId);
     }
 
     public void InitRobotPC(BattleInputData battleData, int index, bool enemy = true, int boss = 0, string pcName = null, int ai = 19992, float damageRate = 1.0f, int monsterId = 0, int round = -1, float PowerCompensation = 1f)
@@ -1157,8 +1157,7 @@ public class CharacterMaker : MonoBehaviour
     public static bool debug = false;
     /// <summary>
     /// Event lists are cached per action name, shared by every character across all motions; a
-    /// filtered list built with ignoreEvent is stored as-is and reused by later callers with other
-    /// filters. CleanEventCache empties it.
+    /// filtered list built with ignoreEvent is not cached. CleanEventCache empties it.
     /// </summary>
     static Dictionary<string, List<AnimationEvent>> animationEventCache = new Dictionary<string, List<AnimationEvent>>();
 
@@ -1171,7 +1170,7 @@ public class CharacterMaker : MonoBehaviour
     {
         List<AnimationEvent> animationEventList = null;
         var cached = false;
-        if (useCache)
+        if (useCache && ignoreEvent == null)
         {
             cached = animationEventCache.TryGetValue(fullData.mActionName, out animationEventList);
             if (!cached)
