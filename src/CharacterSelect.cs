@@ -265,8 +265,9 @@ public class CharacterSelect : UIPageControl
 			TweenScale(char2EnableSprite, basicSize, clickSize, tweenDuration);
 		}
 
-		// Indexes the list directly; an id of -1 or a list shorter than id+1 throws.
-		UpdateCardInfo (creatCards[_chacterID]);
+		// With nothing chosen (-1) the highlighted second card's info is shown; a list shorter
+		// than the index + 1 throws.
+		UpdateCardInfo (creatCards[_chacterID == -1 ? 1 : _chacterID]);
 	}
 
 	private void UpdateCardInfo(Card card)
