@@ -136,6 +136,10 @@ public class CombineMesh : MonoBehaviour
             {
                 meshTextures.Add(smr.renderer.material.mainTexture as Texture2D);
             }
+            else
+            {
+                meshTextures.Add(new Texture2D(1, 1));
+            }
 
             CombineInstance ci = new CombineInstance();
             Mesh mesh = new Mesh();
@@ -370,6 +374,10 @@ public class CombineMesh : MonoBehaviour
                 {
                     meshTextures.Add(mf.renderer.material.mainTexture as Texture2D);
                 }
+                else
+                {
+                    meshTextures.Add(new Texture2D(1, 1));
+                }
             }         
 
             CombineInstance ci = new CombineInstance();
@@ -536,24 +544,27 @@ public class CombineMesh : MonoBehaviour
             // The clone's own renderers are turned off, so only the attached repaired model is
             // drawn.
             renderers[i].enabled = false;
-            for (int j = 0; j < renderers[i].sharedMaterials.Length; ++j)
+            Material[] mats = renderers[i].sharedMaterials;
+            for (int j = 0; j < mats.Length; ++j)
             {
                 // Materials are keyed by name, so the copying and shader swap run once per
                 // distinct name and later renderers reuse that entry.
-                if (!listMat.ContainsKey(renderers[i].sharedMaterials[j].name))
+                if (!listMat.ContainsKey(mats[j].name))
                 {
-                    renderers[i].sharedMaterials[j] = new Material(renderers[i].sharedMaterials[j]);
-                    listMat.Add(renderers[i].sharedMaterials[j].name,renderers[i].sharedMaterials[j]);
-                    if (listMat[renderers[i].sharedMaterials[j].name].shader.name == "Toon/Lighted Bumped Outline")
+                    string matName = mats[j].name;
+                    mats[j] = new Material(mats[j]);
+                    listMat.Add(matName, mats[j]);
+                    if (mats[j].shader.name == "Toon/Lighted Bumped Outline")
                     {
-                        listMat[renderers[i].sharedMaterials[j].name].shader = Shader.Find("Toon/Toon");
+                        mats[j].shader = Shader.Find("Toon/Toon");
                     }
                 }
                 else
                 {
-                    renderers[i].sharedMaterials[j] = listMat[renderers[i].sharedMaterials[j].name];
+                    mats[j] = listMat[mats[j].name];
                 }
             }
+            renderers[i].sharedMaterials = mats;
         }
         // The repaired model is aligned exactly on the clone's origin with unit scale.
         fixedGameObj.transform.parent = newObj.transform;
