@@ -326,7 +326,7 @@ public class CommandLineUI : CDaemon<CommandLineUI> {
 			checkNguiTime = fpsUpdateTime + 1;
 			nguiInputFocused = nguiInputHasFocus == null ? false : (bool)nguiInputHasFocus.GetValue(null);
 		}
-		if ( nguiInputFocused ) return;
+		if ( nguiInputFocused || focused ) return;
 
 		if ( Input.GetKeyUp(KeyCode.P) ) CommandLine.GlobalTimeScale( Time.timeScale > 0 ? 0 : 1 );
 		else if ( Input.GetKeyUp(KeyCode.LeftBracket) ) CommandLine.GlobalTimeScale( Time.timeScale - 0.01f );
