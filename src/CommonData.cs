@@ -883,6 +883,7 @@ public class CommonData
 		_AddTableLoadingTask(_stringTable[(int)lang]);
 		foreach (OptionInfoTable optionTable in _optionInfoTable) _AddTableLoadingTask(optionTable);
 		foreach (StringTable avgTextTable in _avgTextTable) _AddTableLoadingTask(avgTextTable);
+		foreach (StringTable tipTable in _tipTable) _AddTableLoadingTask(tipTable);
 
 
 		// var declared by normal

@@ -59,6 +59,7 @@ public class StartupTests
 			Assert.Equal(new[] { "status/publicInfo", "login/login" }, w.Requests.Take(2));
 			Assert.Equal("58619", (string)w.Server.Received[0].Value["svn"]);
 			Assert.NotNull(CommonData.Instance.CardInfoTable.CreateCard(new CreateCardInfo { CardID = System.Guid.NewGuid().ToString(), InfoID = 200101, Level = 1 }));
+			Assert.NotEqual(string.Empty, CommonData.Instance.GetRandomTip()); // the loading page's tips (Table/Tip)
 			var login = w.Server.Received[1].Value;
 			Assert.Equal(2, (int)login["kind"]);
 			Assert.Equal(GameApp.Instance.GetMachineID(), (string)login["platform"]);
