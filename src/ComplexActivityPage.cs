@@ -79,6 +79,9 @@ public class ComplexActivityPage : UIPageManager.UIPage
 		Main.Instance.isLongPress = false;
 		topframe.infomodelcamera.enabled = false;
 		topframe.modelCamera.enabled = true;
+		StopCoroutine("DoReciprocal");
+		m_reciprocal = false;
+		chooseActivityOrder = 0;
 		UnityEngine.Object.DestroyImmediate(panel);
 		panel = null;
 		CleanUp();
@@ -336,8 +339,15 @@ public class ComplexActivityPage : UIPageManager.UIPage
 				ActivityScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild[j].GetComponent<ComplexActivityItem>().sfx.enabled = false;
 			}
 		}
-		Title.text = activityList[activityOrder].Info.m_AccessoryInfo.title;
-		Info.text = activityList[activityOrder].Info.m_AccessoryInfo.text;
+		if (activityOrder >= activityList.Count)
+		{
+			return;
+		}
+		if (activityList[activityOrder].Info.m_AccessoryInfo != null)
+		{
+			Title.text = activityList[activityOrder].Info.m_AccessoryInfo.title;
+			Info.text = activityList[activityOrder].Info.m_AccessoryInfo.text;
+		}
 		if (!activityList[activityOrder].Info.IsWholeDay)
 		{
 			TimeSpan timeSpan = activityList[activityOrder].Info.m_EndTime - ServerTime.Now;
@@ -392,7 +402,9 @@ public class ComplexActivityPage : UIPageManager.UIPage
 	/// </summary>
 	public void Refrash()
 	{
+		Activity selected = (chooseActivityOrder < activityList.Count) ? activityList[chooseActivityOrder] : null;
 		SetActivityView();
+		chooseActivityOrder = Math.Max(0, activityList.IndexOf(selected));
 		SetContentView(chooseActivityOrder);
 	}
 
