@@ -1290,7 +1290,8 @@ public class ContingentPage : UIPageManager.UIPage
             }
             else
             {
-                if (martialList[index].GetComponent<DragRoleBtn>() == null)
+                roleBtn = martialList[index].GetComponent<DragRoleBtn>();
+                if (roleBtn == null)
                 {
                     roleBtn = martialList[index].AddComponent<DragRoleBtn>();
                 }
@@ -1306,8 +1307,7 @@ public class ContingentPage : UIPageManager.UIPage
                     }
                 }
 
-                // roleBtn still holds the last component that was added, and it may belong to
-                // another button when this one already had a drag component or when it was just
+                // roleBtn holds this button's own drag component, which may have just been
                 // destroyed above.
                 roleBtn.groupCardButton = martialList[index].GetComponent<GroupCardButton>();
                 roleBtn.cardData = CallList[index];
