@@ -234,9 +234,8 @@ public class CrossPvpPage : UIPageManager.UIPage {
 				}
 
 				IList rearguard = CJsonValue.Parse(recvMsg._player_data.GetField("reaguard_group").str).GetList();
-				// Exactly three rearguard entries are read, so the list from the server must hold
-				// at least three.
-				for (int i = 0; i < 3; ++i)
+				// Each entry is written over a slot of rearguardTeam; slots without an entry stay empty.
+				for (int i = 0; i < rearguard.Count; ++i)
 				{
 					rearguardTeam[i] = PlayerData.Instance.FindCard(rearguard[i].ToString());
 					
