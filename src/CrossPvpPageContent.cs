@@ -21,6 +21,7 @@ public class CrossPvpPageContent : MonoBehaviour
     private UISlider dailyActiveSlider;
     [SerializeField]
     private GameObject[] dailyRewardState;
+    private GameObject[] spawnedCardButtons;
 
     /// <summary>
     /// Sum of forward and rearguard squad power; reset and recomputed on every SetTeamPower call.
@@ -91,9 +92,17 @@ public class CrossPvpPageContent : MonoBehaviour
     /// </summary>
     void SetCardButton(int index,Game.Card card)
     {
+        if (spawnedCardButtons == null || spawnedCardButtons.Length != cardSprite.Length)
+            spawnedCardButtons = new GameObject[cardSprite.Length];
+        if (spawnedCardButtons[index] != null)
+        {
+            Destroy(spawnedCardButtons[index]);
+            spawnedCardButtons[index] = null;
+        }
         if (card == null)
             return;
         GameObject go = NGUITools.AddChild(cardSprite[index].transform.parent.gameObject, Resources.Load("UILocal/Prefabs/CardButton") as GameObject);
+        spawnedCardButtons[index] = go;
         go.transform.localPosition = new Vector3(0f, 2.5f, 0);
         CardButton c = go.GetComponent<CardButton>();
         if (c == null)
