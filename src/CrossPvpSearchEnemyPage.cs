@@ -142,6 +142,8 @@ public class CrossPvpSearchEnemyPage : UIPageManager.UIPage
     private void GetOpponentGroup()
     {
         opponentName = Pvp.opponent.name;
+        opponentForTeam.Clear();
+        opponentRearTeam.Clear();
         opponentForTeam.Add(Pvp.opponent.cards[0]);
         opponentForTeam.Add(Pvp.opponent.cards[1]);
         opponentForTeam.Add(Pvp.opponent.cards[2]);
@@ -190,6 +192,8 @@ public class CrossPvpSearchEnemyPage : UIPageManager.UIPage
         string r3 = CrossSceneDataModel.Instance.stringTable["rearguard_3"];
         playerName = n;
 
+        playerForTeam.Clear();
+        playerRearTeam.Clear();
         playerForTeam.Add(PlayerData.Instance.FindCard(f1));
         playerForTeam.Add(PlayerData.Instance.FindCard(f2));
         playerForTeam.Add(PlayerData.Instance.FindCard(f3));
