@@ -33,5 +33,7 @@ public class CrossSceneDataModel {
         floatTable.Clear();
         stringTable.Clear();
         objectTable.Clear();
+        ListListTable.Clear();
+        cardTable.Clear();
     }
 }
