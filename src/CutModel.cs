@@ -72,6 +72,7 @@ public class CutModel : MonoBehaviour
 
         for (int i = 0; i < this.CutBone.Count; i++) //创建切割空间
         {
+            int targetCount = this.TargetSkinMeshes.Count;
             // "Hips" takes the whole model merged, not a cut of it.
             if (this.CutBone[i].name == "Hips")
             {
@@ -91,10 +92,10 @@ public class CutModel : MonoBehaviour
                 this.CombineMeshes(this.CutBone[i].name);
             }
 
-            // BindNewBones pairs TargetSkinMeshes[i] with CutBone[i]. When CombineMeshes skips an
-            // empty part, no target is added, so every later index points at a different part or
-            // fails the bounds check.
-            this.BindNewBones(i);
+            // BindNewBones takes the index of the target just added. When CombineMeshes skips an
+            // empty part, no target is added and nothing is bound for that cut bone.
+            if (this.TargetSkinMeshes.Count > targetCount)
+                this.BindNewBones(this.TargetSkinMeshes.Count - 1);
         }
 
         this.Setting();
@@ -110,7 +111,7 @@ public class CutModel : MonoBehaviour
         }
 
         // The removal runs only after binding has finished, because removing earlier would shift
-        // the CutBone indices that BindNewBones relies on.
+        // the CutBone indices that the cutting loop relies on.
         for (int i = 0; i < this.sDelCutBones.Count; i++)
         {
             for (int j = 0; j < this.CutBone.Count; j++)
@@ -484,7 +485,7 @@ public class CutModel : MonoBehaviour
             {
                 // The root search sits inside the loop over bones, so it does no work when the
                 // mesh has no bones.
-                if (newBones[j].name == this.CutBone[index].name)
+                if (newBones[j].name == this.TargetSkinMeshes[index].name)
                 {
                     rootBone = newBones[j];
                 }
