@@ -59,8 +59,8 @@ public class DOT
     }
 
     /// <summary>
-    /// Copies another effect mid-run, keeping its elapsed tick time, but attaches fresh visuals to
-    /// the given target while pTarget still points at the source's target.
+    /// Copies another effect mid-run, keeping its elapsed tick time, and applies it with fresh
+    /// visuals to the given target.
     /// </summary>
     public void Create(DOT dot, TELRIRELMainController mainController, GameObject target)
     {
@@ -71,7 +71,7 @@ public class DOT
         fCurTime	= dot.fCurTime;
         fDamage		= dot.fDamage;
         iDamageType	= dot.iDamageType;
-        pTarget		= dot.pTarget;
+        pTarget		= target;
         bCrazy		= dot.bCrazy;
         bHurtPose	= dot.bHurtPose;
 
