@@ -540,7 +540,7 @@ public class DailyRewardContents : MonoBehaviour
             Transform reward = rewardBox[index].transform.FindChild("reward");
             
             GameObject CheckMark = rewardBox[index].transform.FindChild("CheckMark").gameObject;
-            CardButton cb = reward.GetComponent<CardButton>();
+            CardButton cb = reward != null ? reward.GetComponent<CardButton>() : null;
             if (cb)
             {
                 CheckMark.GetComponent<UISprite>().enabled = true;
@@ -549,7 +549,7 @@ public class DailyRewardContents : MonoBehaviour
             else
             {
                 CheckMark.GetComponent<UISprite>().enabled = true;
-                reward.FindChild("Blocker").GetComponent<UISprite>().enabled = true;
+                if (reward != null) reward.FindChild("Blocker").GetComponent<UISprite>().enabled = true;
             }
             if (canget_Vip && index == PlayerData.Instance.OnlineGiftIndex_Vip + 1)
             {
@@ -562,7 +562,7 @@ public class DailyRewardContents : MonoBehaviour
                 else
                 {
                     CheckMark.GetComponent<UISprite>().enabled = false;
-                    reward.FindChild("Blocker").GetComponent<UISprite>().enabled = false;
+                    if (reward != null) reward.FindChild("Blocker").GetComponent<UISprite>().enabled = false;
                 }
             }
         }
@@ -591,7 +591,7 @@ public class DailyRewardContents : MonoBehaviour
             if (rewardBox.Length > iIndex)
             {
                 Transform reward = rewardBox[iIndex].transform.FindChild("reward");
-                DailyRewardItem drItem = reward.GetComponent<DailyRewardItem>();
+                DailyRewardItem drItem = reward != null ? reward.GetComponent<DailyRewardItem>() : null;
                 if (null != drItem)
                 {
                     drItem.CanGet = true;
@@ -605,7 +605,7 @@ public class DailyRewardContents : MonoBehaviour
             if (rewardBox.Length > iIndex_Vip)
             {
                 Transform reward = rewardBox[iIndex_Vip].transform.FindChild("reward");
-                DailyRewardItem drItem = reward.GetComponent<DailyRewardItem>();
+                DailyRewardItem drItem = reward != null ? reward.GetComponent<DailyRewardItem>() : null;
                 if (null != drItem)
                 {
                     drItem.CanGet_Vip = true;
