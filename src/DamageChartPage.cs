@@ -108,8 +108,8 @@ public class DamageChartPage : UIPageManager.UIPage
 	
 	public override void Hide()
 	{
-		//關閉Model特效攝影機
-		topframe.infomodelcamera.enabled = false;
+		//開啟Model特效攝影機
+		topframe.modelCamera.enabled = true;
 		topframe.namecamera.gameObject.GetComponent<UICamera>().enabled = true;
 		
 		Destroy(panel);

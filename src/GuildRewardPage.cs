@@ -93,7 +93,7 @@ public class GuildRewardPage : UIPageManager.UIPage {
 		MainUIGeneral.AddDoubleClickPreventer(button);
 	}
 	public override void Hide(){
-		topframe.infomodelcamera.enabled = false;
+		topframe.modelCamera.enabled = true;
         topframe.namecamera.gameObject.GetComponent<UICamera>().enabled = true;
 		// Destroying the panel also removes fix and contents; the fields are cleared so the next
 		// Show rebuilds everything.

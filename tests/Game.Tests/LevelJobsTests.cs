@@ -452,6 +452,10 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		// Table/Guild_Dmg_Rank: rank 1 gives 100, ranks 2-3 give 60; the player's own badge is the second
 		Assert.Equal(new[] { "100", "60" }, rows.Select(r => r.m_RewardAmount.text));
 		Assert.True(GameObject.Find("DamageChartPanel(Clone)/Rank2") != null);
+		// its back: the raid map again, the model camera the chart turned off on again
+		World.Click("DamageChartBackBtn");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage), "the raid map did not come back");
+		Assert.True(Main.Instance.topFrame.modelCamera.enabled, "the model camera stayed off");
 	}
 
 	[Fact]
