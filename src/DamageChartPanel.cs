@@ -109,6 +109,11 @@ public class DamageChartPanel : MonoBehaviour
 
 	void RefreashList( int levelGroupID )
 	{
+		foreach( DamageChartSlot slot in m_SlotList )
+		{
+			if( slot != null )
+				Destroy( slot.gameObject );
+		}
 		// Slot positions and names restart from index 0 after this clear.
 		m_SlotList.Clear();
 		for( int i = 0 ; i < m_CurInfoList.Count ; i++ )
