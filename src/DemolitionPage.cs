@@ -205,7 +205,7 @@ public class DemolitionPage : UIPageManager.UIPage
     void FakeHiding()
     {
         if (_cardSelector != null)
-            DestroyImmediate(_cardSelector);
+            DestroyImmediate(_cardSelector.gameObject);
 
         if (contents != null)
             DestroyImmediate(contents);
