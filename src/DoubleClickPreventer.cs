@@ -3,11 +3,14 @@ using UnityEngine;
 
 public class DoubleClickPreventer : MonoBehaviour
 {
+    private bool pendingEnable;
+
     /// <summary>
     /// Turns off the button's input parts for 0.3 s so a second tap in that time does nothing.
     /// </summary>
     private IEnumerator BtnDelayEnable(GameObject btn)
     {
+        this.pendingEnable = true;
         if (btn.activeSelf && btn != null)
         {
             if (btn.GetComponent<BoxCollider>() != null)
@@ -32,6 +35,7 @@ public class DoubleClickPreventer : MonoBehaviour
         }
 
         yield return new WaitForSeconds(0.3f);
+        this.pendingEnable = false;
 
         // While the course is running, the parts stay off and are left for the course to turn back
         // on.
@@ -79,6 +83,14 @@ public class DoubleClickPreventer : MonoBehaviour
     private void OnDestroy()
     {
         this.StopAllCoroutines();
+    }
+
+    private void OnEnable()
+    {
+        if (this.pendingEnable)
+        {
+            this.StartCoroutine(this.BtnDelayEnable(base.gameObject));
+        }
     }
 
     private void Start()
