@@ -61,7 +61,7 @@ public class BCDragRoleBtn : UIDragDropItem
         
 		// Slot surfaces are matched by object name: "Main" is index 0, "Snd" is 1 and "Trd" is 2.
 		// Other surfaces change no slot.
-		if(surface.name=="Main"){
+		if(surface != null && surface.name=="Main"){
 
 			Debug.Log("FFFFFF : "+contingentPage.UseCard);
 			Debug.Log("DD"+gg);
@@ -74,13 +74,13 @@ public class BCDragRoleBtn : UIDragDropItem
 			Debug.Log("DragToObj:" + surface.name);
 		}
         
-		else if(surface.name=="Snd"){
+		else if(surface != null && surface.name=="Snd"){
 			contingentPage.modelload.ChangeGroupCards(contingentPage.UseCard,1,false);
 			contingentPage.TeamCards[1]=contingentPage.UseCard;
 			contingentPage.Combat.text=CommonData.Instance.TranslatedString(5000113)+" "+ string.Format(MainUIGeneral.FormatString(5000263),FightingFormula.CardGroupPower(Pvp.MoneyGroupId));
 			Debug.Log("DragToObj:" + surface.name);
 		}
-		else if(surface.name=="Trd"){
+		else if(surface != null && surface.name=="Trd"){
 			contingentPage.modelload.ChangeGroupCards(contingentPage.UseCard,2,false);
 			contingentPage.TeamCards[2]=contingentPage.UseCard;
 			contingentPage.Combat.text=CommonData.Instance.TranslatedString(5000113)+" "+ string.Format(MainUIGeneral.FormatString(5000263),FightingFormula.CardGroupPower(Pvp.MoneyGroupId));

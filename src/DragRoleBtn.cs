@@ -82,7 +82,7 @@ public class DragRoleBtn : UIDragDropItem
     {
         // Drop target names map to slots: "Main" 0, "Snd" 1, "Trd" 2; any other surface is -1 and
         // changes no group.
-        int count = surface.name == "Main" ? 0 : surface.name == "Snd" ? 1 : surface.name == "Trd" ? 2 : -1;
+        int count = surface == null ? -1 : surface.name == "Main" ? 0 : surface.name == "Snd" ? 1 : surface.name == "Trd" ? 2 : -1;
         int PgroupId = Pvp.IsOneByOne ? Pvp.cardGroupId : Pvp.IsMoneyMoney ? Pvp.MoneyGroupId : Pvp.IsEscort ? Pvp.EscortGroupId : Game.GameApp.Instance.SelfData.CurrentGroupID;
         // In the PvP modes no group number is shown (-1); otherwise the number shown is the
         // 0-based current group plus 1.

@@ -91,7 +91,7 @@ public class GemDragRoleBtn : UIDragDropItem
 	/// </summary>
 	protected override void OnDragDropRelease (GameObject surface)
 	{
-		if(surface.name == "Main")
+		if(surface != null && surface.name == "Main")
 		{
 			GameAudioManager.PlaySound("Sound/UI/UI_sgear");
 			newGemPage.UseCard =newGemPage.PickCard ;

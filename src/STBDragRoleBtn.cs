@@ -64,7 +64,7 @@ public class STBDragRoleBtn : UIDragDropItem
 
 		// The dropped card is the one stored as UseCard by the tile's OnPress, not cardData. Any
 		// other surface name leaves the team unchanged.
-		if(surface.name == "Main"){
+		if(surface != null && surface.name == "Main"){
 			Debug.Log ("FFFFFF : "+contingentPage.UseCard);
 			Debug.Log ("DD"+ gg);
 			contingentPage.modelload.ChangeGroupCards (contingentPage.UseCard, 0, false);
@@ -74,13 +74,13 @@ public class STBDragRoleBtn : UIDragDropItem
 			//战斗力改变
 			contingentPage.Combat.text = CommonData.Instance.TranslatedString (5000113) + " " + string.Format (MainUIGeneral.FormatString (5000263), FightingFormula.CardGroupPower (Pvp.MoneyGroupId));
 			Debug.Log("DragToObj:"+surface.name);
-		}else if(surface.name == "Snd"){
+		}else if(surface != null && surface.name == "Snd"){
 			contingentPage.modelload.ChangeGroupCards (contingentPage.UseCard, 1, false);
 			contingentPage.TeamCards[1] = contingentPage.UseCard;
 			//战斗力改变
 			contingentPage.Combat.text = CommonData.Instance.TranslatedString (5000113) + " " + string.Format (MainUIGeneral.FormatString (5000263), FightingFormula.CardGroupPower (Pvp.MoneyGroupId));
 			Debug.Log("DragToObj:"+surface.name);
-		}else if(surface.name == "Trd"){
+		}else if(surface != null && surface.name == "Trd"){
 			contingentPage.modelload.ChangeGroupCards (contingentPage.UseCard, 2, false);
 
 			contingentPage.TeamCards[2] = contingentPage.UseCard;

@@ -412,7 +412,8 @@ public class CardJobsTests : CardSteps
 		Assert.True(World.RunUntil(() => World.TopPage is MainPage), "the home page did not come back");
 	}
 
-	// a hero's tile pressed, dragged and let go over a place of the team (the engine's touch names the object under it)
+	// a hero's tile pressed, dragged and let go over a place of the team, or over nothing for a place below 0 (the engine's
+	// touch names the object under it)
 	TeamRoleSelector DragOntoPlace(string cardId, int place)
 	{
 		Assert.True(World.RunUntil(() => Tiles().Any(t => t.showCard != null && t.showCard.ID == cardId)), "the owned hero has no tile");
@@ -421,8 +422,8 @@ public class CardJobsTests : CardSteps
 		World.RunUntil(() => !Self.IsClickBtn, 2f);
 		tile.SendMessage("OnPress", true);
 		tile.SendMessage("OnDragStart");
-		Assert.True(places.TargetArray[place].activeSelf, "the places were not shown while dragging");
-		UICamera.hoveredObject = places.TargetArray[place];
+		Assert.True(places.TargetArray[place < 0 ? 0 : place].activeSelf, "the places were not shown while dragging");
+		UICamera.hoveredObject = place < 0 ? null : places.TargetArray[place];
 		tile.SendMessage("OnDragEnd");
 		return places;
 	}
@@ -653,6 +654,10 @@ public class CardJobsTests : CardSteps
 		TeamRoleSelector places = DragOntoPlace(axe, 1);
 		Assert.Equal(axe, Self.CardGroupList[Self.CurrentGroupID][1]);
 		Assert.False(places.TargetArray[1].activeSelf, "the places stayed shown");
+		// let go over nothing: the team stays, the places go
+		DragOntoPlace(axe, -1);
+		Assert.Equal(axe, Self.CardGroupList[Self.CurrentGroupID][1]);
+		Assert.False(places.TargetArray[1].activeSelf, "the places stayed shown after a drop over nothing");
 		// leaving sends the team
 		World.Click("LeftBtn");
 		Assert.True(World.RunUntil(() => World.Server.PlayerNamed("Carder").Groups[Self.CurrentGroupID][1] == axe), "the server did not keep the hero in the team");
