@@ -164,9 +164,9 @@ public class DropBox : MonoBehaviour {
                                 gain.maiCamera = cmpMainController.MainCamera;
                             }
 
-                            // _MoveTarget is assumed to be set here; the argument-free Init leaves
+                            // _MoveTarget may be missing here; the argument-free Init leaves
                             // it null when the controller has no HUDPlayerReward.
-                            HUDPlayerRewards tagHUD = _MoveTarget.GetComponent<HUDPlayerRewards>();
+                            HUDPlayerRewards tagHUD = (_MoveTarget != null) ? _MoveTarget.GetComponent<HUDPlayerRewards>() : null;
                             if (null != tagHUD)
                             {
                                 gain.moveTarget = tagHUD.TargetPosition;
