@@ -583,6 +583,8 @@ public class DropGuidePage : UIPageManager.UIPage
                 }
 
 
+                dropIndexOfButton[i] = DropList.IndexOf(LevelInfo);
+
                 Game.EnterLevelResult ResultGroup;
                 Game.PlayerData.Instance.EnterLevelGroupCheck(levelGroup.Info, out ResultGroup);
                 Game.EnterLevelResult Result;
@@ -886,6 +888,10 @@ public class DropGuidePage : UIPageManager.UIPage
     #region BigPic ANO CSV
     List<Game.LevelInfo> listData;
     List<Game.LevelInfo> DropList;
+    /// <summary>
+    /// 每個關卡按鈕對應到DropList中的索引
+    /// </summary>
+    int[] dropIndexOfButton = new int[3];
     bool isHave;
 
     GameObject CardBtn;
@@ -984,8 +990,8 @@ public class DropGuidePage : UIPageManager.UIPage
         {
             int i = 0;
             // The index comes from the GameObject's name, so the prefab's button names must be
-            // "LevelBtn1" to "LevelBtn3". It is used against DropList, which matches button order
-            // only while no stage was skipped during layout.
+            // "LevelBtn1" to "LevelBtn3". It is mapped to the DropList entry that the layout
+            // placed on that button.
             switch (src.name)
             {
                 case "LevelBtn1":
@@ -998,6 +1004,7 @@ public class DropGuidePage : UIPageManager.UIPage
                     i = 2;
                     break;
             }
+            i = dropIndexOfButton[i];
             levelGroup = new Game.LevelGroup() { Info = CommonData.Instance.LevelGroupTable.GetInfo(DropList[i].LevelGroupID), Status = Game.LevelStatus.Enabled };
             if (levelGroup.Info.Type == 0)
             {
