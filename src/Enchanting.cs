@@ -1308,8 +1308,8 @@ public class Enchanting : MonoBehaviour {
       }
       else if (Btn == goldBtn)
       {
-        // Choosing gold does not hide the ten-fold button. Below the VIP level set by
-        // EquipEnhance10timesOpen, the button keeps whatever state it already had.
+        // Choosing gold hides the ten-fold button below the VIP level set by
+        // EquipEnhance10timesOpen.
         isSilver = false;
 
         if (Game.GameApp.Instance.SelfData.vipLevel >= CommonData.Instance.GameSettings.EquipEnhance10timesOpen)
@@ -1318,6 +1318,10 @@ public class Enchanting : MonoBehaviour {
           reserveBtn.transform.localPosition = new Vector3(200f, -252f, 0f);
           enchanting_10Btn.SetActive(true);
           SetupBtn(enchanting_10Btn, "enchanting_10Btn");
+        }
+        else
+        {
+          enchanting_10Btn.SetActive(false);
         }
         CheckSprite();
       }
