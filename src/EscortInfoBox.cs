@@ -173,8 +173,9 @@ public class EscortInfoBox : MonoBehaviour
 	
 	void OnRecordBtnClick()
 	{
-		// BtnClickCB may be null because cb defaults to null. It is called here without a check.
-		BtnClickCB();
+		// BtnClickCB may be null because cb defaults to null.
+		if (BtnClickCB != null)
+			BtnClickCB();
 	}
 	
 	void OnOkBtnClick()
