@@ -92,7 +92,8 @@ public class EscortPage : UIPageManager.UIPage
     {
         // FakeHiding runs first because it touches contents, which is destroyed right after.
         FakeHiding();
-        contentScr.StopAllCor();
+        if (contentScr != null)
+            contentScr.StopAllCor();
         GameObject.Destroy(contents);
         GameObject.Destroy(panel);
         contents = null;
@@ -178,10 +179,13 @@ public class EscortPage : UIPageManager.UIPage
 
                     EventDelegate.Add(contentScr.GoldBuff.onClick, OnBuffBtnClick);
 
-                    // Row 0 is read without the Count check above, so an empty self table fails
-                    // here.
-                    randomCount = getData._selfJsonTable.Get<int>(0, "CarRandCount");
-                    CarType = getData._selfJsonTable.Get<int>(0, "CarType");
+                    // Row 0 is read only when the self table has rows, as in the Count check
+                    // above.
+                    if (getData._selfJsonTable.Count > 0)
+                    {
+                        randomCount = getData._selfJsonTable.Get<int>(0, "CarRandCount");
+                        CarType = getData._selfJsonTable.Get<int>(0, "CarType");
+                    }
                     buffCard = getData._buffCard;
                     buffPlayerID = getData._buffAccountID;
                     buffPlayerName = getData._buffPlayerName;
@@ -514,7 +518,8 @@ public class EscortPage : UIPageManager.UIPage
     /// </summary>
     public void FakeHiding()
     {
-        contents.SetActive(false);
+        if (contents != null)
+            contents.SetActive(false);
         if (BuffBox != null)
         {
             BuffBox.SetActive(false);
