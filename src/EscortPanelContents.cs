@@ -418,8 +418,16 @@ public class EscortPanelContents : MonoBehaviour
 
 	public EscortItem ShowSelfCar(JsonTable infoTable, int selfCarIdx = -1)
 	{
-		// Every call adds a new cart object and starts another MoveSelfCar chain, replacing the
-		// stored references.
+		// Every call replaces any earlier cart object and MoveSelfCar chain with new ones, and
+		// stores the new references.
+		if (selfCarObj != null)
+		{
+			UnityEngine.Object.Destroy(selfCarObj);
+		}
+		if (moveSelfCarCor != null)
+		{
+			StopCoroutine(moveSelfCarCor);
+		}
 		selfCarObj =  NGUITools.AddChild(SelfCarPos, Resources.Load("UILocal/Prefabs/EscortItem") as GameObject);
 		EscortItem _EscortItem = selfCarObj.GetComponent<EscortItem>();
 		if (infoTable == null)
@@ -493,8 +501,8 @@ public class EscortPanelContents : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Places the cart by interpolating inside its current segment, then advances 0.01 s of
-	/// progress and reschedules itself. The segment index is clamped to the last segment, so the
+	/// Places the cart by interpolating inside its current segment, then advances progress by the
+	/// time actually waited and reschedules itself. The segment index is clamped to the last segment, so the
 	/// cart stops at the route's end.
 	/// </summary>
 	private IEnumerator MoveSelfCar()
@@ -506,8 +514,9 @@ public class EscortPanelContents : MonoBehaviour
 		SelfLocalPos.x = (float)SelfLocalPos.x + partPercentage * (CarPath[NowPathIdx + 1].transform.localPosition.x - CarPath[NowPathIdx].transform.localPosition.x);
 		SelfLocalPos.y = (float)SelfLocalPos.y + partPercentage * (CarPath[NowPathIdx + 1].transform.localPosition.y - CarPath[NowPathIdx].transform.localPosition.y);
 		SelfCarPos.transform.localPosition = SelfLocalPos;
+		float waitStart = Time.time;
 		yield return new WaitForSeconds(0.01f);
-		NowTime += 0.01f;
+		NowTime += Time.time - waitStart;
 		NowTime = ((NowTime <= NeedTime) ? NowTime : NeedTime);
 		if (NowTime / NeedTime >= PathPercentageList[NowPathIdx])
 		{
