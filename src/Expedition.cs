@@ -204,11 +204,16 @@ public class Expedition : Pvp
 	public static void StartRound(long opponentId, bool spendMoney = false, Action<bool, string> callback = null, Action act = null)
 	{
 		// An id that is not among the cached opponents leaves opponent null, and
-		// SetCrossSceneDataModel then throws on it.
+		// the round is not started.
 		opponent = null;
 		Player target = null; 
 		if (_opponents.TryGetValue(opponentId, out target)) 
 			opponent = target;
+		if (opponent == null)
+		{
+			if (callback != null) callback(false, "opponent");
+			return;
+		}
 		active = true;
 		type = PvpType.Expedition;
 		rule = PvpRule.Team;
