@@ -860,7 +860,8 @@ public class ExpeditionContingentPage : UIPageManager.UIPage
                 }
                 else
                 {
-                    if (martialList[i].GetComponent<ExpeditionDragRoleBtn>() == null)
+                    roleBtn = martialList[i].GetComponent<ExpeditionDragRoleBtn>();
+                    if (roleBtn == null)
                     {
                         roleBtn = martialList[i].AddComponent<ExpeditionDragRoleBtn>();
                     }
@@ -1693,7 +1694,6 @@ public class ExpeditionContingentPage : UIPageManager.UIPage
                     Game.GameApp.Instance.SelfData.CurrentGroupID = 3;
                     CheckTeamSprite(3);
                     modelload.DestoryModel();
-                    modelload.GroupCards();
                     if (manager.spritePage[manager.spritePage.Count - 2].ToString() == "PvpRankBattlePage(Clone) (PvpRankBattlePage)")
                     {
                         modelload.GroupCards(true);
@@ -2038,8 +2038,8 @@ public class ExpeditionContingentPage : UIPageManager.UIPage
     {
         List<string> CardGroup = new List<string>();
         CardGroup.AddRange(CardGroupsID[groupIndex]);
-        bool isGeneralChange = true;
-        bool isEquipChange = true;
+        bool isGeneralChange = false;
+        bool isEquipChange = false;
         for (int i = 0; i < cardSelect.Length; i++)
         {
             if (cardSelect[i] != null)
