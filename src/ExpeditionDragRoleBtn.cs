@@ -65,7 +65,7 @@ public class ExpeditionDragRoleBtn : UIDragDropItem
 
 		// Any surface not named as a slot changes no team, and the base class still finishes the
 		// drop.
-		if(surface.name == "Main" )
+		if(surface != null && surface.name == "Main" )
 		{
 			Debug.Log("FFFFFF : " + contingentPage.UseCard);
 			Debug.Log ("DD" + gg);
@@ -78,14 +78,14 @@ public class ExpeditionDragRoleBtn : UIDragDropItem
 			contingentPage.Combat.text = CommonData.Instance.TranslatedString(5000113) + " " + string.Format(MainUIGeneral.FormatString(5000263), FightingFormula.CardGroupPower(Pvp.ExpeditionID));
 			Debug.Log("DragToObj:" + surface.name);
 		}
-		else if(surface.name == "Snd")
+		else if(surface != null && surface.name == "Snd")
 		{
 			contingentPage.modelload.ChangeGroupCards(contingentPage.UseCard, 1, false);
 			contingentPage.TeamCards[1] = contingentPage.UseCard;
 			contingentPage.Combat.text = CommonData.Instance.TranslatedString(5000113) + " " + string.Format(MainUIGeneral.FormatString(5000263), FightingFormula.CardGroupPower(Pvp.ExpeditionID));
 			Debug.Log("DragToObj:" + surface.name);
 		}
-		else if(surface.name == "Trd")
+		else if(surface != null && surface.name == "Trd")
 		{
 			contingentPage.modelload.ChangeGroupCards(contingentPage.UseCard, 2, false);
 			contingentPage.TeamCards[2] = contingentPage.UseCard;
