@@ -995,6 +995,7 @@ public class ExpeditionPVPShopPage : UIPageManager.UIPage
     /// </summary>
     void FakeHiding()
     {
+        this.StopCoroutine("AutoResetShop");
         DestroyImmediate(contents);
         CleanPart();
     }

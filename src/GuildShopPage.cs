@@ -1027,6 +1027,7 @@ public class GuildShopPage : UIPageManager.UIPage
 
 	private void FakeHiding()
 	{
+		StopCoroutine("AutoResetShop");
 		// Only the contents are destroyed, leaving panel so Show can rebuild inside it.
 		DestroyImmediate(contents);
 		CleanPart();

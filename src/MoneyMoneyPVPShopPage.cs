@@ -940,6 +940,7 @@ public class MoneyMoneyPVPShopPage : UIPageManager.UIPage
     
     void FakeHiding()
     {
+        StopCoroutine("AutoResetShop");
         // DestroyImmediate is used so the old contents are gone before another page or a later
         // Show adds new ones in the same frame.
         GameObject.DestroyImmediate(contents);

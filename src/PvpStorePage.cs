@@ -1007,6 +1007,7 @@ public class PvpStorePage : UIPageManager.UIPage
 
     private void FakeHiding()
     {
+        StopCoroutine("AutoResetShop");
         // Only the contents are destroyed. The panel survives, and the next Show rebuilds the
         // contents into it.
         DestroyImmediate(contents);

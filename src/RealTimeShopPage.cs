@@ -964,6 +964,7 @@ public class RealTimeShopPage : UIPageManager.UIPage
     #region cleanup
     private void FakeHiding()
     {
+        StopCoroutine("AutoResetShop");
         // Destroys only the contents. The outer panel stays, so a later Show can rebuild inside
         // it.
         DestroyImmediate(contents);
