@@ -474,7 +474,6 @@ public class ExpeditionPage : UIPageManager.UIPage
 				this.title = CommonData.Instance.TranslatedString(5001216);
 				CommonData.Instance.OptionInfoTable.Data.TryGetValue("GuideBook", out this.announcements);
 				this.announcements = this.announcements.Replace("<br>", "\n");
-				this.announcements = "sdfksdjfskdjfsl";
 				this.pivot = UIWidget.Pivot.TopLeft;
 				this.PlayAnimation("leave", "OnLeaveCompleted");
 			}
@@ -1178,8 +1177,8 @@ public class ExpeditionPage : UIPageManager.UIPage
 	{
 		if (this.opponents != null)
 		{
-			// Colliders are disabled here. Only OnTweenEnd turns them back on, which relies on
-			// MoveTower being reached for some uncleared floor.
+			// Colliders are disabled here. OnTweenEnd turns them back on after MoveTower, or they
+			// are turned back on below when every floor is cleared.
 			foreach (BoxCollider current in this.PvpExpeditionManager.TowerFloorBoxColliders)
 			{
 				current.enabled = false;
@@ -1259,6 +1258,10 @@ public class ExpeditionPage : UIPageManager.UIPage
 			if (!flag)
 			{
 				GameApp.Instance.SelfData.ExpeditionLevel = 18;
+				foreach (BoxCollider current3 in this.PvpExpeditionManager.TowerFloorBoxColliders)
+				{
+					current3.enabled = true;
+				}
 			}
 			this.PvpExpeditionManager.CardButtonParent.GetComponent<UIGrid>().Reposition();
 		}
