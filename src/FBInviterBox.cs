@@ -196,15 +196,16 @@ public class FBInviterBox : MonoBehaviour
             MainUIGeneral.FormatString(CommonData.Instance.TranslatedString(5001259)), delegate()
             {
 
-                // The reply handler reads SelectTickIdx when the reply arrives, so the selection
-                // must not change while the request is pending.
+                // The ticked row is taken when the user confirms, so the reply handler uses it
+                // even if the selection changes while the request is pending.
+                FBInviterItem selItem = TickDic[SelectTickIdx];
                 GameApp.Instance.MsgHandler.Listener.OnSetFBRespondingInvitations = delegate(WebMsg msg)
                 {
                     Game.SetFBRespondingInvitations m = msg as Game.SetFBRespondingInvitations;
                     if (m._result)
                     {                        
                         UIMessageBox.Show(Main.Instance.topFrame.PagePanel, MainUIGeneral.FormatString(CommonData.Instance.TranslatedString(5000031)),
-                            CommonData.Instance.TranslatedString(5069205).Replace("<$t>", TickDic[SelectTickIdx].Data.Name),
+                            CommonData.Instance.TranslatedString(5069205).Replace("<$t>", selItem.Data.Name),
                             MainUIGeneral.FormatString(CommonData.Instance.TranslatedString(5001259)), delegate()
                             {
 
@@ -212,13 +213,13 @@ public class FBInviterBox : MonoBehaviour
 
                         if (OnSetInviterItem != null)
                         {
-                            OnSetInviterItem(Panel, TickDic[SelectTickIdx].Data, TickDic[SelectTickIdx].LeaderCard);
+                            OnSetInviterItem(Panel, selItem.Data, selItem.LeaderCard);
                         }
 
                         // The stored inviter ids are updated before the page callback runs, so
                         // that UpdateMainInviterStater sees a non-empty id.
-                        Game.GameApp.Instance.SelfData.InviteFBId = TickDic[SelectTickIdx].Data.FBID;
-                        Game.GameApp.Instance.SelfData.InviteId = TickDic[SelectTickIdx].Data.GameID;
+                        Game.GameApp.Instance.SelfData.InviteFBId = selItem.Data.FBID;
+                        Game.GameApp.Instance.SelfData.InviteId = selItem.Data.GameID;
                         if (OnUpdateMainInviterBtn != null)
                         {
                             OnUpdateMainInviterBtn();
@@ -253,7 +254,7 @@ public class FBInviterBox : MonoBehaviour
                     }
                 };
 
-                Game.GameApp.Instance.MsgHandler.SetFBRespondingInvitations(TickDic[SelectTickIdx].Data.GameID, TickDic[SelectTickIdx].Data.FBID);
+                Game.GameApp.Instance.MsgHandler.SetFBRespondingInvitations(selItem.Data.GameID, selItem.Data.FBID);
             },
             MainUIGeneral.FormatString(CommonData.Instance.TranslatedString(5002114)), delegate()
             {
