@@ -773,7 +773,8 @@ public class FeedCaculatePage : MonoBehaviour
     SetupCardData(finalCard);
     // BtnPos is queued again only if the anchor is still active, meaning the first slide has not
     // run yet. This call sits after CancelInvoke, so it is not cancelled.
-    if(backBtn.gameObject.transform.GetComponent<UIAnchor>().enabled) {
+    UIAnchor backAnchor = backBtn.gameObject.transform.GetComponent<UIAnchor>();
+    if(backAnchor != null && backAnchor.enabled) {
       Invoke("BtnPos", 0.1f);
     }
     NGUITools.SetActive(passBtn.gameObject, false);
