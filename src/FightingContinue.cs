@@ -136,7 +136,7 @@ public class FightingContinue : MonoBehaviour{
         // Clearing first keeps a button from firing OnBtnClick twice if SetupBtn runs again on it.
         ubtn.onClick.Clear();
         EventDelegate.Add(ubtn.onClick, OnBtnClick);
-        MainUIGeneral.AddCourseButton(btn, "FightintFinishBtn", "courseName");
+        MainUIGeneral.AddCourseButton(btn, "FightintFinishBtn", courseName);
         MainUIGeneral.AddUIButtonSoundPlayer(btn, MainUIGeneral.SoundAgree);
         MainUIGeneral.AddDoubleClickPreventer(btn);
     }
