@@ -1363,7 +1363,7 @@ public class FightingFinish : MonoBehaviour
         InviteFriendMsg recMsg = (InviteFriendMsg)msg;
         if (_battleHelper != null)
         {
-            Destroy(_battleHelper);
+            Destroy(_battleHelper.gameObject);
         }
 
         UIPanel screenPanel = Panel.GetComponent<UIPanel>();
