@@ -1351,7 +1351,9 @@ public class FightingFormula
                 if (card.ShieldList[i] != string.Empty && card.ShieldList[i] != "0")
                 {
                     Card temp = FightingFormula.GetCardInAlbumByID(card.ShieldList[i]);
-                    // The shield card is looked up without a null check. The first BGBasicTable
+                    if (temp == null)
+                        continue;
+                    // A shield card missing from every album is skipped. The first BGBasicTable
                     // row for its star that matches its level adds percent stat bonuses. Example:
                     // 2000 HP at m_HP 30 gives 600. If no row matches, nothing is added.
                     for (int j = 0; j < CommonData.Instance.BGBasicTable.Data[temp.Star].Count; ++j)

@@ -545,7 +545,9 @@ namespace Game
 			for (int i = 0; i < ShieldList.Length; i++) {
 				if ( ShieldList[i] != string.Empty && ShieldList[i] != "0") {
 					var card		= FightingFormula.GetCardInAlbumByID (ShieldList[i]);
-					// The result of GetCardInAlbumByID is used without a null check.
+					// A shield card missing from every album is skipped, as in GetShieldPower.
+					if (card == null)
+						continue;
 					if ( infoCount.ContainsKey (card.InfoID)) {
 						infoCount[card.InfoID]++;
 					}
