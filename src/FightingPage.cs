@@ -1005,6 +1005,11 @@ public class FightingPage : UIPageManager.UIPage
 	void FakeHiding()
 	{
 		doAction = false;
+		if(nextStateCountdownCor != null)
+		{
+			StopCoroutine(nextStateCountdownCor);
+			nextStateCountdownCor = null;
+		}
 		DestroyImmediate(contents);
 		
 		CleanPart();
