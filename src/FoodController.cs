@@ -67,6 +67,7 @@ public class FoodController : MonoBehaviour {
             GetFood();
             return;
         }
+        TracePlayer(dir);
     }
 
     void CheckStatic()
@@ -106,7 +107,7 @@ public class FoodController : MonoBehaviour {
 
     void TracePlayer(Vector3 direction)
     {
-        m_Rigidbody.velocity = direction.normalized * m_fSpeed;
+        this.transform.position += direction.normalized * m_fSpeed * Time.deltaTime;
     }
 
     Vector3 Direction()
