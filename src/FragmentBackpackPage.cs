@@ -701,6 +701,7 @@ public class FragmentBackpackPage : UIPageManager.UIPage
             {
                 // The button, list entry and data entry are removed together, so ObjList,
                 // ScrollPanelItem and the tab list stay aligned by index.
+                target.ButtonCard.Amount = Game.GameApp.Instance.SelfData.fragment[target.ButtonCard.Info.ID];
                 if (target.ButtonCard.Amount <= 0)
                 {
                     ObjList.Remove(target.gameObject);
@@ -753,7 +754,10 @@ public class FragmentBackpackPage : UIPageManager.UIPage
         ItemSynthesis item_synthesis = CommonData.Instance.ItemSynthesisTable.Data[OnSelectCard.Info.ID];
         if (IsBreakMode)
         {
-            OnSelectCardButton.stater.SetActive(false);
+            if (OnSelectCardButton != null)
+            {
+                OnSelectCardButton.stater.SetActive(false);
+            }
             Increase();
             return;
         }
