@@ -143,8 +143,7 @@ public class FreeGameAnnouncement : UIPageManager.UIPage {
 		
 		if (null != Main.Instance)
 		{
-			// The loading box is removed only after the ad data is parsed. A failed request leaves
-			// it showing.
+			// The loading box is removed after the ad data is parsed, or when a request fails.
 			Main.Instance.ShowUILoadingBox("FreeGameAnnouncement");
 		}
 		else if (null != UpdatePage.Instance)
@@ -184,6 +183,14 @@ public class FreeGameAnnouncement : UIPageManager.UIPage {
         else
         {
             Debug.Log("www Error:" + www.error);
+            if (null != Main.Instance)
+            {
+                Main.Instance.RemoveUILoadingBox("FreeGameAnnouncement");
+            }
+            else if (null != UpdatePage.Instance)
+            {
+                UpdatePage.Instance.RemoveLoadingBox("FreeGameAnnouncement");
+            }
         }
     }
 	
@@ -233,6 +240,14 @@ public class FreeGameAnnouncement : UIPageManager.UIPage {
         else
         {
             Debug.Log("www Error:" + www.error);
+            if (null != Main.Instance)
+            {
+                Main.Instance.RemoveUILoadingBox("FreeGameAnnouncement");
+            }
+            else if (null != UpdatePage.Instance)
+            {
+                UpdatePage.Instance.RemoveLoadingBox("FreeGameAnnouncement");
+            }
         }
     }
 	

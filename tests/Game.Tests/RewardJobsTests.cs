@@ -313,6 +313,8 @@ public class RewardJobsTests : IClassFixture<RewardWorld>
 		// the offers' service (the code's own address) gives no answer here: no offer is shown
 		w.RunFor(1f);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<FreeGameItem>());
+		// the failed request takes its loading box away
+		Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILoadingBox>() == null), "the loading box stayed");
 		w.Click("FreeGameCloseBtn");
 		Assert.True(w.RunUntil(() => w.TopPage is SystemPageNew), "close did not return to the settings");
 	}
