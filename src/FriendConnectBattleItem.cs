@@ -161,8 +161,7 @@ public class FriendConnectBattleItem : MonoBehaviour
 			info.okString = CommonData.Instance.TranslatedString(5120363);
 			Action[] delegates = new Action[1];
 			msgbox = UIMessageBox.Show(info, Main.Instance.topFrame.PagePanel, delegates);
-			Pvp.IsAskFriendBattle = false;
-			StopCoroutine("UpdateWaitingTime");
+			CancelInvite();
 		}
 	}
 
