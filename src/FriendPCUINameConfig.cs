@@ -75,6 +75,8 @@ public class FriendPCUINameConfig : MonoBehaviour
 
 		RefreshBtnState();
 
+		SetupAniTop();
+
 		StartCoroutine(DelayTweenPos());
 		PlayAnimation("enter", null);
 	}
