@@ -88,7 +88,10 @@ public class FriendPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPag
 			GameApp.Instance.SelfData.IsClickBtn = true;
 			Main.Instance.BtnClickCD();
 
-			StartCoroutine(LeaveBtn());
+			if (src == SearchButton || src == ListButton || src == RequestButton)
+			{
+				StartCoroutine(LeaveBtn());
+			}
 			// List and Request both push FriendSelectPage, which reads PageToShow to choose its
 			// tab. Set pageToShow before the push.
 			if (src == SearchButton)
