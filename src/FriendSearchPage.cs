@@ -298,6 +298,8 @@ public class FriendSearchPage : UIPageManager.UIPage
 
     private void InviteFriendResult(WebMsg msg)
     {
+        if (null == contents) return;
+
         Game.InviteFriendMsg invite = msg as Game.InviteFriendMsg;
         switch (invite.m_Result)
         {
