@@ -168,9 +168,9 @@ public class FriendSkillViewerSlot : MonoBehaviour
                 m_SkillBufInfoType1Label1.color = new Color(0.392f, 0.392f, 0.392f);
             }
 
-            m_GroupButton.gameObject.SetActive(false);
+            m_GroupButton.gameObject.SetActive(true);
 
-            m_FrameSprite.gameObject.SetActive(false);
+            m_FrameSprite.gameObject.SetActive(true);
 
             m_IsSkillActived = false;
         }

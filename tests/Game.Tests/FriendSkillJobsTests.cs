@@ -87,6 +87,8 @@ public sealed class FriendSkillBountyTests : PvpBattleWorldTests
 		FriendSkillViewerSlot[] slots = Object.FindObjectsOfType<FriendSkillViewerSlot>().OrderBy(s => s.name).ToArray();
 		Assert.Equal(new[] { 2, 1, 3 }, slots.Select(s => s.Entry.m_FriendSkillID));
 		Assert.Equal(new[] { true, false, false }, slots.Select(s => s.m_UISkillActived.activeSelf));
+		// the team button is offered for the skills not met
+		Assert.Equal(new[] { false, true, true }, slots.Select(s => s.m_GroupButton.gameObject.activeSelf));
 
 		m_World.Click("FriendSkillBackBtn");
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is BCContingentPage && Object.FindObjectsOfType<FriendSkillViewerSlot>().Length == 0), "the bounty team page did not come back");
