@@ -129,6 +129,7 @@ public class FriendsPageItem : MonoBehaviour {
 		if (Data.GiftState == ContactGiftState.Prohibited) {
 
 			GiftBtn.SetActive(true);
+			GiftBtn.GetComponent<BoxCollider>().enabled = true;
 			GiftSprite.spriteName = spriteName[1];
 			GiftLabel.text = CommonData.Instance.TranslatedString(5000916);
 			GiftLabel.effectColor = new Color(0.5058824f,0.24313726f,0f,1);
@@ -140,6 +141,7 @@ public class FriendsPageItem : MonoBehaviour {
 		}else 
 			if(Data.GiftState == ContactGiftState.Received){
 			GiftBtn.SetActive(true);
+			GiftBtn.GetComponent<BoxCollider>().enabled = true;
 			GiftSprite.spriteName = spriteName[0];
 			GiftLabel.text = CommonData.Instance.TranslatedString(5040121);
 			GiftLabel.effectColor = new Color(0,0.39607844f,0.13333334f,1);
@@ -157,7 +159,7 @@ public class FriendsPageItem : MonoBehaviour {
 			SetObj.SetActive(false);
 			NoneObj.SetActive(true);
 
-			// The collider is disabled before deactivation and is not re-enabled by the other
+			// The collider is disabled before deactivation and is re-enabled by the other
 			// branches.
 			GiftBtn.GetComponent<BoxCollider>().enabled = false;
 			GiftBtn.SetActive(false);
