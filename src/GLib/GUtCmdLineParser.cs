@@ -153,9 +153,11 @@ namespace GLib
                 // 收集普通参数
                 else if (sCur == ' ')
                 {
-                    // Every space pushes the buffer even when it is empty: "a  b" gives "a", ""
-                    // and "b".
-                    m_sArgs.Add(sBuffer);
+                    // A space pushes the buffer only when it holds text: "a  b" gives "a" and "b".
+                    if (sBuffer != string.Empty)
+                    {
+                        m_sArgs.Add(sBuffer);
+                    }
                     sBuffer = string.Empty;
 
                     ++i;
