@@ -70,14 +70,17 @@ public class Activity {
         get {
             if(IsCycleDay){
                 DateTimeOffset now = ServerTime.Now;
-                // Same forward walk as EndTime, anchored at tomorrow's midnight for whole-day
-                // activities and at today's start hour otherwise.
-                DateTimeOffset neTime = now.Date + (IsWholeDay ? TimeSpan.FromDays(1) : Info.m_StartHour);
-                for (int i=1 ; i < CycleDay.Length ; ++i){
+                // Today's start hour while it is still to come on a flagged day; otherwise walks
+                // forward from today to the next flagged weekday, at midnight for whole-day
+                // activities and at the start hour otherwise.
+                DateTimeOffset neTime = now.Date + (IsWholeDay ? TimeSpan.Zero : Info.m_StartHour);
+                if (CycleDay[(int)(now.DayOfWeek)] && now.Hour < Info.m_StartHour.TotalHours){
+                    return neTime;
+                }
+                for (int i=1 ; i <= CycleDay.Length ; ++i){
                     now = now.AddDays(1);
+                    neTime = neTime.AddDays(1);
                     if (CycleDay[(int)(now.DayOfWeek)]){
-                       neTime = neTime.AddDays(1);
-                    }else{
                         break;
                     }
                 }
