@@ -327,12 +327,12 @@ namespace Game
 		{
 			get
 			{
-				return m_LastHireTime;
+				return m_LastValueGotTime;
 			}
 			
 			set
 			{
-				m_LastHireTime = value;
+				m_LastValueGotTime = value;
 			}
 		}
 
