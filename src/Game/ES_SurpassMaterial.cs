@@ -135,7 +135,7 @@ namespace Game
 			ESurpassMaterial esm = null;
 			if (m_ESurpassMaterialListMap.ContainsKey(id))
 			{
-				esm = m_ESurpassMaterialListMap[id].Find(x=>((object)x.Materials).Equals(materials));
+				esm = m_ESurpassMaterialListMap[id].Find(x=>x.Materials.SequenceEqual(materials));
 
 			}
 			
