@@ -77,7 +77,7 @@ namespace Game
             EquipSkill skill = null;
             if (m_EquipSkillListMap.ContainsKey(id))
             {
-                skill = m_EquipSkillListMap[id].Find(x => x.SkillsID.Equals(materials));
+                skill = m_EquipSkillListMap[id].Find(x => materials != null && x.SkillsID.SequenceEqual(materials));
             }
             return skill;
         }
