@@ -130,6 +130,18 @@ namespace Game
         {
             return CJsonValue.Parse(json).Get<string>(CommonData.lang.ToString(), json);
         }
+
+        private static string FillPlaceholders(string text, List<string> values)
+        {
+            for (int k = 0; k < values.Count - 1; k++)
+            {
+                int i = text.IndexOf("<$t>", StringComparison.Ordinal);
+                if (i < 0)
+                    return text;
+                text = text.Substring(0, i) + values[k] + text.Substring(i + 4);
+            }
+            return text.Replace("<$t>", values[values.Count - 1]);
+        }
         /// <summary>
         /// 已经读取
         /// </summary>
@@ -273,15 +285,15 @@ namespace Game
                                     aContentList.Add(value);
                                 }
                             }
-                            // Only the first collected value is substituted, into every "<$t>". A
-                            // second value is collected but never placed.
+                            // Collected values fill "<$t>" in order; the last value fills every
+                            // remaining "<$t>".
                             if (aTitleList.Count > 0)
                             {
-                                m_Title = m_Title.Replace("<$t>", aTitleList[0]);
+                                m_Title = FillPlaceholders(m_Title, aTitleList);
                             }
                             if (aContentList.Count > 0)
                             {
-                                m_Content = m_Content.Replace("<$t>", aContentList[0]);
+                                m_Content = FillPlaceholders(m_Content, aContentList);
                             }
                         }
                         break;
