@@ -191,10 +191,13 @@ public partial class MessageHandler
 
             // Every failed message is queued, but only the first one opens the dialog. Later
             // failures during the same outage wait in the queue, and resend replays them all
-            // together. This branch calls ShowErrorDialog without a null check, unlike the others.
-            _resend_msg_list.Add(msg);
-            if (_resend_msg_list.Count == 1)
-                this.ShowErrorDialog(info, resend, Game.GameApp.Instance.BackToLogin);
+            // together. The message is queued only when a dialog can be shown.
+            if (this.ShowErrorDialog != null)
+            {
+                _resend_msg_list.Add(msg);
+                if (_resend_msg_list.Count == 1)
+                    this.ShowErrorDialog(info, resend, Game.GameApp.Instance.BackToLogin);
+            }
         }
         else if (ecode == ErrorCode.Version)
         {
