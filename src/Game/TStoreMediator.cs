@@ -161,6 +161,12 @@ namespace Game
 			}
 			else if (string.Compare(jcbEvent, "101") == 0) // 실패
 			{
+				if (AndQueryFailCallback != null) {
+					int DebugOption = 5000075; //웹페이지에 공통적으로 나타나는 문구임. 변경하지 말것.
+					string errMsg = string.Format("{0}:{1}", 0, DebugOption);
+					AndQueryFailCallback(ThisPayment, errMsg);
+				}
+				
 				if (bEnableDebug == true)
 				{
 					if (strData.Length == 4)
