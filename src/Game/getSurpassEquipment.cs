@@ -40,6 +40,7 @@ namespace Game
                 // The index stays aligned with keys because it advances even when a card fails to
                 // parse.
                 int index = 0;
+                if (null != _equipment)
                 foreach (JSONObject equipment in _equipment.list)
                 {
                     js.JsonData = equipment;
