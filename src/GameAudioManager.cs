@@ -103,7 +103,7 @@ public class GameAudioManager : MonoBehaviour
 		
 		GameAudioPlayer ap = m_ManagerObject.AddComponent<GameAudioPlayer>();
 		m_AudioPlayerList.Add(ap);
-		ap.Volume = m_SoundVolume;
+		ap.Volume = SoundVolume;
 		return ap;
 	}
 
