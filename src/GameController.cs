@@ -258,10 +258,10 @@ public class GameController {
 		if (nowTime > updateJoystickNamesTime) {
 			joystickNames = Input.GetJoystickNames ();
 			bool empty = true;
-			// Only the first name decides: if it is empty the loop breaks with empty still true
-			// and the whole list is dropped; if not, the loop condition ends it.
+			// The whole list is dropped only when every name is empty; the loop condition ends it
+			// at the first non-empty name.
 			for (int i = 0; i < joystickNames.Length && empty; i++) {
-				if (empty = string.IsNullOrEmpty(joystickNames[i])) break;
+				empty = string.IsNullOrEmpty(joystickNames[i]);
 			}
 			if (empty) joystickNames = emptyStringArray;
 
@@ -456,7 +456,7 @@ public class GameController {
 			return configCache [joy];
 		}
 
-		string name = ConfigName (joy);
+		string name = joy > 0 ? ConfigName (joy) : string.Format ("[All] {0}", joysticks [0]);
 		if (!configs.ContainsKey (name)) {
 			name = string.Format ("[All] {0}", joysticks [Math.Max ((int)joy - 1, 0)]);
 			if (!configs.ContainsKey (name)) {
@@ -541,7 +541,7 @@ public class GameController {
 			return keyMapConfigCache [joy];
 		}
 
-		string name = ConfigName (joy);
+		string name = joy > 0 ? ConfigName (joy) : string.Format ("[All] {0}", joysticks [0]);
 		if (!keyMaps.ContainsKey(name)) {
 			name = string.Format ("[All] {0}", joysticks [Math.Max ((int)joy - 1, 0)]);
 			if (!keyMaps.ContainsKey(name)) {
