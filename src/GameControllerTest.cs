@@ -66,8 +66,12 @@ public class GameControllerTest : CDaemon<GameControllerTest> {
                         detected = true;
                         // Binds one key on the joystick chosen in the toolbar; throws if no
                         // joystick is connected at that index.
-                        GameController.SetKeyMap(new Dictionary<JoyKey, JoyButton>() { { key, joyButton } }, Input.GetJoystickNames()[selected]);
-                        SystemMsg(string.Format("{0} → {1}", key, joyButton));
+                        try {
+                            GameController.SetKeyMap(new Dictionary<JoyKey, JoyButton>() { { key, joyButton } }, Input.GetJoystickNames()[selected]);
+                            SystemMsg(string.Format("{0} → {1}", key, joyButton));
+                        } catch {
+                            SystemMsg("Remap Failed", true);
+                        }
                         break;
                     }
                 }
