@@ -288,7 +288,7 @@ public class GameSoundManager : MonoBehaviour
         {
             // Copies of the same clip started within the last 0.2 seconds are counted; each adds
             // 0.05 seconds of delay, and from five on the sound is dropped.
-            int count = _CheckList(name);
+            int count = _CheckList(clip.name);
             if(count < _iMaxDuplicate)
             {
                 player.Play(clip, GameAudioManager.SoundVolume, loop, 0.05f * count);
@@ -335,7 +335,7 @@ public class GameSoundManager : MonoBehaviour
     /// </summary>
     int m_iMaxSE = 1;
     Dictionary<string, List<GameObject>> m_mapSE = new Dictionary<string, List<GameObject>>();
-    bool needUnloadAsset = true;
+    bool needUnloadAsset = false;
     public void PlaySE(string name, float fDelay = 0f)
     {
         if (Instance._bSoundMuted)
