@@ -123,7 +123,8 @@ public class GemMatBtn : MonoBehaviour
 	{
 		if(_useAmount >= m_card.Amount)
 			return;
-		DeleteBtn.gameObject.SetActive(true);
+		if(DeleteBtn != null)
+			DeleteBtn.gameObject.SetActive(true);
 		++_useAmount;
 		AmountLabel.text = _useAmount.ToString() + "/" + m_card.Amount.ToString();
 	}
