@@ -617,7 +617,8 @@ public class GemPage : UIPageManager.UIPage
     }
 
     /// <summary>
-    /// Only brings the main content back. The card's skill stays as it was.
+    /// Declines the pending result with the server and brings the main content back (the drop
+    /// button also closes the compare window itself). The card's skill stays as it was.
     /// </summary>
     private void OnResonanceDropClick()
     {
@@ -627,6 +628,7 @@ public class GemPage : UIPageManager.UIPage
 
             Main.Instance.BtnClickCD();
 
+            GameApp.Instance.MsgHandler.ResonateTotemReply(_infoCard.InfoID.ToString(), false, (ok, msg) => { });
             content.gameObject.SetActive(true);
         }
     }

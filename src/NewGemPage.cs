@@ -929,6 +929,7 @@ public class NewGemPage : UIPageManager.UIPage
         {
             GameApp.Instance.SelfData.IsClickBtn = true;
             Main.Instance.BtnClickCD();
+            GameApp.Instance.MsgHandler.ResonateTotemReply(UseCard.InfoID.ToString(), false);
         }
     }
 
