@@ -191,6 +191,7 @@ public class GemUpgrade : MonoBehaviour
 
 
 
+        ClearScrollView();
         _MaterialCardList = GetCardData();
         SetCardList();
 
