@@ -51,7 +51,8 @@ private GhostGenParam			m_Param				= new GhostGenParam();
 // 算產生的節點
 void Awake()
 {
-	_Init();
+	if (!m_bInit)
+		_Init();
 }
 
 /// <summary>
@@ -298,7 +299,7 @@ private void _Init()
 				{
 					// 记录所有Ghost对象中，生存时间最长的一个，准备杀掉
 					float fAliveTime = GhostObjs[i].GhostAliveTimer;
-					if (fAliveTime > fMaxAlive)
+					if (GhostObjs[i].GhostObj.activeSelf && fAliveTime > fMaxAlive)
 					{
 						iMaxIndex = i;
 						fMaxAlive = fAliveTime;
