@@ -30,7 +30,7 @@ public class GlegItem : MonoBehaviour {
 
         titleName.text = CommonData.Instance.TranslatedString(CommonData.Instance.GlegTable[ID].title);
         getBtnLabel.text = CommonData.Instance.TranslatedString(5001250);
-        amount.text = "X" + CommonData.Instance.TranslatedString(CommonData.Instance.GlegTable[ID].amount);
+        amount.text = "X" + CommonData.Instance.GlegTable[ID].amount;
         totletime.text = string.Format(MainUIGeneral.FormatString(5040005), sMinute, eMinute);
     }
 
