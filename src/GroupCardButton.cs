@@ -91,6 +91,16 @@ public class GroupCardButton : MonoBehaviour
         //检查是否有突破等加成
         ShowCheckPoint(card);
 
+        // The tile may be refilled, so the lock from a previously rejected card is cleared first.
+        if (this.gameObject.GetComponent<DragRoleBtn>() != null)
+        {
+            this.gameObject.GetComponent<DragRoleBtn>().enabled = true;
+            if (cardButton.MaskObject)
+            {
+                cardButton.MaskObject.SetActive(false);
+            }
+        }
+
         // Without a current stage there is no stage filter to apply, so the tile stays unlocked.
         if (Main.Instance.CurrentLevel == null)
             return;
