@@ -251,6 +251,10 @@ public class GrowthFundPage : UIPageManager.UIPage
     /// </summary>
     void SetContentView(int activityOrder)
     {
+        if (activityOrder >= activityList.Count)
+        {
+            activityOrder = activityList.Count - 1;
+        }
         if (ContentScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild.Count > 0)
         {
             for(int i = 0; i < ContentScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild.Count; i++)
@@ -261,11 +265,10 @@ public class GrowthFundPage : UIPageManager.UIPage
                 }
             }
             ContentScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild.Clear();
-            // Only cleared when old items existed; on the first call the lists are assumed empty.
-            questID.Clear();
-            questList.Clear();
-            questFinishList.Clear();
         }
+        questID.Clear();
+        questList.Clear();
+        questFinishList.Clear();
 
         for (int i = 0; i < activityList.Count; i++)
         {
@@ -284,10 +287,13 @@ public class GrowthFundPage : UIPageManager.UIPage
         Info.text = string.Empty;
         Countdown.text = CommonData.Instance.TranslatedString(5012021).Replace("<$t>", CommonData.Instance.GameSettings.GrowthFund4.ToString());
 
-        // Throws if there are no growth-fund activities, since activityOrder is then out of range.
-        foreach (int ID in activityList[activityOrder].Info.m_Parameters)
+        // With no growth-fund activities there are no quests to list.
+        if (activityOrder >= 0)
         {
-            questID.Add(ID);
+            foreach (int ID in activityList[activityOrder].Info.m_Parameters)
+            {
+                questID.Add(ID);
+            }
         }
         List<QuestEntry> questTable = CommonData.Instance.QuestTable.allGrowthFundQuest;
         // Quests are listed in ascending ID order, with rewarded ones moved to the end.
