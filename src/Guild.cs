@@ -492,22 +492,22 @@ public class Guild
         newMember.loginTime = long.Parse(jobj.GetField("logintime").l.ToString());
 
         // 讀取此成員的貢獻度
-        int point = int.Parse(jobj.GetField("point").n.ToString());
+        int point = int.Parse(jobj.GetField("point").l.ToString());
         newMember.GuildPoint = point;
 
         // 讀取此成員的總貢獻度
-        int totalPoint = int.Parse(jobj.GetField("activitypoint").n.ToString());
+        int totalPoint = int.Parse(jobj.GetField("activitypoint").l.ToString());
         newMember.ActivityPoint = totalPoint;        
 
         // 讀取說的話
         newMember.Message = string.Empty;
 
         // 讀取等級
-        int level = int.Parse(jobj.GetField("level").n.ToString());
+        int level = int.Parse(jobj.GetField("level").l.ToString());
         newMember.Level = level;
 
         // 讀取戰力
-        int pvpPower = int.Parse(jobj.GetField("pvppower").n.ToString());
+        int pvpPower = int.Parse(jobj.GetField("pvppower").l.ToString());
         newMember.PvpPower = pvpPower;
 
         // 讀取團長卡牌角色

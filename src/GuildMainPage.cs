@@ -527,18 +527,18 @@ public class GuildMainPage : UIPageManager.UIPage
 		GuildMemberState item = new GuildMemberState(accountId, playerName, guildName, job);
 		item.loginTime = long.Parse (jobj.GetField("logintime").l.ToString ());
 		
-		int GuildPoint = int.Parse(jobj.GetField("point").n.ToString ());
+		int GuildPoint = int.Parse(jobj.GetField("point").l.ToString ());
 		item.GuildPoint = GuildPoint;
 		
-		int ActivityPoint = int.Parse(jobj.GetField("activitypoint").n.ToString ());
+		int ActivityPoint = int.Parse(jobj.GetField("activitypoint").l.ToString ());
 		item.ActivityPoint = ActivityPoint;
 		
 		item.Message = string.Empty;
 
-		int Level = int.Parse (jobj.GetField ("level").n.ToString ());
+		int Level = int.Parse (jobj.GetField ("level").l.ToString ());
 		item.Level = Level;
 		
-		int pvpPower = int.Parse (jobj.GetField ("pvppower").n.ToString ());
+		int pvpPower = int.Parse (jobj.GetField ("pvppower").l.ToString ());
 		item.PvpPower = pvpPower;
 		
 		JSONObject card = jobj.GetField ("cardleader");
