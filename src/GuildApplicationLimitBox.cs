@@ -68,16 +68,17 @@ public class GuildApplicationLimitBox : MonoBehaviour
     }
 
     /// <summary>
-    /// Copies the typed level into guild data every frame while the box lives; an empty field is
-    /// skipped, but any non-numeric text makes int.Parse throw.
+    /// Copies the typed level into guild data every frame while the box lives; a field that does
+    /// not parse (empty or non-numeric) is skipped.
     /// </summary>
     IEnumerator UpdateSetLevel()
     {
         while (true)
         {
-            if (LimitLevelInput != null && LimitLevelInput.label.text != string.Empty)
+            int level;
+            if (LimitLevelInput != null && int.TryParse(LimitLevelInput.label.text, out level))
             {
-                GameApp.Instance.SelfData.GuildData.LvRestriction = int.Parse(LimitLevelInput.label.text);
+                GameApp.Instance.SelfData.GuildData.LvRestriction = level;
             }
             yield return null;
         }
@@ -132,8 +133,11 @@ public class GuildApplicationLimitBox : MonoBehaviour
             {
             };
         // The only point where settings reach the server, so closing the box is what saves them;
-        // an empty level field makes int.Parse throw here.
-        GameApp.Instance.MsgHandler.SetNewAddRestriction(int.Parse(LimitLevelInput.label.text), gType);
+        // a level field that does not parse falls back to the level last stored in guild data.
+        int level;
+        if (!int.TryParse(LimitLevelInput.label.text, out level))
+            level = GameApp.Instance.SelfData.GuildData.LvRestriction;
+        GameApp.Instance.MsgHandler.SetNewAddRestriction(level, gType);
 
     }
 }
