@@ -598,12 +598,13 @@ public class GuildDonateItem : MonoBehaviour
     }
 
     /// <summary>
-    /// After this, choiceItemList is null. Calling it twice still works, because the second call
-    /// gets an empty list.
+    /// After this, choiceItemList is null. Calling it twice still works, because a null list is
+    /// skipped.
     /// </summary>
     public void CloseChoice()
     {
-        choiceItemList.Clear();
+        if (choiceItemList != null)
+            choiceItemList.Clear();
         choiceItemList = null;
         if (choiceContent != null)
             Destroy(choiceContent);
