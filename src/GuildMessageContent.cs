@@ -433,7 +433,14 @@ public class GuildMessageContent : MonoBehaviour {
             CancelFun();
             if(parent != null)
             {
-                parent.GetComponent<GuildRewardItem>().parent.GetComponent<GuildMainPage>().RefreshReward();
+                if(parent.GetComponent<GuildRewardItem>() != null)
+                {
+                    parent.GetComponent<GuildRewardItem>().parent.GetComponent<GuildMainPage>().RefreshReward();
+                }
+                else if(parent.GetComponent<GuildRewardPage>() != null)
+                {
+                    parent.GetComponent<GuildRewardPage>().contents.GetComponent<GuildRewardPanel>().SetUp();
+                }
             }
         }
     }
@@ -487,7 +494,8 @@ public class GuildMessageContent : MonoBehaviour {
             string description = null;
 
             description = CommonData.Instance.TranslatedString(CommonData.Instance.CardAppearanceTable.Data[rewardCard.InfoID].Introduction);
-            UIPanel panel = parent.GetComponent<GuildRewardItem>().parent.GetComponent<GuildMainPage>().PagePanel;
+            GuildRewardItem rewardItem = parent.GetComponent<GuildRewardItem>();
+            UIPanel panel = rewardItem != null ? rewardItem.parent.GetComponent<GuildMainPage>().PagePanel : parent.GetComponent<GuildRewardPage>().PagePanel;
             UIMessageBox msgBox = UIMessageBox.ShowCardDetail(mbInfo, panel, description, rewardCard.InfoID, new System.Action(() =>{}), new System.Action(() =>{}));
             msgBox.tweenObject.transform.localPosition = Vector3.zero;
             msgBox.gameObject.GetComponent<UIPanel>().depth = 99;
@@ -514,10 +522,12 @@ public class GuildMessageContent : MonoBehaviour {
                 string appTS = itemInfo.GetField("applicationtime").ToString();
                 int index1 = appTS.IndexOf('.');
                 string getLong = appTS;
-                // IndexOf returns -1 when there is no dot, which passes this check and makes
-                // Substring throw; a dot at index 0 keeps the whole text instead.
-                if(index1 != 0)
+                // With no dot the surrounding quotes, if any, are trimmed; a dot at index 0 keeps
+                // the whole text instead.
+                if(index1 > 0)
                     getLong = appTS.Substring(1, index1-1);
+                else if(index1 < 0)
+                    getLong = appTS.Trim('"');
                 Debug.Log("getLong:" + getLong);
                 // long.Parse throws on any text that is not plain digits, which ends the loop and
                 // leaves rewardInfoList partly filled.

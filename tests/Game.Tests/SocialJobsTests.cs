@@ -577,6 +577,12 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.True(m_World.RunUntil(() => guild.GiftApplications.ContainsKey(m_S.Me.Id) && GameObject.Find("GuildRewardDetailBtn") != null), "the request was not sent again");
 		Click("GuildRewardDetailBtn");
 		Assert.True(m_World.RunUntil(() => Rows<GuildRewardDistributionItem>().Any()), "who asked did not show");
+		// the gift's card in that box shows the card's details
+		List<UIMessageBox> boxes = Rows<UIMessageBox>().ToList();
+		Click("RewardDistri/CardPos/CardButton(Clone)");
+		UIMessageBox detail = null;
+		Assert.True(m_World.RunUntil(() => (detail = Rows<UIMessageBox>().FirstOrDefault(b => !boxes.Contains(b))) != null), "the gift's card did not show");
+		detail.cancelButton.SendMessage("OnClick");
 		Click("GuildRewardGiveBtn");
 		Assert.True(m_World.RunUntil(() => m_S.Me.Cards.Count == cards + 1), "the gift was not given");
 		Assert.Equal(0, guild.Gifts[Gift]);
