@@ -90,8 +90,8 @@ public class GuildNameInputContent : MonoBehaviour {
 	}
 		
 	void OnOkClick() {
-		// Reads the input's label text, not UIInput.value.
-		string sSelfName = NameInputBtn.GetComponent<UIInput>().label.text;
+		// Reads UIInput.value, not the label text, which shows the default text when empty.
+		string sSelfName = NameInputBtn.GetComponent<UIInput>().value;
 		if (sSelfName == string.Empty)
 		{
 			UIMessageBox.Show(gPage.PagePanel, MainUIGeneral.FormatString(5001011), CommonData.Instance.TranslatedString(5061060), MainUIGeneral.FormatString(5000014), null);
