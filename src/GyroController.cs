@@ -25,6 +25,8 @@ public class GyroController : MonoBehaviour
     {
         Input.gyro.enabled = true;
         
+        thisOriginPos = this.transform.position;
+        thisOriginLocPos = this.transform.localPosition;
         GameObject goUICamera = GameObject.FindGameObjectWithTag("UICamera");
         if (goUICamera == null)
             return;
@@ -33,8 +35,6 @@ public class GyroController : MonoBehaviour
             _pOtherTransforms.Add(goUICamera.transform.GetChild(i));
             _vOtherOrignPos.Add(goUICamera.transform.GetChild(i).position);
         }
-        thisOriginPos = this.transform.position;
-        thisOriginLocPos = this.transform.localPosition;
         GyroController[] pInstances = FindObjectsOfType(typeof(GyroController)) as GyroController[];
         if (pInstances != null)
         {
