@@ -189,7 +189,7 @@ public class HUDHPBarSprite : MonoBehaviour {
     public void UpdateDSValue(int iValue, int iMax)
     {
         // A zero shield max hides the shield once and switches the back sprite. The name check
-        // keeps this from repeating, and later calls with max 0 fall through to the division.
+        // keeps this from repeating, and later calls with max 0 keep the shield fill at zero.
         if (iMax == 0 && _HPBarBack.spriteName != "boss_blood_n")
         {
             _DSBar.fillAmount = 0.0f;
@@ -203,6 +203,6 @@ public class HUDHPBarSprite : MonoBehaviour {
             return;
         }
 
-        _DSBar.fillAmount = (float)iValue / (float)iMax;
+        _DSBar.fillAmount = iMax == 0 ? 0.0f : (float)iValue / (float)iMax;
     }
 }
