@@ -254,9 +254,9 @@ public class HUDLevelInfo : MonoBehaviour {
 	public void HideTimer(bool hide)
 	{
         // The labels stay hidden for no-limit and zero-length timers even when unhiding.
-        _labTime.enabled = !hide && _iTotalSeconds > 0;
+        _labTime.enabled = !hide && _iTotalSeconds > 0 && !_labPvpTimeValue.enabled;
 
-        _labTimeValue.enabled = !hide && _iTotalSeconds > 0;
+        _labTimeValue.enabled = !hide && _iTotalSeconds > 0 && !_labPvpTimeValue.enabled;
 
 		LockTimer = hide;
     }
