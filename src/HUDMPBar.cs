@@ -241,6 +241,10 @@ public class HUDMPBar : MonoBehaviour
 					}
 				}
 			}
+			// Lay the foreground chips out again at the new chip size, keeping the filled count.
+			int iShownFG = m_iShowForegroundChips;
+			m_iShowForegroundChips = -1;
+			_ShowForegroundChip(iShownFG);
 		}
 			
 		_ShowBackgroundChip(_iSetNum);
