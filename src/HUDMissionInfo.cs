@@ -94,17 +94,17 @@ public class HUDMissionInfo : MonoBehaviour {
         }
 
 
-        if (_goMissionInfo.activeSelf == false)
-            return;
-
-        // The timer runs only while the notice is visible, and the drop queue below is serviced
-        // only then too.
+        if (_goMissionInfo.activeSelf)
+        {
+        // The timer runs only while the notice is visible; the drop queue below is serviced
+        // every frame.
         _fWaitSeconds -= Time.deltaTime;
 
         if (_fWaitSeconds < 0)
         {
             HideMission();
             bDontReplace = false;
+        }
         }
             
 
