@@ -19,6 +19,7 @@ public class HUDSpecialState : MonoBehaviour{
 			State buffstate			= new State();
 			buffstate.Init(goState.AddComponent<UISprite>(), pb.AddComponent<UISprite>(), pAtlas);
 			goState.transform.parent= transform;
+			goState.transform.localScale = Vector3.one;
 			pStates.Add(buffstate);
 		}
 	}
