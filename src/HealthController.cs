@@ -711,7 +711,10 @@ public class HealthController : MonoBehaviour {
         // Influence cost.
         if ((_pCharAttr._bSkillSP && skill == 0) || (_pCharAttr._bFeverSkillSP && skill == 1)) 
         {
-            _pInfluence.UsingSkill1();
+            if (_pInfluence)
+            {
+                _pInfluence.UsingSkill1();
+            }
             return;
         } 
         if (_pMainController.IsInfiniteSpRound) 
@@ -726,7 +729,7 @@ public class HealthController : MonoBehaviour {
             return;
         }
 
-        if (skill == 0)
+        if (skill == 0 && _pInfluence)
         {
             _pInfluence.UsingSkill0();
         }
