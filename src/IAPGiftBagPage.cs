@@ -282,10 +282,18 @@ public class IAPGiftBagPage : UIPageManager.UIPage
                 }
             }
             ContentScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild.Clear();
-
-            questID.Clear();
-            questList.Clear();
-            questFinishList.Clear();
+        }
+        questID.Clear();
+        questList.Clear();
+        questFinishList.Clear();
+        if (activityList.Count == 0)
+        {
+            return;
+        }
+        if (activityOrder >= activityList.Count)
+        {
+            activityOrder = 0;
+            chooseActivityOrder = 0;
         }
         // The chosen row has its collider turned off so it cannot be clicked again, and its sfx is
         // turned on. Every other row gets the opposite.
@@ -304,8 +312,7 @@ public class IAPGiftBagPage : UIPageManager.UIPage
         }
         Title.text = CommonData.Instance.TranslatedString(5012041);
         Info.text = CommonData.Instance.TranslatedString(5012042);
-        // activityList[activityOrder] must exist. With no IAPGiftBag events, or with an index left
-        // from a longer list, this throws.
+        // activityList[activityOrder] exists here, because the count and index are checked above.
         if (!activityList[activityOrder].Info.IsWholeDay)
         {
             // Other events count down to the absolute m_EndTime. Fractions of a second are cut off
