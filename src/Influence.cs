@@ -234,7 +234,8 @@ public class Influence : MonoBehaviour
 		// Writes the donation map back in the same id,exp form it was parsed from.
 		string str = string.Empty;
 		List<int> temp_GuildKey = new List<int>();
-		temp_GuildKey = battle_data.donateExpDic.Keys.ToList();
+		if (battle_data.donateExpDic != null)
+			temp_GuildKey = battle_data.donateExpDic.Keys.ToList();
 		for(int i =0;i< temp_GuildKey.Count; i++)
 		{
 			str += temp_GuildKey[i] + ",";
