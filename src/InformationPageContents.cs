@@ -241,9 +241,9 @@ public class InformationPageContents : MonoBehaviour
 	{
 		// Measures how long the app-scheme open call blocked; if control came back within a second
 		// the Facebook app likely did not take over, so the web URL is opened as a fallback.
-		var lastTime = Time.timeSinceLevelLoad;
+		var lastTime = Time.realtimeSinceStartup;
 		Application.OpenURL("fb://profile/" + id);
-		if (Time.timeSinceLevelLoad - lastTime <= 1.0f)
+		if (Time.realtimeSinceStartup - lastTime <= 1.0f)
 			Application.OpenURL(strURL);
 	}
 

@@ -681,16 +681,16 @@ public class SystemPage : UIPageManager.UIPage, AnnouncementPage.Caller
 
 	/// <summary>
 	/// Tries the native Facebook app first. The browser URL opens only when less than a second of
-	/// level time passes during the first OpenURL call. The idea is that when the app takes over,
+	/// real time passes during the first OpenURL call. The idea is that when the app takes over,
 	/// the game is suspended and the gap is longer.
 	/// </summary>
 	public static void OpenFacebookURL(string id, string strURL)
 	{
-		// Time.timeSinceLevelLoad is sampled before and after, so the comparison measures time
+		// Time.realtimeSinceStartup is sampled before and after, so the comparison measures time
 		// spent inside the first OpenURL.
-		float timeSinceLevelLoad = Time.timeSinceLevelLoad;
+		float lastTime = Time.realtimeSinceStartup;
 		Application.OpenURL("fb://profile/" + id);
-		if ((Time.timeSinceLevelLoad - timeSinceLevelLoad) <= 1f)
+		if ((Time.realtimeSinceStartup - lastTime) <= 1f)
 		{
 			Application.OpenURL(strURL);
 		}
