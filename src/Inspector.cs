@@ -42,7 +42,7 @@ public class Inspector : CDaemon<Inspector> {
   Color backgroundColor = Color.white;
   static float guiScale { get { return CommandLineUI.GuiScale; } }
   Matrix4x4 guiMatrix { get { return CommandLineUI.GuiMatrix; } }
-  Rect guiRect = new Rect(0, 0, Screen.width / guiScale, Screen.height / guiScale);
+  Rect guiRect;
   GUIStyle backgroundStyle, boxStyle, buttonStyle, labelStyle, windowStyle, windowTitleStyle, headerStyle;
   Rect windowRect;
   bool dragged, pressDragHandle;
@@ -251,6 +251,9 @@ public class Inspector : CDaemon<Inspector> {
     }
     foreach (var key in removeKeys) {
       tree.Remove(key);
+    }
+    foreach (var child in source) {
+      if (!tree.ContainsKey(child.gameObject)) tree[child.gameObject] = null;
     }
   }
 
@@ -510,9 +513,9 @@ public class Inspector : CDaemon<Inspector> {
                 try {
                   var fieldValue = field.GetValue(component);
                   var newValue = OnGUI_Property(field.Name, fieldValue);
-                  // The comparison is by reference. OnGUI_Property returns null while its field is
+                  // The comparison is by value. OnGUI_Property returns null while its field is
                   // focused, so writes happen only once the field is not being edited.
-                  if (newValue != null && fieldValue != newValue) {
+                  if (newValue != null && _Differs(fieldValue, newValue)) {
                     if (newValue is string) {
                       // Typed text goes through the type's TypeConverter, for example "3" into an
                       // int field.
@@ -533,7 +536,7 @@ public class Inspector : CDaemon<Inspector> {
                 try {
                   var propertyValue = property.GetValue(component, null);
                   var newValue = OnGUI_Property(property.Name, propertyValue);
-                  if (newValue != null && propertyValue != newValue) {
+                  if (newValue != null && _Differs(propertyValue, newValue)) {
                     if (newValue is string) {
                       property.SetValue(component, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromString(newValue.ToString()), null);
                     } else {
@@ -743,6 +746,12 @@ public class Inspector : CDaemon<Inspector> {
         drawGUI();
       GUILayout.EndVertical();
     GUILayout.EndHorizontal();
+  }
+
+  static bool _Differs(object oldValue, object newValue) {
+    // Text from an edit field is compared with the text the field shows for the current value.
+    if (newValue is string) return newValue.ToString() != (oldValue == null ? "null" : oldValue.ToString());
+    return !Equals(oldValue, newValue);
   }
 
   void OnGUI_ApplyColor(Color color, Action drawGUI) {
