@@ -369,7 +369,7 @@ public class KingData
             // earlier format.
             if (gmt.ToUpper().IndexOf("GMT") != -1)
             {
-                strFormat = "yyyy-MM-dd HH:mm:sszzz GMT";
+                strFormat = "yyyy-MM-dd HH:mm:sszzz 'GMT'";
             }
             if (strFormat != string.Empty)
             {
