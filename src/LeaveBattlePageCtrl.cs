@@ -70,6 +70,7 @@ public class LeaveBattlePageCtrl : MonoBehaviour
 			content.enabled = true;
 			TweenAlpha tweenview = TweenAlpha.Begin(content.gameObject, 0.5f, 1f);
 			tweenview.from = 0.3f;
+			timeStart();
 		}
 		else {
 			_QuitFightingFinish.Invoke();
