@@ -210,15 +210,17 @@ public class LevelInfoPanel : MonoBehaviour {
 	public void ResetButtonLock()
 	{
 		m_IsLevelButtonClick = false;
-		// Remaining attempts are the VIP daily maximum minus today's passes for this group, e.g. 5
-		// allowed with 3 passed shows 2; the value can go negative.
-		int canplayTimesofRound = CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].maxActivityRound-GameApp.Instance.SelfData.dailyActivityPassCount[m_CurLevelGroupID];
+		// Remaining attempts are the daily maximum (game settings in the time boss mode, else VIP)
+		// minus today's passes for this group, e.g. 5 allowed with 3 passed shows 2; the value can go negative.
+		int maxRound = isUseSTB ? GameSettings.Instance.SpecialTimeBossMaxTimes : CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].maxActivityRound;
+		int canplayTimesofRound = maxRound-GameApp.Instance.SelfData.dailyActivityPassCount[m_CurLevelGroupID];
 		m_LevelRetryAmountLabel.text = canplayTimesofRound.ToString();
 	}
 	
 	private void SetPassLevelForSTB(int levelGroupID)
 	{
 		m_PassLevelList.Clear ();
+		m_PassLevelValueList.Clear ();
 		for (int i = 0; i < 6; i++) {
 			// Level ids are the group id times 100 plus slot index plus 1, e.g. group 12 gives
 			// 1201 to 1206.
@@ -229,8 +231,8 @@ public class LevelInfoPanel : MonoBehaviour {
 				m_PassLevelList.Add (false);
 
 			}
-			// This list is never cleared, so repeated setups append after earlier values and index
-			// 0 keeps the first setup's numbers.
+			// This list is cleared at the start of each setup, so index 0 holds this group's first
+			// value.
 			m_PassLevelValueList.Add (CommonData.Instance.LevelTable.Data[levelId].m_MinPassLevel);
 		}
 		for (int i = 0; i < m_PassLevelList.Count; i++) 
@@ -277,6 +279,7 @@ public class LevelInfoPanel : MonoBehaviour {
 	private void SetPassLevel(int levelGroupID)
 	{
 		m_PassLevelList.Clear ();
+		m_PassLevelValueList.Clear ();
 		for (int i = 0; i < 6; i++) {
 			int levelId = levelGroupID * 100 + i + 1;
 			// A slot with no table entry stays locked and adds no pass-level value, which shifts
@@ -341,6 +344,7 @@ public class LevelInfoPanel : MonoBehaviour {
 	public void	SetUp(int activityID,int levelGroupID)
 	{
 		this.activityID=activityID;
+		isUseSTB = false;
 		infoBG.gameObject.transform.localPosition = new Vector3(-360,225,0);
 		infoBG.width = 281;
 		infoBG.gameObject.SetActive(true);
