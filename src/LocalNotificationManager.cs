@@ -173,8 +173,7 @@ public class LocalNotificationManager
 
     }
     /// <summary>
-    /// Rebuilds the same entries as the push path only to get their keys; Gleg has no case here, so
-    /// food reminders are not cancelled.
+    /// Rebuilds the same entries as the push path only to get their keys.
     /// </summary>
     private static void CancelNotificationByType(NotificationType type)
     {
@@ -193,6 +192,22 @@ public class LocalNotificationManager
             case NotificationType.ActBattle:
                 {
                     list = GetActivityNotify();
+                    break;
+                }
+            case NotificationType.Gleg:
+                {
+                    if (GameSettings.Instance.NewMilkType == 0)
+                    {
+                        list = GetGlegNotify();
+                    }
+                    else
+                    {
+                        var info = GetNewMilkNotify();
+                        if (info != null)
+                        {
+                            list.Add(info);
+                        }
+                    }
                     break;
                 }
             case NotificationType.TimeShop:
