@@ -1054,10 +1054,12 @@ public class LoginPage : UIPageManager.UIPage
 
     void OnPlayGamesAuthCode(bool success, string code)
     {
-        // On failure the tag is removed and nothing else happens, so no retry or dialog follows.
+        // On failure the tag is removed and the retry dialog is shown.
         RemoveLoadingBox("GooglePlayGamesLogin");
         if (success)
             _GooglePlayGamesLogin(code);
+        else
+            UpdatePage.Instance.ShowLoginFailMsgBox(() => { GooglePlayGamesLogin(); }, () => { BackStartPage(); });
     }
 
     void GameCenterLogin()
@@ -1090,10 +1092,11 @@ public class LoginPage : UIPageManager.UIPage
         else
         {
             // The server ID is stored per portal account under "<accountId>_ServerID". When it is
-            // missing, the default -1 is used, and the indexer below then throws if the server
-            // list has no entry -1.
+            // missing, the default -1 is used. An ID with no entry in the server list gives no
+            // wait time.
             int selectedServerID = UnityEngine.PlayerPrefs.GetInt(string.Format("{0}_ServerID", portalAccountId), -1);
-            int waitSeconds = serverList[selectedServerID].waitSeconds;
+            ServerInfo selectedServer;
+            int waitSeconds = serverList.TryGetValue(selectedServerID, out selectedServer) ? selectedServer.waitSeconds : 0;
             // The wait screen appears only when the server has a positive wait time and that
             // server is not already the one the activity data is waiting on.
             if (0 < waitSeconds && Game.GameApp.Instance.ActivityData.WaitServerId != selectedServerID)
