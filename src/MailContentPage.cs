@@ -183,7 +183,7 @@ public class MailContentPage :  UIPageManager.UIPage
 
     private void SetupMailContentBox()
     {
-        string[] curBtnStrs = boxBtnStrs;
+        string[] curBtnStrs = (string[])boxBtnStrs.Clone();
         List<MailContentBox.MailBoxDelegate> mcb = new List<MailContentBox.MailBoxDelegate>();
         mcb.Add(new MailContentBox.MailBoxDelegate(DeleteMail));
         mcb.Add(new MailContentBox.MailBoxDelegate(WriteMail));
