@@ -91,7 +91,8 @@ public class GemMatBtn : MonoBehaviour
 		if(_getError == true && _timeRetry > 0)
 		{
 			--_timeRetry;
-			this._GetCardIconAsset(nameTemp);
+			_getError = false;
+			this._GetCardIconAsset(nameTemp.Substring("Texture/Icon/".Length));
 			return;
 		}
 		this._OnCardIconGet(CardButton.AssetModel.GetAsset(nameTemp));

@@ -234,7 +234,7 @@ public class MailGotItemSlot : MonoBehaviour {
         if (m_GetError && m_TimeRetry > 0)
         {
             m_TimeRetry -= 1;
-            _GetCardIconAsset(m_TempIconName);
+            _GetCardIconAsset(m_TempIconName.Substring("Texture/Icon/".Length));
         }
         else
         {

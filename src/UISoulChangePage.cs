@@ -287,7 +287,7 @@ public class UISoulChangePage : MonoBehaviour {
         if (_getError && _timeRetry > 0)
         {
             _timeRetry--;
-            _GetCardIconAsset(nameTemp);
+            _GetCardIconAsset(nameTemp.Substring("Texture/Icon/".Length));
             return;
         }
         _OnCardIconGet(assetModel.GetAsset(nameTemp));
