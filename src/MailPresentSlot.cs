@@ -68,8 +68,13 @@ public class MailPresentSlot : MonoBehaviour
 			switch((AttachmentKind)mail.m_Attachment.m_Type)
 			{
 			case AttachmentKind.Card:
-				// Indexes the card table directly, so a card ID missing from it throws here,
-				// unlike the detail panel which checks first.
+				// Checks the card table first, like the detail panel; a card ID missing from it
+				// leaves the icon and frame as they are.
+				if(!CommonData.Instance.CardInfoTable.Data.ContainsKey((int)mail.m_Attachment.m_ID))
+				{
+					m_LastCardID = (int)mail.m_Attachment.m_ID;
+					break;
+				}
 				_GetCardIconAsset(CommonData.Instance.CardInfoTable.Data[(int)mail.m_Attachment.m_ID].Appearance.HeadIcon);
 				m_LastCardID = (int)mail.m_Attachment.m_ID;
 				int quality =  CommonData.Instance.CardInfoTable.Data[(int)mail.m_Attachment.m_ID].Quality;
