@@ -823,10 +823,6 @@ public class Main : MonoBehaviour
                         panel.GetComponent<Recommend>().cardsID = activity.Value.Info.m_Parameters;
                         return;
                     }
-                    else
-                    {
-                        LeaveFighting();
-                    }
                 }
             }
             if (!hasActivity)
@@ -1291,7 +1287,12 @@ public class Main : MonoBehaviour
             }
             CourseManager.Instance.NextStepForSendMessage();
         }
-        // This and the following steps do not check ErrorCode.
+        if (msg.ErrorCode != 0)
+        {
+            RemoveUILoadingBox("enterBattle");
+            return;
+        }
+        // The following steps run only when ErrorCode is 0.
         if (CourseManager.Instance != null && CourseManager.Instance.TrainingEnable)
         {
 
@@ -1910,7 +1911,14 @@ public class Main : MonoBehaviour
                                     object[] LegendData = GetComponent<LegendPageDataProvider>().getData(new object[] { });
                                     foreach (object legendGroup in LegendData)
                                     {
-                                        if ((legendGroup as LevelGroup).Info.m_ID == PlayerPrefs.GetInt(GameApp.Instance.SelfData.AccountID + "EnterBattleLGID") && arrayNumber4 < Instance.CurrentLevelGroup.LevelList.Count - 1)
+                                        if ((legendGroup as LevelGroup).Info.m_ID == PlayerPrefs.GetInt(GameApp.Instance.SelfData.AccountID + "EnterBattleLGID"))
+                                        {
+                                            Instance.CurrentLevelGroup = legendGroup as LevelGroup;
+                                        }
+                                    }
+                                    foreach (Level Instancelevel in Instance.CurrentLevelGroup.LevelList)
+                                    {
+                                        if (Instancelevel.Info.m_ID == PlayerPrefs.GetInt(GameApp.Instance.SelfData.AccountID + "EnterBattleLevelID") && arrayNumber4 < Instance.CurrentLevelGroup.LevelList.Count - 1)
                                         {
                                             Instance.CurrentLevel = Instance.CurrentLevelGroup.LevelList[arrayNumber4 + 1];
                                         }
