@@ -1043,7 +1043,7 @@ public class MainPage : UIPageManager.UIPage
             {
                 if (!GameApp.Instance.SelfData.Flags.Contains("NewGemOff"))
                 {
-                    cardgroupBtn.transform.parent = ShrinkBtn.GetComponent<HousingObj>().content.transform;
+                    if (ShrinkBtn != null) cardgroupBtn.transform.parent = ShrinkBtn.GetComponent<HousingObj>().content.transform;
                     cardgroupBtnLabel.text = CommonData.Instance.TranslatedString(5040214);//"升阶";
                     cardgroupBtnSprite.spriteName = "kf_n1_p107";
                     //升阶等級不足
@@ -1063,7 +1063,7 @@ public class MainPage : UIPageManager.UIPage
             {
                 if (!GameApp.Instance.SelfData.Flags.Contains("OnMasteriesPageOff"))
                 {
-                    cardgroupBtn.transform.parent = ShrinkBtn.GetComponent<HousingObj>().content.transform;
+                    if (ShrinkBtn != null) cardgroupBtn.transform.parent = ShrinkBtn.GetComponent<HousingObj>().content.transform;
                     cardgroupBtnLabel.text = CommonData.Instance.TranslatedString(5066600);//"武道大会";
                     cardgroupBtnSprite.spriteName = "kf_n1_p118";
                     if (GameApp.Instance.SelfData.Level < CommonData.Instance.GameSettings.MasteriesLevel)
@@ -1082,7 +1082,7 @@ public class MainPage : UIPageManager.UIPage
             {
                 if (!GameApp.Instance.SelfData.Flags.Contains("ShieldOff"))
                 {
-                    cardgroupBtn.transform.parent = ShrinkBtn.GetComponent<HousingObj>().content.transform;
+                    if (ShrinkBtn != null) cardgroupBtn.transform.parent = ShrinkBtn.GetComponent<HousingObj>().content.transform;
                     cardgroupBtnLabel.text = CommonData.Instance.TranslatedString(5063601);//"八卦";
                     cardgroupBtnSprite.spriteName = "bagua_icon";
                 }
