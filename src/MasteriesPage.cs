@@ -575,6 +575,7 @@ public class MasteriesPage : UIPageManager.UIPage {
 									});
 				}, CommonData.Instance.TranslatedString(5000661), 
 				()=>{});
+				return;
 			}
 			MessageHandler.Instance.MasteriesLevelUp(m_iCamp+1, nowMasteriesBallID, UpgradeMasteriesBall_callback);
 		}

@@ -94,6 +94,17 @@ public class CardMoreJobsTests : CardSteps
 		World.Click("OnMasteriesPage");
 		Assert.True(World.RunUntil(() => GameObject.Find("MasteriesABall(Clone)") != null), "the masteries board did not show its balls");
 		World.Click("MasteriesABall(Clone)");
+		// too little silver for level 1: a box says so, and nothing is sent
+		int sent = World.Requests.Count(r => r == "player/masteriesLevelUp");
+		World.Server.PlayerNamed("Carder").Silver = 50;
+		Self.SilverCoin = 50;
+		World.Click("UpgradeBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find("MsgCancelButton") != null), "no box of too little silver");
+		World.Click("MsgCancelButton");
+		World.RunFor(1f);
+		Assert.Equal(sent, World.Requests.Count(r => r == "player/masteriesLevelUp"));
+		World.Server.PlayerNamed("Carder").Silver = (int)silver;
+		Self.SilverCoin = silver;
 		for (int level = 1; level <= 2; level++)
 		{
 			World.Click("UpgradeBtn");
