@@ -229,11 +229,12 @@ public class MailGotItemSlot : MonoBehaviour {
 
     private void _LoadIconTextureComplete(int index)
     {
-        // Once any error has been seen, each completion reloads the icon, at most m_TimeRetry (3)
-        // more times. After that, whatever the model holds for the name is assigned.
+        // After an error, the next completion reloads the icon, at most m_TimeRetry (3) times in
+        // all. After that, whatever the model holds for the name is assigned.
         if (m_GetError && m_TimeRetry > 0)
         {
             m_TimeRetry -= 1;
+            m_GetError = false;
             _GetCardIconAsset(m_TempIconName.Substring("Texture/Icon/".Length));
         }
         else
@@ -244,8 +245,7 @@ public class MailGotItemSlot : MonoBehaviour {
 
     private void _LoadIconTextureError(int index, string error)
     {
-        // The flag is never cleared, so every later completion of this slot counts as a retry
-        // until the budget runs out.
+        // The flag is cleared when the retry starts, so a later good load is not retried.
         m_GetError = true;
         Debug.LogWarning(m_TempIconName + "is Load error :" + error);
     }

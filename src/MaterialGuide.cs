@@ -1290,8 +1290,8 @@ public class MaterialGuide : MonoBehaviour
         goCard.transform.FindChild("Frame").GetComponent<UISprite>().spriteName = FrameSpriteName[card.Info.Quality];
         goCard.transform.FindChild("Bg").GetComponent<UISprite>().spriteName = RankBgSprieNameGenerater(card);
 
-        // The target is held in a field, so the icon load that completes is applied to the node
-        // set by the most recent call.
+        // The target is held in a field, and each icon load puts back its own target and name
+        // before it is applied.
         cardIcon = goCard.transform.FindChild("Texture").GetComponent<UITexture>();
         _GetCardIconAsset(card.Info.Appearance.HeadIcon);
 
@@ -1394,8 +1394,10 @@ public class MaterialGuide : MonoBehaviour
 
         nameTemp = appearance + iconName;
         var listener = new ABAssetModel.Listener();
-        listener.onLoadComplete = _LoadIconTextureComplete;
-        listener.onLoadError = _LoadIconTextureError;
+        UITexture iconTarget = cardIcon;
+        string iconPath = nameTemp;
+        listener.onLoadComplete = (i) => { cardIcon = iconTarget; nameTemp = iconPath; _LoadIconTextureComplete(i); };
+        listener.onLoadError = (i, e) => { cardIcon = iconTarget; nameTemp = iconPath; _LoadIconTextureError(i, e); };
 
         List<string> namelst = new List<string>();
         namelst.Add(nameTemp);
@@ -1403,7 +1405,7 @@ public class MaterialGuide : MonoBehaviour
     }
 
     /// <summary>
-    /// After an error, each completion starts another load of the same name until _timeRetry
+    /// After an error, the next completion starts another load of the same name until _timeRetry
     /// reaches 0. After that, the asset is applied whatever its state.
     /// </summary>
     void _LoadIconTextureComplete(int index)
@@ -1411,7 +1413,8 @@ public class MaterialGuide : MonoBehaviour
         if (_getError && _timeRetry > 0)
         {
             _timeRetry--;
-            _GetCardIconAsset(nameTemp);
+            _getError = false;
+            _GetCardIconAsset(nameTemp.Substring("Texture/Icon/".Length));
             return;
         }
         _OnCardIconGet(assetModel.GetAsset(nameTemp));

@@ -523,6 +523,7 @@ public class UILevelUpPage : MonoBehaviour
 		if((_getError)&&(_timeRetry>0))
 		{
 			_timeRetry--;
+			_getError = false;
 			_GetCardIconAsset(nameTemp.Substring("Texture/Icon/".Length));
 		}
 		else

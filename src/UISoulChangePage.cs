@@ -279,14 +279,14 @@ public class UISoulChangePage : MonoBehaviour {
 
     /// <summary>
     /// After an error, the next completion retries the load up to three times, counted by
-    /// _timeRetry. _getError is never cleared, so every later load on this page also uses up those
-    /// retries.
+    /// _timeRetry. _getError is cleared when a retry starts, so later good loads are not retried.
     /// </summary>
     private void _LoadIconTextureComplete(int index)
     {
         if (_getError && _timeRetry > 0)
         {
             _timeRetry--;
+            _getError = false;
             _GetCardIconAsset(nameTemp.Substring("Texture/Icon/".Length));
             return;
         }
