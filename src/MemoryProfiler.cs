@@ -417,9 +417,9 @@ public partial class MemoryProfiler : CDaemon<MemoryProfiler> {
 		sb.AppendLine();
 		sb.AppendFormat("<b>Reserved Total:</b> {0:F1} MB  <b>Unity:</b> {1:F1} MB  <b>Mono:</b> {2:F1} MB\n", (reservedUnity + reservedMono), reservedUnity, reservedMono);
 
-		// Adds used and reserved memory and divides by 1024 to turn MB into GB; for example 1536
-		// MB reads as 1.50 GB.
-		sb.AppendFormat("<b>Total System Memory Usage:</b> {0:F2} GB\n\n", (usedUnity + usedMono + reservedUnity + reservedMono) / 1024f);
+		// Takes reserved memory, which already includes used memory, and divides by 1024 to turn MB
+		// into GB; for example 1536 MB reads as 1.50 GB.
+		sb.AppendFormat("<b>Total System Memory Usage:</b> {0:F2} GB\n\n", (reservedUnity + reservedMono) / 1024f);
 
 		sb.AppendFormat("<b>Textrues:</b> {0} / {1:N0} Bytes\n", list["Texture"].TotalCount, list["Texture"].TotalSize);
 		sb.AppendFormat("<b>Meshes:</b> {0} / {1:N0} Bytes\n", list["Mesh"].TotalCount, list["Mesh"].TotalSize);
