@@ -196,7 +196,9 @@ public partial class MessageHandler
 			new { cardId = cardId, skillUp = skillUp },
 			(string json) => {
 				CJsonValue data = new CJsonValue(json);
-				PlayerData.Instance.AddCard(MsgHelper.DeserializeCard(data.Get("card")));
+				if (data.Get<bool>("result")) {
+					PlayerData.Instance.AddCard(MsgHelper.DeserializeCard(data.Get("card")));
+				}
 				// Silver is replaced with the server total when the reply carries one; the current
 				// local value is the fallback when the field is absent.
 				PlayerData.Instance.SilverCoin = data.Get<long>("silver", PlayerData.Instance.SilverCoin);
