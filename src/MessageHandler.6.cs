@@ -362,10 +362,9 @@ public partial class MessageHandler
 					}
 					PlayerData.Instance.StoreEventRecords[eid][id.ToLower()] = new StoreEventRecord(eid, id, ServerTime.Now.ToString());
 				}
-				// A successful reply with m_Success false never reaches the listener, because this
-				// call sits inside the m_Success branch.
-				this.Listener.OnIAPVerify(msgRslt);
 			}
+			// Every successful reply reaches the listener, whether or not m_Success is true.
+			this.Listener.OnIAPVerify(msgRslt);
 		}
 		else
 		{
