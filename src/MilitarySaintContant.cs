@@ -60,7 +60,8 @@ public class MilitarySaintContant : MonoBehaviour
 
 		// When power already passes the threshold at index level+2, OK opens the one-or-max choice
 		// instead of upgrading straight away.
-		if (specialValues[0] - CommonData.Instance.MilitarySaintTable.Data[militaryLevel-1 + 3].CompatExp > 0) {
+		if (militaryLevel + 2 < CommonData.Instance.MilitarySaintTable.Data.Count
+		    && specialValues[0] - CommonData.Instance.MilitarySaintTable.Data[militaryLevel-1 + 3].CompatExp > 0) {
 			IsShowMessage = true;
 		} else {
 			IsShowMessage = false;
