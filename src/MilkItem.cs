@@ -92,6 +92,7 @@ public class MilkItem : MonoBehaviour
 			icon_2.color = Color.white;
 			isCoolDown = false;
 		}
+		StopCoroutine ("TimeCoolDown");
 		StartCoroutine ("TimeCoolDown");
 
 	}
