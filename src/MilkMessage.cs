@@ -68,10 +68,10 @@ public class MilkMessage : MonoBehaviour
         {
             int sameLeg = 0;
 
-            // Converts whole hours overdue into extra drinks. For example, with NewMilkTime 1 and
-            // a deadline 7200 s past: 7200/3600 = 2, so 2 + 1 drinks are added, and the total is
-            // then capped at 2.
-            sameLeg = (-Cooltimes / (60 * 60)) * CommonData.Instance.GameSettings.NewMilkTime;
+            // Converts whole periods of NewMilkTime hours overdue into extra drinks. For example,
+            // with NewMilkTime 1 and a deadline 7200 s past: 7200/3600/1 = 2, so 2 + 1 drinks are
+            // added, and the total is then capped at 2.
+            sameLeg = (-Cooltimes / (60 * 60)) / CommonData.Instance.GameSettings.NewMilkTime;
 
             // The one drink that became due at the deadline is added on top of the catch-up
             // amount.

@@ -211,7 +211,7 @@ namespace GameServer
 		}
 
 		// The stock as the client counts it: when the deadline has passed, one drink plus the hours
-		// overdue times NewMilkTime, up to two; below two the next one is due a period after the deadline.
+		// overdue divided by NewMilkTime, up to two; below two the next one is due a period after the deadline.
 		static int MilkNow(Player p, int hours, out long deadline)
 		{
 			long now = Now();
@@ -219,7 +219,7 @@ namespace GameServer
 			if (now < deadline)
 				return p.MilkStock;
 			long overdue = now - deadline;
-			long stock = p.MilkStock + 1 + overdue / 3600 * hours;
+			long stock = p.MilkStock + 1 + overdue / 3600 / hours;
 			if (stock >= MilkMax)
 				return MilkMax;
 			deadline += hours * 3600L;

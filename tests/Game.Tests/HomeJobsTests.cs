@@ -164,6 +164,23 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Assert.True(w.RunUntil(() => w.Requests.Contains("player/get_milk") && PlayerData.Instance.Stamina == stamina + 30), "no stamina taken");
 		Assert.Equal(1, PlayerData.Instance.GetAttrValue(PlayerData.PlayerAttr.Kind.Milk, 10));
 		Assert.Equal(1, Me.MilkStock);
+
+		// none in stock, the next one due 4000 s ago (one each NewMilkTime, 3 hours): the window and the server count one
+		WaitForClickLock();
+		w.Click("MilkBackBtn");
+		Assert.True(w.RunUntil(() => GameObject.Find("MilkGetBtn") == null), "the milk window stayed");
+		Me.MilkStock = 0;
+		Me.MilkDeadline = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 4000;
+		PlayerData.Instance.SetAttrValue(PlayerData.PlayerAttr.Kind.Milk, 10, 0);
+		PlayerData.Instance.setMilk.SetDeadline(10, DateTimeOffset.UtcNow.AddSeconds(-4000));
+		WaitForClickLock();
+		w.Click("MilkItem");
+		Assert.True(w.RunUntil(() => GameObject.Find("MilkGetBtn") != null), "the milk window did not show again");
+		Assert.True(GameObject.Find("Milk1").GetComponent<UISprite>().color.r == 1f && GameObject.Find("Milk2").GetComponent<UISprite>().color.r < 1f, "not one drink shown");
+		WaitForClickLock();
+		w.Click("MilkGetBtn");
+		Assert.True(w.RunUntil(() => PlayerData.Instance.Stamina == stamina + 60), "no second drink");
+		Assert.Equal(0, Me.MilkStock);
 	}
 
 	// job 18: a world chat line goes to the server and comes back in the page's text; an empty line is not sent,
