@@ -2285,11 +2285,11 @@ public class ModelLoad : MonoBehaviour
                 if (i == 1)
                     check = i + 1;
 
-                if (pvpNamePower != null)
+                if (pvpNamePower != null && pvpCards[check] != null)
                 {
                     listCards.Clear();
-                    listCards.Add(pvpCards[i]);
-                    pvpNamePower.text = CommonData.Instance.TranslatedString(5000261) + FightingFormula.GetCardPower(pvpCards[i], listCards, pvpSaintLevel, true).TotalPower.ToString();
+                    listCards.Add(pvpCards[check]);
+                    pvpNamePower.text = CommonData.Instance.TranslatedString(5000261) + FightingFormula.GetCardPower(pvpCards[check], listCards, pvpSaintLevel, true).TotalPower.ToString();
                 }
             }
 
@@ -2782,9 +2782,8 @@ public class ModelLoad : MonoBehaviour
         {
             for (int i = 0; i < NameList.Count; i++)
             {
-                // Slot 0 is read without a null check. This branch expects a bar and a card in
-                // slot 0.
-                if (i == 0)
+                // Slots without a bar are skipped, as in the level branch.
+                if (i == 0 && NameList[i] != null)
                 {
                     NameList[i].GetComponentInChildren<UILabel>().text = cards[i].Info.Name;
                 }
