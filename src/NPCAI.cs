@@ -558,7 +558,7 @@ public class NPCAI : MonoBehaviour
             _pNpcController.DoSkill();
             _fSkillCDTimer = _fSkillCDTime;
         }
-        else if (commandRand == (commandRand -= fSkillPower) && commandRand > 0 && commandRand < fFeverSkillPower)
+        else if ((commandRand -= fSkillPower) > 0 && commandRand < fFeverSkillPower)
         {
             _pNpcController.DoFeverSkill();
             _fFeverSkillCDTimer = _fFeverSkillCDTime;
