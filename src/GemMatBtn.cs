@@ -91,7 +91,8 @@ public class GemMatBtn : MonoBehaviour
 		if(_getError == true && _timeRetry > 0)
 		{
 			--_timeRetry;
-			this._GetCardIconAsset(nameTemp);
+			_getError = false;
+			this._GetCardIconAsset(nameTemp.Substring("Texture/Icon/".Length));
 			return;
 		}
 		this._OnCardIconGet(CardButton.AssetModel.GetAsset(nameTemp));
@@ -123,7 +124,8 @@ public class GemMatBtn : MonoBehaviour
 	{
 		if(_useAmount >= m_card.Amount)
 			return;
-		DeleteBtn.gameObject.SetActive(true);
+		if(DeleteBtn != null)
+			DeleteBtn.gameObject.SetActive(true);
 		++_useAmount;
 		AmountLabel.text = _useAmount.ToString() + "/" + m_card.Amount.ToString();
 	}

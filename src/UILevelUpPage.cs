@@ -523,7 +523,8 @@ public class UILevelUpPage : MonoBehaviour
 		if((_getError)&&(_timeRetry>0))
 		{
 			_timeRetry--;
-			_GetCardIconAsset(nameTemp);
+			_getError = false;
+			_GetCardIconAsset(nameTemp.Substring("Texture/Icon/".Length));
 		}
 		else
 		{
