@@ -628,7 +628,7 @@ public class GemPage : UIPageManager.UIPage
 
             Main.Instance.BtnClickCD();
 
-            GameApp.Instance.MsgHandler.ResonateTotemReply(_infoCard.InfoID.ToString(), false, (ok, msg) => { });
+            GameApp.Instance.MsgHandler.ResonateTotemReply(_infoCard.InfoID.ToString(), false);
             content.gameObject.SetActive(true);
         }
     }

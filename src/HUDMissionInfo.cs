@@ -96,15 +96,15 @@ public class HUDMissionInfo : MonoBehaviour {
 
         if (_goMissionInfo.activeSelf)
         {
-        // The timer runs only while the notice is visible; the drop queue below is serviced
-        // every frame.
-        _fWaitSeconds -= Time.deltaTime;
+            // The timer runs only while the notice is visible; the drop queue below is serviced
+            // every frame.
+            _fWaitSeconds -= Time.deltaTime;
 
-        if (_fWaitSeconds < 0)
-        {
-            HideMission();
-            bDontReplace = false;
-        }
+            if (_fWaitSeconds < 0)
+            {
+                HideMission();
+                bDontReplace = false;
+            }
         }
             
 
