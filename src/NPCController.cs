@@ -810,9 +810,9 @@ internal class NPCController : MonoBehaviour, ICharController
         {
             if (_bPC)
             {
-                // Crazy characters also hit their own side. When both conditions hold, players are
-                // hit twice in one frame.
-                if ((TELRIRELMainController.multiplayer && TELRIRELMainController.pvp) || charAttr.IsCrazy)
+                // Crazy characters also hit their own side. Players are hit at most once per
+                // frame.
+                if (TELRIRELMainController.multiplayer && TELRIRELMainController.pvp && !charAttr.IsCrazy)
                     hit_count += _AttackRange("player", 0, true, evt, frame_data, frame_data.IP1, frame_data.FP1, frame_data.FP2, frame_data.FP3, frame_data.FP4, frame_data.FP5);
 
                 hit_count += _AttackRange("enemy", 0, true, evt, frame_data, frame_data.IP1, frame_data.FP1, frame_data.FP2, frame_data.FP3, frame_data.FP4, frame_data.FP5);
