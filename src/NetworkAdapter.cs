@@ -145,7 +145,7 @@ public class NetworkAdapter : CDaemon<NetworkAdapter>
             catch(Exception e) { Debug.LogError(e.Message); return;}
         }
 
-        socket = new UdpClient();
+        socket = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
         socket.BeginReceive(ServerCallback, null);
         Network.InitializeServer(connections, networkPort = GetFreePort(), false);
         Instance.StartCoroutine(ServerRoutine());
