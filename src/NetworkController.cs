@@ -84,7 +84,7 @@ public class NetworkController : MonoBehaviour
                 // The command can run before any controller exists; a temporary one is created to
                 // receive the host list and removes itself after printing.
                 if (!Instance)
-                    new GameObject("temp", typeof(NetworkController));
+                    new GameObject("temp", typeof(NetworkController)).GetComponent<NetworkController>().lastUpdateTime = Time.realtimeSinceStartup;
                 break;
 
             case "initserver":
