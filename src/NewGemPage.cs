@@ -355,6 +355,11 @@ public class NewGemPage : UIPageManager.UIPage
 
     private void GotoMainPage()
     {
+        if (IsAnimating)
+        {
+            return;
+        }
+
         // Slot 0 holds the main hero. Leaving for the main page is refused while it is empty.
         if(GameApp.Instance.SelfData.CardGroupList[GameApp.Instance.SelfData.CurrentGroupID][0]==string.Empty)
         {
@@ -764,6 +769,7 @@ public class NewGemPage : UIPageManager.UIPage
                         // The choice window is hidden while the effect plays and shown again with
                         // the new roll after 2.5 s.
                         _gemResonanceWindow.gameObject.SetActive(false);
+                        IsAnimating = true;
 
                         _resonanceSFX = NGUITools.AddChild(panel, Resources.Load("UILocal/SFX/Gem_sfx") as GameObject);
                         if (Screen.height / (float)Screen.width > 0.7 && Screen.height / (float)Screen.width < 0.8)//IPad Resolve
@@ -781,6 +787,7 @@ public class NewGemPage : UIPageManager.UIPage
                             _gemResonanceWindow.SetResonanceInfo(UseCard.TotemSkillID, UseCard.TotemSkillLv, skillID, skillLv);
                             _ResonatedNewID = skillID;
                             _ResonatedNewLevel = skillLv;
+                            IsAnimating = false;
                         });
                     }
                     else
