@@ -90,6 +90,7 @@ public class NotificationConfig : MonoBehaviour
 		// Captures the label colour once from the on button; TakeColor later applies this same
 		// colour to every toggle button.
 		SetupBtnLabelColor (NotifyOnBtn);
+		SetupAniTop();
 		StartCoroutine(DelayTweenPos());
 
 		
