@@ -318,6 +318,10 @@ public class OpeningCarnivalPage : UIPageManager.UIPage
                 ActivityScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild[i].GetComponent<ComplexActivityItem>().sfx.enabled = false;
             }
         }
+        if (activityOrder >= activityList.Count || activityList[activityOrder].Info.m_AccessoryInfo == null)
+        {
+            return;
+        }
         Title.text = activityList[activityOrder].Info.m_AccessoryInfo.title;
         Info.text = activityList[activityOrder].Info.m_AccessoryInfo.text;
         // Whole-day activities count down to m_EndHour on the current day; for example an end hour
