@@ -39,10 +39,10 @@ public class PVPFightingFinish : MonoBehaviour {
 		if (_Time < MoneyDelayTime) 
 			return;
 		// The count rises at a fixed rate so it reaches MaxMoney in MoneyTime seconds; with 15210
-		// and 6 that is 2535 per second. The int cast drops fractions each frame, so very small
-		// totals or high frame rates can make the count stall or finish late.
+		// and 6 that is 2535 per second. The count is taken from the time elapsed since the delay,
+		// so fractions are not lost between frames.
 		float _uptime = (float)MaxMoney/(float)MoneyTime;
-		_Money += (int)(_uptime * Time.deltaTime);
+		_Money = (int)(_uptime * (_Time - MoneyDelayTime));
 		// Clamping keeps the label from overshooting MaxMoney on the last frames.
 		_Money = Mathf.Clamp(_Money, 0, MaxMoney);
 		MoneyLabel.text = _MinusSign + _Money.ToString("N0");
