@@ -133,9 +133,14 @@ public class PartnerBuffController : MonoBehaviour {
 		if(!_MeshRenderer.enabled) 
 			return;
 		
-		// A new mesh is built each frame the link is visible.
-		var mesh = new Mesh();
-		_MeshFilter.mesh = mesh;
+		// The link mesh is rebuilt each frame the link is visible.
+		var mesh = _MeshFilter.sharedMesh;
+		if (mesh == null)
+		{
+			mesh = new Mesh();
+			_MeshFilter.mesh = mesh;
+		}
+		mesh.Clear();
 		
 		var vertices = new Vector3[8];
 		vertices[0] = transform.InverseTransformPoint(_pMainPC.position + Vector3.up * 0.2f);
