@@ -295,10 +295,10 @@ public class PathFindData
         {
             // The box far edge is taken as yMin minus height. Because both axes run in reverse,
             // the min and max results may come out swapped, and EnableObstacle sorts them again.
-            int i32MinRow = GetRowByPositionX(scanner.m_arObstacleList[i].xMin);
+            int i32MinRow = GetRowByPositionX(Mathf.Min(Mathf.Max(scanner.m_arObstacleList[i].xMin, m_RECT.xMin), scanner.m_arObstacleList[i].xMax));
             int i32MinCol = GetColByPositionZ(scanner.m_arObstacleList[i].yMin);
             int i32MaxRow = GetRowByPositionX(scanner.m_arObstacleList[i].xMax);
-            int i32MaxCol = GetColByPositionZ(scanner.m_arObstacleList[i].yMin + scanner.m_arObstacleList[i].height * -1f);
+            int i32MaxCol = GetColByPositionZ(Mathf.Min(Mathf.Max(scanner.m_arObstacleList[i].yMin + scanner.m_arObstacleList[i].height * -1f, m_RECT.yMin), scanner.m_arObstacleList[i].yMin));
             this.EnableObstacle(i32MinRow, i32MinCol, i32MaxRow, i32MaxCol, true);
         }
 
@@ -309,8 +309,8 @@ public class PathFindData
             float fRadius = scanner.m_arSphereObstacleList[i].y;
             int i32MinRow = GetRowByPositionX(scanner.m_arSphereObstacleList[i].x + fRadius);
             int i32MinCol = GetColByPositionZ(scanner.m_arSphereObstacleList[i].z + fRadius);
-            int i32MaxRow = GetRowByPositionX(scanner.m_arSphereObstacleList[i].x - fRadius);
-            int i32MaxCol = GetColByPositionZ(scanner.m_arSphereObstacleList[i].z - fRadius);
+            int i32MaxRow = GetRowByPositionX(Mathf.Min(Mathf.Max(scanner.m_arSphereObstacleList[i].x - fRadius, m_RECT.xMin), scanner.m_arSphereObstacleList[i].x + fRadius));
+            int i32MaxCol = GetColByPositionZ(Mathf.Min(Mathf.Max(scanner.m_arSphereObstacleList[i].z - fRadius, m_RECT.yMin), scanner.m_arSphereObstacleList[i].z + fRadius));
 
             // This looks at the cell corner nearest the centre, not the cell centre. A cell that
             // is only partly covered is still blocked once that corner falls inside the radius.
