@@ -1579,7 +1579,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         // Restores normal speed only when the global slow motion is not running, so show-time
         // slow-downs are not cut short by an attack ending.
         if (!PauseController.destroyed && !PauseController.Instance.IsSlowAnimation)
-            SendMessage("SlowAnimation", 1.0, SendMessageOptions.DontRequireReceiver);
+            SendMessage("SlowAnimation", 1.0f, SendMessageOptions.DontRequireReceiver);
 
         SendMessage("UnFreezMove", SendMessageOptions.DontRequireReceiver);
         SendMessage("UnFreezFace", SendMessageOptions.DontRequireReceiver);

@@ -440,7 +440,7 @@ public class PauseController : MonoBehaviour
 					_vPauseAnimations.Add( anim );
 					anim.enabled = false;
 					
-					anim.gameObject.SendMessage( "SlowAnimation", 0, SendMessageOptions.DontRequireReceiver );
+					anim.gameObject.SendMessage( "SlowAnimation", 0f, SendMessageOptions.DontRequireReceiver );
 				}
 			}
 		}
