@@ -214,9 +214,9 @@ public class PeddlerPagePanel:MonoBehaviour
 
     /// <summary>
     /// Weighted draw over silver (Type 1) entries. First the Probabilit weights are summed. Then
-    /// RandomCount is taken in [1, SilveTotle) and each weight is subtracted until it reaches zero
+    /// RandomCount is taken in [1, SilveTotle] and each weight is subtracted until it reaches zero
     /// or below. With weights 3 and 5 the total is 8, draws 1 to 3 stop at the first entry and 4 to
-    /// 7 at the second. Entries of other types subtract nothing, but the check still runs on them.
+    /// 8 at the second. Entries of other types subtract nothing, but the check still runs on them.
     /// </summary>
     private void EnterPage()
     {
@@ -233,7 +233,7 @@ public class PeddlerPagePanel:MonoBehaviour
         // drawn.
         if (SilveTotle != 0)
         {
-            RandomCount = UnityEngine.Random.Range(1, SilveTotle);
+            RandomCount = UnityEngine.Random.Range(1, SilveTotle + 1);
 
             for (int i = 0; i < data.Count; i++)
             {
@@ -272,7 +272,7 @@ public class PeddlerPagePanel:MonoBehaviour
 
         if (CoinTotle != 0)
         {
-            RandomCount = UnityEngine.Random.Range(1, CoinTotle);
+            RandomCount = UnityEngine.Random.Range(1, CoinTotle + 1);
 
             for (int i = 0; i < data.Count; i++)
             {
