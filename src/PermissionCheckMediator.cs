@@ -4,7 +4,7 @@ using System;
 
 /// <summary>
 /// Walks permissionlist in two passes: it checks every entry through the plugin, then requests
-/// entries one at a time in list order, and calls callback once all are granted.
+/// entries one at a time in list order, each once, and calls callback after the last request.
 /// </summary>
 public class PermissionCheckMediator : CDaemon<PermissionCheckMediator> {
 	private int checknum = 0;
@@ -153,16 +153,12 @@ public class PermissionCheckMediator : CDaemon<PermissionCheckMediator> {
 	}
 	public void getpermissionreturn(bool _bool)
 	{
-		// A refused request asks again for the same permission. requestnum advances only on a
-		// grant.
-		if (_bool == false) {
+		// Each permission is asked once: a refused one is not asked again, and requestnum
+		// advances on a grant or a refusal, so callback runs after the last request.
+		requestnum++;
+		if (requestnum < permissionlist.Count) {
 			getpermission ();
-		} else {
-			requestnum++;
-			if (requestnum < permissionlist.Count) {
-				getpermission ();
-				return;
-			}
+			return;
 		}
 		if (requestnum >= permissionlist.Count) {
 			if (callback != null) {
