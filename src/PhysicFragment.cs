@@ -170,23 +170,23 @@ public class PhysicFragment : MonoBehaviour
 
 	void OnCollisionExit(Collision collision)
 	{
-		foreach (ContactPoint contact in collision.contacts) 
+		foreach (Collider otherCollider in new Collider[] { collision.collider }) 
 		{
-			if(contact.otherCollider.tag == "sobj")
+			if(otherCollider.tag == "sobj")
 			{
-				PhysicObject objData = contact.otherCollider.GetComponent<PhysicObject> ();
+				PhysicObject objData = otherCollider.GetComponent<PhysicObject> ();
 				if(objData != null && m_ContactObj.Contains(objData) == true)
 				{
-					m_ContactObj.Remove(objData);
+					m_ContactObj.RemoveAll(o => o == objData);
 				}
 				continue;
 			}
 			else
 			{
-				PhysicFragment objData = contact.otherCollider.GetComponent<PhysicFragment>();
+				PhysicFragment objData = otherCollider.GetComponent<PhysicFragment>();
 				if(objData != null && m_ContactFragments.Contains(objData) == true)
 				{
-					m_ContactFragments.Remove(objData);
+					m_ContactFragments.RemoveAll(f => f == objData);
 				}
 				continue;
 			}
