@@ -31,7 +31,7 @@ public class PrepaidAtlasButton : MonoBehaviour
     {
         SetupItems();
         // This runs right after SetupItems starts the async load, before OnLoadComplete has run.
-        if(!string.IsNullOrEmpty(text))
+        if(_label != null && !string.IsNullOrEmpty(text))
         {
             _label.text = text;
         }
@@ -69,8 +69,9 @@ public class PrepaidAtlasButton : MonoBehaviour
         _collider.center = new Vector3(0, -18, 0);
         _collider.size = new Vector3(60, 60, 1);
 
-        // The label inside the effect is set to the literal "Atlas", not a translated string.
-        _giftSFX.gameObject.GetComponentInChildren<UILabel>().text = "Atlas";
+        // The label inside the effect defaults to the literal "Atlas", not a translated string.
+        _label = _giftSFX.gameObject.GetComponentInChildren<UILabel>();
+        _label.text = string.IsNullOrEmpty(text) ? "Atlas" : text;
 
         assetModel = null;
     }
