@@ -39,7 +39,7 @@ public class PrepaidGiftButton : MonoBehaviour
     void Start ()
     {
         SetupItems();
-        if(!string.IsNullOrEmpty(text))
+        if(!string.IsNullOrEmpty(text) && _label != null)
         {
             _label.text = text;
         }
@@ -76,7 +76,8 @@ public class PrepaidGiftButton : MonoBehaviour
         _collider.center = new Vector3(0, -18, 0);
         _collider.size = new Vector3(60, 60, 1);
 
-        _giftSFX.gameObject.GetComponentInChildren<UILabel>().text = CommonData.Instance.TranslatedString(5001263);
+        _label = _giftSFX.gameObject.GetComponentInChildren<UILabel>();
+        _label.text = string.IsNullOrEmpty(text) ? CommonData.Instance.TranslatedString(5001263) : text;
 
         //取得第一个活动
         PrepaidEvent _firstod = GameApp.Instance.ActivityData.GetAvailablePrepaidEvent();
