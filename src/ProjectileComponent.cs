@@ -170,18 +170,19 @@ public class ProjectileComponent : MonoBehaviour
 
 			// A single target takes damage only after every tag has been searched, so the closest
 			// one across enemies and objects wins.
-			if (hit_target)
+			if (hit_target && _ExecuteHit(hit_target, _pEvt, _pFrameData))
 			{
 				total_hit_targets = 1;
-				_ExecuteHit(hit_target, _pEvt, _pFrameData);
 			}
 		}
 
 		if (total_hit_targets > 0)
 		{
-			_pOwner.SendMessage("OnHitTarget", _pFrameData, SendMessageOptions.DontRequireReceiver);
+			// The owner may be destroyed while the projectile flies; its messages are then skipped.
+			if (_pOwner)
+				_pOwner.SendMessage("OnHitTarget", _pFrameData, SendMessageOptions.DontRequireReceiver);
 
-			if (_bPC)
+			if (_bPC && _pOwner)
 			{
 				if (_pFrameData.IP2 == 1 || _pFrameData.IP2 == 2)
 				{
@@ -198,7 +199,7 @@ public class ProjectileComponent : MonoBehaviour
 			}
 		}
 
-		if (_iTotalDamage > 0)
+		if (_iTotalDamage > 0 && _pOwner)
 		{
 			_pOwner.SendMessage("OnAtkDamage", _iTotalDamage, SendMessageOptions.DontRequireReceiver);
 		}
@@ -315,7 +316,7 @@ public class ProjectileComponent : MonoBehaviour
 
 		// IP5 is a percent, e.g. 150 gives a factor of 1.5.
 		float _factor = frame_data.IP5 * 0.01f;
-		CDamageInfo di = FightingFormula.ComputerDamage(_pOwner.GetComponent<CharacterAttribute>(), target_attr, _factor, _bSkill, Game.SkillType.None);
+		CDamageInfo di = FightingFormula.ComputerDamage(attr, target_attr, _factor, _bSkill, Game.SkillType.None);
 		int rand_damage = di.m_iValue;
 		CHurtInfo ht = FightingFormula.ComputerHurtPose(attr, target_attr, frame_data);
 		ht.m_AttackerPos = transform.position;
@@ -360,7 +361,7 @@ public class ProjectileComponent : MonoBehaviour
 		
 		target.SendMessage("OnApplyDamage", di, SendMessageOptions.DontRequireReceiver);
 		
-		if (_bSkill == false)
+		if (_bSkill == false && _pOwner)
 		{
 			_pOwner.SendMessage("OnAttackAdditionDmg", target, SendMessageOptions.DontRequireReceiver);
 		}
