@@ -35,6 +35,8 @@ public class ProxyObject : MonoBehaviour {
 	
 	private AssetBundleRequest m_AssetBundleRequest;
 	
+	private bool m_BundleRequested = false;
+	
 	private class message
 	{
 		string _methodName;
@@ -62,9 +64,9 @@ public class ProxyObject : MonoBehaviour {
 	{
 		if(m_AsyncMethod != null && _m_InstanceObj != null)
 		{
-			// The delegates receive this proxy's gameObject, not the instance. With
+			// The delegates receive the spawned instance. With
 			// InstanceAtStart false no instance exists, so they are dropped without running.
-			m_AsyncMethod (gameObject);//如果物件被Destroy掉的話，就不執行了
+			m_AsyncMethod (_m_InstanceObj);//如果物件被Destroy掉的話，就不執行了
 		}
 		m_AsyncMethod = null;
 	}
@@ -74,9 +76,9 @@ public class ProxyObject : MonoBehaviour {
 		while(_m_messageQueue.Count > 0)
 		{
 			message msg = _m_messageQueue.Dequeue();
-			// Queued messages go out in the order they were added, and only to this proxy's own
-			// components.
-			gameObject.SendMessage(msg.MethodName,msg.Value);
+			// Queued messages go out in the order they were added, to the spawned instance when
+			// one exists, otherwise to this proxy's own components.
+			(_m_InstanceObj != null ? _m_InstanceObj : gameObject).SendMessage(msg.MethodName,msg.Value);
 		}
 	}
 	
@@ -85,12 +87,11 @@ public class ProxyObject : MonoBehaviour {
 		//如果設定為本機執行的話，就不會使用ServerPath
 		if(AssetBundleManager.ServerPath == string.Empty) 
 		{
-			return AssetPath;
+			return AssetPath + AssetBundleName;
 		} 
 		else
 		{
-			// When ServerPath is empty, AssetPath is used alone and AssetBundleName is not
-			// appended.
+			// When ServerPath is set, it is prefixed to AssetPath and AssetBundleName.
 			return AssetBundleManager.ServerPath + AssetPath + AssetBundleName;
 		}
 	}
@@ -117,7 +118,7 @@ public class ProxyObject : MonoBehaviour {
 	{
 		if(m_AssetBundleRequest != null && m_AssetBundleRequest.isDone)//已經下載好
 		{
-			gameObject.SendMessage(methodName,Value);
+			(_m_InstanceObj != null ? _m_InstanceObj : gameObject).SendMessage(methodName,Value);
 		}
 		else//還在下載中 or 下載還沒開始
 		{
@@ -136,7 +137,11 @@ public class ProxyObject : MonoBehaviour {
 			// The first call starts the download and returns null. Later calls return null until
 			// loading is done, then return the instance, which is null if InstanceAtStart is
 			// false.
-			AssetBundleManager.Instance.GetAssetBundle(AssetBundleName,GetURL()).AsyncMethod(LoadAsync);
+			if(!m_BundleRequested)
+			{
+				m_BundleRequested = true;
+				AssetBundleManager.Instance.GetAssetBundle(AssetBundleName,GetURL()).AsyncMethod(LoadAsync);
+			}
 			return null;
 		}
 		else
