@@ -1194,9 +1194,10 @@ public class PvpRankBattle : Pvp
 
 					var UserLisy = new List<Player>();
 					UserLisy = opponents.Cast<Player>().ToList();
-					// The opponent chosen is the last of up to four randomly drawn entries, not
-					// necessarily the requested account. UserLisy must not be empty here.
-					PvpRankBattle.opponent = UserLisy[UserLisy.Count - 1];
+					// The requested account is used when the reply holds it; otherwise the last
+					// drawn entry, or none when the list is empty.
+					Player target;
+					PvpRankBattle.opponent = _opponents.TryGetValue(opponentId, out target) ? target : (UserLisy.Count > 0 ? UserLisy[UserLisy.Count - 1] : null);
 
 					CDaemon.DelayCall(1.0f, () =>
 					{
