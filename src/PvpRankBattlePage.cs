@@ -2110,12 +2110,12 @@ public class PvpRankBattlePage : UIPageManager.UIPage, PvpMessagePage.Caller, Pv
     
     private void ShowBuyGoldTip(string count)
     {
-        Window.Vip.ShowVipInfoTip(PagePanel, string.Format(MainUIGeneral.FormatString(5000278), GameSettings.Instance.Get("ResetPvpCooldownCost").n, count), AfterShowBuyGoldTip);
+        Window.Vip.ShowVipInfoTip(PagePanel, string.Format(MainUIGeneral.FormatString(5000278), GameSettings.Instance.Get("ExtraPvpCost").n, count), AfterShowBuyGoldTip);
     }
     
     private void AfterShowBuyGoldTip()
     {
-        // This checks ExtraPvpCost, while the tip shown before it quotes ResetPvpCooldownCost.
+        // This checks ExtraPvpCost, the same cost the tip shown before it quotes.
         if(GameApp.Instance.SelfData.GoldCoin < GameSettings.Instance.Get("ExtraPvpCost").n)
         {
             Window.Vip.ShowBuyGold(PagePanel, BuyCoin);
