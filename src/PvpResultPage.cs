@@ -320,7 +320,7 @@ public class PvpResultPage : UIPageManager.UIPage
     }
     
     void OnBtnClicked (GameObject src) {
-        if (src == this.OkBtnPre) {
+        if (src == this.OkBtnPre && !this.OkBtn) {
             this.OkBtn = true;
             // Skip stays true until the last row has been shown. A click before that reveals all
             // rows at once and then leaves after 1.2s; a click after that only leaves.
