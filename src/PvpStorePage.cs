@@ -606,7 +606,7 @@ public class PvpStorePage : UIPageManager.UIPage
         // The false here, unlike the true on the paid reset path, marks this as the timer-driven
         // restock.
         Pvp.ResetShop(Pvp.PvpShopType.RankBattle, false, (ok,msg) => {
-            if(ok)
+            if(ok && contents != null)
             {
                 // The old panel is destroyed before SetupItems creates a new one, so two item
                 // lists never stack.
