@@ -41,13 +41,14 @@ public class PvpWinResult : MonoBehaviour {
 
     /// <summary>
     /// GetReward can return null for a rank of zero or less, or below the first Expedition
-    /// threshold, and the silver and point reads then throw.
+    /// threshold, and zero silver and points are then shown.
     /// </summary>
     public void SetExpeditionResult(int level)
     {
         ExpeditionInfo.SetActive(true);
-        int silverNum = CommonData.Instance.PvpRewardTable.GetReward(Pvp.PvpType.Expedition, level).silver;
-        int pointNum =CommonData.Instance.PvpRewardTable.GetReward(Pvp.PvpType.Expedition, level).point;
+        var reward = CommonData.Instance.PvpRewardTable.GetReward(Pvp.PvpType.Expedition, level);
+        int silverNum = reward != null ? reward.silver : 0;
+        int pointNum = reward != null ? reward.point : 0;
         ExpeditionTitleLabel.text = CommonData.Instance.TranslatedString(506019);
         ExpeditionMoneyLabel.text = silverNum.ToString();
         ExpeditionPointLabel.text = pointNum.ToString();
@@ -287,11 +288,13 @@ public class PvpWinResult : MonoBehaviour {
     }
 
     /// <summary>
-    /// Restores the buttons hidden while the invite was pending. The response content is not
-    /// checked.
+    /// Restores the buttons hidden while the invite was pending and closes the helper page. The
+    /// response content is not checked.
     /// </summary>
     private void onInviteFriend(WebMsg msg)
     {
+        OnHelperResult(_battleHelper);
+        _battleHelper = null;
         if(Pvp.IsRealTime)
         {
             HomeBtn.gameObject.SetActive(true);
