@@ -564,9 +564,10 @@ public class QuestMessageBox : MonoBehaviour
 		// again.
 		if (Main.Instance.topFrame.brokenCards.Count > 0)
 		{
-			GameObject cbBox = NGUITools.AddChild(this.gameObject.transform.parent.gameObject, Resources.Load("UILocal/Prefabs/CardBroken") as GameObject);
+			GameObject cbParent = (ParentScale && this.gameObject.transform.parent.parent != null) ? this.gameObject.transform.parent.parent.gameObject : this.gameObject.transform.parent.gameObject;
+			GameObject cbBox = NGUITools.AddChild(cbParent, Resources.Load("UILocal/Prefabs/CardBroken") as GameObject);
 			CardBroken cardBroken = cbBox.GetComponent<CardBroken>();
-			cardBroken.show(this.gameObject.transform.parent.gameObject, Main.Instance.topFrame.brokenCards.Dequeue(),false);
+			cardBroken.show(cbParent, Main.Instance.topFrame.brokenCards.Dequeue(),false);
 		}
 
 		if(!isGetAllBtn)
