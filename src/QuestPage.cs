@@ -271,8 +271,8 @@ public class QuestPage : UIPageManager.UIPage
 		else if(QuestAmount > 0)
 		{
 			// Reached when QuestAmount is still above zero but no ID is queued yet because the
-			// server reply has not arrived; the call goes straight back into this method.
-			ShowQuestReward();
+			// server reply has not arrived; the next successful claim starts the chain again.
+			IsGetOK = false;
 		}
 		else if(Game.GameApp.Instance.SelfData.Level > startLV)
 		{
@@ -322,6 +322,9 @@ public class QuestPage : UIPageManager.UIPage
 					box.infomation = CommonData.Instance.TranslatedString(5040126);
 					box.okString = CommonData.Instance.TranslatedString(5000014);
 					UIMessageBox.Show(box, PagePanel.GetComponent<UIPanel>(), (System.Action)null);
+					QuestAmount = BackQuestID.Count;
+					if (!IsGetOK)
+						ShowQuestReward();
 					return;
 				}
 			});
@@ -400,6 +403,7 @@ public class QuestPage : UIPageManager.UIPage
 		{
 			// A new queue for each claim-all, so no IDs are left over from an earlier run.
 			BackQuestID = new List<int>();
+			IsGetOK = false;
 			GetQuestAll();
 		}
 		else
