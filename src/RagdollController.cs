@@ -120,8 +120,8 @@ public class RagdollController : MonoBehaviour
 				newPos.y = Mathf.Max(newPos.y, hit.point.y);
 			}
 		}
-		// At weight 0 the height settles at 0.1, not at the ground height found above.
-		newPos.y = Mathf.Lerp(0.1f, newPos.y, blendMuch);
+		// At weight 0 the height settles at the ground height found above.
+		newPos.y = Mathf.Lerp(newPos.y, transform.position.y, blendMuch);
 		
 		transform.position = newPos;
 
@@ -161,7 +161,7 @@ public class RagdollController : MonoBehaviour
 			if(m_RagdollPart[go].IsRoot())
 			{
 				// add sound controller to get soound when "Hips" collides with ohter object( e.g.: 벽 )
-				if(go.name == "Hips")
+				if(go.name == "Hips" && go.GetComponent<RagdollSound>() == null)
 				{
 					go.AddComponent<RagdollSound>();
 				}
