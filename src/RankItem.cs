@@ -50,6 +50,7 @@ public class RankItem : MonoBehaviour
             }
             else
             {
+                gameObject.SetActive(true);
                 playerName.text = battlePlayer.name;
                 playerPower.text = CommonData.Instance.TranslatedString(5000261) + battlePlayer.power.ToString();
                 playerRank.text = CommonData.Instance.TranslatedString(5000258);

@@ -415,6 +415,7 @@ public class RankingBoardRankItem : MonoBehaviour
             this.gameObject.SetActive(false);
             return;
         }
+        this.gameObject.SetActive(true);
         guildMemberName.text = battlePlayer.name;
 
         ChallengeInfo1.text = string.Format("{0}{1}", CommonData.Instance.TranslatedString(5000261), battlePlayer.power.ToString());
