@@ -32,8 +32,7 @@ public class RankRewardItem : MonoBehaviour {
         int count = 0;
 
         // Only positive amounts are shown, packed into consecutive slots. The win layout has 2
-        // slots and the lose layout has 3, so more nonzero currencies than slots overflow the
-        // arrays.
+        // slots and the lose layout has 3; nonzero currencies beyond those slots are not shown.
         int[] tmpCoin = new int[] { info.OneByOneCoin, info.ExpeditionCoin, info.MoneyMoneyCoin, info.Coin, info.Gold, info.RealTimeCoin };
         if(type == 0)
         {
@@ -46,7 +45,7 @@ public class RankRewardItem : MonoBehaviour {
             
             for(int k = 0; k < 6; k++)
             {
-                if(tmpCoin[k]> 0)
+                if(tmpCoin[k]> 0 && count < 2)
                 {
                     WinCoinSprite[count].enabled = true;
                     WinCoinCountLabel[count].enabled = true;
@@ -92,7 +91,7 @@ public class RankRewardItem : MonoBehaviour {
 
             for(int n = 0; n < 6; n++)
             {
-                if(tmpCoin[n] > 0)
+                if(tmpCoin[n] > 0 && count < 3)
                 {
                     CoinSprite[count].enabled = true;
                     CoinLabel[count].enabled = true;
@@ -144,7 +143,7 @@ public class RankRewardItem : MonoBehaviour {
 
             for (int k = 0; k < 6; k++)
             {
-                if (tmpCoin[k] > 0)
+                if (tmpCoin[k] > 0 && count < 2)
                 {
                     WinCoinSprite[count].enabled = true;
                     WinCoinCountLabel[count].enabled = true;
@@ -194,7 +193,7 @@ public class RankRewardItem : MonoBehaviour {
 
             for (int n = 0; n < 6; n++)
             {
-                if (tmpCoin[n] > 0)
+                if (tmpCoin[n] > 0 && count < 3)
                 {
                     CoinSprite[count].enabled = true;
                     CoinLabel[count].enabled = true;
