@@ -3097,10 +3097,10 @@ public class RankingBoardHomePage : UIPageManager.UIPage
         string[] tabName = new string[]
         {
             CommonData.Instance.TranslatedString(5066020),      //個人
-            CommonData.Instance.TranslatedString(5066021),      //部隊
-            CommonData.Instance.TranslatedString(5066029),      //公會
             CommonData.Instance.TranslatedString(5066036),      //PVP
+            CommonData.Instance.TranslatedString(5066029),      //公會
             CommonData.Instance.TranslatedString(5120609),      //討伐排行 //STR-5120609	文句言えず…。
+            CommonData.Instance.TranslatedString(5066021),      //部隊
             CommonData.Instance.TranslatedString(5070054),      //部落間PVP
         };
         string[] tabString = new string[]
@@ -3165,9 +3165,9 @@ public class RankingBoardHomePage : UIPageManager.UIPage
         string[] tabName = new string[]
         {
             CommonData.Instance.TranslatedString(5066020),      //個人
-            CommonData.Instance.TranslatedString(5066021),      //部隊
             CommonData.Instance.TranslatedString(5066036),      //PVP
             CommonData.Instance.TranslatedString(5120609),      //討伐排行 //STR-5120609	文句言えず…。
+            CommonData.Instance.TranslatedString(5066021),      //部隊
             CommonData.Instance.TranslatedString(5070054)       //部落間PVP //STR - 5070054 跨服PVP
         };
         string[] tabString = new string[]
@@ -3453,12 +3453,17 @@ public class RankingBoardHomePage : UIPageManager.UIPage
         if (ack._result)
         {
             // The reply is stored in PvpRankBattle before drawing, so later visits within five
-            // minutes draw from that store. On a failed reply nothing is drawn or removed.
+            // minutes draw from that store. On a failed reply nothing is drawn and only the
+            // loading box is removed.
             PvpRankBattle.SetCrossPvpLeaderboard(ack._self_data, ack._leaderboard_data);
             TweenPosition.Begin(ChallengeSelfRanking, 0.2f, new Vector3(500f, -330.5225f, 0f));
             TweenPosition.Begin(ChallengeRankItem, 0.2f, new Vector3(500f, -330.5225f, 0f));
             TweenPosition.Begin(ChallengeFunItem, 0.2f, new Vector3(-500f, -310.5225f, 0f));
             SetCrossPvpLeaderboardData();
+        }
+        else
+        {
+            Main.Instance.RemoveUILoadingBox("RankingBoardHomePage");
         }
     }
 
