@@ -442,6 +442,7 @@ public class RankingBoardRankItem : MonoBehaviour
         if (battlePlayer.cards[0] != null)
         {
             CardPos.SetActive(true);
+            Card.SetActive(true);
             CardButton.Property cp = new CardButton.Property();
             cp.card = battlePlayer.cards[0];
             cp.card.SurpassTimes = battlePlayer.cards[0].SurpassTimes;
@@ -588,6 +589,7 @@ public class RankingBoardRankItem : MonoBehaviour
             if (Card != null)
             {
                 CardPos.SetActive(true);
+                Card.SetActive(true);
 				CardButton cardB = Card.GetComponent<CardButton> ();
 				// With a null leader, only the default card for the info id is shown. ID,
 				// equipment, totems and fragment are left at their defaults.
