@@ -55,6 +55,10 @@ public class ReadAssetFile {
 		}
 
 		if (Application.dataPath.Contains (".obb") == true) {
+			if (ret != null) {
+				ret.Unload (false);
+				ret = null;
+			}
 			if (Debug.isDebugBuild) {
 				Debug.Log ("LoadFromObb -> " + assetName + " hash " + hash);
 			}
