@@ -20,8 +20,8 @@ public class Room
         // Parse Owner
         CJsonValue json  = CJsonValue.Parse(hostData.comment);
         object     owner = json.Get("owner");
-        // A comment without an "owner" key leaves owner null, and ToString then throws when it
-        // serializes the owner.
+        // A comment without an "owner" key leaves owner null, and ToString then writes a null
+        // owner.
         if (owner != null)
         {
             this.owner = new Pvp.Player().FromJson(MiniJSON.Json.Serialize(owner));
@@ -56,7 +56,7 @@ public class Room
             { "ping", (this.ping.isDone ? (this.ping.time < 1 ? "<1ms" : this.ping.time.ToString("#ms")) : "-") },
             { "updatedTime" , this.updatedDataTime },
             { "hostData"    , MiniJSON.Json.Deserialize(this.hostData.ToJson()) },
-            { "owner"       , MiniJSON.Json.Deserialize(this.owner.ToJson())    },
+            { "owner"       , (this.owner != null ? MiniJSON.Json.Deserialize(this.owner.ToJson()) : null) },
         });
     }
 }
