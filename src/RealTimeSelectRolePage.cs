@@ -1244,8 +1244,11 @@ public class RealTimeSelectRolePage : UIPageManager.UIPage
 			CrossSceneDataModel.Instance.cardTable["playerSndCard"] = PlayerCardBtn[1].GetComponent<CardButton>().ButtonCard;
 			CrossSceneDataModel.Instance.cardTable["playerTrdCard"] = PlayerCardBtn[2].GetComponent<CardButton>().ButtonCard;
 			
-			UIRoot2D.SetActive(false);
-			GameObject.DestroyImmediate(UIRoot2D);
+			if(UIRoot2D != null)
+			{
+				UIRoot2D.SetActive(false);
+				GameObject.DestroyImmediate(UIRoot2D);
+			}
 			
 			if(Network.isServer && Pvp.IsUsingWifi)
 				CommonData.SetLoadingTexture(delegate { CameraFadeInOut.Instance.AddFightingPage(); }, false);
