@@ -94,6 +94,7 @@ public class RefineContents : MonoBehaviour
     {
         RefineData = new List<Card>();
         Card RefineCard;
+        OnRefine = true;
 
         DataCard = Data;
         CardRankUpData = CommonData.Instance.RankupDataTable.GetFirstRankupData(DataCard.InfoID);
@@ -206,6 +207,8 @@ public class RefineContents : MonoBehaviour
             {
                 SetupBtn(Ok_Btn, "Ok_Btn");
                 StartLabel.text = CommonData.Instance.TranslatedString(5000143);
+                okButton.normalSprite = okButton.hoverSprite = okButton.disabledSprite = okButton.pressedSprite = "kf_n1_p013";
+                StartLabel.effectColor = new Color(0f, 101f / 255f, 34f / 255f, 255f / 255f);
             }
             else
             {
