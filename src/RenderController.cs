@@ -150,7 +150,7 @@ public class RimParameter
         _fTotalTime = totalTime;
         _fRimTime = rimTime;
         _fNormalTime = normalTime;
-        _fCurrentTime = 0;
+        _fCurrentTime = rimTime;
 
         _RimFunction = rimFunction;
         _NormalFunction = normalFunction;
@@ -163,8 +163,7 @@ public class RimParameter
     public void Update(float deltTime)
     {
         _fTotalTime -= deltTime;
-        // The phase timer starts at 0, so the first Update switches to normal right away whatever
-        // rimTime is.
+        // The phase timer starts at rimTime, so the first rim phase lasts rimTime.
         _fCurrentTime -= deltTime;
         if (_fTotalTime <= 0)
         {
@@ -338,10 +337,13 @@ public class RenderController : MonoBehaviour
 
     public void OnHurt(Color color)
     {
+        if (_fDeadCounter > 0)
+        {
+            return;
+        }
         _pRimParameters.Clear();
         RimParameter param = new RimParameter();
-        // A single 0.05 s flash. Because the phase timer starts at 0, the flash may already end on
-        // the first Update.
+        // A single 0.05 s flash.
         param.Init(0.05f, 0.05f, 0.0f,
             delegate () { OnRimDisplay(color); return; },
             delegate () { OnNormalDisplay(); return; });
