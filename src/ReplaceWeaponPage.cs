@@ -155,6 +155,7 @@ public class ReplaceWeaponPage : UIPageManager.UIPage
             if (EquipIndex < 4)
                 SetReleaseButton();
 
+            OwnerID = SelectSurpassCard.ID;
             EnableBtn(this.MidBtn, ShowWorringBox);
             this.MidBtnLabel.color = MidBtn.defaultColor;
         }
