@@ -24,7 +24,7 @@ public class RewardComplexPage : UIPageManager.UIPage
     [SerializeField] private Type pageType;
 
     /// <summary>
-    /// Index of the highlighted tab: 0 level, 1 login streak, 2 online time, 3 share, 4 invite. It
+    /// Index of the highlighted tab: 0 level, 1 login streak, 2 online time, 3 share, 4 invite (3 when share is off). It
     /// is saved and loaded with the page index under per-account keys.
     /// </summary>
     private int m_iCamp = 0;
@@ -329,8 +329,8 @@ public class RewardComplexPage : UIPageManager.UIPage
         aniTop = ssp.gameObject;
 
         {
-            // Badges are attached to tab buttons by fixed index. Indices 3 and 4 assume the share
-            // and invite buttons sit at those positions.
+            // Badges are attached to tab buttons by index. Index 3 assumes the share button sits
+            // there; the invite badge goes on the last button.
             UIBottomStater.Show(aniTop.GetComponent<UIGeneralTopTitle>().BtnObj[0], new Vector3(60f, 10f, 0f), StaterManager.Type.LevelReward);
             UIBottomStater.Show(aniTop.GetComponent<UIGeneralTopTitle>().BtnObj[1], new Vector3(60f, 10f, 0f), StaterManager.Type.StartReward);
             UIBottomStater.Show(aniTop.GetComponent<UIGeneralTopTitle>().BtnObj[2], new Vector3(60f, 10f, 0f), StaterManager.Type.OnlineTimesReward);
@@ -340,7 +340,7 @@ public class RewardComplexPage : UIPageManager.UIPage
             }
             if (!GameApp.Instance.SelfData.Flags.Contains("FBInviteOff"))
             {
-                UIBottomStater.Show(aniTop.GetComponent<UIGeneralTopTitle>().BtnObj[4], new Vector3(60f, 10f, 0f), StaterManager.Type.FBInvite);
+                UIBottomStater.Show(aniTop.GetComponent<UIGeneralTopTitle>().BtnObj[CallBackArray.Count - 1], new Vector3(60f, 10f, 0f), StaterManager.Type.FBInvite);
             }
         }
     }
@@ -732,7 +732,7 @@ public class RewardComplexPage : UIPageManager.UIPage
             }
             focusPage = flag ? manager.PushPage("FBInvitePage") : focusPage;
 
-            m_iCamp = 4;
+            m_iCamp = GameApp.Instance.SelfData.Flags.Contains("FBShareOff") ? 3 : 4;
 
             aniTop.GetComponent<UIGeneralTopTitle>().OnTopBtnClick(m_iCamp);
 
