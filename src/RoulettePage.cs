@@ -88,6 +88,7 @@ public class RoulettePage : UIPageManager.UIPage
             contents.SetActive(true);
             CRouletteContent.RouletteCoin.text = RouletteCoin.ToString();
         }
+        StopCoroutine("UpDateRoulette");
         StartCoroutine("UpDateRoulette");
     }
 
