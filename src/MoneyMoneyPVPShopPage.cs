@@ -839,12 +839,12 @@ public class MoneyMoneyPVPShopPage : UIPageManager.UIPage
         CheckClipExist(motionList);
         waitMotion = motionList[0];
         // The one-shot clip plays only if it loaded. Otherwise the idle clip keeps running.
-        if (GirlAnimation.GetClip(motionList[1]) != null)
+        if (motionList.Length > 1 && GirlAnimation.GetClip(motionList[1]) != null)
             GirlAnimation.Play(motionList[1]);
         string[] faceList = CommonData.Instance.ShopTalkTable.Data[groupID].Face.Split(';');
         CheckClipExist(faceList);
         waitFace = faceList[0];
-        if (GirlAnimation.GetClip(faceList[1]) != null)
+        if (faceList.Length > 1 && GirlAnimation.GetClip(faceList[1]) != null)
             GirlAnimation.Blend(faceList[1]);
     }
 

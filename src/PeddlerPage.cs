@@ -875,7 +875,7 @@ public class PeddlerPage : UIPageManager.UIPage
 		string[] motionList = CommonData.Instance.ShopTalkTable.Data[groupID].Motion.Split(';');
 		CheckClipExist(motionList);
 		waitMotion = motionList[0];
-		if(GirlAnimation.GetClip(motionList[1]) != null)
+		if(motionList.Length > 1 && GirlAnimation.GetClip(motionList[1]) != null)
 		{
 			GirlAnimation.Play(motionList[1]);
 		}
@@ -883,7 +883,7 @@ public class PeddlerPage : UIPageManager.UIPage
 		string[] faceList = CommonData.Instance.ShopTalkTable.Data[groupID].Face.Split(';');
 		CheckClipExist(faceList);
 		waitFace = faceList[0];
-		if(GirlAnimation.GetClip(faceList[1]) != null)
+		if(faceList.Length > 1 && GirlAnimation.GetClip(faceList[1]) != null)
 		{
 			GirlAnimation.Blend(faceList[1]);
 		}

@@ -893,7 +893,7 @@ public class PvpStorePage : UIPageManager.UIPage
         waitMotion = motionList[0];
 
         //確認動作是否存在
-        if (GirlAnimation.GetClip(motionList[1]) != null)
+        if (motionList.Length > 1 && GirlAnimation.GetClip(motionList[1]) != null)
         {
             GirlAnimation.Play(motionList[1]);
         }
@@ -902,7 +902,7 @@ public class PvpStorePage : UIPageManager.UIPage
         CheckClipExist(faceList);
         waitFace = faceList[0];
 
-        if (GirlAnimation.GetClip(faceList[1]) != null)
+        if (faceList.Length > 1 && GirlAnimation.GetClip(faceList[1]) != null)
         {
             GirlAnimation.Blend(faceList[1]);
         }

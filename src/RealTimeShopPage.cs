@@ -848,7 +848,7 @@ public class RealTimeShopPage : UIPageManager.UIPage
         // Entry 0 is the looping idle clip, which Update plays again later. Entry 1 is played once
         // now. Each motion and face list needs at least two entries.
         waitMotion = motionList[0];
-        if (GirlAnimation.GetClip(motionList[1]) != null)
+        if (motionList.Length > 1 && GirlAnimation.GetClip(motionList[1]) != null)
         {
             GirlAnimation.Play(motionList[1]);
         }
@@ -857,7 +857,7 @@ public class RealTimeShopPage : UIPageManager.UIPage
         string[] faceList = CommonData.Instance.ShopTalkTable.Data[groupID].Face.Split(';');
         CheckClipExist(faceList);
         waitFace = faceList[0];
-        if (GirlAnimation.GetClip(faceList[1]) != null)
+        if (faceList.Length > 1 && GirlAnimation.GetClip(faceList[1]) != null)
         {
             GirlAnimation.Blend(faceList[1]);
         }
