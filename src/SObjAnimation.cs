@@ -367,6 +367,7 @@ public class SObjAnimation : AnimationHandler
 			// main clip.
 			animationEventName += "_event";
 			base.animation[animationEventName].wrapMode = WrapMode.Once;
+			base.animation[animationEventName].layer = 1;
 			base.animation.Play(animationEventName);
 		}
 	}
