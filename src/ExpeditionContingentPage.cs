@@ -956,9 +956,9 @@ public class ExpeditionContingentPage : UIPageManager.UIPage
                 List<int> tmpCardList = new List<int>();
                 List<int> tmpTearCardList = new List<int>();
                 List<int> tmpDismantleList = new List<int>();
-                tmpCardList.AddRange(leastRankUpCard);
-                tmpTearCardList.AddRange(leastRankUpTearCard);
-                tmpDismantleList.AddRange(leastDismantleCard);
+                tmpCardList.AddRange(leastRankUpCard ?? new List<int>());
+                tmpTearCardList.AddRange(leastRankUpTearCard ?? new List<int>());
+                tmpDismantleList.AddRange(leastDismantleCard ?? new List<int>());
                 bool isCardOk = true;
                 bool isTearOk = true;
                 for (int i = 0; i < CourseNeedCardList.Count; i++)

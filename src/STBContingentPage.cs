@@ -929,9 +929,9 @@ public class STBContingentPage : UIPageManager.UIPage
                     List<int> CardsRankUp = new List<int>();
                     List<int> CardsRankUpTear = new List<int>();
                     List<int> CardsRankUpDismantle = new List<int>();
-                    CardsRankUp.AddRange(leastRankUpCard);
-                    CardsRankUpTear.AddRange(leastRankUpTearCard);
-                    CardsRankUpDismantle.AddRange(leastDismantleCard);
+                    CardsRankUp.AddRange(leastRankUpCard ?? new List<int>());
+                    CardsRankUpTear.AddRange(leastRankUpTearCard ?? new List<int>());
+                    CardsRankUpDismantle.AddRange(leastDismantleCard ?? new List<int>());
                     bool isContanisCardsLeftCount = true;
                     bool isContanisCardsLeftTearCount = true;
                     for (int i = 0; i < CourseNeedCardList.Count; i++)
