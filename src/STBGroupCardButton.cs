@@ -49,7 +49,12 @@ public class STBGroupCardButton : MonoBehaviour {
 		cardProperty.isLockShow = false;
 		bool isLive = CheckCardLife();
 		if (isLive)
+		{
+			STBDragRoleBtn dragBtn = this.gameObject.GetComponent<STBDragRoleBtn>();
+			if (dragBtn != null)
+				dragBtn.enabled = true;
 			cardButton.ShowCardButton (cardProperty);
+		}
 		else
 		{
 			// Dead or empty tiles cannot be dragged into a slot.
@@ -90,7 +95,7 @@ public class STBGroupCardButton : MonoBehaviour {
 	private void OnMartialBtnClick ()
 	{
 		// isCarDrag is never set in the shown code, so this check always passes.
-		if(!isCarDrag){
+		if(!isCarDrag && showCard != null){
 			if(showCard.Info.Type != Game.CardType.Fragment)
 			{
 				if(contingentPage != null)
