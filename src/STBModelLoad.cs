@@ -331,7 +331,7 @@ public class STBModelLoad : MonoBehaviour
         UILabel Label = Combat.GetComponentInChildren<UILabel>();
         UISprite Sprite = Combat.transform.FindChild("Sprite").GetComponent<UISprite>();
         Sprite.enabled = false;
-        Label.text = CommonData.Instance.TranslatedString(5000113) + (Pvp.MoneyGroupId+1) + "\n" + string.Format(MainUIGeneral.FormatString(5000263), FightingFormula.CardGroupPower(Pvp.MoneyGroupId)); //戰鬥力
+        Label.text = CommonData.Instance.TranslatedString(5000113) + (Pvp.cardGroupId+1) + "\n" + string.Format(MainUIGeneral.FormatString(5000263), FightingFormula.CardGroupPower(Pvp.cardGroupId)); //戰鬥力
         Combat.transform.parent = teamtransform;
         Combat.transform.localPosition = Vector3.zero;
         Combat.transform.localScale = new Vector3(1, 1, 1);
@@ -488,6 +488,9 @@ public class STBModelLoad : MonoBehaviour
                     GameApp.Instance.SelfData.CardGroupList[groupId][i] = string.Empty;
                     NameList[i].SetActive(false);
                     contingentPage.TeamCards[i] = null;
+                    if (i == 0) { modelList_0 = null; cardData_0 = null; }
+                    else if (i == 1) { modelList_1 = null; cardData_1 = null; }
+                    else if (i == 2) { modelList_2 = null; cardData_2 = null; }
                 }
                 else
                 {
@@ -640,24 +643,28 @@ public class STBModelLoad : MonoBehaviour
                 model.transform.localEulerAngles = new Vector3(0f, 180f, 0f);
 
                 if (cardInfo.ID == 199300) RimLightSetting.ChangeColor(model, Color.gray);
+
+                if (number == 0) modelList_0 = model;
+                else if (number == 1) modelList_1 = model;
+                else if (number == 2) modelList_2 = model;
             });
         }
 
-        // model here still refers to the last model assigned, since creation may finish later; the
-        // two-frame rebuild below uses these records.
+        // modelList[number] stays empty until creation finishes, when the callback records the new
+        // model; the two-frame rebuild below uses these records.
         if (number == 0)
         {
-            modelList_0 = model;
+            modelList_0 = modelList[number];
             cardData_0 = cardData;
         }
         if (number == 1)
         {
-            modelList_1 = model;
+            modelList_1 = modelList[number];
             cardData_1 = cardData;
         }
         if (number == 2)
         {
-            modelList_2 = model;
+            modelList_2 = modelList[number];
             cardData_2 = cardData;
         }
 
