@@ -37,7 +37,7 @@ public class SceneSettings : MonoBehaviour {
 		}
 	}
 	
-	void OnDestroy () { Instance = null; }
+	void OnDestroy () { if (Instance == this) Instance = null; }
 	
 	IEnumerator EditorUpdate () 
 	{
