@@ -239,7 +239,7 @@ public class Scroller : MonoBehaviour
 				// For horizontal content the remainder is zero or negative, so it snaps to the
 				// nearer multiple of segment toward the left or the right; e.g. segment 100, x
 				// -130 gives shift -30 and a target of -100, while x -170 gives a target of -200.
-				float shift = (horizontal ? targetPosition.x : targetPosition.y) % segment;
+				float shift = (horizontal ? targetPosition.x - orgLocalPosition.x : targetPosition.y - orgLocalPosition.y) % segment;
 				if(horizontal) {
 					targetPosition.x += (shift > 0.5f * -segment ? -shift : -segment - shift);
 				}
