@@ -152,8 +152,8 @@ public class SelectEscortBox : MonoBehaviour {
 	void OnSelectBtnClick(){
 		GameSoundManager.Instance.PlayOneShot("Sound/UI/UI_agree", Vector3.zero);
 		// When a roll is paid, this checks gold against the cost entry for the current roll count,
-		// without the clamping that Init applies.
-		if(pageScr.randomCount <=0 || Game.GameApp.Instance.SelfData.GoldCoin >= CommonData.Instance.MoreNumTable.GetMoreNumData (200101)[pageScr.randomCount])
+		// clamped to the last table entry in the same way as Init.
+		if(pageScr.randomCount <=0 || Game.GameApp.Instance.SelfData.GoldCoin >= CommonData.Instance.MoreNumTable.GetMoreNumData (200101)[Mathf.Min(pageScr.randomCount, CommonData.Instance.MoreNumTable.GetMoreNumData (200101).m_data.Count - 1)])
 			Game.GameApp.Instance.MsgHandler.get_escort_randomcar();
 		else
 			ShowBuyGoldMsgBox();
