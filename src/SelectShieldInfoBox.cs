@@ -247,13 +247,14 @@ public class SelectShieldInfoBox : MonoBehaviour
             }
         }
 
-        // Only the first two icon slots are blanked before refilling, so a card with more than two
-        // positive stats relies on those later slots being overwritten.
-        sprite[0].spriteName = string.Empty;
-        sprite[1].spriteName = string.Empty;
+        // All icon slots and value labels are blanked before refilling.
+        for (int i = 0; i < sprite.Length; i++)
+            sprite[i].spriteName = string.Empty;
+        for (int i = 0; i < Value.Length; i++)
+            Value[i].text = string.Empty;
 
         // Nonzero stats are packed into the front slots in table order, so slot k holds the k-th
-        // positive stat, not stat k. Slots past valueCount keep their previous label text.
+        // positive stat, not stat k. Slots past valueCount stay blank.
         for (int i = 0; i < 4; i++)
         {
             if (ValueArr[i] > 0)
