@@ -559,7 +559,7 @@ public class SelfRankingBoardRankItem : MonoBehaviour {
             if (power == 0)
             {
                 power = index;
-                findMaxPowerIndex = 0;
+                findMaxPowerIndex = i;
             }
             else
             {
