@@ -146,6 +146,7 @@ public class ShareSnapshot : MonoBehaviour {
 			// Second capture, with card and logo showing: this image is written to temp.png and
 			// kept in shotTexture for sharing.
 			CDaemon.CallAfterFrames(5, () => {
+				if(renderTexture!=null)RenderTexture.ReleaseTemporary(renderTexture);
 				renderTexture = RenderTexture.GetTemporary(Screen.width, Screen.height, 16, RenderTextureFormat.ARGB32);
 				renderTexture.filterMode = FilterMode.Trilinear;
 				
@@ -439,6 +440,7 @@ public class ShareSnapshot : MonoBehaviour {
 		GameObject camera=new GameObject();
 		camera.transform.localPosition=Vector3.one*999;
 		_pCamera=camera.AddComponent<Camera>();
+		_pCamera.enabled=false;
 		_pCamera.clearFlags=CameraClearFlags.SolidColor;
 
 
