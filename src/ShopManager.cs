@@ -49,6 +49,7 @@ public class ShopManager
 	}
 	private bool goNext;
 	private bool goPrev;
+	private int skipCount;
 	//totalShop
 	public string[] TotalShop = {"PeddlerPage", "VIPShopPage", "PvpStorePage", "ExpeditionPVPShopPage", "MoneyMoneyPVPShopPage", "RealTimeShopPage", "GuildShopPage", "TimeShopPage", "RareShopPage", "RouletteShopPage"};
 	public string[] TotalShop_spriteName = {"kf_k08_p42", "kf_k08_p42_vip", "kf_n1_p037_2", "kf_n1_p037", "kf_n1_p057", "kf_n1_p095", "kf_n1_p071", "kf_k08_p42", "kf_k08_p42", "kf_n1_p117"};
@@ -90,6 +91,11 @@ public class ShopManager
 	}
 	#region 連結test
 	public void GotoShopPage_Next() {
+		if(goNext) {
+			if(++skipCount >= AvailableShopList.Count) { goNext = false; skipCount = 0; return; }
+		} else {
+			skipCount = 0;
+		}
 		goNext = true;
 		fromShopManager=true;
 		// Finds the current page's index; if ShopPageName is not in the list, the previous
@@ -118,6 +124,11 @@ public class ShopManager
 		}
 	}
 	public void GotoShopPage_Prev() {
+		if(goPrev) {
+			if(++skipCount >= AvailableShopList.Count) { goPrev = false; skipCount = 0; return; }
+		} else {
+			skipCount = 0;
+		}
 		goPrev = true;
 		fromShopManager=true;
 		for(int i=0;i<AvailableShopList.Count;i++) {
@@ -256,8 +267,7 @@ public class ShopManager
 		Debug.Log("getMsg._result:"+getMsg._result);
 		
 		if(getMsg._result) {
-			// Refusal skips in the same direction; if every server-checked shop refuses, stepping
-			// keeps sending requests.
+			// Refusal skips in the same direction; stepping stops after one pass over the list.
 			GotoPage(ShopPageName);
 		} else {
 			if(goNext) {
