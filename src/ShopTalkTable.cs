@@ -69,6 +69,10 @@ public class ShopTalkTable : GUtTable
 					TalkSelectList.Add(ShopTypeList[i]);
 				}
 			}
+			if (TalkSelectList.Count == 0)
+			{
+				return;
+			}
 			if (TalkSelectList.Count > 0)
 			{
 				// The int overload of Random.Range excludes its upper bound, so order falls in
