@@ -12,7 +12,7 @@ public class SkinnedMeshTool {
     /// that names no bone produces nothing.
     /// </summary>
     public static List<string> _boneNames = new List<string>() {
-        "Hipsd",
+        "Hips",
         "Spine",
         "Spine1",
         "LeftUpLeg",
