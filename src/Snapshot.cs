@@ -200,6 +200,10 @@ public class Snapshot : MonoBehaviour {
             // have been shown, and it overwrites the file written on frame 1.
             CDaemon.CallAfterFrames(3, () =>
             {
+                if (renderTexture != null)
+                {
+                    RenderTexture.ReleaseTemporary(renderTexture);
+                }
                 renderTexture = RenderTexture.GetTemporary(Screen.width, Screen.height, 16, RenderTextureFormat.ARGB32);
                 renderTexture.filterMode = FilterMode.Bilinear;
                 var cameras = FindObjectsOfType(typeof(Camera)) as Camera[];
@@ -369,9 +373,8 @@ public class Snapshot : MonoBehaviour {
         int Length = MoldPowerValue.ToString().Length;
 
 
-        // Everything from the hundred-thousands place up goes to one sprite, so a value of one
-        // million or more gives passion55 of at least 10 and indexes past NumberID.
-        int passion55 = MoldPowerValue / 100000;
+        // Only the hundred-thousands digit goes to the sixth sprite; higher places are not shown.
+        int passion55 = MoldPowerValue / 100000 % 10;
         int passion6 = MoldPowerValue / 10000 % 10;
         int passion7 = MoldPowerValue / 1000 % 10;
         int passion8 = MoldPowerValue / 100 % 10;
