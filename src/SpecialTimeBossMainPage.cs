@@ -1067,9 +1067,9 @@ public class SpecialTimeBossMainPage : UIPageManager.UIPage {
 		// The flag only covers the first model setup after returning from battle. Later setups
 		// fall back to the first uncleared stage.
 		GoToBattleUseLevelClear = false;
-		// ShowIndex is the remainder of choiceLevel divided by ShowLevelGroup, not by 100.
-		// Example: group 3 and level 305 give 305 % 3 = 2.
-		ShowIndex = SpecialTimeBossChoicePage.choiceLevel % SpecialTimeBossChoicePage.ShowLevelGroup;
+		// ShowIndex is the remainder of choiceLevel divided by 100.
+		// Example: group 3 and level 305 give 305 % 100 = 5.
+		ShowIndex = SpecialTimeBossChoicePage.choiceLevel % 100;
 		StartCoroutine(Set3DModel(0.35f));
 	}
 	
