@@ -591,7 +591,7 @@ public class StartPage : UIPageManager.UIPage
     {
         if (GameApp.Instance.UseAreaLogin)
         {
-            StartPageContent component = this.contents.GetComponent<StartPageContent>();
+            StartPageContent component = (this.contents != null) ? this.contents.GetComponent<StartPageContent>() : null;
             if (null != component)
             {
                 component.setAreaName(this.areaName);
