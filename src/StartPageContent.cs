@@ -238,7 +238,7 @@ public class StartPageContent : MonoBehaviour
 
     public void ShowUI(bool show)
     {
-        NGUITools.SetActive(devBtn.gameObject, show);
+        NGUITools.SetActive(devBtn.gameObject, show && DevBtnEnabled);
         NGUITools.SetActive(verLabel.gameObject, show);
         if (null != this.toplabel)
         {
