@@ -284,6 +284,10 @@ public class StartRewardPage : UIPageManager.UIPage
 				}
 			});
 		}
+		else
+		{
+			contents.SetActive(true);
+		}
 		tmpCard = null;
 	}
 	void backToGiftPage()
