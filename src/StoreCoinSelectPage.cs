@@ -2196,8 +2196,13 @@ public class StoreCoinSelectPage : UIPageManager.UIPage, StoreGiftPageDisplay.iS
     /// </summary>
     private void SetupGateway()
     {
+        if (productList == null)
+        {
+            productList = new List<AppStore.Product>();
+        }
         SetupUIWidgets(tmp.PagePanel.gameObject);
         tmp = null;
+        Gateway.Instance.RemoveEventHandler(GatewayHandler);
         Gateway.Instance.AddEventHandler(GatewayHandler);
         Gateway.Instance.OrderPage();
     }
