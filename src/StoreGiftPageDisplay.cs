@@ -133,7 +133,7 @@ public class StoreGiftPageDisplay : UIPageManager.UIPage {
     }
     void _leave()
     {
-		if( Application.loadedLevelName=="MainPage" ){
+		if( Application.loadedLevelName=="MainPage" && topframe != null ){
 			topframe.infomodelcamera.enabled = false;
 			topframe.modelCamera.enabled = true;
 		}
