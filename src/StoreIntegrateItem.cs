@@ -47,6 +47,7 @@ public class StoreIntegrateItem : MonoBehaviour {
 	
 	GameObject CardBtn;
 	public CardButton cardbuttonobj;
+	string buyLabelText;
 
     public Game.RankBattleShop RankBattleShop
     {
@@ -74,8 +75,13 @@ public class StoreIntegrateItem : MonoBehaviour {
 			amount.text = rankBattleShop.Amount.ToString();
 			
 			
-			// The card button is made only once per row. When the row is set again with another
-			// item, the old card stays and is not refreshed.
+			// The card button is made again each time the row is set, so it shows the current item.
+			if(CardButtonPref!=null && CardBtn!=null)
+			{
+				Destroy(CardBtn);
+				CardBtn = null;
+				cardbuttonobj = null;
+			}
 			if(CardButtonPref!=null && CardBtn==null)
 			{
 				backSprite.enabled=false;
@@ -107,6 +113,11 @@ public class StoreIntegrateItem : MonoBehaviour {
 			}
 			
 			DisplayStoreActivity(false);			
+			UILabel buyLabel = button.GetComponentInChildren<UILabel>();
+			if(buyLabelText == null)
+				buyLabelText = buyLabel.text;
+			buyLabel.text = buyLabelText;
+			button.isEnabled = true;
 			// ID%100 takes the slot number inside this shop type. A count above zero marks the
 			// item as already bought, so the row is shown sold out and disabled.
 			if(Game.PlayerData.Instance.pvpShop[Game.PlayerData.PvpShop.Index(PvpShopType.RankBattle ,rankBattleShop.ID%100)]>0)

@@ -87,19 +87,25 @@ public class StoreIntegrateItemV2 : MonoBehaviour
             amount.text = "x" + rankBattleShop.Amount.ToString();
 
             // The card preview is created only once per widget, on the first setter that runs with
-            // a prefab. Setting a second record later keeps the first record's card image, because
-            // CardBtn is never rebuilt or destroyed here.
+            // a prefab, and is filled again with the current record each time a setter runs.
             if (CardButtonPref != null && CardBtn == null)
             {
                 CardBtn = NGUITools.AddChild(gameObject, CardButtonPref);
-                var btn = CardBtn.GetComponent<CardButton>();
-                cardbuttonobj = btn;
+                cardbuttonobj = CardBtn.GetComponent<CardButton>();
                 // The preview's collider is turned off right away so clicks fall through to the
                 // entry's own button rather than the card.
                 cardbuttonobj.GetComponent<BoxCollider>().enabled = false;
-                // btn is checked for null only after cardbuttonobj has already been used on the
-                // line above. A prefab without a CardButton component throws before this check is
-                // reached.
+                // The preview is positioned from the cardButtonPos placeholder and shrunk to 90%
+                // so it fits inside the entry frame.
+                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
+                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
+            }
+            if (CardButtonPref != null)
+            {
+                var btn = cardbuttonobj;
+                // btn is checked for null only after cardbuttonobj has already been used when the
+                // preview was created. A prefab without a CardButton component throws before this
+                // check is reached.
                 if (btn != null)
                 {
                     // An ItemID of 0 means there is no card to preview, so the preview object is
@@ -114,6 +120,7 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                         property.isLockShow = false;
                         btn.ShowCardButton(property, false);
                         btn.starIcon.SetActive(false);
+                        btn.gameObject.SetActive(true);
                     }
                     else
                     {
@@ -122,11 +129,6 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                     }
 
                 }
-
-                // The preview is positioned from the cardButtonPos placeholder and shrunk to 90%
-                // so it fits inside the entry frame.
-                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
-                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
             }
 
             // The sold-out overlay is reset first, so a reused widget that was sold out for an
@@ -194,9 +196,14 @@ public class StoreIntegrateItemV2 : MonoBehaviour
             if (CardButtonPref != null && CardBtn == null)
             {
                 CardBtn = NGUITools.AddChild(gameObject, CardButtonPref);
-                var btn = CardBtn.GetComponent<CardButton>();
-                cardbuttonobj = btn;
+                cardbuttonobj = CardBtn.GetComponent<CardButton>();
                 cardbuttonobj.GetComponent<BoxCollider>().enabled = false;
+                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
+                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
+            }
+            if (CardButtonPref != null)
+            {
+                var btn = cardbuttonobj;
                 if (btn != null)
                 {
                     if (expeditionPVPShop.ItemID != 0)
@@ -209,6 +216,7 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                         property.isLockShow = false;
                         btn.ShowCardButton(property, false);
                         btn.starIcon.SetActive(false);
+                        btn.gameObject.SetActive(true);
                     }
                     else
                     {
@@ -217,9 +225,6 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                     }
 
                 }
-
-                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
-                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
             }
 
             DisplayStoreActivity(false);
@@ -272,9 +277,14 @@ public class StoreIntegrateItemV2 : MonoBehaviour
             if (CardButtonPref != null && CardBtn == null)
             {
                 CardBtn = NGUITools.AddChild(gameObject, CardButtonPref);
-                var btn = CardBtn.GetComponent<CardButton>();
-                cardbuttonobj = btn;
+                cardbuttonobj = CardBtn.GetComponent<CardButton>();
                 cardbuttonobj.GetComponent<BoxCollider>().enabled = false;
+                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
+                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
+            }
+            if (CardButtonPref != null)
+            {
+                var btn = cardbuttonobj;
                 if (btn != null)
                 {
                     if (moneymoneyBattleShop.ItemID != 0)
@@ -287,6 +297,7 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                         property.isLockShow = false;
                         btn.ShowCardButton(property, false);
                         btn.starIcon.SetActive(false);
+                        btn.gameObject.SetActive(true);
                     }
                     else
                     {
@@ -295,9 +306,6 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                     }
 
                 }
-
-                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
-                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
             }
 
             DisplayStoreActivity(false);
@@ -351,9 +359,14 @@ public class StoreIntegrateItemV2 : MonoBehaviour
             if (CardButtonPref != null && CardBtn == null)
             {
                 CardBtn = NGUITools.AddChild(gameObject, CardButtonPref);
-                var btn = CardBtn.GetComponent<CardButton>();
-                cardbuttonobj = btn;
+                cardbuttonobj = CardBtn.GetComponent<CardButton>();
                 cardbuttonobj.GetComponent<BoxCollider>().enabled = false;
+                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
+                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
+            }
+            if (CardButtonPref != null)
+            {
+                var btn = cardbuttonobj;
                 if (btn != null)
                 {
                     if (guildShop.ItemID != 0)
@@ -366,6 +379,7 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                         property.isLockShow = false;
                         btn.ShowCardButton(property, false);
                         btn.starIcon.SetActive(false);
+                        btn.gameObject.SetActive(true);
                     }
                     else
                     {
@@ -374,9 +388,6 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                     }
 
                 }
-
-                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
-                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
             }
 
             DisplayStoreActivity(false);
@@ -446,9 +457,14 @@ public class StoreIntegrateItemV2 : MonoBehaviour
             if (CardButtonPref != null && CardBtn == null)
             {
                 CardBtn = NGUITools.AddChild(gameObject, CardButtonPref);
-                var btn = CardBtn.GetComponent<CardButton>();
-                cardbuttonobj = btn;
+                cardbuttonobj = CardBtn.GetComponent<CardButton>();
                 cardbuttonobj.GetComponent<BoxCollider>().enabled = false;
+                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
+                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
+            }
+            if (CardButtonPref != null)
+            {
+                var btn = cardbuttonobj;
                 if (btn != null)
                 {
                     if (vipShop.ItemID != 0)
@@ -461,6 +477,7 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                         property.isLockShow = false;
                         btn.ShowCardButton(property, false);
                         btn.starIcon.SetActive(false);
+                        btn.gameObject.SetActive(true);
                     }
                     else
                     {
@@ -469,9 +486,6 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                     }
 
                 }
-
-                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
-                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
             }
 
 
@@ -527,9 +541,14 @@ public class StoreIntegrateItemV2 : MonoBehaviour
             if (CardButtonPref != null && CardBtn == null)
             {
                 CardBtn = NGUITools.AddChild(gameObject, CardButtonPref);
-                var btn = CardBtn.GetComponent<CardButton>();
-                cardbuttonobj = btn;
+                cardbuttonobj = CardBtn.GetComponent<CardButton>();
                 cardbuttonobj.GetComponent<BoxCollider>().enabled = false;
+                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
+                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
+            }
+            if (CardButtonPref != null)
+            {
+                var btn = cardbuttonobj;
                 if (btn != null)
                 {
                     if (realtimeShop.ItemID != 0)
@@ -542,6 +561,7 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                         property.isLockShow = false;
                         btn.ShowCardButton(property, false);
                         btn.starIcon.SetActive(false);
+                        btn.gameObject.SetActive(true);
                     }
                     else
                     {
@@ -550,9 +570,6 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                     }
 
                 }
-
-                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
-                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
             }
 
             DisplayStoreActivity(false);
@@ -723,9 +740,14 @@ public class StoreIntegrateItemV2 : MonoBehaviour
             if (CardButtonPref != null && CardBtn == null)
             {
                 CardBtn = NGUITools.AddChild(gameObject, CardButtonPref);
-                var btn = CardBtn.GetComponent<CardButton>();
-                cardbuttonobj = btn;
+                cardbuttonobj = CardBtn.GetComponent<CardButton>();
                 cardbuttonobj.GetComponent<BoxCollider>().enabled = false;
+                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
+                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
+            }
+            if (CardButtonPref != null)
+            {
+                var btn = cardbuttonobj;
                 if (btn != null)
                 {
                     if (freeShop.ItemID != 0)
@@ -738,6 +760,7 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                         property.isLockShow = false;
                         btn.ShowCardButton(property,false);
                         btn.starIcon.SetActive(false);
+                        btn.gameObject.SetActive(true);
                     }
                     else
                     {
@@ -746,9 +769,6 @@ public class StoreIntegrateItemV2 : MonoBehaviour
                     }
 
                 }
-
-                CardBtn.transform.localPosition = cardButtonPos.transform.localPosition;
-                CardBtn.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
             }
 
 
