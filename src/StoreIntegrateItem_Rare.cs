@@ -108,6 +108,11 @@ public class StoreIntegrateItem_Rare : MonoBehaviour
 
             // CardButtonPref is checked here, but the sold-out branch below uses cardbuttonobj
             // without a check, so the prefab has to be assigned.
+            if (CardBtn != null)
+            {
+                Destroy(CardBtn);
+                CardBtn = null;
+            }
             if (CardButtonPref != null && CardBtn == null)
             {
                 CardBtn = NGUITools.AddChild(gameObject, CardButtonPref);
