@@ -100,7 +100,8 @@ public class StoreMoneySelectPage : UIPageManager.UIPage
             {
 				SetupUIWidgets( tmp.PagePanel.gameObject );
 				EnterPage( 0 );
-				tmp = null;
+				if( null != ack.m_ProductList )
+					tmp = null;
 			}
 			
 			// A null list from the server means the query failed, which is handled differently
@@ -319,6 +320,7 @@ public class StoreMoneySelectPage : UIPageManager.UIPage
 		SetupAniTop();
 		SetupItems();
 		SetupArrow();
+		SetupAnimations();
 		
 		PlayAnimation("enter");
 	}
