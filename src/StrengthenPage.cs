@@ -193,7 +193,7 @@ public class StrengthenPage: UIPageManager.UIPage
         }
         else if (GameApp.Instance.SelfData.Level >= CommonData.Instance.GameSettings.EquipEnhanceLV)
         {
-            if (GameApp.Instance.SelfData.Flags.Contains("EquipSurpassOff"))
+            if (GameApp.Instance.SelfData.Flags.Contains("EquipEnhanceOff"))
             {
                 AniTopData(1);
             }
@@ -387,6 +387,10 @@ public class StrengthenPage: UIPageManager.UIPage
             anitop.GetComponent<UIGeneralTopTitle>().OnTopBtnClick(0);
             // Destroy takes effect at frame end, so the new panel is built a frame later to avoid
             // two panels existing together.
+            if (refineObj != null)
+            {
+                Destroy(refineObj);
+            }
             Destroy(PageObj);
             CDaemon.CallAfterOneFrame(() =>
             {
@@ -534,9 +538,9 @@ public class StrengthenPage: UIPageManager.UIPage
     private void ActionForCloseSurpass()
     {
         CourseManager.Instance.NextStepForSendMessage();
-        // The rank-up tab is at index 2 only when enchant unlocks at a lower level; this must
-        // match the order chosen in SetupAniTop.
-        if (CommonData.Instance.GameSettings.EquipSurpassRankLimit > CommonData.Instance.GameSettings.EquipEnhanceLV)
+        // The rank-up tab is at index 2 only when enchant unlocks at a lower level and is not off;
+        // this must match the order chosen in SetupAniTop.
+        if (CommonData.Instance.GameSettings.EquipSurpassRankLimit > CommonData.Instance.GameSettings.EquipEnhanceLV && !GameApp.Instance.SelfData.Flags.Contains("EquipEnhanceOff"))
         {
             anitop.GetComponent<UIGeneralTopTitle>().OnTopBtnClick(2);
         }
