@@ -31,10 +31,10 @@ public class SummonController : MonoBehaviour
         if (lifeTime <= 0.0f)
         {
             // Goes through SendMessage so every component on this object receiving OnDestroySummon
-            // reacts, not just this one. It fires again each frame until the delayed destroy
-            // lands.
+            // reacts, not just this one. It fires once; the countdown stops until the delayed
+            // destroy lands.
             SendMessage("OnDestroySummon", SendMessageOptions.DontRequireReceiver);
-
+            enabled = false;
         }
     }
 
