@@ -433,7 +433,7 @@ public class SurpassPage : UIPageManager.UIPage
         topframe.OnRefresh = null;
         if (_cardSelector != null)
         {
-            Destroy(_cardSelector);
+            Destroy(_cardSelector.gameObject);
         }
         if (contents != null)
         {
@@ -602,9 +602,9 @@ public class SurpassPage : UIPageManager.UIPage
     {
         manager.PushPage("UIFeedCardPage");
         FeedCardManager hierarchy = panel.transform.GetComponentInChildren<FeedCardManager>();
-        hierarchy.feedCardType = CardSelector.FeedCardType.LevelUp;
         if (hierarchy != null)
         {
+            hierarchy.feedCardType = CardSelector.FeedCardType.LevelUp;
             hierarchy.SurpassToFeedCard(surpassCard);
         }
         surpassCard = null;
@@ -614,9 +614,9 @@ public class SurpassPage : UIPageManager.UIPage
     {
         manager.PushPage("UIFeedCardPage");
         FeedCardManager hierarchy = panel.transform.GetComponentInChildren<FeedCardManager>();
-        hierarchy.feedCardType = CardSelector.FeedCardType.SkillUp;
         if (hierarchy != null)
         {
+            hierarchy.feedCardType = CardSelector.FeedCardType.SkillUp;
             hierarchy.SurpassToFeedCard(surpassCard);
         }
         surpassCard = null;
