@@ -506,13 +506,32 @@ public class SurpassUpStar : MonoBehaviour
                 OnSurpass = true;
                 ok.normalSprite = ok.hoverSprite = ok.disabledSprite = ok.pressedSprite = "kf_n1_p013";
                 StartLabel.effectColor = new Color(0, 0.39607843137254901960784313725490f, 0.13333333333333333333333333333333f, 1.0f);
-                if (TipType=="Level" && TipType == "Data" && TipType == "Amount")
+                string other = OtherShortfall();
+                if (other != null)
                 {
+                    OnSurpass = false;
+                    TipType = other;
                     ok.normalSprite = ok.hoverSprite = ok.disabledSprite = ok.pressedSprite = "kf_n1_p015";
                     StartLabel.effectColor = new Color(0.39607843137254901960784313725490f, 0, 0, 1.0f);
                 }
             }      
         }
+    }
+
+    private string OtherShortfall()
+    {
+        for (int i = 0; i < SurpassData.Count; i++)
+        {
+            if (CardSurpassUpData.m_Materials[i] > 0 && (SurpassData[i] == null || SurpassData[i].Amount < CardSurpassUpData.Amount[i]))
+            {
+                return "Amount";
+            }
+        }
+        if (DataCard.Level < CommonData.Instance.GameSettings.EquipSurpassSwitch(DataCard.Star - 1))
+        {
+            return "Level";
+        }
+        return null;
     }
 
     void Start()
