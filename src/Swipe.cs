@@ -120,7 +120,7 @@ public class Swipe : CDaemon<Swipe> {
 				swipeVelocity = (velocity.magnitude > 0 ? averageVelocity.magnitude * velocity.normalized : averageVelocity);
 
 			if(swipeVelocity.magnitude > minSwipeSpeed * dpi && !focusChanged)
-				state = Mathf.Abs(swipeVelocity.x) > Mathf.Abs(swipeVelocity.y) ? (swipeVelocity.x > 0 ? states.swipe_right : states.swipe_left) : (swipeVelocity.y > 0 ? states.swipe_up : states.swipe_down);
+				state = Mathf.Abs(swipeVelocity.x) > Mathf.Abs(swipeVelocity.y) ? (swipeVelocity.x > 0 ? states.swipe_right : states.swipe_left) : (swipeVelocity.y > 0 ? states.swipe_down : states.swipe_up);
 			else
 				state = states.touch_ended;
 		} else if(state == states.touch_began || state == states.touch_stationary) {
