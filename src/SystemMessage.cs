@@ -70,9 +70,9 @@ public class SystemMessage : MonoBehaviour {
     void _addMessage() {
         if (null != PlayerData.Instance.MarqueeBox && 0 < PlayerData.Instance.MarqueeBox.Count) {
             foreach (Marquee msg in PlayerData.Instance.MarqueeBox) {
-                // Player marquee messages join the bulletin queue, not lMsgs, and MarqueeBox is
+                // Player marquee messages join lMsgs so they play ahead of bulletins, and MarqueeBox is
                 // emptied so they are not added again.
-                lBulletins.Add(msg.message);
+                lMsgs.Add(msg.message);
             }
             PlayerData.Instance.MarqueeBox.Clear();
         }
