@@ -44,8 +44,9 @@ public partial class TELRIRELMainController : MonoBehaviour {
             }
             if (exhpBossCnt > 0)
             {
-                for(int i = 0; i < exhpBossCnt;++i)
+                for(int i = 0; i < BossList[enterIndex].Count;++i)
                 {
+                    if (BossList[enterIndex][i] <= 0) continue;
                     // Every boss restored here gets the monster ID from parameter 1 of the entry
                     // round's mission. Only the HP differs per boss, and the AI timer starts at 0.
                     int _iID = CommonData.Instance.MonsterTable.Data[CommonData.Instance.LevelTable.FindLevelInfo(BattleInstance.m_InfoID).m_Rounds[enterIndex].m_MissionParams[1]].m_ID, 
@@ -85,6 +86,7 @@ public partial class TELRIRELMainController : MonoBehaviour {
                 int damage = pAttr.MaxHP - PlayerPrefs.GetInt(GameApp.Instance.SelfData.AccountID + "FG_Friend_HP", 0);
                 kInfo.m_iValue = damage;
                 kInfo.m_DamageLevel = CDamageInfo.DamageLevel.NONE;
+                FriendPC.SendMessage("OnApplyDamage", kInfo);
 
                 // The friend's position is restored from the keys prefixed "FG_Friend".
                 _LoadTransformData(FriendPC, GameApp.Instance.SelfData.AccountID + "FG_Friend");
