@@ -278,7 +278,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 				{
 					// The record key includes the round number, so each round is recorded or
 					// replayed separately.
-					FightingRecordController.Instance.SetCurrentRecordKey(_pBattleData.LevelID,(int)Pvp.rule,_iPVPRound,PlayerData.Instance.Account,Pvp.opponent.accountId,FightingRecordController.Instance.recordTeamKey.lockTime);
+					FightingRecordController.Instance.SetCurrentRecordKey(_pBattleData.LevelID,(int)Pvp.rule,_iPVPRound,PlayerData.Instance.Account,Pvp.opponent != null ? Pvp.opponent.accountId : FightingRecordController.Instance.recordTeamKey.opponentID,FightingRecordController.Instance.recordTeamKey.lockTime);
 					FightingRecordController.Instance.SetRecordState(RecordState.RecordReady);
 				}
 				else if(FightingRecordController.isPlayMode)

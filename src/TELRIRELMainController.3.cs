@@ -163,8 +163,11 @@ public partial class TELRIRELMainController : MonoBehaviour
                         var fightingTeam = new FightingTeam(_pBattleData.LevelID, (int)Pvp.rule,
                             Game.FightingRecord.FightingRecordController.Instance.recordTeamKey.lockTime,
                             PlayerData.Instance.Account, PlayerData.Instance.Name, player_charCards,
-                            player_equipCard, playerPower, _pBattleData.MilitarySaintLevel, Pvp.opponent.accountId,
-                            Pvp.opponent.name, opponent_charCards, opponent_equipCard, opponentPower,
+                            player_equipCard, playerPower, _pBattleData.MilitarySaintLevel,
+                            Pvp.opponent != null ? Pvp.opponent.accountId
+                                : Game.FightingRecord.FightingRecordController.Instance.recordTeamKey.opponentID,
+                            Pvp.opponent != null ? Pvp.opponent.name : string.Empty,
+                            opponent_charCards, opponent_equipCard, opponentPower,
                             pvpBattleData.MilitarySaintLevel, totemCards);
                         // The team is stored under the hash of recordTeamKey. The record key,
                         // which includes the PvP round, is set next, and only then is the recorder
@@ -172,7 +175,9 @@ public partial class TELRIRELMainController : MonoBehaviour
                         int teamID = Game.FightingRecord.FightingRecordController.Instance.recordTeamKey.GetHashCode();
                         Game.FightingRecord.FightingRecordController.Instance.RecordTeams(teamID, fightingTeam);
                         Game.FightingRecord.FightingRecordController.Instance.SetCurrentRecordKey(_pBattleData.LevelID,
-                            (int)Pvp.rule, _iPVPRound, PlayerData.Instance.Account, Pvp.opponent.accountId,
+                            (int)Pvp.rule, _iPVPRound, PlayerData.Instance.Account,
+                            Pvp.opponent != null ? Pvp.opponent.accountId
+                                : Game.FightingRecord.FightingRecordController.Instance.recordTeamKey.opponentID,
                             Game.FightingRecord.FightingRecordController.Instance.recordTeamKey.lockTime);
                         Game.FightingRecord.FightingRecordController.Instance.SetRecordState(RecordState.RecordReady);
                     }
