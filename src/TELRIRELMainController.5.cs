@@ -660,11 +660,11 @@ public partial class TELRIRELMainController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns false unless ignoreCD is true, so the checks below run only for forced switches.
+	/// Returns false on mission failure, or during the switch cooldown unless ignoreCD is true.
 	/// </summary>
 	public bool CanChangeRankBattlePlayer(bool ignoreCD = false, int num = 1)
 	{
-		if (MissionFailed || !ignoreCD)
+		if (MissionFailed || (!ignoreCD && _fChangePlayerCDTimer < _fChangePlayerCDMaxTime))
 			return false;
 
 		int iTmpPlayerIndex = _iPlayerIndex;
