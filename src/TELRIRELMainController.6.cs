@@ -15,10 +15,11 @@ public partial class TELRIRELMainController : MonoBehaviour {
 		List<string> _liChangeLoad = new List<string>();
 		_liChangeLoad.Clear ();
 		Game.CardInfo cardInfo = CommonData.Instance.CardInfoTable.Data[CharacterSkillDemo.instance.defaultCard.InfoID];
-		var prefab = AssetModelObj.GetAsset(cardInfo.Appearance.ModelName);
+		var prefab = AssetModelObj.GetAsset("Model/" + cardInfo.Appearance.ModelName);
 		yield return null;
 		if (!prefab) {
 			var pose_list = CommonData.Instance.PoseTable.GetPoseList (cardInfo.Appearance.MotionID);
+			_liChangeLoad.Add("Model/" + cardInfo.Appearance.ModelName);
 			_liChangeLoad.Add(ABAssetModel.MergePath("Texture/Icon/", cardInfo.Appearance.HUDHeadIcon));
 			PreloadAnimation(_liChangeLoad, pose_list);
 			var skill_info = CharacterSkillDemo.instance.defaultCard.GetSkillLevelInfo (0);
