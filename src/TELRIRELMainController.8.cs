@@ -629,9 +629,9 @@ public partial class TELRIRELMainController : MonoBehaviour
                 Vector3 newPos_UI_LeftBottom = ray_UI.origin + t * ray_UI.direction;
                 Vector3 offset_UI_LeftBottom = newPos_UI_LeftBottom - MainPC.transform.position;
 
-                // The cached value is already a squared distance (sqrMagnitude).
-                // ComputerMonsterRandomPosition squares it again before passing it to randomPos.
-                _VisibleRadius = offset_UI_LeftBottom.sqrMagnitude;
+                // The cached value is a plain distance (magnitude).
+                // ComputerMonsterRandomPosition squares it before passing it to randomPos.
+                _VisibleRadius = offset_UI_LeftBottom.magnitude;
             }
 
             return _VisibleRadius;
