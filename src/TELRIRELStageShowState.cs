@@ -195,8 +195,8 @@ public class TELRIRELStageShowState : MonoBehaviour
         // m_iModelID selects the destination: 0 goes to the main page, 4 to the stage in m_sPara,
         // 7 to the next level in m_sPara; other values only clear the models.
         int iTarget = stageInfo.m_iModelID;
-        // Parsed before the branch, so m_sPara must be numeric even when iTarget is 0.
-        int iTargetPara = int.Parse(stageInfo.m_sPara);
+        // Parsed before the branch, so m_sPara must be numeric unless iTarget is 0.
+        int iTargetPara = iTarget == 0 ? 0 : int.Parse(stageInfo.m_sPara);
         if (iTarget == 0)
         {
             m_pMainController.SendMessage("GoToMainPage");
