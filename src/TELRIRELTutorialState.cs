@@ -81,6 +81,7 @@ public class TELRIRELTutorialState : MonoBehaviour, IHUDControllerActor
     private HUDGamepadButton _pHudGamePad;
     private JoystickUI _pJoystickUI;
     int _iScript = 0;
+    bool _bStarted = false;
     GameObject _pGamePad;
     GameObject _pOption;
     GameObject _pAVGHero;
@@ -396,6 +397,7 @@ public class TELRIRELTutorialState : MonoBehaviour, IHUDControllerActor
         }
 
         _SetPauseGame(true);
+        _bStarted = true;
         _ShowScript();
     }
 
@@ -410,6 +412,7 @@ public class TELRIRELTutorialState : MonoBehaviour, IHUDControllerActor
         int iAvgID = this.iAvgID != 0 ? this.iAvgID : iTrigger == 0 ? CommonData.Instance.RoundTable.Data[m_pMainController.Round].m_AVG : iTrigger == 1 ? CommonData.Instance.RoundTable.Data[m_pMainController.Round].m_AVG1 : CommonData.Instance.RoundTable.Data[m_pMainController.Round].m_AVG2;
         m_pTutorialInfo = CommonData.Instance.TutorialTable.Data[iAvgID];
         _iScript = 0;
+        _bStarted = false;
 
         // A tutorial already seen is skipped unless repeats are enabled. Completion is deferred by
         // one frame, and the early return leaves the gamepad, targets and preload untouched.
@@ -755,7 +758,7 @@ public class TELRIRELTutorialState : MonoBehaviour, IHUDControllerActor
     {
         // Gamepad or keyboard buttons advance the script. NextScript ignores them unless the
         // current line waits for a screen tap.
-        if (GameController.GetButtonDown("Attack", JoyNum.All) || GameController.GetButtonDown("Skill", JoyNum.All) || GameController.GetButtonDown("Fever", JoyNum.All) || GameController.GetButtonDown("Dodge", JoyNum.All))
+        if (_bStarted && (GameController.GetButtonDown("Attack", JoyNum.All) || GameController.GetButtonDown("Skill", JoyNum.All) || GameController.GetButtonDown("Fever", JoyNum.All) || GameController.GetButtonDown("Dodge", JoyNum.All)))
         {
             if (false == m_pMainController.IsShowingControllerMenu)
             {
@@ -763,7 +766,10 @@ public class TELRIRELTutorialState : MonoBehaviour, IHUDControllerActor
             }
         }
 
-        CheckJoyStickTouch();
+        if (_bStarted)
+        {
+            CheckJoyStickTouch();
+        }
 
         // Time scale is held at 1 every frame while the tutorial runs. The configured value is
         // restored on completion.
