@@ -64,7 +64,7 @@ public class TStoreIAP : MonoBehaviour
 	// TStoreAP 호출시 가장 먼저 수행할 코드
 	public void InitActivity () {
 		// Unity Initialize 시점에서 수행할 작업을 위해 UnityPlayer 로 activity 을 넘김.
-		activity.Call("initActivity", "TStoreAP", "InitActivity");
+		activity.Call("initActivity", "TStoreIAP", "Initialize");
 	}
 
 	// iap초기화 한다., 안드로이드 모바일에서만 가능하다.
