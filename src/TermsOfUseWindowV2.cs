@@ -60,6 +60,7 @@ public class TermsOfUseWindowV2 : MonoBehaviour
 
     private string defaultURL = string.Empty;
     private bool enableBtns = false;
+    private bool leaving = false;
 
     /// <summary>
     /// On other platforms the call to Awake is compiled out, so webViewRect stays empty there.
@@ -135,6 +136,8 @@ public class TermsOfUseWindowV2 : MonoBehaviour
     {
         if (src == this.btnAgree)
         {
+            if (this.leaving) return;
+            this.leaving = true;
             this.PlayAnimation("leave", this.LeaveAgree);
         }
         else if (src == this.btnOpenUrl)
@@ -160,10 +163,10 @@ public class TermsOfUseWindowV2 : MonoBehaviour
 
         var closeWebView = new System.Action(() =>
         {
-            // The buttons are re-enabled while the view still exists, so Escape binds to the web
-            // view's object.
-            onFinished();
+            // The view is released before the buttons are re-enabled, so Escape binds to this
+            // window's object.
             this.DestoryWebView();
+            onFinished();
         });
 
         this.webView = WebViewObject.OpenWebView(this.webViewRect, url, (string msg) => {
