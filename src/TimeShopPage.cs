@@ -366,6 +366,9 @@ public class TimeShopPage : UIPageManager.UIPage {
 		ALLData = all_data.ToArray ();
 		itemCount = all_data.Count;
 		all_data.Clear ();
+		if(contents == null) {
+			return;
+		}
 
 		if(result == 0) {
 			LabelInfoTop.text = string.Format(MainUIGeneral.FormatString(5002531), Main.Instance.timeShopTime_Open, Main.Instance.timeShopTime_Close);
