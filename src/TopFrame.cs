@@ -2230,7 +2230,8 @@ public class TopFrame : UIPageManager.UIPage, GachaProcessPage.GachaCaller
 			var info = connectInfo;
 			var field = new JSONObject(server.comment, true).GetField("option");
 			Debug.LogError("connectInfoID = " + info.GetField("SelfID").str);
-			Debug.LogError("server.comment = " + field.GetField("FriendID").str);
+			if (field != null)
+				Debug.LogError("server.comment = " + field.GetField("FriendID").str);
 			// Accepts only the host whose option.FriendID matches this account's SelfID in the
 			// connection info.
 			if (field != null && info.GetField("SelfID").str == field.GetField("FriendID").str)
