@@ -256,6 +256,7 @@ public class TouchScrollPanel : MonoBehaviour {
 				// grid.
 				float xMod = scroller.transform.localPosition.x % pageDistance;
 				scroller.Move(-pageDistance + (xMod > -0.5f * pageDistance ? xMod : -pageDistance - xMod));
+				GameApp.Instance.SelfData.OnChangePage = false;
 
 				return;
 			}
@@ -319,6 +320,7 @@ public class TouchScrollPanel : MonoBehaviour {
 			if(scroller) {
 				float xMod = scroller.transform.localPosition.x % pageDistance;
 				scroller.Move(-pageDistance + (xMod > -0.5f * pageDistance ? xMod : -pageDistance - xMod));
+				GameApp.Instance.SelfData.OnChangePage = false;
 
 				return;
 			}
@@ -356,6 +358,7 @@ public class TouchScrollPanel : MonoBehaviour {
             {
                 // With x at -940 and width 940 this moves 940 right, one page back.
                 scroller.Move(pageDistance - scroller.transform.localPosition.x % pageDistance);
+                GameApp.Instance.SelfData.OnChangePage = false;
                 return;
             }
 
@@ -391,6 +394,7 @@ public class TouchScrollPanel : MonoBehaviour {
 
 			if(scroller) {
 				scroller.Move(pageDistance - scroller.transform.localPosition.x % pageDistance);
+				GameApp.Instance.SelfData.OnChangePage = false;
 				return;
 			}
 
