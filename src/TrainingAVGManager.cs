@@ -212,8 +212,8 @@ public class TrainingAVGManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Polls once per frame until the icons have loaded, then hides or shows. If loading only
-	/// errors, this waits forever.
+	/// Polls once per frame until the icons have loaded, then hides or shows. A load error also
+	/// ends the wait.
 	/// </summary>
 	IEnumerator WaitDisplay(AVGType type, int tipID, string icon,PlayerTrainingData stepData)
 	{
@@ -553,6 +553,7 @@ public class TrainingAVGManager : MonoBehaviour
 	void _LoadIconAssetErroe(int index, string error)
 	{
 		Debug.LogWarning("Icon Asset" + _tracherName + "Load error : " + error);
+		_assetLoadOK = true;
 	}
 	
 	void _LoadIconAssetComplete(int index)
