@@ -365,9 +365,11 @@ public class TreasureRiseInRank : MonoBehaviour {
 		
 		// Next icon, button colour and blocker unlock only when a material is chosen and the
 		// selected card is at max level.
-		NextIcon.GetComponent<TreasureBtn>().Block.SetActive(SelectMaterialItem != null && 
-		                                                     SelectCard.Level == SelectCard.Info.MaxLevel?false:true);
-		MaterialIcon.GetComponent<TreasureBtn>().Block.SetActive(SelectMaterialItem != null?false:true);
+		if(NextIcon != null)
+			NextIcon.GetComponent<TreasureBtn>().Block.SetActive(SelectMaterialItem != null && 
+			                                                     SelectCard.Level == SelectCard.Info.MaxLevel?false:true);
+		if(MaterialIcon != null)
+			MaterialIcon.GetComponent<TreasureBtn>().Block.SetActive(SelectMaterialItem != null?false:true);
 		ButtonLabel.color = SelectMaterialItem == null || SelectCard.Level != SelectCard.Info.MaxLevel?Color.red:Color.white;
 		
 		BtnBlock.SetActive(SelectMaterialItem != null && SelectCard.Level == SelectCard.Info.MaxLevel?false:true);
