@@ -531,9 +531,9 @@ public class UIAssetUpdate : UIPageManager.UIPage
 
         string[] lines = vmText.Split("\n".ToCharArray());
 
-        // Only every second line is read, so the version table is expected to put entries on even
-        // lines; int.Parse throws on a non-numeric version.
-        for (int i = 0; i < lines.Length; i+=2)
+        // Every line is read and empty lines are skipped; int.Parse throws on a non-numeric
+        // version.
+        for (int i = 0; i < lines.Length; i++)
         {
             if (lines[i].Length == 0)
                 continue;
