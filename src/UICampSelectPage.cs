@@ -293,9 +293,10 @@ public class UICampSelectPage : UIPageManager.UIPage
 
     private void OnDestroy()
     {
-        // Releases the textures loaded for this page; assumes SetupUIWidgets ran, otherwise
-        // assetmodel is null here.
-        assetmodel.ReleaseAssetMap();
+        // Releases the textures loaded for this page; assetmodel is null if SetupUIWidgets
+        // never ran.
+        if (assetmodel != null)
+            assetmodel.ReleaseAssetMap();
         assetmodel = null;	
 		MRelease.ClearAllObjectPoint(this);
     }
