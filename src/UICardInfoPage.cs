@@ -156,6 +156,7 @@ public class UICardInfoPage : UIPageManager.UIPage
                 else
                 {
                     Game.Card cardTmp = MainUIGeneral.GenerateDefaultCard(_infoCards[_infoCards.Count - 1].InfoID, false);
+                    _infoCards.RemoveAt(_infoCards.Count - 1);
                     AtlasCardInfo(cardTmp, false, true);
                 }
             }
@@ -270,8 +271,8 @@ public class UICardInfoPage : UIPageManager.UIPage
         equipmentMap = r.friendEquipmentMap ;
 
 
-        // addInfoCard is false, so viewing another player's card never pushes onto _infoCards.
-        DisplayCardInfo(_infoCard, showBtn: true, addInfoCard: false, FreindEquipmentMap: equipmentMap);
+        // addInfoCard is true, so viewing another player's card pushes onto _infoCards like any other display.
+        DisplayCardInfo(_infoCard, showBtn: true, addInfoCard: true, FreindEquipmentMap: equipmentMap);
         foreach (var arrow in _cardInfoPage.Arrows)
         {
             arrow.SetActive(false);
@@ -325,7 +326,7 @@ public class UICardInfoPage : UIPageManager.UIPage
         System.Collections.Generic.Dictionary<string, Game.Card> equipmentMap = new System.Collections.Generic.Dictionary<string, Game.Card>();
         equipmentMap = r.friendEquipmentMap;
 
-        DisplayCardInfo(_infoCard, showBtn: true, addInfoCard: false, FreindEquipmentMap: equipmentMap);
+        DisplayCardInfo(_infoCard, showBtn: true, addInfoCard: true, FreindEquipmentMap: equipmentMap);
        
         _cardInfoPage.SkillsEnemy.SetActive(true);
         _cardInfoPage.SkillsAtlas.SetActive(false);
