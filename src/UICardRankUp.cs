@@ -125,6 +125,7 @@ public class UICardRankUp : UIPageManager.UIPage
 		cardRankUp = NGUITools.AddChild(panel.gameObject, template);
 		
 		CardRankUpManager cm = cardRankUp.GetComponent<CardRankUpManager>();
+		cardRankUpManager = cm;
 		cm.OnCardRankUpLeave = new CardRankUpManager.RankUpDelegate(LeaveCardRankUp);
 		cm.OnEnterFeedCard = new CardRankUpManager.RankUpToFeedCard(EnterFeedCard);
 		cm.OnEnterStoreFn = new CardRankUpManager.RankUpDelegate(EnterStoreBuyMoneyPage);
