@@ -15,8 +15,8 @@ public class UICharacter : MonoBehaviour {
 	private GameObject 	character{
 		get{
 			// transform.GetChild(0) throws rather than returning null when there are no children,
-			// so this getter assumes the character is already attached.
-			return (transform == null || transform.GetChild(0) == null) ? null : transform.GetChild(0).gameObject;
+			// so this getter checks the child count first.
+			return (transform == null || transform.childCount == 0) ? null : transform.GetChild(0).gameObject;
 		}
 	}
 
