@@ -237,7 +237,7 @@ public class ExpeditionGroupCardButton : MonoBehaviour {
         var buyTimes = PlayerData.Instance.dailyPurchaseCount[NormalShop.ID];
         // Checks run in order: enough gold, then the daily cap, and only then is the purchase
         // sent.
-        if(GameApp.Instance.SelfData.GoldCoin < CommonData.Instance.MoreNumTable.GetMoreNumData(NormalShop.Price)[buyTimes + 1])
+        if(CommonData.Instance.MoreNumTable.GetMoreNumData(NormalShop.Price) != null && GameApp.Instance.SelfData.GoldCoin < CommonData.Instance.MoreNumTable.GetMoreNumData(NormalShop.Price)[buyTimes + 1])
         {
             UIMessageBox.Show(Parent.GetComponent<UIPanel>(), CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5001111), CommonData.Instance.TranslatedString(8000001), 
 	            ()=>{

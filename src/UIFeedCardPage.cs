@@ -130,7 +130,7 @@ public class UIFeedCardPage : UIPageManager.UIPage
 		int buyTime = PlayerData.Instance.dailyPurchaseCount[shopEntry.ID];//今日已经购买的次数
 		// Checks are ordered: not enough gold first, then the daily limit, and only then the
 		// purchase request.
-		if(GameApp.Instance.SelfData.GoldCoin < CommonData.Instance.MoreNumTable.GetMoreNumData(shopEntry.Price)[buyTime + 1])
+		if(CommonData.Instance.MoreNumTable.GetMoreNumData(shopEntry.Price) != null && GameApp.Instance.SelfData.GoldCoin < CommonData.Instance.MoreNumTable.GetMoreNumData(shopEntry.Price)[buyTime + 1])
 		{
 			UIMessageBox.Show(PagePanel,CommonData.Instance.TranslatedString(5000031), CommonData.Instance.TranslatedString(5001111),CommonData.Instance.TranslatedString(8000001), delegate() {
 				currentIncress = feedCardPage.GetComponent<FeedCardManager>().IncreaseCard;
