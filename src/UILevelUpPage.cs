@@ -508,8 +508,10 @@ public class UILevelUpPage : MonoBehaviour
 		string texturePath = "Texture/Icon/";
 		nameTemp = texturePath+iconName;
 		ABAssetModel.Listener l = new  ABAssetModel.Listener();
-		l.onLoadComplete = _LoadIconTextureComplete;
-		l.onLoadError = _LoadIconTextureError;
+		UITexture icon = cardIcon;
+		string path = nameTemp;
+		l.onLoadComplete = delegate(int i) { cardIcon = icon; nameTemp = path; _LoadIconTextureComplete(i); };
+		l.onLoadError = delegate(int i, string e) { cardIcon = icon; nameTemp = path; _LoadIconTextureError(i, e); };
 		List<string> pathList = new List<string>();
 		pathList.Add(nameTemp);
 		assetModel.InceptTask(pathList, l, false);
@@ -579,6 +581,7 @@ public class UILevelUpPage : MonoBehaviour
 				// The pending total is keyed by SelectedExpDrinkIndex, which the press handler
 				// sets before the click arrives.
 				PrevExpTotalAddAmount[SelectedExpDrinkIndex] += ExpTotalAddAmount;
+				ExpTotalAddAmount = 0;
 			}
 		}
 		else
@@ -806,6 +809,11 @@ public class UILevelUpPage : MonoBehaviour
 			OwnExp = card.Exp;
 			AddLevel = 0;
 			OldLevel = card.Level;
+			if (SelectedCard != null)
+			{
+				ItemMap[SelectedCard.name].GetComponent<UILevelUpItem>().Checked.SetActive(false);
+			}
+			ItemMap[src.name].GetComponent<UILevelUpItem>().Checked.SetActive(true);
 		}
 		
 		SelectedCard = src;
