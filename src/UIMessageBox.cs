@@ -1394,7 +1394,7 @@ public class UIMessageBox : UIPageControl
         UseThisShow = false;
 
         CheckPos();
-        GameObject go_AddChild = NGUITools.AddChild(parentPanel.gameObject, Resources.Load("UILocal/Prefabs/UIMessageBox") as GameObject);
+        GameObject go_AddChild = NGUITools.AddChild((parentPanel != null) ? parentPanel.gameObject : GameObject.FindGameObjectWithTag("UICamera"), Resources.Load("UILocal/Prefabs/UIMessageBox") as GameObject);
         go_AddChild.layer = LayerMask.NameToLayer("Default");
 
         foreach (var t in go_AddChild.GetComponentsInChildren<Transform>(true))
@@ -1544,10 +1544,10 @@ public class UIMessageBox : UIPageControl
         }
 
         // The position cancels the parent panel's own offset, so the box sits at the parent's
-        // origin rather than offset with the panel. This reads parentPanel even though the line
-        // above falls back to the UICamera when it is null.
-        go_AddChild.transform.localPosition = new Vector3(-parentPanel.gameObject.transform.localPosition.x,
-            -parentPanel.gameObject.transform.localPosition.y - 30f, pushPos);
+        // origin rather than offset with the panel. Without a parent panel the box sits at the
+        // fallback parent's origin.
+        go_AddChild.transform.localPosition = (parentPanel != null) ? new Vector3(-parentPanel.gameObject.transform.localPosition.x,
+            -parentPanel.gameObject.transform.localPosition.y - 30f, pushPos) : new Vector3(0f, -30f, pushPos);
 
         MsgTempObject msgControl = new MsgTempObject();
         msgControl.msgBox = go_AddChild.GetComponent<UIMessageBox>();
@@ -1591,8 +1591,8 @@ public class UIMessageBox : UIPageControl
             t.gameObject.layer = go_AddChild.layer;
         }
 
-        go_AddChild.transform.localPosition = new Vector3(-parentPanel.gameObject.transform.localPosition.x,
-            -parentPanel.gameObject.transform.localPosition.y - 30f, pushPos);
+        go_AddChild.transform.localPosition = (parentPanel != null) ? new Vector3(-parentPanel.gameObject.transform.localPosition.x,
+            -parentPanel.gameObject.transform.localPosition.y - 30f, pushPos) : new Vector3(0f, -30f, pushPos);
 
         MsgTempObject msgControl = new MsgTempObject();
         msgControl.msgBox = go_AddChild.GetComponent<UIMessageBox>();
