@@ -109,6 +109,10 @@ public class UIPlayerRenameProcess : UIPageManager.UIPage
 		{
 			NotEnoughGolds();
 		}
+		else
+		{
+			BackToRename();
+		}
 	}
 	
 	private void NotEnoughGolds()
