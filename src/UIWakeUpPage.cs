@@ -1383,12 +1383,15 @@ public class UIWakeUpPage : UIPageManager.UIPage
             if (IsPost)
             {
                 int[] skillNum = new int[10];
-                skillNum[0] = SkillItemList[0].GetComponent<SkillItems>().MessageSkill;
-                skillNum[1] = SkillItemList[1].GetComponent<SkillItems>().MessageSkill;
-                skillNum[2] = SkillItemList[2].GetComponent<SkillItems>().MessageSkill;
-                skillNum[3] = SkillItemList[3].GetComponent<SkillItems>().MessageSkill;
-                skillNum[4] = SkillItemList[4].GetComponent<SkillItems>().MessageSkill;
-                int c = 5;
+                int c = 0;
+                for (int i = 0; i < 5; i++)
+                {
+                    if (WakeUpCard.Info.m_SkillIDs[i] != 0 && c < SkillItemList.Count)
+                    {
+                        skillNum[i] = SkillItemList[c].GetComponent<SkillItems>().MessageSkill;
+                        c++;
+                    }
+                }
                 for (int i = 5; i < 10; i++)
                 {
                     if (CommonData.Instance.StarSkillTable.Data[WakeUpCard.InfoID / 100 * 100].GetStarSkill[i] != 0 && c < SkillItemList.Count)
@@ -1412,12 +1415,16 @@ public class UIWakeUpPage : UIPageManager.UIPage
         if (ok)
         {
             Main.Instance.topFrame.Refresh();
+            int c = 0;
             for (int i = 0; i < 5; i++)
             {
-                WakeUpCard.SkillLevelList[i] += SkillItemList[i].GetComponent<SkillItems>().MessageSkill;
-                SkillItemList[i].GetComponent<SkillItems>().MessageSkill = 0;
+                if (WakeUpCard.Info.m_SkillIDs[i] != 0 && c < SkillItemList.Count)
+                {
+                    WakeUpCard.SkillLevelList[i] += SkillItemList[c].GetComponent<SkillItems>().MessageSkill;
+                    SkillItemList[c].GetComponent<SkillItems>().MessageSkill = 0;
+                    c++;
+                }
             }
-            int c = 5;
             for (int i = 5; i < 10; i++)
             {
                 if (CommonData.Instance.StarSkillTable.Data[WakeUpCard.InfoID / 100 * 100].GetStarSkill[i] != 0 && c < SkillItemList.Count)
