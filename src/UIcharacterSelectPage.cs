@@ -341,10 +341,12 @@ public class UICharacterSelectPage : UIPageManager.UIPage
 		Vector3 V6 = uicamera.ScreenToWorldPoint (V5);
 		Player3.transform.position = new Vector3(V6.x,V6.y,0f);
 		Player3.transform.localPosition = new Vector3(Player3.transform.localPosition.x,Player3.transform.localPosition.y,0f);
-		Vector3 V7 = Modelcamera.WorldToScreenPoint (modelList[3].transform.position);
-		Vector3 V8 = uicamera.ScreenToWorldPoint (V7);
-		Player4.transform.position = new Vector3(V8.x,V8.y,0f);
-		Player4.transform.localPosition = new Vector3(Player4.transform.localPosition.x,Player4.transform.localPosition.y,0f);
+		if (modelList.Count > 3) {
+			Vector3 V7 = Modelcamera.WorldToScreenPoint (modelList[3].transform.position);
+			Vector3 V8 = uicamera.ScreenToWorldPoint (V7);
+			Player4.transform.position = new Vector3(V8.x,V8.y,0f);
+			Player4.transform.localPosition = new Vector3(Player4.transform.localPosition.x,Player4.transform.localPosition.y,0f);
+		}
 		
 	}
 	
@@ -484,6 +486,7 @@ public class UICharacterSelectPage : UIPageManager.UIPage
 			Destroy(modelList[i]);
 		}
 		FakeHiding();
+		ChangePage = true;
 		modelList.Clear ();
 		cards.Clear ();
 		NameList.Clear ();		
