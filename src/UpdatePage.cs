@@ -320,7 +320,8 @@ public class UpdatePage : MonoBehaviour
         else if (entrance != null && entrance.pvpType == Pvp.PvpType.None 
                 && !LegendPVEManager.Instance.isLegendLevel(entrance.m_InfoID))
         {
-            if (!CommonData.Instance.GameSettings.IsTrainingLevelID(GameApp.Instance.SelfData.LevelInstance.m_InfoID))
+            isEnterTraining = CommonData.Instance.GameSettings.IsTrainingLevelID(GameApp.Instance.SelfData.LevelInstance.m_InfoID);
+            if (!isEnterTraining)
             {
                 SaveEnterBattleData();
             }
