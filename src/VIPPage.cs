@@ -317,6 +317,8 @@ public class VIPPage : UIPageManager.UIPage
 		// If the page was torn down during the download, VipLogo is null here and the texture is
 		// kept only in mTex, which OnDestroy frees.
 		yield return www;
+		if (mTex != null)
+			Destroy(mTex);
 		mTex = www.texture;
 		if (VipLogo != null)
 		{
