@@ -62,6 +62,8 @@ public class VersionCheck : MonoBehaviour {
                 {
                     string app_ver = (string)item["version"];
                     Debug.Log("Last Version: " + app_ver);
+                    Result(true);
+                    Clear();
                 }
             }
             else
