@@ -7,6 +7,7 @@ public class VipDownLoadTexture : MonoBehaviour
 	public string url = "http://cdn.example/pic/920x355.png";
 	
 	Texture2D mTex;
+	bool mStarted;
 	
 	
 	void Awake () { 
@@ -15,6 +16,8 @@ public class VipDownLoadTexture : MonoBehaviour
 	
 	IEnumerator Start ()
 	{
+		if (mStarted) yield break;
+		mStarted = true;
 		WWW www = new WWW(url);
 		yield return www;
 		mTex = www.texture;
