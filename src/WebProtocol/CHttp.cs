@@ -290,8 +290,13 @@ namespace WebProtocol {
 
 					if (isPost) {
 						request.BeginGetRequestStream(strmResult => {
-							using (var reqStream = request.EndGetRequestStream(strmResult)) {
-								reqStream.Write(byteArray, 0, byteArray.Length);
+							try {
+								using (var reqStream = request.EndGetRequestStream(strmResult)) {
+									reqStream.Write(byteArray, 0, byteArray.Length);
+								}
+							} catch (WebException wex) {
+								DoRespond(wex);
+								return;
 							}
 							request.BeginGetResponse(result => {
 								DoRespond(request, result);
@@ -346,7 +351,7 @@ namespace WebProtocol {
                         chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EntireChain;
                         chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
                         chain.ChainPolicy.UrlRetrievalTimeout = new TimeSpan(0, 1, 0);
-                        chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllFlags;
+                        chain.ChainPolicy.VerificationFlags = X509VerificationFlags.NoFlag;
                         bool chainIsValid = chain.Build((X509Certificate2)certificate);
                         if (!chainIsValid)
                         {
@@ -420,7 +425,7 @@ namespace WebProtocol {
 		}
         #region overrided methods of base class(CHttpImp)
 
-        private bool hasTimedOut;
+        private volatile bool hasTimedOut;
         protected override void DoRequest () {
 			var cookie = CWebCommon.GetCookieHeader(url);
 			if (cookie != string.Empty) {
@@ -435,18 +440,19 @@ namespace WebProtocol {
 							form.AddField(item.Key,item.Value as string);
 						} else if (item.Value is byte[]) {
 							form.AddBinaryData(item.Key,item.Value as byte[]);
+							contentType = form.headers["Content-Type"].ToString();
 						}
 					}
 				}
 			} else {
 				var dataStr = CWebCommon.BuildQueryString(data);
-				// "?" is always added, so a url that already has a query string gets a second "?".
-				url +=  "?" + dataStr;
+				// Uses "&" if the url already contains a query string, otherwise "?".
+				url +=  (url.IndexOf("?") == -1 ? "?" : "&") + dataStr;
 			}
-			var www = ( form == null ?  new WWW(url) : new WWW(url,form.data,headers) );
-			// WWW cannot take a timeout, so the timer disposes it and sets a flag instead.
+			var www = ( form == null ?  new WWW(url,null,headers) : new WWW(url,form.data,headers) );
+			// WWW cannot take a timeout, so the timer sets a flag instead and the WWW is disposed
+			// when the response is handled.
 			StartTimer(state => {
-				www.Dispose();
 				hasTimedOut = true;
 			});
 			// Falls back to blocking when the CHttp host has been destroyed and cannot run
@@ -464,7 +470,9 @@ namespace WebProtocol {
 		}
 
 		private IEnumerator _AsyncRequest(WWW www) {
-			yield return www;
+			while (!hasTimedOut && !www.isDone) {
+				yield return null;
+			}
 			DoRespond(www);
 		}
 
@@ -500,6 +508,7 @@ namespace WebProtocol {
                     error = e.Message;
 				}
 			} else {
+				www.Dispose();
 				error = "Timeout";
 			}
 			base.OnComplete();
