@@ -51,7 +51,7 @@ namespace WebProtocol
 				requestList.Remove( requestID );
 			});
 			
-			Debug.LogError( strScript );
+			Application.ExternalEval( strScript );
 		}
 		
 		public static void OnRecvBrowserMsg( string msg )
@@ -84,7 +84,7 @@ namespace WebProtocol
 					int pos = theHeader.IndexOf(':') + 1;
 					if ( pos > 0 )
 					{
-						respHeaders.Add( theHeader.Substring(0,pos).Trim(), theHeader.Substring(pos).Trim() );
+						respHeaders.Add( theHeader.Substring(0,pos-1).Trim(), theHeader.Substring(pos).Trim() );
 					}
 				}
 			}

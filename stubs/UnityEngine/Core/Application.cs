@@ -53,6 +53,9 @@ namespace UnityEngine
 		public static bool HasProLicense() { return false; }
 		public static int targetFrameRate { get; set; } = -1;
 
+		// no browser page hosts the stand-in, so there is no page to run the script in
+		public static void ExternalEval(string script) { }
+
 		public static void OpenURL(string url)
 		{
 			Debug.Log("OpenURL: " + url);
