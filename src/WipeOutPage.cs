@@ -98,6 +98,8 @@ public class WipeOutPage : UIPageManager.UIPage
 	{
 		int number = 0;
 		// Returns 0 when no album entry has the card's InfoID.
+		if(card == null)
+			return number;
 		var our = GameApp.Instance.SelfData.CardAlbum.Values.FirstOrDefault(X => X.InfoID == card.InfoID);
 		if(our != null)
 			number = our.Amount;
@@ -433,7 +435,7 @@ public class WipeOutPage : UIPageManager.UIPage
 		}
 	}
 	/// <summary>
-	/// Gold-paid sweep: it needs stamina for the whole batch and gold for WipeoutCost per sweep.
+	/// Gold-paid sweep: it needs stamina and gold (WipeoutCost) for each sweep it runs.
 	/// The true argument marks the request as gold-paid.
 	/// </summary>
 	void GoldWipeOut()
@@ -446,14 +448,15 @@ public class WipeOutPage : UIPageManager.UIPage
 		int PriceNumble = 0;
 		if (CommonData.Instance.MoreNumTable.GetMoreNumData(data.Price) != null)
 			PriceNumble = CommonData.Instance.MoreNumTable.GetMoreNumData(data.Price)[purchaseCount + 1];
-		// Stamina is checked against the full batch, not a single run, so a partly affordable
-		// batch asks the player to buy stamina.
-		if(GameApp.Instance.SelfData.Stamina < Main.Instance.CurrentLevel.StaminaCost * Main.Instance.RaidsTimes)
+		// Stamina and gold are checked for the sweeps run: one for a single sweep, the whole batch
+		// otherwise, so a partly affordable batch asks the player to buy stamina.
+		int times = wipeType == 0 ? 1 : Main.Instance.RaidsTimes;
+		if(GameApp.Instance.SelfData.Stamina < Main.Instance.CurrentLevel.StaminaCost * times)
 		{
 			Main.Instance.topFrame.BuyStaminaMessage(OnBuyStamina);
 			return;
 		}	
-		if(GameApp.Instance.SelfData.GoldCoin < Main.Instance.RaidsTimes * CommonData.Instance.GameSettings.WipeoutCost)
+		if(GameApp.Instance.SelfData.GoldCoin < times * CommonData.Instance.GameSettings.WipeoutCost)
 		{
 			// Nothing is sent when gold is short; the player only gets the buy-gold prompt.
 			Main.Instance.topFrame.BuyGoldMessage(null);
