@@ -436,6 +436,25 @@ public class GemJobsTests : IClassFixture<GemJobsTests.Jeweler>
 		World.PageManager.PopPagesTo(0);
 	}
 
+	// the top bar's home button, pressed while the resonance effect plays, is refused: the page stays for the roll
+	[Fact]
+	public void HomeButtonWaitsForTheResonanceEffect()
+	{
+		GemOnHero(4);
+		Player.Cards.First(x => (string)x[1] == Hero)[27] = 0;
+		SetSilver(10000);
+		OpenGems();
+		World.Click("ChangeResonanceButton");
+		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("Gem_sfx_EN(Clone)") != null || UnityEngine.GameObject.Find("Gem_sfx(Clone)") != null), "no resonance effect");
+		UIGeneralTopTitle top = UnityEngine.Object.FindObjectsOfType<UIGeneralTopTitle>().First(t => t.transform.parent.name == "NewGemPagePanel");
+		top.RightBtn.gameObject.SendMessage("OnClick");
+		World.RunFor(3f);
+		Assert.True(World.TopPage is NewGemPage, "the page left during the effect: " + World.TopPage);
+		// after the effect the button leaves
+		top.RightBtn.gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is MainPage), "the page did not leave after the effect");
+	}
+
 	// the team page, a member's name bar (its details), the first seal slot: that hero's gem window
 	void OpenGemWindow()
 	{
