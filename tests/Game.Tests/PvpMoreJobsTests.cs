@@ -130,6 +130,10 @@ public sealed class PvpBountyFightTests : PvpBattleWorldTests
 		Assert.Equal(3, score[0] + score[1]);
 		bool won = GameObject.Find("PVPFinish_EN(Clone)") != null;
 		Assert.Equal(won, score[0] < score[1]);
+		// the result's coins count up to twice the bet on a win, minus the bet on a loss
+		UILabel coins = GameObject.Find((won ? "PVPFinish_EN(Clone)" : "PVPLose_EN(Clone)") + "/MoneyLabel").GetComponent<UILabel>();
+		string counted = won ? (2 * bet).ToString("N0") : "-" + bet.ToString("N0");
+		Assert.True(m_World.RunUntil(() => coins.text == counted, 10f), "the coins counted to " + coins.text);
 		m_World.Click((won ? "PVPFinish_EN(Clone)" : "PVPLose_EN(Clone)") + "/LeaveButton");
 		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/rank_battle_result_money"), 60f), "the fight's result was not sent");
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is BountyChallengePage, 60f), "the bounty page did not come back");
