@@ -27,6 +27,8 @@ public sealed class PvpGuildBoardTests : PvpBattleWorldTests
 		m_World.Click("OnRankingBoardHomePage");
 		// with a guild: personal, PvP, guild, challenge, activity, cross-server
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is RankingBoardHomePage && Tabs() != null && Tabs().BtnObj.Count == 6), "the leaderboards did not show the guild's tabs");
+		// each tab is labelled with the board it opens: personal, PvP, guild, challenge (boss hunt), activity (team)
+		Assert.Equal(new[] { 5066020, 5066036, 5066029, 5120609, 5066021 }.Select(id => CommonData.Instance.TranslatedString(id)), Tabs().BtnObj.Take(5).Select(b => b.GetComponentInChildren<UILabel>().text));
 		Assert.True(m_World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 5f));
 		Tabs().BtnObj[2].SendMessage("OnClick");
 		Assert.True(m_World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<RankingBoardRankItem>().Count(i => i.guildMemberName.text.EndsWith("70")) == 2), "the guilds were not listed");

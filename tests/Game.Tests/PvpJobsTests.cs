@@ -224,6 +224,9 @@ public sealed class PvpJobsTests : IClassFixture<PvpJobsWorld>
 		AtMainPage();
 		m_World.Click("OnRankingBoardHomePage");
 		Assert.True(m_World.RunUntil(() => m_World.TopPage is RankingBoardHomePage && UnityEngine.Object.FindObjectsOfType<UIGeneralTopTitle>().Any(t => t.BtnObj != null && t.BtnObj.Count == 5)), "the leaderboards did not show their tabs");
+		// each tab is labelled with the board it opens: personal, PvP, challenge (boss hunt), activity (team)
+		UIGeneralTopTitle tabs = UnityEngine.Object.FindObjectsOfType<UIGeneralTopTitle>().First(t => t.BtnObj != null && t.BtnObj.Count == 5);
+		Assert.Equal(new[] { 5066020, 5066036, 5120609, 5066021 }.Select(id => CommonData.Instance.TranslatedString(id)), tabs.BtnObj.Take(4).Select(b => b.GetComponentInChildren<UILabel>().text));
 
 		PressTab(1);
 		RankingBoardRankItem top = null;
