@@ -431,6 +431,47 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		}
 	}
 
+	// Back from its exchange shop (the title bar's back button: BackShow), the wheel runs one update loop, not two: in a
+	// ten-spin the light steps one slot a frame.
+	[Fact]
+	public void RouletteBackFromItsShopStepsTheLightOnceAFrame()
+	{
+		Home();
+		try
+		{
+			ScrollPanel row = GameObject.Find("TopBtnGrid(Clone)").GetComponent<ScrollPanel>();
+			Assert.True(w.RunUntil(() => row.ScrollObjChild.Any(o => o != null && o.name == "010")), "no roulette button");
+			int place = row.ScrollObjChild.FindIndex(o => o != null && o.name == "010");
+			Assert.True(w.RunUntil(() => !Self.IsClickBtn, 5f));
+			row.ScrollView.MoveRelative(new Vector3(0, place * row.ObjGride.cellHeight, 0));
+			GameObject.Find("010").SendMessage("OnClick");
+			Assert.True(w.RunUntil(() => w.TopPage is RoulettePage && GameObject.Find("Wheel/Slot11/Icon") != null, 20f), "the roulette did not show its prizes");
+			RoulettePage page = (RoulettePage)w.TopPage;
+			w.Click("RouletteExchangeBtn");
+			Assert.True(w.RunUntil(() => w.TopPage is RouletteShopPage && GameObject.Find("pvpItem_1/BuyBtn") != null), "the roulette shop did not show");
+			Assert.True(w.RunUntil(() => !Self.IsClickBtn, 5f));
+			w.Click("Ani_Top/LeftBtn");
+			Assert.True(w.RunUntil(() => w.TopPage is RoulettePage && GameObject.Find("TurnTenBtn") != null), "the roulette did not show again");
+
+			GiveGold(900);
+			System.Reflection.FieldInfo light = typeof(RoulettePage).GetField("FrameLightIndex", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			int before = (int)light.GetValue(page);
+			Assert.True(w.RunUntil(() => !Self.IsClickBtn, 5f));
+			GameObject.Find("TurnTenBtn").SendMessage("OnClick");
+			Assert.True(w.RunUntil(() => (int)light.GetValue(page) != before, 10f), "the ten-spin did not start");
+			for (int i = 0; i < 10; i++)
+			{
+				int at = (int)light.GetValue(page);
+				EngineLoop.RunFrames(1);
+				Assert.Equal((at + 1) % 12, (int)light.GetValue(page));
+			}
+		}
+		finally
+		{
+			Home();
+		}
+	}
+
 	// ---- job 49: the PvP currency shops (Table/PVPShop: ladder rows 6101, 6102 sell cards 200201, 200202 for 30 and 80
 	// ladder points) ----
 
