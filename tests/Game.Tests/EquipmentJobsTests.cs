@@ -502,6 +502,20 @@ public class GemJobsTests : IClassFixture<GemJobsTests.Jeweler>
 		Assert.Equal(gem, (string)Player.Cards.First(x => (string)x[1] == hero)[20]);
 		Assert.True(World.RunUntil(() => UnityEngine.GameObject.Find("GemInfo/UpgradeButton") != null), "the gem window did not show the gem");
 
+		// the filled socket, the copy listed: its change button opens the replace page on the worn gem, whose confirm
+		// asks first, naming the hero that wears it; cancelled, the title bar's back button goes back to the gem
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		World.Click("GemInfo/ExchangeButton");
+		Assert.True(World.RunUntil(() => World.TopPage is ReplaceWeaponPage && UnityEngine.GameObject.Find("ReplaceWeaponContents(Clone)/LeftViewPoint/MidBtn") != null), "the replace page did not show");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		World.Click("ReplaceWeaponContents(Clone)/LeftViewPoint/MidBtn");
+		string ask = CommonData.Instance.TranslatedString(5130007).Replace("<$t>", Self.CardAlbum[hero].Info.Name);
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text == ask)), "no box names the wearer");
+		World.Click("MsgCancelButton");
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		UnityEngine.GameObject.Find("ReplaceWeaponContents(Clone)").GetComponentInChildren<UIGeneralTopTitle>().LeftBtn.gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is GemPage && UnityEngine.GameObject.Find("GemInfo/UpgradeButton") != null), "the gem window did not show again");
+
 		// upgrade: the treasure page, its rank-up tab, the copy chosen
 		World.Click("GemInfo/UpgradeButton");
 		UIGeneralTopTitle title = null;

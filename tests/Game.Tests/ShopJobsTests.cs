@@ -447,6 +447,8 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 			GameObject.Find("010").SendMessage("OnClick");
 			Assert.True(w.RunUntil(() => w.TopPage is RoulettePage && GameObject.Find("Wheel/Slot11/Icon") != null, 20f), "the roulette did not show its prizes");
 			RoulettePage page = (RoulettePage)w.TopPage;
+			// opened from the roulette, not from the shop list (an earlier test's shop list leaves its flag set)
+			ShopManager.Instance.fromShopManager = false;
 			w.Click("RouletteExchangeBtn");
 			Assert.True(w.RunUntil(() => w.TopPage is RouletteShopPage && GameObject.Find("pvpItem_1/BuyBtn") != null), "the roulette shop did not show");
 			Assert.True(w.RunUntil(() => !Self.IsClickBtn, 5f));
