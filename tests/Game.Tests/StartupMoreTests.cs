@@ -149,6 +149,21 @@ public class StartupMoreTests
 		}
 	}
 
+	// agree tapped twice quickly, while the window leaves: accepted once, a single status check
+	[Fact]
+	public void TermsOfUseAgreedTwiceQuicklyAreAcceptedOnce()
+	{
+		using (GameWorld w = GameWorld.Start("Operator = OnNet"))
+		{
+			w.Type("sendmsg StartPagePanelContents OnBtnClicked");
+			w.Click("BtnAgree");
+			Assert.True(w.Type("sendmsg BtnAgree OnClick"), "sendmsg BtnAgree OnClick");
+			Assert.True(w.RunUntil(() => w.Requests.Contains("status/publicInfo")), "no status check");
+			w.RunFor(1f);
+			Assert.Equal(1, w.Requests.Count(r => r == "status/publicInfo"));
+		}
+	}
+
 	// refusing the terms once explains they are needed and shows them again; refusing twice quits the game
 	[Fact]
 	public void RefusingTheTermsTwiceQuits()
