@@ -251,6 +251,29 @@ public class CardJobsTests : CardSteps
 	}
 
 	[Fact]
+	public void TappingAnotherCardOnTheLevelUpPageMovesTheCheckMark()
+	{
+		string first = Give(Blade);
+		string second = Give(Spear);
+		Give(Potion, 1);
+		World.Server.PlayerNamed("Carder").Level = 10;
+		Self.Level = 10;
+		OpenItemBackpack();
+		PressListed(Potion);
+		World.Click("UseBtn");
+		Assert.True(World.RunUntil(() => GameObject.Find(first) != null && GameObject.Find(second) != null), "the level-up page did not list the cards");
+		World.Click(first);
+		// a tap on the other card: press, release, click
+		GameObject other = GameObject.Find(second);
+		other.SendMessage("OnPress", true);
+		other.SendMessage("OnPress", false);
+		other.SendMessage("OnClick");
+		Assert.True(other.GetComponent<UILevelUpItem>().Checked.activeSelf, "the tapped card is not checked");
+		Assert.False(GameObject.Find(first).GetComponent<UILevelUpItem>().Checked.activeSelf, "the card before is still checked");
+		World.Click("CloseButton");
+	}
+
+	[Fact]
 	public void RankingUpFromTheDetailsTwiceTurnsTheCardIntoTheNextRanksForMaterialsAndSilver()
 	{
 		// a hero no other test uses (the team list shows one card of each kind), of the same quality after its rank ups (chosen rows)
