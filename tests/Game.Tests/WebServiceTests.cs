@@ -16,6 +16,7 @@ public class WebServiceTests : IDisposable
 	readonly HttpListener m_Listener = new HttpListener();
 	readonly string m_Url;
 	readonly List<KeyValuePair<string, string>> m_Received = new List<KeyValuePair<string, string>>();
+	readonly List<string> m_Queries = new List<string>();
 	string m_Reply = "{}";
 
 	public WebServiceTests()
@@ -48,7 +49,10 @@ public class WebServiceTests : IDisposable
 			catch (Exception) { return; }
 			string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
 			lock (m_Received)
+			{
 				m_Received.Add(new KeyValuePair<string, string>(ctx.Request.Url.AbsolutePath, HttpUtility.ParseQueryString(body)["data"]));
+				m_Queries.Add(ctx.Request.Url.Query);
+			}
 			byte[] reply = Encoding.UTF8.GetBytes(m_Reply);
 			ctx.Response.OutputStream.Write(reply, 0, reply.Length);
 			ctx.Response.Close();
@@ -99,6 +103,17 @@ public class WebServiceTests : IDisposable
 
 		Assert.True(EngineLoop.RunUntil(() => answered != null, 600));
 		Assert.Equal(ErrorCode.Version, answered.ErrorCode);
+	}
+
+	[Fact]
+	public void GetAddsItsFieldsToAUrlThatHasAQueryAlready()
+	{
+		WebProtocol.CHttpImp answered = null;
+
+		WebProtocol.CHttp.Request(typeof(WebProtocol.CHttpImp_WWW), m_Url + "status/publicInfo?lang=en", new Dictionary<string, object> { { "mode", "1" } }, "GET", "isbr", true, resp => answered = resp);
+
+		Assert.True(EngineLoop.RunUntil(() => answered != null, 600));
+		Assert.Equal("?lang=en&mode=1", m_Queries[0]);
 	}
 
 	[Fact]
