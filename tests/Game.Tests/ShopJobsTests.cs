@@ -329,6 +329,9 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		finally
 		{
 			Self.accumulatedGold = 0;
+			// the countdown the shop started waits out its seconds only at the shop's VIP level: a level lowered again
+			// (which play never does) would turn it into a stream of stock requests
+			Main.Instance.StopCoroutine("TimeShopTimeCoolDown");
 			Home();
 		}
 	}
