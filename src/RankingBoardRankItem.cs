@@ -415,6 +415,7 @@ public class RankingBoardRankItem : MonoBehaviour
             this.gameObject.SetActive(false);
             return;
         }
+        this.gameObject.SetActive(true);
         guildMemberName.text = battlePlayer.name;
 
         ChallengeInfo1.text = string.Format("{0}{1}", CommonData.Instance.TranslatedString(5000261), battlePlayer.power.ToString());
@@ -441,6 +442,7 @@ public class RankingBoardRankItem : MonoBehaviour
         if (battlePlayer.cards[0] != null)
         {
             CardPos.SetActive(true);
+            Card.SetActive(true);
             CardButton.Property cp = new CardButton.Property();
             cp.card = battlePlayer.cards[0];
             cp.card.SurpassTimes = battlePlayer.cards[0].SurpassTimes;
@@ -587,6 +589,7 @@ public class RankingBoardRankItem : MonoBehaviour
             if (Card != null)
             {
                 CardPos.SetActive(true);
+                Card.SetActive(true);
 				CardButton cardB = Card.GetComponent<CardButton> ();
 				// With a null leader, only the default card for the info id is shown. ID,
 				// equipment, totems and fragment are left at their defaults.

@@ -329,6 +329,9 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		finally
 		{
 			Self.accumulatedGold = 0;
+			// the countdown the shop started waits out its seconds only at the shop's VIP level: a level lowered again
+			// (which play never does) would turn it into a stream of stock requests
+			Main.Instance.StopCoroutine("TimeShopTimeCoolDown");
 			Home();
 		}
 	}
@@ -424,6 +427,49 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 			Assert.True(w.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMessageBox>().Any(b => b.infomationLabel.GetComponent<UILabel>().text == MainUIGeneral.FormatString((int)TextForMatID.CoinNotEnough))), "no refusal shown");
 			Assert.Equal(sent, Count("activity/purchase_luckyrouletteShop"));
 			Assert.Equal(15, Me.RouletteCoin);
+		}
+		finally
+		{
+			Home();
+		}
+	}
+
+	// Back from its exchange shop (the title bar's back button: BackShow), the wheel runs one update loop, not two: in a
+	// ten-spin the light steps one slot a frame.
+	[Fact]
+	public void RouletteBackFromItsShopStepsTheLightOnceAFrame()
+	{
+		Home();
+		try
+		{
+			ScrollPanel row = GameObject.Find("TopBtnGrid(Clone)").GetComponent<ScrollPanel>();
+			Assert.True(w.RunUntil(() => row.ScrollObjChild.Any(o => o != null && o.name == "010")), "no roulette button");
+			int place = row.ScrollObjChild.FindIndex(o => o != null && o.name == "010");
+			Assert.True(w.RunUntil(() => !Self.IsClickBtn, 5f));
+			row.ScrollView.MoveRelative(new Vector3(0, place * row.ObjGride.cellHeight, 0));
+			GameObject.Find("010").SendMessage("OnClick");
+			Assert.True(w.RunUntil(() => w.TopPage is RoulettePage && GameObject.Find("Wheel/Slot11/Icon") != null, 20f), "the roulette did not show its prizes");
+			RoulettePage page = (RoulettePage)w.TopPage;
+			// opened from the roulette, not from the shop list (an earlier test's shop list leaves its flag set)
+			ShopManager.Instance.fromShopManager = false;
+			w.Click("RouletteExchangeBtn");
+			Assert.True(w.RunUntil(() => w.TopPage is RouletteShopPage && GameObject.Find("pvpItem_1/BuyBtn") != null), "the roulette shop did not show");
+			Assert.True(w.RunUntil(() => !Self.IsClickBtn, 5f));
+			w.Click("Ani_Top/LeftBtn");
+			Assert.True(w.RunUntil(() => w.TopPage is RoulettePage && GameObject.Find("TurnTenBtn") != null), "the roulette did not show again");
+
+			GiveGold(900);
+			System.Reflection.FieldInfo light = typeof(RoulettePage).GetField("FrameLightIndex", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			int before = (int)light.GetValue(page);
+			Assert.True(w.RunUntil(() => !Self.IsClickBtn, 5f));
+			GameObject.Find("TurnTenBtn").SendMessage("OnClick");
+			Assert.True(w.RunUntil(() => (int)light.GetValue(page) != before, 10f), "the ten-spin did not start");
+			for (int i = 0; i < 10; i++)
+			{
+				int at = (int)light.GetValue(page);
+				EngineLoop.RunFrames(1);
+				Assert.Equal((at + 1) % 12, (int)light.GetValue(page));
+			}
 		}
 		finally
 		{
