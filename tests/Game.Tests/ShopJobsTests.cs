@@ -374,21 +374,26 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 
 	// ---- job 51: the lucky roulette and its exchange (Table/FreeShop group 3001: cards 200701, 200702 for 5 and 30 coins) ----
 
+	// the roulette runs from before the login (the World's); the home screen's top row shows a few buttons at a time:
+	// dragged along, it brings the roulette's (010) into view
+	void OpenRoulette()
+	{
+		ScrollPanel row = GameObject.Find("TopBtnGrid(Clone)").GetComponent<ScrollPanel>();
+		Assert.True(w.RunUntil(() => row.ScrollObjChild.Any(o => o != null && o.name == "010")), "no roulette button");
+		int place = row.ScrollObjChild.FindIndex(o => o != null && o.name == "010");
+		Assert.True(w.RunUntil(() => !Self.IsClickBtn, 5f));
+		row.ScrollView.MoveRelative(new Vector3(0, place * row.ObjGride.cellHeight, 0));
+		GameObject.Find("010").SendMessage("OnClick");
+		Assert.True(w.RunUntil(() => w.TopPage is RoulettePage && GameObject.Find("Wheel/Slot11/Icon") != null, 20f), "the roulette did not show its prizes");
+	}
+
 	[Fact]
 	public void RouletteSpinsForGoldAndItsShopExchangesTheCoins()
 	{
 		Home();
 		try
 		{
-			// the roulette runs from before the login (the World's); the home screen's top row shows a few buttons at
-			// a time: dragged along, it brings the roulette's (010) into view
-			ScrollPanel row = GameObject.Find("TopBtnGrid(Clone)").GetComponent<ScrollPanel>();
-			Assert.True(w.RunUntil(() => row.ScrollObjChild.Any(o => o != null && o.name == "010")), "no roulette button");
-			int place = row.ScrollObjChild.FindIndex(o => o != null && o.name == "010");
-			Assert.True(w.RunUntil(() => !Self.IsClickBtn, 5f));
-			row.ScrollView.MoveRelative(new Vector3(0, place * row.ObjGride.cellHeight, 0));
-			GameObject.Find("010").SendMessage("OnClick");
-			Assert.True(w.RunUntil(() => w.TopPage is RoulettePage && GameObject.Find("Wheel/Slot11/Icon") != null, 20f), "the roulette did not show its prizes");
+			OpenRoulette();
 			Assert.Equal("100", GameObject.Find("TurnOneBtn/Cost").GetComponent<UILabel>().text);
 
 			// one spin: its cost in gold, a prize
@@ -442,13 +447,7 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		Home();
 		try
 		{
-			ScrollPanel row = GameObject.Find("TopBtnGrid(Clone)").GetComponent<ScrollPanel>();
-			Assert.True(w.RunUntil(() => row.ScrollObjChild.Any(o => o != null && o.name == "010")), "no roulette button");
-			int place = row.ScrollObjChild.FindIndex(o => o != null && o.name == "010");
-			Assert.True(w.RunUntil(() => !Self.IsClickBtn, 5f));
-			row.ScrollView.MoveRelative(new Vector3(0, place * row.ObjGride.cellHeight, 0));
-			GameObject.Find("010").SendMessage("OnClick");
-			Assert.True(w.RunUntil(() => w.TopPage is RoulettePage && GameObject.Find("Wheel/Slot11/Icon") != null, 20f), "the roulette did not show its prizes");
+			OpenRoulette();
 			RoulettePage page = (RoulettePage)w.TopPage;
 			// opened from the roulette, not from the shop list (an earlier test's shop list leaves its flag set)
 			ShopManager.Instance.fromShopManager = false;
