@@ -255,7 +255,7 @@ public class AICondition
     /// </summary>
     bool _EveryHP(ref int iAdditiveDamage, int iMaxHP,ref bool bImmeAction)
     {
-        int damage = (int)( (float)iAdditiveDamage / (float)iMaxHP * 100);
+        int damage = (int)(iAdditiveDamage / (float)iMaxHP * 100);
         if (damage > 0 && damage >= m_iParams)
         {
             // Only code 8 asks for an immediate action; code 10 fires without setting the flag.

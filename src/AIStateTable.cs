@@ -89,7 +89,7 @@ public class AIStateEntry : GUtEntry
                             {
                                 // The first living match decides the result; with no condition set
                                 // it falls through to the dead list.
-                                return m_pCodition.CheckCondition( (int)( ((float)attr.HP/(float)attr.MaxHP) * 100), first, time);
+                                return m_pCodition.CheckCondition( (int)( (attr.HP / (float)attr.MaxHP) * 100), first, time);
                             }
                         }
                     }

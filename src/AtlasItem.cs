@@ -53,7 +53,7 @@ public class AtlasItem : MonoBehaviour
             totleScrap.text = string.Format("{0}/{1}", HaveFragment, NeedFragment);
             // A need of zero makes this division give infinity or NaN rather than throw, because
             // both operands are floats.
-            ScrapEXP.sliderValue = (float)HaveFragment / (float)NeedFragment;
+            ScrapEXP.sliderValue = HaveFragment / (float)NeedFragment;
 
             // At or above the player's star cap the fraction is replaced by "MAX"; the bar is then
             // scaled against a fixed 999, so 500 fragments fill it about halfway.

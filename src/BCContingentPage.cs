@@ -1490,8 +1490,8 @@ public class BCContingentPage : UIPageManager.UIPage
         float NowNumPercentage2 = 0;
         // A required count of 0 would give infinity or NaN rather than throw; NaN compares neither
         // greater nor less, so it falls to the tie-break.
-        NowNumPercentage1 = (float)NowFragmentNum1 / (float)SummonFragmentNum1;
-        NowNumPercentage2 = (float)NowFragmentNum2 / (float)SummonFragmentNum2;
+        NowNumPercentage1 = NowFragmentNum1 / (float)SummonFragmentNum1;
+        NowNumPercentage2 = NowFragmentNum2 / (float)SummonFragmentNum2;
         if (NowNumPercentage2 > NowNumPercentage1)
         { y = 1; }
         else if (NowNumPercentage2 < NowNumPercentage1)

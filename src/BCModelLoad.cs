@@ -413,7 +413,7 @@ public class BCModelLoad : MonoBehaviour
     public void PrevNext(int i)
     {
         this.allmodel_y = 180f;
-        this.targetAngle = (float)i * 360f;
+        this.targetAngle = i * 360f;
     }
 
     public GameObject getAllModel()
@@ -521,10 +521,10 @@ public class BCModelLoad : MonoBehaviour
         // The UI root's active height is scaled to the screen aspect. For example, an active
         // height of 640 on a 1280 × 720 screen gives a factor of 0.5, which means 360 × 640 UI
         // units. Ceil rounds fractions up.
-        float num = (float)component.activeHeight / (float)Screen.height;
+        float num = component.activeHeight / (float)Screen.height;
         Vector2 result;
-        result.x = Mathf.Ceil((float)Screen.width * num);
-        result.y = Mathf.Ceil((float)Screen.height * num);
+        result.x = Mathf.Ceil(Screen.width * num);
+        result.y = Mathf.Ceil(Screen.height * num);
         return result;
     }
 

@@ -1107,7 +1107,7 @@ public class BattlePage : UIPageManager.UIPage {
 
 		if (BattleScrollBarObj != null) {
 			BattleItemPrefab = BattleScrollBarObj.GetComponent<ScrollPanel>().init(BattleData.Length, 
-			                                          itemPrefab as GameObject, 
+			                                          itemPrefab, 
 			                                          UIScrollView.Movement.Horizontal, false, false);
 			if (pageType == Type.GuildPage) {
 				MakeItemForGuildPage(BattleData);

@@ -1668,7 +1668,7 @@ public class BattleResultPage : UIPageControl {
 		assetModel = null;
 		GameObject loadObj = asset as GameObject;
 
-		GameObject go = NGUITools.AddChild (this.gameObject, loadObj) as GameObject;
+		GameObject go = NGUITools.AddChild (this.gameObject, loadObj);
 		go.transform.position = Main.Instance.GetBottomPanelPostion ();
 		Vector3 localPos = go.transform.localPosition;
 		localPos.z -= 5;
@@ -1907,7 +1907,7 @@ public class BattleResultPage : UIPageControl {
 		assetModel = null;
 		GameObject loadObj = asset as GameObject;
 		
-		GameObject go = NGUITools.AddChild (this.gameObject, loadObj) as GameObject;
+		GameObject go = NGUITools.AddChild (this.gameObject, loadObj);
 		Vector3 localPos = go.transform.localPosition;
 		localPos.z -= 10;
 		go.transform.localPosition = localPos;

@@ -118,21 +118,21 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
             // The getters that follow all index widgetCollector.collects by a fixed slot, so
             // reordering the prefab's collect list silently rebinds every widget. Slot 19 is never
             // read here.
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[0] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[0] as GameObject : null;
         }
     }
     private GameObject MapTexture
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[1] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[1] as GameObject : null;
         }
     }
     private GameObject ObjPos
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[2] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[2] as GameObject : null;
         }
     }
     private UIScrollBar ScrollBar
@@ -148,35 +148,35 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[4] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[4] as GameObject : null;
         }
     }
     private GameObject Treasure_1
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[5] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[5] as GameObject : null;
         }
     }
     private GameObject Treasure_2
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[6] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[6] as GameObject : null;
         }
     }
     private GameObject Treasure_3
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[7] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[7] as GameObject : null;
         }
     }
     private GameObject Slider
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[8] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[8] as GameObject : null;
         }
     }
     private UILabel StarNumber
@@ -211,35 +211,35 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[13] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[13] as GameObject : null;
         }
     }
     private GameObject StarNumberShowHide
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[14] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[14] as GameObject : null;
         }
     }
     private GameObject GuildPageShowHide
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[15] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[15] as GameObject : null;
         }
     }
     private GameObject GuildRewardButton
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[16] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[16] as GameObject : null;
         }
     }
     private GameObject DamageChartButton
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[17] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[17] as GameObject : null;
         }
     }
     private UILabel GuildRetryLabel
@@ -254,49 +254,49 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[20] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[20] as GameObject : null;
         }
     }
     private GameObject BattleDraggblePanel
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[21] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[21] as GameObject : null;
         }
     }
     private GameObject BattleGrid
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[22] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[22] as GameObject : null;
         }
     }
     private GameObject BattleScrollBar
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[23] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[23] as GameObject : null;
         }
     }
     private GameObject BattleScrollBarObj
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[24] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[24] as GameObject : null;
         }
     }
     private GameObject NextBtn
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[25] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[25] as GameObject : null;
         }
     }
     private GameObject PreviousBtn
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[26] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[26] as GameObject : null;
         }
     }
     private UILabel LevelTitleName
@@ -310,56 +310,56 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[28] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[28] as GameObject : null;
         }
     }
     private GameObject ChangeLevelBtn
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[29] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[29] as GameObject : null;
         }
     }
     private GameObject InfoBtn
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[30] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[30] as GameObject : null;
         }
     }
     private GameObject Treasure_1Sfx
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[31] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[31] as GameObject : null;
         }
     }
     private GameObject Treasure_2Sfx
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[32] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[32] as GameObject : null;
         }
     }
     private GameObject Treasure_3Sfx
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[33] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[33] as GameObject : null;
         }
     }
     private GameObject WindowObj
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[34] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[34] as GameObject : null;
         }
     }
     private GameObject TopContent
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[35] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[35] as GameObject : null;
         }
     }
     private UILabel TipLabel
@@ -380,7 +380,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
     {
         get
         {
-            return (widgetCollector as WidgetsCollector) ? widgetCollector.collects[38] as GameObject : null;
+            return widgetCollector ? widgetCollector.collects[38] as GameObject : null;
         }
     }
     private UILabel GuildRetryTipLabel
@@ -2166,7 +2166,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
             StarNumber.text = LevelStar.ToString();
             // Progress is stars over three per stage. For example, 14 stars across 8 stages gives
             // 14/24, about 0.58.
-            Slider.GetComponent<UISlider>().value = (float)LevelStar / (float)(levelGroupSelected.Info.m_Levels.Count * 3);
+            Slider.GetComponent<UISlider>().value = LevelStar / (float)(levelGroupSelected.Info.m_Levels.Count * 3);
             CheckRewardType(LevelStar);
         }
         MapTexture.GetComponent<UITexture>().enabled = true;

@@ -25,7 +25,7 @@ public class BlurBackground : MonoBehaviour {
 	private bool bInit = false;
 	
 	public float _curr = 0;
-	public int alpha = (int)255;
+	public int alpha = 255;
 	private bool _bFade = false;
 	private Color _tintColor = new Color(20.0f/255.0f, 20.0f/255.0f, 20.0f/255.0f, 1.0f);
 	

@@ -70,7 +70,7 @@ public class BountyChallengeChoiceItem : MonoBehaviour
 				string[] totem = new string[]{data.Totem1,data.Totem2,data.Totem3,data.Totem4,data.Totem5,data.Totem6};
 				int[] skillExp = new int[]{data.SkillExp1,data.SkillExp2};
 				int[] skillLevel = new int[]{data.SkillLevel1,data.SkillLevel2,data.SkillLevel3,data.SkillLevel4,data.SkillLevel5,data.SkillLevel6,data.SkillLevel7,data.SkillLevel8,data.SkillLevel9,data.SkillLevel10};
-				Card tmp = MainUIGeneral.GenerateDefaultCard((int) data.InfoID, false);
+				Card tmp = MainUIGeneral.GenerateDefaultCard(data.InfoID, false);
 				if (tmp!=null && tmp.Info.Type==CardType.General)
 				{
 					tmp.Level = data.Level;
@@ -179,7 +179,7 @@ public class BountyChallengeChoiceItem : MonoBehaviour
 			GameApp.Instance.SelfData.IsClickBtn = true;
 			Main.Instance.BtnClickCD();
 			
-			CourseManager.Instance.NextStep((CourseButton)src.GetComponent<CourseButton>());
+			CourseManager.Instance.NextStep(src.GetComponent<CourseButton>());
 			if (src==Btn && parent!=null)
 			{
 				parent.GetComponent<BountyChallengePage>().OnChoiceClicked((int) member.AccountID, sumPower);

@@ -2793,8 +2793,8 @@ public class BountyChallengePage : UIPageManager.UIPage , PvpMessagePage.Caller,
     {
         public int Compare(Pvp.Player x, Pvp.Player y)
         {
-            int x_val = (int)x.rank;
-            int y_val = (int)y.rank;
+            int x_val = x.rank;
+            int y_val = y.rank;
             return x_val - y_val;
         }
     }

@@ -116,7 +116,7 @@ public class BountyChallengeRecordItems : MonoBehaviour
                     GameObject obj = NGUITools.AddChild(gameObject, CardButtonPref);
                     CardBtn = obj;
                     CardBtn.transform.localPosition = new Vector3(-310f, 4f, -1f);
-                    CardButton script = obj.GetComponent<CardButton>() as CardButton;
+                    CardButton script = obj.GetComponent<CardButton>();
                     if (script != null) 
                     {
                         if (_record.player != null) 

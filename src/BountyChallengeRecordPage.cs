@@ -272,7 +272,7 @@ public class BountyChallengeRecordPage : UIPageManager.UIPage
 
     private void SetupArrow()
     {
-        var arrows = (GameObject)NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/Ani_Arrow") as GameObject);
+        var arrows = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/Ani_Arrow") as GameObject);
         arrows.name = "Ani_Arrow";
 
         leftArrow = arrows.transform.FindChild("LButton").gameObject;

@@ -36,18 +36,18 @@ public class BreakDecrease : MonoBehaviour
     private void OnPress(bool isPress)
     {
         if (pageType == 1) {
-            WeaponBackpackPage wbp = parent.GetComponent<WeaponBackpackPage>() as WeaponBackpackPage;
+            WeaponBackpackPage wbp = parent.GetComponent<WeaponBackpackPage>();
             wbp.BtnPressed = isPress;
             // The card button is searched upward from this object, since the decrease button sits
             // inside the card.
             wbp.onPressCardBtn = gameObject.transform.GetComponentInParent<CardButton>();
         } else if (pageType == 2) {
-            ItemBackpackPage wbp = parent.GetComponent<ItemBackpackPage>() as ItemBackpackPage;
+            ItemBackpackPage wbp = parent.GetComponent<ItemBackpackPage>();
             wbp.BtnPressed = isPress;
             wbp.isDecrease = isPress;
             wbp.onPressCardBtn = gameObject.transform.GetComponentInParent<CardButton>();
         } else if (pageType == 3) {
-            FragmentBackpackPage wbp = parent.GetComponent<FragmentBackpackPage>() as FragmentBackpackPage;
+            FragmentBackpackPage wbp = parent.GetComponent<FragmentBackpackPage>();
             wbp.BtnPressed = isPress;
             wbp.onPressCardBtn = gameObject.transform.GetComponentInParent<CardButton>();
         } else {

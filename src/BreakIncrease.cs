@@ -30,24 +30,24 @@ public class BreakIncrease : MonoBehaviour
     private void OnPress(bool isPress)
     {
         if (pageType == 1) {
-            WeaponBackpackPage wbp = parent.GetComponent<WeaponBackpackPage>() as WeaponBackpackPage;
+            WeaponBackpackPage wbp = parent.GetComponent<WeaponBackpackPage>();
             wbp.BtnPressed = isPress;
             // Unlike BreakDecrease, the card button is read from this object itself, so the
             // component must be on the same object.
-            wbp.onPressCardBtn = gameObject.GetComponent<CardButton>() as CardButton;
+            wbp.onPressCardBtn = gameObject.GetComponent<CardButton>();
 
         } else if (pageType == 2) {
-            ItemBackpackPage wbp = parent.GetComponent<ItemBackpackPage>() as ItemBackpackPage;
+            ItemBackpackPage wbp = parent.GetComponent<ItemBackpackPage>();
             wbp.BtnPressed = isPress;
             // The item and fragment pages receive isIncrease; the weapon page gets only
             // BtnPressed.
             wbp.isIncrease = isPress;
-            wbp.onPressCardBtn = gameObject.GetComponent<CardButton>() as CardButton;
+            wbp.onPressCardBtn = gameObject.GetComponent<CardButton>();
         } else if (pageType == 3) {
-            FragmentBackpackPage wbp = parent.GetComponent<FragmentBackpackPage>() as FragmentBackpackPage;
+            FragmentBackpackPage wbp = parent.GetComponent<FragmentBackpackPage>();
             wbp.BtnPressed = isPress;
             wbp.isIncrease = isPress;
-            wbp.onPressCardBtn = gameObject.GetComponent<CardButton>() as CardButton;
+            wbp.onPressCardBtn = gameObject.GetComponent<CardButton>();
         } else {
             Debug.Log("no pageType!!!");
         }

@@ -795,7 +795,7 @@ public class BuffController : MonoBehaviour {
     {
         if (damageInfo.m_pSender != null && liBuff[eBUFF.REFLECT].Count > 0)
         {
-            damageInfo.m_iValue = (int)((float)damageInfo.m_iValue * charAttr._fReflectBuff);
+            damageInfo.m_iValue = (int)(damageInfo.m_iValue * charAttr._fReflectBuff);
             GameObject sender = damageInfo.m_pSender;
             damageInfo.m_pSender = null;
             damageInfo.m_DamageLevel = charAttr.IsPC ? CDamageInfo.DamageLevel.NORMAL : CDamageInfo.DamageLevel.WEAK;
@@ -805,7 +805,7 @@ public class BuffController : MonoBehaviour {
         {
             // Heals by the damage value times the cure factor; after a reflect this is the already
             // scaled value.
-            SendMessage("OnApplyCure", (int)((float)damageInfo.m_iValue * charAttr._fCureBuff), SendMessageOptions.DontRequireReceiver);
+            SendMessage("OnApplyCure", (int)(damageInfo.m_iValue * charAttr._fCureBuff), SendMessageOptions.DontRequireReceiver);
         }
     }
 

@@ -24,7 +24,7 @@ public sealed class CDaemon : CDaemon<CDaemon>
 		add {
 			// A handler that is already subscribed is not added again, so it runs once per load.
 			if (Instance._onLevelWasLoaded == null ||
-				!((Delegate)Instance._onLevelWasLoaded).GetInvocationList().Contains(value)) {
+				!Instance._onLevelWasLoaded.GetInvocationList().Contains(value)) {
 				Instance._onLevelWasLoaded += value;
 			}
 		}

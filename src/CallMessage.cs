@@ -26,7 +26,7 @@ public class CallMessage : MonoBehaviour
         Main.Instance.topFrame.namecamera.enabled = false;
         GameObject item;
         item = NGUITools.AddChild(Contents, CardButton);
-        CardButton script = item.GetComponent<CardButton>() as CardButton;
+        CardButton script = item.GetComponent<CardButton>();
         CardButton.Property property = new CardButton.Property();
         property.card = card;
         property.enableState = CardEnable.Normal;

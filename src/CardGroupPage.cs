@@ -717,7 +717,7 @@ public class CardGroupPage : UIPageManager.UIPage
         {
             if (cardGroup[i] != null)
             {
-                current += (int)cardGroup[i].Info.Cost;
+                current += cardGroup[i].Info.Cost;
             }
         }
         // Chooses the over-limit colour format when the cost total is above the leadership cap.
@@ -1180,7 +1180,7 @@ public class CardGroupPage : UIPageManager.UIPage
         {
             if (group[i] != null && i != _groupMemberIndex)
             {
-                current += (int)group[i].Info.Cost;
+                current += group[i].Info.Cost;
             }
         }
         int leftLeading = max - current;

@@ -222,7 +222,7 @@ public class CardMenuManager : MonoBehaviour
             }
         }
 
-        CardType selectType = isGeneralCard ? (CardType)0 : (CardType)1;
+        CardType selectType = isGeneralCard ? 0 : (CardType)1;
 
         List<Card> album = CardList;
 

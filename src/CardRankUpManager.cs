@@ -484,12 +484,12 @@ public class CardRankUpManager : MonoBehaviour {
 	private void OnRankUpMsgRecive( WebMsg msg ) {
 		// Moving to the next step for the sent message depends only on the error code. Finishing
 		// the rank-up depends on m_Result.
-		if( (int)msg.ErrorCode == (int)ErrorCode.None ){
+		if(msg.ErrorCode == (int)ErrorCode.None ){
 			CourseManager.Instance.NextStepForSendMessage();
 		}
 		CardRankupMsg tMsg = msg as CardRankupMsg;
 
-		if( (int)tMsg.ErrorCode == (int)ErrorCode.None ){
+		if(tMsg.ErrorCode == (int)ErrorCode.None ){
 			// Once set, isRankUp is never reset in this class. OnAnimationFinish reads it to
 			// decide whether to show the quality message.
 			isRankUp = true;

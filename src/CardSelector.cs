@@ -1753,15 +1753,15 @@ public class CardSelector : UIPageControl
             // This is the index of the last page, not a page count. 16 cards at 8 per page gives 2
             // - 1 = 1 (pages 0..1), 17 cards gives 2, and 0 cards gives -1, which hides the right
             // arrow.
-            totalPages = (int)totalCards / itemsPerPageSurpass + (totalCards % itemsPerPageSurpass == 0 ? -1 : 0);
+            totalPages = totalCards / itemsPerPageSurpass + (totalCards % itemsPerPageSurpass == 0 ? -1 : 0);
         }
         else if (isGroup)
         {
-            totalPages = (int)totalCards / itemsPerPageSelect + (totalCards % itemsPerPageSelect == 0 ? -1 : 0);
+            totalPages = totalCards / itemsPerPageSelect + (totalCards % itemsPerPageSelect == 0 ? -1 : 0);
         }
         else
         {
-            totalPages = (int)totalCards / itemsPerPage + (totalCards % itemsPerPage == 0 ? -1 : 0);
+            totalPages = totalCards / itemsPerPage + (totalCards % itemsPerPage == 0 ? -1 : 0);
         }
 
         if (touchScrollPanel.Page == 0)
@@ -2412,7 +2412,7 @@ public class CardSelector : UIPageControl
             {
                 Vector3 pos = firstItemPos;
                 pos.x += xShift * (i % itemPreLine);
-                pos.y += yShift * (int)(i / itemPreLine) + 27;
+                pos.y += yShift * (i / itemPreLine) + 27;
 
                 items[i].transform.localPosition = pos;
             }
@@ -2423,7 +2423,7 @@ public class CardSelector : UIPageControl
             {
                 Vector3 pos = firstItemPos;
                 pos.x += xShift * (i % itemPreLine);
-                pos.y += yShift * (int)(i / itemPreLine);
+                pos.y += yShift * (i / itemPreLine);
 
                 items[i].transform.localPosition = pos;
             }
@@ -2435,7 +2435,7 @@ public class CardSelector : UIPageControl
                 Vector3 pos = firstSurpassItemPos;
                 // The surpass layout is filled column by column, 4 items per column. For example,
                 // item 5 is in column 1, row 1: x = -215 + 420 = 205, y = 123 - 100 = 23.
-                pos.x += xShiftSurpass * (int)(i / 4);
+                pos.x += xShiftSurpass * (i / 4);
                 pos.y += yShiftSurpass * (i % 4);
 
                 items[i].transform.localPosition = pos;
@@ -3701,8 +3701,8 @@ public class CardSelector : UIPageControl
 
         float precent1 = 0f;
         float precent2 = 0f;
-        precent1 = (float)fragmentCurrent1 / (float)fragmentMax1;
-        precent2 = (float)fragmentCurrent2 / (float)fragmentMax2;
+        precent1 = fragmentCurrent1 / (float)fragmentMax1;
+        precent2 = fragmentCurrent2 / (float)fragmentMax2;
         if (precent2 > precent1)
         {
             value2 = 1;

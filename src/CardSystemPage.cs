@@ -266,7 +266,7 @@ public class CardSystemPage : UIPageManager.UIPage
         
         // This mirrors the layout: the left column (0-2) leaves to x = -680 and the right column
         // (3-5) to x = +680, the same points it entered from.
-        if ((int)(i / 3) == 0)
+        if (i / 3 == 0)
 		{
 			TweenPosition.Begin(this.Btn[i], 0.1f, new Vector3(-680f, this.Btn[i].transform.localPosition.y, 0f));
         }
@@ -365,7 +365,7 @@ public class CardSystemPage : UIPageManager.UIPage
             {
                 // Indices 0-2 form the left column and 3-5 the right column. Each row is 120 apart
                 // starting at y = 50, so rows land at 50, -70 and -190.
-                if ((int)(i / 3) == 0)
+                if (i / 3 == 0)
                 {
                     position.x = -680f;
                     position.y = 50f + -120 * i;
@@ -378,7 +378,7 @@ public class CardSystemPage : UIPageManager.UIPage
             }
             else if (aniItems[i].transform.parent.name == "NextPage")
             {
-                if ((int)(i / 3) == 0)
+                if (i / 3 == 0)
                 {
                     position.x = -200f;
                     position.y = 50f + -120 * i;
@@ -395,7 +395,7 @@ public class CardSystemPage : UIPageManager.UIPage
             {
                 TweenPosition tween = aniItems[i].AddComponent<TweenPosition>();
 
-                if ((int)(i / 3) == 0)
+                if (i / 3 == 0)
                 {
             tween.duration = 0.2f;
             // Staggers the buttons by 0.1 s per row, so row 2 of a column starts 0.2 s after row

@@ -17,7 +17,7 @@ public class ChangeScale : MonoBehaviour {
 		{
 			// Converts screen pixels to NGUI virtual units so the result follows the UIRoot's
 			// design height.
-			float scale = (float)tableInfo.activeHeight / (float)Screen.height;
+			float scale = tableInfo.activeHeight / (float)Screen.height;
 			height = Mathf.CeilToInt(Screen.height * scale);
 			width = Mathf.CeilToInt (Screen.width * scale);
 		
@@ -27,7 +27,7 @@ public class ChangeScale : MonoBehaviour {
 
 		// With no UIRoot height stays 0, so the object is scaled to zero; 640 is the design height
 		// (height 1280 gives 2x).
-		Resolution_Y = (float)height / 640.0f;
+		Resolution_Y = height / 640.0f;
 
 		gameObject.transform.localScale = Vector3.one * Resolution_Y;
 	}

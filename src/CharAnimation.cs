@@ -2768,7 +2768,7 @@ public class CharAnimation : AnimationHandler, ICharAnimation
     /// </summary>
     void OnApplyDamage(CDamageInfo damageInfo)
     {
-        int iDamage = (int)damageInfo.m_iValue;
+        int iDamage = damageInfo.m_iValue;
 
         lastDamage = iDamage;
         if (charAttr != null && !charAttr.IsPC && charAttr.IsTarget)

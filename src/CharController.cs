@@ -1252,7 +1252,7 @@ public class CharController : MonoBehaviour, ICharController
         if( _pChar_attr._fHitDamage > 0.0f )
         {
             CDamageInfo damage_info = new CDamageInfo();
-            damage_info.m_iValue = (int)( (float)_pChar_attr.MaxHP * _pChar_attr._fHitDamage );
+            damage_info.m_iValue = (int)(_pChar_attr.MaxHP * _pChar_attr._fHitDamage );
             SendMessage( "OnApplyDamage", damage_info, SendMessageOptions.DontRequireReceiver );
         }
     }

@@ -126,7 +126,7 @@ public class ChatPage : UIPageManager.UIPage
 		// no-op so that no chat arrives after close.
 		Game.GameApp.Instance.MsgHandler.Listener.OnGetChat = (WebMsg msg)=>{
 			GetChatMsg GetChatresult = msg as GetChatMsg;
-            if ((int)GetChatresult.ErrorCode == 0)
+            if (GetChatresult.ErrorCode == 0)
 			{
 				// m_AllChatInfo is keyed by the Type value, so Type's order must match the
 				// server's channel numbers.
@@ -389,7 +389,7 @@ public class ChatPage : UIPageManager.UIPage
 				GameApp.Instance.MsgHandler.SendChatInfo(txInput.value, (ChatInfo.ChannelType) pageType, (WebMsg msg) =>
 				{
 					SendChatMsg result = msg as SendChatMsg;
-					if ((int)result.ErrorCode == 0 && result.m_result)
+					if (result.ErrorCode == 0 && result.m_result)
 					{	
 						int iPageType = (int)pageType;
 						List<ChatInfo> lResultChatInfo = result.m_AllChatInfo.ContainsKey(iPageType)? result.m_AllChatInfo[iPageType] : null;
@@ -448,7 +448,7 @@ public class ChatPage : UIPageManager.UIPage
 		this.clearChatList();
 		// Messages are sorted by serialID, so the order does not depend on the order in the
 		// ChatBox.
-		List<ChatInfo> lChatInfo = (playerData.ChatBox != null && playerData.ChatBox.ContainsKey((long)(int)type))? playerData.ChatBox[(long)(int)type].OrderBy(x => x.serialID).ToList() : null;
+		List<ChatInfo> lChatInfo = (playerData.ChatBox != null && playerData.ChatBox.ContainsKey((int)type))? playerData.ChatBox[(int)type].OrderBy(x => x.serialID).ToList() : null;
 		
 		if(lChatInfo != null)
 		{

@@ -62,7 +62,7 @@ public class CommandLine {
 	private static event CommandHandler _commandHandler;
 	public static event Application.LogCallback logHandler {
 		add {
-			if (_logHandler == null || !((Delegate)_logHandler).GetInvocationList().Contains(value))
+			if (_logHandler == null || !_logHandler.GetInvocationList().Contains(value))
 				_logHandler += value;
 			Initialize();
 		}

@@ -1560,7 +1560,7 @@ public class CommonData
 			int DesIndex = int.Parse(num[i]);
 			int increase = int.Parse(num[i + 1]);
 			float incrRate = float.Parse(num[i + 2]);
-			float FunCount = Mathf.Abs(lvInfo.m_Function[(int)(DesIndex / 10f) - 1].parameter[(int)((DesIndex) % 10) - 1] + increase);
+			float FunCount = Mathf.Abs(lvInfo.m_Function[(int)(DesIndex / 10f) - 1].parameter[(DesIndex) % 10 - 1] + increase);
 			FunCount = FunCount * incrRate;
 			FunCount = (float)System.Math.Round(FunCount, 2);
 			// Placeholder i/3 replaces "<$tN>". N is printed from a float but is always a whole
@@ -1733,7 +1733,7 @@ public class CommonData
 		
 		foreach(JSONObject setting in gachaSetting.list)
 		{
-			string name = ((JSONObject)(setting.GetField("Type"))).str;
+			string name = setting.GetField("Type").str;
 			
 			int idx = -1;
 			for (int i = 0; i < gachaTypeName.Length; ++i)

@@ -550,7 +550,7 @@ public class CrossPvpPage : UIPageManager.UIPage {
 			GameApp.Instance.MsgHandler.Listener.OnCrossPvpChallenge = new MsgListener.Callback(OnChallenge);
 			// The current team power is sent only when it differs from the server's; otherwise -1
 			// is sent.
-			GameApp.Instance.MsgHandler.cross_pvp_challenge((int)((contentScript.totalPower != powerFromServer) ? contentScript.totalPower : -1));
+			GameApp.Instance.MsgHandler.cross_pvp_challenge((contentScript.totalPower != powerFromServer) ? contentScript.totalPower : -1);
 		}
 		else if (dailyCount >= dailyMaxCount && dailyCount < (dailyMaxCount + 3))
 		{
@@ -651,7 +651,7 @@ public class CrossPvpPage : UIPageManager.UIPage {
 			// at once with the bought attempt.
 			PlayerData.Instance.GoldCoin -= (long)GameSettings.Instance.Get("ResetPvpCooldownCost").n;
 			GameApp.Instance.MsgHandler.Listener.OnCrossPvpChallenge = new MsgListener.Callback(OnChallenge);
-			GameApp.Instance.MsgHandler.cross_pvp_challenge((int)((contentScript.totalPower != powerFromServer) ? contentScript.totalPower : -1));
+			GameApp.Instance.MsgHandler.cross_pvp_challenge((contentScript.totalPower != powerFromServer) ? contentScript.totalPower : -1);
 		}
 		else
 		{

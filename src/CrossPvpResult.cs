@@ -56,10 +56,10 @@ public class CrossPvpResult : MonoBehaviour
             {
                 // HP over MaxHP, so a MaxHP of zero gives a non-finite value. The percent is
                 // truncated: 0.999 shows as 99%.
-                float enemyHp = (float)opp[i].HP / (float)opp[i].MaxHP;
+                float enemyHp = opp[i].HP / (float)opp[i].MaxHP;
                 enemyHPSlider[i].value = enemyHp;
                 enemyHPStatus[i].text = string.Format("{0}%", (int)(enemyHp * 100f));
-                float playerHp = (float)player[i].HP / (float)player[i].MaxHP;
+                float playerHp = player[i].HP / (float)player[i].MaxHP;
                 playerHPSlider[i].value = playerHp;
                 playerHPStatus[i].text = string.Format("{0}%", (int)(playerHp * 100f));
                 // The card is taken from battle data by slot index i, while the HP comes from the

@@ -21,7 +21,7 @@ public class CrossPvpRewardItem : MonoBehaviour
         int[] coinReward = new int[] { info.OneByOneCoin, info.ExpeditionCoin, info.MoneyMoneyCoin, info.Coin, info.Gold, info.RealTimeCoin };
 
         // The tier text id counts down as PvpClass rises.
-        InfoLabel.text = CommonData.Instance.TranslatedString(8531111 - (int)info.PvpClass);
+        InfoLabel.text = CommonData.Instance.TranslatedString(8531111 - info.PvpClass);
         // Only three coin slots are cleared, and each positive currency fills the next free slot,
         // so more than three positive currencies overruns the slot arrays if they hold only three.
         for (int j = 0; j < 3; ++j)

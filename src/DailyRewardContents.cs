@@ -132,7 +132,7 @@ public class DailyRewardContents : MonoBehaviour
             // 6) lands in column 1, row 1: x = -120, y = (1 - 2.5) * -140 - 20 = 190.
             diviation.x = ((float)(i % row) - 2) * widthOffset;
             // Integer division picks the row.
-            diviation.y = ((float)(i / row) - 2.5f) * heightOffset + ofssetY;
+            diviation.y = (i / row - 2.5f) * heightOffset + ofssetY;
             rewardBox[i].transform.localPosition = diviation;
             rewardBox[i].transform.localScale = scale;
             Mail.Attachment info = OnlineGiftData[i].GiftInfo;
@@ -318,7 +318,7 @@ public class DailyRewardContents : MonoBehaviour
                 BonusTreasure_sfx[i].SetActive(true);
             }
 
-            if (i < (int)treasureIndex)
+            if (i < treasureIndex)
             {
                 BonusTreasureAlready[i].SetActive(true);
                 BonusTreasure_sfx[i].SetActive(false);
@@ -414,15 +414,15 @@ public class DailyRewardContents : MonoBehaviour
 
             /*寶箱支援部分*/
             TreasureGroup = 100000 + Game.PlayerData.Instance.OnlineGift_Cycle * 100;
-            BonusButtonLabel[0].text = string.Format(MainUIGeneral.FormatString((int)5062023), 
+            BonusButtonLabel[0].text = string.Format(MainUIGeneral.FormatString(5062023), 
                 CommonData.Instance.OnlineGiftTreasure.Data[TreasureGroup + 1].Day);
-            BonusButtonLabel[1].text = string.Format(MainUIGeneral.FormatString((int)5062023),
+            BonusButtonLabel[1].text = string.Format(MainUIGeneral.FormatString(5062023),
                 CommonData.Instance.OnlineGiftTreasure.Data[TreasureGroup + 2].Day);
-            BonusButtonLabel[2].text = string.Format(MainUIGeneral.FormatString((int)5062023), 
+            BonusButtonLabel[2].text = string.Format(MainUIGeneral.FormatString(5062023), 
                 CommonData.Instance.OnlineGiftTreasure.Data[TreasureGroup + 3].Day);
-            BonusButtonLabel[3].text = string.Format(MainUIGeneral.FormatString((int)5062023),
+            BonusButtonLabel[3].text = string.Format(MainUIGeneral.FormatString(5062023),
                 CommonData.Instance.OnlineGiftTreasure.Data[TreasureGroup + 4].Day);
-            BonusButtonLabel[4].text = string.Format(MainUIGeneral.FormatString((int)5062023),
+            BonusButtonLabel[4].text = string.Format(MainUIGeneral.FormatString(5062023),
                 CommonData.Instance.OnlineGiftTreasure.Data[TreasureGroup + 5].Day);
 
             // EventDelegate.Add skips a handler that is already in the list, so calling this again
@@ -443,7 +443,7 @@ public class DailyRewardContents : MonoBehaviour
                     BonusTreasure_sfx[i].SetActive(true);
                 }
 
-                if (i < (int)treasureIndex)
+                if (i < treasureIndex)
                 {
                     BonusTreasureAlready[i].SetActive(true);
                     BonusTreasure_sfx[i].SetActive(false);
@@ -485,7 +485,7 @@ public class DailyRewardContents : MonoBehaviour
             CharacterModel.AddComponent<DailyReward_Model>().card = mainGift.ButtonCard;
 
             //延遲角色製作碰撞體
-            CDaemon.CallAfterFrames((ushort)120, () =>
+            CDaemon.CallAfterFrames(120, () =>
             {
                 if (CharacterModel != null)
                 {

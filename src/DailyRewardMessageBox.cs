@@ -93,20 +93,20 @@ public class DailyRewardMessageBox : MonoBehaviour
 			break;
 		case (int)Game.AttachmentKind.Card:
 			{
-				GameObject pReward1 = NGUITools.AddChild(base.gameObject, reward1) as GameObject;
+				GameObject pReward1 = NGUITools.AddChild(base.gameObject, reward1);
 				pReward1.name = "reward";
 				
 				// x and y come from the anchor, and z is fixed at -610 for every reward slot in
 				// both modes.
 				pReward1.transform.localPosition = new Vector3(CardBtnPos.transform.localPosition.x, CardBtnPos.transform.localPosition.y, -610);
 				pReward1.transform.localScale = new Vector3(0.8f, 0.8f);
-				CardButton cardButton = pReward1.GetComponent<CardButton>() as CardButton;
-				
-				((Transform)pReward1.transform.FindChild("LV_back")).gameObject.SetActive(false);
-				((Transform)pReward1.transform.FindChild("LV_Info")).gameObject.SetActive(false);
+				CardButton cardButton = pReward1.GetComponent<CardButton>();
+
+                    pReward1.transform.FindChild("LV_back").gameObject.SetActive(false);
+                    pReward1.transform.FindChild("LV_Info").gameObject.SetActive(false);
 				
 				CardButton.Property property = new CardButton.Property();
-				property.card = MainUIGeneral.GenerateDefaultCard((int)info.m_ID, false);
+				property.card = MainUIGeneral.GenerateDefaultCard(info.m_ID, false);
 				property.sortType = SortType.Rank;
 				property.isBottomShow = false;
 				cardButton.ShowCardButton(property, false);
@@ -117,37 +117,37 @@ public class DailyRewardMessageBox : MonoBehaviour
 				infoLabel.text = (CommonData.Instance.TranslatedString(5062031));
 				// For example, a card named Slime with m_Amount 3 reads "Slime X 3". The VIP label
 				// shows the same amount, because both copies come from one attachment.
-				infoLabel_item.text = MainUIGeneral.GenerateDefaultCard((int)info.m_ID, false).Info.Name + " X " + info.m_Amount;
+				infoLabel_item.text = MainUIGeneral.GenerateDefaultCard(info.m_ID, false).Info.Name + " X " + info.m_Amount;
 				
-				GameObject pReward2 = NGUITools.AddChild(base.gameObject, reward1) as GameObject;
+				GameObject pReward2 = NGUITools.AddChild(base.gameObject, reward1);
 				pReward2.name = "reward";
 				Transform pRewardTransform = pReward2.transform;
 				pRewardTransform.localPosition = new Vector3(CardBtnPos_Vip.transform.localPosition.x, CardBtnPos_Vip.transform.localPosition.y, -610);
 				
 				pReward2.transform.localScale = new Vector3(0.8f, 0.8f);
-				CardButton cardButton_vip = pReward2.GetComponent<CardButton>() as CardButton;
-				
-				((Transform)pReward2.transform.FindChild("LV_back")).gameObject.SetActive(false);
-				((Transform)pReward2.transform.FindChild("LV_Info")).gameObject.SetActive(false);
+				CardButton cardButton_vip = pReward2.GetComponent<CardButton>();
+
+                    pReward2.transform.FindChild("LV_back").gameObject.SetActive(false);
+                    pReward2.transform.FindChild("LV_Info").gameObject.SetActive(false);
 				
 				CardButton.Property property_vip = new CardButton.Property();
-				property_vip.card = MainUIGeneral.GenerateDefaultCard((int)info.m_ID, false);
+				property_vip.card = MainUIGeneral.GenerateDefaultCard(info.m_ID, false);
 				property_vip.sortType = SortType.Rank;
 				property_vip.isBottomShow = false;
 				cardButton_vip.ShowCardButton(property_vip, false);
 				cardButton_vip.dontAddCardButtonEvent = true;
 				
 				infoLabel_vip.text = (CommonData.Instance.TranslatedString(5062032));
-				infoLabel_vip_item.text = MainUIGeneral.GenerateDefaultCard((int)info.m_ID, false).Info.Name + " X " + info.m_Amount;
+				infoLabel_vip_item.text = MainUIGeneral.GenerateDefaultCard(info.m_ID, false).Info.Name + " X " + info.m_Amount;
 			}
 			break;
 		default:
-			GameObject pReward3 = NGUITools.AddChild(base.gameObject, reward3) as GameObject;
+			GameObject pReward3 = NGUITools.AddChild(base.gameObject, reward3);
 			pReward3.name = "reward";
 			pReward3.transform.localPosition = new Vector3(CardBtnPos.transform.localPosition.x, CardBtnPos.transform.localPosition.y, -610);
 			pReward3.transform.localScale = new Vector3(0.8f, 0.8f);
 			
-			GameObject pReward4 = NGUITools.AddChild(base.gameObject, reward3) as GameObject;
+			GameObject pReward4 = NGUITools.AddChild(base.gameObject, reward3);
 			pReward4.name = "reward_vip";
 			pReward4.transform.localPosition = new Vector3(CardBtnPos_Vip.transform.localPosition.x, CardBtnPos_Vip.transform.localPosition.y, -610);
 			pReward4.transform.localScale = new Vector3(0.8f, 0.8f);
@@ -240,20 +240,20 @@ public class DailyRewardMessageBox : MonoBehaviour
 			break;
 		case (int)Game.AttachmentKind.Card:
 			{
-				GameObject pReward1 = NGUITools.AddChild(base.gameObject, reward1) as GameObject;
+				GameObject pReward1 = NGUITools.AddChild(base.gameObject, reward1);
 				pReward1.name = "reward";
 			   	
 			   	Transform pRewardTransform = pReward1.transform;
 			   	pRewardTransform.localPosition = new Vector3(CardBtnPos.transform.localPosition.x,CardBtnPos.transform.localPosition.y,-610);
 			   	
 			   pReward1.transform.localScale = new Vector3(0.8f, 0.8f);
-				CardButton cardButton = pReward1.GetComponent<CardButton>() as CardButton;
-				
-				((Transform)pReward1.transform.FindChild("LV_back")).gameObject.SetActive(false);
-				((Transform)pReward1.transform.FindChild("LV_Info")).gameObject.SetActive(false);
+				CardButton cardButton = pReward1.GetComponent<CardButton>();
+
+                    pReward1.transform.FindChild("LV_back").gameObject.SetActive(false);
+                    pReward1.transform.FindChild("LV_Info").gameObject.SetActive(false);
 				
 				CardButton.Property property = new CardButton.Property();
-				property.card = MainUIGeneral.GenerateDefaultCard((int)info.m_ID, false);
+				property.card = MainUIGeneral.GenerateDefaultCard(info.m_ID, false);
 				property.sortType = SortType.Rank;
 				property.isBottomShow = false;
 				cardButton.ShowCardButton(property, false);
@@ -266,11 +266,11 @@ public class DailyRewardMessageBox : MonoBehaviour
 				} else {
 					infoLabel.text = (CommonData.Instance.TranslatedString(5062031));
 				}
-				infoLabel_item.text = MainUIGeneral.GenerateDefaultCard((int)info.m_ID, false).Info.Name + " X " + info.m_Amount;
+				infoLabel_item.text = MainUIGeneral.GenerateDefaultCard(info.m_ID, false).Info.Name + " X " + info.m_Amount;
 			}
 			break;
 		default:
-			GameObject pReward3 = NGUITools.AddChild(base.gameObject, reward3) as GameObject;
+			GameObject pReward3 = NGUITools.AddChild(base.gameObject, reward3);
 			pReward3.name = "reward";
 			pReward3.transform.localPosition = new Vector3(CardBtnPos.transform.localPosition.x, CardBtnPos.transform.localPosition.y, -610);
 			pReward3.transform.localScale = new Vector3(0.8f, 0.8f);

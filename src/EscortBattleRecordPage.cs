@@ -113,7 +113,7 @@ public class EscortBattleRecordPage : UIPageManager.UIPage
 			component.NameLabel.text = get_escort_challenge_record._recordJTable.Get<string>(i, "Name");
 			// Damage over MaxHP as a percentage with two decimals, e.g. 250 of 1000 gives
 			// "25.00%"; a MaxHP of 0 gives a non-finite float instead of an exception.
-			component.DamageRateValueLabel.text = ((float)get_escort_challenge_record._recordJTable.Get<int>(i, "Damage") / (float)get_escort_challenge_record._recordJTable.Get<int>(i, "MaxHP") * 100f).ToString("0.00") + "%";
+			component.DamageRateValueLabel.text = (get_escort_challenge_record._recordJTable.Get<int>(i, "Damage") / (float)get_escort_challenge_record._recordJTable.Get<int>(i, "MaxHP") * 100f).ToString("0.00") + "%";
 			DateTime dateTime = get_escort_challenge_record._recordJTable.Get<DateTime>(i, "BattleTime");
 			// Only the largest whole unit is shown: days if any, else hours, else minutes, with
 			// under one minute shown as "0" plus a unit text.

@@ -111,7 +111,7 @@ public class EscortBuffBox : MonoBehaviour
 		int useCount = GameApp.Instance.SelfData.dailyPurchaseCount[PurchaseType.CARGOD];
 		// The price of the next purchase is at index useCount + 1 of the CARGOD row. When nothing
 		// has been bought today, useCount is 0 and index 1 is shown.
-		pCostLabel.text = CommonData.Instance.MoreNumTable.Data[(int)PurchaseType.CARGOD][useCount + 1].ToString();
+		pCostLabel.text = CommonData.Instance.MoreNumTable.Data[PurchaseType.CARGOD][useCount + 1].ToString();
 	}
 	
 	/// <summary>
@@ -153,7 +153,7 @@ public class EscortBuffBox : MonoBehaviour
 		{
 			//弹跳框内容
 			string conStr = string.Format(MainUIGeneral.FormatString(5067220), 
-				CommonData.Instance.MoreNumTable.Data[(int)PurchaseType.CARGOD][UseBuffCount + 1].ToString(), UseBuffCount.ToString(), VipLimit.ToString());
+				CommonData.Instance.MoreNumTable.Data[PurchaseType.CARGOD][UseBuffCount + 1].ToString(), UseBuffCount.ToString(), VipLimit.ToString());
 			
 			//如果已達娃關人數上限 加字
 			if (jCount >= GameSettings.Instance.CarGodLimit)
@@ -167,7 +167,7 @@ public class EscortBuffBox : MonoBehaviour
 				{
 					// UseBuffCount was captured when the button was clicked, so the price checked
 					// here is the one shown in the confirm text.
-					if(GameApp.Instance.SelfData.GoldCoin < CommonData.Instance.MoreNumTable.Data[(int)PurchaseType.CARGOD][UseBuffCount + 1])
+					if(GameApp.Instance.SelfData.GoldCoin < CommonData.Instance.MoreNumTable.Data[PurchaseType.CARGOD][UseBuffCount + 1])
 					{
 						ShowBuyGoldMsgBox();
 					}
@@ -210,7 +210,7 @@ public class EscortBuffBox : MonoBehaviour
 			int UseBuffCount = GameApp.Instance.SelfData.dailyPurchaseCount[PurchaseType.CARGOD];
 			// The price is read before the count is incremented, so it is the same index that was
 			// shown to the player.
-			GameApp.Instance.SelfData.GoldCoin -= CommonData.Instance.MoreNumTable.Data[(int)PurchaseType.CARGOD][UseBuffCount + 1];
+			GameApp.Instance.SelfData.GoldCoin -= CommonData.Instance.MoreNumTable.Data[PurchaseType.CARGOD][UseBuffCount + 1];
 			//剩余强化次数减1
 			GameApp.Instance.SelfData.dailyPurchaseCount[PurchaseType.CARGOD] ++;
 			Main.Instance.topFrame.Refresh();

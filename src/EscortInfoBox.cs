@@ -61,7 +61,7 @@ public class EscortInfoBox : MonoBehaviour
 		// zero. Otherwise the car is treated as full HP with the given carLevel.
 		if (jtable != null && jtable.Count != 0 && jtable.Get<int>(idx, "MaxHP") != 0)
 		{	
-			hp = (float)jtable.Get<int>(idx, "CarHP") / (float)jtable.Get<int>(idx, "MaxHP");
+			hp = jtable.Get<int>(idx, "CarHP") / (float)jtable.Get<int>(idx, "MaxHP");
 			car = jtable.Get<int>(idx, "CarType");
 		}
 		else
@@ -119,7 +119,7 @@ public class EscortInfoBox : MonoBehaviour
 		// 0.5 gives an offset of -130 on a 260-wide bar, and full HP gives 0.
 		HpBarPanel.clipOffset = new Vector2(-260f + 260f * (hp), 0f);
 		
-		float[] rewardCount = GameSettings.Instance.Get("CarHPMoneyReward").list.ToArray().Select(i => (float)i.n).ToArray();
+		float[] rewardCount = GameSettings.Instance.Get("CarHPMoneyReward").list.ToArray().Select(i => i.n).ToArray();
 		
 		MoneyLabel.text = CommonData.Instance.TranslatedString(5067055);
 		// Reward money is CarMoney(car) * (r0 * hp + r1), truncated to an integer. For example,

@@ -70,9 +70,9 @@ public class EscortItem : MonoBehaviour
             carHp = infoJTable.Get<int>(idx, "CarHP");
             // A zero max HP counts as full health, so the reward and bar show 100% instead of
             // dividing by zero.
-            float carHPRate = carMaxHp != 0 ? (float)carHp / (float)carMaxHp : 1;
+            float carHPRate = carMaxHp != 0 ? carHp / (float)carMaxHp : 1;
             int carType = infoJTable.Get<int>(idx, "CarType");
-            float[] carMoneyPara = GameSettings.Instance.Get("CarHPMoneyReward").list.Select(i => (float)i.n).ToArray();
+            float[] carMoneyPara = GameSettings.Instance.Get("CarHPMoneyReward").list.Select(i => i.n).ToArray();
 
             CardButton cardBtn = NGUITools.AddChild(HeadIconPos, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
 

@@ -251,7 +251,7 @@ public class EscortPage : UIPageManager.UIPage
     void OnGetReward(WebMsg msg)
     {
         Game.get_escort_car_reward getRsp = msg as Game.get_escort_car_reward;
-        if ((int)getRsp.ErrorCode == 0)
+        if (getRsp.ErrorCode == 0)
         {
             if (getRsp._result)
             {

@@ -154,9 +154,9 @@ public class EscortPanelContents : MonoBehaviour
 		int MaxHP = jSelfTable.Get<int>(_idx, "MaxHP");
 		int CarHP = jSelfTable.Get<int>(_idx, "CarHP");
 		// MaxHP of zero is treated as full health so the division cannot fail.
-		float hpRate = (MaxHP != 0) ? ((float)CarHP / (float)MaxHP) : 1f;
+		float hpRate = (MaxHP != 0) ? (CarHP / (float)MaxHP) : 1f;
 		int carType = jSelfTable.Get<int>(_idx, "CarType");
-        float[] CarHPMoneyReward = GameSettings.Instance.Get("CarHPMoneyReward").list.ToArray().Select((JSONObject i) => (float)i.n).ToArray();
+        float[] CarHPMoneyReward = GameSettings.Instance.Get("CarHPMoneyReward").list.ToArray().Select((JSONObject i) => i.n).ToArray();
         SelfCarStateLabel.text = CommonData.Instance.TranslatedString(5067057);
         SelfCarPowerLabel.text = CommonData.Instance.TranslatedString(5067052);
         SelfCarPowerValueLabel.text = FightingFormula.CardGroupPower(GameApp.Instance.SelfData.CardGroupDataList[Pvp.EscortGroupId]).ToString(); 
@@ -511,8 +511,8 @@ public class EscortPanelContents : MonoBehaviour
 		// 0.375 overall within fractions 0.25 to 0.5 gives 0.5 of that segment.
 		float partPercentage = ((NeedTime != 0f) ? ((NowPathIdx <= 0) ? (NowTime / NeedTime / PathPercentageList[NowPathIdx]) : ((NowTime / NeedTime - PathPercentageList[NowPathIdx - 1]) / (PathPercentageList[NowPathIdx] - PathPercentageList[NowPathIdx - 1]))) : 1f);
 		Vector2 SelfLocalPos = CarPath[NowPathIdx].transform.localPosition;
-		SelfLocalPos.x = (float)SelfLocalPos.x + partPercentage * (CarPath[NowPathIdx + 1].transform.localPosition.x - CarPath[NowPathIdx].transform.localPosition.x);
-		SelfLocalPos.y = (float)SelfLocalPos.y + partPercentage * (CarPath[NowPathIdx + 1].transform.localPosition.y - CarPath[NowPathIdx].transform.localPosition.y);
+		SelfLocalPos.x = SelfLocalPos.x + partPercentage * (CarPath[NowPathIdx + 1].transform.localPosition.x - CarPath[NowPathIdx].transform.localPosition.x);
+		SelfLocalPos.y = SelfLocalPos.y + partPercentage * (CarPath[NowPathIdx + 1].transform.localPosition.y - CarPath[NowPathIdx].transform.localPosition.y);
 		SelfCarPos.transform.localPosition = SelfLocalPos;
 		float waitStart = Time.time;
 		yield return new WaitForSeconds(0.01f);

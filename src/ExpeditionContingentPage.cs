@@ -363,10 +363,10 @@ public class ExpeditionContingentPage : UIPageManager.UIPage
     public Vector2 GetGameeScreenSize()
     {
         UIRoot uiroot = GameObject.Find("UI Root (2D)").GetComponent<UIRoot>();
-        float ratio = (float)uiroot.activeHeight / (float)Screen.height;
+        float ratio = uiroot.activeHeight / (float)Screen.height;
         Vector2 vec;
-        vec.x = Mathf.Ceil((float)Screen.width * ratio);
-        vec.y = Mathf.Ceil((float)Screen.height * ratio);
+        vec.x = Mathf.Ceil(Screen.width * ratio);
+        vec.y = Mathf.Ceil(Screen.height * ratio);
         return vec;
     }
 
@@ -1330,8 +1330,8 @@ public class ExpeditionContingentPage : UIPageManager.UIPage
         int HaveChip2 = GameApp.Instance.SelfData.fragment[card2.InfoID];
         float Rate1 = 0;
         float Rate2 = 0;
-        Rate1 = (float)HaveChip1 / (float)NeedSummonChip1;
-        Rate2 = (float)HaveChip2 / (float)NeedSummonChip2;
+        Rate1 = HaveChip1 / (float)NeedSummonChip1;
+        Rate2 = HaveChip2 / (float)NeedSummonChip2;
         if (Rate2 > Rate1)
         {
             isBig = 1;

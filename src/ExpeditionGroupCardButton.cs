@@ -56,7 +56,7 @@ public class ExpeditionGroupCardButton : MonoBehaviour {
 		totleScrap.text = string.Format("{0}/{1}", HaveFragment, NeedFragment);
 		// Fill ratio, for example 12 owned of 30 needed gives 0.4. A need of zero divides floats
 		// and gives infinity or NaN, not an exception.
-		ScrapEXP.sliderValue = (float)HaveFragment / (float) NeedFragment;
+		ScrapEXP.sliderValue = HaveFragment / (float) NeedFragment;
 		
 		// At or above the wake-up star limit the count shows "MAX", and the bar is scaled against
 		// 999 rather than a need.
@@ -71,7 +71,7 @@ public class ExpeditionGroupCardButton : MonoBehaviour {
 		{
 			// Health ratio is stored remaining HP over the card's full HP from its own power. For
 			// example 450 of 1000 gives 0.45, shown as "45%".
-			float hp =  (float)PvpRankBattle.ExpeditionStates()[card.ID].State / (float)FightingFormula.GetCardPower(card, new List<Card>(){card}, GameApp.Instance.SelfData.MilitarySaintLevel, true).Hp;;
+			float hp = PvpRankBattle.ExpeditionStates()[card.ID].State / (float)FightingFormula.GetCardPower(card, new List<Card>(){card}, GameApp.Instance.SelfData.MilitarySaintLevel, true).Hp;;
 			
 			HPBar.value = hp;
 			HPPrecentage.text = ((int)(hp*100)).ToString() + "%" ;

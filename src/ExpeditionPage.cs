@@ -348,7 +348,7 @@ public class ExpeditionPage : UIPageManager.UIPage
 		this.basicUI = gameObject;
 		this.PvpExpeditionManager = gameObject.GetComponent<PvpExpedition>();
 		this.PvpExpeditionManager.TowerPanel.GetComponent<TweenPosition>().onFinished.Add(new EventDelegate(new EventDelegate.Callback(this.OnTweenEnd)));
-		this.PvpExpeditionManager.ScrallPanel.GetComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, (float)Main.Instance.GetGameeScreenSize().x, (float)Main.Instance.GetGameeScreenSize().y);
+		this.PvpExpeditionManager.ScrallPanel.GetComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, Main.Instance.GetGameeScreenSize().x, Main.Instance.GetGameeScreenSize().y);
 		this.PvpExpeditionManager.NowLevelTitleLabel.text = CommonData.Instance.TranslatedString(5070002);
 		this.PvpExpeditionManager.OpponentTitleLabel.text = CommonData.Instance.TranslatedString(5070004);
 		this.PvpExpeditionManager.RefreshTitleLabel.text = CommonData.Instance.TranslatedString(5070005);
@@ -1085,7 +1085,7 @@ public class ExpeditionPage : UIPageManager.UIPage
 						// Remaining HP divided by full HP, where full HP is the base HP plus
 						// upgrade HP, multiplied by HeroHpUp. For example, 600 / ((500 + 100) * 2)
 						// = 0.5, which shows as 50%. The ratio is capped at 1.
-						float num2 = (float)player.cardHP[j] / (float)((player.cards[j].HealthPoint + this.GetUpgradeHP(player.cards[j])) * GameSettings.Instance.HeroHpUp);
+						float num2 = player.cardHP[j] / (float)((player.cards[j].HealthPoint + this.GetUpgradeHP(player.cards[j])) * GameSettings.Instance.HeroHpUp);
 						if (num2 > 1f)
 						{
 							num2 = 1f;
@@ -1122,7 +1122,7 @@ public class ExpeditionPage : UIPageManager.UIPage
 	{
 		// Rebuilds the opponent list from the server cache on every update. Index i holds the
 		// opponent on floor i + 1.
-		this.opponents = ((IEnumerable)PvpRankBattle.ExpeditionOpponent()).Cast<Pvp.Player>().ToList<Pvp.Player>();
+		this.opponents = PvpRankBattle.ExpeditionOpponent().Cast<Pvp.Player>().ToList<Pvp.Player>();
 		Expedition.SetOpponents(this.opponents);
 		// LeaveType 2 is handled as returning straight into the setup page. The engaged level is
 		// worked out without building the tower UI, and the page moves on after 0.5 s.

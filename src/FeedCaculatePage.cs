@@ -115,9 +115,9 @@ public class FeedCaculatePage : MonoBehaviour
     // expTotal and skExpTotal are fixed here, before any counting starts; later steps only use
     // these totals. The cast truncates, so 150 base EXP at ratio 1.5 gives 225, and 7 at 1.5 gives
     // 10, not 10.5.
-    expTotal = (int)((float)exp * ratio); //這次餵食的總EXP=基本EXP*倍率
+    expTotal = (int)(exp * ratio); //這次餵食的總EXP=基本EXP*倍率
     expRatio = ratio;
-    skExpTotal = (int)((float)skillExp * ratio);
+    skExpTotal = (int)(skillExp * ratio);
     this.skillLVGain = skillLVGain;
     this.OnBack = onBackFN;
 
@@ -349,7 +349,7 @@ public class FeedCaculatePage : MonoBehaviour
 
     if(expBar != null && expBar.GetComponent<UISlider>() != null) {
       if(!card.IsMaxLevel) {
-        expBar.GetComponent<UISlider>().sliderValue = ((float)card.Exp) / ((float)card.RequiredExp);
+        expBar.GetComponent<UISlider>().sliderValue = card.Exp / ((float)card.RequiredExp);
       } else {
         expBar.GetComponent<UISlider>().sliderValue = 1f;
       }
@@ -408,7 +408,7 @@ public class FeedCaculatePage : MonoBehaviour
 
     if(expBar != null && expBar.GetComponent<UISlider>() != null) {
       if(!card.IsMaxLevel) {
-        expBar.GetComponent<UISlider>().sliderValue = ((float)card.Exp) / ((float)card.RequiredExp);
+        expBar.GetComponent<UISlider>().sliderValue = card.Exp / ((float)card.RequiredExp);
       } else {
         expBar.GetComponent<UISlider>().sliderValue = 1f;
       }

@@ -696,12 +696,12 @@ public class FeedCardManager : MonoBehaviour
         basicExpGain += Card.CalculateFeedExp(IncreaseCard, feedCards);
         // Event bonus is applied as a multiplier and rounded, e.g. 1000 exp with bonus 1.5 gives
         // 1500.
-        basicExpGain = Convert.ToInt32((float)basicExpGain * (float)GameApp.Instance.ActivityData.CardExpBonus);
+        basicExpGain = Convert.ToInt32(basicExpGain * (float)GameApp.Instance.ActivityData.CardExpBonus);
         // Only element 1 of the skill-exp result is used.
         basicSkExpGain += Card.CalculateFeedSkExp(IncreaseCard, feedCards)[1];
         // The VIP ratio is in thousandths, e.g. 1200 gives a factor of 1.2; with bonus 1 and base
         // 100 the result is 120.
-        basicSkExpGain = Convert.ToInt32((float)basicSkExpGain * (float)GameApp.Instance.ActivityData.SkillupBonus * ((float)CommonData.Instance.VipTable[GameApp.Instance.SelfData.vipLevel].sillUpRatio / 1000f));
+        basicSkExpGain = Convert.ToInt32(basicSkExpGain * (float)GameApp.Instance.ActivityData.SkillupBonus * (CommonData.Instance.VipTable[GameApp.Instance.SelfData.vipLevel].sillUpRatio / 1000f));
         GameApp.Instance.MsgHandler.FeedCard(IncreaseCard.ID, feedCardIDs, isGoldFeed);
     }
 
@@ -913,8 +913,8 @@ public class FeedCardManager : MonoBehaviour
         int feeFeeValue = Card.CalculateFeedFee(IncreaseCard, cards);
         int feeExpValue = Card.CalculateFeedExp(IncreaseCard, cards);
 
-        feeFeeValue = Convert.ToInt32((float)feeFeeValue * (float)GameApp.Instance.ActivityData.FeedFeeBonus);
-        feeExpValue = Convert.ToInt32((float)feeExpValue * (float)GameApp.Instance.ActivityData.CardExpBonus);
+        feeFeeValue = Convert.ToInt32(feeFeeValue * (float)GameApp.Instance.ActivityData.FeedFeeBonus);
+        feeExpValue = Convert.ToInt32(feeExpValue * (float)GameApp.Instance.ActivityData.CardExpBonus);
 
         if (bottomLeft != null)
         {

@@ -109,7 +109,7 @@ public class FeedCardPage : UIPageControl
                 return 0;
             }
             int fee = Card.CalculateFeedFee(_incressCard, SelectedFeedCards);
-            return Convert.ToInt32((float)fee * (float)GameApp.Instance.ActivityData.FeedFeeBonus);
+            return Convert.ToInt32(fee * (float)GameApp.Instance.ActivityData.FeedFeeBonus);
         }
     }
 
@@ -122,7 +122,7 @@ public class FeedCardPage : UIPageControl
                 return 0;
             }
             int exp = Card.CalculateFeedExp(_incressCard, SelectedFeedCards);
-            return Convert.ToInt32((float)exp * (float)GameApp.Instance.ActivityData.CardExpBonus);
+            return Convert.ToInt32(exp * (float)GameApp.Instance.ActivityData.CardExpBonus);
         }
     }
 

@@ -573,7 +573,7 @@ public class FightingFinish : MonoBehaviour
                     // of RequiredExp 160 gives 0.25. A card at max level shows a full bar.
                     if (datas[i].Level != datas[i].MaxLV)
                     {
-                        expBar[1].GetComponent<UISlider>().sliderValue = ((float)datas[i].Exp / (float)datas[i].RequiredExp);
+                        expBar[1].GetComponent<UISlider>().sliderValue = (datas[i].Exp / (float)datas[i].RequiredExp);
                     }
                     else
                     {
@@ -601,7 +601,7 @@ public class FightingFinish : MonoBehaviour
 					expLabel [0].text = "+" + (exp / check).ToString ();   
                     if (datas[i].Level != datas[i].MaxLV)
                     {
-                        expBar[0].GetComponent<UISlider>().sliderValue = ((float)datas[i].Exp / (float)datas[i].RequiredExp);
+                        expBar[0].GetComponent<UISlider>().sliderValue = (datas[i].Exp / (float)datas[i].RequiredExp);
                     }
                     else
                     {
@@ -625,7 +625,7 @@ public class FightingFinish : MonoBehaviour
 					expLabel [2].text = "+" + (exp / check).ToString ();
                     if (datas[i].Level != datas[i].MaxLV)
                     {
-                        expBar[2].GetComponent<UISlider>().sliderValue = ((float)datas[i].Exp / (float)datas[i].RequiredExp);
+                        expBar[2].GetComponent<UISlider>().sliderValue = (datas[i].Exp / (float)datas[i].RequiredExp);
                     }
                     else
                     {
@@ -750,7 +750,7 @@ public class FightingFinish : MonoBehaviour
         int newexp = (int)(exp * Magnification);
         Main_Exp = newexp / check;
         Snd_Exp = newexp / check;
-        Trd_Exp = (int)newexp / check;
+        Trd_Exp = newexp / check;
 
         // Rank experience comes from the level table, not from the exp argument, and is scaled by
         // the magnification field set in ShowCardEXP_Reward.

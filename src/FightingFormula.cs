@@ -109,8 +109,8 @@ public class FightingFormula
         // Only combos beyond the KfkingCombo01 threshold count. Each whole step of KfkingCombo02
         // adds KfkingCombo03. Example: threshold 10, step 5, bonus 0.1 and combo 27 give 17 / 5 =
         // 3 steps, so 0.3.
-        int i_Combo = (TELRIRELMainController.Instance._pHUDCombo.GetComboValue() - (int)CommonData.Instance.GameSettings.KfkingCombo01);
-        int i_Count = (int)(i_Combo / CommonData.Instance.GameSettings.KfkingCombo02);
+        int i_Combo = (TELRIRELMainController.Instance._pHUDCombo.GetComboValue() - CommonData.Instance.GameSettings.KfkingCombo01);
+        int i_Count = i_Combo / CommonData.Instance.GameSettings.KfkingCombo02;
         f_Result = (i_Count * CommonData.Instance.GameSettings.KfkingCombo03);
         return f_Result;
     }
@@ -369,7 +369,7 @@ public class FightingFormula
 		}
 		// A flat per-element attack rate is applied on top of the random element crits, whether or
 		// not any of those crits fired.
-		campDifferentCorrection *= source_attr._fAtkCampRate[(int)target_attr.Camp];
+		campDifferentCorrection *= source_attr._fAtkCampRate[target_attr.Camp];
 
 		NPCController controller = target_attr.GetComponent<NPCController>();
 		float fDef = target_attr.Defence;
@@ -566,7 +566,7 @@ public class FightingFormula
 			if (source_attr._fCriticalCampRate[target_attr.Camp][CriticalCampRate[i]] > 0)
 				campDifferentCorrection *= Random.Range(0f, 1f) < source_attr._fCriticalCampRate[target_attr.Camp][CriticalCampRate[i]] ? source_attr._fAtkRandCampRate[target_attr.Camp][AttackRandCampRate[i]] : 1f;
 		}
-		campDifferentCorrection *= source_attr._fAtkCampRate[(int)target_attr.Camp];
+		campDifferentCorrection *= source_attr._fAtkCampRate[target_attr.Camp];
 
 		NPCController controller = target_attr.GetComponent<NPCController>();
 		float fDef = target_attr.Defence;
@@ -692,27 +692,27 @@ public class FightingFormula
                 break;
             case (int)CHurtInfo.HurtState.CAUGHT_SPEAR_SKILL04:  //技能4记活
                 info.m_HurtState = CHurtInfo.HurtState.CAUGHT_SPEAR_SKILL04;
-                info.m_fCaugthTime = (float)frame_data.Frame;
-                info.m_fAnimeSpeed = (float)1;
+                info.m_fCaugthTime = frame_data.Frame;
+                info.m_fAnimeSpeed = 1;
                 break;
             case (int)CHurtInfo.HurtState.CAUGHT_PUNCH_ATTACK05:  //重击记活
                 info.m_HurtState = CHurtInfo.HurtState.CAUGHT_PUNCH_ATTACK05;
-                info.m_fCaugthTime = (float)frame_data.Frame;
-                info.m_fAnimeSpeed = (float)1;
+                info.m_fCaugthTime = frame_data.Frame;
+                info.m_fAnimeSpeed = 1;
                 break;
             case (int)CHurtInfo.HurtState.CAUGHT_PUNCH_SKILL03:  //重击技能03记活
                 info.m_HurtState = CHurtInfo.HurtState.CAUGHT_PUNCH_SKILL03;
-                info.m_fCaugthTime = (float)frame_data.Frame;
-                info.m_fAnimeSpeed = (float)1;
+                info.m_fCaugthTime = frame_data.Frame;
+                info.m_fAnimeSpeed = 1;
                 break;
             case (int)CHurtInfo.HurtState.CAUGHT_PUNCH_SKILL04:  //重击技能04记活
                 info.m_HurtState = CHurtInfo.HurtState.CAUGHT_PUNCH_SKILL04;
-                info.m_fCaugthTime = (float)frame_data.Frame;
-                info.m_fAnimeSpeed = (float)1;
+                info.m_fCaugthTime = frame_data.Frame;
+                info.m_fAnimeSpeed = 1;
                 break;
             case (int)CHurtInfo.HurtState.CAUGHT_HEAVY_ATTACK05:  //重击双持记活
                 info.m_HurtState = CHurtInfo.HurtState.CAUGHT_HEAVY_ATTACK05;
-                info.m_fCaugthTime = (float)frame_data.Frame;
+                info.m_fCaugthTime = frame_data.Frame;
                 // Of the caught states, only this one follows the attacker's attack speed. The
                 // others play at speed 1.
                 info.m_fAnimeSpeed = atker_attr._fAtkSpeed ;
@@ -777,11 +777,11 @@ public class FightingFormula
         {
             if (skill.parameter[0] == 0)
             {
-                value = (int)((float)source_attr.Atk * (float)skill.parameter[1] * 0.001f * fAtkBuff);
+                value = (int)(source_attr.Atk * (float)skill.parameter[1] * 0.001f * fAtkBuff);
             }
             else
             {
-                value = (int)((float)source_attr.Int * (float)skill.parameter[1] * 0.001f * fAtkBuff);
+                value = (int)(source_attr.Int * (float)skill.parameter[1] * 0.001f * fAtkBuff);
             }
         }
         else
@@ -871,7 +871,7 @@ public class FightingFormula
 				// Type 4 gives a fixed amount: parameter[1] is added as-is and is not scaled by
 				// any stat or buff.
 				fx = 0;
-				fy = (float)skill.parameter[1];
+				fy = skill.parameter[1];
 			}
 			value = (int)(fx * fAtkBuff + fy);
         }
@@ -1656,7 +1656,7 @@ public class FightingFormula
                 // so the result is 1 + PVPPowerCompensateNum * 0.25 * 1.5. A zero-power side never
                 // reaches here because self must be strictly greater than the opponent, so the
                 // division by totalPowerSelf cannot hit zero.
-                return 1 + CommonData.Instance.GameSettings.PVPPowerCompensateNum * ((float)(totalPowerSelf - totalPowerOpponent) / (float)totalPowerSelf) * (1 + (totalPowerSelf - totalPowerOpponent) / 10000f);
+                return 1 + CommonData.Instance.GameSettings.PVPPowerCompensateNum * ((totalPowerSelf - totalPowerOpponent) / (float)totalPowerSelf) * (1 + (totalPowerSelf - totalPowerOpponent) / 10000f);
             }
             else
                 return 1;

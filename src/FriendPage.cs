@@ -188,7 +188,7 @@ public class FriendPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPag
 		get
 		{
 			// This throws when there is no "ClearNew" child under the request button.
-			return widgetCollector ? (RequestButton.transform.FindChild("ClearNew").gameObject) as GameObject : null;
+			return widgetCollector ? RequestButton.transform.FindChild("ClearNew").gameObject : null;
 		}
 	}
 	private GameObject InviteButton

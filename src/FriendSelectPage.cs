@@ -872,7 +872,7 @@ public class FriendSelectPage : UIPageManager.UIPage
             ResetFriendListTime = ServerTime.Now;
             // The deadline is the entry time plus 15 minutes, built from the DateTime part of the
             // offset.
-            ResetFriendListTime = ResetFriendListTime.DateTime.AddMinutes((double)15);
+            ResetFriendListTime = ResetFriendListTime.DateTime.AddMinutes(15);
 
             Game.GameApp.Instance.MsgHandler.GetContactList(new Action<WebMsg>(FinishRetFriendList));
             this.RestFListEnable = false;
@@ -882,7 +882,7 @@ public class FriendSelectPage : UIPageManager.UIPage
             if (ServerTime.Now > ResetFriendListTime)
             {
                 ResetFriendListTime = ServerTime.Now;
-                ResetFriendListTime = ResetFriendListTime.DateTime.AddMinutes((double)15);
+                ResetFriendListTime = ResetFriendListTime.DateTime.AddMinutes(15);
 
                 Game.GameApp.Instance.MsgHandler.GetContactList(new Action<WebMsg>(FinishRetFriendList));
             }

@@ -241,7 +241,7 @@ public class FriendSkillPage : UIPageManager.UIPage
 		Game.Card card = null;
 		foreach( KeyValuePair<string, Game.Card> pair in Game.GameApp.Instance.SelfData.CardAlbum )
 		{
-			if( (int)(pair.Value.InfoID / 100) == (int)(id / 100) )
+			if(pair.Value.InfoID / 100 == id / 100)
 			{
 				card = pair.Value;
 				break;
@@ -330,21 +330,21 @@ public class FriendSkillPage : UIPageManager.UIPage
 		// 10201 is skipped.
 		Game.Card card = null;
 		List<Game.Card> cardlst = new List<Game.Card>();
-		if( slot.Entry.m_MainCardID != 0 && (int)(slot.Entry.m_MainCardID / 100) != (int)(slot.FriendCardID / 100) ){
+		if( slot.Entry.m_MainCardID != 0 && slot.Entry.m_MainCardID / 100 != slot.FriendCardID / 100 ){
 			card = _FindCardByInfoID( slot.Entry.m_MainCardID );
 			if( card != null ){
 				cardlst.Add ( card );
 			}
 		}
 		
-		if( slot.Entry.m_FriendCardID0 != 0 && (int)(slot.Entry.m_FriendCardID0 / 100) != (int)(slot.FriendCardID / 100) ){
+		if( slot.Entry.m_FriendCardID0 != 0 && slot.Entry.m_FriendCardID0 / 100 != slot.FriendCardID / 100 ){
 			card = _FindCardByInfoID( slot.Entry.m_FriendCardID0 );
 			if( card != null ){
 				cardlst.Add(card);
 			}
 		}
 		
-		if( slot.Entry.m_FriendCardID1 != 0 && (int)(slot.Entry.m_FriendCardID1 / 100) != (int)(slot.FriendCardID / 100) ){
+		if( slot.Entry.m_FriendCardID1 != 0 && slot.Entry.m_FriendCardID1 / 100 != slot.FriendCardID / 100 ){
 			card = _FindCardByInfoID( slot.Entry.m_FriendCardID1 );
 			if( card != null ){
 				cardlst.Add(card);
@@ -379,7 +379,7 @@ public class FriendSkillPage : UIPageManager.UIPage
 	{
 		// Card id is cut to its base, e.g. 10237 becomes 10200, and then swapped for a table
 		// variant if one has Version_series above zero.
-		Game.Card cInfo = MainUIGeneral.GenerateDefaultCard( GetMaxQualityCardInfoID ( (int)( cardViewer.CardID / 100) * 100) , false);
+		Game.Card cInfo = MainUIGeneral.GenerateDefaultCard( GetMaxQualityCardInfoID (cardViewer.CardID / 100 * 100) , false);
 		FriendSkillViewerPanel friendSkillPanel = widgetCollector.gameObject.GetComponent<FriendSkillViewerPanel>();
 		UICardInfoPage cardInfoPage = Main.Instance.PageManager.PushPage("UICardInfoPage") as UICardInfoPage;
 		cardInfoPage.OnCardInfoPageLeave = OnCardInfoPageLeave;
@@ -405,7 +405,7 @@ public class FriendSkillPage : UIPageManager.UIPage
 		List<int> cards = CommonData.Instance.CollectionDataTable.CardIDList;;
 		foreach(int card in cards)
 		{
-			if( CardID == (int)((int)(card / 100)*100)){
+			if( CardID == card / 100 * 100){
 				if(CommonData.Instance.CollectionDataTable.Data[card].Version_series > 0){
 					return card;
 				}

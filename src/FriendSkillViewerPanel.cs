@@ -171,7 +171,7 @@ public class FriendSkillViewerPanel : MonoBehaviour
 				continue;
 			}
 			
-			if( (int)(Game.GameApp.Instance.SelfData.CardGroupDataList[cardGroupIndex][i].InfoID / 100) == (int)(id / 100 ) )
+			if(Game.GameApp.Instance.SelfData.CardGroupDataList[cardGroupIndex][i].InfoID / 100 == id / 100)
 			{
 				card = Game.GameApp.Instance.SelfData.CardGroupDataList[cardGroupIndex][i];
 				break;
@@ -185,7 +185,7 @@ public class FriendSkillViewerPanel : MonoBehaviour
 		Game.Card card = null;
 		foreach( KeyValuePair<string, Game.Card> pair in Game.GameApp.Instance.SelfData.CardAlbum )
 		{
-			if( (int)(pair.Value.InfoID / 100) == (int)(id / 100) )
+			if(pair.Value.InfoID / 100 == id / 100)
 			{
 				card = pair.Value;
 				break;
@@ -198,7 +198,7 @@ public class FriendSkillViewerPanel : MonoBehaviour
 	{
 		// An entry card counts as present if found, or if it equals the outside card's base; for
 		// that test entry ids must be stored as bases, e.g. 10200.
-		int friendCardBaseID = (int)( friendCardID / 100 ) * 100;
+		int friendCardBaseID = friendCardID / 100 * 100;
 		
 		// A zero card id in the entry means that position is unused and needs no card.
 		if( entry.m_MainCardID != 0 && _FindCardInCurrentCardGroup( entry.m_MainCardID ) == null )
@@ -239,7 +239,7 @@ public class FriendSkillViewerPanel : MonoBehaviour
 	/// </summary>
 	private bool _IsCanActived( FriendSkillTableEntry entry, int friendCardID )
 	{
-		int friendCardBaseID = (int)( friendCardID / 100 ) * 100;
+		int friendCardBaseID = friendCardID / 100 * 100;
 		
 		if( entry.m_MainCardID != 0 && _FindCard( entry.m_MainCardID ) == null )
 		{

@@ -1147,7 +1147,7 @@ public class FriendsPage : UIPageManager.UIPage
                 if (isInvitation == false)
                 {
                     isInvitation = true;
-                    UIMessageBox.Show(panel.GetComponent<UIPanel>(), 5000904, 5000940, 5000014, (System.Action)null);
+                    UIMessageBox.Show(panel.GetComponent<UIPanel>(), 5000904, 5000940, 5000014, null);
                 }
 
 
@@ -1160,7 +1160,7 @@ public class FriendsPage : UIPageManager.UIPage
                 if (isInvitation == false)
                 {
                     isInvitation = true;
-                    UIMessageBox.Show(panel.GetComponent<UIPanel>(), 5000904, 5000937, 5000014, (System.Action)null);
+                    UIMessageBox.Show(panel.GetComponent<UIPanel>(), 5000904, 5000937, 5000014, null);
                 }
 
                 FriendsNumber++;

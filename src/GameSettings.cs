@@ -114,11 +114,11 @@ public class GameSettings : GUtTable
         // Only the second element of each chance pair is used, read as a percentage. For example,
         // 150 becomes 1.5.
         JSONObject j = good.list[1];
-        ret.Add((float)j.n / 100f);
+        ret.Add(j.n / 100f);
 
         JSONObject Excellent = FEBIN.GetField("Excellent");
         j = Excellent.list[1];
-        ret.Add((float)j.n / 100f);
+        ret.Add(j.n / 100f);
         return ret;
     }
 
@@ -1823,14 +1823,14 @@ public class GameSettings : GUtTable
         get {
             JSONObject o = Get("PVPAddSPAttack");
             // Returned as float, so fractional values are kept.
-            return (float)o.n;
+            return o.n;
         }
     }
     
     public float PVPAddSPDefense {
         get {
             JSONObject o = Get("PVPAddSPDefense");
-            return (float)o.n;
+            return o.n;
         }
     }
     

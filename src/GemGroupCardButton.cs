@@ -67,7 +67,7 @@ public class GemGroupCardButton : MonoBehaviour {
 		totleScrap.text = string.Format ("{0}/{1}", HaveFragment, NeedFragment);
 		// Gives a 0 to 1 fill, e.g. 30 owned of 60 needed shows 30/60 and a half bar; a
 		// NeedFragment of zero gives an infinite or NaN fill.
-		ScrapEXP.sliderValue = (float)HaveFragment / (float)NeedFragment ;
+		ScrapEXP.sliderValue = HaveFragment / (float)NeedFragment ;
 		// At or above the wake-up star limit the label reads MAX and the bar is scaled against 999
 		// rather than a real cost.
 		if(card.Star>=Game.GameApp.Instance.SelfData.WakeupStarLimit)

@@ -73,7 +73,7 @@ public class GroupCardButton : MonoBehaviour
         if (card.Star < CommonData.Instance.GameSettings.StarLimit)
         {
             totleScrap.text = HaveFragment + "/" + NeedFragment;
-            ScrapEXP.sliderValue = (float)HaveFragment / (float)NeedFragment;
+            ScrapEXP.sliderValue = HaveFragment / (float)NeedFragment;
         }
         else if ((GameApp.Instance.SelfData.WakeupStarLimit <= CommonData.Instance.GameSettings.StarLimit) || (card.Star >= GameApp.Instance.SelfData.WakeupStarLimit))
         {
@@ -86,7 +86,7 @@ public class GroupCardButton : MonoBehaviour
             // InfoID 10234 at Wakeup 2 gives 10202.
             Game.WakeupData wakeUpData = CommonData.Instance.WakeupDataTable.GetWakeupData(card.InfoID/100*100+card.Wakeup);
             totleScrap.text = HaveFragment + "/" + wakeUpData.Amount[0];
-            ScrapEXP.sliderValue = (float)HaveFragment / (float)wakeUpData.Amount[0];
+            ScrapEXP.sliderValue = HaveFragment / (float)wakeUpData.Amount[0];
         }
         //检查是否有突破等加成
         ShowCheckPoint(card);

@@ -35,9 +35,9 @@ public class GroupPCName : MonoBehaviour
             new Color(1, 1, 1),
             new Color(0, (float)0.9019608, 0),
             new Color(0, (float)0.5882353, 1),
-            new Color((float)1, (float)0.43137255, 1),
+            new Color(1, (float)0.43137255, 1),
             new Color((float)0.98039216, 1, 0),
-            new Color((float)1, (float)0.7058824, 0)
+            new Color(1, (float)0.7058824, 0)
         };
 
         Name.text = card.Info.Name;

@@ -123,7 +123,7 @@ public class GuildChallengeItem : MonoBehaviour {
 
         // With ClearPos never reset, a second call can exceed 100, and SetBar then ignores the
         // value and keeps the old bar.
-        float f = (((float)ClearPos / (float)data.m_Levels.Count) * 100);
+        float f = ((ClearPos / (float)data.m_Levels.Count) * 100);
         percent = (int)f;
     }
 

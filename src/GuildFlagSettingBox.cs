@@ -250,23 +250,23 @@ public class GuildFlagSettingBox :MonoBehaviour {
 
 	private void OnFLBtnClick(){  
 
-		gPage.flagIdx[0] = OnBtnClick(true ,(int)gPage.flagIdx[0],gPage.flagString, tFlagIcon,FCountLabel);
+		gPage.flagIdx[0] = OnBtnClick(true , gPage.flagIdx[0], gPage.flagString, tFlagIcon,FCountLabel);
 	}
 	private void OnFRBtnClick(){
 		
-		gPage.flagIdx[0] = OnBtnClick(false ,(int)gPage.flagIdx[0],gPage.flagString, tFlagIcon,FCountLabel);
+		gPage.flagIdx[0] = OnBtnClick(false , gPage.flagIdx[0], gPage.flagString, tFlagIcon,FCountLabel);
 	}
 	private void OnBLBtnClick(){
-		gPage.flagIdx[1] = OnBtnClick(true ,(int)gPage.flagIdx[1],gPage.BgString, tBgIcon,BCountLabel);
+		gPage.flagIdx[1] = OnBtnClick(true , gPage.flagIdx[1], gPage.BgString, tBgIcon,BCountLabel);
 	}
 	private void OnBRBtnClick(){
-		gPage.flagIdx[1] = OnBtnClick(false ,(int)gPage.flagIdx[1],gPage.BgString, tBgIcon,BCountLabel);
+		gPage.flagIdx[1] = OnBtnClick(false , gPage.flagIdx[1], gPage.BgString, tBgIcon,BCountLabel);
 	}
 	private void OnFrLBtnClick(){
-		gPage.flagIdx[2] = OnBtnClick (true, (int)gPage.flagIdx [2], gPage.FrameString, tFrameIcon, FrCountLabel);
+		gPage.flagIdx[2] = OnBtnClick (true, gPage.flagIdx[2], gPage.FrameString, tFrameIcon, FrCountLabel);
 	}
 	private void OnFrRBtnClick(){
-		gPage.flagIdx[2] = OnBtnClick (false, (int)gPage.flagIdx [2], gPage.FrameString, tFrameIcon, FrCountLabel);
+		gPage.flagIdx[2] = OnBtnClick (false, gPage.flagIdx[2], gPage.FrameString, tFrameIcon, FrCountLabel);
 	}
 
 

@@ -41,11 +41,11 @@ public class HUDBossState : MonoBehaviour
 		// A zero maximum leaves the bar at its last fill instead of dividing by zero.
 		if (pBossAttr.MaxHP > 0)
 		{
-			spHpBar.fillAmount = (float)pBossAttr.HP / (float)pBossAttr.MaxHP;
+			spHpBar.fillAmount = pBossAttr.HP / (float)pBossAttr.MaxHP;
 		}
 		if (pBossAttr.MaxDS > 0)
 		{
-			spDsBar.fillAmount = (float)pBossAttr.DS / (float)pBossAttr.MaxDS;
+			spDsBar.fillAmount = pBossAttr.DS / (float)pBossAttr.MaxDS;
 		}
 	}
 	

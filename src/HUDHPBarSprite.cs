@@ -183,7 +183,7 @@ public class HUDHPBarSprite : MonoBehaviour {
     public void UpdateValue(int iValue, int iMax)
     {
         // iMax of 0 gives infinity or NaN as the fill amount.
-        _HPBar.fillAmount = (float)iValue / (float)iMax;
+        _HPBar.fillAmount = iValue / (float)iMax;
     }
 
     public void UpdateDSValue(int iValue, int iMax)
@@ -203,6 +203,6 @@ public class HUDHPBarSprite : MonoBehaviour {
             return;
         }
 
-        _DSBar.fillAmount = iMax == 0 ? 0.0f : (float)iValue / (float)iMax;
+        _DSBar.fillAmount = iMax == 0 ? 0.0f : iValue / (float)iMax;
     }
 }

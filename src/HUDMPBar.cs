@@ -92,7 +92,7 @@ public class HUDMPBar : MonoBehaviour
 	{
 		// Whole units pick the full chips and the remainder fills the next one, e.g. 250 with
 		// unitMp 100 gives 2 full chips and a 0.5 fill.
-		float count = (float)_iValue/(float)HUDPlayerState.unitMp; 
+		float count = _iValue / (float)HUDPlayerState.unitMp; 
 		
 		float fRatio = count - (int)count;
 		
@@ -168,7 +168,7 @@ public class HUDMPBar : MonoBehaviour
 	/// </summary>
 	public void SetChipNumber(int _iSetNum)
 	{	
-		m_fChipPercentage = 1.0f / (float)_iSetNum;
+		m_fChipPercentage = 1.0f / _iSetNum;
 		if (null == BackgroundChip)
 			return;
 		
@@ -178,7 +178,7 @@ public class HUDMPBar : MonoBehaviour
 		
 		// Splits the total width evenly after the gaps, e.g. 240 wide, 4 chips, Gap 4 gives (240 -
 		// 12) / 4 = 57.
-		m_v3ChipScale.x = (((float)((IsMainMPBar)?MainTotalWidth:OtherToTalWidth)-(float)(Gap*(_iSetNum-1))) / (float)_iSetNum);
+		m_v3ChipScale.x = ((((IsMainMPBar) ? MainTotalWidth : OtherToTalWidth) - (float)(Gap*(_iSetNum-1))) / _iSetNum);
 		
 		
 		// Surplus chips are removed from the end, so the template at index 0 stays as long as the

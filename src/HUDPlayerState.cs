@@ -173,7 +173,7 @@ public class HUDPlayerState : MonoBehaviour
 		}
 		// No guard on iMaxHP here, unlike CharDS, so a zero maximum yields an infinite or NaN fill
 		// amount.
-		this._fspHPBar[StateIdx].fillAmount = (float)iHP / (float)iMaxHP;
+		this._fspHPBar[StateIdx].fillAmount = iHP / (float)iMaxHP;
 	}
 
 	public float MainPlayerHPRatio
@@ -228,7 +228,7 @@ public class HUDPlayerState : MonoBehaviour
 		{
 			return;
 		}
-		float ratio = (float)iDP / (float)iMaxDP;
+		float ratio = iDP / (float)iMaxDP;
 		// The message is sent only when the shield ratio actually changes, so repeated calls with
 		// the same value cause no network traffic. The comparison uses the bar's current fill, so
 		// it must come before the fill is updated below.

@@ -288,7 +288,7 @@ public class HUDSkillDemo : MonoBehaviour {
 			{
 				// The name check compares against the series-code card, not the album card itself.
 				Card c = MainUIGeneral.GenerateDefaultCard(colCode, false);
-				if((int)cardAlbumCard.Info.Type == 0)
+				if(cardAlbumCard.Info.Type == 0)
 				{
 					if(cardInUse!=null && cardInUse.Count>0){
 						bool bExit = false;

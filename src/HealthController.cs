@@ -633,7 +633,7 @@ public class HealthController : MonoBehaviour {
             OnApplyCure(_iAddCurePoint);
         } else if (_iEffect == 2)
         {
-            int _iAddCurePoint = (int)Mathf.RoundToInt(_fNumber * 1000);
+            int _iAddCurePoint = Mathf.RoundToInt(_fNumber * 1000);
             _pCharAttr.SP = Mathf.Clamp(_pCharAttr.SP + _iAddCurePoint, 0, _pCharAttr.MaxSP);
 
             if (_pMainController)

@@ -19,12 +19,12 @@ public class ISGPlugin : MonoBehaviour
 		{
 			// The casts force Unity's overloaded equality, so a destroyed component also counts as
 			// null and a fresh one is created.
-			if ((UnityEngine.Object)_inst == (UnityEngine.Object)null)
+			if (_inst == null)
 			{
 				// Reuses an existing "#Daemon" object so a second lookup after a scene load
 				// doesn't create a duplicate holder.
 				GameObject gameObject = GameObject.Find("#Daemon");
-				if ((UnityEngine.Object)gameObject == (UnityEngine.Object)null)
+				if (gameObject == null)
 				{
 					gameObject = new GameObject("#Daemon");
 				}

@@ -361,8 +361,8 @@ public class Influence : MonoBehaviour
 		// Each check fires only when HP + damage reaches a threshold that the current HP is below,
 		// so only a positive value crossing upward triggers it; a negative value triggers none of
 		// these except the MaxHP check.
-		float percent = (float)_pCharacterAttribute.HP / (float)_pCharacterAttribute.MaxHP;
-		float next_pct = (float)(_pCharacterAttribute.HP + damage) / (float)_pCharacterAttribute.MaxHP;
+		float percent = _pCharacterAttribute.HP / (float)_pCharacterAttribute.MaxHP;
+		float next_pct = (_pCharacterAttribute.HP + damage) / (float)_pCharacterAttribute.MaxHP;
 		
 		//---Check Influence Removed
 		if( _pCharacterAttribute.HP + damage >= _pCharacterAttribute.MaxHP )
@@ -419,7 +419,7 @@ public class Influence : MonoBehaviour
 	//------------------------------------------
 	public void				OnCure( int add_hp )
     {
-        float percent = (float)_pCharacterAttribute.HP / (float)_pCharacterAttribute.MaxHP;
+        float percent = _pCharacterAttribute.HP / (float)_pCharacterAttribute.MaxHP;
         // At 70% HP or more, Guts units are dropped from every player, not only this one.
         if (percent >= 0.7f)
         {
@@ -539,7 +539,7 @@ public class Influence : MonoBehaviour
 		bool[] hp_type = new bool[9];
 		// The HP bands are sampled before the attributes are rebuilt, because the rebuild and
 		// re-application can change MaxHP and so the ratio.
-		float percent = (float)_pCharacterAttribute.HP / (float)_pCharacterAttribute.MaxHP;
+		float percent = _pCharacterAttribute.HP / (float)_pCharacterAttribute.MaxHP;
 		if( _pCharacterAttribute.HP >= _pCharacterAttribute.MaxHP ) 
 			hp_type[0] = true;
 		if( percent >= 0.8f )

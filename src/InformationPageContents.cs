@@ -589,7 +589,7 @@ public class InformationPageContents : MonoBehaviour
 		};
 		
 		// A key binding with KeyCode.None is attached to the web view object.
-		KeyBindEmpty empty = webView.gameObject.AddComponent<KeyBindEmpty>() as KeyBindEmpty;
+		KeyBindEmpty empty = webView.gameObject.AddComponent<KeyBindEmpty>();
 		empty.Initialize(webView.gameObject, KeyCode.None);
 	}
 

@@ -303,7 +303,7 @@ public class InviteRewardPage : UIPageManager.UIPage
     public void EnterStoreBuyMoneyPage()
     {
         Game.NormalShop normalShopData = CommonData.Instance.NormalShopTable.GetNormalShopData(CommonData.Instance.GameSettings.MainpageBuyCoin);
-        int todayCount = Game.PlayerData.Instance.dailyPurchaseCount[(int)normalShopData.ID];
+        int todayCount = Game.PlayerData.Instance.dailyPurchaseCount[normalShopData.ID];
         int maxBuyCoin = CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].maxCoinPurchase;
         int getQuant = normalShopData.Amount;
         int cost = 0;
@@ -317,7 +317,7 @@ public class InviteRewardPage : UIPageManager.UIPage
         String.Format(MainUIGeneral.FormatString(8000028), cost, getQuant, todayCount + "/" + maxBuyCoin),
         CommonData.Instance.TranslatedString(5000660), (() =>
         {
-            CheckBuy((int)normalShopData.ID);
+            CheckBuy(normalShopData.ID);
         }), CommonData.Instance.TranslatedString(5000661), (() => { }));
     }
 
@@ -328,7 +328,7 @@ public class InviteRewardPage : UIPageManager.UIPage
     private void CheckBuy(int id)
     {
         Game.NormalShop normalShopData = CommonData.Instance.NormalShopTable.GetNormalShopData(id);
-        int todayCount = Game.PlayerData.Instance.dailyPurchaseCount[(int)normalShopData.ID];
+        int todayCount = Game.PlayerData.Instance.dailyPurchaseCount[normalShopData.ID];
         if (todayCount >= CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].maxCoinPurchase)
         {
             // Looks up the next VIP level to decide between suggesting an upgrade and telling the
@@ -370,7 +370,7 @@ public class InviteRewardPage : UIPageManager.UIPage
             else
             {
                 MessageHandler handler = Game.GameApp.Instance.MsgHandler;
-                handler.Purchase(Game.Shop.Normal, (int)normalShopData.ID, new System.Action<bool, CJsonValue, List<Game.Card>>(CheckBuy));
+                handler.Purchase(Game.Shop.Normal, normalShopData.ID, new System.Action<bool, CJsonValue, List<Game.Card>>(CheckBuy));
             }
         }
     }

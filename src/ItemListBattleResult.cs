@@ -58,7 +58,7 @@ public class ItemListBattleResult : MonoBehaviour
             // 1 
         float[] CarRewardType = System.Linq.Enumerable.ToArray(
                 System.Linq.Enumerable.Select(GameSettings.Instance.Get("CarRewardType").list.ToArray(),
-                    i => (float)i.n
+                    i => i.n
                     )
                 );
         // The escort car type is an index into the CarRewardType multipliers.
@@ -68,7 +68,7 @@ public class ItemListBattleResult : MonoBehaviour
             // 2
         float[] CarRewardRK = System.Linq.Enumerable.ToArray(
                 System.Linq.Enumerable.Select(GameSettings.Instance.Get("CarRewardRK").list.ToArray(),
-                    i => (float)i.n
+                    i => i.n
                     )
                 );
         float T1 = CarRewardRK[0];

@@ -30,7 +30,7 @@ public class LabelTip : MonoBehaviour
 		UIRoot root = GameObject.Find ("UI Root (2D)").GetComponent<UIRoot>() ;
 		// Scales screen pixels to UI units by height, e.g. activeHeight 640 on a 1280x720 screen
 		// gives 0.889, so 1138x640.
-		float WidthToHeightRatio = (float)( root.activeHeight) / (float)(Screen.height);
+		float WidthToHeightRatio = root.activeHeight / (float)(Screen.height);
 		Vector2 size ;
 		size.x= Mathf.Ceil (Screen.width * WidthToHeightRatio );
 		size.y  = Mathf.Ceil (Screen.height * WidthToHeightRatio );

@@ -62,7 +62,7 @@ public class ListButtonProperty : MonoBehaviour
 	private string GenerateActivityInfoStr(Game.Activity activity)
 	{
 		// The second parameter is stored in hundredths of a percent; for example 150 becomes 1.5.
-		float percentageNum = (float)activity.Info.m_Parameters[numIndex] / denominator;
+		float percentageNum = activity.Info.m_Parameters[numIndex] / denominator;
 		// The text ID is picked by type - 7, so types 7 to 11 map to the five IDs in order.
 		return string.Format(MainUIGeneral.FormatString(activityStrID[(int)activity.Info.m_Type - cardActivityStartIndex]), percentageNum);
 	}

@@ -23,18 +23,18 @@ public class LoginBox : MonoBehaviour {
 		if (this.LoginBtnTexture.height > 128) {
 			// Aspect ratio is kept. For example, a 600x200 image becomes 384x128 here, then
 			// 300x100 below.
-			float ratio = (float)128 / (float)this.LoginBtnTexture.height;
-			this.LoginBtnTexture.height = (int)((float)this.LoginBtnTexture.height * ratio);
-			this.LoginBtnTexture.width = (int)((float)this.LoginBtnTexture.width * ratio);
+			float ratio = 128 / (float)this.LoginBtnTexture.height;
+			this.LoginBtnTexture.height = (int)(LoginBtnTexture.height * ratio);
+			this.LoginBtnTexture.width = (int)(LoginBtnTexture.width * ratio);
 		}
 		// This runs after the height cap, so the result fits both 300 wide and 128 high.
 		if(this.LoginBtnTexture.width > 300) {
-			float ratio = (float)300 / (float)this.LoginBtnTexture.width;
-			this.LoginBtnTexture.height = (int)((float)this.LoginBtnTexture.height * ratio);
-			this.LoginBtnTexture.width = (int)((float)this.LoginBtnTexture.width * ratio);
+			float ratio = 300 / (float)this.LoginBtnTexture.width;
+			this.LoginBtnTexture.height = (int)(LoginBtnTexture.height * ratio);
+			this.LoginBtnTexture.width = (int)(LoginBtnTexture.width * ratio);
 		}
 		// The collider is resized to the scaled image so clicks match what is drawn.
-		this.LoginBtnTexture.gameObject.GetComponent<BoxCollider> ().size = new Vector3((float)this.LoginBtnTexture.width, (float)this.LoginBtnTexture.height, 1.0f);
+		this.LoginBtnTexture.gameObject.GetComponent<BoxCollider> ().size = new Vector3(LoginBtnTexture.width, LoginBtnTexture.height, 1.0f);
 		EventDelegate.Add (CloseBtn.onClick, CloseMsgBox);
 		EventDelegate.Add (LoginBtn.onClick, loginBtnCB);
 		// This is added after the caller's callback, so the login action runs before the box

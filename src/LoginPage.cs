@@ -137,7 +137,7 @@ public class LoginPage : UIPageManager.UIPage
     [System.Diagnostics.Conditional("UNITY_IPHONE"), System.Diagnostics.Conditional("UNITY_ANDROID")]
     void CalculateWebViewRect()
     {
-        webViewSize = new UnityEngine.Vector2((float)UnityEngine.Screen.width, (float)UnityEngine.Screen.height);
+        webViewSize = new UnityEngine.Vector2(UnityEngine.Screen.width, UnityEngine.Screen.height);
         // The size equals the screen size, so both offsets are always 0 and the web view fills the
         // screen.
         webViewRect = new UnityEngine.Rect((UnityEngine.Screen.width - webViewSize.x) / 2.0f, (UnityEngine.Screen.height - webViewSize.y) / 2.0f, webViewSize.x, webViewSize.y);

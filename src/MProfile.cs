@@ -310,7 +310,7 @@ public class MProfile : CDaemon<MProfile>
             float fTotalUsage = msTotal * 100.0f / (m_fTotalSec * 1000.0f);
             float msMsPerFrame = msTotal / m_iFrames;
             float msMsPerCall = msTotal / recording.Count;
-            float fCountsPerFrame = (float)recording.Count / (float)m_iFrames;
+            float fCountsPerFrame = recording.Count / (float)m_iFrames;
 
             _AppendInfo((fTotalUsage.ToString("0.000") + "%").PadRight(iIndent));
             _ConcatInfo((msMsPerFrame.ToString("0.000") + "ms").PadRight(iIndent));
@@ -485,7 +485,7 @@ public class MProfile : CDaemon<MProfile>
 		_DumpTextureInfo( (Texture[])arrTextures );
 		
 		// Recorded after the dump so this run's new textures still show the "new" tag.
-		_StoreObjName( (UnityEngine.Object[])arrTextures );
+		_StoreObjName(arrTextures);
 	}
 	
 	void _WindowFunc (int iWindowID)

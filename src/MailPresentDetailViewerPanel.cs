@@ -74,74 +74,74 @@ public class MailPresentDetailViewerPanel : MonoBehaviour
 				// Cards keep their real card ID; the other kinds use fixed negative IDs (-1 silver
 				// through -11 gold escort) so the icon click handler can tell them apart from card
 				// IDs.
-				m_LastIconID = (int)mail.m_Attachment.m_ID;
-				m_LastItemAmount = (int)mail.m_Attachment.m_Amount;
+				m_LastIconID = mail.m_Attachment.m_ID;
+				m_LastItemAmount = mail.m_Attachment.m_Amount;
 				break;
 			case AttachmentKind.SilverCoin:
 				m_PresentTexture.mainTexture = m_SilverTexture;
 				m_PresentLable.text = "x"+mail.m_Attachment.m_Amount.ToString();
 				m_LastIconID = -1;
-				m_LastItemAmount = (int)mail.m_Attachment.m_Amount;
+				m_LastItemAmount = mail.m_Attachment.m_Amount;
 				break;
 			case AttachmentKind.GoldCoin:
 				m_PresentTexture.mainTexture = m_GoldTexture;
 				m_PresentLable.text = "x"+mail.m_Attachment.m_Amount.ToString();
 				m_LastIconID = -2;
-				m_LastItemAmount = (int)mail.m_Attachment.m_Amount;
+				m_LastItemAmount = mail.m_Attachment.m_Amount;
 				break;
 			case AttachmentKind.GuildPoint:
 				m_PresentTexture.mainTexture = m_GuildPointTexture;
 				m_PresentLable.text = "x"+mail.m_Attachment.m_Amount.ToString();
 				m_LastIconID = -3;
-				m_LastItemAmount = (int)mail.m_Attachment.m_Amount;
+				m_LastItemAmount = mail.m_Attachment.m_Amount;
 				break;
 			case AttachmentKind.FriendshipValue:
 				m_PresentTexture.mainTexture = m_FriedshipTexture;
 				m_PresentLable.text = "x"+mail.m_Attachment.m_Amount.ToString();
 				m_LastIconID = -4;
-				m_LastItemAmount = (int)mail.m_Attachment.m_Amount;
+				m_LastItemAmount = mail.m_Attachment.m_Amount;
 				break;
 			case AttachmentKind.PVPPoint:
 				m_PresentTexture.mainTexture = m_PVPPointTexture;
 				m_PresentLable.text = "x"+mail.m_Attachment.m_Amount.ToString();
 				m_LastIconID = -5;
-				m_LastItemAmount = (int)mail.m_Attachment.m_Amount;
+				m_LastItemAmount = mail.m_Attachment.m_Amount;
 				break;
 			case AttachmentKind.ExpeditionPoint:
 				m_PresentTexture.mainTexture = m_ExpeditionPointTexture;
 				m_PresentLable.text = "x"+mail.m_Attachment.m_Amount.ToString();
 				m_LastIconID = -6;
-				m_LastItemAmount = (int)mail.m_Attachment.m_Amount;
+				m_LastItemAmount = mail.m_Attachment.m_Amount;
 				break;
 			case AttachmentKind.Money:
 				m_PresentTexture.mainTexture = m_MoneyTexture;
 				m_PresentLable.text = "x"+mail.m_Attachment.m_Amount.ToString();
 				m_LastIconID = -7;
-				m_LastItemAmount = (int)mail.m_Attachment.m_Amount;
+				m_LastItemAmount = mail.m_Attachment.m_Amount;
 				break;
 			case AttachmentKind.Ticket:
 				m_PresentTexture.mainTexture = m_TicketTexture;
 				m_PresentLable.text = "x"+mail.m_Attachment.m_Amount.ToString();
 				m_LastIconID = -8;
-				m_LastItemAmount = (int)mail.m_Attachment.m_Amount;
+				m_LastItemAmount = mail.m_Attachment.m_Amount;
 				break;
 			case AttachmentKind.RealtimePoint:
 				m_PresentTexture.mainTexture = m_RealTimeTexture;
 				m_PresentLable.text = "x"+mail.m_Attachment.m_Amount.ToString();
 				m_LastIconID = -9;
-				m_LastItemAmount = (int)mail.m_Attachment.m_Amount;
+				m_LastItemAmount = mail.m_Attachment.m_Amount;
 				break;
 			case AttachmentKind.SilverEscortPoint:
 				m_PresentTexture.mainTexture = m_SilverEscortPointTexture;
 				m_PresentLable.text = "x"+mail.m_Attachment.m_Amount.ToString();
 				m_LastIconID = -10;
-				m_LastItemAmount = (int)mail.m_Attachment.m_Amount;
+				m_LastItemAmount = mail.m_Attachment.m_Amount;
 				break;
 			case AttachmentKind.GoldEscortPoint:
 				m_PresentTexture.mainTexture = m_GoldEscortPointTexture;
 				m_PresentLable.text = "x"+mail.m_Attachment.m_Amount.ToString();
 				m_LastIconID = -11;
-				m_LastItemAmount = (int)mail.m_Attachment.m_Amount;
+				m_LastItemAmount = mail.m_Attachment.m_Amount;
 				break;
 			}
 			// Claim is offered only while the gift is still unclaimed; once claimed, only close is

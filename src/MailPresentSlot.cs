@@ -70,14 +70,14 @@ public class MailPresentSlot : MonoBehaviour
 			case AttachmentKind.Card:
 				// Checks the card table first, like the detail panel; a card ID missing from it
 				// leaves the icon and frame as they are.
-				if(!CommonData.Instance.CardInfoTable.Data.ContainsKey((int)mail.m_Attachment.m_ID))
+				if(!CommonData.Instance.CardInfoTable.Data.ContainsKey(mail.m_Attachment.m_ID))
 				{
-					m_LastCardID = (int)mail.m_Attachment.m_ID;
+					m_LastCardID = mail.m_Attachment.m_ID;
 					break;
 				}
-				_GetCardIconAsset(CommonData.Instance.CardInfoTable.Data[(int)mail.m_Attachment.m_ID].Appearance.HeadIcon);
-				m_LastCardID = (int)mail.m_Attachment.m_ID;
-				int quality =  CommonData.Instance.CardInfoTable.Data[(int)mail.m_Attachment.m_ID].Quality;
+				_GetCardIconAsset(CommonData.Instance.CardInfoTable.Data[mail.m_Attachment.m_ID].Appearance.HeadIcon);
+				m_LastCardID = mail.m_Attachment.m_ID;
+				int quality =  CommonData.Instance.CardInfoTable.Data[mail.m_Attachment.m_ID].Quality;
 				// Quality 0 to 4 picks the frame and back sprite; other values keep the prefab's
 				// sprites.
 				switch(quality)

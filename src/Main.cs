@@ -964,7 +964,7 @@ public class Main : MonoBehaviour
             FinishSFX = FinishSFX + "_en";
         }
 
-        GameObject QuestChange = NGUITools.AddChild(topFrame.contents, Resources.Load("UILocal/SFX/" + FinishSFX) as GameObject) as GameObject;
+        GameObject QuestChange = NGUITools.AddChild(topFrame.contents, Resources.Load("UILocal/SFX/" + FinishSFX) as GameObject);
         QuestChange.layer = LayerMask.NameToLayer("Default");
         // The effect and all its children are moved to the Default layer.
         foreach (Transform child in QuestChange.GetComponentsInChildren<Transform>(true))
@@ -1279,7 +1279,7 @@ public class Main : MonoBehaviour
                     for (int j = 0; j < bossNumtemp; j++)
                     {
                         JSONObject jBossHp = BossNum.list[j];
-                        hpList.Add((float)jBossHp.l);
+                        hpList.Add(jBossHp.l);
                     }
                     RoundBossHp.Add(hpList);
                 }

@@ -447,7 +447,7 @@ public class MainPage : UIPageManager.UIPage
         {
             GameObject obj = NGUITools.AddChild(TopBtnGridObj, Resources.Load("UILocal/Prefabs/STBItem") as GameObject);
             GridObj.GetComponent<ScrollPanel>().ScrollObjChild.Add(obj);
-            obj.name = ((int)9).ToString("000");
+            obj.name = 9.ToString("000");
             obj.transform.localPosition = Vector3.zero;
             stbItem = obj.GetComponent<STBItem>();
             stbItem.SetOnFire(true);
@@ -2055,7 +2055,7 @@ public class MainPage : UIPageManager.UIPage
         }
 
         TimeStartReward obj = TimeStartReward.Show(TopBtnGridObj,
-            Vector3.zero, ((int)5).ToString("000"));
+            Vector3.zero, 5.ToString("000"));
 
         GridObj.GetComponent<ScrollPanel>().ScrollObjChild.Add(obj.gameObject);
 
@@ -2114,7 +2114,7 @@ public class MainPage : UIPageManager.UIPage
         }
 
         DailyRewardTime obj = DailyRewardTime.Show(TopBtnGridObj,
-            Vector3.zero, ((int)6).ToString("000"));
+            Vector3.zero, 6.ToString("000"));
 
         GridObj.GetComponent<ScrollPanel>().ScrollObjChild.Add(obj.gameObject);
 

@@ -20,7 +20,7 @@ public class MainPageItem : MonoBehaviour
                                     int itemNameID)
     {
         GameObject o =
-                NGUITools.AddChild(parent, Resources.Load("UILocal/Prefabs/MainPageItem") as GameObject) as GameObject;
+                NGUITools.AddChild(parent, Resources.Load("UILocal/Prefabs/MainPageItem") as GameObject);
         o.name = ObjName;
         o.transform.localPosition = localPosition;
         // Lets drags on the icon pass through to the enclosing scroll view.

@@ -85,7 +85,7 @@ public partial class MessageHandler
                         // and pointAll 1,000, the headroom is 647, so the value becomes
                         // int.MaxValue. The cast assumes pvpPoint[type] holds a value that
                         // converts to int.
-                        if ((int.MaxValue - pointAll) > (int)PlayerData.Instance.pvpPoint[type])
+                        if ((int.MaxValue - pointAll) > PlayerData.Instance.pvpPoint[type])
                         {
                             PlayerData.Instance.pvpPoint[type] += pointAll;
                         }
@@ -142,7 +142,7 @@ public partial class MessageHandler
                     // Same clamp as for pvp rewards, applied to slot 3 only: the money battle
                     // reward is added unless it would push the total past int.MaxValue, in which
                     // case the total is pinned at int.MaxValue.
-                    if ((int.MaxValue - moneyBattleReward) > (int)PlayerData.Instance.pvpPoint[3])
+                    if ((int.MaxValue - moneyBattleReward) > PlayerData.Instance.pvpPoint[3])
                     {
                         PlayerData.Instance.pvpPoint[3] += moneyBattleReward;
                     }

@@ -156,8 +156,8 @@ public class MilitarySaintContant : MonoBehaviour
 		}else{
 			// Same fraction as the label text: with the numbers above, 150/200 gives a slider
 			// value of 0.75.
-			ScrapEXP.sliderValue = (float)(specialValues[0] - CommonData.Instance.MilitarySaintTable.Data[militaryLevel-1].CompatExp) 
-				/ (float)(CommonData.Instance.MilitarySaintTable.Data[PlayerData.Instance.MilitarySaintLevel].CompatExp - CommonData.Instance.MilitarySaintTable.Data[PlayerData.Instance.MilitarySaintLevel-1].CompatExp);
+			ScrapEXP.sliderValue = (specialValues[0] - CommonData.Instance.MilitarySaintTable.Data[militaryLevel - 1].CompatExp)
+                / (float)(CommonData.Instance.MilitarySaintTable.Data[PlayerData.Instance.MilitarySaintLevel].CompatExp - CommonData.Instance.MilitarySaintTable.Data[PlayerData.Instance.MilitarySaintLevel-1].CompatExp);
 		}
 	}
 

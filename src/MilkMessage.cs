@@ -292,7 +292,7 @@ public class MilkMessage : MonoBehaviour
 
             if (milkAmount >= 1 && milkAmount < 2)
             {
-                GetCoolDownTime = ((int)(60 * 60 * CommonData.Instance.GameSettings.NewMilkTime)).ToString();
+                GetCoolDownTime = (60 * 60 * CommonData.Instance.GameSettings.NewMilkTime).ToString();
                 // Restarts the countdown with the fresh full period just written to
                 // GetCoolDownTime.
                 returnTimes();

@@ -644,8 +644,8 @@ public class NPCAI : MonoBehaviour
         // 0.4, so attack drops by 6 and escape rises by 4.
         float delta = (float)TargetAttr.HP / TargetAttr.MaxHP -
                       (float)_pCharAttr.HP / _pCharAttr.MaxHP;
-        AttackRate -= (float)15 * delta;
-        EscapeRate += (float)10 * delta;
+        AttackRate -= 15 * delta;
+        EscapeRate += 10 * delta;
 
         // Shields under 30% add attack weight. MaxDS is checked so the division is never by zero.
         if (TargetAttr.MaxDS > 0 && (float)TargetAttr.DS / TargetAttr.MaxDS < 0.3f)
@@ -1594,7 +1594,7 @@ public class NPCAI : MonoBehaviour
     private int _ComputerHPRate()
     {
         // This is an integer percent with the fraction dropped; HP 33 of 100 gives 33.
-        return (int)((float)_pCharAttr.HP / (float)_pCharAttr.MaxHP * 100);
+        return (int)(_pCharAttr.HP / (float)_pCharAttr.MaxHP * 100);
     }
 
     private Vector3 _ComputerTargetDistance()

@@ -319,7 +319,7 @@ internal class NPCController : MonoBehaviour, ICharController
     void Start()
     {
         m_pMainController = FindObjectOfType(typeof(TELRIRELMainController)) as TELRIRELMainController;
-        _pCharAnimetion = GetComponent<CharAnimation>() as ICharAnimation;
+        _pCharAnimetion = GetComponent<CharAnimation>();
         charAttr = GetComponent<CharacterAttribute>();
 
         _vMoveDirection = transform.TransformDirection(new Vector3(0, 0, 1));
@@ -835,7 +835,7 @@ internal class NPCController : MonoBehaviour, ICharController
                 SendMessage("OnHitTarget", frame_data, SendMessageOptions.DontRequireReceiver);
                 if (!_bBlocked)
                 {
-                    SendMessage("OnEventHitSound", (string)frame_data.SP3, SendMessageOptions.DontRequireReceiver);
+                    SendMessage("OnEventHitSound", frame_data.SP3, SendMessageOptions.DontRequireReceiver);
                 }
                 else
                 {
@@ -957,7 +957,7 @@ internal class NPCController : MonoBehaviour, ICharController
             }
         }
 
-        SendMessage("OnEventHitSound", (string)frame_data.SP3, SendMessageOptions.DontRequireReceiver);
+        SendMessage("OnEventHitSound", frame_data.SP3, SendMessageOptions.DontRequireReceiver);
         SendMessage("OnHitTarget", frame_data, SendMessageOptions.DontRequireReceiver);
     }
 
@@ -1003,7 +1003,7 @@ internal class NPCController : MonoBehaviour, ICharController
             }
         }
 
-        SendMessage("OnEventHitSound", (string)frame_data.SP3, SendMessageOptions.DontRequireReceiver);
+        SendMessage("OnEventHitSound", frame_data.SP3, SendMessageOptions.DontRequireReceiver);
         SendMessage("OnHitTarget", frame_data, SendMessageOptions.DontRequireReceiver);
     }
 
@@ -1375,7 +1375,7 @@ internal class NPCController : MonoBehaviour, ICharController
             int time = skills[i].parameter[0];
             int monsterID = skills[i].parameter[1];
             // The table rate is stored in thousandths; 1500 gives 1.5.
-            float rate = (float)skills[i].parameter[2] * 0.001f;
+            float rate = skills[i].parameter[2] * 0.001f;
             string sfx = skills[i].sParameter;
 
             int ai = frame_data.IP1;
@@ -1504,7 +1504,7 @@ internal class NPCController : MonoBehaviour, ICharController
             {
                 if (skills[i].id == 101)
                 {
-                    rate *= (float)skills[i].parameter[2] * 0.001f;
+                    rate *= skills[i].parameter[2] * 0.001f;
                 }
             }
         }

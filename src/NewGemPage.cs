@@ -191,10 +191,10 @@ public class NewGemPage : UIPageManager.UIPage
         UIRoot root = GameObject.Find("UI Root (2D)").GetComponent<UIRoot>();
         // Converts device pixels to NGUI virtual units. For example, an active height of 640 on a
         // 1280 × 720 screen gives a factor of 0.889 and a width of 1138.
-        float scaleFactor = (float)root.activeHeight / (float)Screen.height;
+        float scaleFactor = root.activeHeight / (float)Screen.height;
         Vector2 GameScreenSize;
-        GameScreenSize.x = Mathf.Ceil((float)Screen.width * scaleFactor);
-        GameScreenSize.y = Mathf.Ceil((float)Screen.height * scaleFactor);
+        GameScreenSize.x = Mathf.Ceil(Screen.width * scaleFactor);
+        GameScreenSize.y = Mathf.Ceil(Screen.height * scaleFactor);
         return GameScreenSize;//GameScreenSize为游戏的分辨率
     }
 
@@ -1533,14 +1533,14 @@ public class NewGemPage : UIPageManager.UIPage
         // Power is the sum of each stat divided by its BattlePoint weight, truncated. For example,
         // with weights 10, 5, 2, 2, the stats 1000 / 50 / 200 / 100 give 100 + 10 + 100 + 50 =
         // 260.
-        int xPower = (int)((float)x.HealthPoint / CommonData.Instance.GameSettings.BattlePoint(0)
-            + (float)x.SKillPoint / CommonData.Instance.GameSettings.BattlePoint(1)
-            + (float)x.AttackValue / CommonData.Instance.GameSettings.BattlePoint(2)
-            + (float)x.IntPoint / CommonData.Instance.GameSettings.BattlePoint(3));
-        int yPower = (int)((float)y.HealthPoint / CommonData.Instance.GameSettings.BattlePoint(0)
-            + (float)y.SKillPoint / CommonData.Instance.GameSettings.BattlePoint(1)
-            + (float)y.AttackValue / CommonData.Instance.GameSettings.BattlePoint(2)
-            + (float)y.IntPoint / CommonData.Instance.GameSettings.BattlePoint(3));
+        int xPower = (int)(x.HealthPoint / CommonData.Instance.GameSettings.BattlePoint(0)
+            + x.SKillPoint / CommonData.Instance.GameSettings.BattlePoint(1)
+            + x.AttackValue / CommonData.Instance.GameSettings.BattlePoint(2)
+            + x.IntPoint / CommonData.Instance.GameSettings.BattlePoint(3));
+        int yPower = (int)(y.HealthPoint / CommonData.Instance.GameSettings.BattlePoint(0)
+            + y.SKillPoint / CommonData.Instance.GameSettings.BattlePoint(1)
+            + y.AttackValue / CommonData.Instance.GameSettings.BattlePoint(2)
+            + y.IntPoint / CommonData.Instance.GameSettings.BattlePoint(3));
         if (xPower == yPower)
         {
             if (x.Info.QualityValue == y.Info.QualityValue)
@@ -1601,8 +1601,8 @@ public class NewGemPage : UIPageManager.UIPage
         // Compares summon progress as a fraction. For example, 30 / 50 = 0.6 ranks ahead of 10 /
         // 20 = 0.5. A positive result puts card2 first, so higher progress leads. Equal progress
         // falls back to list position.
-        rf = (float)nowFragment1 / (float)needFragment1;
-        rf1 = (float)nowFragment2 / (float)needFragment2;
+        rf = nowFragment1 / (float)needFragment1;
+        rf1 = nowFragment2 / (float)needFragment2;
         if (rf1 > rf)
             pf = 1;
         else if (rf1 < rf)
@@ -2363,10 +2363,10 @@ public class NewGemPage : UIPageManager.UIPage
 
     private int Power(Card card)
     {
-        return (int)((float)card.HealthPoint / CommonData.Instance.GameSettings.BattlePoint(0)
-                    + (float)card.SKillPoint / CommonData.Instance.GameSettings.BattlePoint(1)
-                    + (float)card.AttackValue / CommonData.Instance.GameSettings.BattlePoint(2)
-                    + (float)card.IntPoint / CommonData.Instance.GameSettings.BattlePoint(3));
+        return (int)(card.HealthPoint / CommonData.Instance.GameSettings.BattlePoint(0)
+                    + card.SKillPoint / CommonData.Instance.GameSettings.BattlePoint(1)
+                    + card.AttackValue / CommonData.Instance.GameSettings.BattlePoint(2)
+                    + card.IntPoint / CommonData.Instance.GameSettings.BattlePoint(3));
     }
 
     private int Power(Card card1, Card card2)

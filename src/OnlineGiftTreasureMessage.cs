@@ -429,7 +429,7 @@ public class OnlineGiftTreasureMessage : MonoBehaviour
 		if(Main.Instance.topFrame.brokenCards.Count > 0)
 		{
 			GameObject brokenPrefab = NGUITools.AddChild(gameObject.transform.parent.gameObject, Resources.Load("UILocal/Prefabs/CardBroken") as GameObject);
-			(brokenPrefab.GetComponent<CardBroken>() as CardBroken).show(gameObject.transform.parent.gameObject, Main.Instance.topFrame.brokenCards.Dequeue());
+			brokenPrefab.GetComponent<CardBroken>().show(gameObject.transform.parent.gameObject, Main.Instance.topFrame.brokenCards.Dequeue());
 		}
 		// Destroys the popup just after the 0.2 second shrink ends.
 		Invoke("Finish", 0.25f);	

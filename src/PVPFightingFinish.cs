@@ -41,7 +41,7 @@ public class PVPFightingFinish : MonoBehaviour {
 		// The count rises at a fixed rate so it reaches MaxMoney in MoneyTime seconds; with 15210
 		// and 6 that is 2535 per second. The count is taken from the time elapsed since the delay,
 		// so fractions are not lost between frames.
-		float _uptime = (float)MaxMoney/(float)MoneyTime;
+		float _uptime = MaxMoney / (float)MoneyTime;
 		_Money = (int)(_uptime * (_Time - MoneyDelayTime));
 		// Clamping keeps the label from overshooting MaxMoney on the last frames.
 		_Money = Mathf.Clamp(_Money, 0, MaxMoney);

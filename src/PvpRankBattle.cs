@@ -1790,7 +1790,7 @@ public class PvpRankBattle : Pvp
 		if(targetData.HasField("account_id"))
 		{
 			opponent = new Player();
-			opponent.accountId = (long)targetData.GetField("account_id").l;
+			opponent.accountId = targetData.GetField("account_id").l;
 			opponent.name = targetData.GetField("name").str;
 			opponent.score = Convert.ToInt32(targetData.GetField("score").l);
 		}

@@ -1206,7 +1206,7 @@ public class PvpRankBattlePage : UIPageManager.UIPage, PvpMessagePage.Caller, Pv
 
     void SetupBtn(GameObject button, string courseNumber)
     {
-        UIButton btn = button.GetComponent<UIButton>() as UIButton;
+        UIButton btn = button.GetComponent<UIButton>();
         btn.onClick.Clear();
         EventDelegate.Add(btn.onClick, OnBtnNotOpen);
         MainUIGeneral.AddCourseButton(button,"BattleRoundPage",courseNumber);
@@ -1556,7 +1556,7 @@ public class PvpRankBattlePage : UIPageManager.UIPage, PvpMessagePage.Caller, Pv
             foreach (Pvp.Player p in opponents) {
                 GameObject item = NGUITools.AddChild(pvpItemPos, Resources.Load ("UILocal/Prefabs/PvpItems") as GameObject);
                 opponentItems.Add(item);
-                PvpItems pvpItem = item.GetComponent<PvpItems>() as PvpItems;
+                PvpItems pvpItem = item.GetComponent<PvpItems>();
                 pvpItem.parent = this.gameObject;
                 pvpItem.BattlePlayer = p;
                 // Handlers are added only to buttons the prefab does not already wire up. The

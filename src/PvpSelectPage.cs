@@ -253,7 +253,7 @@ public class PvpSelectPage : UIPageManager.UIPage
 					msg = "Something wrong with the PvP game.";
 					break;
 				}
-				UIMessageBox.Show(PagePanel, "Start PvP round fail", msg, "OK", (Action)null);
+				UIMessageBox.Show(PagePanel, "Start PvP round fail", msg, "OK", null);
 				Main.Instance.RemoveUILoadingBox("enterBattle", delegate(UIPageAnimation uiPageAnim) {
 					Destroy(dialog.gameObject);
 				});

@@ -298,7 +298,7 @@ public class PvpStorePage : UIPageManager.UIPage
         TouchScrollPanel.Properties prop = new TouchScrollPanel.Properties();
         prop.Data = new object[] 
         { };
-        pvpStorePanel = (GameObject)NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/PvpTypeShopPanel") as GameObject);
+        pvpStorePanel = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/PvpTypeShopPanel") as GameObject);
         widgetCollector = pvpStorePanel.GetComponent<WidgetsCollector>();
 
         SetupTalkBtn();
@@ -801,7 +801,7 @@ public class PvpStorePage : UIPageManager.UIPage
         // talk clips load on demand.
         int PvPShopBoardGirlID = 200101;
         Model = CommonData.Instance.ShopTalkTable.Data[PvPShopBoardGirlID].Model;
-        GameObject modelobj = (GameObject)NGUITools.AddChild(contents, Resources.Load("Model/" + Model) as GameObject);
+        GameObject modelobj = NGUITools.AddChild(contents, Resources.Load("Model/" + Model) as GameObject);
         // The model is a child of an NGUI panel, so its scale and offset are in UI units. 950
         // brings it to screen size.
         modelobj.transform.localScale = new Vector3(950f, 950f, 950f);

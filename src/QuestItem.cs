@@ -118,7 +118,7 @@ public class QuestItem : MonoBehaviour
                     b.pressedSprite = "kf_n1_p013";
                     BtnSprite.spriteName = "kf_n1_p013";
                     BtnLabel.text = CommonData.Instance.TranslatedString(5040121);
-                    BtnLabel.effectColor = new Color((float)0, (float)0.39607844, (float)0.13333334, (float)1);
+                    BtnLabel.effectColor = new Color(0, (float)0.39607844, (float)0.13333334, 1);
                     Sfx.SetActive(true);
                 }
                 else if (CommonData.Instance.QuestTable[questID].status == Quest.Status.Progress)
@@ -127,7 +127,7 @@ public class QuestItem : MonoBehaviour
                     b.pressedSprite = "kf_n1_p014";
                     BtnSprite.spriteName = "kf_n1_p014";
                     BtnLabel.text = CommonData.Instance.TranslatedString(5040122);
-                    BtnLabel.effectColor = new Color((float)0.5058824, (float)0.24313726, (float)0, (float)1);
+                    BtnLabel.effectColor = new Color((float)0.5058824, (float)0.24313726, 0, 1);
                     Sfx.SetActive(false);
                 }
                 else
@@ -147,7 +147,7 @@ public class QuestItem : MonoBehaviour
                     b.pressedSprite = "kf_n1_p013";
                      BtnSprite.spriteName = "kf_n1_p013";
                      BtnLabel.text = CommonData.Instance.TranslatedString(5040121);
-                     BtnLabel.effectColor = new Color((float)0, (float)0.39607844, (float)0.13333334, (float)1);
+                     BtnLabel.effectColor = new Color(0, (float)0.39607844, (float)0.13333334, 1);
                      Sfx.SetActive(true);
                 }
                 else

@@ -296,12 +296,12 @@ public class QuestPage : UIPageManager.UIPage
 		{
 			// Claims one quest per server round trip. On success the recursive call claims the
 			// next ID, so the requests run one after another and never overlap.
-			MessageHandler.GetQuestReward((int)CompleteIDs[0], delegate(bool ok, string msg) {
+			MessageHandler.GetQuestReward(CompleteIDs[0], delegate(bool ok, string msg) {
 				if (ok)
 				{
 					// Queued before ShowQuestReward runs, so that the first reward box has an ID
 					// to show as soon as the first claim succeeds.
-					BackQuestID.Add((int)CompleteIDs[0]);
+					BackQuestID.Add(CompleteIDs[0]);
 					// Only the first success starts the reward chain; later IDs are picked up as
 					// each box closes and calls ShowQuestReward again.
 					if (!IsGetOK)

@@ -553,7 +553,7 @@ public class RankingBoardHomePage : UIPageManager.UIPage
         Main.Instance.ShowUILoadingBox("RankingBoardHomePage");
         GameApp.Instance.MsgHandler.Listener.Onget_pvp_leaderboard_data = (WebMsg msg) => OnGetPvpDataByOneByOne(msg);
         // The server expects the numeric pvp type from ConvertPvpTypeToInt, not the enum value.
-        GameApp.Instance.MsgHandler.get_pvp_leaderboard_data((int)ConvertPvpTypeToInt(Pvp.PvpType.OneByOne));
+        GameApp.Instance.MsgHandler.get_pvp_leaderboard_data(ConvertPvpTypeToInt(Pvp.PvpType.OneByOne));
     }
 
     /// <summary>
@@ -563,7 +563,7 @@ public class RankingBoardHomePage : UIPageManager.UIPage
     {
         Main.Instance.ShowUILoadingBox("RankingBoardHomePage");
         GameApp.Instance.MsgHandler.Listener.Onget_pvp_leaderboard_data = (WebMsg msg) => OnGetPvpDataByMoneyMoney(msg);
-        GameApp.Instance.MsgHandler.get_pvp_leaderboard_data((int)ConvertPvpTypeToInt(Pvp.PvpType.MoneyMoney));
+        GameApp.Instance.MsgHandler.get_pvp_leaderboard_data(ConvertPvpTypeToInt(Pvp.PvpType.MoneyMoney));
     }
 
     /// <summary>
@@ -2256,7 +2256,7 @@ public class RankingBoardHomePage : UIPageManager.UIPage
                 //STR-5002111    錯誤
                 //STR - 5066073    目前PVP積分排名暫無資料
                 //STR-5000014  確認
-                UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5066073), MainUIGeneral.FormatString(5000014), (Action)null);
+                UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5066073), MainUIGeneral.FormatString(5000014), null);
             }
         }
 
@@ -2469,7 +2469,7 @@ public class RankingBoardHomePage : UIPageManager.UIPage
             else
             {
                 //STR-5002111    錯誤
-                UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5066073), MainUIGeneral.FormatString(5000014), (Action)null);
+                UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5066073), MainUIGeneral.FormatString(5000014), null);
             }
         }
 
@@ -2720,12 +2720,12 @@ public class RankingBoardHomePage : UIPageManager.UIPage
                 // no-data box appears.
                 DestoyItem(rankList);
                 ChallengeRankScrollBar.gameObject.SetActive(false);
-                UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5066073), MainUIGeneral.FormatString(5000014), (Action)null);
+                UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5066073), MainUIGeneral.FormatString(5000014), null);
             }
         }
         else
         {
-            UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5120115), MainUIGeneral.FormatString(5000014), (Action)null);
+            UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5120115), MainUIGeneral.FormatString(5000014), null);
         }
     }
 
@@ -2804,12 +2804,12 @@ public class RankingBoardHomePage : UIPageManager.UIPage
             {
                 DestoyItem(rankList);
                 ChallengeRankScrollBar.gameObject.SetActive(false);
-                UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5066073), MainUIGeneral.FormatString(5000014), (Action)null);
+                UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5066073), MainUIGeneral.FormatString(5000014), null);
             }
         }
         else
         {
-            UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5120115), MainUIGeneral.FormatString(5000014), (Action)null);
+            UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5120115), MainUIGeneral.FormatString(5000014), null);
         }
     }
 
@@ -2835,7 +2835,7 @@ public class RankingBoardHomePage : UIPageManager.UIPage
         else
         {
             Main.Instance.RemoveUILoadingBox("RankingBoardHomePage");
-            UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5120115), MainUIGeneral.FormatString(5000014), (Action)null);
+            UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5120115), MainUIGeneral.FormatString(5000014), null);
             SelfRankingBoardRankItem selfRbrItem = SelfChallengeGO.GetComponent<SelfRankingBoardRankItem>();
             selfRbrItem.ShowNoneChallengeTenData(gameObject);
         }
@@ -2856,7 +2856,7 @@ public class RankingBoardHomePage : UIPageManager.UIPage
         else
         {
             Main.Instance.RemoveUILoadingBox("RankingBoardHomePage");
-            UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5120115), MainUIGeneral.FormatString(5000014), (Action)null);
+            UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5120115), MainUIGeneral.FormatString(5000014), null);
             SelfRankingBoardRankItem selfRbrItem = SelfChallengeGO.GetComponent<SelfRankingBoardRankItem>();
             selfRbrItem.ShowNoneChallengeTenData(gameObject);
         }
@@ -2883,7 +2883,7 @@ public class RankingBoardHomePage : UIPageManager.UIPage
 
             // The count test uses PlayerNameCardList, but the loops run over RankList. The server
             // lists are assumed to be parallel and of equal length.
-            if (rankList.Count != (int)ack.PlayerNameCardList.Count)
+            if (rankList.Count != ack.PlayerNameCardList.Count)
             {
                 DestoyItem(rankList);
             }
@@ -3001,7 +3001,7 @@ public class RankingBoardHomePage : UIPageManager.UIPage
         if (ack._result)
         {
             // Rows are rebuilt when their count differs from the number of guilds in the reply.
-            if (rankList.Count != (int)ack.GuildList.Count)
+            if (rankList.Count != ack.GuildList.Count)
             {
                 DestoyItem(rankList);
             }
@@ -3298,7 +3298,7 @@ public class RankingBoardHomePage : UIPageManager.UIPage
             {
                 //STR-5000382	此功能未開放。請等待下次功能開放。  
                 //STR - 5000014	確認
-                UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5000382), MainUIGeneral.FormatString(5000014), (Action)null);
+                UIMessageBox.Show(PagePanel, MainUIGeneral.FormatString(5002111), CommonData.Instance.TranslatedString(5000382), MainUIGeneral.FormatString(5000014), null);
                 ShowSelfRankItemUseGetData();
             }
         }

@@ -90,7 +90,7 @@ public class RealTimePage : UIPageManager.UIPage
 		{
 			panel = NGUITools.AddChild( p.PagePanel.gameObject);
 			panel.name = this.Name + "Panel";
-			panel.AddComponent<UIPanel>().depth =  (ushort)0;
+			panel.AddComponent<UIPanel>().depth = 0;
 		}
 
 		//-- add contents

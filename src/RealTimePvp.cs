@@ -519,7 +519,7 @@ public class RealTimePvp : CDaemon<RealTimePvp> {
 		newUICamera.cullingMask = 0;
 		// The new UI camera draws only the Character layer; all its widgets are moved onto that
 		// layer below.
-		newUICamera.cullingMask |= (1 << (charLayer & (int)31));
+		newUICamera.cullingMask |= (1 << (charLayer & 31));
 		if (orgUIRoot) {
 			newUI.transform.localPosition = orgUIRoot.transform.localPosition;
 			var uiRoot = newUI.GetComponent<UIRoot>();

@@ -336,10 +336,10 @@ public class RealTimeSelectRolePage : UIPageManager.UIPage
 	public Vector2 GetGameeScreenSize()
 	{
 		UIRoot root = GameObject.Find("UI Root (2D)").GetComponent<UIRoot>();
-		float pixelSizeAdjustment = (float)root.activeHeight / (float)Screen.height;
+		float pixelSizeAdjustment = root.activeHeight / (float)Screen.height;
 		Vector2 screenSize;
-		screenSize.x = Mathf.Ceil((float)(Screen.width) * (float)(pixelSizeAdjustment));
-		screenSize.y = Mathf.Ceil((float)(Screen.height) * (float)(pixelSizeAdjustment));
+		screenSize.x = Mathf.Ceil(Screen.width * (float)(pixelSizeAdjustment));
+		screenSize.y = Mathf.Ceil(Screen.height * (float)(pixelSizeAdjustment));
 		return screenSize;
 	}
 
@@ -348,8 +348,8 @@ public class RealTimeSelectRolePage : UIPageManager.UIPage
 		
 		for(int i = 0; i < 3; i++)
 		{
-			PlayerCardBtn[i] = NGUITools.AddChild(contentsScr.PlayerIcon[i], Resources.Load ("UILocal/Prefabs/CardButton") as GameObject) as GameObject;
-			EnemyCardBtn[i] = NGUITools.AddChild(contentsScr.EnemyIcon[i], Resources.Load ("UILocal/Prefabs/CardButton") as GameObject) as GameObject;
+			PlayerCardBtn[i] = NGUITools.AddChild(contentsScr.PlayerIcon[i], Resources.Load ("UILocal/Prefabs/CardButton") as GameObject);
+			EnemyCardBtn[i] = NGUITools.AddChild(contentsScr.EnemyIcon[i], Resources.Load ("UILocal/Prefabs/CardButton") as GameObject);
 			PlayerCardBtn[i].SetActive(false);
 			EnemyCardBtn[i].SetActive(false);
 			PlayerCardBtn[i].GetComponent<CardButton>().dontAddCardButtonEvent = true;
@@ -366,7 +366,7 @@ public class RealTimeSelectRolePage : UIPageManager.UIPage
 		{
 			float tempT = UnityEngine.Random.Range(6,18) + UnityEngine.Random.Range(0,9) / 10f;
 
-			SearchAniObj = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/search") as GameObject) as GameObject;
+			SearchAniObj = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/search") as GameObject);
 			
 			JSONObject connectInfo = new JSONObject();
 			string wifiIDRecord = string.Empty;
@@ -663,11 +663,11 @@ public class RealTimeSelectRolePage : UIPageManager.UIPage
 				CharacterAttribute opponent = mCurrentControl.MainPVPOpponent.GetComponent<CharacterAttribute>();
 				CharacterAttribute pc = mCurrentControl.MainPC.GetComponent<CharacterAttribute>();
 				_telrirelFightingSate._bCheckPvpTimer = false;
-				if ((float)opponent.HP/(float)opponent.MaxHP > (float)pc.HP/(float)pc.MaxHP)
+				if (opponent.HP / (float)opponent.MaxHP > pc.HP / (float)pc.MaxHP)
 				{
 					mCurrentControl.MainPC.SendMessage("OnKillOneself", SendMessageOptions.DontRequireReceiver);
 				}
-				else if ((float)opponent.HP/(float)opponent.MaxHP == (float)pc.HP/(float)pc.MaxHP)
+				else if (opponent.HP / (float)opponent.MaxHP == pc.HP / (float)pc.MaxHP)
 				{
 					if (!Pvp.IsFirstAtk)
 					{

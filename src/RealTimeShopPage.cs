@@ -92,7 +92,7 @@ public class RealTimeShopPage : UIPageManager.UIPage
         // Raises the top-left buttons so they stay above this page.
         Main.Instance.topFrame.PushTopObj();//设置左上角按钮层级
 
-        ((Component)Main.Instance.topFrame.goodsBar).gameObject.SetActive(false);
+        Main.Instance.topFrame.goodsBar.gameObject.SetActive(false);
         Main.Instance.topFrame.goodsBuy.SetActive(false);
         // Swaps from the info model camera to the model camera so the host model is drawn. Hide
         // swaps them back.
@@ -117,7 +117,7 @@ public class RealTimeShopPage : UIPageManager.UIPage
     }
     public override void Hide()
     {
-        ((Component)Main.Instance.topFrame.goodsBar).gameObject.SetActive(true);
+        Main.Instance.topFrame.goodsBar.gameObject.SetActive(true);
         Main.Instance.topFrame.goodsBuy.SetActive(true);
         Main.Instance.topFrame.infomodelcamera.enabled = true;
         Main.Instance.topFrame.modelCamera.enabled = false;
@@ -184,7 +184,7 @@ public class RealTimeShopPage : UIPageManager.UIPage
             Destroy(pvpStoreTop);
             pvpStoreTop = null;
         }
-        pvpStoreTop = NGUITools.AddChild(contents, Resources.Load(vipPrefab) as GameObject) as GameObject;
+        pvpStoreTop = NGUITools.AddChild(contents, Resources.Load(vipPrefab) as GameObject);
         pvpStoreTop.transform.localPosition = new Vector3(0, 165, 0);
 
         pvpStoreTop.GetComponent<PvpStoreTop>().infoSprite.spriteName = "kf_n1_p095";

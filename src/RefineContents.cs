@@ -586,7 +586,7 @@ public class RefineContents : MonoBehaviour
 
         // A non-OK error code frees IsRefine for a retry. An OK code with a false m_Result leaves
         // IsRefine set, which blocks further sends on this panel.
-        if ((int)rankupMsg.ErrorCode == (int)ErrorCode.None)
+        if (rankupMsg.ErrorCode == (int)ErrorCode.None)
         {
             if (rankupMsg.m_Result)
             {

@@ -200,7 +200,7 @@ public class RewardItem : MonoBehaviour
     {
         if (null != CardButton)
         {
-            GameObject go = NGUITools.AddChild(gameObject, CardButton) as GameObject;
+            GameObject go = NGUITools.AddChild(gameObject, CardButton);
             UIButtonMessageEx msg = go.AddComponent<UIButtonMessageEx>();
             msg.enabled = false;
             MainUIGeneral.AddDoubleClickPreventer(go);
@@ -224,7 +224,7 @@ public class RewardItem : MonoBehaviour
 
     void ShowRewordSprite(Invite.Reward type, int order)
     {
-        GameObject go = NGUITools.AddChild(gameObject, RewardSprite)as GameObject;
+        GameObject go = NGUITools.AddChild(gameObject, RewardSprite);
         UISprite Icon = go.GetComponent<UISprite>();
         // Exp keeps its pixel-perfect size. The other types are shrunk to 0.7, and unlisted types
         // leave an unpositioned blank sprite.

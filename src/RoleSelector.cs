@@ -761,11 +761,11 @@ public class RoleSelector : MonoBehaviour
     {
         // This looks up "UI Root (2D)" by name and throws if that object is not in the scene.
         UIRoot _uiRoot = GameObject.Find("UI Root (2D)").GetComponent<UIRoot>();
-        float _scale = (float)_uiRoot.activeHeight / (float)Screen.height;
+        float _scale = _uiRoot.activeHeight / (float)Screen.height;
         Vector2 size;
 
-        size.x = Mathf.Ceil(((float)Screen.width) * _scale);
-        size.y = Mathf.Ceil(((float)Screen.height) * _scale);
+        size.x = Mathf.Ceil(Screen.width * _scale);
+        size.y = Mathf.Ceil(Screen.height * _scale);
 
         return size;
     }

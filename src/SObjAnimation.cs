@@ -126,7 +126,7 @@ public class SObjAnimation : AnimationHandler
 		{
 			// SP5 holds "r;g;b" in 0–255, e.g. "255;128;0" gives (1, 0.50, 0); a non-numeric part
 			// makes int.Parse throw.
-			color = new UnityEngine.Color((float)int.Parse(array[0]) / 255f, (float)int.Parse(array[1]) / 255f, (float)int.Parse(array[2]) / 255f);
+			color = new UnityEngine.Color(int.Parse(array[0]) / 255f, int.Parse(array[1]) / 255f, int.Parse(array[2]) / 255f);
 		}
 		// Without three SP5 parts the colour stays default with alpha 0, which falls back to
 		// white; a parsed colour always has alpha 1.

@@ -224,7 +224,7 @@ public class STBContingentPage : UIPageManager.UIPage
     public Vector2 GetGameeScreenSize()
     {
         UIRoot uiRoot = GameObject.Find("UI Root (2D)").GetComponent<UIRoot>();
-        float scale = (float)uiRoot.activeHeight / (float)Screen.height;
+        float scale = uiRoot.activeHeight / (float)Screen.height;
         Vector2 vec2;
         vec2.x = Mathf.Ceil(Screen.width * scale);
         vec2.y = Mathf.Ceil(Screen.height * scale);

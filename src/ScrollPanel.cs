@@ -491,7 +491,7 @@ public class ScrollPanel : MonoBehaviour {
 	public Vector2 GetGameeScreenSize()
 	{
 		UIRoot Root = GameObject.Find("UI Root (2D)").GetComponent<UIRoot>();
-		float i = (float)Root.activeHeight / (float)Screen.height;
+		float i = Root.activeHeight / (float)Screen.height;
 
 		Vector2 target = new Vector2(Mathf.Ceil(Screen.width * i ),Mathf.Ceil( Screen.height * i));
 

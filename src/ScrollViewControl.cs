@@ -29,7 +29,7 @@ public class ScrollViewControl : MonoBehaviour {
 	/// init.
 	/// </summary>
 	void Awake(){
-		_ScrollPanel = this.gameObject.GetComponent<ScrollPanel> () as ScrollPanel;
+		_ScrollPanel = this.gameObject.GetComponent<ScrollPanel> ();
 		if (_ScrollPanel != null) {
 			_ScrollPanel.GetScrollViewControl = this;
 		}

@@ -44,7 +44,7 @@ public class SelectEscortBox : MonoBehaviour {
 		AddSelectItem();
 		// Replaces any earlier random-car handler, so only the most recently shown dialog receives
 		// the reply.
-		Game.GameApp.Instance.MsgHandler.Listener.Onget_escort_randomcar = (MsgListener.Callback)OnGetCarType;
+		Game.GameApp.Instance.MsgHandler.Listener.Onget_escort_randomcar = OnGetCarType;
 		// With no rolls used yet, the next roll needs no payment, so the option to move on stays
 		// hidden.
 		if(pageScr.randomCount <= 0)

@@ -268,7 +268,7 @@ public class SelectShieldInfoBox : MonoBehaviour
         // Maps the card's experience onto the clip offset between BarValue and MaxBarValue. With
         // the defaults 0 and 300, Exp 50 of needExp 200 gives 0 + 0.25 * 300 = 75. needExp stays 0
         // when no table row matches the card's level, so the ratio is then not a finite number.
-        int finalValue = (int)((float)BarValue + ((float)card.Exp / (float)needExp) * (float)(MaxBarValue - BarValue));
+        int finalValue = (int)(BarValue + (card.Exp / (float)needExp) * (MaxBarValue - BarValue));
         BarPanel.clipOffset = new Vector2(finalValue, 0);
         BarLabel.text = card.Exp.ToString() + "/" + needExp.ToString();
 

@@ -179,7 +179,7 @@ public class ServerEnterPage : UIPageManager.UIPage {
 
 	private void SetupBtn(GameObject button,int textID,string courseNumber) {
 		
-		(button.transform.FindChild("Label").GetComponent<UILabel>() as UILabel).text = CommonData.Instance.TranslatedLocalString(textID);
+		button.transform.FindChild("Label").GetComponent<UILabel>().text = CommonData.Instance.TranslatedLocalString(textID);
 		MainUIGeneral.AddCourseButton(button,"mainpage",courseNumber);
 		MainUIGeneral.AddUIButtonMessage(button, this.gameObject, "OnBtnClicked", UIButtonMessage.Trigger.OnClick);
 		MainUIGeneral.AddUIButtonSoundPlayer(button, MainUIGeneral.SoundAgree);

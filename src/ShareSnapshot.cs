@@ -428,7 +428,7 @@ public class ShareSnapshot : MonoBehaviour {
 		}
 		
 		PowerParantObj.GetComponent<UIGrid>().repositionNow = true;	
-		CDaemon.CallAfterFrames ((int)5,  () => {
+		CDaemon.CallAfterFrames (5,  () => {
 			Screenshot();
 		});	
 	}

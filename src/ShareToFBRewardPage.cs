@@ -154,7 +154,7 @@ public class ShareToFBRewardPage : UIPageManager.UIPage {
 			}
 		}
 
-		CDaemon.CallAfterFrames ((int)3, () => 
+		CDaemon.CallAfterFrames (3, () => 
 		{			
 			for (int i = 0; i < RewardList.Count; ++i) {
 				if(i<4)
@@ -216,7 +216,7 @@ public class ShareToFBRewardPage : UIPageManager.UIPage {
 		RewardBox.Clear();
 		RewardBox = null;
 
-		CDaemon.CallAfterFrames ((int)1, () => 
+		CDaemon.CallAfterFrames (1, () => 
 		{
 			AddRewardList();
 			StaterManager.Instance.SetTypeStaterValue(StaterManager.Type.ShareToFBReward);

@@ -633,7 +633,7 @@ public class ShieldInfoBox : MonoBehaviour
         // over the current level's need, capped at full. Example: 60 exp toward a need of 120
         // gives 0 + 0.5 * 205 = 102. When needExp is 0 the comparison fails, so the bar shows full
         // instead of dividing by zero.
-        int exppx = (int)(BarValue + (needExp > (exp + card.Exp) ? ((float)(exp + card.Exp) / (float)needExp) : 1) * (MaxBarValue - BarValue));
+        int exppx = (int)(BarValue + (needExp > (exp + card.Exp) ? ((exp + card.Exp) / (float)needExp) : 1) * (MaxBarValue - BarValue));
         BarPanel.clipOffset = new Vector2(exppx, 0);
 
         BarLabel.text = (exp + card.Exp).ToString() + "/" + needExp.ToString();

@@ -387,7 +387,7 @@ public class SkillItems : MonoBehaviour
     }
     private int QualityNameUIDGenerater(Card card)
     {
-        return ((int)GameSettings.Instance.QualityName(card.Info.QualityValue));
+        return GameSettings.Instance.QualityName(card.Info.QualityValue);
     }
     private void JumpSkillUpInfo(Card card, SkillLvInfo info)
     {

@@ -342,7 +342,7 @@ public class SortButtonPage : UIPageControl
             listBtns.Clear();
             // Rows are the count divided by columns, rounded up. For example, 7 options in 3
             // columns give 3 rows, and the last row holds 1 button.
-            int rowNum = (int)Math.Ceiling((float)listBtnStrs.Count / (float)btnCol);
+            int rowNum = (int)Math.Ceiling(listBtnStrs.Count / (float)btnCol);
             //对于偶数，取按钮0和那一个按钮的中心点作为向量起点， 奇数，去按钮0的中心点作为向量起点
             float halfNum = btnCol/2;
             halfNum = (btnCol % 2 == 0) ? (halfNum - 0.5f) : halfNum;

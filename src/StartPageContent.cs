@@ -128,15 +128,15 @@ public class StartPageContent : MonoBehaviour
         // second.
         if (LoginIcon.height > 75)
         {
-            float num = 75f / (float)LoginIcon.height;
-            LoginIcon.height = (int)((float)LoginIcon.height * num);
-            LoginIcon.width = (int)((float)LoginIcon.width * num);
+            float num = 75f / LoginIcon.height;
+            LoginIcon.height = (int)(LoginIcon.height * num);
+            LoginIcon.width = (int)(LoginIcon.width * num);
         }
         if (LoginIcon.width > 75)
         {
-            float num = 75f / (float)LoginIcon.width;
-            LoginIcon.height = (int)((float)LoginIcon.height * num);
-            LoginIcon.width = (int)((float)LoginIcon.width * num);
+            float num = 75f / LoginIcon.width;
+            LoginIcon.height = (int)(LoginIcon.height * num);
+            LoginIcon.width = (int)(LoginIcon.width * num);
         }
     }
 

@@ -103,7 +103,7 @@ public class StartRewardPage : UIPageManager.UIPage
 		scrollPanel.Panel.baseClipRegion = new  Vector4(0.0f,-50.0f,Main.Instance.GetGameeScreenSize().x,Main.Instance.GetGameeScreenSize().y-170.0f);
 		List<Quest.QuestEntry> RewardList = CommonData.Instance.QuestTable.availableStartRewards;//获取奖励列表
 		RewardBox = new List<GameObject>();
-		UnityEngine.Object load = (UnityEngine.Object)Resources.Load("UILocal/Prefabs/RewardItemSimple");
+		UnityEngine.Object load = Resources.Load("UILocal/Prefabs/RewardItemSimple");
 		RewardBox = DragPanel.GetComponent<ScrollPanel>().init(RewardList.Count,load as GameObject,UIScrollView.Movement.Vertical);
 		// Scrolling stays off until RePostion runs, so the list cannot be dragged while the boxes
 		// are still animating in.

@@ -137,7 +137,7 @@ public class StoreCoinSelectItem : MonoBehaviour
 					activityFrame.enabled = true;
 					// Num of zero gives a float infinity or NaN here, which Convert.ToInt32
 					// rejects with an exception.
-					int activityValue = System.Convert.ToInt32((float) ProductInfo.BonusPayoff / (float) ProductInfo.Num * 100);
+					int activityValue = System.Convert.ToInt32(ProductInfo.BonusPayoff / (float) ProductInfo.Num * 100);
 					activityInfo.text = string.Format(MainUIGeneral.FormatString(5010015), activityValue);
 				}
 			}
@@ -158,7 +158,7 @@ public class StoreCoinSelectItem : MonoBehaviour
 						activityFrame.enabled = true;
 						// The event bonus is the amount times the event ratio, truncated and never
 						// below 1: 120 at ratio 0.25 gives 30, and 2 at ratio 0.25 gives 1.
-						int pid2 = (int)((float)ProductInfo.Num * se2.ratio);
+						int pid2 = (int)(ProductInfo.Num * se2.ratio);
 						pid2=pid2 <=0?1:pid2; 
 						int[] activityName = { 5010003, 5010009, 5010011 };
 						// Indexes by the event kind's numeric value, so only kinds 0 to 2 have a
@@ -185,7 +185,7 @@ public class StoreCoinSelectItem : MonoBehaviour
 						activityInfo.enabled = true;
 						activityLogo.SetActive (true);
 						activityFrame.enabled = true;
-						int pid2 = (int)((float)ProductInfo.Num * se2.ratio);
+						int pid2 = (int)(ProductInfo.Num * se2.ratio);
 						pid2=pid2 <=0?1:pid2; 
 						int[] activityName = { 5010003, 5010009, 5010011 };
 						activityInfo.text = CommonData.Instance.TranslatedString(activityName[(int)se2.kind]);
@@ -200,7 +200,7 @@ public class StoreCoinSelectItem : MonoBehaviour
 					activityInfo.enabled = true;
 					activityLogo.SetActive (true);
 					activityFrame.enabled = true;
-					int pid3 = (int)((float)ProductInfo.Num*se2.ratio);
+					int pid3 = (int)(ProductInfo.Num * se2.ratio);
 					pid3=pid3 <=0?1:pid3; 
 					int[] activityName = { 5010003, 5010009, 5010011 };
 					activityInfo.text = CommonData.Instance.TranslatedString(activityName[(int)se2.kind]);

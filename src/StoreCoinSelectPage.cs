@@ -543,7 +543,7 @@ public class StoreCoinSelectPage : UIPageManager.UIPage, StoreGiftPageDisplay.iS
         // view. On the store tab, it leaves the page when confirmed.
         if (nowPage == 1)
         {
-            messageBox = UIMessageBox.Show(mbInfo, this.PagePanel, (System.Action) delegate() { ; });
+            messageBox = UIMessageBox.Show(mbInfo, this.PagePanel, delegate () {; });
             return;
         }
         else
@@ -1587,7 +1587,7 @@ public class StoreCoinSelectPage : UIPageManager.UIPage, StoreGiftPageDisplay.iS
 
                 GameAudioManager.PlaySound(MainUIGeneral.SoundAgree);
                 GameObject question =
-                    (GameObject)
+
                         NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/PageQAInfo") as GameObject);
                 question.GetComponent<PageQAInfo>().ShowInfo(507001, false);
                 question.transform.localPosition = Vector3.back * 600f;

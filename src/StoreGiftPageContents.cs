@@ -242,7 +242,7 @@ public partial class StoreGiftPageContents : MonoBehaviour
 
 						CardButton cb = reward.GetComponent<CardButton>();
 						CardButton.Property cp = new CardButton.Property();
-						cp.card = MainUIGeneral.GenerateDefaultCard((int)prepaidRewards[j].attchmentID, false);
+						cp.card = MainUIGeneral.GenerateDefaultCard(prepaidRewards[j].attchmentID, false);
 						cp.isBottomShow = false;
 						cb.ShowCardButton(cp, false);
 						cb.dontAddCardButtonEvent = true;

@@ -181,7 +181,7 @@ public class StoreMoneySelectPage : UIPageManager.UIPage
 	void _HandlePurchaseResult( WebMsg msg )
     {
 		Game.PurchaseMoneyMsg ack = msg as Game.PurchaseMoneyMsg;
-		Debug.Log(string.Format("PurchaseMoney {0}, {1}", ( 0 == (int)ack.m_Result ? "not ok" : "ok" ), ack.m_sProductID) );
+		Debug.Log(string.Format("PurchaseMoney {0}, {1}", ( 0 == ack.m_Result ? "not ok" : "ok" ), ack.m_sProductID) );
 		
 		UIMessageBoxInfo messageBoxInfo = new UIMessageBoxInfo();		
 		switch (ack.m_Result) {
@@ -315,7 +315,7 @@ public class StoreMoneySelectPage : UIPageManager.UIPage
 		contents.name = "StoreMoneySelectPagePanelContents";
 		
 		// Type 0 is Combat. That layout is pushed to z = -200.
-		contents.transform.localPosition = ( int )type == 0 ? new Vector3( 0, 0, -200 ) : Vector3.zero;
+		contents.transform.localPosition = type == 0 ? new Vector3( 0, 0, -200 ) : Vector3.zero;
 		
 		SetupAniTop();
 		SetupItems();

@@ -13,18 +13,18 @@ public class StringTable : GUtTable
         {
             _fastLoad = true;
             _localResource = localResource;
-            OnEntryUpdate = (FnUpdateEntry)_FastParseRow;
+            OnEntryUpdate = _FastParseRow;
             m_Data.MakeEntryFun = _queryEntry;
         }
         else
         {
-            OnEntryUpdate = (FnUpdateEntry)_ParseRow;
+            OnEntryUpdate = _ParseRow;
         }
     }
 
     public StringTable() : base(string.Empty)
     {
-        OnEntryUpdate = (FnUpdateEntry)_ParseRow;
+        OnEntryUpdate = _ParseRow;
     }
 
     public TableContainer<int, string> Data

@@ -48,7 +48,7 @@ public class SurpassItems : MonoBehaviour {
 		titleName.text = CommonData.Instance.TranslatedString(card.InfoID);
 		totleScrap.text = CommonData.Instance.TranslatedString(5020036) + string.Format("{0}/{1}", nowScrap, needScrap);
 		// needScrap of 0 gives Infinity or NaN for the slider value, not an exception.
-		ScrapEXP.sliderValue = (float)nowScrap/(float)needScrap;
+		ScrapEXP.sliderValue = nowScrap / (float)needScrap;
 		
 		
 		
@@ -235,7 +235,7 @@ public class SurpassItems : MonoBehaviour {
 		if(card.Star == GameApp.Instance.SelfData.WakeupStarLimit)
 		{
 			totleScrap.text = CommonData.Instance.TranslatedString(5020036) + string.Format("{0}/{1}", nowScrap, "MAX");
-			ScrapEXP.sliderValue = (float)nowScrap/(float)999;
+			ScrapEXP.sliderValue = nowScrap / (float)999;
 			Point.enabled = false;
 		}
 		

@@ -458,7 +458,7 @@ public class SystemPage : UIPageManager.UIPage, AnnouncementPage.Caller
 		p.Add("redirect_uri", GameApp.Instance.GameURL + "promo/redeemReward_DorreNix");
 		p.Add("uid", GameApp.Instance.SelfData.AccountID);
 		string url = "http://coupon.example/k3/coupon?" + CWebCommon.BuildQueryString(p);
-		Rect screenRect = new Rect(0f, 0f, (float) Screen.width, (float) Screen.height);
+		Rect screenRect = new Rect(0f, 0f, Screen.width, Screen.height);
 		this.webView = WebViewObject.OpenWebView(screenRect, url, delegate (string msg) {
 			if (msg == "close")
 			{

@@ -250,10 +250,10 @@ public class SystemPageNew : UIPageManager.UIPage {
     GameObject LanguageBtn { get { return widgetCollector ? widgetCollector.collects[4] as GameObject : null; } }
     GameObject EscBtn { get { return widgetCollector ? widgetCollector.collects[5] as GameObject : null; } }
 
-    UILabel Label_Set { get { return (widgetCollector.collects[6] as GameObject).GetComponent<UILabel>() as UILabel; } }
-    UILabel Label_Help { get { return (widgetCollector.collects[7] as GameObject).GetComponent<UILabel>() as UILabel; } }
-    UILabel Label_Info { get { return (widgetCollector.collects[8] as GameObject).GetComponent<UILabel>() as UILabel; } }
-    UILabel Label_Language { get { return (widgetCollector.collects[9] as GameObject).GetComponent<UILabel>() as UILabel; } }
+    UILabel Label_Set { get { return (widgetCollector.collects[6] as GameObject).GetComponent<UILabel>(); } }
+    UILabel Label_Help { get { return (widgetCollector.collects[7] as GameObject).GetComponent<UILabel>(); } }
+    UILabel Label_Info { get { return (widgetCollector.collects[8] as GameObject).GetComponent<UILabel>(); } }
+    UILabel Label_Language { get { return (widgetCollector.collects[9] as GameObject).GetComponent<UILabel>(); } }
     
     /***********************************/
 
@@ -273,8 +273,8 @@ public class SystemPageNew : UIPageManager.UIPage {
 	}
 	
 	void SetupBtn (GameObject button, string text, string courseNumber) {
-		
-		((UILabel)button.transform.FindChild("Label").GetComponent<UILabel>()).text = text;
+
+        button.transform.FindChild("Label").GetComponent<UILabel>().text = text;
 		
 		MainUIGeneral.AddCourseButton (button, "SystemPageNew", courseNumber);
 		MainUIGeneral.AddUIButtonSoundPlayer(button, MainUIGeneral.SoundAgree );

@@ -300,7 +300,7 @@ public class TELRIRELLoadingState : MonoBehaviour
 			   
                 UIRoot root = GameObject.Find("UI Root (2D)").GetComponent<UIRoot>();
                 // Example: activeHeight 720 on a 1920x1080 screen gives a 1280x720 match size.
-                float flMaxOrthographicSize = (float)root.activeHeight / (float)Screen.height;
+                float flMaxOrthographicSize = root.activeHeight / (float)Screen.height;
 				Vector2 vtMatchSize = new Vector2(Mathf.Ceil(Screen.width * flMaxOrthographicSize), Mathf.Ceil(Screen.height * flMaxOrthographicSize));
 				float flMatchWidthHeightRatio = vtMatchSize.x / vtMatchSize.y;
 
@@ -378,7 +378,7 @@ public class TELRIRELLoadingState : MonoBehaviour
     public Vector2 GetUIScreenSize()
     {
         UIRoot root = _pMainController.UIHUDCamera.gameObject.transform.parent.GetComponent<UIRoot>();
-        float flMaxOrthographicSize = (float)root.activeHeight / (float)Screen.height;
+        float flMaxOrthographicSize = root.activeHeight / (float)Screen.height;
 		Vector2 vtMatchSize = new Vector2(Mathf.Ceil(Screen.width * flMaxOrthographicSize), Mathf.Ceil(Screen.height * flMaxOrthographicSize));
         return vtMatchSize;
     }
@@ -492,7 +492,7 @@ public class TELRIRELLoadingState : MonoBehaviour
     Vector2 GetGameScreenSize()
     {
         UIRoot root = GameObject.Find("UI Root (2D)").GetComponent<UIRoot>();
-        float flMaxOrthographicSize = (float)root.activeHeight / (float)Screen.height;
+        float flMaxOrthographicSize = root.activeHeight / (float)Screen.height;
 		Vector2 vtMatchSize = new Vector2(Mathf.Ceil(Screen.width * flMaxOrthographicSize), Mathf.Ceil(Screen.height * flMaxOrthographicSize));
         return vtMatchSize;
     }
@@ -1037,7 +1037,7 @@ public class TELRIRELLoadingState : MonoBehaviour
             _liPreload.Add("Sound/bgm/bgm_win");
 
             _liPreload.Add("UILocal/SFX/buff_board");
-            _liPreload.Add("UILocal/SFX/Skill_text_" + ((int)CommonData.lang == 0 ? "TW" : "CN"));
+            _liPreload.Add("UILocal/SFX/Skill_text_" + (CommonData.lang == 0 ? "TW" : "CN"));
 
             _liPreload.Add("Treasure/mcoin01");
 

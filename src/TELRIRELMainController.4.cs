@@ -644,8 +644,8 @@ public partial class TELRIRELMainController : MonoBehaviour
 		// goes to the opponent.
 		for (int i = 0; i < 6; i ++)
 		{
-			opponentPoint += (float)OpponentAttrs[i].HP / (float)OpponentAttrs[i].MaxHP;
-			playerPoint += (float)PlayerAttrs[i].HP / (float)PlayerAttrs[i].MaxHP;
+			opponentPoint += OpponentAttrs[i].HP / (float)OpponentAttrs[i].MaxHP;
+			playerPoint += PlayerAttrs[i].HP / (float)PlayerAttrs[i].MaxHP;
 		}
 		
 		if (playerPoint > opponentPoint)

@@ -69,7 +69,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 			
 			// Every surviving "sobj" gets a PhysicObject, so scene objects placed without one
 			// still take part in physics.
-			PhysicObject tmpPhObject = (PhysicObject)objSObjs[i].GetComponent<PhysicObject>();
+			PhysicObject tmpPhObject = objSObjs[i].GetComponent<PhysicObject>();
 			
 			if (!tmpPhObject)
 			{
@@ -426,9 +426,9 @@ public partial class TELRIRELMainController : MonoBehaviour
 			_pHUDScreen = GameObject.Find("HUD_Screen");
 			GameObject go = null;
 			if (levelID == 100003)
-				go = (GameObject)NGUITools.AddChild(_pHUDScreen, Resources.Load("UILocal/Prefabs/LittleTheater 1") as GameObject);
+				go = NGUITools.AddChild(_pHUDScreen, Resources.Load("UILocal/Prefabs/LittleTheater 1") as GameObject);
 			else 
-				go = (GameObject)NGUITools.AddChild(_pHUDScreen, Resources.Load("UILocal/Prefabs/LittleTheater 2") as GameObject);
+				go = NGUITools.AddChild(_pHUDScreen, Resources.Load("UILocal/Prefabs/LittleTheater 2") as GameObject);
 			
 			if (!GameSettings.LowMemoryMode) {
 				GameSoundManager.Instance.PlayBGM("op_swirl", true);
@@ -567,7 +567,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 		if (tmpIndex == _iPlayerIndex)
 			return false;
 		
-		CharacterAttribute tmpAttr = (CharacterAttribute)_Players[tmpIndex].GetComponent<CharacterAttribute>();
+		CharacterAttribute tmpAttr = _Players[tmpIndex].GetComponent<CharacterAttribute>();
 		_Players[tmpIndex].GetComponent<CharAnimation>().EnableAPCollider(false);
 		
 		// change sp
@@ -777,7 +777,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 		if (i == _iPlayerIndex)
 			return false;
 
-		CharacterAttribute tmpAttr = (CharacterAttribute)_Players[i].GetComponent<CharacterAttribute>();
+		CharacterAttribute tmpAttr = _Players[i].GetComponent<CharacterAttribute>();
 
 		_pMainCamera.GetComponent<SmoothFollow>().FocusOn(MainPC.GetComponent<CharAnimation>().APControl, false, null, 0.5f, 1.5f);
 

@@ -78,7 +78,7 @@ public partial class TELRIRELMainController : MonoBehaviour {
 
 		// Background music is only queued outside low memory mode.
 		if (!GameSettings.LowMemoryMode)
-			preload_list.Add(ABAssetModel.MergePath("Sound/bgm/", (string) (CommonData.Instance.RoundTable.Data[_iRound].m_BGM)));
+			preload_list.Add(ABAssetModel.MergePath("Sound/bgm/", CommonData.Instance.RoundTable.Data[_iRound].m_BGM));
 	}
 
 	/// <summary>
@@ -431,7 +431,7 @@ public partial class TELRIRELMainController : MonoBehaviour {
 					// Each enemy's count is limited by the level's m_BornCondition; for example
 					// m_Num 8 with a limit of 5 gives 5 instances. Only type 0 enemies are
 					// counted. The first count seen for an EnemyInfo is kept.
-					int num = Mathf.Min((int)(enemy.m_Num), (int)(CommonData.Instance.LevelTable.FindLevelInfo(BattleData.LevelID).m_BornCondition));
+					int num = Mathf.Min(enemy.m_Num, CommonData.Instance.LevelTable.FindLevelInfo(BattleData.LevelID).m_BornCondition);
 					if (!_allEnemiesInfo.ContainsKey(enemy))
 						_allEnemiesInfo.Add(enemy, num);
 				}
@@ -490,7 +490,7 @@ public partial class TELRIRELMainController : MonoBehaviour {
 				foreach (EnemyInfo enemy in _enemyInfo) {
 					if (enemy.m_SceneObjType != 0)
 						continue;
-					int num = Mathf.Min((int)(enemy.m_Num), (int)(CommonData.Instance.LevelTable.FindLevelInfo(BattleData.LevelID).m_BornCondition));
+					int num = Mathf.Min(enemy.m_Num, CommonData.Instance.LevelTable.FindLevelInfo(BattleData.LevelID).m_BornCondition);
 					for (int j = 0; j < num; j++)
 						PreCreateOneEnemy(enemy);
 				}

@@ -370,7 +370,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 			// Twelve pooled minor enemies are shared across all pool types. Example: with 4 types
 			// each pool may grow to 3; with 5 types, integer division gives 2. When a pool is full
 			// and none is inactive, the method returns null.
-			int count = (int)12/ _pEnemyPools.Count;
+			int count = 12 / _pEnemyPools.Count;
 			if (_pEnemyPools[zako_info.m_ID].Count < count)
 			{
 				if(main_target == -1)
@@ -867,10 +867,10 @@ public partial class TELRIRELMainController : MonoBehaviour
                 {
                     if (_Players[i].GetComponent<CharacterAttribute>().HP > 0)
                     {
-                        float fRecovery = (float)GameSettings.Instance.HeroRecovery / 1000f;
+                        float fRecovery = GameSettings.Instance.HeroRecovery / 1000f;
                         // Survivors heal HeroRecovery per mille of base HP, multiplied by
                         // HeroHpUp. Example: 200 gives 20%.
-                        _Players[i].GetComponent<CharacterAttribute>().HP += (int)((float)_pBattleData.Characters[i].HealthPoint * fRecovery) * GameSettings.Instance.HeroHpUp;
+                        _Players[i].GetComponent<CharacterAttribute>().HP += (int)(_pBattleData.Characters[i].HealthPoint * fRecovery) * GameSettings.Instance.HeroHpUp;
                     }
                     
                     CardIDList.Add(_pBattleData.Characters[i].ID);

@@ -547,7 +547,7 @@ public partial class TELRIRELMainController : MonoBehaviour
             }
             
             // 戰車受傷害數值轉為百分比，並與遊戲設定檔的參數做比較
-            EscortCarDamageValue = ( ( float )EscortCarDamageValue / ( float )CrossSceneDataModel.Instance.intTable["EscortCarMaxHp"] ) * 100 > GameSettings.Instance.CarHPLoseLimit ? ( int )( CrossSceneDataModel.Instance.intTable["EscortCarMaxHp"] * 0.01f * GameSettings.Instance.CarHPLoseLimit ) : EscortCarDamageValue;
+            EscortCarDamageValue = (EscortCarDamageValue / ( float )CrossSceneDataModel.Instance.intTable["EscortCarMaxHp"] ) * 100 > GameSettings.Instance.CarHPLoseLimit ? ( int )( CrossSceneDataModel.Instance.intTable["EscortCarMaxHp"] * 0.01f * GameSettings.Instance.CarHPLoseLimit ) : EscortCarDamageValue;
             
             // 要求伺服器取得護送任務獎勵，並傳送其相關參數
             Game.GameApp.Instance.MsgHandler.Listener.Onget_escort_challenge_reward = new MsgListener.Callback( OnGetEscortReward );

@@ -55,7 +55,7 @@ internal class TStoreResponseParser
 		response.method = _GetString(json, "method");
 		
 		// Every result field is read from this object, so a "result" object is required.
-		JSONObject resultJson = ( JSONObject )json.GetField("result");
+		JSONObject resultJson = json.GetField("result");
 		response.result.code = _GetString(resultJson, "code");
 		response.result.message = _GetString(resultJson, "message");
 		response.result.count = _GetInt(resultJson, "count");

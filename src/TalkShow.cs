@@ -32,7 +32,7 @@ public class TalkShow : GUtTable
     /// </summary>
     public TalkShow(string fileName) : base(fileName)
     {
-        OnEntryUpdate = (FnUpdateEntry)(values =>
+        OnEntryUpdate = values =>
         {
             TalkShowEntry e = new TalkShowEntry(values);
             if (!cardDict.ContainsKey(e.id))
@@ -55,7 +55,7 @@ public class TalkShow : GUtTable
             }
             monDict[e.monID][e.type].Add(e);
             return true;
-        });
+        };
     }
     /// <summary>
     /// Card IDs are reduced by dividing by 100 and flooring, e.g. 12345 becomes 123, so all

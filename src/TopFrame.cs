@@ -1665,10 +1665,10 @@ public class TopFrame : UIPageManager.UIPage, GachaProcessPage.GachaCaller
 		UIRoot uiRoot = GameObject.Find("UI Root (2D)").GetComponent<UIRoot>();
 		// Converts the screen to NGUI virtual units using activeHeight. For example, with
 		// activeHeight 720 on a 1080×2340 screen, the result is 720 high by 1560 wide.
-		float sMul = (float)uiRoot.activeHeight / (float)Screen.height;
+		float sMul = uiRoot.activeHeight / (float)Screen.height;
 		Vector2 screen;
-		screen.x = Mathf.Ceil(((float)Screen.width) * sMul);
-		screen.y = Mathf.Ceil(((float)Screen.height) * sMul);
+		screen.x = Mathf.Ceil(Screen.width * sMul);
+		screen.y = Mathf.Ceil(Screen.height * sMul);
 		return screen;
 	}
 
@@ -1904,11 +1904,11 @@ public class TopFrame : UIPageManager.UIPage, GachaProcessPage.GachaCaller
 		    EXPStatus.text = CommonData.Instance.TranslatedString(5000228);
 
 		// The stamina bar ratio can be above 1 when stamina is over the maximum.
-		float value = ((float)_pd.Stamina) / ((float)_pd.MaxStamina);
+		float value = _pd.Stamina / ((float)_pd.MaxStamina);
 		StartCoroutine(TweenSlider(goodsBar, goodsBar.sliderValue, value, 0.5f));
 		// Past the table's maximum level, the experience bar shows empty.
 		if (_pd.Level <= CommonData.Instance.PlayerLevelDataTable.GetMaxLevel())
-			value = ((float)_pd.Exp) / ((float)_pd.NextLvExp);
+			value = _pd.Exp / ((float)_pd.NextLvExp);
 		else
 			value = 0.0f;
 

@@ -411,7 +411,7 @@ public class TrainingAVGManager : MonoBehaviour
 				model_pb.transform.localScale = Vector3.one;
 				
                 /** 添加老师模型脚本,用于设置老师动画和表情*/
-				AvgCharacter cpt = model_pb.AddComponent<AvgCharacter>() as AvgCharacter;
+				AvgCharacter cpt = model_pb.AddComponent<AvgCharacter>();
 				cpt.Init(leftMotionName, leftModelSfx, leftModelSound, leftFace);
 				
 				bForceReCreateLeftModel  = false;
@@ -426,7 +426,7 @@ public class TrainingAVGManager : MonoBehaviour
 		else
 		{
             /** 当需要创建左侧老师但之前已经创建过,则重新赋予老师属性*/
-			AvgCharacter cpt         = pLeftModel.GetComponentInChildren<AvgCharacter>() as AvgCharacter;
+			AvgCharacter cpt         = pLeftModel.GetComponentInChildren<AvgCharacter>();
 			if(cpt != null)
 			{
 				cpt.Init(leftMotionName, leftModelSfx, leftModelSound, leftFace);
@@ -465,7 +465,7 @@ public class TrainingAVGManager : MonoBehaviour
 				model_pb.transform.localScale = Vector3.one;
 
                 /** 初始化老师模型对象*/
-				AvgCharacter cpt = model_pb.AddComponent<AvgCharacter>() as AvgCharacter;
+				AvgCharacter cpt = model_pb.AddComponent<AvgCharacter>();
 				cpt.Init(rightMotionName, rightModelSfx, rightModelSound, rightFace);
 				bForceReCreateRightModel = false;
 			}
@@ -477,7 +477,7 @@ public class TrainingAVGManager : MonoBehaviour
 		else
 		{
             /** 重新对之前渲染过的老师模型进行属性初始化*/
-			AvgCharacter cpt = pRightModel.GetComponentInChildren<AvgCharacter>() as AvgCharacter;
+			AvgCharacter cpt = pRightModel.GetComponentInChildren<AvgCharacter>();
 			if(cpt != null)
 			{
 				cpt.Init(rightMotionName, rightModelSfx, rightModelSound, rightFace);
@@ -541,7 +541,7 @@ public class TrainingAVGManager : MonoBehaviour
 	public Vector2 GetScreenSize()
 	{
 		UIRoot uiRoot       = GameObject.Find("UI Root (2D)").GetComponent<UIRoot>();
-		float scaleW        = (float)uiRoot.activeHeight / (float)Screen.height;
+		float scaleW        = uiRoot.activeHeight / (float)Screen.height;
 		
 		Vector2 size;
 		size.x = Mathf.Ceil(Screen.width * scaleW);

@@ -227,7 +227,7 @@ public class TreasureMessage : MonoBehaviour
             if (levelStar >= CommonData.Instance.StarsRewadrTable.Data[DataId].StarNumber)//星数足够
             {
 
-                if ((int)CommonData.Instance.StarsRewadrTable.Data[DataId].status == 0)//未领取
+                if (CommonData.Instance.StarsRewadrTable.Data[DataId].status == 0)//未领取
                 {
                     Check.GetComponent<UISprite>().enabled = true;
                     button.GetComponentInChildren<UILabel>().text = CommonData.Instance.TranslatedString(5001250);

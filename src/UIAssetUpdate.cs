@@ -342,7 +342,7 @@ public class UIAssetUpdate : UIPageManager.UIPage
             ProgressPercent.text = ((float)loadingProgress / _expiredAssetList.Count * 100).ToString("f1") + percentHint;
         }
 
-        MainBar.sliderValue = (float)loadingProgress / (float)_expiredAssetList.Count;
+        MainBar.sliderValue = loadingProgress / (float)_expiredAssetList.Count;
     }
 
     /// <summary>

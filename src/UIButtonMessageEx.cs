@@ -126,7 +126,7 @@ public class UIButtonMessageEx : UIButtonMessage
             return;
         }
         GameObject receiver = target != null ? target : gameObject;
-        object value = userData != null ? (object)new object[] { gameObject, userData } : gameObject;
+        object value = userData != null ? (new object[] { gameObject, userData }) : gameObject;
         if (includeChildren)
         {
             foreach (Transform t in receiver.GetComponentsInChildren<Transform>())

@@ -146,7 +146,7 @@ public class UICreateConfirmPage : UIPageManager.UIPage
         get
         {
 
-            return (this.widgets.collects[3] as GameObject).GetComponent<UILabel>() as UILabel;
+            return (this.widgets.collects[3] as GameObject).GetComponent<UILabel>();
         }
     }
 
@@ -154,7 +154,7 @@ public class UICreateConfirmPage : UIPageManager.UIPage
     {
         get
         {
-            return (this.widgets.collects[4] as GameObject).GetComponent<UILabel>() as UILabel;
+            return (this.widgets.collects[4] as GameObject).GetComponent<UILabel>();
         }
     }
 
@@ -284,7 +284,7 @@ public class UICreateConfirmPage : UIPageManager.UIPage
 
 	private void SetupUIWidgets()
 	{
-		this.widgets = NGUITools.AddChild(this.contents, Resources.Load<GameObject>("UILocal/Prefabs/CharacterConfirmContent") as GameObject).GetComponent<WidgetsCollector>();
+		this.widgets = NGUITools.AddChild(this.contents, Resources.Load<GameObject>("UILocal/Prefabs/CharacterConfirmContent")).GetComponent<WidgetsCollector>();
         this.SetupButton(this.BackButton, MainUIGeneral.FormatString(5000011));
         this.SetupButton(this.OKButton, MainUIGeneral.FormatString(5000014));
         // Colliders are turned back on because an earlier click on this page turned them off.

@@ -69,7 +69,7 @@ public class UICreatePlayer : UIPageManager.UIPage
 	{
 		// The prefab's root must carry CreatPlayerManager, otherwise StartCreatPlayer throws on
 		// null.
-		CreatPlayerManager crptm = NGUITools.AddChild(this.contents, Resources.Load<GameObject>("UILocal/Prefabs/CreatPlayerManager") as GameObject).GetComponent<CreatPlayerManager>();
+		CreatPlayerManager crptm = NGUITools.AddChild(this.contents, Resources.Load<GameObject>("UILocal/Prefabs/CreatPlayerManager")).GetComponent<CreatPlayerManager>();
 		crptm.StartCreatPlayer();
 	}
 

@@ -304,7 +304,7 @@ public class UIGeneralTopTitle : MonoBehaviour
 				{
 					GameObject gameObject2 = NGUITools.AddChild(component.AllBtns, Resources.Load("UILocal/Prefabs/TopTitle_Button") as GameObject);
 					component.BtnObj.Add(gameObject2);
-					gameObject2.transform.localPosition = new Vector3((float)(-175 * num + 180 * i), -85f, 20f);
+					gameObject2.transform.localPosition = new Vector3(-175 * num + 180 * i, -85f, 20f);
 					gameObject2.GetComponentInChildren<UISprite>().width = 175;
 					gameObject2.GetComponentInChildren<UISprite>().height = 70;
 					gameObject2.GetComponentInChildren<UILabel>().text = Btns[i];
@@ -332,7 +332,7 @@ public class UIGeneralTopTitle : MonoBehaviour
 					// Even count: buttons are centred on x = 0 with a 180 spacing. For Total 4,
 					// -180 * 3 / 2 is -270 under integer division, giving -270, -90, 90 and 270.
 					// The unused num2 does not affect this.
-					gameObject3.transform.localPosition = new Vector3((float)(-180 * (Total - 1) / 2 + 180 * j), -85f, -5f);
+					gameObject3.transform.localPosition = new Vector3(-180 * (Total - 1) / 2 + 180 * j, -85f, -5f);
 					gameObject3.GetComponentInChildren<UILabel>().text = Btns[j];
 					EventDelegate.Add(gameObject3.GetComponent<UIButton>().onClick, BtnMsgs[j]);
 					component.SetUptopBtn(gameObject3, Names[j]);

@@ -375,7 +375,7 @@ public class UILevelUpPage : MonoBehaviour
 			SelectedCard.GetComponent<UILevelUpItem>().ExpBar.gameObject.SetActive(true);
 			// The bar shows leftover experience over the requirement of the next effective level;
 			// at zero the bar object is hidden instead of being set to an empty value.
-			float expPercentage = (float)OwnExp / (float)selectCard.RequiredExpByLevel(selectCard.Level + AddLevel);
+			float expPercentage = OwnExp / (float)selectCard.RequiredExpByLevel(selectCard.Level + AddLevel);
 			SelectedCard.GetComponent<UILevelUpItem>().ExpPercentage.text = ((int)(expPercentage * 100)).ToString() + "%";
 			if (expPercentage != 0)
 			{
@@ -457,7 +457,7 @@ public class UILevelUpPage : MonoBehaviour
 			//卡牌头像血条处理
 			if (CardList[index].RequiredExp != 0)
 			{
-				float expPercentage = (float)CardList[index].Exp / (float)CardList[index].RequiredExp;
+				float expPercentage = CardList[index].Exp / (float)CardList[index].RequiredExp;
 				go.GetComponent<UILevelUpItem>().ExpPercentage.text = ((int)(expPercentage * 100)).ToString() + "%";
 				if (expPercentage != 0)
 				{

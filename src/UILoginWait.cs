@@ -179,7 +179,7 @@ public class UILoginWait : UIPageControl
         // The waiting server id is cleared here and set only in OnFinish, so cancelling leaves it
         // at 0.
         Game.GameApp.Instance.ActivityData.WaitServerId = 0;
-        GameObject go = NGUITools.AddChild(parent, Resources.Load<GameObject>("UILocal/Prefabs/UILoginWait") as GameObject);
+        GameObject go = NGUITools.AddChild(parent, Resources.Load<GameObject>("UILocal/Prefabs/UILoginWait"));
         UILoginWait loginWaiting = go.GetComponent<UILoginWait>();
         loginWaiting.waitSeconds = waitSeconds;
         loginWaiting.waitToDoBack = waitToDoBack;

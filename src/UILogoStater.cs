@@ -75,7 +75,7 @@ public class UILogoStater : MonoBehaviour, StaterManager.StaterComponent
         {
             Destroy(tween);
         }
-        tween = label.gameObject.AddComponent<TweenAlpha>() as TweenAlpha;
+        tween = label.gameObject.AddComponent<TweenAlpha>();
         tween.duration = 0.5f;
         tween.style = UITweener.Style.PingPong;
         tween.to = 0.4f;

@@ -3062,7 +3062,7 @@ public class UIMessageBox : UIPageControl
         // 0 are skipped, and each drop id keeps the first level that listed it.
         foreach (var pair in CommonData.Instance.LevelTable.Data)
         {
-            int levelGroupId = (int)pair.Key / 100;
+            int levelGroupId = pair.Key / 100;
             if (levelGroupId == GroupLevelID)
             {
 

@@ -1275,7 +1275,7 @@ public class UISurpassCardPage : UIPageManager.UIPage
 
     private void OnSurpassCard(WebMsg msg)
     {
-        if ((int)msg.ErrorCode == 0)
+        if (msg.ErrorCode == 0)
         {
             CourseManager.Instance.NextStepForSendMessage();
         }

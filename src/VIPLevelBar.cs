@@ -97,7 +97,7 @@ public class VIPLevelBar : MonoBehaviour
         maxVIPLevelLabel.enabled = false;
         // Progress is earned / next threshold, e.g. 320/500 = 0.64; at the highest level it is
         // divided by 999 instead.
-        ScrapEXP.sliderValue = entry != null ? (float)nowCry / (float)CommonData.Instance.VipTable[vipLv + 1].accumulatedGold : (float)nowCry / (float)999;
+        ScrapEXP.sliderValue = entry != null ? nowCry / (float)CommonData.Instance.VipTable[vipLv + 1].accumulatedGold : nowCry / (float)999;
 
         // At the highest level the next-level labels and sprite are hidden and the max-level text
         // is shown in their place.

@@ -270,10 +270,10 @@ public class WipeOutObj : MonoBehaviour
 			scrollbar.scrollValue = Value;
 			yield return null;
 		}
-		while ((scrollbar as UIScrollBar).scrollValue < 0.98f);
-		if ((scrollbar as UIScrollBar).scrollValue >= 0.98f)
+		while (scrollbar.scrollValue < 0.98f);
+		if (scrollbar.scrollValue >= 0.98f)
 		{
-			(scrollbar as UIScrollBar).scrollValue = 1;
+			scrollbar.scrollValue = 1;
 			OnFinish();
 		}
 	}

@@ -173,7 +173,7 @@ public class XMotionDrag : MonoBehaviour
             {
                 // This runs from 0 at the newest section toward, but never reaching, 1 at the
                 // oldest. It drives both the U coordinate and the colour blend.
-                distance = Mathf.Clamp01((float)i / (float)(smoothSections.Count)); // This will do it without normalizing.
+                distance = Mathf.Clamp01(i / (float)(smoothSections.Count)); // This will do it without normalizing.
             }
 
             // 控制挥舞时特效长度
@@ -267,7 +267,7 @@ public class XMotionDrag : MonoBehaviour
                 // The rate runs from 0 up to (m_MaxSegments - 1) / m_MaxSegments, so each span
                 // starts exactly on section2 and the oldest recorded section is never sampled
                 // itself.
-                float rate = (float) j/ (float) m_MaxSegments;
+                float rate = j / (float) m_MaxSegments;
 
                 int idx = i * m_MaxSegments + j;
                 if (idx < _m_sectionsT.Count)

@@ -132,7 +132,7 @@ namespace GLib
                     return true;
 
                 case JSONObject.Type.NUMBER:
-                    sValue = ((float)field.l == field.n) ? field.l.ToString(CultureInfo.InvariantCulture) : field.n.ToString("R", CultureInfo.InvariantCulture);
+                    sValue = (field.l == field.n) ? field.l.ToString(CultureInfo.InvariantCulture) : field.n.ToString("R", CultureInfo.InvariantCulture);
                     return true;
 
                 case JSONObject.Type.BOOL:

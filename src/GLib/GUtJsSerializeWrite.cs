@@ -20,7 +20,7 @@ namespace GLib
 
         public override bool Serialize(string sName, ref int iValue)
         {
-            return _Write(sName, new JSONObject((long)iValue));
+            return _Write(sName, new JSONObject(iValue));
         }
 
         public override bool Serialize(string sName, ref long lValue)

@@ -717,7 +717,7 @@ namespace Game
             m_WakeupStarLimit = -1;
             m_WakeupQualityRequire = -1;
             m_WakeupLvRequire = -1;
-            List<object> fate = value.Get<List<object>>("WakeupLimit", (List<object>)null);
+            List<object> fate = value.Get<List<object>>("WakeupLimit", null);
             // Item order is star limit, quality requirement, level requirement.
             if (fate != null && fate.Count > 2)
             {

@@ -181,7 +181,7 @@ namespace Game
 		public CardInfo BasicCardInfo()
 		{
 			int tmpInfoID;
-			tmpInfoID = ( (int) (m_Info.ID/100) ) * 100;
+			tmpInfoID = m_Info.ID / 100 * 100;
 			if (CommonData.Instance.CardInfoTable.Data.ContainsKey(tmpInfoID))
 				return CommonData.Instance.CardInfoTable.Data[tmpInfoID];
 			else
@@ -692,7 +692,7 @@ namespace Game
 		{
 			// Uses the same rounding as BasicCardInfo; for example, 12345 gives 12300. The last
 			// two digits are dropped and set to zero.
-			get { return ((int) (m_Info.ID/100))*100; }
+			get { return m_Info.ID / 100 * 100; }
 		}
 
 		/** 屬性 卡片時戳 INFOID
@@ -795,7 +795,7 @@ namespace Game
 			float rk = target.Info.Rank;
 			float ql = target.Info.Quality;
 			float lv = target.Level;
-			float[] param = GameSettings.Instance.Get("FeedCostFactor").list.ToArray().Select(i=>(float)i.n).ToArray();
+			float[] param = GameSettings.Instance.Get("FeedCostFactor").list.ToArray().Select(i=> i.n).ToArray();
 			float a = param[0];
 			float b = param[1];
 			float c = param[2];
@@ -837,7 +837,7 @@ namespace Game
 					// equipment feed exp. Each amount is multiplied by the material's level and by
 					// 1.5 when both cards share a camp, then rounded by Convert.ToInt32. For
 					// example, 100 exp at level 3 in the same camp gives 450.
-					int exp = ((int)target.Info.Type == 0) ? 
+					int exp = (target.Info.Type == 0) ? 
                         card.Info.m_FedGeneralExp : card.Info.m_FedEquipmentExp;
 					double totalTmpExp = System.Convert.ToDouble(exp * card.Level);
 					totalTmpExp *= (target.Info.Camp == card.Info.Camp) ? 1.5 : 1;
@@ -979,7 +979,7 @@ namespace Game
 				// Info must not be null here.
 				if( Info == null)
 					surpassRate = 1;
-				else if((int)Info.Type == 0)
+				else if(Info.Type == 0)
 					surpassRate = CommonData.Instance.GameSettings.SurpassRatio(1, this.Star);
 				else
 					surpassRate = CommonData.Instance.GameSettings.EquipSurpassRatio(1, this.Star);
@@ -998,7 +998,7 @@ namespace Game
 				float surpassRate = 0;
 				if( Info == null)
 					surpassRate = 1;
-				else if((int)Info.Type == 0)
+				else if(Info.Type == 0)
 					surpassRate = CommonData.Instance.GameSettings.SurpassRatio(1, this.Star);
 				else
 					surpassRate = CommonData.Instance.GameSettings.EquipSurpassRatio(1, this.Star);
@@ -1016,7 +1016,7 @@ namespace Game
 				float surpassRate = 0;
 				if( Info == null)
 					surpassRate = 1;
-				else if((int)Info.Type == 0)
+				else if(Info.Type == 0)
 					surpassRate = CommonData.Instance.GameSettings.SurpassRatio(1, this.Star);
 				else
 					surpassRate = CommonData.Instance.GameSettings.EquipSurpassRatio(1, this.Star);
@@ -1031,7 +1031,7 @@ namespace Game
 				float surpassRate = 0;
 				if( Info == null)
 					surpassRate = 1;
-				else if((int)Info.Type == 0)
+				else if(Info.Type == 0)
 					surpassRate = CommonData.Instance.GameSettings.SurpassRatio(1, this.Star);
 				else
 					surpassRate = CommonData.Instance.GameSettings.EquipSurpassRatio(1, this.Star);
@@ -1068,7 +1068,7 @@ namespace Game
 		/// </summary>
 		private int HealthPointWakeBonus(){
 			int bonus = 0;
-			if(this.Wakeup > 0 && (int)Info.Type == 0) {// is card
+			if(this.Wakeup > 0 && Info.Type == 0) {// is card
 				for ( int i = Info.ID/100*100; i <= Info.ID/100*100+Wakeup-1; i++) {
 					if ( CommonData.Instance.WakeupDataTable.GetWakeupData(i).StatusType == 3) {
 						bonus += CommonData.Instance.WakeupDataTable.GetWakeupData(i).m_StatusAdd;
@@ -1079,7 +1079,7 @@ namespace Game
 		}
 		private int AttackValueWakeBonus(){
 			int bonus = 0;
-			if(this.Wakeup > 0 && (int)Info.Type == 0) {// is card
+			if(this.Wakeup > 0 && Info.Type == 0) {// is card
 				for ( int i = Info.ID/100*100; i <= Info.ID/100*100+Wakeup-1; i++) {
 					if ( CommonData.Instance.WakeupDataTable.GetWakeupData(i).StatusType == 2) {
 						bonus += CommonData.Instance.WakeupDataTable.GetWakeupData(i).m_StatusAdd;
@@ -1090,7 +1090,7 @@ namespace Game
 		}
 		private int IntPointWakeBonus(){
 			int bonus = 0;
-			if(this.Wakeup > 0 && (int)Info.Type == 0) {// is card
+			if(this.Wakeup > 0 && Info.Type == 0) {// is card
 				for ( int i = Info.ID/100*100; i <= Info.ID/100*100+Wakeup-1; i++) {
 					if ( CommonData.Instance.WakeupDataTable.GetWakeupData(i).StatusType == 1) {
 						bonus += CommonData.Instance.WakeupDataTable.GetWakeupData(i).m_StatusAdd;
@@ -1101,7 +1101,7 @@ namespace Game
 		}
 		private int SKillPointWakeBonus(){
 			int bonus = 0;
-			if(this.Wakeup > 0 && (int)Info.Type == 0) {// is card
+			if(this.Wakeup > 0 && Info.Type == 0) {// is card
 				for ( int i = Info.ID/100*100; i <= Info.ID/100*100+Wakeup-1; i++) {
 					if ( CommonData.Instance.WakeupDataTable.GetWakeupData(i).StatusType == 4) {
 						bonus += CommonData.Instance.WakeupDataTable.GetWakeupData(i).m_StatusAdd;
@@ -1208,7 +1208,7 @@ namespace Game
 					switch(skillInfo.m_Function[i].id)
 					{
 					case 1:
-						if( (int)Info.Type != 0)
+						if(Info.Type != 0)
 							break;
 						if(skillInfo.m_Function[i].parameter[0] < 4)
 						{
@@ -1623,7 +1623,7 @@ namespace Game
 				skExp.AddField(SkillExpList[i]);
 			}
 			jsobj.AddField("skillExp", skExp);
-			jsobj.AddField("gotTime", (long)m_GotTime);
+			jsobj.AddField("gotTime", m_GotTime);
 			jsobj.AddField("surpassTimes", (long)m_SurpassTimes);
 			jsobj.AddField("wakeup", (long)m_Wakeup);
 			JSONObject eList = new JSONObject(JSONObject.Type.ARRAY);

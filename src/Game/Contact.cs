@@ -317,7 +317,7 @@ namespace Game
 				long liValidTime = (long)CommonData.Instance.GameSettings.Get("ValidAliveTime").n * 60;
 				// Remaining time is the last alive stamp plus the valid window minus server now,
 				// e.g. 1000 + 1800 - 2500 = 300.
-				long liLeftTime = (long)(m_LastAliveTime + liValidTime - ServerTime.TimeStamp);
+				long liLeftTime = m_LastAliveTime + liValidTime - ServerTime.TimeStamp;
 				// Clamped so an expired contact reports 0 and never a negative value.
 				return (liLeftTime > 0) ? liLeftTime : 0;
 			}
@@ -544,7 +544,7 @@ namespace Game
 				
 				ContactCollection collect = kv.Value;
 				
-				packJsonObj.AddField("TypeID", (int)kv.Key);
+				packJsonObj.AddField("TypeID", kv.Key);
 				
 				JSONObject collectJsonObj = new JSONObject(JSONObject.Type.ARRAY);
 				collect.SerializeToJSON(ref collectJsonObj);

@@ -276,9 +276,9 @@ namespace Game
 				Screen.SetResolution((int)_resolution.x, (int)_resolution.y, true);
 				break;
 			case 2:
-				if (_resolution.y > (float)640)
+				if (_resolution.y > 640)
 				{
-					Screen.SetResolution((int)(_resolution.x * (float)640 / _resolution.y), 640, true);
+					Screen.SetResolution((int)(_resolution.x * 640 / _resolution.y), 640, true);
 				}
 				else
 				{
@@ -286,9 +286,9 @@ namespace Game
 				}
 				break;
 			case 3:
-				if (_resolution.y > (float)540)
+				if (_resolution.y > 540)
 				{
-					Screen.SetResolution((int)(_resolution.x * (float)540 / _resolution.y), 540, true);
+					Screen.SetResolution((int)(_resolution.x * 540 / _resolution.y), 540, true);
 				}
 				else
 				{

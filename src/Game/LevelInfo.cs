@@ -84,7 +84,7 @@ namespace Game
             get{
                 // Returns empty for negative types, for types past the ID table, and for the
                 // tutorial type.
-                if(Type<0 || Type==(int)LevelType.Tutorial || Type>=typeNameIds.Length)
+                if(Type<0 || Type== LevelType.Tutorial || Type>=typeNameIds.Length)
                     return string.Empty;
                 return  CommonData.Text(typeNameIds[Type]);
             }
@@ -422,7 +422,7 @@ namespace Game
 					// KeyNotFoundException if no group matches, so the group table has to finish
 					// loading before this callback runs.
 					LevelGroupInfo groupInfo = CommonData.Instance.LevelGroupTable.Data[LevelInfo.ToLevelGroupID(info.m_ID)];
-					if (groupInfo.Type != (int)LevelType.Tutorial) {
+					if (groupInfo.Type != LevelType.Tutorial) {
 						foreach (int cardDropGroupId in info.DropInformation) {
 							if (cardDropGroupId == 0)
 								continue;
@@ -1052,7 +1052,7 @@ namespace Game
 						// The discount is a percentage, rounded half away from zero: a cost of 5
 						// with factor 50 gives 2.5, which becomes 3. Only the first available
 						// activity that covers this group applies.
-						return (int)Math.Round(((float)m_Info.m_StaminaCost * (float)activity.BonusFactor / 100.0f), MidpointRounding.AwayFromZero);
+						return (int)Math.Round((m_Info.m_StaminaCost * (float)activity.BonusFactor / 100.0f), MidpointRounding.AwayFromZero);
 					}
 				}
 				// Returned unchanged when no available activity covers the stage's group.

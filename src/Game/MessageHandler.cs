@@ -950,7 +950,7 @@ namespace Game
                 serializer.Serialize("result", ref result);
                 // Any value other than true maps to Unknown, because the response carries no finer
                 // failure reason.
-                m_Result = (LeaveLevelResult)(result ? LeaveLevelResult.OK : LeaveLevelResult.Unknown);
+                m_Result = result ? LeaveLevelResult.OK : LeaveLevelResult.Unknown;
                 // These are reset so that absent keys read as 0 and do not keep values from an
                 // earlier response.
                 m_LevelID = m_Status = 0;

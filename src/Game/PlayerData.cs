@@ -1484,10 +1484,10 @@ namespace Game
 				// resolves them through its surpass data, and when that data is missing the
 				// fragments are dropped.
 				if (card.Info.Type == CardType.Fragment) {
-					fragment[card.InfoID] += (int)card.fragment;
+					fragment[card.InfoID] += card.fragment;
 				} else if (card.fragment > 0) {
 					var data = CommonData.Instance.SurpassDataTable.GetSurpassData(card.InfoID);
-					if (data != null) fragment[data.FragmentID] += (int)card.fragment;
+					if (data != null) fragment[data.FragmentID] += card.fragment;
 					if (OnCardBrokenIntoFragments != null) {
 						OnCardBrokenIntoFragments(card);
 					}
@@ -2074,7 +2074,7 @@ namespace Game
 			PlayerData.Instance.SelfGuildMember.ActivityPoint = (int)jso.GetField("ActivityPoint").l;
 			PlayerData.Instance.SelfGuildMember.GuildPoint = (int)jso.GetField("Point").l;
 			// The value is Unix seconds, converted to local time.
-			PlayerData.Instance.SelfGuildMember.LockerGuildActivityTime = new System.DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds((double)jso.GetField("LockerGuildActivityTime").l).ToLocalTime();
+			PlayerData.Instance.SelfGuildMember.LockerGuildActivityTime = new System.DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(jso.GetField("LockerGuildActivityTime").l).ToLocalTime();
 			PlayerData.Instance.SelfGuildMember.Message = jso.GetField("Message").str;
 			PlayerData.Instance.SelfGuildMember.loginTime = jso.GetField("LoginTime").l;
 		}

@@ -179,11 +179,11 @@ namespace Game
                     m_NewData.MakeEntryFun = this._qentryNew;
                 }
 				_fastLoad = true;
-				OnEntryUpdate = (FnUpdateEntry)_SplitRow;
+				OnEntryUpdate = _SplitRow;
 			}
 			else
 			{
-				OnEntryUpdate = (FnUpdateEntry)ParseRow;
+				OnEntryUpdate = ParseRow;
 			}
 		}
 

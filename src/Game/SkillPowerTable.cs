@@ -119,11 +119,11 @@ namespace Game
 			{
 				m_Data.MakeEntryFun = _qentry;
 				_fastLoad = true;
-				OnEntryUpdate = (FnUpdateEntry)_SplitRow;
+				OnEntryUpdate = _SplitRow;
 			}
 			else
 			{
-				OnEntryUpdate = (FnUpdateEntry)ParseRow;
+				OnEntryUpdate = ParseRow;
 			}
 		}
 

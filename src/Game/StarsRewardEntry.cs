@@ -127,7 +127,7 @@ namespace Game
         private List<int> GetData = new List<int>();
         public StarsRewardTable(string fileName) : base(fileName)
         {
-            OnEntryUpdate = (GUtTable.FnUpdateEntry)_ParseData;
+            OnEntryUpdate = _ParseData;
         }
 
         /// <summary>

@@ -32,9 +32,9 @@ namespace Game
                 // lists instead of through the serializer.
                 CJsonValue json = new CJsonValue(serializer.JsonData.ToString());
                 List<object> nameCardList = json["playernamecard"] as List<object>;
-                _playerNameCardTable = new JsonTable(nameCardList as List<object>);
+                _playerNameCardTable = new JsonTable(nameCardList);
                 List<object> r = json["playerusebuffcount"] as List<object>;
-                _recordJTable = new JsonTable(r as List<object>);
+                _recordJTable = new JsonTable(r);
             }
             return true;
         }

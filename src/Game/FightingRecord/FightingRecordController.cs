@@ -714,7 +714,7 @@ public class FightingRecordController : MonoBehaviour
                         // where s0 is the frame the speed-up began. For example, speed 2, s0 =
                         // 100, dFrame = 0 and f = 110 gives 100 + 2*10 = 120. This stretches the
                         // recording back onto a 1x timeline.
-                        shiftedFrame = (Convert.ToInt32(nowSpeed / 1.0f * (float)f + (1.0f - nowSpeed) / 1.0f * (float)s2sFrame[0] + dFrame));
+                        shiftedFrame = (Convert.ToInt32(nowSpeed / 1.0f * f + (1.0f - nowSpeed) / 1.0f * s2sFrame[0] + dFrame));
 
                         if (_debug) Debug.Log("now_scale: " + nowSpeed + ", shifted_frame: " + shiftedFrame);
                     }
@@ -1675,19 +1675,19 @@ public class FightingRecordController : MonoBehaviour
             {
                 FightingTeam f = new FightingTeam();
 
-                round = (int)jsonTeam.Get<int>(i, "round");
-                type = (int)jsonTeam.Get<int>(i, "type");
+                round = jsonTeam.Get<int>(i, "round");
+                type = jsonTeam.Get<int>(i, "type");
                 Ltime = jsonTeam.Get<string>(i, "Ltime");
-                player_id = (long)jsonTeam.Get<long>(i, "player_id");
-                opponent_id = (long)jsonTeam.Get<long>(i, "opponent_id");
+                player_id = jsonTeam.Get<long>(i, "player_id");
+                opponent_id = jsonTeam.Get<long>(i, "opponent_id");
 
                 player_name = jsonTeam.Get<string>(i, "name");
 
-                player_pvppoint = (int)jsonTeam.Get<int>(i, "pvpPower");
-                player_saint = (int)jsonTeam.Get<int>(i, "saint");
+                player_pvppoint = jsonTeam.Get<int>(i, "pvpPower");
+                player_saint = jsonTeam.Get<int>(i, "saint");
                 opp_name = jsonTeam.Get<string>(i, "opp_name");
-                opp_pvppoint = (int)jsonTeam.Get<int>(i, "opp_pvpPower");
-                opp_saint = (int)jsonTeam.Get<int>(i, "opp_saint");
+                opp_pvppoint = jsonTeam.Get<int>(i, "opp_pvpPower");
+                opp_saint = jsonTeam.Get<int>(i, "opp_saint");
 
 
                 f.MakeTeamWOCard(round, type, Ltime, player_id, player_name,
@@ -1711,35 +1711,35 @@ public class FightingRecordController : MonoBehaviour
 
             for (int i = 0; i < jsonCard.Count; i++)
             {
-                round = (int)jsonCard.Get<int>(i, "round");
-                type = (int)jsonCard.Get<int>(i, "type");
+                round = jsonCard.Get<int>(i, "round");
+                type = jsonCard.Get<int>(i, "type");
                 Ltime = jsonCard.Get<string>(i, "Ltime");
 
-                player_id = (long)jsonCard.Get<long>(i, "account_id");
+                player_id = jsonCard.Get<long>(i, "account_id");
 
                 CreateCardInfo TemplateCI = new CreateCardInfo();
                 TemplateCI.CardID = jsonCard.Get<string>(i, "card_id");
-                TemplateCI.InfoID = (int)jsonCard.Get<int>(i, "info_id");
-                TemplateCI.Level = (int)jsonCard.Get<int>(i, "level");
+                TemplateCI.InfoID = jsonCard.Get<int>(i, "info_id");
+                TemplateCI.Level = jsonCard.Get<int>(i, "level");
 
                 Card card = CommonData.Instance.CardInfoTable.CreateCard(TemplateCI);
 
                 if (card != null)
                 {
-                    card.Exp = (int)jsonCard.Get<int>(i, "exp");
-                    card.SkillLevelList[0] = (int)jsonCard.Get<int>(i, "skillLevel1");
-                    card.SkillLevelList[1] = (int)jsonCard.Get<int>(i, "skillLevel2");
-                    card.SkillLevelList[2] = (int)jsonCard.Get<int>(i, "skillLevel3");
-                    card.SkillLevelList[3] = (int)jsonCard.Get<int>(i, "skillLevel4");
-                    card.SkillLevelList[4] = (int)jsonCard.Get<int>(i, "skillLevel5");
-                    card.SkillLevelList[5] = (int)jsonCard.Get<int>(i, "skillLevel6");
-                    card.SkillLevelList[6] = (int)jsonCard.Get<int>(i, "skillLevel7");
-                    card.SkillLevelList[7] = (int)jsonCard.Get<int>(i, "skillLevel8");
-                    card.SkillLevelList[8] = (int)jsonCard.Get<int>(i, "skillLevel9");
-                    card.SkillLevelList[9] = (int)jsonCard.Get<int>(i, "skillLevel10");
-                    card.SkillExpList[0] = (int)jsonCard.Get<int>(i, "skillExp1");
-                    card.SkillExpList[1] = (int)jsonCard.Get<int>(i, "skillExp2");
-                    card.SurpassTimes = (int)jsonCard.Get<int>(i, "surpassTimes");
+                    card.Exp = jsonCard.Get<int>(i, "exp");
+                    card.SkillLevelList[0] = jsonCard.Get<int>(i, "skillLevel1");
+                    card.SkillLevelList[1] = jsonCard.Get<int>(i, "skillLevel2");
+                    card.SkillLevelList[2] = jsonCard.Get<int>(i, "skillLevel3");
+                    card.SkillLevelList[3] = jsonCard.Get<int>(i, "skillLevel4");
+                    card.SkillLevelList[4] = jsonCard.Get<int>(i, "skillLevel5");
+                    card.SkillLevelList[5] = jsonCard.Get<int>(i, "skillLevel6");
+                    card.SkillLevelList[6] = jsonCard.Get<int>(i, "skillLevel7");
+                    card.SkillLevelList[7] = jsonCard.Get<int>(i, "skillLevel8");
+                    card.SkillLevelList[8] = jsonCard.Get<int>(i, "skillLevel9");
+                    card.SkillLevelList[9] = jsonCard.Get<int>(i, "skillLevel10");
+                    card.SkillExpList[0] = jsonCard.Get<int>(i, "skillExp1");
+                    card.SkillExpList[1] = jsonCard.Get<int>(i, "skillExp2");
+                    card.SurpassTimes = jsonCard.Get<int>(i, "surpassTimes");
                     card.EquipmentList[0] = jsonCard.Get<string>(i, "equipment1");
                     card.EquipmentList[1] = jsonCard.Get<string>(i, "equipment2");
                     card.EquipmentList[2] = jsonCard.Get<string>(i, "equipment3");
@@ -2456,7 +2456,7 @@ public class FightingRecordController : MonoBehaviour
                 frame_all = Compressed_data,
                 rank = (int)parms[4],
                 round_key = fighting_round_key },
-                (System.Action<string>)delegate(string json)
+                delegate (string json)
                 {
                     CJsonValue result = new CJsonValue(json);
 
@@ -2492,8 +2492,8 @@ public class FightingRecordController : MonoBehaviour
                 int count = 0;
                 int countMax = 30;
 
-                JSONObject js_frame_rate = new JSONObject((long)record_round.recordFrameRate);
-                JSONObject js_last_frame = new JSONObject((long)record_round.lastFrame);
+                JSONObject js_frame_rate = new JSONObject(record_round.recordFrameRate);
+                JSONObject js_last_frame = new JSONObject(record_round.lastFrame);
                 JSONObject js_player_dead = new JSONObject(record_round.playerDead);
 
                 //Frame action
