@@ -255,7 +255,7 @@ public class ShopJobsTests : IClassFixture<ShopJobsTests.World>
 		w.PageManager.PopPagesTo(0);
 	}
 
-	// ---- the shop list (issue 51: every shop page's list button lists ShopManager's shops) ----
+	// ---- the shop list (every shop page's list button lists ShopManager's shops) ----
 
 	// The peddler's list button lists the shops with their names; the PvP shop's icon opens the PvP shop.
 	[Fact]
