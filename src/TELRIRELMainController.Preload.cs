@@ -431,9 +431,9 @@ public partial class TELRIRELMainController : MonoBehaviour {
 					// Each enemy's count is limited by the level's m_BornCondition; for example
 					// m_Num 8 with a limit of 5 gives 5 instances. Only type 0 enemies are
 					// counted. The first count seen for an EnemyInfo is kept.
-					int num = Mathf.Min(enemy.m_Num, CommonData.Instance.LevelTable.FindLevelInfo(BattleData.LevelID).m_BornCondition);
+					int instanceCount = Mathf.Min(enemy.m_Num, CommonData.Instance.LevelTable.FindLevelInfo(BattleData.LevelID).m_BornCondition);
 					if (!_allEnemiesInfo.ContainsKey(enemy))
-						_allEnemiesInfo.Add(enemy, num);
+						_allEnemiesInfo.Add(enemy, instanceCount);
 				}
 			}
 		}
@@ -490,8 +490,8 @@ public partial class TELRIRELMainController : MonoBehaviour {
 				foreach (EnemyInfo enemy in _enemyInfo) {
 					if (enemy.m_SceneObjType != 0)
 						continue;
-					int num = Mathf.Min(enemy.m_Num, CommonData.Instance.LevelTable.FindLevelInfo(BattleData.LevelID).m_BornCondition);
-					for (int j = 0; j < num; j++)
+					int instanceCount = Mathf.Min(enemy.m_Num, CommonData.Instance.LevelTable.FindLevelInfo(BattleData.LevelID).m_BornCondition);
+					for (int j = 0; j < instanceCount; j++)
 						PreCreateOneEnemy(enemy);
 				}
 			}
