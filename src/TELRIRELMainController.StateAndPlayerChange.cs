@@ -146,7 +146,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 		// The art-test editor setting forces state 5, skipping loading into fighting.
 		if (_pTestMode.UseEditorSetting && _pTestMode.edArtTest)
 		{
-			_iState = 5;	
+			_iState = (int)eGameState.eGameState_ArtTest;	
 		}
 		
 		// for resume game
@@ -194,11 +194,11 @@ public partial class TELRIRELMainController : MonoBehaviour
 
 		switch (_iState)
 		{
-		case 0: // 載入
+		case (int)eGameState.eGameState_Loading: // 載入
 			// A tutorial defined for the round starts before fighting; multiplayer never shows it.
 			if (pRoundInfo != null && CommonData.Instance.TutorialTable.Data.ContainsKey(pRoundInfo.m_AVG) && !multiplayer)
 			{
-				_iState = 4;	// 教學
+				_iState = (int)eGameState.eGameState_Tutorial;	// 教學
 				
 				if (IsMovieMode){
 					// In movie mode the tutorial waits 2 seconds before starting.
@@ -217,7 +217,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 			}
 			else
 			{
-				_iState = 2;
+				_iState = (int)eGameState.eGameState_Playing;
 				
 				_pLoadingState.enabled = false;
 				_pFightingState.enabled = true;
@@ -245,21 +245,21 @@ public partial class TELRIRELMainController : MonoBehaviour
 			
 			break;
 
-		case 1: // 遊戲
-			_iState = 2;
+		case (int)eGameState.eGameState_Game: // 遊戲
+			_iState = (int)eGameState.eGameState_Playing;
 			_pFightingState.enabled = true;
 			_pFightingState.SetHUDControllerActorToThis();
 			
 			break;
 
-		case 2: // AVG or 遊戲結束
+		case (int)eGameState.eGameState_Playing: // AVG or 遊戲結束
 			// After a round: a tutorial for the round runs first, otherwise the fight restarts.
 			// With no round data or in PvP the level end runs once, guarded by _bEndAVG.
 			if (pRoundInfo != null && !Pvp.active)   
 			{
 				if (CommonData.Instance.TutorialTable.Data.ContainsKey(pRoundInfo.m_AVG)) 
 				{
-					_iState = 4;	// 教學
+					_iState = (int)eGameState.eGameState_Tutorial;	// 教學
 					_pFightingState.enabled = false;
 					_pTutorialState.iTrigger = 0;
 					_pTutorialState.enabled = true;
@@ -293,17 +293,17 @@ public partial class TELRIRELMainController : MonoBehaviour
 			}
 			else
 			{
-				_iState = 3;
+				_iState = (int)eGameState.eGameState_Quit;
 				QuitFighting(true);
 			}
 
 
 			break;
 
-		case 4: // AVG 
+		case (int)eGameState.eGameState_Tutorial: // AVG 
 			// The tutorial step is advanced before it is disabled, so its last step closes out.
 			_pTutorialState.NextStep();
-			_iState = 2;
+			_iState = (int)eGameState.eGameState_Playing;
 			_pTutorialState.enabled = false;
 			_pFightingState.enabled = true;
 			_pFightingState.SetHUDControllerActorToThis();
@@ -325,7 +325,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 			
 			break;
 
-		case 5: // 動畫
+		case (int)eGameState.eGameState_ArtTest: // 動畫
 			_pLoadingState.enabled = false;
 			
 			break;
@@ -383,7 +383,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 			CharAnimation.pauseHitAirDownWait = true;
 		}
 		
-		_iState = 4;
+		_iState = (int)eGameState.eGameState_Tutorial;
 		_pTutorialState.iTrigger = trigger;
 		_pTutorialState.enabled = true;
 		
@@ -392,7 +392,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 
 	public bool ChangeToSpecificAvgStage(int avgID)
 	{
-		_iState = 4;
+		_iState = (int)eGameState.eGameState_Tutorial;
 		_pTutorialState.iAvgID = avgID;
 		_pTutorialState.bIsStageShow = true;
 		_pTutorialState.enabled = true;
@@ -417,7 +417,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 
 		bool isTutorial = CommonData.Instance.GameSettings.IsTrainingLevelID(levelID);
 		
-		if (_iState == 4)
+		if (_iState == (int)eGameState.eGameState_Tutorial)
 		{
 			_pTutorialState.enabled = false;
 		}
@@ -535,9 +535,9 @@ public partial class TELRIRELMainController : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// num steps the slot forward, wrapping over 3; e.g. index 2 with num 2 goes to 1.
+	/// Moves the slot forward by steps, wrapping over 3; e.g. index 2 with steps 2 goes to 1.
 	/// </summary>
-	public bool ChangePlayer(bool muso, int num = 1)
+	public bool ChangePlayer(bool muso, int steps = 1)
 	{
 		if ((SndPC == null || SndPCAttr.HP <= 0) && 
 		    (TrdPC == null || TrdPCAttr.HP <= 0)){return false;}
@@ -557,7 +557,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 		// cal next index
 		while (true)
 		{
-			if ((_iPlayerIndex += num) >= 3)
+			if ((_iPlayerIndex += steps) >= 3)
 				_iPlayerIndex -= 3;
 			
 			if (_Players[_iPlayerIndex] != null)
@@ -640,7 +640,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 		// change players head
 		if (_pHUDPlayerState)
 		{
-			_pHUDPlayerState.ChangePlayer(true, num, true);
+			_pHUDPlayerState.ChangePlayer(true, steps, true);
 		}
 		
 		// Play Talk Show
@@ -662,17 +662,17 @@ public partial class TELRIRELMainController : MonoBehaviour
 	/// <summary>
 	/// Returns false on mission failure, or during the switch cooldown unless ignoreCD is true.
 	/// </summary>
-	public bool CanChangeRankBattlePlayer(bool ignoreCD = false, int num = 1)
+	public bool CanChangeRankBattlePlayer(bool ignoreCD = false, int steps = 1)
 	{
 		if (MissionFailed || (!ignoreCD && _fChangePlayerCDTimer < _fChangePlayerCDMaxTime))
 			return false;
 
 		int iTmpPlayerIndex = _iPlayerIndex;
 
-		if (num != 1) {
+		if (steps != 1) {
 			if (Pvp.IsOneByOne || Pvp.IsMoneyMoney) {
 				// In these modes slots do not wrap: stepping past slot 2 fails.
-				if ((iTmpPlayerIndex += num) >= 3) {
+				if ((iTmpPlayerIndex += steps) >= 3) {
 					iTmpPlayerIndex = _iPlayerIndex;
 					return false;
 				}
@@ -682,7 +682,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 					return false;
 			}
 			else if (Pvp.IsExpedition || Pvp.IsCrossPvp) {
-				if ((iTmpPlayerIndex += num) >= 3) {
+				if ((iTmpPlayerIndex += steps) >= 3) {
 					iTmpPlayerIndex = iTmpPlayerIndex - 3;
 				}
 				if (_Players[iTmpPlayerIndex] == null ||
@@ -691,7 +691,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 			}
 		}
 		
-		while (num == 1)
+		while (steps == 1)
 		{
 
 			if (Pvp.IsOneByOne || Pvp.IsMoneyMoney || Pvp.IsRealTime)
@@ -725,7 +725,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 		return true;
 	}
 
-	public bool ChangeRankBattlePlayer(bool muso, int num = 1)
+	public bool ChangeRankBattlePlayer(bool muso, int steps = 1)
 	{
 		if (MissionFailed)
 		{
@@ -743,7 +743,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 			// cal next index
 			while (true)
 			{
-				if ((_iPlayerIndex += num) >= 3){
+				if ((_iPlayerIndex += steps) >= 3){
 					_iPlayerIndex = i;
 					return false;
 				}
@@ -761,7 +761,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 			// cal next index
 			while (true)
 			{
-				if ((_iPlayerIndex += num) >= 3)
+				if ((_iPlayerIndex += steps) >= 3)
 					_iPlayerIndex -= 3;
 				
 				if (_Players[_iPlayerIndex] != null &&
@@ -841,7 +841,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 				_pHUDPlayerState.ChangePlayer(true, _iPlayerIndex, true);
 			}
 			else {
-				_pHUDPlayerState.ChangePlayer(true, num, true);
+				_pHUDPlayerState.ChangePlayer(true, steps, true);
 			}
 		}
 		
