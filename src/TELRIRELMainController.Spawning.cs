@@ -28,13 +28,13 @@ public partial class TELRIRELMainController : MonoBehaviour
             // The loop uses !=, so a negative count would never end.
             for (int i = 0; i != count; ++i)
             {
-                UnityEngine.Object temp = AssetModelObj.GetAsset(moninfo.m_ModelName);
+                UnityEngine.Object modelAsset = AssetModelObj.GetAsset(moninfo.m_ModelName);
             
-                if (temp == null)
+                if (modelAsset == null)
                 {
 					Debug.Log(string.Format("ModelName \"{0}\" not found. (CardInfoID: {1}), use ghost.", moninfo.m_ModelName, enemy.m_MonsterID));
                     // Missing models fall back to a ghost model from Resources.
-                    temp = Resources.Load("Model/n_001_1g");
+                    modelAsset = Resources.Load("Model/n_001_1g");
                 }
 
 				GameObject cardObj = null;
@@ -59,7 +59,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 				
 				if(bPoolResuse == false)	 
 				{
-					cardObj = Instantiate(temp) as GameObject;
+					cardObj = Instantiate(modelAsset) as GameObject;
                 }
                 
 				if (cardObj != null)
@@ -397,15 +397,15 @@ public partial class TELRIRELMainController : MonoBehaviour
 
 	private GameObject _CreatePoolEnemy(string mode_name, int monster_id, int ai_id, int boss, bool main_target, float attr_rate, int hpBar)
 	{
-		UnityEngine.Object temp = AssetModelObj.GetAsset(mode_name);
+		UnityEngine.Object modelAsset = AssetModelObj.GetAsset(mode_name);
 
-		if (temp == null)
+		if (modelAsset == null)
 		{
 			Debug.Log(string.Format("ModelName \"{0}\" not found. (CardInfoID: {1}), use ghost.", mode_name, monster_id));
-			temp = Resources.Load("Model/n_001_1g");
+			modelAsset = Resources.Load("Model/n_001_1g");
 		}
 
-		GameObject cardObj = Instantiate(temp) as GameObject;
+		GameObject cardObj = Instantiate(modelAsset) as GameObject;
 		cardObj.SetActive(true);
 
 		CharacterMaker handle = cardObj.AddComponent<CharacterMaker>();
@@ -491,8 +491,8 @@ public partial class TELRIRELMainController : MonoBehaviour
 	
 	public bool AddDropIndex(int index)
     {
-        // Drops are only recorded while _iState is below 3 and each index only once.
-        if (!_liDropIndex.Contains(index) && _iState < 3)
+        // Drops are only recorded while _iState is below eGameState_Quit and each index only once.
+        if (!_liDropIndex.Contains(index) && _iState < (int)eGameState.eGameState_Quit)
         {
             _liDropIndex.Add(index);
             return true;
@@ -503,7 +503,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 
     public bool AddRandomDropIndex(int index)
     {
-        if (!_liRandomDrop.Contains(index) && _iState < 3)
+        if (!_liRandomDrop.Contains(index) && _iState < (int)eGameState.eGameState_Quit)
         {
             _liRandomDrop.Add(index);
             return true;
@@ -515,7 +515,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 	public void AddChestDrop(int iDropIndex)
 	{
 		// Unlike the other drop lists, duplicates are allowed here.
-		if (_iState < 3)
+		if (_iState < (int)eGameState.eGameState_Quit)
 			_liChestDrop.Add(iDropIndex);
 	}
 
