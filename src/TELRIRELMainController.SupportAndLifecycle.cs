@@ -705,7 +705,7 @@ public partial class TELRIRELMainController : MonoBehaviour
 				TrdPCAttr.UpdateShield();
 		}
 
-		if(_iState == 2)
+		if(_iState == (int)eGameState.eGameState_Playing)
 			UpdatePlayerShield();
 		
 		bool skillBtnStateChanged= false;
