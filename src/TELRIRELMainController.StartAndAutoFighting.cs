@@ -682,20 +682,20 @@ public partial class TELRIRELMainController : MonoBehaviour
         bool displayMsg = false;
 
         // Cycles the speed 0 → 1 → 2 → 0, skipping any speed CanAutoFighting refuses. Example: at
-        // 2x with 2x refused, tmp goes 0; if 0 is refused too it tries 1. Only the first refusal
+        // 2x with 2x refused, nextSpeed goes 0; if 0 is refused too it tries 1. Only the first refusal
         // that carries a message is shown. The loop ends only if some speed in the cycle is
         // allowed.
-        int tmp = (TimeScaleIdx + 1) % 3;
-        while (!CanAutoFighting(tmp, ref msg))
+        int nextSpeed = (TimeScaleIdx + 1) % 3;
+        while (!CanAutoFighting(nextSpeed, ref msg))
         {
-            tmp = (tmp + 1) % 3;
+            nextSpeed = (nextSpeed + 1) % 3;
             if (!string.IsNullOrEmpty(msg) && displayMsg == false)
             {
                 DisplayAutoFightingLabel(msg);
                 displayMsg = true;
             }
         }
-        SetAutoFighting(tmp);
+        SetAutoFighting(nextSpeed);
     }
 
     /// <summary>
