@@ -623,14 +623,14 @@ public partial class TELRIRELMainController : MonoBehaviour {
 		_pFightingState.HideTimer(hide);
 	}
 	
-	public void HUDDisplay(string num)
+	public void HUDDisplay(string shownButtonIds)
 	{
-		_pHUDController.HUDDisplay(num);
+		_pHUDController.HUDDisplay(shownButtonIds);
 	}
 	
-	public bool IsButtonActive(int num)
+	public bool IsButtonActive(int buttonId)
 	{
-		return _pHUDController.IsButtonActive(num);
+		return _pHUDController.IsButtonActive(buttonId);
 	}
 	
 	public void DestroyFightObj()
