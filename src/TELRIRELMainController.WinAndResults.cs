@@ -361,10 +361,10 @@ public partial class TELRIRELMainController : MonoBehaviour
     
     private void ClearPlayers()
     {
-        GameObject[] obj = GameObject.FindGameObjectsWithTag("player");
-        foreach (GameObject enemy in obj)
+        GameObject[] players = GameObject.FindGameObjectsWithTag("player");
+        foreach (GameObject player in players)
         {
-            Destroy(enemy);
+            Destroy(player);
         }
         
         GameObject[] weapon = GameObject.FindGameObjectsWithTag("sobj");
@@ -384,19 +384,19 @@ public partial class TELRIRELMainController : MonoBehaviour
                 ActorTargets[i].SetActive(false);
         }
 
-        GameObject[] mWords_ = GameObject.FindGameObjectsWithTag("enemy");
-        foreach(GameObject mWord in mWords_)
+        GameObject[] enemies = GameObject.FindGameObjectsWithTag("enemy");
+        foreach(GameObject enemy in enemies)
         {
             // Assumes every object tagged "enemy" has a CharAnimation. Otherwise this throws.
-            if(mWord.GetComponent<CharAnimation>().MarkEarth)
-                mWord.GetComponent<CharAnimation>().MarkEarth.SetActive(false);
+            if(enemy.GetComponent<CharAnimation>().MarkEarth)
+                enemy.GetComponent<CharAnimation>().MarkEarth.SetActive(false);
         }
     }
     
     private void ClearEnemies()
     {
-        GameObject[] obj = GameObject.FindGameObjectsWithTag("enemy");
-        foreach (GameObject enemy in obj)
+        GameObject[] enemies = GameObject.FindGameObjectsWithTag("enemy");
+        foreach (GameObject enemy in enemies)
         {
             Destroy(enemy);
         }
@@ -415,27 +415,27 @@ public partial class TELRIRELMainController : MonoBehaviour
             if( ActorTargets[i] != null)
                 ActorTargets[i].SetActive(false);
         }
-        GameObject[] mWords_ = GameObject.FindGameObjectsWithTag("player");
-        foreach(GameObject mWord in mWords_)
+        GameObject[] players = GameObject.FindGameObjectsWithTag("player");
+        foreach(GameObject player in players)
         {
-            if(mWord.GetComponent<CharAnimation>().MarkEarth)
-                mWord.GetComponent<CharAnimation>().MarkEarth.SetActive(false);
+            if(player.GetComponent<CharAnimation>().MarkEarth)
+                player.GetComponent<CharAnimation>().MarkEarth.SetActive(false);
         }
     }
     
     private void ClearSummons()
     {
-        GameObject[] obj = GameObject.FindGameObjectsWithTag("enemy");
-        foreach(GameObject enemy in obj)
+        GameObject[] enemies = GameObject.FindGameObjectsWithTag("enemy");
+        foreach(GameObject enemy in enemies)
         {
             if( enemy.GetComponent<SummonController>() )
                 Destroy(enemy);
         }
-        GameObject[] obj1 = GameObject.FindGameObjectsWithTag("player");
-        foreach(GameObject enemy in obj1)
+        GameObject[] players = GameObject.FindGameObjectsWithTag("player");
+        foreach(GameObject player in players)
         {
-            if( enemy.GetComponent<SummonController>() )
-                Destroy(enemy);
+            if( player.GetComponent<SummonController>() )
+                Destroy(player);
         }
     }
 
