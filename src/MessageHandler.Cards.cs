@@ -891,12 +891,12 @@ public partial class MessageHandler
     }
 
     // Gacha
-    public void BuyGacha(GachaType type, int num, bool free = false)
+    public void BuyGacha(GachaType type, int drawCount, bool free = false)
     {
         var msg = new BuyGachaMsg();
         // The gacha type is sent as its integer value, and the reply branches on those integers.
         msg.m_GachaType = (int)type;
-        msg.m_Num = num;
+        msg.m_Num = drawCount;
         msg.free = free;
         _SendMsg(msg, _OnBuyGacha, true);
     }
