@@ -198,16 +198,15 @@ public partial class MessageHandler
 		// so callers cannot tell success apart from it.
 		GameApp.Instance.MsgHandler.Send ("player/get_OnlineGiftTreasure", new MsgData.GeneralIntMsg(ID),
 		                                  (json) => {
-			var g = new CJsonValue (json);
+			var data = new CJsonValue (json);
 			var result = false;
-			if (result = g.Get<bool> ("result")) {
-				var h = GameApp.Instance.MsgHandler;
-				h.sendResponse (true);
-				PlayerData.Instance.OnlineGiftTreasure = g.Get<int> ("treasureIndex", 0);
+			if (result = data.Get<bool> ("result")) {
+				GameApp.Instance.MsgHandler.sendResponse (true);
+				PlayerData.Instance.OnlineGiftTreasure = data.Get<int> ("treasureIndex", 0);
 				// Player detail is reloaded from the "detail" object in mode 1, and then the cards
 				// in "cards" are added one by one.
-				PlayerData.Instance.DeserializeFromJson (new JSONObject(MiniJSON.Json.Serialize(g.Get ("detail")),true), 1);
-					var cards = g.Get ("cards") as IList;
+				PlayerData.Instance.DeserializeFromJson (new JSONObject(MiniJSON.Json.Serialize(data.Get ("detail")),true), 1);
+					var cards = data.Get ("cards") as IList;
 					foreach (var c in cards) {
 						PlayerData.Instance.AddCard (MsgHelper.DeserializeCard (c));
 				}
@@ -488,13 +487,13 @@ public partial class MessageHandler
 				}
 				else if (js.list[i].list[0].l == 3)
 				{
-					int coin = (int)js.list[i].list[1].list[2].l;
-					GameApp.Instance.SelfData.Exp += coin;
+					int exp = (int)js.list[i].list[1].list[2].l;
+					GameApp.Instance.SelfData.Exp += exp;
 				}
 				else if (js.list[i].list[0].l == 4)
 				{
-					int coin = (int)js.list[i].list[1].list[2].l;
-					GameApp.Instance.SelfData.ticket += coin;
+					int tickets = (int)js.list[i].list[1].list[2].l;
+					GameApp.Instance.SelfData.ticket += tickets;
 				}
 				else if (js.list[i].list[0].l == 5)
 				{
@@ -518,31 +517,31 @@ public partial class MessageHandler
 					// go to the slots with the same number, and subtype 4 goes to slot 5.
 					if (js.list[i].list[1].list[1].l == 1)
 					{
-						int num = (int)js.list[i].list[1].list[2].l;
-						GameApp.Instance.SelfData.pvpPoint[1] += num;
+						int points = (int)js.list[i].list[1].list[2].l;
+						GameApp.Instance.SelfData.pvpPoint[1] += points;
 					}
 					else if (js.list[i].list[1].list[1].l == 2)
 					{
-						int num = (int)js.list[i].list[1].list[2].l;
-						GameApp.Instance.SelfData.pvpPoint[2] += num;
+						int points = (int)js.list[i].list[1].list[2].l;
+						GameApp.Instance.SelfData.pvpPoint[2] += points;
 					}
 					
 					else if (js.list[i].list[1].list[1].l == 3)
 					{
-						int num = (int)js.list[i].list[1].list[2].l;
-						GameApp.Instance.SelfData.pvpPoint[3] += num;
+						int points = (int)js.list[i].list[1].list[2].l;
+						GameApp.Instance.SelfData.pvpPoint[3] += points;
 					}
 					else if (js.list[i].list[1].list[1].l == 4)
 					{
-						int num = (int)js.list[i].list[1].list[2].l;
-						GameApp.Instance.SelfData.pvpPoint[5] += num;
+						int points = (int)js.list[i].list[1].list[2].l;
+						GameApp.Instance.SelfData.pvpPoint[5] += points;
 					}
 				}
 				else if (js.list[i].list[0].l == 7)
 				{
 					// Type 7 always goes to pvp point slot 4.
-					int num = (int)js.list[i].list[1].list[2].l;
-					GameApp.Instance.SelfData.pvpPoint[4] += num;
+					int points = (int)js.list[i].list[1].list[2].l;
+					GameApp.Instance.SelfData.pvpPoint[4] += points;
 				}
 				else if (js.list[i].list[0].l == 8)
 				{
@@ -550,13 +549,13 @@ public partial class MessageHandler
 					// keys are used as they stand.
 					if (js.list[i].list[1].list[1].l == 1)
 					{
-						int num = (int)js.list[i].list[1].list[2].l;
-						GameApp.Instance.SelfData.pvpPoint[9] += num;
+						int points = (int)js.list[i].list[1].list[2].l;
+						GameApp.Instance.SelfData.pvpPoint[9] += points;
 					}
 					else if (js.list[i].list[1].list[1].l == 2)
 					{
-						int num = (int)js.list[i].list[1].list[2].l;
-						GameApp.Instance.SelfData.pvpPoint[9000] += num;
+						int points = (int)js.list[i].list[1].list[2].l;
+						GameApp.Instance.SelfData.pvpPoint[9000] += points;
 					}
 				}
 			}
