@@ -25,16 +25,16 @@ public partial class MessageHandler {
             int result = data.Get<int>("result");
             string msg = data.Get<string>("msg");
             List<Card> rewardCards = new List<Card>();
-            bool flag;
+            bool success;
             if (result == 0)
             {
-                flag = true;
+                success = true;
             }
             else
             {
-                flag = false;
+                success = false;
             }
-            if (flag)
+            if (success)
             {
                 GameApp.Instance.MsgHandler.sendResponse(true);
                 PlayerData sd = GameApp.Instance.SelfData;
@@ -55,17 +55,17 @@ public partial class MessageHandler {
                 }
                 // TryParse results are ignored. A time that does not parse leaves the
                 // DateTimeOffset at its default value, and that value is stored as the deadline.
-                DateTimeOffset tmp1;
-                DateTimeOffset.TryParse(OpeTime, out tmp1);
-                DateTimeOffset tmp2;
-                DateTimeOffset.TryParse(HidTime, out tmp2);
-                DateTimeOffset tmp3;
-                DateTimeOffset.TryParse(RefreshTime, out tmp3);
+                DateTimeOffset openDeadline;
+                DateTimeOffset.TryParse(OpeTime, out openDeadline);
+                DateTimeOffset hideDeadline;
+                DateTimeOffset.TryParse(HidTime, out hideDeadline);
+                DateTimeOffset refreshDeadline;
+                DateTimeOffset.TryParse(RefreshTime, out refreshDeadline);
                 // timeShop keys -2, -1 and 0 hold the three deadlines. Key 0 also holds the times
                 // counter set below.
-                PlayerData.Instance.timeShop.SetDeadline(-2, tmp1);
-                PlayerData.Instance.timeShop.SetDeadline(-1, tmp2);
-                PlayerData.Instance.timeShop.SetDeadline(0, tmp3);
+                PlayerData.Instance.timeShop.SetDeadline(-2, openDeadline);
+                PlayerData.Instance.timeShop.SetDeadline(-1, hideDeadline);
+                PlayerData.Instance.timeShop.SetDeadline(0, refreshDeadline);
 
                 
 
