@@ -955,10 +955,10 @@ public partial class MessageHandler
 		// turn.
 		for (int i = 0; i < rslt.jsonObject.list.Count; ++i)
 		{
-			GetAttachmentMsg tmp = new GetAttachmentMsg();
+			GetAttachmentMsg attachmentMsg = new GetAttachmentMsg();
 			GUtJsSerializeRead paramRead = new GUtJsSerializeRead(rslt.jsonObject[i]);
-			tmp.Serialize(paramRead);
-			_OnGetAttachmentMsg(tmp);
+			attachmentMsg.Serialize(paramRead);
+			_OnGetAttachmentMsg(attachmentMsg);
 		}
 		// The listener is called with null here rather than a parsed batch message.
 		Listener.OnGetAllAttachment(ret);
