@@ -600,23 +600,23 @@ public partial class TELRIRELMainController : MonoBehaviour
 		}
 		
 		// buff effect copy
-		BuffController tmpBuffController1 = _Players[tmpIndex].GetComponent<BuffController>();
-		BuffController tmpBuffController2 = MainPC.GetComponent<BuffController>();
-		if (tmpBuffController1 != null && tmpBuffController1.IsOnBuff)
+		BuffController outgoingBuffController = _Players[tmpIndex].GetComponent<BuffController>();
+		BuffController incomingBuffController = MainPC.GetComponent<BuffController>();
+		if (outgoingBuffController != null && outgoingBuffController.IsOnBuff)
 		{
-			tmpBuffController2 = (tmpBuffController2 == null)? MainPC.AddComponent<BuffController>() : tmpBuffController2;
-			tmpBuffController2.OnSkillBuff(tmpBuffController1);
+			incomingBuffController = (incomingBuffController == null)? MainPC.AddComponent<BuffController>() : incomingBuffController;
+			incomingBuffController.OnSkillBuff(outgoingBuffController);
 			// Buffs and DOTs move to the incoming hero and are stopped on the outgoing one, so
 			// they never run on both.
-			tmpBuffController1.RemoveSkillBuff(false);
+			outgoingBuffController.RemoveSkillBuff(false);
 		}
 		// 換人的時候要把SkillController中的DOT複製到新的player身上
-		DOTController tmpDOTController1 = _Players[tmpIndex].GetComponent<DOTController>();
-		DOTController tmpDOTController2 = MainPC.GetComponent<DOTController>();
-		if (tmpDOTController1 != null) {
-			tmpDOTController2 = (tmpDOTController2 == null) ? MainPC.AddComponent<DOTController>() : tmpDOTController2;
-			tmpDOTController2.CopyDOT(tmpDOTController1, this);
-			tmpDOTController1.StopDOT();
+		DOTController outgoingDOTController = _Players[tmpIndex].GetComponent<DOTController>();
+		DOTController incomingDOTController = MainPC.GetComponent<DOTController>();
+		if (outgoingDOTController != null) {
+			incomingDOTController = (incomingDOTController == null) ? MainPC.AddComponent<DOTController>() : incomingDOTController;
+			incomingDOTController.CopyDOT(outgoingDOTController, this);
+			outgoingDOTController.StopDOT();
 		}
 		
 		// change influence
