@@ -128,9 +128,9 @@ public partial class TELRIRELMainController : MonoBehaviour {
             CharacterAttribute attr = MainPCAttr;
             // A missing HP key reads as 0, so the damage equals MaxHP. HP is restored as damage
             // through OnApplyDamage rather than set directly.
-            int damage2 = attr.MaxHP - PlayerPrefs.GetInt(GameApp.Instance.SelfData.AccountID + "FG_PC_HP", 0);
+            int mainPCDamage = attr.MaxHP - PlayerPrefs.GetInt(GameApp.Instance.SelfData.AccountID + "FG_PC_HP", 0);
             kInfo.m_DamageLevel = CDamageInfo.DamageLevel.NONE;
-            kInfo.m_iValue = damage2;
+            kInfo.m_iValue = mainPCDamage;
             MainPC.SendMessage("OnApplyDamage", kInfo);
             attr.SP = PlayerPrefs.GetInt(GameApp.Instance.SelfData.AccountID + "FG_PC_SP", attr.MaxSP);
 
