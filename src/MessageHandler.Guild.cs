@@ -861,13 +861,13 @@ public partial class MessageHandler
 						GameApp.Instance.SelfData.GuildData.ActivityPoint = jsonObject.GetField ("guildactivitypoint").l;
 						Debug.Log("GulildActivityPoint:"+GameApp.Instance.SelfData.GuildData.ActivityPoint);
 
-						JSONObject jsonObject1 = _msg._levleData;
+						JSONObject levelGroups = _msg._levleData;
 						GameApp.Instance.MsgHandler.challengeOpenDic.Clear ();
 						GameApp.Instance.MsgHandler.challengeTimeDic.Clear ();
 						levelDataDic.Clear ();
 						// Each entry in the list describes one level group. Its groupid keys both
 						// challengeOpenDic and levelDataDic.
-						foreach (JSONObject timeJson in jsonObject1.list) {
+						foreach (JSONObject timeJson in levelGroups.list) {
 								string _groupid 	= timeJson.GetField ("groupid").ToString ();
 								string _opentime 	= timeJson.GetField ("opentime").ToString ();
 								// JSONObject renders a JSON null as the text "null". A group with
