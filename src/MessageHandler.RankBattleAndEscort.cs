@@ -119,18 +119,18 @@ public partial class MessageHandler
                         }
                         message = null;
 
-                        var message1 = new System.Text.StringBuilder();
-                        message1.AppendFormat(worshipBonus > 0 ? "{0}\n" : string.Empty, string.Format(MainUIGeneral.FormatString(5120904), worshipBonus));
+                        var bonusMessage = new System.Text.StringBuilder();
+                        bonusMessage.AppendFormat(worshipBonus > 0 ? "{0}\n" : string.Empty, string.Format(MainUIGeneral.FormatString(5120904), worshipBonus));
                         // The worship bonus is credited through GameApp.Instance.SelfData rather
                         // than PlayerData.Instance, and it is always added, even when it is 0.
                         Game.GameApp.Instance.SelfData.SilverCoin += worshipBonus;
 
-                        if (message1.Length > 0 && type == (int)PVPPoint.GamePVPPoint)
+                        if (bonusMessage.Length > 0 && type == (int)PVPPoint.GamePVPPoint)
                         {
                             PlayerData.Instance.MessageQueue.Enqueue(new UIMessageBoxInfo()
                             {
                                 title = CommonData.Text(5000256),
-                                infomation = message1.ToString().Trim(),
+                                infomation = bonusMessage.ToString().Trim(),
                                 okString = CommonData.Text(5000014)
                             });
                         }
