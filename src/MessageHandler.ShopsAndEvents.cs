@@ -104,16 +104,16 @@ public partial class MessageHandler {
 
                 foreach (var pair in list)
                 {
-                    CJsonValue json2 = pair.Value is CJsonValue ? pair.Value as CJsonValue : pair.Value is string ? new CJsonValue(pair.Value as string) : new CJsonValue(pair.Value);//轉字串
+                    CJsonValue shopData = pair.Value is CJsonValue ? pair.Value as CJsonValue : pair.Value is string ? new CJsonValue(pair.Value as string) : new CJsonValue(pair.Value);//轉字串
 
                     TimeShop timeshop = new TimeShop();
-                    timeshop.ID = json2.Get<int>("shopId");
-                    timeshop.Type = json2.Get<int>("type");
-                    timeshop.ItemID = json2.Get<int>("itemId");
-                    timeshop.ItemName = json2.Get<int>("itemNameId");
-                    timeshop.Money = json2.Get<int>("currencyType");
-                    timeshop.Amount = json2.Get<int>("itemAmount");
-                    timeshop.Price = json2.Get<int>("realPrice");
+                    timeshop.ID = shopData.Get<int>("shopId");
+                    timeshop.Type = shopData.Get<int>("type");
+                    timeshop.ItemID = shopData.Get<int>("itemId");
+                    timeshop.ItemName = shopData.Get<int>("itemNameId");
+                    timeshop.Money = shopData.Get<int>("currencyType");
+                    timeshop.Amount = shopData.Get<int>("itemAmount");
+                    timeshop.Price = shopData.Get<int>("realPrice");
                     // Index comes from the JSON object's key, so every key must be an integer
                     // string or int.Parse throws. For example, key "3" gives Index 3.
                     timeshop.Index = int.Parse(pair.Key);
