@@ -188,7 +188,7 @@ public partial class StoreGiftPageContents : MonoBehaviour
 
 		#region setup reward gift
 		
-		Vector3 v3 = Vector3.zero;
+		Vector3 position = Vector3.zero;
 		Vector3 offSet = Vector3.zero;
 		offSet.x = offsetX;
 		offSet.y = offsetY;
@@ -216,12 +216,12 @@ public partial class StoreGiftPageContents : MonoBehaviour
 				giftBox = NGUITools.AddChild(gameObject, rewardPrefab);
 				rewardBoxs.Add(giftBox);
 				
-	            // Rewriting v3 in the switch below is harmless because all three components are
+	            // Rewriting position in the switch below is harmless because all three components are
 	            // reset here on each pass.
-	            v3.x = widthOffset * i;
-	            v3.y = heightOffset * j;
-	            v3.z = -1.0f;
-	            giftBox.transform.localPosition = v3 + offSet;
+	            position.x = widthOffset * i;
+	            position.y = heightOffset * j;
+	            position.z = -1.0f;
+	            giftBox.transform.localPosition = position + offSet;
 				giftBox.transform.FindChild("amount").GetComponent<UILabel>().text = "x" + prepaidRewards[j].attchmentAmount.ToString();
 	            giftBox.transform.localScale = Vector3.one * 0.9f;
 				
@@ -231,8 +231,8 @@ public partial class StoreGiftPageContents : MonoBehaviour
 						reward = NGUITools.AddChild(giftBox, cardPrefab);
 						rewards[i].Add(reward);
 						reward.name = "reward";
-						v3 = new Vector3(-3.5f, 4.75f, -1.0f);
-        				reward.transform.localPosition = v3;
+						position = new Vector3(-3.5f, 4.75f, -1.0f);
+        				reward.transform.localPosition = position;
 						
 						UIButtonMessageEx _mesEx = reward.AddComponent<UIButtonMessageEx>();
 						_mesEx.trigger = UIButtonMessageEx.Trigger.OnPress;
@@ -252,8 +252,8 @@ public partial class StoreGiftPageContents : MonoBehaviour
 						reward = NGUITools.AddChild(giftBox, prefab);
 						rewards[i].Add(reward);
 						reward.name = "reward";
-						v3 = new Vector3(-3.15f, 4.75f, -1.0f);
-        				reward.transform.localPosition = v3;
+						position = new Vector3(-3.15f, 4.75f, -1.0f);
+        				reward.transform.localPosition = position;
 					
 						// Kinds not listed keep the icon from the previous reward, or null for the
 						// first one.
