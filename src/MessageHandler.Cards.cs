@@ -164,8 +164,8 @@ public partial class MessageHandler
     /// </summary>
     public void get_giftevent_data(Action<WebMsg> callback)
     {
-        get_giftevent_data get_escort_buff_record = new Game.get_giftevent_data();
-        _SendMsg(get_escort_buff_record, (rslt) =>
+        get_giftevent_data request = new Game.get_giftevent_data();
+        _SendMsg(request, (rslt) =>
         {
             // The table is cleared before the error check. A failed reply with no server data
             // therefore leaves the table empty, not holding its old rows.
@@ -427,8 +427,7 @@ public partial class MessageHandler
             // was, but the frame refresh and the listener still run.
             if (msg.m_Result)//是否成功
             {
-                MessageHandler mh = GameApp.Instance.MsgHandler;
-                mh.sendResponse(true);
+                GameApp.Instance.MsgHandler.sendResponse(true);
                 for (int i = 0; i < msg.m_CardIDs.Count; i++)
                 {
 
@@ -579,8 +578,7 @@ public partial class MessageHandler
                 // as the four amounts passed to UseCard. Reordering either side consumes the wrong
                 // cards.
                 int[] _templ_code_list_ = new int[4] { 810113, 810112, 810111, 810110 };
-                MessageHandler mh = GameApp.Instance.MsgHandler;
-                mh.sendResponse(true);
+                GameApp.Instance.MsgHandler.sendResponse(true);
                 for (int i = 0; i < msg.m_UsedAmountList.Length; i++)
                 {
                     // A zero amount means that slot was not used, so no lookup is done.
