@@ -26,8 +26,7 @@ public partial class MessageHandler
 			GetOnlineGiftMsg msgRslt = this._ProcessReceiveMsg(rslt) as GetOnlineGiftMsg;
 			if (msgRslt.ErrorCode== ErrorCode.None)
 			{
-				MessageHandler handler = GameApp.Instance.MsgHandler;
-				handler.sendResponse(true);
+				GameApp.Instance.MsgHandler.sendResponse(true);
 				
 				GameApp.Instance.ActivityData.OnlineGifts = msgRslt.m_GiftList;
 				GameApp.Instance.ActivityData.OnlieGiftPeriod = msgRslt.m_Period;
