@@ -79,8 +79,8 @@ public partial class TELRIRELMainController : MonoBehaviour
                 SkipClick.transform.parent = this.UIHUDCamera.gameObject.transform;
                 
                 var collider = SkipClick.AddComponent<BoxCollider>();
-                var key = SkipClick.AddComponent<UIPanel>();
-                key.depth = 20;
+                var panel = SkipClick.AddComponent<UIPanel>();
+                panel.depth = 20;
                 collider.size = new Vector3(1500, 1500, 0);
                 var uiButton = SkipClick.AddComponent<UIButton>();
                 uiButton.onClick.Clear();
