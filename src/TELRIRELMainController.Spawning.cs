@@ -832,8 +832,8 @@ public partial class TELRIRELMainController : MonoBehaviour
 		{
             PauseController.Instance.PauseGame(true);
 
-            GameObject obj = GameObject.FindGameObjectWithTag("UICamera").transform.FindChild("LeaveBattlePage").gameObject;
-            LeaveBattlePageCtrl cLeaveBattlePageCtrl = obj.GetComponent<LeaveBattlePageCtrl>();
+            GameObject leaveBattlePage = GameObject.FindGameObjectWithTag("UICamera").transform.FindChild("LeaveBattlePage").gameObject;
+            LeaveBattlePageCtrl cLeaveBattlePageCtrl = leaveBattlePage.GetComponent<LeaveBattlePageCtrl>();
 		    cLeaveBattlePageCtrl.init(QuitFightingFinish);
 		}
 		else
