@@ -25,16 +25,16 @@ public partial class MessageHandler {
             int result = data.Get<int>("result");
             string msg = data.Get<string>("msg");
             List<Card> rewardCards = new List<Card>();
-            bool flag;
+            bool success;
             if (result == 0)
             {
-                flag = true;
+                success = true;
             }
             else
             {
-                flag = false;
+                success = false;
             }
-            if (flag)
+            if (success)
             {
                 GameApp.Instance.MsgHandler.sendResponse(true);
                 PlayerData sd = GameApp.Instance.SelfData;
@@ -55,17 +55,17 @@ public partial class MessageHandler {
                 }
                 // TryParse results are ignored. A time that does not parse leaves the
                 // DateTimeOffset at its default value, and that value is stored as the deadline.
-                DateTimeOffset tmp1;
-                DateTimeOffset.TryParse(OpeTime, out tmp1);
-                DateTimeOffset tmp2;
-                DateTimeOffset.TryParse(HidTime, out tmp2);
-                DateTimeOffset tmp3;
-                DateTimeOffset.TryParse(RefreshTime, out tmp3);
+                DateTimeOffset openDeadline;
+                DateTimeOffset.TryParse(OpeTime, out openDeadline);
+                DateTimeOffset hideDeadline;
+                DateTimeOffset.TryParse(HidTime, out hideDeadline);
+                DateTimeOffset refreshDeadline;
+                DateTimeOffset.TryParse(RefreshTime, out refreshDeadline);
                 // timeShop keys -2, -1 and 0 hold the three deadlines. Key 0 also holds the times
                 // counter set below.
-                PlayerData.Instance.timeShop.SetDeadline(-2, tmp1);
-                PlayerData.Instance.timeShop.SetDeadline(-1, tmp2);
-                PlayerData.Instance.timeShop.SetDeadline(0, tmp3);
+                PlayerData.Instance.timeShop.SetDeadline(-2, openDeadline);
+                PlayerData.Instance.timeShop.SetDeadline(-1, hideDeadline);
+                PlayerData.Instance.timeShop.SetDeadline(0, refreshDeadline);
 
                 
 
@@ -104,16 +104,16 @@ public partial class MessageHandler {
 
                 foreach (var pair in list)
                 {
-                    CJsonValue json2 = pair.Value is CJsonValue ? pair.Value as CJsonValue : pair.Value is string ? new CJsonValue(pair.Value as string) : new CJsonValue(pair.Value);//轉字串
+                    CJsonValue shopData = pair.Value is CJsonValue ? pair.Value as CJsonValue : pair.Value is string ? new CJsonValue(pair.Value as string) : new CJsonValue(pair.Value);//轉字串
 
                     TimeShop timeshop = new TimeShop();
-                    timeshop.ID = json2.Get<int>("shopId");
-                    timeshop.Type = json2.Get<int>("type");
-                    timeshop.ItemID = json2.Get<int>("itemId");
-                    timeshop.ItemName = json2.Get<int>("itemNameId");
-                    timeshop.Money = json2.Get<int>("currencyType");
-                    timeshop.Amount = json2.Get<int>("itemAmount");
-                    timeshop.Price = json2.Get<int>("realPrice");
+                    timeshop.ID = shopData.Get<int>("shopId");
+                    timeshop.Type = shopData.Get<int>("type");
+                    timeshop.ItemID = shopData.Get<int>("itemId");
+                    timeshop.ItemName = shopData.Get<int>("itemNameId");
+                    timeshop.Money = shopData.Get<int>("currencyType");
+                    timeshop.Amount = shopData.Get<int>("itemAmount");
+                    timeshop.Price = shopData.Get<int>("realPrice");
                     // Index comes from the JSON object's key, so every key must be an integer
                     // string or int.Parse throws. For example, key "3" gives Index 3.
                     timeshop.Index = int.Parse(pair.Key);
