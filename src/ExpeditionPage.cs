@@ -582,7 +582,7 @@ public class ExpeditionPage : UIPageManager.UIPage
 				else
 				{
 					List<Card> cardAlbumList = MainUIGeneral.GetCardAlbumList();
-					bool flag = false;
+					bool noUsableLeader = false;
 					foreach (Card current in cardAlbumList)
 					{
 						if (current.Info.Type == CardType.General)
@@ -592,16 +592,16 @@ public class ExpeditionPage : UIPageManager.UIPage
 							// the "no usable leader" message shown.
 							if (PvpRankBattle.ExpeditionStates().ContainsKey(current.ID) && PvpRankBattle.ExpeditionStates()[current.ID].State <= 0)
 							{
-								flag = true;
+								noUsableLeader = true;
 							}
 							else
 							{
-								flag = false;
+								noUsableLeader = false;
 								break;
 							}
 						}
 					}
-					if (flag)
+					if (noUsableLeader)
 					{
 						UIMessageBoxInfo uIMessageBoxInfo2 = new UIMessageBoxInfo();
 						uIMessageBoxInfo2.title = CommonData.Instance.TranslatedString(5000031);
@@ -854,18 +854,18 @@ public class ExpeditionPage : UIPageManager.UIPage
 			{
 				// Floor tiles are named with their 1-based floor number, so the name is parsed to
 				// get the floor.
-				int num = Convert.ToInt32(src.name);
-				if (this.NowFloor == num)
+				int clickedFloor = Convert.ToInt32(src.name);
+				if (this.NowFloor == clickedFloor)
 				{
 					Debug.Log("Is same floor", null);
 				}
 				else
 				{
-					this.NowFloor = num;
-					this.SelectedFloor = num;
-					this.ShowFloorInfo(num);
-					this.CheckEngaged(num);
-					this.MoveTower(num);
+					this.NowFloor = clickedFloor;
+					this.SelectedFloor = clickedFloor;
+					this.ShowFloorInfo(clickedFloor);
+					this.CheckEngaged(clickedFloor);
+					this.MoveTower(clickedFloor);
 					UIButtonRecordTable.Instance.sendRecord(UIButtonRecordTable.pageName.ExpeditionPage, UIButtonRecordTable.buttonName.ExpeditionFloorInfo, false);
 				}
 			}
@@ -976,34 +976,34 @@ public class ExpeditionPage : UIPageManager.UIPage
 		{
 			UnityEngine.Object.Destroy(this.goBounusInfo);
 			this.goBounusInfo = NGUITools.AddChild(this.PvpExpeditionManager.ScrallPanel.transform.parent.gameObject, Resources.Load("UILocal/Prefabs/DPVPBuyBounusMessageBox") as GameObject);
-			int num = CommonData.Instance.MoreNumTable.GetMoreNumData(CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].MoreNumID)[this.CountBuyBounusMap[floor] + 1];
+			int buyPrice = CommonData.Instance.MoreNumTable.GetMoreNumData(CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].MoreNumID)[this.CountBuyBounusMap[floor] + 1];
 			this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().Title.text = CommonData.Instance.TranslatedString(8503011).Replace("<$t>", floor.ToString());
-			this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().Info.text = CommonData.Instance.TranslatedString(8503013).Replace("<$t>", num.ToString());
+			this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().Info.text = CommonData.Instance.TranslatedString(8503013).Replace("<$t>", buyPrice.ToString());
 			EventDelegate.Add(this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().BuyButtn.onClick, new EventDelegate.Callback(this.OnBuyBounusOKClick));
 			EventDelegate.Add(this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().CancelButton.onClick, new EventDelegate.Callback(this.OnBuyBounusCloseClick));
 			if (CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemID1 != 0)
 			{
 				Card card = MainUIGeneral.GenerateDefaultCard(CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemID1, false);
 				NGUITools.AddChild(this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().ItemGrid.gameObject, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>().ShowNonLabelButton(card,string.Empty, false, 0);
-				UnityEngine.GameObject gameObject = NGUITools.AddChild(this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().AmountGrid.gameObject, this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().AmountLabelPref);
-				gameObject.GetComponent<UILabel>().text = "x" + CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemAmout1.ToString();
-				gameObject.SetActive(true);
+				UnityEngine.GameObject amountLabel = NGUITools.AddChild(this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().AmountGrid.gameObject, this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().AmountLabelPref);
+				amountLabel.GetComponent<UILabel>().text = "x" + CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemAmout1.ToString();
+				amountLabel.SetActive(true);
 			}
 			if (CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemID2 != 0)
 			{
 				Card card2 = MainUIGeneral.GenerateDefaultCard(CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemID2, false);
 				NGUITools.AddChild(this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().ItemGrid.gameObject, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>().ShowNonLabelButton(card2, string.Empty, false, 0);
-				UnityEngine.GameObject gameObject2 = NGUITools.AddChild(this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().AmountGrid.gameObject, this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().AmountLabelPref);
-				gameObject2.GetComponent<UILabel>().text = "x" + CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemAmout2.ToString();
-				gameObject2.SetActive(true);
+				UnityEngine.GameObject amountLabel = NGUITools.AddChild(this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().AmountGrid.gameObject, this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().AmountLabelPref);
+				amountLabel.GetComponent<UILabel>().text = "x" + CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemAmout2.ToString();
+				amountLabel.SetActive(true);
 			}
 			if (CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemID3 != 0)
 			{
 				Card card3 = MainUIGeneral.GenerateDefaultCard(CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemID3, false);
 				NGUITools.AddChild(this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().ItemGrid.gameObject, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>().ShowNonLabelButton(card3,string.Empty, false, 0);
-				UnityEngine.GameObject gameObject3 = NGUITools.AddChild(this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().AmountGrid.gameObject, this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().AmountLabelPref);
-				gameObject3.GetComponent<UILabel>().text = "x" + CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemAmout3.ToString();
-				gameObject3.SetActive(true);
+				UnityEngine.GameObject amountLabel = NGUITools.AddChild(this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().AmountGrid.gameObject, this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().AmountLabelPref);
+				amountLabel.GetComponent<UILabel>().text = "x" + CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemAmout3.ToString();
+				amountLabel.SetActive(true);
 			}
 			this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().ItemGrid.Reposition();
 			this.goBounusInfo.GetComponent<UIDPVPBuyBounusMessageBox>().AmountGrid.Reposition();
@@ -1047,19 +1047,19 @@ public class ExpeditionPage : UIPageManager.UIPage
 				this.FloorCardItemList.Clear();
 				this.FloorCardList.Clear();
 			}
-			GameObject gameObject = Resources.Load("UILocal/Prefabs/CardButton") as GameObject;
-			int num = 0;
+			GameObject cardButtonPrefab = Resources.Load("UILocal/Prefabs/CardButton") as GameObject;
+			int shownCount = 0;
 			// Each opponent shows at most three card slots. Empty slots are skipped, so the HP
 			// bars stay packed from index 0.
 			for (int j = 0; j < 3; j++)
 			{
 				if (player.cards[j] != null)
 				{
-					this.CExpeditionFloorInfo.HPBar[num].SetActive(true);
+					this.CExpeditionFloorInfo.HPBar[shownCount].SetActive(true);
 					this.FloorCardList.Add(player.cards[j]);
-					GameObject gameObject2 = NGUITools.AddChild(this.CExpeditionFloorInfo.CardButtonParent, gameObject);
-					gameObject2.GetComponent<CardButton>().AddCBEvent();
-					this.FloorCardItemList.Add(gameObject2);
+					GameObject cardItem = NGUITools.AddChild(this.CExpeditionFloorInfo.CardButtonParent, cardButtonPrefab);
+					cardItem.GetComponent<CardButton>().AddCBEvent();
+					this.FloorCardItemList.Add(cardItem);
 					CardButton.Property property = new CardButton.Property();
 					property.card = player.cards[j];
 					property.enableState = CardEnable.Normal;
@@ -1067,43 +1067,43 @@ public class ExpeditionPage : UIPageManager.UIPage
 					property.sortType = SortType.Rank;
 					property.isLockShow = false;
 					property.accountID = player.accountId;
-					gameObject2.GetComponent<CardButton>().ShowCardButton(property, false);
+					cardItem.GetComponent<CardButton>().ShowCardButton(property, false);
 					// A cardHP of 0 is shown as a dead card, and -1 as an untouched card at full
 					// health.
 					if (player.cardHP[j] == 0)
 					{
-						this.CExpeditionFloorInfo.HPBar[num].GetComponent<UISlider>().value = 0f;
-						this.CExpeditionFloorInfo.HPBar[num].transform.FindChild("HPLabel").GetComponent<UILabel>().text = "0%";
+						this.CExpeditionFloorInfo.HPBar[shownCount].GetComponent<UISlider>().value = 0f;
+						this.CExpeditionFloorInfo.HPBar[shownCount].transform.FindChild("HPLabel").GetComponent<UILabel>().text = "0%";
 					}
 					else if (player.cardHP[j] == -1)
 					{
-						this.CExpeditionFloorInfo.HPBar[num].GetComponent<UISlider>().value = 1f;
-						this.CExpeditionFloorInfo.HPBar[num].transform.FindChild("HPLabel").GetComponent<UILabel>().text = "100%";
+						this.CExpeditionFloorInfo.HPBar[shownCount].GetComponent<UISlider>().value = 1f;
+						this.CExpeditionFloorInfo.HPBar[shownCount].transform.FindChild("HPLabel").GetComponent<UILabel>().text = "100%";
 					}
 					else
 					{
 						// Remaining HP divided by full HP, where full HP is the base HP plus
 						// upgrade HP, multiplied by HeroHpUp. For example, 600 / ((500 + 100) * 2)
 						// = 0.5, which shows as 50%. The ratio is capped at 1.
-						float num2 = player.cardHP[j] / (float)((player.cards[j].HealthPoint + this.GetUpgradeHP(player.cards[j])) * GameSettings.Instance.HeroHpUp);
-						if (num2 > 1f)
+						float hpRatio = player.cardHP[j] / (float)((player.cards[j].HealthPoint + this.GetUpgradeHP(player.cards[j])) * GameSettings.Instance.HeroHpUp);
+						if (hpRatio > 1f)
 						{
-							num2 = 1f;
+							hpRatio = 1f;
 						}
-						this.CExpeditionFloorInfo.HPBar[num].GetComponent<UISlider>().value = num2;
-						this.CExpeditionFloorInfo.HPBar[num].transform.FindChild("HPLabel").GetComponent<UILabel>().text = ((int)(num2 * 100f)).ToString() + "%";
+						this.CExpeditionFloorInfo.HPBar[shownCount].GetComponent<UISlider>().value = hpRatio;
+						this.CExpeditionFloorInfo.HPBar[shownCount].transform.FindChild("HPLabel").GetComponent<UILabel>().text = ((int)(hpRatio * 100f)).ToString() + "%";
 					}
 					// Cards at zero health get the mask. This also covers ratios that come out at
 					// 0 in the else branch.
-					if (this.CExpeditionFloorInfo.HPBar[num].GetComponent<UISlider>().value == 0f)
+					if (this.CExpeditionFloorInfo.HPBar[shownCount].GetComponent<UISlider>().value == 0f)
 					{
-						gameObject2.GetComponent<CardButton>().MaskObject.SetActive(true);
+						cardItem.GetComponent<CardButton>().MaskObject.SetActive(true);
 					}
-					num++;
+					shownCount++;
 				}
 				// Hides HP bars for slots that no shown card used. Because it runs inside the card
 				// loop, any bar not yet filled is hidden each time.
-				for (int k = num; k < 3; k++)
+				for (int k = shownCount; k < 3; k++)
 				{
 					this.CExpeditionFloorInfo.HPBar[k].SetActive(false);
 				}
@@ -1137,25 +1137,25 @@ public class ExpeditionPage : UIPageManager.UIPage
 		}
 		else
 		{
-			bool flag = false;
-			int num = 1;
+			bool engagedFound = false;
+			int floor = 1;
 			using (List<Pvp.Player>.Enumerator enumerator = this.opponents.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
 					Pvp.Player current = enumerator.Current;
-					if (!current.stageClear && !flag)
+					if (!current.stageClear && !engagedFound)
 					{
 						this._AccountID = current.accountId;
-						flag = true;
+						engagedFound = true;
 						// ExpeditionLevel is 0-based, so the first uncleared opponent at floor 3
 						// stores level 2.
-						GameApp.Instance.SelfData.ExpeditionLevel = num - 1;
+						GameApp.Instance.SelfData.ExpeditionLevel = floor - 1;
 					}
-					num++;
+					floor++;
 				}
 			}
-			if (!flag)
+			if (!engagedFound)
 			{
 				GameApp.Instance.SelfData.ExpeditionLevel = 18;
 			}
@@ -1194,32 +1194,32 @@ public class ExpeditionPage : UIPageManager.UIPage
 			}
 			// The server floor can go past 18 once every floor is cleared, so the label is capped
 			// at 18. For example, 19 shows as 18/18.
-			int num = (PvpRankBattle.ExpeditionFloor() <= 18) ? PvpRankBattle.ExpeditionFloor() : 18;
-			this.PvpExpeditionManager.Floor.GetComponent<UILabel>().text = CommonData.Instance.TranslatedString(5070002) + num.ToString() + "/18";
+			int shownFloor = (PvpRankBattle.ExpeditionFloor() <= 18) ? PvpRankBattle.ExpeditionFloor() : 18;
+			this.PvpExpeditionManager.Floor.GetComponent<UILabel>().text = CommonData.Instance.TranslatedString(5070002) + shownFloor.ToString() + "/18";
 			int solongPVP = CommonData.Instance.VipTable[GameApp.Instance.SelfData.vipLevel].SolongPVP;
 			// Remaining resets for today against the VIP daily limit. With a limit of 3 and 1
 			// reset used, this shows 2/3.
 			this.PvpExpeditionManager.RefreshCount.GetComponent<UILabel>().text = (solongPVP - GameApp.Instance.SelfData.dailyPvpCount[2]).ToString() + "/" + solongPVP.ToString();
-			int num2 = 0;
-			bool flag = false;
-			using (List<Pvp.Player>.Enumerator enumerator2 = this.opponents.GetEnumerator())
+			int floorIndex = 0;
+			bool engagedFound = false;
+			using (List<Pvp.Player>.Enumerator enumerator = this.opponents.GetEnumerator())
 			{
-				while (enumerator2.MoveNext())
+				while (enumerator.MoveNext())
 				{
-					Pvp.Player current2 = enumerator2.Current;
-					this.PvpExpeditionManager.EneyPlayerName.GetComponent<UILabel>().text = current2.name;
-					this.PvpExpeditionManager.FloorCardButtonParent[num2].transform.FindChild("Clear").gameObject.SetActive(current2.stageClear);
-					// Only the first uncleared opponent is the engaged floor; flag stops later
+					Pvp.Player opponent = enumerator.Current;
+					this.PvpExpeditionManager.EneyPlayerName.GetComponent<UILabel>().text = opponent.name;
+					this.PvpExpeditionManager.FloorCardButtonParent[floorIndex].transform.FindChild("Clear").gameObject.SetActive(opponent.stageClear);
+					// Only the first uncleared opponent is the engaged floor; engagedFound stops later
 					// uncleared floors from also being marked.
-					if (!current2.stageClear && !flag)
+					if (!opponent.stageClear && !engagedFound)
 					{
-						this.PvpExpeditionManager.FloorCardButtonParent[num2].transform.parent.FindChild("Engaged").gameObject.SetActive(true);
-						this._AccountID = current2.accountId;
-						flag = true;
-						this.PvpExpeditionManager.FloorCardButtonParent[num2].transform.parent.GetComponent<UICheckbox>().isChecked = true;
+						this.PvpExpeditionManager.FloorCardButtonParent[floorIndex].transform.parent.FindChild("Engaged").gameObject.SetActive(true);
+						this._AccountID = opponent.accountId;
+						engagedFound = true;
+						this.PvpExpeditionManager.FloorCardButtonParent[floorIndex].transform.parent.GetComponent<UICheckbox>().isChecked = true;
 						if (this.SelectedFloor == -1)
 						{
-							this.SelectedFloor = num2 + 1;
+							this.SelectedFloor = floorIndex + 1;
 							this.EngagedFloor = this.SelectedFloor;
 							GameApp.Instance.SelfData.ExpeditionLevel = this.EngagedFloor - 1;
 							Debug.Log("EngagedFloor : " + this.EngagedFloor.ToString(), null);
@@ -1227,35 +1227,35 @@ public class ExpeditionPage : UIPageManager.UIPage
 						// Forces IsTowerMoving to false first, because MoveTower does nothing
 						// while a move is flagged. The initial jump must not be dropped by an
 						// earlier tween that never finished.
-						if (num2 >= 0 && num2 <= 17)
+						if (floorIndex >= 0 && floorIndex <= 17)
 						{
 							this.IsTowerMoving = false;
-							this.MoveTower(num2 + 1);
+							this.MoveTower(floorIndex + 1);
 							Debug.Log("First Moveing Tower to " + this.EngagedFloor.ToString(), null);
 						}
 					}
-					// The buy table is keyed 100000 + floor; num2 is 0-based here, hence 100001 +
-					// num2. A BuyCount of -1 means no purchase limit. While the buy button shows,
+					// The buy table is keyed 100000 + floor; floorIndex is 0-based here, hence 100001 +
+					// floorIndex. A BuyCount of -1 means no purchase limit. While the buy button shows,
 					// floor selection is turned off so the tap reaches the buy button.
-					if (current2.stageClear && CommonData.Instance.DeathPvpBuyTable.Data[100001 + num2].DPVPSwitch == 1 && (current2.countBuyBounus < CommonData.Instance.DeathPvpBuyTable.Data[100001 + num2].BuyCount || CommonData.Instance.DeathPvpBuyTable.Data[100001 + num2].BuyCount == -1))
+					if (opponent.stageClear && CommonData.Instance.DeathPvpBuyTable.Data[100001 + floorIndex].DPVPSwitch == 1 && (opponent.countBuyBounus < CommonData.Instance.DeathPvpBuyTable.Data[100001 + floorIndex].BuyCount || CommonData.Instance.DeathPvpBuyTable.Data[100001 + floorIndex].BuyCount == -1))
 					{
-						this.PvpExpeditionManager.BuyButton[num2].SetActive(true);
-						this.PvpExpeditionManager.TowerFloorBoxColliders[num2].gameObject.GetComponent<UICheckbox>().enabled = false;
-						this.PvpExpeditionManager.TowerFloorBoxColliders[num2].gameObject.GetComponent<UIButtonMessage>().enabled = false;
+						this.PvpExpeditionManager.BuyButton[floorIndex].SetActive(true);
+						this.PvpExpeditionManager.TowerFloorBoxColliders[floorIndex].gameObject.GetComponent<UICheckbox>().enabled = false;
+						this.PvpExpeditionManager.TowerFloorBoxColliders[floorIndex].gameObject.GetComponent<UIButtonMessage>().enabled = false;
 					}
 					else
 					{
-						this.PvpExpeditionManager.BuyButton[num2].SetActive(false);
-						this.PvpExpeditionManager.TowerFloorBoxColliders[num2].gameObject.GetComponent<UICheckbox>().enabled = true;
-						this.PvpExpeditionManager.TowerFloorBoxColliders[num2].gameObject.GetComponent<UIButtonMessage>().enabled = true;
+						this.PvpExpeditionManager.BuyButton[floorIndex].SetActive(false);
+						this.PvpExpeditionManager.TowerFloorBoxColliders[floorIndex].gameObject.GetComponent<UICheckbox>().enabled = true;
+						this.PvpExpeditionManager.TowerFloorBoxColliders[floorIndex].gameObject.GetComponent<UIButtonMessage>().enabled = true;
 					}
-					this.CountBuyBounusMap[num2 + 1] = current2.countBuyBounus;
-					num2++;
+					this.CountBuyBounusMap[floorIndex + 1] = opponent.countBuyBounus;
+					floorIndex++;
 				}
 			}
 			// No uncleared opponent means the whole tower is cleared, so the level is stored as
 			// the full 18.
-			if (!flag)
+			if (!engagedFound)
 			{
 				GameApp.Instance.SelfData.ExpeditionLevel = 18;
 				foreach (BoxCollider current3 in this.PvpExpeditionManager.TowerFloorBoxColliders)
