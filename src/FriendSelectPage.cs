@@ -234,10 +234,10 @@ public class FriendSelectPage : UIPageManager.UIPage
                 // The translated sort names are built once per instance, in the same order as the
                 // comparisons array, so an index picks both the label and the comparer.
                 this.sortOptions = new List<string>(this.sortStringID.Length);
-                int[] array = this.sortStringID;
-                for (int i = 0; i < array.Length; i++)
+                int[] stringIds = this.sortStringID;
+                for (int i = 0; i < stringIds.Length; i++)
                 {
-                    int id = array[i];
+                    int id = stringIds[i];
                     this.sortOptions.Add(CommonData.Instance.TranslatedString(id));
                 }
             }
@@ -694,7 +694,7 @@ public class FriendSelectPage : UIPageManager.UIPage
     {
         for (int i = 0; i < 8; i++)
         {
-            Vector3 vector = new Vector3();          
+            Vector3 itemPos = new Vector3();          
 
             // First-page items start off screen at ±720 and tween in; next-page items are placed
             // straight at ±itemUnit.x.
@@ -702,23 +702,23 @@ public class FriendSelectPage : UIPageManager.UIPage
             {
                 if (i / 4 == 0)
                 {
-                    vector.x = -720f;
+                    itemPos.x = -720f;
                 }
                 else
                 {                    
-                    vector.x = 720f;
+                    itemPos.x = 720f;
                 }
             }
             else if (aniItems[i].transform.parent.name == "NextPage")
             {
                 if (i / 4 == 0)
-                    vector.x = -this.itemUnit.x;
+                    itemPos.x = -this.itemUnit.x;
                 else
-                    vector.x = this.itemUnit.x;
+                    itemPos.x = this.itemUnit.x;
             }
-            vector.y = this.itemUnit.y + this.itemYShift * (i % 4);
-            vector += this.uiOffset;
-            aniItems[i].transform.localPosition = vector;
+            itemPos.y = this.itemUnit.y + this.itemYShift * (i % 4);
+            itemPos += this.uiOffset;
+            aniItems[i].transform.localPosition = itemPos;
 
             if (aniItems[i].transform.parent.name == "FirstPage")
             {
@@ -1148,9 +1148,9 @@ public class FriendSelectPage : UIPageManager.UIPage
                 object[] data = this.battleItemPanel.Data;
                 // The new array is sized one smaller on the assumption that the inviter is present
                 // in the displayed data exactly once; each other item fills the next free slot.
-                ContactInfo[] array = new ContactInfo[data.Length - 1];
+                ContactInfo[] remaining = new ContactInfo[data.Length - 1];
                 int i = 0;
-                int num2 = 0;
+                int nextSlot = 0;
                 while (i < data.Length)
                 {
                     ContactInfo item = data[i] as ContactInfo;
@@ -1163,13 +1163,13 @@ public class FriendSelectPage : UIPageManager.UIPage
                     }
                     else
                     {
-                        array[num2++] = item;
+                        remaining[nextSlot++] = item;
                     }
                     i++;
                 }
-                this.battleItemPanel.Data = array;
+                this.battleItemPanel.Data = remaining;
                 this.battleItemPanel.Page = page;
-                if (array.Length == 0)
+                if (remaining.Length == 0)
                 {
                     this.NotifyListEmpty(5000938);
                 }
@@ -1194,59 +1194,59 @@ public class FriendSelectPage : UIPageManager.UIPage
         {
             this.contactInfoList.Remove(find);
         }
-        ContactInfo[] array = Array.ConvertAll<object, ContactInfo>(this.battleItemPanel.Data, delegate(object x)
+        ContactInfo[] shownContacts = Array.ConvertAll<object, ContactInfo>(this.battleItemPanel.Data, delegate(object x)
         {
             return x as ContactInfo;
         });
         // Sized for exactly one removal; the copy loop relies on the removed friend appearing once
         // in the panel data.
-        ContactInfo[] array2 = new ContactInfo[array.Length - 1];
-        int num = this.page;
+        ContactInfo[] remaining = new ContactInfo[shownContacts.Length - 1];
+        int page = this.page;
         int i = 0;
-        int num2 = 0;
-        while (i < array.Length)
+        int nextSlot = 0;
+        while (i < shownContacts.Length)
         {
-            if (array[i].ID == rfrm.FriendID)
+            if (shownContacts[i].ID == rfrm.FriendID)
             {
                 // Same page step-back rule as for accepted requests: when the removed friend was
                 // first on its page, the view moves back one page, never below 0.
-                num = ((i % this.battleItemPanel.ItemsPerPage != 0) ? num : Mathf.Max(0, num - 1));
+                page = ((i % this.battleItemPanel.ItemsPerPage != 0) ? page : Mathf.Max(0, page - 1));
             }
             else
             {
-                array2[num2++] = array[i];
+                remaining[nextSlot++] = shownContacts[i];
             }
             i++;
         }
-        this.battleItemPanel.Data = array2;
-        this.battleItemPanel.Page = num;
+        this.battleItemPanel.Data = remaining;
+        this.battleItemPanel.Page = page;
         // The counter is rebuilt from the panel data left after the removal.
         this.countsLabel.text = this.battleItemPanel.Data.Length.ToString() + '/' + Game.GameApp.Instance.SelfData.MaxFriendNum.ToString();
         int length = this.battleItemPanel.Data.Length;
-        TweenColor component = null;
+        TweenColor countsTween = null;
         if (length == 0)
         {
             this.NotifyListEmpty(5000915);
         }
         else if (length >= Game.GameApp.Instance.SelfData.MaxFriendNum)
         {
-            component = this.countsLabel.gameObject.AddComponent<TweenColor>();
-            component.to = new Color(1f, 0f, 0f);
-            component.style = UITweener.Style.PingPong;
+            countsTween = this.countsLabel.gameObject.AddComponent<TweenColor>();
+            countsTween.to = new Color(1f, 0f, 0f);
+            countsTween.style = UITweener.Style.PingPong;
         }
         else
         {
-            component = this.countsLabel.gameObject.GetComponent<TweenColor>();
-            if (component != null)
+            countsTween = this.countsLabel.gameObject.GetComponent<TweenColor>();
+            if (countsTween != null)
             {
                 // Before the pulse tween is removed, the label is set back to the tween's start
                 // colour so it does not stay tinted red.
-                this.countsLabel.color = component.@from;
-                GameObject.Destroy(component);
+                this.countsLabel.color = countsTween.@from;
+                GameObject.Destroy(countsTween);
             }
         }
-        // component is only a local variable here.
-        component = null;
+        // countsTween is only a local variable here.
+        countsTween = null;
     }
 #endregion 
 
