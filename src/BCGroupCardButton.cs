@@ -261,18 +261,18 @@ public class BCGroupCardButton : MonoBehaviour
 
 		int nowBuyCount = PlayerData.Instance.dailyPurchaseCount[normalShop.ID];
 		int maxBuyCount = CommonData.Instance.VipTable[GameApp.Instance.SelfData.vipLevel].maxCoinPurchase;
-		int num1 = normalShop.Amount;
-		int num2 = 0;
+		int coinAmount = normalShop.Amount;
+		int cost = 0;
 		// If the price has no entry, the shown cost stays 0. The price index is the next purchase
 		// number, e.g. 3 purchases today gives index 4.
 		if (CommonData.Instance.MoreNumTable.GetMoreNumData(normalShop.Price) != null)
 		{
-			num2 = CommonData.Instance.MoreNumTable.GetMoreNumData(normalShop.Price)[(nowBuyCount + 1)];
+			cost = CommonData.Instance.MoreNumTable.GetMoreNumData(normalShop.Price)[(nowBuyCount + 1)];
 		}
 
 		UIMessageBox.Show(Parent.GetComponent<UIPanel>(), 
 			CommonData.Instance.TranslatedString(5000031),
-			string.Format(MainUIGeneral.FormatString(8000028), num2, num1, nowBuyCount + "/" + maxBuyCount),
+			string.Format(MainUIGeneral.FormatString(8000028), cost, coinAmount, nowBuyCount + "/" + maxBuyCount),
 			CommonData.Instance.TranslatedString(5000660), (() => { CheckBuy(normalShop.ID); }), 
 			CommonData.Instance.TranslatedString(5000661), (() =>
 			{
