@@ -212,7 +212,7 @@ public class BscDataParser
 		}
 		mTempFrameDataStringList.Clear();
 		bool first = false;
-		bool flag = false;
+		bool groupAdded = false;
 		int heirarchyCount = 0;
 		int beginIndex = stIndex;
 		for (int i = stIndex; i <= edIndex; i++)
@@ -225,17 +225,17 @@ public class BscDataParser
 			else if (text[i] == '}')
 			{
 				heirarchyCount--;
-				// The flag keeps a second top-level group with no comma before it from being
+				// groupAdded keeps a second top-level group with no comma before it from being
 				// added, so "{a}{b}" yields only "{a}".
-				if (heirarchyCount == 0 && first && !flag)
+				if (heirarchyCount == 0 && first && !groupAdded)
 				{
 					mTempFrameDataStringList.Add(text.Substring(beginIndex, i - beginIndex + 1).Trim());
-					flag = true;
+					groupAdded = true;
 				}
 			}
 			else if (text[i] == ',')
 			{
-				flag = false;
+				groupAdded = false;
 				if (heirarchyCount == 0)
 				{
 					// Only a comma at depth zero starts a new group, so commas inside a group do
