@@ -254,24 +254,24 @@ public class ComplexActivityPage : UIPageManager.UIPage
 				ActivityScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild[j].GetComponent<ComplexActivityItem>().notOpenBoard.SetActive(false);
 			}
 			// The collectable flag is raised if any one of this event's quests is Complete.
-			bool flag = false;
-			List<int> list = new List<int>();
+			bool hasCompleteQuest = false;
+			List<int> questIds = new List<int>();
 			List<Quest.QuestEntry> list2 = new List<Quest.QuestEntry>();
 			foreach (int m_Parameter in activityList[j].Info.m_Parameters)
 			{
-				list.Add(m_Parameter);
+				questIds.Add(m_Parameter);
 			}
-			foreach (Quest.QuestEntry current3 in availableActivityQuest)
+			foreach (Quest.QuestEntry quest in availableActivityQuest)
 			{
-				for (int l = 0; l < list.Count; l++)
+				for (int l = 0; l < questIds.Count; l++)
 				{
-					if (current3.id == list[l] && current3.status == Quest.Status.Complete)
+					if (quest.id == questIds[l] && quest.status == Quest.Status.Complete)
 					{
-						flag = true;
+						hasCompleteQuest = true;
 					}
 				}
 			}
-			if (flag)
+			if (hasCompleteQuest)
 			{
 				ActivityScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild[j].GetComponent<ComplexActivityItem>().stater.enabled = true;
 			}
