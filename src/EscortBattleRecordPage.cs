@@ -101,27 +101,27 @@ public class EscortBattleRecordPage : UIPageManager.UIPage
 		scrollPanel.init(get_escort_challenge_record._recordJTable.Count, Resources.Load("UILocal/Prefabs/EscortBattleRecordItem") as GameObject, UIScrollView.Movement.Vertical);
 		for (int i = 0; i < get_escort_challenge_record._recordJTable.Count; i++)
 		{
-			EscortBattleRecordItem component = scrollPanel.ScrollObjChild[i].GetComponent<EscortBattleRecordItem>();
+			EscortBattleRecordItem recordItem = scrollPanel.ScrollObjChild[i].GetComponent<EscortBattleRecordItem>();
 			AccountID = get_escort_challenge_record._cardJTable.Get<string>(i, "AccountID");
-			CardButton component2 = NGUITools.AddChild(component.IconPos, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
+			CardButton cardButton = NGUITools.AddChild(recordItem.IconPos, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
 			card = MainUIGeneral.GenerateDefaultCard(get_escort_challenge_record._cardJTable.Get<int>(i, "InfoID"));
 			card.Level = get_escort_challenge_record._cardJTable.Get<int>(i, "Level");
 			card.ID = get_escort_challenge_record._cardJTable.Get<string>(i, "CardID");
 			card.SurpassTimes = get_escort_challenge_record._cardJTable.Get<int>(i, "SurpassTimes");
-			component2.gameObject.transform.localScale = Vector3.one * 0.8f;
-			SetCard(component2, card, get_escort_challenge_record._cardJTable.Get<int>(i, "AccountID"));
-			component.NameLabel.text = get_escort_challenge_record._recordJTable.Get<string>(i, "Name");
+			cardButton.gameObject.transform.localScale = Vector3.one * 0.8f;
+			SetCard(cardButton, card, get_escort_challenge_record._cardJTable.Get<int>(i, "AccountID"));
+			recordItem.NameLabel.text = get_escort_challenge_record._recordJTable.Get<string>(i, "Name");
 			// Damage over MaxHP as a percentage with two decimals, e.g. 250 of 1000 gives
 			// "25.00%"; a MaxHP of 0 gives a non-finite float instead of an exception.
-			component.DamageRateValueLabel.text = (get_escort_challenge_record._recordJTable.Get<int>(i, "Damage") / (float)get_escort_challenge_record._recordJTable.Get<int>(i, "MaxHP") * 100f).ToString("0.00") + "%";
+			recordItem.DamageRateValueLabel.text = (get_escort_challenge_record._recordJTable.Get<int>(i, "Damage") / (float)get_escort_challenge_record._recordJTable.Get<int>(i, "MaxHP") * 100f).ToString("0.00") + "%";
 			DateTime dateTime = get_escort_challenge_record._recordJTable.Get<DateTime>(i, "BattleTime");
 			// Only the largest whole unit is shown: days if any, else hours, else minutes, with
 			// under one minute shown as "0" plus a unit text.
-			component.BattleTimeLabel.text = CommonData.Instance.TranslatedString(5000226) + ((ServerTime.Now.DateTime - dateTime).Days > 0 ? CommonData.Instance.TranslatedString(5000816).Replace("<$t>", (ServerTime.Now.DateTime - dateTime).Days.ToString()) : ((ServerTime.Now.DateTime - dateTime).Hours > 0 ? CommonData.Instance.TranslatedString(5000817).Replace("<$t>", (ServerTime.Now.DateTime - dateTime).Hours.ToString()) : ((ServerTime.Now.DateTime - dateTime).Minutes <= 0) ? ("0" + CommonData.Instance.TranslatedString(5000412)) : CommonData.Instance.TranslatedString(5000818).Replace("<$t>", (ServerTime.Now.DateTime - dateTime).Minutes.ToString())));
-			component.PowerValueLabel.text = CommonData.Instance.TranslatedString(5000261) + get_escort_challenge_record._recordJTable.Get<string>(i, "power");
-			component.GetCoinValueLabel.text = get_escort_challenge_record._recordJTable.Get<int>(i, "TargetGetCoin").ToString();
-			component.DamageRateLabel.text = CommonData.Instance.TranslatedString(5067062);
-			component.GetCoinLabel.text = CommonData.Instance.TranslatedString(5067063);
+			recordItem.BattleTimeLabel.text = CommonData.Instance.TranslatedString(5000226) + ((ServerTime.Now.DateTime - dateTime).Days > 0 ? CommonData.Instance.TranslatedString(5000816).Replace("<$t>", (ServerTime.Now.DateTime - dateTime).Days.ToString()) : ((ServerTime.Now.DateTime - dateTime).Hours > 0 ? CommonData.Instance.TranslatedString(5000817).Replace("<$t>", (ServerTime.Now.DateTime - dateTime).Hours.ToString()) : ((ServerTime.Now.DateTime - dateTime).Minutes <= 0) ? ("0" + CommonData.Instance.TranslatedString(5000412)) : CommonData.Instance.TranslatedString(5000818).Replace("<$t>", (ServerTime.Now.DateTime - dateTime).Minutes.ToString())));
+			recordItem.PowerValueLabel.text = CommonData.Instance.TranslatedString(5000261) + get_escort_challenge_record._recordJTable.Get<string>(i, "power");
+			recordItem.GetCoinValueLabel.text = get_escort_challenge_record._recordJTable.Get<int>(i, "TargetGetCoin").ToString();
+			recordItem.DamageRateLabel.text = CommonData.Instance.TranslatedString(5067062);
+			recordItem.GetCoinLabel.text = CommonData.Instance.TranslatedString(5067063);
 		}
 		// The empty-list text is set only when the server returns no records.
 		if (get_escort_challenge_record._recordJTable.Count <= 0)
