@@ -286,7 +286,7 @@ public class GameController {
 			
 			// The upper bound is higher only while joystick names are present, so the axis-derived
 			// buttons are scanned only then.
-			for (JoyButton button = JoyButton.Button0, end = (JoyButton)(joystickNames.Length > 0 ? 389 : 349); button <= end; button++) {
+			for (JoyButton button = JoyButton.Button0, end = (joystickNames.Length > 0 ? JoyButton.Axis20_Minus : JoyButton.Button19); button <= end; button++) {
 				if (_GetButton (button, joy)) {
 					buttons.Add (new Button (joy, button));
 					// Each press is also stored under JoyNum.All so queries with the default
@@ -344,15 +344,15 @@ public class GameController {
 
 	private static bool _GetButton (JoyButton button, JoyNum joy) {
 		// Below 350 a button is read as a key code offset by 20 per controller, so Button3 on
-		// controller 2 checks key code value 3 + 40. From 350 up, each axis gives two buttons: num
-		// = button - 350, axis = 1 + num / 2, even num means past +0.5, odd means past -0.5. So
-		// 353 gives num 3, axis 2, negative half.
-		if (button < (JoyButton)350) {
+		// controller 2 checks key code value 3 + 40. From 350 up, each axis gives two buttons: axisButtonIndex
+		// = button - 350, axis = 1 + axisButtonIndex / 2, even axisButtonIndex means past +0.5, odd means past -0.5. So
+		// 353 gives axisButtonIndex 3, axis 2, negative half.
+		if (button < JoyButton.AxisX_Plus) {
 			return GetKey ((KeyCode)((int)button + (int)joy * 20));
 		} else {
-			int num = (int)button - 350;
-			float axis = Input.GetAxis (AxisName ((JoyAxis)(1 + num / 2), joy));
-			return num % 2 == 0 ? axis > 0.5f : axis < -0.5f;
+			int axisButtonIndex = (int)button - (int)JoyButton.AxisX_Plus;
+			float axis = Input.GetAxis (AxisName ((JoyAxis)(1 + axisButtonIndex / 2), joy));
+			return axisButtonIndex % 2 == 0 ? axis > 0.5f : axis < -0.5f;
 		}
 	}
 
