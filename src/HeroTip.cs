@@ -41,8 +41,8 @@ public sealed class HeroTip : GUtEntry
   /// </summary>
   public override void Serialize(string[] row)
   {
-    int num = -1;
-    this.generalID = this._ToInt32(row, ++num, 0);
-    this.tip = row[++num];
+    int column = -1;
+    this.generalID = this._ToInt32(row, ++column, 0);
+    this.tip = row[++column];
   }
 }

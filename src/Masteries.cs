@@ -134,8 +134,8 @@ public class Masteries : GUtEntry
     }
     int ReadInt32(string text, int defVal)
     {
-        int num;
-        return int.TryParse(text, out num) ? num : defVal;
+        int value;
+        return int.TryParse(text, out value) ? value : defVal;
     }
     public override string ToString()
     {
