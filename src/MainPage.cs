@@ -1836,9 +1836,9 @@ public class MainPage : UIPageManager.UIPage
         // Index 0 of the split string is skipped; a part that fails to parse adds 0.
         for (int i = 1; i < words.Length; i++)
         {
-            int num = 0;
-            Int32.TryParse(words[i], out num);
-            QuestID.Add(num);
+            int questId = 0;
+            Int32.TryParse(words[i], out questId);
+            QuestID.Add(questId);
         }
     }
 
