@@ -1287,7 +1287,7 @@ public class NewGemPage : UIPageManager.UIPage
         CanRankUpCards = new List<Card>();
         foreach (Card card in CardList)
         {
-            bool flag = true;
+            bool canRankUp = true;
             RankupData rankUpData = CommonData.Instance.RankupDataTable.GetFirstRankupData(card.InfoID);
             
             Dictionary<int, List<Card>> matrialInBag = new Dictionary<int, List<Card>>();
@@ -1321,17 +1321,17 @@ public class NewGemPage : UIPageManager.UIPage
 
                     if (amount < rankUpData.Amount[i])
                     {
-                        flag = false;
+                        canRankUp = false;
                         break;
                     }
                 }
             }
             else
             {
-                flag = false;
+                canRankUp = false;
             }
 
-            if (flag)
+            if (canRankUp)
             {
                 // A card that can rank up moves out of the general or surpass list into
                 // CanRankUpCards, so it appears in only one of them.
