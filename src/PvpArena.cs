@@ -48,42 +48,42 @@ public class PvpArena : Pvp
 			// pick on each read.
 			int count1 = 4, count2 = 4;
 			int index = 0;
-			var list1 = new List<Player>();	// opponents1 - power is higher
-			var list2 = new List<Player>(); // opponents2 - power is lower
+			var stronger = new List<Player>();	// opponents1 - power is higher
+			var weaker = new List<Player>(); // opponents2 - power is lower
 			var lstTmp = new List<Player>();
 			foreach (var pair in _opponents)
 			{
 				if (IsOpponentAvailable(pair.Key))
 				{
 					if (pair.Value.power > power)
-						list1.Add(pair.Value);
+						stronger.Add(pair.Value);
 					else
-						list2.Add(pair.Value);
+						weaker.Add(pair.Value);
 				}
 			}
 			// Extra stronger candidates are pulled out at random into a spare pool until four
 			// remain; the weaker list is also capped at count1, which equals count2.
-			while (list1.Count > count1)
+			while (stronger.Count > count1)
 			{
-				lstTmp.Add(list1[index = UnityEngine.Random.Range(0, list1.Count)]);
-				list1.RemoveAt(index);
+				lstTmp.Add(stronger[index = UnityEngine.Random.Range(0, stronger.Count)]);
+				stronger.RemoveAt(index);
 			}
-			while (list2.Count > count1)
+			while (weaker.Count > count1)
 			{
-				lstTmp.Add(list2[index = UnityEngine.Random.Range(0, list2.Count)]);
-				list2.RemoveAt(index);
+				lstTmp.Add(weaker[index = UnityEngine.Random.Range(0, weaker.Count)]);
+				weaker.RemoveAt(index);
 			}
 			// If one side had fewer than four, spare candidates refill up to eight in total, each
 			// going back to the list matching its power.
-			while (list1.Count + list2.Count < count1 + count2 && lstTmp.Count > 0)
+			while (stronger.Count + weaker.Count < count1 + count2 && lstTmp.Count > 0)
 			{
 				if (lstTmp[0].power > power)
-					list1.Add(lstTmp[0]);
+					stronger.Add(lstTmp[0]);
 				else
-					list2.Add(lstTmp[0]);
+					weaker.Add(lstTmp[0]);
 				lstTmp.RemoveAt(0);
 			}
-			return list1.Concat(list2).ToList();
+			return stronger.Concat(weaker).ToList();
 		}
 	}
 
