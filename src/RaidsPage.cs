@@ -935,12 +935,12 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
         DropCard.text = CommonData.Instance.TranslatedString(5000345);
         BattleInfoLabel.text = MainUIGeneral.FormatString(Main.Instance.CurrentLevel.Info.m_DescriptionID);
         frequencyLabel.text = CommonData.Instance.TranslatedString(5110004);
-        Vector3 vector = frequencyLabel.transform.localPosition;
+        Vector3 valuePos = frequencyLabel.transform.localPosition;
         // The value label is placed right after the caption by measuring the caption's width, so
         // translated captions of any length do not overlap it.
-        vector.x += NGUIMath.CalculateRelativeWidgetBounds(frequencyLabel.transform.parent, frequencyLabel.transform).size.x;
-        vector.y = 0.0f;
-        frequencyValue.transform.localPosition = vector;
+        valuePos.x += NGUIMath.CalculateRelativeWidgetBounds(frequencyLabel.transform.parent, frequencyLabel.transform).size.x;
+        valuePos.y = 0.0f;
+        frequencyValue.transform.localPosition = valuePos;
         int RaidsTimeCount;
         if (GameApp.Instance.SelfData.ticket >= 10)
         {
@@ -1309,12 +1309,12 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
         if (Main.Instance.CurrentLevel.LevelGroupInfo.Type == 2)
         {
             int baseTime = CommonData.Instance.VipTable[GameApp.Instance.SelfData.vipLevel].maxActivityRound;
-            int num = baseTime - GameApp.Instance.SelfData.dailyActivityPassCount[Main.Instance.CurrentLevel.Info.LevelGroupID];
-            frequencyValue.text = num + "/" + baseTime;
+            int roundsLeft = baseTime - GameApp.Instance.SelfData.dailyActivityPassCount[Main.Instance.CurrentLevel.Info.LevelGroupID];
+            frequencyValue.text = roundsLeft + "/" + baseTime;
 
             // The buy button is forced back on once the activity rounds reach exactly 0, even if
             // the per-level count above hid it.
-            if (num == 0)
+            if (roundsLeft == 0)
             {
                 Button_BuyTime.SetActive(true);
             }
@@ -2823,7 +2823,7 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
                         Main.Instance.topFrame.Refresh();
                         int maxactivityround = 0;
                         maxactivityround = CommonData.Instance.VipTable[GameApp.Instance.SelfData.vipLevel].maxActivityRound;
-                        int num = maxactivityround - GameApp.Instance.SelfData.dailyActivityPassCount[Main.Instance.CurrentLevel.Info.LevelGroupID];
+                        int roundsLeft = maxactivityround - GameApp.Instance.SelfData.dailyActivityPassCount[Main.Instance.CurrentLevel.Info.LevelGroupID];
                         Refresh();
                     }
                     else
@@ -2931,15 +2931,15 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
     {
         if (contents != null)
         {
-            int num = 0;
+            int shownTickets = 0;
 
             // The ticket label shows at most 999.
             if (GameApp.Instance.SelfData.ticket >= 999)
-                num = 999;
+                shownTickets = 999;
             else
-                num = GameApp.Instance.SelfData.ticket;
+                shownTickets = GameApp.Instance.SelfData.ticket;
 
-            Totle.text = num.ToString();
+            Totle.text = shownTickets.ToString();
         }
     }
 
