@@ -1327,10 +1327,10 @@ public class WeaponBackpackPage : UIPageManager.UIPage
                 BreakList.Add(OnSelectCard);
                 itemClick.chooseCount = 1;
             }
-            // The coin total is recomputed over the whole list. sin ends as the last item's value
+            // The coin total is recomputed over the whole list. lastItemCoin ends as the last item's value
             // and is shown as the "+" pop-up.
             TotalSellCoin = 0;
-            int sin = 0;
+            int lastItemCoin = 0;
 
             foreach (Game.Card Data in BreakList)
             {
@@ -1472,10 +1472,10 @@ public class WeaponBackpackPage : UIPageManager.UIPage
                 // 250 + 100 = 435.
                 int getCoin = UpCoin + enCoin + CommonData.Instance.ItemSellTable.Data[Data.InfoID].Coin;
                 TotalSellCoin += getCoin;
-                sin = getCoin;
+                lastItemCoin = getCoin;
             }
-            GameObject shit = NGUITools.AddChild(TotalCoin, Resources.Load("UILocal/Prefabs/JumpUpLabel") as GameObject);
-            shit.GetComponent<JumpUpLabel>().Label.text = "+" + sin;
+            GameObject jumpLabel = NGUITools.AddChild(TotalCoin, Resources.Load("UILocal/Prefabs/JumpUpLabel") as GameObject);
+            jumpLabel.GetComponent<JumpUpLabel>().Label.text = "+" + lastItemCoin;
             CoinLabel.text = TotalSellCoin.ToString();
             // Only rewards with a positive summed amount get an icon in the tray.
             for (int i = 0; i < BreakInitList.Count; i++)
@@ -1652,11 +1652,11 @@ public class WeaponBackpackPage : UIPageManager.UIPage
                 itemClick.chooseCount = 0;
             }
         }
-        // The total from before removal is kept, so the pop-up can show how much was removed: num
+        // The total from before removal is kept, so the pop-up can show how much was removed: previousTotal
         // minus the new total.
-        int num = TotalSellCoin;
+        int previousTotal = TotalSellCoin;
         TotalSellCoin = 0;
-        int sin = 0;
+        int removedCoin = 0;
         foreach (Game.Card Data in BreakList)
         {
             if (!BreakInit.ContainsKey(Data)) BreakInit[Data] = new List<Game.Card>();
@@ -1778,12 +1778,12 @@ public class WeaponBackpackPage : UIPageManager.UIPage
             }
             int getCoin = UpCoin + enCoin + CommonData.Instance.ItemSellTable.Data[Data.InfoID].Coin;
             TotalSellCoin += getCoin;
-            sin = getCoin;
+            removedCoin = getCoin;
         }
-        sin = num - TotalSellCoin;
-        GameObject shit = NGUITools.AddChild(TotalCoin, Resources.Load("UILocal/Prefabs/JumpUpLabel") as GameObject);
-        shit.GetComponent<JumpUpLabel>().Label.color = Color.red;
-        shit.GetComponent<JumpUpLabel>().Label.text = "-" + sin;
+        removedCoin = previousTotal - TotalSellCoin;
+        GameObject jumpLabel = NGUITools.AddChild(TotalCoin, Resources.Load("UILocal/Prefabs/JumpUpLabel") as GameObject);
+        jumpLabel.GetComponent<JumpUpLabel>().Label.color = Color.red;
+        jumpLabel.GetComponent<JumpUpLabel>().Label.text = "-" + removedCoin;
         CoinLabel.text = TotalSellCoin.ToString();
         for (int i = 0; i < BreakInitList.Count; i++)
         {
@@ -2017,7 +2017,7 @@ public class WeaponBackpackPage : UIPageManager.UIPage
             cardButton.chooseCount = 1;
         }
         TotalSellCoin = 0;
-        int sin = 0;
+        int lastItemCoin = 0;
 
         foreach (Game.Card Data in BreakList)
         {
@@ -2140,7 +2140,7 @@ public class WeaponBackpackPage : UIPageManager.UIPage
             }
             int getCoin = UpCoin + enCoin + CommonData.Instance.ItemSellTable.Data[Data.InfoID].Coin;
             TotalSellCoin += getCoin;
-            sin = getCoin;
+            lastItemCoin = getCoin;
         }
         // Unlike a single click, bulk adds show no pop-up amount. Only the total is updated.
         CoinLabel.text = TotalSellCoin.ToString();
@@ -2227,7 +2227,7 @@ public class WeaponBackpackPage : UIPageManager.UIPage
             }
         }
         TotalSellCoin = 0;
-        int sin = 0;
+        int lastItemCoin = 0;
         foreach (Game.Card Data in BreakList)
         {
             if (!BreakInit.ContainsKey(Data)) BreakInit[Data] = new List<Game.Card>();
@@ -2349,7 +2349,7 @@ public class WeaponBackpackPage : UIPageManager.UIPage
             }
             int getCoin = UpCoin + enCoin + CommonData.Instance.ItemSellTable.Data[Data.InfoID].Coin;
             TotalSellCoin += getCoin;
-            sin = getCoin;
+            lastItemCoin = getCoin;
         }
         CoinLabel.text = TotalSellCoin.ToString();
         for (int i = 0; i < BreakInitList.Count; i++)
