@@ -390,9 +390,9 @@ public class ExpeditionPage : UIPageManager.UIPage
 
 	private void SetupBtn(GameObject button, string courseNumber)
 	{
-		UIButton component = button.GetComponent<UIButton>();
-		component.onClick.Clear();
-		EventDelegate.Add(component.onClick, new EventDelegate.Callback(this.OnBtnNotOpen));
+		UIButton uiButton = button.GetComponent<UIButton>();
+		uiButton.onClick.Clear();
+		EventDelegate.Add(uiButton.onClick, new EventDelegate.Callback(this.OnBtnNotOpen));
 		MainUIGeneral.AddCourseButton(button, "BattleRoundPage", courseNumber);
 		MainUIGeneral.AddUIButtonSoundPlayer(button, MainUIGeneral.SoundAgree);
 	}
@@ -583,14 +583,14 @@ public class ExpeditionPage : UIPageManager.UIPage
 				{
 					List<Card> cardAlbumList = MainUIGeneral.GetCardAlbumList();
 					bool noUsableLeader = false;
-					foreach (Card current in cardAlbumList)
+					foreach (Card card in cardAlbumList)
 					{
-						if (current.Info.Type == CardType.General)
+						if (card.Info.Type == CardType.General)
 						{
 							// A leader that is missing from the state map or still has a positive
 							// State counts as usable. Only when every leader is at State <= 0 is
 							// the "no usable leader" message shown.
-							if (PvpRankBattle.ExpeditionStates().ContainsKey(current.ID) && PvpRankBattle.ExpeditionStates()[current.ID].State <= 0)
+							if (PvpRankBattle.ExpeditionStates().ContainsKey(card.ID) && PvpRankBattle.ExpeditionStates()[card.ID].State <= 0)
 							{
 								noUsableLeader = true;
 							}
@@ -650,12 +650,12 @@ public class ExpeditionPage : UIPageManager.UIPage
 						// fully cleared (-1).
 						if (CommonData.Instance.VipTable[GameApp.Instance.SelfData.vipLevel].DPVPRecord == 1 && (this.EngagedFloor > CommonData.Instance.GameSettings.DPVPRecordFloor(0) || this.EngagedFloor == -1))
 						{
-							UIExpeditionRefreshBox component = NGUITools.AddChild(gameObject, Resources.Load("UILocal/Prefabs/UIExpeditionRefreshBox") as GameObject).GetComponent<UIExpeditionRefreshBox>();
-							component.JumpOK = delegate
+							UIExpeditionRefreshBox refreshBox = NGUITools.AddChild(gameObject, Resources.Load("UILocal/Prefabs/UIExpeditionRefreshBox") as GameObject).GetComponent<UIExpeditionRefreshBox>();
+							refreshBox.JumpOK = delegate
 							{
 								this.ExpeditionRefresh(true);
 							};
-							component.NormalOK = delegate
+							refreshBox.NormalOK = delegate
 							{
 								this.ExpeditionRefresh(false);
 							};
@@ -671,8 +671,8 @@ public class ExpeditionPage : UIPageManager.UIPage
 							{
 								log = CommonData.Instance.GameSettings.DPVPRecordFloor(1) + 1;
 							}
-							component.InfoLabel.text = CommonData.Instance.TranslatedString(8503007).Replace("<$t>", log.ToString()).Replace("<$s>", CommonData.Instance.GameSettings.DPVPRecordGold.ToString());
-							component.JumpOkLabel.text = CommonData.Instance.TranslatedString(8503009).Replace("<$t>", log.ToString());
+							refreshBox.InfoLabel.text = CommonData.Instance.TranslatedString(8503007).Replace("<$t>", log.ToString()).Replace("<$s>", CommonData.Instance.GameSettings.DPVPRecordGold.ToString());
+							refreshBox.JumpOkLabel.text = CommonData.Instance.TranslatedString(8503009).Replace("<$t>", log.ToString());
 						}
 						else
 						{
@@ -717,12 +717,12 @@ public class ExpeditionPage : UIPageManager.UIPage
 			{
 				if (result)
 				{
-					List<List<int>> list = new List<List<int>>();
+					List<List<int>> rewards = new List<List<int>>();
 					// Reward slots with an item ID of 0 are empty and are left out of the reward
 					// window.
 					if (CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemID1 != 0)
 					{
-						list.Add(new List<int>
+						rewards.Add(new List<int>
 						{
 							CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemID1,
 							CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemAmout1
@@ -730,7 +730,7 @@ public class ExpeditionPage : UIPageManager.UIPage
 					}
 					if (CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemID2 != 0)
 					{
-						list.Add(new List<int>
+						rewards.Add(new List<int>
 						{
 							CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemID2,
 							CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemAmout2
@@ -738,13 +738,13 @@ public class ExpeditionPage : UIPageManager.UIPage
 					}
 					if (CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemID3 != 0)
 					{
-						list.Add(new List<int>
+						rewards.Add(new List<int>
 						{
 							CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemID3,
 							CommonData.Instance.DeathPvpBuyTable.Data[100000 + floor].ItemAmout3
 						});
 					}
-					NGUITools.AddChild(this.contents, Resources.Load("UILocal/Prefabs/ExpeditionRewardWindow") as GameObject).GetComponent<UIExpeditionRewardWindow>().SetBounusReward(list);
+					NGUITools.AddChild(this.contents, Resources.Load("UILocal/Prefabs/ExpeditionRewardWindow") as GameObject).GetComponent<UIExpeditionRewardWindow>().SetBounusReward(rewards);
 					UnityEngine.Object.Destroy(this.goBounusInfo);
 					this.CountBuyBounusMap[floor]++;
 					Main.Instance.topFrame.Refresh();
@@ -920,9 +920,9 @@ public class ExpeditionPage : UIPageManager.UIPage
 		{
 			// All floor colliders are disabled while the tower moves and are turned back on in
 			// OnTweenEnd.
-			foreach (BoxCollider current in this.PvpExpeditionManager.TowerFloorBoxColliders)
+			foreach (BoxCollider floorCollider in this.PvpExpeditionManager.TowerFloorBoxColliders)
 			{
-				current.enabled = false;
+				floorCollider.enabled = false;
 			}
 			Debug.Log("Tower Collider Disable", null);
 			this.IsTowerMoving = true;
@@ -945,9 +945,9 @@ public class ExpeditionPage : UIPageManager.UIPage
 		this.PvpExpeditionManager.TowerPanel.SetRect(-0.23f, -14.4f, this.PvpExpeditionManager.TowerPanel.width, 700f);
 		this.PvpExpeditionManager.TowerBackgroundPanel.SetRect(-0.23f, -14.4f, this.PvpExpeditionManager.TowerBackgroundPanel.width, 700f);
 		this.IsTowerMoving = false;
-		foreach (BoxCollider current in this.PvpExpeditionManager.TowerFloorBoxColliders)
+		foreach (BoxCollider floorCollider in this.PvpExpeditionManager.TowerFloorBoxColliders)
 		{
-			current.enabled = true;
+			floorCollider.enabled = true;
 		}
 		Debug.Log("Tower Collider Enable", null);
 	}
@@ -1143,10 +1143,10 @@ public class ExpeditionPage : UIPageManager.UIPage
 			{
 				while (enumerator.MoveNext())
 				{
-					Pvp.Player current = enumerator.Current;
-					if (!current.stageClear && !engagedFound)
+					Pvp.Player opponent = enumerator.Current;
+					if (!opponent.stageClear && !engagedFound)
 					{
-						this._AccountID = current.accountId;
+						this._AccountID = opponent.accountId;
 						engagedFound = true;
 						// ExpeditionLevel is 0-based, so the first uncleared opponent at floor 3
 						// stores level 2.
@@ -1179,9 +1179,9 @@ public class ExpeditionPage : UIPageManager.UIPage
 		{
 			// Colliders are disabled here. OnTweenEnd turns them back on after MoveTower, or they
 			// are turned back on below when every floor is cleared.
-			foreach (BoxCollider current in this.PvpExpeditionManager.TowerFloorBoxColliders)
+			foreach (BoxCollider floorCollider in this.PvpExpeditionManager.TowerFloorBoxColliders)
 			{
-				current.enabled = false;
+				floorCollider.enabled = false;
 			}
 			Debug.Log("Tower Collider Disable", null);
 			if (this.CardItemList.Count > 0)
@@ -1258,9 +1258,9 @@ public class ExpeditionPage : UIPageManager.UIPage
 			if (!engagedFound)
 			{
 				GameApp.Instance.SelfData.ExpeditionLevel = 18;
-				foreach (BoxCollider current3 in this.PvpExpeditionManager.TowerFloorBoxColliders)
+				foreach (BoxCollider floorCollider in this.PvpExpeditionManager.TowerFloorBoxColliders)
 				{
-					current3.enabled = true;
+					floorCollider.enabled = true;
 				}
 			}
 			this.PvpExpeditionManager.CardButtonParent.GetComponent<UIGrid>().Reposition();
