@@ -392,7 +392,7 @@ public class BscDataParser
 
 	bool _ParseFrameData(string strVar,string strValue,BscFrameData data)
 	{
-		bool bo = true;
+		bool parsed = true;
 		if (strVar=="frame")
 		{
 			try
@@ -402,7 +402,7 @@ public class BscDataParser
 				float f = float.Parse(strValue);
 				data.Frame = f;
 				data.frame = f;
-				bo = true;
+				parsed = true;
 			}
 			catch
 			{
@@ -411,29 +411,29 @@ public class BscDataParser
 		}
 		else if (strVar.Substring(0, 2) == "IP")
 		{
-			bo = _ParseFrameDataIntValue(strVar, strValue, data);
-			if (!bo)
+			parsed = _ParseFrameDataIntValue(strVar, strValue, data);
+			if (!parsed)
 			{
                 Debug.Log("Parse int error");
 			}
 		}
 		else if (strVar.Substring(0, 2) == "FP")
 		{
-			bo = _ParseFrameDataFloatValue(strVar, strValue, data);
-			if (!bo)
+			parsed = _ParseFrameDataFloatValue(strVar, strValue, data);
+			if (!parsed)
 			{
                 Debug.Log("Parse float error");
 			}
 		}
 		else if (strVar.Substring(0, 2) == "SP")
 		{
-			bo = _ParseFrameDataStringValue(strVar, strValue, data);
-			if (!bo)
+			parsed = _ParseFrameDataStringValue(strVar, strValue, data);
+			if (!parsed)
 			{
                 Debug.Log("Parse str error");
 			}
 		}
-		return bo;
+		return parsed;
 	}
 
 	bool _ParseOneData(string text, int stIndex, ref int edIndex)
@@ -532,7 +532,7 @@ public class BscDataParser
 		//////////////////split text;
 		do
 		{
-			bool b = false;
+			bool hasData = false;
 			for (int x = stIndex1; x < scopeEndIndex; x++)
 			{
 				// Blank space up to the closing brace ends the loop. Spaces and tabs are
@@ -540,11 +540,11 @@ public class BscDataParser
 				// _ParseOneData.
 				if (text[x] != '\n' && text[x] != '}' && text[x] != '\r' && text[x] != ' ' && text[x] != '\t')
 				{
-					b = true;
+					hasData = true;
 					break;
 				}
 			}
-			if (!b)
+			if (!hasData)
 			{
 				break;
 			}
@@ -563,18 +563,18 @@ public class BscDataParser
 	bool _HaveDataToParse(string text, int stIndex)
 	{
 		int index = stIndex;
-		bool bo = false;
+		bool hasData = false;
 		while (index < text.Length)
 		{
 			// Returns true if any character other than newline, space, CR, tab or NUL appears
 			// from stIndex on, so trailing whitespace does not start another parse.
 			if (text[index] != '\n' && text[index] != ' ' && text[index] != '\0' && text[index] != '\r' && text[index] != '\t')
 			{
-				bo = true;
+				hasData = true;
 			}
 			index++;
 		}
-		return bo;
+		return hasData;
 	}
 
 	public bool Parse(string text)
