@@ -3359,18 +3359,18 @@ public class UIMessageBox : UIPageControl
     {
         UISprite contentSprite = MsgBoxObj.contentBG.GetComponent<UISprite>();
         // Integer division; 380 / 7 gives 54.
-        int temp1 = y / 7;
+        int frameShift = y / 7;
         // This is read before the height is overwritten below, so it holds the change in height
         // rather than zero.
-        int temp2 = y - contentSprite.height;
+        int heightGrowth = y - contentSprite.height;
         contentSprite.width = x;
         contentSprite.height = y;
-        MsgBoxObj.tweenObject.transform.localPosition += new Vector3(0, temp1, 0);
-        MsgBoxObj.warningInfoLabel.transform.localPosition += new Vector3(0, -temp2, 0);
-        MsgBoxObj.okButton.transform.localPosition += new Vector3(0, -temp2, 0);
-        MsgBoxObj.cancelButton.transform.localPosition += new Vector3(0, -temp2, 0);
-        MsgBoxObj.dBtnOKPoint.transform.localPosition += new Vector3(0, -temp2, 0);
-        MsgBoxObj.dBtnCancelPoint.transform.localPosition += new Vector3(0, -temp2, 0);
+        MsgBoxObj.tweenObject.transform.localPosition += new Vector3(0, frameShift, 0);
+        MsgBoxObj.warningInfoLabel.transform.localPosition += new Vector3(0, -heightGrowth, 0);
+        MsgBoxObj.okButton.transform.localPosition += new Vector3(0, -heightGrowth, 0);
+        MsgBoxObj.cancelButton.transform.localPosition += new Vector3(0, -heightGrowth, 0);
+        MsgBoxObj.dBtnOKPoint.transform.localPosition += new Vector3(0, -heightGrowth, 0);
+        MsgBoxObj.dBtnCancelPoint.transform.localPosition += new Vector3(0, -heightGrowth, 0);
 
     }
 
