@@ -381,17 +381,17 @@ public class ComplexActivityPage : UIPageManager.UIPage
 		// rows.
 		for (int l = 0; l < ContentScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild.Count; l++)
 		{
-			ComplexActivityContentItem component = ContentScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild[l].GetComponent<ComplexActivityContentItem>();
-			if (null != component)
+			ComplexActivityContentItem contentItem = ContentScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild[l].GetComponent<ComplexActivityContentItem>();
+			if (null != contentItem)
 			{
-				component.BackPage = base.gameObject;
-				component.BackPanel = content;
-				component.OnRefrash = Refrash;
-				component.ShowItem(questList[l].id, false);
+				contentItem.BackPage = base.gameObject;
+				contentItem.BackPanel = content;
+				contentItem.OnRefrash = Refrash;
+				contentItem.ShowItem(questList[l].id, false);
 				// Gold-ownership quests get a different button label from the other quests.
 				if (CommonData.Instance.QuestTable[questList[l].id].targetType == Quest.Target.OwnGolds)
 				{
-					component.BtnLabel.text = CommonData.Instance.TranslatedString(5040288);
+					contentItem.BtnLabel.text = CommonData.Instance.TranslatedString(5040288);
 				}
 			}
 		}
@@ -458,10 +458,10 @@ public class ComplexActivityPage : UIPageManager.UIPage
 
 	private void OnCardButtonLongPress(GameObject go)
 	{
-		CardButton component = go.GetComponent<CardButton>();
-		if (component.ButtonCard != null)
+		CardButton cardButton = go.GetComponent<CardButton>();
+		if (cardButton.ButtonCard != null)
 		{
-			tmpCard = component.ButtonCard;
+			tmpCard = cardButton.ButtonCard;
 			pushUICardInfoPage();
 		}
 	}
