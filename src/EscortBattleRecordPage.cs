@@ -146,9 +146,9 @@ public class EscortBattleRecordPage : UIPageManager.UIPage
 			// The card button's own event is turned off and its click handlers are cleared, so a
 			// tap only opens the info page for that account.
 			cardBtn.dontAddCardButtonEvent = true;
-			UIButton component = cardBtn.GetComponent<UIButton>();
-			component.onClick.Clear();
-			EventDelegate.Add(component.onClick, OnInfoCardClick);
+			UIButton uiButton = cardBtn.GetComponent<UIButton>();
+			uiButton.onClick.Clear();
+			EventDelegate.Add(uiButton.onClick, OnInfoCardClick);
 		}
 	}
 
