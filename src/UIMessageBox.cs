@@ -1898,8 +1898,7 @@ public class UIMessageBox : UIPageControl
         info.warningInfo = warining;
         info.okString = okBtn;
 
-        UIMessageBox msgBox_ret = Show(info, parentPanel, ok);
-        return msgBox_ret;
+        return Show(info, parentPanel, ok);
     }
 
     public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string okBtn, System.Action ok = null)
@@ -1909,8 +1908,7 @@ public class UIMessageBox : UIPageControl
         info.infomation = information;
         info.okString = okBtn;
 
-        UIMessageBox msgBox_ret = Show(info, parentPanel, ok);
-        return msgBox_ret;
+        return Show(info, parentPanel, ok);
     }
 
     /// <summary>
@@ -1951,8 +1949,7 @@ public class UIMessageBox : UIPageControl
         info.okString = okBtn;
         info.cancelBtnstring = cancellBtn;
 
-        UIMessageBox msgBox_ret = ShowWipeMessage(info, parentPanel,new System.Action[] {ok, cancel,qanda });
-        return msgBox_ret;
+        return ShowWipeMessage(info, parentPanel,new System.Action[] {ok, cancel,qanda });
     }
 
     public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string okBtn, System.Action ok, string cancellBtn, System.Action cancel = null)
@@ -1963,8 +1960,7 @@ public class UIMessageBox : UIPageControl
         info.okString = okBtn;
         info.cancelBtnstring = cancellBtn;
 
-        UIMessageBox msgBox_ret = Show(info, parentPanel, new System.Action[] { ok, cancel });
-        return msgBox_ret;
+        return Show(info, parentPanel, new System.Action[] { ok, cancel });
     }
 
     public static UIMessageBox Show(UIPanel parentPanel, ETitle title, EMessage information, ESelection okBtn, System.Action ok)
@@ -1996,8 +1992,7 @@ public class UIMessageBox : UIPageControl
         info.title = title;
         info.infomation = information;
 
-        UIMessageBox msgBox_ret = Show(info, parentPanel);
-        return msgBox_ret;
+        return Show(info, parentPanel);
     }
 
     public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string warning, string okBtn, System.Action ok, string cancellBtn, System.Action cancel, GameObject CheckRec, string FucName)
