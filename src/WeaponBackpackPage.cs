@@ -2873,8 +2873,7 @@ public class WeaponBackpackPage : UIPageManager.UIPage
     {
         // Positive values are green with a "+", zero gives an empty label, and negatives are black
         // with their own sign. 5 -> "[00ff00] +5[-]".
-        var s = string.Format("{0}{1}{2}", value > 0 ? "[00ff00] +" : "[000000] ", value != 0 ? value.ToString() : string.Empty, "[-]");
-        return s;
+        return string.Format("{0}{1}{2}", value > 0 ? "[00ff00] +" : "[000000] ", value != 0 ? value.ToString() : string.Empty, "[-]");
     }
 
     /// <summary>
