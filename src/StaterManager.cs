@@ -970,56 +970,56 @@ public class StaterManager : MonoBehaviour
         if (Array.Exists(types, t => t == StaterManager.Type.AllGacha))
         {
 
-            int ae = 1;
-            int su = (int)PlayerData.Instance.gachaCooldown[GachaType.Equipment].TotalSeconds;
-            int sd = (int)PlayerData.Instance.gachaCooldown[GachaType.Friendship].TotalSeconds;
-            int s = GameApp.Instance.SelfData.FriendshipValue;
+            int badgeCount = 1;
+            int equipmentCooldown = (int)PlayerData.Instance.gachaCooldown[GachaType.Equipment].TotalSeconds;
+            int friendshipCooldown = (int)PlayerData.Instance.gachaCooldown[GachaType.Friendship].TotalSeconds;
+            int friendshipValue = GameApp.Instance.SelfData.FriendshipValue;
             // Either cooldown at or below zero shows a badge, but only when NewbieGachaRecord is
             // true.
-            if (su <= 0 || sd <= 0)
+            if (equipmentCooldown <= 0 || friendshipCooldown <= 0)
             {
                 if (GameApp.Instance.SelfData.NewbieGachaRecord)
                 {
-                    return ae.ToString();
+                    return badgeCount.ToString();
                 }
             }
         }
         if (Array.Exists(types, t => t == StaterManager.Type.GeneralGacha))
         {
-            int ss = (int)PlayerData.Instance.gachaCooldown[GachaType.General].TotalSeconds;
-            if (ss <= 0)
+            int cooldownSeconds = (int)PlayerData.Instance.gachaCooldown[GachaType.General].TotalSeconds;
+            if (cooldownSeconds <= 0)
             {
                 // The returned text is the remaining seconds, "0" or negative. It is non-empty, so
                 // the badge shows.
-                return ss.ToString();
+                return cooldownSeconds.ToString();
             }
         }
         if (Array.Exists(types, t => t == StaterManager.Type.EquipmentGacha))
         {
-            int ss = (int)PlayerData.Instance.gachaCooldown[GachaType.Equipment].TotalSeconds;
-            if (ss <= 0 && GameApp.Instance.SelfData.NewbieGachaRecord)
+            int cooldownSeconds = (int)PlayerData.Instance.gachaCooldown[GachaType.Equipment].TotalSeconds;
+            if (cooldownSeconds <= 0 && GameApp.Instance.SelfData.NewbieGachaRecord)
             {
-                return ss.ToString();
+                return cooldownSeconds.ToString();
             }
         }
 
         if (Array.Exists(types, t => t == StaterManager.Type.FriendGacha))
         {
-            int ss = (int)PlayerData.Instance.gachaCooldown[GachaType.Friendship].TotalSeconds;
-            int s = GameApp.Instance.SelfData.FriendshipValue;
-            if (ss <= 0 && GameApp.Instance.SelfData.NewbieGachaRecord)
+            int cooldownSeconds = (int)PlayerData.Instance.gachaCooldown[GachaType.Friendship].TotalSeconds;
+            int friendshipValue = GameApp.Instance.SelfData.FriendshipValue;
+            if (cooldownSeconds <= 0 && GameApp.Instance.SelfData.NewbieGachaRecord)
             {
-                return ss.ToString();
+                return cooldownSeconds.ToString();
             }
 
         }
         if(Array.Exists(types, t => t == StaterManager.Type.SilverGacha))
         {
-            int ss = (int)PlayerData.Instance.gachaCooldown[GachaType.SilverCoin].TotalSeconds;
-            int s = GameApp.Instance.SelfData.FriendshipValue;
-            if (ss <= 0)
+            int cooldownSeconds = (int)PlayerData.Instance.gachaCooldown[GachaType.SilverCoin].TotalSeconds;
+            int friendshipValue = GameApp.Instance.SelfData.FriendshipValue;
+            if (cooldownSeconds <= 0)
             {
-                return ss.ToString();
+                return cooldownSeconds.ToString();
             }
         }
 
