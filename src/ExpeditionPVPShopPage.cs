@@ -306,8 +306,8 @@ public class ExpeditionPVPShopPage : UIPageManager.UIPage
     void CheckBuy(int id)
     {
         NormalShop data = CommonData.Instance.NormalShopTable.GetNormalShopData(id);
-        int c = PlayerData.Instance.dailyPurchaseCount[data.ID];
-        if (GameApp.Instance.SelfData.GoldCoin < CommonData.Instance.MoreNumTable.GetMoreNumData(data.Price)[c + 1])
+        int boughtToday = PlayerData.Instance.dailyPurchaseCount[data.ID];
+        if (GameApp.Instance.SelfData.GoldCoin < CommonData.Instance.MoreNumTable.GetMoreNumData(data.Price)[boughtToday + 1])
         {
             UIMessageBox.Show(PagePanel, CommonData.Instance.TranslatedString(5000031),
                 CommonData.Instance.TranslatedString(5001111),
@@ -325,7 +325,7 @@ public class ExpeditionPVPShopPage : UIPageManager.UIPage
 
         // The VIP table is indexed by level. When the next level has no entry, the player is
         // already at the top, so only a plain notice is shown instead of a VIP upsell.
-        if (c >= CommonData.Instance.VipTable[GameApp.Instance.SelfData.vipLevel].maxCoinPurchase)
+        if (boughtToday >= CommonData.Instance.VipTable[GameApp.Instance.SelfData.vipLevel].maxCoinPurchase)
         {
             var nextData = CommonData.Instance.VipTable[GameApp.Instance.SelfData.vipLevel + 1];
             if (nextData != null)
