@@ -1315,10 +1315,10 @@ public class FriendsPage : UIPageManager.UIPage
     /// </summary>
     private int ForceFriendsSort(ContactInfo x, ContactInfo y)
     {
-        int a = (int)((x.CardInfo.HealthPoint / CommonData.Instance.GameSettings.BattlePoint(0)) + (x.CardInfo.SKillPoint / CommonData.Instance.GameSettings.BattlePoint(1)) + (x.CardInfo.AttackValue / CommonData.Instance.GameSettings.BattlePoint(2)) + (x.CardInfo.IntPoint / CommonData.Instance.GameSettings.BattlePoint(3)));
+        int forceX = (int)((x.CardInfo.HealthPoint / CommonData.Instance.GameSettings.BattlePoint(0)) + (x.CardInfo.SKillPoint / CommonData.Instance.GameSettings.BattlePoint(1)) + (x.CardInfo.AttackValue / CommonData.Instance.GameSettings.BattlePoint(2)) + (x.CardInfo.IntPoint / CommonData.Instance.GameSettings.BattlePoint(3)));
 
-        int b = (int)((y.CardInfo.HealthPoint / CommonData.Instance.GameSettings.BattlePoint(0)) + (y.CardInfo.SKillPoint / CommonData.Instance.GameSettings.BattlePoint(1)) + (y.CardInfo.AttackValue / CommonData.Instance.GameSettings.BattlePoint(2)) + (y.CardInfo.IntPoint / CommonData.Instance.GameSettings.BattlePoint(3)));
-        if (a == b)
+        int forceY = (int)((y.CardInfo.HealthPoint / CommonData.Instance.GameSettings.BattlePoint(0)) + (y.CardInfo.SKillPoint / CommonData.Instance.GameSettings.BattlePoint(1)) + (y.CardInfo.AttackValue / CommonData.Instance.GameSettings.BattlePoint(2)) + (y.CardInfo.IntPoint / CommonData.Instance.GameSettings.BattlePoint(3)));
+        if (forceX == forceY)
         {
             if (x.CardInfo.Info.Quality == y.CardInfo.Info.Quality)
             {
@@ -1337,7 +1337,7 @@ public class FriendsPage : UIPageManager.UIPage
             else
                 return y.CardInfo.Info.Quality - x.CardInfo.Info.Quality;
         }
-        return b - a;
+        return forceY - forceX;
     }
 
     /// <summary>
