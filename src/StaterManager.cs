@@ -319,8 +319,8 @@ public class StaterManager : MonoBehaviour
             // to summon a hero who is not yet owned.
             foreach (int cardInfoId in CommonData.Instance.SurpassDataTable.summonCardInfoIds)
             {
-                int vr = CommonData.Instance.SurpassDataTable.GetSurpassData(cardInfoId).FragmentID;
-                int ownFragment = GameApp.Instance.SelfData.fragment[vr];
+                int fragmentId = CommonData.Instance.SurpassDataTable.GetSurpassData(cardInfoId).FragmentID;
+                int ownFragment = GameApp.Instance.SelfData.fragment[fragmentId];
                 int needFragment = 0;
 
                 Game.Card surpassCard = GameApp.Instance.SelfData.CardAlbum.Values.FirstOrDefault(item => item.InfoID / 100 * 100 == cardInfoId);
@@ -860,43 +860,43 @@ public class StaterManager : MonoBehaviour
         // Each later list is only scanned if the earlier ones found nothing.
         if (Array.Exists(types, t => t == StaterManager.Type.Fight))
         {
-            bool bc = false;
-            List<LevelGroup> list = GameApp.Instance.SelfData.GetAvaliableLevels(LevelGroupKind.Campaign);
-            List<LevelGroup> hlist = GameApp.Instance.SelfData.GetAvaliableLevels(LevelGroupKind.Story);
-            List<LevelGroup> wlist = GameApp.Instance.SelfData.GetAvaliableLevels(LevelGroupKind.SpecialBattle);
-            for (int i = 0; i < list.Count; i++)
+            bool hasNew = false;
+            List<LevelGroup> campaignGroups = GameApp.Instance.SelfData.GetAvaliableLevels(LevelGroupKind.Campaign);
+            List<LevelGroup> storyGroups = GameApp.Instance.SelfData.GetAvaliableLevels(LevelGroupKind.Story);
+            List<LevelGroup> specialGroups = GameApp.Instance.SelfData.GetAvaliableLevels(LevelGroupKind.SpecialBattle);
+            for (int i = 0; i < campaignGroups.Count; i++)
             {
-                if (GameApp.Instance.SelfData.IsNewLevelGroup(list[i].Info.m_ID))
+                if (GameApp.Instance.SelfData.IsNewLevelGroup(campaignGroups[i].Info.m_ID))
                 {
-                    bc = true;
+                    hasNew = true;
                     break;
                 }
             }
-            if (!bc)
+            if (!hasNew)
             {
-                for (int w = 0; w < hlist.Count; w++)
+                for (int w = 0; w < storyGroups.Count; w++)
                 {
-                    if (GameApp.Instance.SelfData.IsNewLevelGroup(hlist[w].Info.m_ID))
+                    if (GameApp.Instance.SelfData.IsNewLevelGroup(storyGroups[w].Info.m_ID))
                     {
-                        bc = true;
+                        hasNew = true;
                         break;
                     }
                 }
             }
 
-            if (!bc)
+            if (!hasNew)
             {
-                for (int l = 0; l < wlist.Count; l++)
+                for (int l = 0; l < specialGroups.Count; l++)
                 {
-                    if (GameApp.Instance.SelfData.IsNewLevelGroup(wlist[l].Info.m_ID))
+                    if (GameApp.Instance.SelfData.IsNewLevelGroup(specialGroups[l].Info.m_ID))
                     {
-                        bc = true;
+                        hasNew = true;
                         break;
                     }
                 }
             }
 
-            if (bc)
+            if (hasNew)
             {
                 return "NEW";
             }
@@ -904,24 +904,24 @@ public class StaterManager : MonoBehaviour
 
         if (Array.Exists(types, t => t == StaterManager.Type.Battle))
         {
-            bool bc = false;
-            List<LevelGroup> list = GameApp.Instance.SelfData.GetAvaliableLevels(LevelGroupKind.Campaign);
-            List<LevelGroup> hlist = GameApp.Instance.SelfData.GetAvaliableLevels(LevelGroupKind.Story);
-            for (int i = 0; i < list.Count; i++)
+            bool hasNew = false;
+            List<LevelGroup> campaignGroups = GameApp.Instance.SelfData.GetAvaliableLevels(LevelGroupKind.Campaign);
+            List<LevelGroup> storyGroups = GameApp.Instance.SelfData.GetAvaliableLevels(LevelGroupKind.Story);
+            for (int i = 0; i < campaignGroups.Count; i++)
             {
                 // The open level must be strictly below the player level, and both the
                 // prerequisite group and the condition group must be cleared.
-                if (GameApp.Instance.SelfData.IsNewLevelGroup(list[i].Info.m_ID)
-                    && list[i].Info.m_GroupOpenLevel < GameApp.Instance.SelfData.Level
-                    && GameApp.Instance.SelfData.IsLevelGroupClear(list[i].Info.m_GroupOpenTypeID)
-                    && GameApp.Instance.SelfData.IsLevelGroupClear(list[i].Info.m_ConditionValue))
+                if (GameApp.Instance.SelfData.IsNewLevelGroup(campaignGroups[i].Info.m_ID)
+                    && campaignGroups[i].Info.m_GroupOpenLevel < GameApp.Instance.SelfData.Level
+                    && GameApp.Instance.SelfData.IsLevelGroupClear(campaignGroups[i].Info.m_GroupOpenTypeID)
+                    && GameApp.Instance.SelfData.IsLevelGroupClear(campaignGroups[i].Info.m_ConditionValue))
                 {
-                    bc = true;
+                    hasNew = true;
                     break;
                 }
             }
 
-            if (bc)
+            if (hasNew)
             {
                 return "NEW";
             }
@@ -929,21 +929,21 @@ public class StaterManager : MonoBehaviour
 
         if (Array.Exists(types, t => t == StaterManager.Type.Elite))
         {
-            bool bc = false;
-            List<LevelGroup> list = GameApp.Instance.SelfData.GetAvaliableLevels(LevelGroupKind.SpecialBattle);
-            for (int i = 0; i < list.Count; i++)
+            bool hasNew = false;
+            List<LevelGroup> specialGroups = GameApp.Instance.SelfData.GetAvaliableLevels(LevelGroupKind.SpecialBattle);
+            for (int i = 0; i < specialGroups.Count; i++)
             {
-                if (GameApp.Instance.SelfData.IsNewLevelGroup(list[i].Info.m_ID)
-                    && list[i].Info.m_GroupOpenLevel < GameApp.Instance.SelfData.Level
-                    && GameApp.Instance.SelfData.IsLevelGroupClear(list[i].Info.m_GroupOpenTypeID)
-                    && GameApp.Instance.SelfData.IsLevelGroupClear(list[i].Info.m_ConditionValue))
+                if (GameApp.Instance.SelfData.IsNewLevelGroup(specialGroups[i].Info.m_ID)
+                    && specialGroups[i].Info.m_GroupOpenLevel < GameApp.Instance.SelfData.Level
+                    && GameApp.Instance.SelfData.IsLevelGroupClear(specialGroups[i].Info.m_GroupOpenTypeID)
+                    && GameApp.Instance.SelfData.IsLevelGroupClear(specialGroups[i].Info.m_ConditionValue))
                 {
-                    bc = true;
+                    hasNew = true;
                     break;
                 }
             }
 
-            if (bc)
+            if (hasNew)
             {
                 return "NEW";
             }
