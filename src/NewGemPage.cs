@@ -1590,30 +1590,30 @@ public class NewGemPage : UIPageManager.UIPage
     }
     private int Fragmant(Card card1, Card card2)
     {
-        int nf = 0;
-        int pf = 0;
+        int card1Ahead = 0;
+        int card2Ahead = 0;
         int needFragment1 = CommonData.Instance.GameSettings.SummonFragment(MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(card1.Info.ID)).Star);
         int needFragment2 = CommonData.Instance.GameSettings.SummonFragment(MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(card2.Info.ID)).Star);
         int nowFragment1 = GameApp.Instance.SelfData.fragment[card1.InfoID];
         int nowFragment2 = GameApp.Instance.SelfData.fragment[card2.InfoID];
-        float rf = 0f;
-        float rf1 = 0f;
+        float progress1 = 0f;
+        float progress2 = 0f;
         // Compares summon progress as a fraction. For example, 30 / 50 = 0.6 ranks ahead of 10 /
         // 20 = 0.5. A positive result puts card2 first, so higher progress leads. Equal progress
         // falls back to list position.
-        rf = nowFragment1 / (float)needFragment1;
-        rf1 = nowFragment2 / (float)needFragment2;
-        if (rf1 > rf)
-            pf = 1;
-        else if (rf1 < rf)
-            nf = 1;
-        if (pf - nf == 0)
+        progress1 = nowFragment1 / (float)needFragment1;
+        progress2 = nowFragment2 / (float)needFragment2;
+        if (progress2 > progress1)
+            card2Ahead = 1;
+        else if (progress2 < progress1)
+            card1Ahead = 1;
+        if (card2Ahead - card1Ahead == 0)
         {
             return CardSortFragment[card1.InfoID] - CardSortFragment[card2.InfoID];
         }
         else
         {
-            return (pf - nf);
+            return (card2Ahead - card1Ahead);
         }
     }
 
