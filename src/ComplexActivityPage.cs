@@ -254,24 +254,24 @@ public class ComplexActivityPage : UIPageManager.UIPage
 				ActivityScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild[j].GetComponent<ComplexActivityItem>().notOpenBoard.SetActive(false);
 			}
 			// The collectable flag is raised if any one of this event's quests is Complete.
-			bool flag = false;
-			List<int> list = new List<int>();
+			bool hasCompleteQuest = false;
+			List<int> questIds = new List<int>();
 			List<Quest.QuestEntry> list2 = new List<Quest.QuestEntry>();
 			foreach (int m_Parameter in activityList[j].Info.m_Parameters)
 			{
-				list.Add(m_Parameter);
+				questIds.Add(m_Parameter);
 			}
-			foreach (Quest.QuestEntry current3 in availableActivityQuest)
+			foreach (Quest.QuestEntry quest in availableActivityQuest)
 			{
-				for (int l = 0; l < list.Count; l++)
+				for (int l = 0; l < questIds.Count; l++)
 				{
-					if (current3.id == list[l] && current3.status == Quest.Status.Complete)
+					if (quest.id == questIds[l] && quest.status == Quest.Status.Complete)
 					{
-						flag = true;
+						hasCompleteQuest = true;
 					}
 				}
 			}
-			if (flag)
+			if (hasCompleteQuest)
 			{
 				ActivityScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild[j].GetComponent<ComplexActivityItem>().stater.enabled = true;
 			}
@@ -381,17 +381,17 @@ public class ComplexActivityPage : UIPageManager.UIPage
 		// rows.
 		for (int l = 0; l < ContentScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild.Count; l++)
 		{
-			ComplexActivityContentItem component = ContentScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild[l].GetComponent<ComplexActivityContentItem>();
-			if (null != component)
+			ComplexActivityContentItem contentItem = ContentScrollPanel.GetComponent<ScrollPanel>().ScrollObjChild[l].GetComponent<ComplexActivityContentItem>();
+			if (null != contentItem)
 			{
-				component.BackPage = base.gameObject;
-				component.BackPanel = content;
-				component.OnRefrash = Refrash;
-				component.ShowItem(questList[l].id, false);
+				contentItem.BackPage = base.gameObject;
+				contentItem.BackPanel = content;
+				contentItem.OnRefrash = Refrash;
+				contentItem.ShowItem(questList[l].id, false);
 				// Gold-ownership quests get a different button label from the other quests.
 				if (CommonData.Instance.QuestTable[questList[l].id].targetType == Quest.Target.OwnGolds)
 				{
-					component.BtnLabel.text = CommonData.Instance.TranslatedString(5040288);
+					contentItem.BtnLabel.text = CommonData.Instance.TranslatedString(5040288);
 				}
 			}
 		}
@@ -458,10 +458,10 @@ public class ComplexActivityPage : UIPageManager.UIPage
 
 	private void OnCardButtonLongPress(GameObject go)
 	{
-		CardButton component = go.GetComponent<CardButton>();
-		if (component.ButtonCard != null)
+		CardButton cardButton = go.GetComponent<CardButton>();
+		if (cardButton.ButtonCard != null)
 		{
-			tmpCard = component.ButtonCard;
+			tmpCard = cardButton.ButtonCard;
 			pushUICardInfoPage();
 		}
 	}
