@@ -32,13 +32,13 @@ public class ABFHUDController : MonoBehaviour
 	/// Shows only the listed HUD IDs (separated by ';' or ',') and hides the others; an empty
 	/// list shows them all. Text that is not a number is ignored.
 	/// </summary>
-	public void HUDDisplay(string num)
+	public void HUDDisplay(string hudIdList)
 	{
 		_shown = null;
-		if (!string.IsNullOrEmpty(num) && num.Trim() != "0")
+		if (!string.IsNullOrEmpty(hudIdList) && hudIdList.Trim() != "0")
 		{
 			_shown = new HashSet<int>();
-			foreach (string part in num.Split(new char[] { ';', ',', '|' }, StringSplitOptions.RemoveEmptyEntries))
+			foreach (string part in hudIdList.Split(new char[] { ';', ',', '|' }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				int id;
 				if (int.TryParse(part.Trim(), out id))
@@ -53,9 +53,9 @@ public class ABFHUDController : MonoBehaviour
 		}
 	}
 
-	public bool IsButtonActive(int num)
+	public bool IsButtonActive(int hudId)
 	{
-		return _shown == null || _shown.Contains(num);
+		return _shown == null || _shown.Contains(hudId);
 	}
 
 	/// <summary>
