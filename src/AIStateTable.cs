@@ -130,10 +130,10 @@ public class AIStateEntry : GUtEntry
     /// <summary>
     /// An unknown name leaves m_iAttr at 0, which is the same as ATKSPEED.
     /// </summary>
-    void _SetAttrState( string cmd, int num)
+    void _SetAttrState( string cmd, int param)
     {
             cmd = cmd.ToUpper();
-            m_iParam = num;
+            m_iParam = param;
             if (cmd == "ATKSPEED")
             {
                 m_iAttr = 0;
