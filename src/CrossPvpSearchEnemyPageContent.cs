@@ -53,9 +53,9 @@ public class CrossPvpSearchEnemyPageContent : MonoBehaviour
 
 	private void SetPlayersLabel(string[] valueArray)
 	{
-		for (int num = 0; num < playersLabel.Length; num++)
+		for (int i = 0; i < playersLabel.Length; i++)
 		{
-			playersLabel[num].text = valueArray[num];
+			playersLabel[i].text = valueArray[i];
 		}
 	}
 
@@ -63,13 +63,13 @@ public class CrossPvpSearchEnemyPageContent : MonoBehaviour
 	{
 		// The last power label is skipped here because index 6 holds the team total set by
 		// SetTeamPower; each team list must hold at least Length - 1 cards.
-		for (int num = 0; num < playerPowerLabel.Length - 1; num++)
+		for (int i = 0; i < playerPowerLabel.Length - 1; i++)
 		{
-			SetMemberPowerLabel(isPlayer: true, num, playerTeam[num]);
+			SetMemberPowerLabel(isPlayer: true, i, playerTeam[i]);
 		}
-		for (int num2 = 0; num2 < opponentPowerLabel.Length - 1; num2++)
+		for (int j = 0; j < opponentPowerLabel.Length - 1; j++)
 		{
-			SetMemberPowerLabel(isPlayer: false, num2, opponentTeam[num2]);
+			SetMemberPowerLabel(isPlayer: false, j, opponentTeam[j]);
 		}
 		SetTeamPower(playerTeam, opponentTeam);
 	}
@@ -88,35 +88,35 @@ public class CrossPvpSearchEnemyPageContent : MonoBehaviour
 
 	private void SetTeamPower(List<Card> playerTeam, List<Card> opponentTeam)
 	{
-		int num = 0;
-		int num2 = 0;
+		int playerTotal = 0;
+		int opponentTotal = 0;
 		// Totals cover every card in the list, not only those with a per-member label.
 		for (int i = 0; i < playerTeam.Count; i++)
 		{
-			num += FightingFormula.CardPower(playerTeam[i], PlayerData.Instance.MilitarySaintLevel);
+			playerTotal += FightingFormula.CardPower(playerTeam[i], PlayerData.Instance.MilitarySaintLevel);
 		}
 		for (int j = 0; j < opponentTeam.Count; j++)
 		{
-			num2 += FightingFormula.CardPower(opponentTeam[j], Pvp.opponent.militarySaintLevel);
+			opponentTotal += FightingFormula.CardPower(opponentTeam[j], Pvp.opponent.militarySaintLevel);
 		}
 		// Index 6 is the team-total slot, so both label arrays need at least seven entries.
-		playerPowerLabel[6].text = num.ToString();
-		opponentPowerLabel[6].text = num2.ToString();
+		playerPowerLabel[6].text = playerTotal.ToString();
+		opponentPowerLabel[6].text = opponentTotal.ToString();
 	}
 
 	private void SetCardButtonList(List<Card> playerTeam, List<Card> opponentTeam)
 	{
 		if (!(playerCardSprite == null) && !(opponentCardSprite == null))
 		{
-			for (int num = 0; num < playerCardSprite.Length; num++)
+			for (int i = 0; i < playerCardSprite.Length; i++)
 			{
 				// Team lists are indexed by sprite slot and must be at least as long as the sprite
 				// arrays; null entries leave the slot empty.
-				SetCardButton(isPlayer: true, num, playerTeam[num]);
+				SetCardButton(isPlayer: true, i, playerTeam[i]);
 			}
-			for (int num2 = 0; num2 < opponentCardSprite.Length; num2++)
+			for (int j = 0; j < opponentCardSprite.Length; j++)
 			{
-				SetCardButton(isPlayer: false, num2, opponentTeam[num2]);
+				SetCardButton(isPlayer: false, j, opponentTeam[j]);
 			}
 		}
 	}
@@ -127,13 +127,13 @@ public class CrossPvpSearchEnemyPageContent : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = (isPlayer ? playerCardSprite[index].transform.parent.gameObject : opponentCardSprite[index].transform.parent.gameObject);
-		GameObject gameObject2 = NGUITools.AddChild(gameObject, Resources.Load("UILocal/Prefabs/CardButton") as GameObject);
-		gameObject2.transform.localPosition = new Vector3(0f, 2.5f, 0f);
-		CardButton component = gameObject2.GetComponent<CardButton>();
-		if (!(component == null))
+		GameObject slotParent = (isPlayer ? playerCardSprite[index].transform.parent.gameObject : opponentCardSprite[index].transform.parent.gameObject);
+		GameObject cardButtonObject = NGUITools.AddChild(slotParent, Resources.Load("UILocal/Prefabs/CardButton") as GameObject);
+		cardButtonObject.transform.localPosition = new Vector3(0f, 2.5f, 0f);
+		CardButton cardButton = cardButtonObject.GetComponent<CardButton>();
+		if (!(cardButton == null))
 		{
-			SetupCardButtonProperty(component, card);
+			SetupCardButtonProperty(cardButton, card);
 		}
 	}
 
