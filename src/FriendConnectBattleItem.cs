@@ -54,19 +54,19 @@ public class FriendConnectBattleItem : MonoBehaviour
 		friendCard.transform.localPosition = CardPos.transform.localPosition;
 		if (this.CardButton != null)
 		{
-			CardButton component = friendCard.GetComponent<CardButton>();
+			CardButton cardButton = friendCard.GetComponent<CardButton>();
 			CardButton.Property property = new CardButton.Property();
 			property.card = contactInfo.CardInfo;
 			property.enableState = CardEnable.Normal;
 			property.isUsing = false;
 			property.sortType = SortType.Rank;
 			property.isLockShow = false;
-			component.ShowCardButton(property, false);
-			component.EnableSurpassPoint(false);
-			component.dontAddCardButtonEvent = true;
-			UIButton component2 = friendCard.GetComponent<UIButton>();
-			component2.onClick.Clear();
-			EventDelegate.Add(component2.onClick, OnCardClick);
+			cardButton.ShowCardButton(property, false);
+			cardButton.EnableSurpassPoint(false);
+			cardButton.dontAddCardButtonEvent = true;
+			UIButton cardUIButton = friendCard.GetComponent<UIButton>();
+			cardUIButton.onClick.Clear();
+			EventDelegate.Add(cardUIButton.onClick, OnCardClick);
 			EventDelegate.Add(Btn.onClick, OnCBtnClick);
 		}
 		NameLabel.text = contactInfo.Name;
@@ -84,21 +84,21 @@ public class FriendConnectBattleItem : MonoBehaviour
 		PowerLabel.text = FightingFormula.GetCardPower(contactInfo.CardInfo, null, contactInfo.SaintLevel, true).TotalPower.ToString();
 		// Elapsed seconds are shown in days above 86400, in hours above 3600, and in minutes
 		// otherwise. For example, 7300 s shows as 2 hours, and 59 s shows as 0 minutes.
-		long num = ServerTime.TimeStamp - contactInfo.LastAliveTime;
-		if (num > 86400)
+		long elapsed = ServerTime.TimeStamp - contactInfo.LastAliveTime;
+		if (elapsed > 86400)
 		{
-			num /= 86400;
-			LastOnlineTimeLabel.text = string.Format(MainUIGeneral.FormatString(timeFormat[0]), num);
+			elapsed /= 86400;
+			LastOnlineTimeLabel.text = string.Format(MainUIGeneral.FormatString(timeFormat[0]), elapsed);
 		}
-		else if (num > 3600)
+		else if (elapsed > 3600)
 		{
-			num /= 3600;
-			LastOnlineTimeLabel.text = string.Format(MainUIGeneral.FormatString(timeFormat[1]), num);
+			elapsed /= 3600;
+			LastOnlineTimeLabel.text = string.Format(MainUIGeneral.FormatString(timeFormat[1]), elapsed);
 		}
 		else
 		{
-			num /= 60;
-			LastOnlineTimeLabel.text = string.Format(MainUIGeneral.FormatString(timeFormat[2]), num);
+			elapsed /= 60;
+			LastOnlineTimeLabel.text = string.Format(MainUIGeneral.FormatString(timeFormat[2]), elapsed);
 		}
 	}
 
