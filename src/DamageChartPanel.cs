@@ -218,10 +218,10 @@ public class DamageChartPanel : MonoBehaviour
 			
 			///由大到小
 			m_CurInfoList.Sort(
-					(DamageChartInfo obj1, DamageChartInfo obj2)=> 
+					(DamageChartInfo a, DamageChartInfo b)=> 
 					{
 						// Negating CompareTo sorts by damage from highest to lowest.
-						return obj1.m_TotalDamageValue.CompareTo(obj2.m_TotalDamageValue) * -1;
+						return a.m_TotalDamageValue.CompareTo(b.m_TotalDamageValue) * -1;
 					} 
 					); 
 			
