@@ -246,17 +246,17 @@ public class ISGPlugin : MonoBehaviour
 	public void ShowServiceReport(string url, string note)
 	{
 		Log("ISGPlugin: ShowServiceReport: " + url);
-		bool flag = true;
+		bool allFieldsSet = true;
 		// Uses &= rather than && so every check runs and each missing field gets its own log line.
-		flag &= _CheckGameVersion();
-		flag &= _CheckClientId();
-		flag &= _CheckGameUid();
-		flag &= _CheckNickname();
-		flag &= _CheckAreaId();
-		flag &= _CheckAreaName();
-		flag &= _CheckServerId();
-		flag &= _CheckServerName();
-		if (!flag)
+		allFieldsSet &= _CheckGameVersion();
+		allFieldsSet &= _CheckClientId();
+		allFieldsSet &= _CheckGameUid();
+		allFieldsSet &= _CheckNickname();
+		allFieldsSet &= _CheckAreaId();
+		allFieldsSet &= _CheckAreaName();
+		allFieldsSet &= _CheckServerId();
+		allFieldsSet &= _CheckServerName();
+		if (!allFieldsSet)
 		{
 			return;
 		}
