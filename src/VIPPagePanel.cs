@@ -107,14 +107,14 @@ public class VIPPagePanel : MonoBehaviour
 		VIP_PresentItem vpi = VIP_PresentItem.GetComponent<VIP_PresentItem>();
 
 		var v = CommonData.Instance.QuestTable.VIPPresent;
-		bool flag = true;
+		bool noMatch = true;
 		// When several table rows match the viewed tier, each one is shown in turn and the last
 		// match wins. When none match, the item is hidden.
 		for (int i = 0; i < v.Count; i++)
 		{
 			if (CommonData.Instance.QuestTable.VIPPresent[i].vipLevel == VIPLevel)
 			{
-				flag = false;
+				noMatch = false;
 				vpi.BackPage = storeCoinGameObject;
 				vpi.BackPanel = panel;
 				vpi.OnRefrash = Refrash;
@@ -124,7 +124,7 @@ public class VIPPagePanel : MonoBehaviour
 				vpi.ShowItem(CommonData.Instance.QuestTable.VIPPresent[i].id, Game.GameApp.Instance.SelfData.vipLevel, CommonData.Instance.QuestTable.VIPPresent[i].vipLevel, false);
 			}
 		}
-		if (!flag)
+		if (!noMatch)
 			VIP_PresentItem.SetActive(true);
 		else
 			VIP_PresentItem.SetActive(false);
