@@ -212,7 +212,7 @@ public class MoneyMoneyPVPShopPage : UIPageManager.UIPage
     {
         // The shop contents are every table row that matches the player's current group for this
         // shop, has type 3 and has a Version above zero. They are kept in table order.
-        List<int> list2 = CommonData.Instance.RankBattleShopTable.RankBattleShopData;
+        List<int> shopIds = CommonData.Instance.RankBattleShopTable.RankBattleShopData;
         int group = Game.PlayerData.Instance.pvpShop.GroupID(Pvp.PvpShopType.MoneyMoney);
         // Index 3 of pvpPoint holds the points this shop spends. The same index is read for the
         // price check in GoldPVPShopAdd.
@@ -220,17 +220,17 @@ public class MoneyMoneyPVPShopPage : UIPageManager.UIPage
 
         page = to;
         int type = 3;
-        int Aa = 0;
-        for (int i = 0; i < list2.Count; i++)
+        int lastMatchIndex = 0;
+        for (int i = 0; i < shopIds.Count; i++)
         {
-            if (CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(list2[i]).Group == group)
+            if (CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(shopIds[i]).Group == group)
             {
-                if (CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(list2[i]).Type == type)
+                if (CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(shopIds[i]).Type == type)
                 {
-                    if (CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(list2[i]).Version > 0)
+                    if (CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(shopIds[i]).Version > 0)
                     {
-                        all_data.Add(CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(list2[i]));
-                        Aa = i;
+                        all_data.Add(CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(shopIds[i]));
+                        lastMatchIndex = i;
                     }
                 }
             }
@@ -698,19 +698,19 @@ public class MoneyMoneyPVPShopPage : UIPageManager.UIPage
         // This uses the same filter as EnterPage but leaves itemCount unchanged.
         int group = Game.PlayerData.Instance.pvpShop.GroupID(Pvp.PvpShopType.MoneyMoney);
         page = to;
-        List<int> list2 = CommonData.Instance.RankBattleShopTable.RankBattleShopData;
+        List<int> shopIds = CommonData.Instance.RankBattleShopTable.RankBattleShopData;
         int type = 3;
-        int Aa = 0;
-        for (int i = 0; i < list2.Count; i++)
+        int lastMatchIndex = 0;
+        for (int i = 0; i < shopIds.Count; i++)
         {
-            if (CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(list2[i]).Group == group)
+            if (CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(shopIds[i]).Group == group)
             {
-                if (CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(list2[i]).Type == type)
+                if (CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(shopIds[i]).Type == type)
                 {
-                    if (CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(list2[i]).Version > 0)
+                    if (CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(shopIds[i]).Version > 0)
                     {
-                        all_data.Add(CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(list2[i]));
-                        Aa = i;
+                        all_data.Add(CommonData.Instance.RankBattleShopTable.GetRankBattleShopData(shopIds[i]));
+                        lastMatchIndex = i;
                     }
                 }
             }
