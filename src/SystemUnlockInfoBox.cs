@@ -166,14 +166,14 @@ public class SystemUnlockInfoBox : MonoBehaviour
     private void SetStoreItem()
     {
         StoreItemList = new List<StoreIntegrateItemV2>();
-        StoreIntegrateItemV2 item1 = NGUITools.AddChild(StoreItem1Pos, Resources.Load("UILocal/Prefabs/StoreIntegrateItemV2") as GameObject).GetComponent<StoreIntegrateItemV2>();
-        StoreIntegrateItemV2 item2 = NGUITools.AddChild(StoreItem2Pos, Resources.Load("UILocal/Prefabs/StoreIntegrateItemV2") as GameObject).GetComponent<StoreIntegrateItemV2>();
+        StoreIntegrateItemV2 storeItem1 = NGUITools.AddChild(StoreItem1Pos, Resources.Load("UILocal/Prefabs/StoreIntegrateItemV2") as GameObject).GetComponent<StoreIntegrateItemV2>();
+        StoreIntegrateItemV2 storeItem2 = NGUITools.AddChild(StoreItem2Pos, Resources.Load("UILocal/Prefabs/StoreIntegrateItemV2") as GameObject).GetComponent<StoreIntegrateItemV2>();
 
-        StoreItemInit(item1, 0, new EventDelegate.Callback(OnStoreItem1BtnClick));
-        StoreItemInit(item2, 1, new EventDelegate.Callback(OnStoreItem2BtnClick));
+        StoreItemInit(storeItem1, 0, new EventDelegate.Callback(OnStoreItem1BtnClick));
+        StoreItemInit(storeItem2, 1, new EventDelegate.Callback(OnStoreItem2BtnClick));
 
-        StoreItemList.Add(item1);
-        StoreItemList.Add(item2);
+        StoreItemList.Add(storeItem1);
+        StoreItemList.Add(storeItem2);
         // Single listener slot, as with the claim reply.
         GameApp.Instance.MsgHandler.Listener.OnBuySystemUnlockItem = OnBuyItem;
 
