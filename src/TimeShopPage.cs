@@ -890,17 +890,17 @@ public class TimeShopPage : UIPageManager.UIPage {
 	{
 		// Only the first clip (idle) loops. The rest use the default wrap mode, so Update can
 		// detect when they finish.
-		for (int num = 0; num < motionList.Length; num++)
+		for (int i = 0; i < motionList.Length; i++)
 		{
-			if (!GirlAnimation[motionList[num]])
+			if (!GirlAnimation[motionList[i]])
 			{
-				if (num == 0)
+				if (i == 0)
 				{
-					AddAnimationClip(motionList[num], WrapMode.Loop);
+					AddAnimationClip(motionList[i], WrapMode.Loop);
 				}
 				else
 				{
-					AddAnimationClip(motionList[num], WrapMode.Default);
+					AddAnimationClip(motionList[i], WrapMode.Default);
 				}
 			}
 		}
