@@ -181,12 +181,12 @@ public class FriendConnectBattleItem : MonoBehaviour
 				UnityEngine.Object.Destroy(msgbox);
 				StopCoroutine("UpdateWaitingTime");
 			}
-			UIMessageBoxInfo uIMessageBoxInfo2 = new UIMessageBoxInfo();
-			uIMessageBoxInfo2.title = CommonData.Instance.TranslatedString(5000031);
-			uIMessageBoxInfo2.infomation = CommonData.Instance.TranslatedString(5120362);
-			uIMessageBoxInfo2.okString = CommonData.Instance.TranslatedString(5120363);
-			Action[] delegates2 = new Action[1];
-			msgbox = UIMessageBox.Show(uIMessageBoxInfo2, Main.Instance.topFrame.PagePanel, delegates2);
+			UIMessageBoxInfo uIMessageBoxInfo = new UIMessageBoxInfo();
+			uIMessageBoxInfo.title = CommonData.Instance.TranslatedString(5000031);
+			uIMessageBoxInfo.infomation = CommonData.Instance.TranslatedString(5120362);
+			uIMessageBoxInfo.okString = CommonData.Instance.TranslatedString(5120363);
+			Action[] delegates = new Action[1];
+			msgbox = UIMessageBox.Show(uIMessageBoxInfo, Main.Instance.topFrame.PagePanel, delegates);
 			Pvp.IsAskFriendBattle = false;
 			break;
 		}
