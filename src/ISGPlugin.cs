@@ -23,15 +23,15 @@ public class ISGPlugin : MonoBehaviour
 			{
 				// Reuses an existing "#Daemon" object so a second lookup after a scene load
 				// doesn't create a duplicate holder.
-				GameObject gameObject = GameObject.Find("#Daemon");
-				if (gameObject == null)
+				GameObject holder = GameObject.Find("#Daemon");
+				if (holder == null)
 				{
-					gameObject = new GameObject("#Daemon");
+					holder = new GameObject("#Daemon");
 				}
-				_inst = gameObject.AddComponent<ISGPlugin>();
+				_inst = holder.AddComponent<ISGPlugin>();
 				// Keeps the holder across scene loads; without it the instance and its Java object
 				// would be lost on every scene change.
-				UnityEngine.Object.DontDestroyOnLoad(gameObject);
+				UnityEngine.Object.DontDestroyOnLoad(holder);
 			}
 			return _inst;
 		}
