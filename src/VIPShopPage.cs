@@ -347,8 +347,8 @@ public class VIPShopPage : UIPageManager.UIPage
 			linkButton.transform.localPosition = new Vector3(0, annShiftY - offsetY, 0);
 
 
-			ObjectMarkCount b = linkButton.AddComponent<ObjectMarkCount>();
-			b.objectCount = newsCount;
+			ObjectMarkCount markCount = linkButton.AddComponent<ObjectMarkCount>();
+			markCount.objectCount = newsCount;
 
 			Bounds bound = NGUIMath.CalculateRelativeWidgetBounds(linkButton.transform);
 			annShiftY += offsetY + bound.size.y / 2;
@@ -380,8 +380,8 @@ public class VIPShopPage : UIPageManager.UIPage
                 MainUIGeneral.AddUIButtonMessage(postTexture, base.gameObject, "OnBtnClicked", UIButtonMessage.Trigger.OnClick);
 				MainUIGeneral.AddUIButtonSoundPlayer(postTexture, MainUIGeneral.SoundAgree);
 
-				ObjectMarkCount b = linkButton.AddComponent<ObjectMarkCount>();
-				b.objectCount = newsCount;
+				ObjectMarkCount markCount = linkButton.AddComponent<ObjectMarkCount>();
+				markCount.objectCount = newsCount;
 			}
 			annShiftY += texture.transform.localScale.y;
 		}
