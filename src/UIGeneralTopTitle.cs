@@ -116,12 +116,12 @@ public class UIGeneralTopTitle : MonoBehaviour
 				StaterManager.Type.MainPage
 			}));
 		}
-		UIGeneralTopTitle component = gameObject.GetComponent<UIGeneralTopTitle>();
-		component.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
+		UIGeneralTopTitle topTitle = gameObject.GetComponent<UIGeneralTopTitle>();
+		topTitle.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
 		gameObject.transform.localPosition = new Vector3(0f, 70f, -60f);
 		if (LeftMsg != null)
 		{
-			component.LeftBtn.onClick.Add(new EventDelegate(delegate()
+			topTitle.LeftBtn.onClick.Add(new EventDelegate(delegate()
 			{
 				LeftMsg();
 				GameAudioManager.PlaySound(MainUIGeneral.SoundCancel);
@@ -129,44 +129,44 @@ public class UIGeneralTopTitle : MonoBehaviour
 		}
 		else
 		{
-			component.LeftBtn.gameObject.SetActive(false);
+			topTitle.LeftBtn.gameObject.SetActive(false);
 		}
 		if (RightMsg != null)
 		{
-			component.RightBtn.onClick.Add(new EventDelegate(delegate()
+			topTitle.RightBtn.onClick.Add(new EventDelegate(delegate()
 			{
 				RightMsg();
 			}));
 		}
 		else
 		{
-			component.RightBtn.gameObject.SetActive(false);
+			topTitle.RightBtn.gameObject.SetActive(false);
 		}
 		// Only the left button gets the double-click preventer here. Escape is also bound to the
 		// left button below.
-		MainUIGeneral.AddDoubleClickPreventer(component.LeftBtn.gameObject);
-		component.BtnObj = new List<GameObject>();
-		component.title.text = titleName;
-		component.SetUpBtn(component.LeftBtn.gameObject, parent.name);
-		component.SetUpBtn(component.RightBtn.gameObject, parent.name);
-		KeyBindButton keyBindButton = component.LeftBtn.gameObject.AddComponent<KeyBindButton>();
+		MainUIGeneral.AddDoubleClickPreventer(topTitle.LeftBtn.gameObject);
+		topTitle.BtnObj = new List<GameObject>();
+		topTitle.title.text = titleName;
+		topTitle.SetUpBtn(topTitle.LeftBtn.gameObject, parent.name);
+		topTitle.SetUpBtn(topTitle.RightBtn.gameObject, parent.name);
+		KeyBindButton keyBindButton = topTitle.LeftBtn.gameObject.AddComponent<KeyBindButton>();
 		keyBindButton.Initialize(gameObject, KeyCode.Escape);
 		if (topback)
 		{
-			component.topBackGround.enabled = false;
+			topTitle.topBackGround.enabled = false;
 		}
 		if (Total > 0)
 		{
 			for (int i = 0; i < Total; i++)
 			{
-				GameObject gameObject2 = NGUITools.AddChild(component.AllBtns, Resources.Load("UILocal/Prefabs/TopTitle_Button") as GameObject);
-				component.BtnObj.Add(gameObject2);
+				GameObject topButton = NGUITools.AddChild(topTitle.AllBtns, Resources.Load("UILocal/Prefabs/TopTitle_Button") as GameObject);
+				topTitle.BtnObj.Add(topButton);
 				// Btns, Names and BtnMsgs are indexed up to Total - 1, so each must hold at least
 				// Total entries.
-				gameObject2.GetComponentInChildren<UILabel>().text = Btns[i];
-				EventDelegate.Add(gameObject2.GetComponent<UIButton>().onClick, BtnMsgs[i]);
-				component.SetUptopBtn(gameObject2, Names[i]);
-				gameObject2.GetComponent<TopTitleButtonID>().ID = btnID[i];
+				topButton.GetComponentInChildren<UILabel>().text = Btns[i];
+				EventDelegate.Add(topButton.GetComponent<UIButton>().onClick, BtnMsgs[i]);
+				topTitle.SetUptopBtn(topButton, Names[i]);
+				topButton.GetComponent<TopTitleButtonID>().ID = btnID[i];
 				// LastClick is compared with btnID values, not with i. btnID must be at least
 				// Total long, and the matching button gets the selected sprite through
 				// TopBtnClick.
@@ -175,11 +175,11 @@ public class UIGeneralTopTitle : MonoBehaviour
 					// TopBtnClick walks every button created so far, so earlier buttons are reset
 					// and later ones are not yet in BtnObj. The selection stays correct because
 					// later buttons start in their default state.
-					component.AniTop.TopBtnClick(LastClick);
+					topTitle.AniTop.TopBtnClick(LastClick);
 				}
 			}
 		}
-		return component;
+		return topTitle;
 	}
 
 	public static UIGeneralTopTitle ShowTop(GameObject parent, string titleName, UIGeneralTopTitle.btnCallBack LeftMsg, UIGeneralTopTitle.btnCallBack RightMsg, string[] Btns = null, string[] Names = null, List<EventDelegate.Callback> BtnMsgs = null, int Total = 0, int LastClick = 0, bool topback = false)
@@ -192,12 +192,12 @@ public class UIGeneralTopTitle : MonoBehaviour
 				StaterManager.Type.MainPage
 			}));
 		}
-		UIGeneralTopTitle component = gameObject.GetComponent<UIGeneralTopTitle>();
-		component.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
+		UIGeneralTopTitle topTitle = gameObject.GetComponent<UIGeneralTopTitle>();
+		topTitle.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
 		gameObject.transform.localPosition = new Vector3(0f, 70f, -60f);
 		if (LeftMsg != null)
 		{
-			component.LeftBtn.onClick.Add(new EventDelegate(delegate()
+			topTitle.LeftBtn.onClick.Add(new EventDelegate(delegate()
 			{
 				LeftMsg();
 				GameAudioManager.PlaySound(MainUIGeneral.SoundCancel);
@@ -205,59 +205,59 @@ public class UIGeneralTopTitle : MonoBehaviour
 		}
 		else
 		{
-			component.LeftBtn.gameObject.SetActive(false);
+			topTitle.LeftBtn.gameObject.SetActive(false);
 		}
 		if (RightMsg != null)
 		{
-			component.RightBtn.onClick.Add(new EventDelegate(delegate()
+			topTitle.RightBtn.onClick.Add(new EventDelegate(delegate()
 			{
 				RightMsg();
 			}));
 		}
 		else
 		{
-			component.RightBtn.gameObject.SetActive(false);
+			topTitle.RightBtn.gameObject.SetActive(false);
 		}
-		MainUIGeneral.AddDoubleClickPreventer(component.LeftBtn.gameObject);
-		component.BtnObj = new List<GameObject>();
-		component.title.text = titleName;
-		component.SetUpBtn(component.LeftBtn.gameObject, parent.name);
-		component.SetUpBtn(component.RightBtn.gameObject, parent.name);
-		KeyBindButton keyBindButton = component.LeftBtn.gameObject.AddComponent<KeyBindButton>();
+		MainUIGeneral.AddDoubleClickPreventer(topTitle.LeftBtn.gameObject);
+		topTitle.BtnObj = new List<GameObject>();
+		topTitle.title.text = titleName;
+		topTitle.SetUpBtn(topTitle.LeftBtn.gameObject, parent.name);
+		topTitle.SetUpBtn(topTitle.RightBtn.gameObject, parent.name);
+		KeyBindButton keyBindButton = topTitle.LeftBtn.gameObject.AddComponent<KeyBindButton>();
 		keyBindButton.Initialize(gameObject, KeyCode.Escape);
 		if (topback)
 		{
-			component.topBackGround.enabled = false;
+			topTitle.topBackGround.enabled = false;
 		}
 		if (Total > 0)
 		{
 			for (int i = 0; i < Total; i++)
 			{
-				GameObject gameObject2 = NGUITools.AddChild(component.AllBtns, Resources.Load("UILocal/Prefabs/TopTitle_Button") as GameObject);
-				component.BtnObj.Add(gameObject2);
-				gameObject2.GetComponentInChildren<UILabel>().text = Btns[i];
-				EventDelegate.Add(gameObject2.GetComponent<UIButton>().onClick, BtnMsgs[i]);
-				component.SetUptopBtn(gameObject2, Names[i]);
+				GameObject topButton = NGUITools.AddChild(topTitle.AllBtns, Resources.Load("UILocal/Prefabs/TopTitle_Button") as GameObject);
+				topTitle.BtnObj.Add(topButton);
+				topButton.GetComponentInChildren<UILabel>().text = Btns[i];
+				EventDelegate.Add(topButton.GetComponent<UIButton>().onClick, BtnMsgs[i]);
+				topTitle.SetUptopBtn(topButton, Names[i]);
 				// In this overload LastClick is a position in the list, not a button ID. The
 				// matching button is greyed through isEnabled, not given the selected sprite.
 				if (i == LastClick)
 				{
-					gameObject2.GetComponent<UIButton>().isEnabled = false;
+					topButton.GetComponent<UIButton>().isEnabled = false;
 				}
 			}
 		}
-		return component;
+		return topTitle;
 	}
 
 	public static UIGeneralTopTitle ShowTopForAtlas(GameObject parent, string titleName, UIGeneralTopTitle.btnCallBack LeftMsg, UIGeneralTopTitle.btnCallBack RightMsg, string[] Btns, string[] Names, List<EventDelegate.Callback> BtnMsgs, int Total, int LastClick, bool topback = false)
 	{
 		GameObject gameObject = NGUITools.AddChild(parent, Resources.Load("UILocal/Prefabs/TopTitle") as GameObject);
-		UIGeneralTopTitle component = gameObject.GetComponent<UIGeneralTopTitle>();
-		component.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
+		UIGeneralTopTitle topTitle = gameObject.GetComponent<UIGeneralTopTitle>();
+		topTitle.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
 		gameObject.transform.localPosition = new Vector3(0f, 70f, -60f);
 		if (LeftMsg != null)
 		{
-			component.LeftBtn.onClick.Add(new EventDelegate(delegate()
+			topTitle.LeftBtn.onClick.Add(new EventDelegate(delegate()
 			{
 				LeftMsg();
 				GameAudioManager.PlaySound(MainUIGeneral.SoundCancel);
@@ -265,29 +265,29 @@ public class UIGeneralTopTitle : MonoBehaviour
 		}
 		else
 		{
-			component.LeftBtn.gameObject.SetActive(false);
+			topTitle.LeftBtn.gameObject.SetActive(false);
 		}
 		if (RightMsg != null)
 		{
-			component.RightBtn.onClick.Add(new EventDelegate(delegate()
+			topTitle.RightBtn.onClick.Add(new EventDelegate(delegate()
 			{
 				RightMsg();
 			}));
 		}
 		else
 		{
-			component.RightBtn.gameObject.SetActive(false);
+			topTitle.RightBtn.gameObject.SetActive(false);
 		}
-		MainUIGeneral.AddDoubleClickPreventer(component.LeftBtn.gameObject);
-		component.BtnObj = new List<GameObject>();
-		component.title.text = titleName;
-		component.SetUpBtn(component.LeftBtn.gameObject, parent.name);
-		component.SetUpBtn(component.RightBtn.gameObject, parent.name);
-		KeyBindButton keyBindButton = component.LeftBtn.gameObject.AddComponent<KeyBindButton>();
+		MainUIGeneral.AddDoubleClickPreventer(topTitle.LeftBtn.gameObject);
+		topTitle.BtnObj = new List<GameObject>();
+		topTitle.title.text = titleName;
+		topTitle.SetUpBtn(topTitle.LeftBtn.gameObject, parent.name);
+		topTitle.SetUpBtn(topTitle.RightBtn.gameObject, parent.name);
+		KeyBindButton keyBindButton = topTitle.LeftBtn.gameObject.AddComponent<KeyBindButton>();
 		keyBindButton.Initialize(gameObject, KeyCode.Escape);
 		if (topback)
 		{
-			component.topBackGround.enabled = false;
+			topTitle.topBackGround.enabled = false;
 		}
 		if (Total > 0)
 		{
@@ -295,55 +295,55 @@ public class UIGeneralTopTitle : MonoBehaviour
 			// (Total / 2). For Total 3 that gives x = -175, 5 and 185.
 			if (Total % 2 != 0)
 			{
-				int num = 0;
+				int halfCount = 0;
 				if (Total > 1)
 				{
-					num = Total / 2;
+					halfCount = Total / 2;
 				}
 				for (int i = 0; i < Total; i++)
 				{
-					GameObject gameObject2 = NGUITools.AddChild(component.AllBtns, Resources.Load("UILocal/Prefabs/TopTitle_Button") as GameObject);
-					component.BtnObj.Add(gameObject2);
-					gameObject2.transform.localPosition = new Vector3(-175 * num + 180 * i, -85f, 20f);
-					gameObject2.GetComponentInChildren<UISprite>().width = 175;
-					gameObject2.GetComponentInChildren<UISprite>().height = 70;
-					gameObject2.GetComponentInChildren<UILabel>().text = Btns[i];
-					EventDelegate.Add(gameObject2.GetComponent<UIButton>().onClick, BtnMsgs[i]);
-					component.SetUptopBtn(gameObject2, Names[i]);
+					GameObject topButton = NGUITools.AddChild(topTitle.AllBtns, Resources.Load("UILocal/Prefabs/TopTitle_Button") as GameObject);
+					topTitle.BtnObj.Add(topButton);
+					topButton.transform.localPosition = new Vector3(-175 * halfCount + 180 * i, -85f, 20f);
+					topButton.GetComponentInChildren<UISprite>().width = 175;
+					topButton.GetComponentInChildren<UISprite>().height = 70;
+					topButton.GetComponentInChildren<UILabel>().text = Btns[i];
+					EventDelegate.Add(topButton.GetComponent<UIButton>().onClick, BtnMsgs[i]);
+					topTitle.SetUptopBtn(topButton, Names[i]);
 					if (i == LastClick)
 					{
 						// OnTopBtnClick indexes BtnObj by position, and only the buttons up to and
 						// including i exist at this point. That is enough because number equals i.
-						component.AniTop.OnTopBtnClick(LastClick);
+						topTitle.AniTop.OnTopBtnClick(LastClick);
 					}
 				}
 			}
 			else
 			{
-				int num2 = 0;
+				int halfCount = 0;
 				if (Total > 1)
 				{
-					num2 = Total / 2;
+					halfCount = Total / 2;
 				}
 				for (int j = 0; j < Total; j++)
 				{
-					GameObject gameObject3 = NGUITools.AddChild(component.AllBtns, Resources.Load("UILocal/Prefabs/TopTitle_Button") as GameObject);
-					component.BtnObj.Add(gameObject3);
+					GameObject topButton = NGUITools.AddChild(topTitle.AllBtns, Resources.Load("UILocal/Prefabs/TopTitle_Button") as GameObject);
+					topTitle.BtnObj.Add(topButton);
 					// Even count: buttons are centred on x = 0 with a 180 spacing. For Total 4,
 					// -180 * 3 / 2 is -270 under integer division, giving -270, -90, 90 and 270.
-					// The unused num2 does not affect this.
-					gameObject3.transform.localPosition = new Vector3(-180 * (Total - 1) / 2 + 180 * j, -85f, -5f);
-					gameObject3.GetComponentInChildren<UILabel>().text = Btns[j];
-					EventDelegate.Add(gameObject3.GetComponent<UIButton>().onClick, BtnMsgs[j]);
-					component.SetUptopBtn(gameObject3, Names[j]);
+					// The unused halfCount does not affect this.
+					topButton.transform.localPosition = new Vector3(-180 * (Total - 1) / 2 + 180 * j, -85f, -5f);
+					topButton.GetComponentInChildren<UILabel>().text = Btns[j];
+					EventDelegate.Add(topButton.GetComponent<UIButton>().onClick, BtnMsgs[j]);
+					topTitle.SetUptopBtn(topButton, Names[j]);
 					if (j == LastClick)
 					{
-						gameObject3.GetComponent<UIButton>().isEnabled = false;
+						topButton.GetComponent<UIButton>().isEnabled = false;
 					}
 				}
 			}
 		}
-		return component;
+		return topTitle;
 	}
 
 	public void SetUptopBtn(GameObject button, string name)
@@ -404,363 +404,361 @@ public class UIGeneralTopTitle : MonoBehaviour
 	public static UIGeneralTopTitle ShowTopTitle(GameObject parent, string title, string leftBtn, UIGeneralTopTitle.BtnCallBack leftMsg, string rightBtn, UIGeneralTopTitle.BtnCallBack rightMsg, string Name, bool CheckPanel = false)
 	{
 		GameObject gameObject = NGUITools.AddChild(parent, Resources.Load("UILocal/Prefabs/Top_Ani") as GameObject);
-		UIGeneralTopTitle component = gameObject.GetComponent<UIGeneralTopTitle>();
-		component.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
-		component.title.text = title;
+		UIGeneralTopTitle topTitle = gameObject.GetComponent<UIGeneralTopTitle>();
+		topTitle.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
+		topTitle.title.text = title;
 		gameObject.transform.localPosition = new Vector3(0f, 70f, 0f);
 		// CheckPanel chooses between the text title and the image title. When false, the label is
 		// hidden and TitleName is shown.
 		if (!CheckPanel)
 		{
-			component.title.enabled = false;
+			topTitle.title.enabled = false;
 		}
 		else
 		{
-			component.TitleName.enabled = false;
+			topTitle.TitleName.enabled = false;
 		}
 		if (leftBtn == null)
 		{
-			component.ActiveBtn(true, false);
+			topTitle.ActiveBtn(true, false);
 		}
 		else
 		{
-			component.leftBtnLabel.text = leftBtn;
-			MainUIGeneral.AddUIButtonMessage(component.leftButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.leftButton.gameObject);
-			component.left = leftMsg;
+			topTitle.leftBtnLabel.text = leftBtn;
+			MainUIGeneral.AddUIButtonMessage(topTitle.leftButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.leftButton.gameObject);
+			topTitle.left = leftMsg;
 		}
 		if (rightBtn == null)
 		{
-			component.ActiveBtn(false, false);
+			topTitle.ActiveBtn(false, false);
 		}
 		else
 		{
-			component.rightBtnLabel.text = rightBtn;
-			MainUIGeneral.AddUIButtonMessage(component.rightButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.rightButton.gameObject);
-			KeyBindButton keyBindButton = component.rightButton.gameObject.AddComponent<KeyBindButton>();
+			topTitle.rightBtnLabel.text = rightBtn;
+			MainUIGeneral.AddUIButtonMessage(topTitle.rightButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.rightButton.gameObject);
+			KeyBindButton keyBindButton = topTitle.rightButton.gameObject.AddComponent<KeyBindButton>();
 			// On this prefab, Escape is bound to the right button, not the left one.
 			keyBindButton.Initialize(gameObject, KeyCode.Escape);
-			component.right = rightMsg;
+			topTitle.right = rightMsg;
 		}
-		component.SetUpButton(component.leftButton.gameObject, "UILocal/Prefabs/Top_Ani");
-		component.SetUpButton(component.rightButton.gameObject, "UILocal/Prefabs/Top_Ani");
-		component.TitleName.gameObject.SetActive(true);
+		topTitle.SetUpButton(topTitle.leftButton.gameObject, "UILocal/Prefabs/Top_Ani");
+		topTitle.SetUpButton(topTitle.rightButton.gameObject, "UILocal/Prefabs/Top_Ani");
+		topTitle.TitleName.gameObject.SetActive(true);
 		// atlasname is expected to hold the language atlases in the order TW, CN, EN. For any
 		// other language, the atlas set in the prefab is kept.
 		if (CommonData.lang == CommonData.Lang.TW)
 		{
-			component.TitleName.atlas = component.atlasname[0];
+			topTitle.TitleName.atlas = topTitle.atlasname[0];
 		}
 		if (CommonData.lang == CommonData.Lang.CN)
 		{
-			component.TitleName.atlas = component.atlasname[1];
+			topTitle.TitleName.atlas = topTitle.atlasname[1];
 		}
 		if (CommonData.lang == CommonData.Lang.EN)
 		{
-			component.TitleName.atlas = component.atlasname[2];
+			topTitle.TitleName.atlas = topTitle.atlasname[2];
 		}
-		component.TitleName.spriteName = Name;
+		topTitle.TitleName.spriteName = Name;
 		// Resizes the sprite to the native size of the named sprite, which can change after the
 		// atlas is swapped.
-		component.TitleName.MakePixelPerfect();
-		return component;
+		topTitle.TitleName.MakePixelPerfect();
+		return topTitle;
 	}
 
 	public static UIGeneralTopTitle ShowTopBar(GameObject parent, string title, string[] btnSprites, Action[] btnCallbacks, Action backCallback)
 	{
 		GameObject gameObject = NGUITools.AddChild(parent, Resources.Load("UILocal/Prefabs/Top_Surpass") as GameObject);
-		UIGeneralTopTitle component = gameObject.GetComponent<UIGeneralTopTitle>();
-		component.title.text = title;
-		component.leftSmallLabel.enabled = (component.rightSmallLabel.enabled = false);
-		BattlePageTag[] array = component.tags;
-		foreach (BattlePageTag battlePageTag in array)
+		UIGeneralTopTitle topTitle = gameObject.GetComponent<UIGeneralTopTitle>();
+		topTitle.title.text = title;
+		topTitle.leftSmallLabel.enabled = (topTitle.rightSmallLabel.enabled = false);
+		foreach (BattlePageTag battlePageTag in topTitle.tags)
 		{
 			battlePageTag.gameObject.SetActive(false);
 		}
-		int num = -1;
-		string[] array2 = btnSprites;
-		foreach (string spriteName in array2)
+		int tagIndex = -1;
+		foreach (string spriteName in btnSprites)
 		{
 			// The index is advanced before the bounds check, so sprites beyond the number of tags
 			// are skipped silently. With three tags and five sprites, only the first three get a
 			// tab.
-			if (++num < component.tags.Length)
+			if (++tagIndex < topTitle.tags.Length)
 			{
-				component.tags[num].gameObject.SetActive(true);
-				component.tags[num].GetComponentsInChildren<UISprite>().Last<UISprite>().spriteName = spriteName;
+				topTitle.tags[tagIndex].gameObject.SetActive(true);
+				topTitle.tags[tagIndex].GetComponentsInChildren<UISprite>().Last<UISprite>().spriteName = spriteName;
 				// btnCallbacks is indexed in step with btnSprites, so it must be at least as long
 				// as the number of tags actually used. The callback index stored on the button is
-				// its position in callbacks, which is num here only because the tags are added
+				// its position in callbacks, which is tagIndex here only because the tags are added
 				// before the back button.
-				component.callbacks.Add(btnCallbacks[num]);
+				topTitle.callbacks.Add(btnCallbacks[tagIndex]);
 				// The stored index is callbacks.Count - 1, the slot just filled, so BtnCallback
 				// finds this exact action when the tab is clicked.
-				MainUIGeneral.AddUIButtonMessageEx(component.tags[num].gameObject, component.gameObject, "BtnCallback", UIButtonMessageEx.Trigger.OnClick, component.callbacks.Count - 1);
+				MainUIGeneral.AddUIButtonMessageEx(topTitle.tags[tagIndex].gameObject, topTitle.gameObject, "BtnCallback", UIButtonMessageEx.Trigger.OnClick, topTitle.callbacks.Count - 1);
 			}
 		}
 		if (backCallback != null)
 		{
 			// The back callback is appended after all tab callbacks, so its index is one past the
 			// last used tag.
-			component.callbacks.Add(backCallback);
-			MainUIGeneral.AddUIButtonMessageEx(component.rightButton.gameObject, component.gameObject, "BtnCallback", UIButtonMessageEx.Trigger.OnClick, component.callbacks.Count - 1);
+			topTitle.callbacks.Add(backCallback);
+			MainUIGeneral.AddUIButtonMessageEx(topTitle.rightButton.gameObject, topTitle.gameObject, "BtnCallback", UIButtonMessageEx.Trigger.OnClick, topTitle.callbacks.Count - 1);
 		}
 		// AniTop is set to the bar itself, so EnabelAnchor treats this bar as the top bar.
-		return component.AniTop = component;
+		return topTitle.AniTop = topTitle;
 	}
 
 	public static UIGeneralTopTitle ShowBottomBar(GameObject parent, string leftBtn, Action leftCallback, string rightBtn = null, Action rightCallback = null)
 	{
 		GameObject gameObject = NGUITools.AddChild(parent, Resources.Load("UILocal/Prefabs/Bottom_Ani") as GameObject);
-		UIGeneralTopTitle component = gameObject.GetComponent<UIGeneralTopTitle>();
-		UILabel uilabel = component.title;
+		UIGeneralTopTitle topTitle = gameObject.GetComponent<UIGeneralTopTitle>();
+		UILabel uilabel = topTitle.title;
 		bool enabled;
-		component.rightSmallLabel.enabled = (component.leftSmallLabel.enabled = (uilabel.enabled = (enabled = false)));
-		component.rightButton.GetComponent<UIImageButton>().normalSprite = "01_p04";
-		component.rightButton.GetComponent<UIImageButton>().hoverSprite = "01_p04";
-		component.rightButton.GetComponent<UIImageButton>().pressedSprite = "01_p04a";
-		component.rightButton.GetComponent<UIImageButton>().disabledSprite = "01_p04a";
-		component.leftButton.GetComponent<UIImageButton>().normalSprite = "01_p04";
-		component.leftButton.GetComponent<UIImageButton>().hoverSprite = "01_p04";
-		component.leftButton.GetComponent<UIImageButton>().pressedSprite = "01_p04a";
-		component.leftButton.GetComponent<UIImageButton>().disabledSprite = "01_p04a";
-		component.rightButton.transform.FindChild("Background").GetComponent<UISprite>().spriteName = "01_p04";
-		component.leftButton.transform.FindChild("Background").GetComponent<UISprite>().spriteName = "01_p04";
+		topTitle.rightSmallLabel.enabled = (topTitle.leftSmallLabel.enabled = (uilabel.enabled = (enabled = false)));
+		topTitle.rightButton.GetComponent<UIImageButton>().normalSprite = "01_p04";
+		topTitle.rightButton.GetComponent<UIImageButton>().hoverSprite = "01_p04";
+		topTitle.rightButton.GetComponent<UIImageButton>().pressedSprite = "01_p04a";
+		topTitle.rightButton.GetComponent<UIImageButton>().disabledSprite = "01_p04a";
+		topTitle.leftButton.GetComponent<UIImageButton>().normalSprite = "01_p04";
+		topTitle.leftButton.GetComponent<UIImageButton>().hoverSprite = "01_p04";
+		topTitle.leftButton.GetComponent<UIImageButton>().pressedSprite = "01_p04a";
+		topTitle.leftButton.GetComponent<UIImageButton>().disabledSprite = "01_p04a";
+		topTitle.rightButton.transform.FindChild("Background").GetComponent<UISprite>().spriteName = "01_p04";
+		topTitle.leftButton.transform.FindChild("Background").GetComponent<UISprite>().spriteName = "01_p04";
 		if (leftBtn != null)
 		{
-			component.leftButton.transform.FindChild("Sprite").GetComponent<UISprite>().spriteName = leftBtn;
-			component.leftButton.transform.FindChild("Background").GetComponent<UISprite>().spriteName = "01_p04";
+			topTitle.leftButton.transform.FindChild("Sprite").GetComponent<UISprite>().spriteName = leftBtn;
+			topTitle.leftButton.transform.FindChild("Background").GetComponent<UISprite>().spriteName = "01_p04";
 		}
 		else
 		{
-			component.leftButton.gameObject.SetActive(false);
+			topTitle.leftButton.gameObject.SetActive(false);
 		}
 		if (rightBtn != null)
 		{
-			component.rightButton.transform.FindChild("Sprite").GetComponent<UISprite>().spriteName = rightBtn;
-			component.rightButton.transform.FindChild("Background").GetComponent<UISprite>().spriteName = "01_p04";
+			topTitle.rightButton.transform.FindChild("Sprite").GetComponent<UISprite>().spriteName = rightBtn;
+			topTitle.rightButton.transform.FindChild("Background").GetComponent<UISprite>().spriteName = "01_p04";
 		}
 		else
 		{
-			component.rightButton.gameObject.SetActive(false);
+			topTitle.rightButton.gameObject.SetActive(false);
 		}
 		if (leftCallback != null)
 		{
 			// Left is added before right, so with both present left gets index 0 and right gets
 			// index 1. With only a right callback, right gets index 0.
-			component.callbacks.Add(leftCallback);
-			MainUIGeneral.AddUIButtonMessageEx(component.leftButton.gameObject, component.gameObject, "BtnCallback", UIButtonMessageEx.Trigger.OnClick, component.callbacks.Count - 1);
+			topTitle.callbacks.Add(leftCallback);
+			MainUIGeneral.AddUIButtonMessageEx(topTitle.leftButton.gameObject, topTitle.gameObject, "BtnCallback", UIButtonMessageEx.Trigger.OnClick, topTitle.callbacks.Count - 1);
 		}
 		if (rightCallback != null)
 		{
-			component.callbacks.Add(rightCallback);
-			MainUIGeneral.AddUIButtonMessageEx(component.rightButton.gameObject, component.gameObject, "BtnCallback", UIButtonMessageEx.Trigger.OnClick, component.callbacks.Count - 1);
+			topTitle.callbacks.Add(rightCallback);
+			MainUIGeneral.AddUIButtonMessageEx(topTitle.rightButton.gameObject, topTitle.gameObject, "BtnCallback", UIButtonMessageEx.Trigger.OnClick, topTitle.callbacks.Count - 1);
 		}
 		// Marks this bar as a bottom bar, so EnabelAnchor raises it by 78 instead of lowering it
 		// by 24.
-		return component.AniBotton = component;
+		return topTitle.AniBotton = topTitle;
 	}
 
 	public static UIGeneralTopTitle ShowCustomTopTitle(GameObject parent, string prefabPath, string title, string leftBtn, UIGeneralTopTitle.BtnCallBack leftMsg, string rightBtn, UIGeneralTopTitle.BtnCallBack rightMsg, string Name = null, bool titleSprite = true)
 	{
 		GameObject gameObject = NGUITools.AddChild(parent, Resources.Load(prefabPath) as GameObject);
-		UIGeneralTopTitle component = gameObject.GetComponent<UIGeneralTopTitle>();
+		UIGeneralTopTitle topTitle = gameObject.GetComponent<UIGeneralTopTitle>();
 		// Although this is a custom top title, it is recorded as AniBotton. EnabelAnchor therefore
 		// moves it up by 78 and disables anchors on both of its image buttons.
-		component.AniBotton = gameObject.GetComponent<UIGeneralTopTitle>();
-		component.title.text = title;
+		topTitle.AniBotton = gameObject.GetComponent<UIGeneralTopTitle>();
+		topTitle.title.text = title;
 		if (!titleSprite)
 		{
-			component.title.enabled = false;
+			topTitle.title.enabled = false;
 		}
 		else
 		{
-			component.TitleName.enabled = false;
+			topTitle.TitleName.enabled = false;
 		}
 		if (rightBtn == null)
 		{
-			component.ActiveBtn(false, false);
+			topTitle.ActiveBtn(false, false);
 		}
 		else
 		{
-			component.rightBtnLabel.text = rightBtn;
-			MainUIGeneral.AddUIButtonMessage(component.rightButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.rightButton.gameObject);
+			topTitle.rightBtnLabel.text = rightBtn;
+			MainUIGeneral.AddUIButtonMessage(topTitle.rightButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.rightButton.gameObject);
 			// Bottom bars get no Escape binding, so only the top bar reacts to the key.
 			if (!prefabPath.Contains("Bottom_Ani"))
 			{
-				KeyBindButton keyBindButton = component.rightButton.gameObject.AddComponent<KeyBindButton>();
+				KeyBindButton keyBindButton = topTitle.rightButton.gameObject.AddComponent<KeyBindButton>();
 				keyBindButton.Initialize(gameObject, KeyCode.Escape);
 			}
-			component.right = rightMsg;
+			topTitle.right = rightMsg;
 		}
 		if (leftBtn == null)
 		{
-			component.ActiveBtn(true, false);
+			topTitle.ActiveBtn(true, false);
 		}
 		else
 		{
-			component.leftBtnLabel.text = leftBtn;
-			MainUIGeneral.AddUIButtonMessage(component.leftButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.leftButton.gameObject);
-			component.left = leftMsg;
+			topTitle.leftBtnLabel.text = leftBtn;
+			MainUIGeneral.AddUIButtonMessage(topTitle.leftButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.leftButton.gameObject);
+			topTitle.left = leftMsg;
 		}
-		component.SetUpButton(component.leftButton.gameObject, prefabPath);
-		component.SetUpButton(component.rightButton.gameObject, prefabPath);
-		component.TitleName.gameObject.SetActive(true);
+		topTitle.SetUpButton(topTitle.leftButton.gameObject, prefabPath);
+		topTitle.SetUpButton(topTitle.rightButton.gameObject, prefabPath);
+		topTitle.TitleName.gameObject.SetActive(true);
 		if (Name != null)
 		{
 			if (CommonData.lang == CommonData.Lang.TW)
 			{
-				component.TitleName.atlas = component.atlasname[0];
+				topTitle.TitleName.atlas = topTitle.atlasname[0];
 			}
 			if (CommonData.lang == CommonData.Lang.CN)
 			{
-				component.TitleName.atlas = component.atlasname[1];
+				topTitle.TitleName.atlas = topTitle.atlasname[1];
 			}
 			if (CommonData.lang == CommonData.Lang.EN)
 			{
-				component.TitleName.atlas = component.atlasname[2];
+				topTitle.TitleName.atlas = topTitle.atlasname[2];
 			}
-			component.TitleName.spriteName = Name;
-			component.TitleName.MakePixelPerfect();
+			topTitle.TitleName.spriteName = Name;
+			topTitle.TitleName.MakePixelPerfect();
 		}
 		else
 		{
-			component.TitleName.gameObject.SetActive(false);
+			topTitle.TitleName.gameObject.SetActive(false);
 		}
-		return component;
+		return topTitle;
 	}
 
 	public static UIGeneralTopTitle ShowCombatCoinTopTitle(GameObject parent, string prefabPath, string title, string leftBtn, UIGeneralTopTitle.BtnCallBack leftMsg, string rightBtn, UIGeneralTopTitle.BtnCallBack rightMsg, string Name, bool titleSprite = true, bool combat = false)
 	{
 		GameObject gameObject = NGUITools.AddChild(parent, Resources.Load(prefabPath) as GameObject);
-		UIGeneralTopTitle component = gameObject.GetComponent<UIGeneralTopTitle>();
-		component.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
-		component.title.text = title;
+		UIGeneralTopTitle topTitle = gameObject.GetComponent<UIGeneralTopTitle>();
+		topTitle.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
+		topTitle.title.text = title;
 		// Combat stops EnabelAnchor from disabling the bottom anchors and from applying the
 		// 24-unit shift to the top bar.
-		component.Combat = combat;
+		topTitle.Combat = combat;
 		if (!titleSprite)
 		{
-			component.title.enabled = false;
+			topTitle.title.enabled = false;
 		}
 		else
 		{
-			component.TitleName.enabled = false;
+			topTitle.TitleName.enabled = false;
 		}
 		if (rightBtn == null)
 		{
-			component.ActiveBtn(false, false);
+			topTitle.ActiveBtn(false, false);
 		}
 		else
 		{
-			component.rightBtnLabel.text = rightBtn;
-			MainUIGeneral.AddUIButtonMessage(component.rightButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.rightButton.gameObject);
+			topTitle.rightBtnLabel.text = rightBtn;
+			MainUIGeneral.AddUIButtonMessage(topTitle.rightButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.rightButton.gameObject);
 			if (!prefabPath.Contains("Bottom_Ani"))
 			{
-				KeyBindButton keyBindButton = component.rightButton.gameObject.AddComponent<KeyBindButton>();
+				KeyBindButton keyBindButton = topTitle.rightButton.gameObject.AddComponent<KeyBindButton>();
 				keyBindButton.Initialize(gameObject, KeyCode.Escape);
 			}
-			component.right = rightMsg;
+			topTitle.right = rightMsg;
 		}
 		if (leftBtn == null)
 		{
-			component.ActiveBtn(true, false);
+			topTitle.ActiveBtn(true, false);
 		}
 		else
 		{
-			component.leftBtnLabel.text = leftBtn;
-			MainUIGeneral.AddUIButtonMessage(component.leftButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.leftButton.gameObject);
-			component.left = leftMsg;
+			topTitle.leftBtnLabel.text = leftBtn;
+			MainUIGeneral.AddUIButtonMessage(topTitle.leftButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.leftButton.gameObject);
+			topTitle.left = leftMsg;
 		}
-		component.SetUpButton(component.leftButton.gameObject, prefabPath);
-		component.SetUpButton(component.rightButton.gameObject, prefabPath);
-		component.TitleName.gameObject.SetActive(true);
+		topTitle.SetUpButton(topTitle.leftButton.gameObject, prefabPath);
+		topTitle.SetUpButton(topTitle.rightButton.gameObject, prefabPath);
+		topTitle.TitleName.gameObject.SetActive(true);
 		if (Name != null)
 		{
 			if (CommonData.lang == CommonData.Lang.TW)
 			{
-				component.TitleName.atlas = component.atlasname[0];
+				topTitle.TitleName.atlas = topTitle.atlasname[0];
 			}
 			if (CommonData.lang == CommonData.Lang.CN)
 			{
-				component.TitleName.atlas = component.atlasname[1];
+				topTitle.TitleName.atlas = topTitle.atlasname[1];
 			}
 			if (CommonData.lang == CommonData.Lang.EN)
 			{
-				component.TitleName.atlas = component.atlasname[2];
+				topTitle.TitleName.atlas = topTitle.atlasname[2];
 			}
-			component.TitleName.spriteName = Name;
-			component.TitleName.MakePixelPerfect();
+			topTitle.TitleName.spriteName = Name;
+			topTitle.TitleName.MakePixelPerfect();
 		}
 		else
 		{
-			component.TitleName.gameObject.SetActive(false);
+			topTitle.TitleName.gameObject.SetActive(false);
 		}
-		return component;
+		return topTitle;
 	}
 
 	public static UIGeneralTopTitle ShowCustomBattleTopTitle(GameObject parent, string prefabPath, string title, string rightBtn, UIGeneralTopTitle.BtnCallBack rightMsg, string[] Btns, UIGeneralTopTitle.BtnCallBack[] BtnMsgs, string Name, bool titleSprite = false, bool hideBtn2 = false)
 	{
 		GameObject gameObject = NGUITools.AddChild(parent, Resources.Load(prefabPath) as GameObject);
-		UIGeneralTopTitle component = gameObject.GetComponent<UIGeneralTopTitle>();
-		component.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
-		component.title.enabled = false;
-		component.title.text = title;
-		component.transform.localPosition = new Vector3(0f, 70f, 0f);
-		component.SetUpButton(component.leftButton.gameObject, "UILocal/Prefabs/Top_Ani");
-		component.SetUpButton(component.rightButton.gameObject, "UILocal/Prefabs/Top_Ani");
-		component.TitleName.gameObject.SetActive(true);
+		UIGeneralTopTitle topTitle = gameObject.GetComponent<UIGeneralTopTitle>();
+		topTitle.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
+		topTitle.title.enabled = false;
+		topTitle.title.text = title;
+		topTitle.transform.localPosition = new Vector3(0f, 70f, 0f);
+		topTitle.SetUpButton(topTitle.leftButton.gameObject, "UILocal/Prefabs/Top_Ani");
+		topTitle.SetUpButton(topTitle.rightButton.gameObject, "UILocal/Prefabs/Top_Ani");
+		topTitle.TitleName.gameObject.SetActive(true);
 		if (CommonData.lang == CommonData.Lang.TW)
 		{
-			component.TitleName.atlas = component.atlasname[0];
+			topTitle.TitleName.atlas = topTitle.atlasname[0];
 		}
 		if (CommonData.lang == CommonData.Lang.CN)
 		{
-			component.TitleName.atlas = component.atlasname[1];
+			topTitle.TitleName.atlas = topTitle.atlasname[1];
 		}
 		if (CommonData.lang == CommonData.Lang.EN)
 		{
-			component.TitleName.atlas = component.atlasname[2];
+			topTitle.TitleName.atlas = topTitle.atlasname[2];
 		}
-		component.TitleName.spriteName = Name;
-		component.TitleName.MakePixelPerfect();
+		topTitle.TitleName.spriteName = Name;
+		topTitle.TitleName.MakePixelPerfect();
 		if (titleSprite)
 		{
-			component.title.enabled = true;
-			component.TitleName.enabled = false;
+			topTitle.title.enabled = true;
+			topTitle.TitleName.enabled = false;
 		}
 		else
 		{
-			component.title.enabled = false;
-			component.TitleName.enabled = true;
+			topTitle.title.enabled = false;
+			topTitle.TitleName.enabled = true;
 		}
 		if (rightBtn == null)
 		{
-			component.ActiveBtn(false, false);
+			topTitle.ActiveBtn(false, false);
 		}
 		else
 		{
-			component.rightBtnLabel.text = rightBtn;
-			MainUIGeneral.AddUIButtonMessage(component.rightButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.rightButton.gameObject);
+			topTitle.rightBtnLabel.text = rightBtn;
+			MainUIGeneral.AddUIButtonMessage(topTitle.rightButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.rightButton.gameObject);
 			if (!prefabPath.Contains("Bottom_Ani"))
 			{
-				KeyBindButton keyBindButton = component.rightButton.gameObject.AddComponent<KeyBindButton>();
+				KeyBindButton keyBindButton = topTitle.rightButton.gameObject.AddComponent<KeyBindButton>();
 				keyBindButton.Initialize(gameObject, KeyCode.Escape);
 			}
-			component.right = rightMsg;
+			topTitle.right = rightMsg;
 		}
-		component.ActiveBtn(true, false);
+		topTitle.ActiveBtn(true, false);
 		if (Btns == null)
 		{
-			component.General.gameObject.SetActive(false);
-			component.Fragment.gameObject.SetActive(false);
-			component.All.gameObject.SetActive(false);
+			topTitle.General.gameObject.SetActive(false);
+			topTitle.Fragment.gameObject.SetActive(false);
+			topTitle.All.gameObject.SetActive(false);
 		}
 		else if (Btns.Length > 2)
 		{
@@ -770,187 +768,187 @@ public class UIGeneralTopTitle : MonoBehaviour
 				// Fragment course name land on the object the prefab calls All, while the middle
 				// object is hidden below. Every later use of Fragment and All, including
 				// OnSurpassBtnClick and EnabelAnchor, follows the swapped references.
-				BattlePageTag fragment = component.Fragment;
-				component.Fragment = component.All;
-				component.All = fragment;
+				BattlePageTag fragment = topTitle.Fragment;
+				topTitle.Fragment = topTitle.All;
+				topTitle.All = fragment;
 			}
-			component.General.gameObject.SetActive(true);
-			component.General.label.text = Btns[0];
-			component.General.Camp = 1;
-			MainUIGeneral.AddUIButtonMessage(component.General.gameObject, gameObject, "OnSurpassBtnClick", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.General.gameObject);
-			MainUIGeneral.AddCourseButton(component.General.gameObject, "UIPageTop", "General");
-			MainUIGeneral.AddUIButtonSoundPlayer(component.General.gameObject, "Sound/UI/UI_gear");
+			topTitle.General.gameObject.SetActive(true);
+			topTitle.General.label.text = Btns[0];
+			topTitle.General.Camp = 1;
+			MainUIGeneral.AddUIButtonMessage(topTitle.General.gameObject, gameObject, "OnSurpassBtnClick", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.General.gameObject);
+			MainUIGeneral.AddCourseButton(topTitle.General.gameObject, "UIPageTop", "General");
+			MainUIGeneral.AddUIButtonSoundPlayer(topTitle.General.gameObject, "Sound/UI/UI_gear");
 			// When hideBtn2 is set, this hides the object that is now referenced as Fragment, the
 			// one that was All before the swap.
-			component.Fragment.gameObject.SetActive(!hideBtn2);
-			component.Fragment.label.text = Btns[1];
-			component.Fragment.Camp = 2;
-			MainUIGeneral.AddUIButtonMessage(component.Fragment.gameObject, gameObject, "OnSurpassBtnClick", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.Fragment.gameObject);
-			MainUIGeneral.AddCourseButton(component.Fragment.gameObject, "UIPageTop", "Fragment");
-			MainUIGeneral.AddUIButtonSoundPlayer(component.Fragment.gameObject, "Sound/UI/UI_gear");
-			component.All.gameObject.SetActive(true);
-			component.All.label.text = Btns[2];
-			component.All.Camp = 3;
-			MainUIGeneral.AddUIButtonMessage(component.All.gameObject, gameObject, "OnSurpassBtnClick", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.All.gameObject);
-			MainUIGeneral.AddCourseButton(component.All.gameObject, "UIPageTop", "All");
-			MainUIGeneral.AddUIButtonSoundPlayer(component.All.gameObject, "Sound/UI/UI_gear");
+			topTitle.Fragment.gameObject.SetActive(!hideBtn2);
+			topTitle.Fragment.label.text = Btns[1];
+			topTitle.Fragment.Camp = 2;
+			MainUIGeneral.AddUIButtonMessage(topTitle.Fragment.gameObject, gameObject, "OnSurpassBtnClick", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.Fragment.gameObject);
+			MainUIGeneral.AddCourseButton(topTitle.Fragment.gameObject, "UIPageTop", "Fragment");
+			MainUIGeneral.AddUIButtonSoundPlayer(topTitle.Fragment.gameObject, "Sound/UI/UI_gear");
+			topTitle.All.gameObject.SetActive(true);
+			topTitle.All.label.text = Btns[2];
+			topTitle.All.Camp = 3;
+			MainUIGeneral.AddUIButtonMessage(topTitle.All.gameObject, gameObject, "OnSurpassBtnClick", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.All.gameObject);
+			MainUIGeneral.AddCourseButton(topTitle.All.gameObject, "UIPageTop", "All");
+			MainUIGeneral.AddUIButtonSoundPlayer(topTitle.All.gameObject, "Sound/UI/UI_gear");
 		}
 		else if (Btns.Length > 1)
 		{
-			component.General.gameObject.SetActive(true);
-			component.General.label.text = Btns[0];
-			component.General.Camp = 1;
-			MainUIGeneral.AddUIButtonMessage(component.General.gameObject, gameObject, "OnSurpassBtnClick", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.General.gameObject);
-			MainUIGeneral.AddCourseButton(component.General.gameObject, "UIPageTop", "General");
-			MainUIGeneral.AddUIButtonSoundPlayer(component.General.gameObject, "Sound/UI/UI_gear");
-			component.Fragment.gameObject.SetActive(true);
-			component.Fragment.label.text = Btns[1];
-			component.Fragment.Camp = 2;
-			MainUIGeneral.AddUIButtonMessage(component.Fragment.gameObject, gameObject, "OnSurpassBtnClick", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.Fragment.gameObject);
-			MainUIGeneral.AddCourseButton(component.Fragment.gameObject, "UIPageTop", "Fragment");
-			MainUIGeneral.AddUIButtonSoundPlayer(component.Fragment.gameObject, "Sound/UI/UI_gear");
-			component.All.gameObject.SetActive(false);
+			topTitle.General.gameObject.SetActive(true);
+			topTitle.General.label.text = Btns[0];
+			topTitle.General.Camp = 1;
+			MainUIGeneral.AddUIButtonMessage(topTitle.General.gameObject, gameObject, "OnSurpassBtnClick", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.General.gameObject);
+			MainUIGeneral.AddCourseButton(topTitle.General.gameObject, "UIPageTop", "General");
+			MainUIGeneral.AddUIButtonSoundPlayer(topTitle.General.gameObject, "Sound/UI/UI_gear");
+			topTitle.Fragment.gameObject.SetActive(true);
+			topTitle.Fragment.label.text = Btns[1];
+			topTitle.Fragment.Camp = 2;
+			MainUIGeneral.AddUIButtonMessage(topTitle.Fragment.gameObject, gameObject, "OnSurpassBtnClick", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.Fragment.gameObject);
+			MainUIGeneral.AddCourseButton(topTitle.Fragment.gameObject, "UIPageTop", "Fragment");
+			MainUIGeneral.AddUIButtonSoundPlayer(topTitle.Fragment.gameObject, "Sound/UI/UI_gear");
+			topTitle.All.gameObject.SetActive(false);
 		}
 		// Without BtnMsgs the tabs are still shown and labelled, but OnSurpassBtnClick ignores
 		// them because every OnPress field stays null.
 		if (BtnMsgs == null)
 		{
-			return component;
+			return topTitle;
 		}
 		// Only the first three callbacks are used. A length of 0 or 1 leaves every tab without a
 		// handler and no tab selected.
 		if (BtnMsgs.Length > 2)
 		{
-			component.OnPressGeneral = BtnMsgs[0];
-			component.OnPressFragment = BtnMsgs[1];
-			component.OnPressAll = BtnMsgs[2];
-			component.General.Selected = true;
-			component.Fragment.Selected = false;
-			component.All.Selected = false;
+			topTitle.OnPressGeneral = BtnMsgs[0];
+			topTitle.OnPressFragment = BtnMsgs[1];
+			topTitle.OnPressAll = BtnMsgs[2];
+			topTitle.General.Selected = true;
+			topTitle.Fragment.Selected = false;
+			topTitle.All.Selected = false;
 		}
 		else if (BtnMsgs.Length > 1)
 		{
-			component.OnPressGeneral = BtnMsgs[0];
-			component.OnPressFragment = BtnMsgs[1];
-			component.General.Selected = true;
-			component.Fragment.Selected = false;
+			topTitle.OnPressGeneral = BtnMsgs[0];
+			topTitle.OnPressFragment = BtnMsgs[1];
+			topTitle.General.Selected = true;
+			topTitle.Fragment.Selected = false;
 		}
-		return component;
+		return topTitle;
 	}
 
 	public static UIGeneralTopTitle ShowClassBattleTopTitle(GameObject parent, string prefabPath, string title, string rightBtn, UIGeneralTopTitle.BtnCallBack rightMsg, string[] Btns, UIGeneralTopTitle.BtnCallBack[] BtnMsgs, string Name, bool titleSprite = false)
 	{
 		GameObject gameObject = NGUITools.AddChild(parent, Resources.Load(prefabPath) as GameObject);
-		UIGeneralTopTitle component = gameObject.GetComponent<UIGeneralTopTitle>();
-		component.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
-		component.title.enabled = false;
-		component.title.text = title;
-		component.SetUpButton(component.leftButton.gameObject, "UILocal/Prefabs/Top_Ani");
-		component.SetUpButton(component.rightButton.gameObject, "UILocal/Prefabs/Top_Ani");
-		component.TitleName.gameObject.SetActive(true);
+		UIGeneralTopTitle topTitle = gameObject.GetComponent<UIGeneralTopTitle>();
+		topTitle.AniTop = gameObject.GetComponent<UIGeneralTopTitle>();
+		topTitle.title.enabled = false;
+		topTitle.title.text = title;
+		topTitle.SetUpButton(topTitle.leftButton.gameObject, "UILocal/Prefabs/Top_Ani");
+		topTitle.SetUpButton(topTitle.rightButton.gameObject, "UILocal/Prefabs/Top_Ani");
+		topTitle.TitleName.gameObject.SetActive(true);
 		if (CommonData.lang == CommonData.Lang.TW)
 		{
-			component.TitleName.atlas = component.atlasname[0];
+			topTitle.TitleName.atlas = topTitle.atlasname[0];
 		}
 		if (CommonData.lang == CommonData.Lang.CN)
 		{
-			component.TitleName.atlas = component.atlasname[1];
+			topTitle.TitleName.atlas = topTitle.atlasname[1];
 		}
 		if (CommonData.lang == CommonData.Lang.EN)
 		{
-			component.TitleName.atlas = component.atlasname[2];
+			topTitle.TitleName.atlas = topTitle.atlasname[2];
 		}
-		component.TitleName.spriteName = Name;
-		component.TitleName.MakePixelPerfect();
+		topTitle.TitleName.spriteName = Name;
+		topTitle.TitleName.MakePixelPerfect();
 		if (titleSprite)
 		{
-			component.title.enabled = true;
-			component.TitleName.enabled = false;
+			topTitle.title.enabled = true;
+			topTitle.TitleName.enabled = false;
 		}
 		else
 		{
-			component.title.enabled = false;
-			component.TitleName.enabled = true;
+			topTitle.title.enabled = false;
+			topTitle.TitleName.enabled = true;
 		}
 		if (rightBtn == null)
 		{
-			component.ActiveBtn(false, false);
+			topTitle.ActiveBtn(false, false);
 		}
 		else
 		{
-			component.rightBtnLabel.text = rightBtn;
-			MainUIGeneral.AddUIButtonMessage(component.rightButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.rightButton.gameObject);
+			topTitle.rightBtnLabel.text = rightBtn;
+			MainUIGeneral.AddUIButtonMessage(topTitle.rightButton.gameObject, gameObject, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.rightButton.gameObject);
 			if (!prefabPath.Contains("Bottom_Ani"))
 			{
-				KeyBindButton keyBindButton = component.rightButton.gameObject.AddComponent<KeyBindButton>();
+				KeyBindButton keyBindButton = topTitle.rightButton.gameObject.AddComponent<KeyBindButton>();
 				keyBindButton.Initialize(gameObject, KeyCode.Escape);
 			}
-			component.right = rightMsg;
+			topTitle.right = rightMsg;
 		}
-		component.ActiveBtn(true, false);
+		topTitle.ActiveBtn(true, false);
 		if (Btns.Length > 2)
 		{
-			component.Equipment.gameObject.SetActive(true);
-			component.Equipment.label.text = Btns[0];
-			component.Equipment.Camp = 1;
-			MainUIGeneral.AddUIButtonMessage(component.Equipment.gameObject, gameObject, "OnGuideBtnClick", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.Equipment.gameObject);
-			MainUIGeneral.AddCourseButton(component.Equipment.gameObject, "UIPageTop", "Equipment");
-			MainUIGeneral.AddUIButtonSoundPlayer(component.Equipment.gameObject, "Sound/UI/UI_gear");
-			component.Evolution.gameObject.SetActive(true);
-			component.Evolution.label.text = Btns[1];
-			component.Evolution.Camp = 2;
-			MainUIGeneral.AddUIButtonMessage(component.Evolution.gameObject, gameObject, "OnGuideBtnClick", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.Evolution.gameObject);
-			MainUIGeneral.AddCourseButton(component.Evolution.gameObject, "UIPageTop", "Evolution");
-			MainUIGeneral.AddUIButtonSoundPlayer(component.Evolution.gameObject, "Sound/UI/UI_gear");
-			component.Other.gameObject.SetActive(true);
-			component.Other.label.text = Btns[2];
-			component.Other.Camp = 2;
-			MainUIGeneral.AddUIButtonMessage(component.Other.gameObject, gameObject, "OnGuideBtnClick", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.Other.gameObject);
-			MainUIGeneral.AddCourseButton(component.Other.gameObject, "UIPageTop", "Other");
-			MainUIGeneral.AddUIButtonSoundPlayer(component.Other.gameObject, "Sound/UI/UI_gear");
+			topTitle.Equipment.gameObject.SetActive(true);
+			topTitle.Equipment.label.text = Btns[0];
+			topTitle.Equipment.Camp = 1;
+			MainUIGeneral.AddUIButtonMessage(topTitle.Equipment.gameObject, gameObject, "OnGuideBtnClick", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.Equipment.gameObject);
+			MainUIGeneral.AddCourseButton(topTitle.Equipment.gameObject, "UIPageTop", "Equipment");
+			MainUIGeneral.AddUIButtonSoundPlayer(topTitle.Equipment.gameObject, "Sound/UI/UI_gear");
+			topTitle.Evolution.gameObject.SetActive(true);
+			topTitle.Evolution.label.text = Btns[1];
+			topTitle.Evolution.Camp = 2;
+			MainUIGeneral.AddUIButtonMessage(topTitle.Evolution.gameObject, gameObject, "OnGuideBtnClick", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.Evolution.gameObject);
+			MainUIGeneral.AddCourseButton(topTitle.Evolution.gameObject, "UIPageTop", "Evolution");
+			MainUIGeneral.AddUIButtonSoundPlayer(topTitle.Evolution.gameObject, "Sound/UI/UI_gear");
+			topTitle.Other.gameObject.SetActive(true);
+			topTitle.Other.label.text = Btns[2];
+			topTitle.Other.Camp = 2;
+			MainUIGeneral.AddUIButtonMessage(topTitle.Other.gameObject, gameObject, "OnGuideBtnClick", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.Other.gameObject);
+			MainUIGeneral.AddCourseButton(topTitle.Other.gameObject, "UIPageTop", "Other");
+			MainUIGeneral.AddUIButtonSoundPlayer(topTitle.Other.gameObject, "Sound/UI/UI_gear");
 		}
 		else if (Btns.Length > 1)
 		{
-			component.Equipment.gameObject.SetActive(true);
-			component.Equipment.label.text = Btns[0];
-			component.Equipment.Camp = 1;
-			MainUIGeneral.AddUIButtonMessage(component.Equipment.gameObject, gameObject, "OnGuideBtnClick", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.Equipment.gameObject);
-			MainUIGeneral.AddCourseButton(component.Equipment.gameObject, "UIPageTop", "Equipment");
-			MainUIGeneral.AddUIButtonSoundPlayer(component.Equipment.gameObject, "Sound/UI/UI_gear");
-			component.Evolution.gameObject.SetActive(true);
-			component.Evolution.label.text = Btns[1];
-			component.Evolution.Camp = 2;
-			MainUIGeneral.AddUIButtonMessage(component.Evolution.gameObject, gameObject, "OnGuideBtnClick", UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddDoubleClickPreventer(component.Evolution.gameObject);
-			MainUIGeneral.AddCourseButton(component.Evolution.gameObject, "UIPageTop", "Evolution");
-			MainUIGeneral.AddUIButtonSoundPlayer(component.Evolution.gameObject, "Sound/UI/UI_gear");
-			component.Other.gameObject.SetActive(false);
+			topTitle.Equipment.gameObject.SetActive(true);
+			topTitle.Equipment.label.text = Btns[0];
+			topTitle.Equipment.Camp = 1;
+			MainUIGeneral.AddUIButtonMessage(topTitle.Equipment.gameObject, gameObject, "OnGuideBtnClick", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.Equipment.gameObject);
+			MainUIGeneral.AddCourseButton(topTitle.Equipment.gameObject, "UIPageTop", "Equipment");
+			MainUIGeneral.AddUIButtonSoundPlayer(topTitle.Equipment.gameObject, "Sound/UI/UI_gear");
+			topTitle.Evolution.gameObject.SetActive(true);
+			topTitle.Evolution.label.text = Btns[1];
+			topTitle.Evolution.Camp = 2;
+			MainUIGeneral.AddUIButtonMessage(topTitle.Evolution.gameObject, gameObject, "OnGuideBtnClick", UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddDoubleClickPreventer(topTitle.Evolution.gameObject);
+			MainUIGeneral.AddCourseButton(topTitle.Evolution.gameObject, "UIPageTop", "Evolution");
+			MainUIGeneral.AddUIButtonSoundPlayer(topTitle.Evolution.gameObject, "Sound/UI/UI_gear");
+			topTitle.Other.gameObject.SetActive(false);
 		}
 		if (BtnMsgs.Length > 2)
 		{
-			component.OnPressEquipment = BtnMsgs[0];
-			component.OnPressEvolution = BtnMsgs[1];
-			component.OnPressOther = BtnMsgs[2];
+			topTitle.OnPressEquipment = BtnMsgs[0];
+			topTitle.OnPressEvolution = BtnMsgs[1];
+			topTitle.OnPressOther = BtnMsgs[2];
 		}
 		else if (BtnMsgs.Length > 1)
 		{
-			component.OnPressEquipment = BtnMsgs[0];
-			component.OnPressEvolution = BtnMsgs[1];
+			topTitle.OnPressEquipment = BtnMsgs[0];
+			topTitle.OnPressEvolution = BtnMsgs[1];
 		}
-		component.Equipment.Selected = true;
-		component.Evolution.Selected = false;
-		component.Other.Selected = false;
-		return component;
+		topTitle.Equipment.Selected = true;
+		topTitle.Evolution.Selected = false;
+		topTitle.Other.Selected = false;
+		return topTitle;
 	}
 
 	private void Start()
@@ -1091,10 +1089,10 @@ public class UIGeneralTopTitle : MonoBehaviour
 			}
 			// The tutorial step is advanced even when no tab matched, for example when the
 			// matching OnPress callback is null.
-			CourseButton component = (!(go == null)) ? go.GetComponent<CourseButton>() : null;
-			if (component != null)
+			CourseButton courseButton = (!(go == null)) ? go.GetComponent<CourseButton>() : null;
+			if (courseButton != null)
 			{
-				CourseManager.Instance.NextStep(component);
+				CourseManager.Instance.NextStep(courseButton);
 			}
 			if (Main.Instance != null)
 			{
@@ -1190,10 +1188,10 @@ public class UIGeneralTopTitle : MonoBehaviour
 		// Reads the index from the last argument, so any extra leading arguments added by the
 		// message component do not shift it. A value that cannot be converted to an int throws
 		// here.
-		int num = Convert.ToInt32((value as object[]).Last<object>());
-		if (num >= 0 && num < this.callbacks.Count && this.callbacks[num] != null)
+		int callbackIndex = Convert.ToInt32((value as object[]).Last<object>());
+		if (callbackIndex >= 0 && callbackIndex < this.callbacks.Count && this.callbacks[callbackIndex] != null)
 		{
-			this.callbacks[num]();
+			this.callbacks[callbackIndex]();
 		}
 	}
 
