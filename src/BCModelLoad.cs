@@ -474,11 +474,11 @@ public class BCModelLoad : MonoBehaviour
         MainUIGeneral.AddUIButtonMessage(this.Combat, base.gameObject, "OnBtnClicked", UIButtonMessage.Trigger.OnClick);
         MainUIGeneral.AddDoubleClickPreventer(this.Combat);
         this.Combat.name = "Combat";
-        UILabel componentInChildren = this.Combat.GetComponentInChildren<UILabel>();
-        UISprite component = this.Combat.transform.FindChild("Sprite").GetComponent<UISprite>();
-        component.enabled = false;
+        UILabel combatLabel = this.Combat.GetComponentInChildren<UILabel>();
+        UISprite combatSprite = this.Combat.transform.FindChild("Sprite").GetComponent<UISprite>();
+        combatSprite.enabled = false;
         // The group number is shown 1-based: cardGroupId 0 shows as 1.
-        componentInChildren.text = CommonData.Instance.TranslatedString(5000113) + (Pvp.cardGroupId + 1) + "\n" + string.Format(MainUIGeneral.FormatString(5000263), FightingFormula.CardGroupPower(Pvp.cardGroupId));
+        combatLabel.text = CommonData.Instance.TranslatedString(5000113) + (Pvp.cardGroupId + 1) + "\n" + string.Format(MainUIGeneral.FormatString(5000263), FightingFormula.CardGroupPower(Pvp.cardGroupId));
         this.Combat.transform.parent = this.teamtransform;
         this.Combat.transform.localPosition = Vector3.zero;
         this.Combat.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -517,14 +517,14 @@ public class BCModelLoad : MonoBehaviour
 
     public Vector2 GetGameeScreenSize()
     {
-        UIRoot component = GameObject.Find("UI Root (2D)").GetComponent<UIRoot>();
+        UIRoot uiRoot = GameObject.Find("UI Root (2D)").GetComponent<UIRoot>();
         // The UI root's active height is scaled to the screen aspect. For example, an active
         // height of 640 on a 1280 × 720 screen gives a factor of 0.5, which means 360 × 640 UI
         // units. Ceil rounds fractions up.
-        float num = component.activeHeight / (float)Screen.height;
+        float scaleFactor = uiRoot.activeHeight / (float)Screen.height;
         Vector2 result;
-        result.x = Mathf.Ceil(Screen.width * num);
-        result.y = Mathf.Ceil(Screen.height * num);
+        result.x = Mathf.Ceil(Screen.width * scaleFactor);
+        result.y = Mathf.Ceil(Screen.height * scaleFactor);
         return result;
     }
 
@@ -1280,9 +1280,9 @@ public class BCModelLoad : MonoBehaviour
     {
         // This is valid only during an NGUI click callback, where UIButton.current is the delete
         // button. Its parent's GroupPCName.Number gives the slot.
-        GameObject gameObject = UIButton.current.gameObject;
-        GameObject gameObject2 = gameObject.transform.parent.gameObject;
-        int number = gameObject2.GetComponent<GroupPCName>().Number;
+        GameObject deleteButton = UIButton.current.gameObject;
+        GameObject slotObject = deleteButton.transform.parent.gameObject;
+        int number = slotObject.GetComponent<GroupPCName>().Number;
         UnityEngine.Object.Destroy(this.modelList[number]);
         this.modelList[number] = null;
         this.contingentPage.TeamCards[number] = null;
@@ -1510,10 +1510,10 @@ public class BCModelLoad : MonoBehaviour
                 gameObject.transform.parent = this.teamtransform;
                 gameObject.transform.localPosition = Vector3.zero;
                 gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-                UILabel component = gameObject.GetComponentInChildren<UILabel>();
-                component.effectStyle = UILabel.Effect.Outline;
-                component.effectColor = Color.black;
-                Color[] array = new Color[]
+                UILabel nameLabel = gameObject.GetComponentInChildren<UILabel>();
+                nameLabel.effectStyle = UILabel.Effect.Outline;
+                nameLabel.effectColor = Color.black;
+                Color[] qualityColors = new Color[]
                 {
                     new Color(1f,1f,1f),
                     new Color(0f, 0.9019608f, 0f),
@@ -1524,21 +1524,21 @@ public class BCModelLoad : MonoBehaviour
                 };
                 if (i == 0)
                 {
-                    if (component != null)
+                    if (nameLabel != null)
                     {
-                        component.text = CommonData.Instance.TranslatedString(5000214) + this.pvpCards[i].Level;
+                        nameLabel.text = CommonData.Instance.TranslatedString(5000214) + this.pvpCards[i].Level;
                         // The colour table has six entries, so Quality must be in 0–5. Any other
                         // value throws IndexOutOfRangeException.
-                        component.color = array[this.pvpCards[i].Info.Quality];
+                        nameLabel.color = qualityColors[this.pvpCards[i].Info.Quality];
                     }
                 }
                 else if (i == 1 && this.pvpCards[1] != null)
                 {
-                    if (component != null)
+                    if (nameLabel != null)
                     {
-                        component.text = CommonData.Instance.TranslatedString(5000214) + this.pvpCards[i].Level;
-                        component.color = array[this.pvpCards[i].Info.Quality];
-                        component.effectColor = Color.black;
+                        nameLabel.text = CommonData.Instance.TranslatedString(5000214) + this.pvpCards[i].Level;
+                        nameLabel.color = qualityColors[this.pvpCards[i].Info.Quality];
+                        nameLabel.effectColor = Color.black;
                     }
                 }
                 else if (i == 2 || this.pvpCards[1] == null)
@@ -1546,10 +1546,10 @@ public class BCModelLoad : MonoBehaviour
                     // When slot 1 is empty, list index 1 shows the card from slot 2. j maps the
                     // list index back to the card slot, so i = 1 reads pvpCards[2].
                     int j = (i == 1) ? (i + 1) : i;
-                    if (component != null && this.pvpCards[j] != null)
+                    if (nameLabel != null && this.pvpCards[j] != null)
                     {
-                        component.text = CommonData.Instance.TranslatedString(5000214) + this.pvpCards[j].Level;
-                        component.color = array[this.pvpCards[j].Info.Quality];
+                        nameLabel.text = CommonData.Instance.TranslatedString(5000214) + this.pvpCards[j].Level;
+                        nameLabel.color = qualityColors[this.pvpCards[j].Info.Quality];
                     }
                 }
                 pvpNameList.Add(gameObject);
@@ -1561,10 +1561,10 @@ public class BCModelLoad : MonoBehaviour
                 gameObject.transform.parent = this.teamtransform;
                 gameObject.transform.localPosition = Vector3.zero;
                 gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-                UILabel component = gameObject.GetComponentInChildren<UILabel>();
-                component.effectStyle = UILabel.Effect.Outline;
-                component.effectColor = Color.black;
-                Color[] array = new Color[]
+                UILabel nameLabel = gameObject.GetComponentInChildren<UILabel>();
+                nameLabel.effectStyle = UILabel.Effect.Outline;
+                nameLabel.effectColor = Color.black;
+                Color[] qualityColors = new Color[]
                 {
                     new Color(1f,1f,1f),
                     new Color(0f, 0.9019608f, 0f),
@@ -1575,28 +1575,28 @@ public class BCModelLoad : MonoBehaviour
                 };
                 if (i == 0)
                 {
-                    if (component != null)
+                    if (nameLabel != null)
                     {
-                        component.text = this.pvpCards[i].Info.Name;
-                        component.color = array[this.pvpCards[i].Info.Quality];
+                        nameLabel.text = this.pvpCards[i].Info.Name;
+                        nameLabel.color = qualityColors[this.pvpCards[i].Info.Quality];
                     }
                 }
                 else if (i == 1 && this.pvpCards[1] != null)
                 {
-                    if (component != null)
+                    if (nameLabel != null)
                     {
-                        component.text = this.pvpCards[i].Info.Name;
-                        component.color = array[this.pvpCards[i].Info.Quality];
-                        component.effectColor = Color.black;
+                        nameLabel.text = this.pvpCards[i].Info.Name;
+                        nameLabel.color = qualityColors[this.pvpCards[i].Info.Quality];
+                        nameLabel.effectColor = Color.black;
                     }
                 }
                 else if (i == 2 || this.pvpCards[1] == null)
                 {
                     int j = (i == 1) ? (i + 1) : i;
-                    if (component != null && this.pvpCards[j] != null)
+                    if (nameLabel != null && this.pvpCards[j] != null)
                     {
-                        component.text = this.pvpCards[j].Info.Name;
-                        component.color = array[this.pvpCards[j].Info.Quality];
+                        nameLabel.text = this.pvpCards[j].Info.Name;
+                        nameLabel.color = qualityColors[this.pvpCards[j].Info.Quality];
                     }
 
                 }
@@ -1649,10 +1649,10 @@ public class BCModelLoad : MonoBehaviour
                 gameObject.transform.parent = this.teamtransform;
                 gameObject.transform.localPosition = Vector3.zero;
                 gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-                UILabel component = gameObject.GetComponentInChildren<UILabel>();
-                component.effectStyle = UILabel.Effect.Outline;
-                component.effectColor = Color.black;
-                Color[] array = new Color[]
+                UILabel nameLabel = gameObject.GetComponentInChildren<UILabel>();
+                nameLabel.effectStyle = UILabel.Effect.Outline;
+                nameLabel.effectColor = Color.black;
+                Color[] qualityColors = new Color[]
                 {
                     new Color(1f,1f,1f),
                     new Color(0f, 0.9019608f, 0f),
@@ -1665,25 +1665,25 @@ public class BCModelLoad : MonoBehaviour
                 // in the same way the model layout does.
                 if (i == 0)
                 {
-                    component.text = CommonData.Instance.TranslatedString(5000214)
+                    nameLabel.text = CommonData.Instance.TranslatedString(5000214)
                         + this.cards[this.CardSlot(i)].Level;
-                    component.color = array[this.cards[this.CardSlot(i)].Info.Quality];
+                    nameLabel.color = qualityColors[this.cards[this.CardSlot(i)].Info.Quality];
                 }
                 else if (i == 1 && this.cards[1] != null)
                 {
-                    component.text = CommonData.Instance.TranslatedString(5000214)
+                    nameLabel.text = CommonData.Instance.TranslatedString(5000214)
                         + this.cards[this.CardSlot(i)].Level;
-                    component.color = array[this.cards[this.CardSlot(i)].Info.Quality];
-                    component.effectColor = Color.black;
+                    nameLabel.color = qualityColors[this.cards[this.CardSlot(i)].Info.Quality];
+                    nameLabel.effectColor = Color.black;
                 }
                 else if (i == 2 || this.cards[1] == null)
                 {
                     // When the middle slot is empty, list index 1 takes its text and colour from
                     // cards[2].
                     int j = (i == 1) ? (i + 1) : i;
-                    component.text = CommonData.Instance.TranslatedString(5000214)
+                    nameLabel.text = CommonData.Instance.TranslatedString(5000214)
                         + this.cards[j].Level;
-                    component.color = array[this.cards[j].Info.Quality];
+                    nameLabel.color = qualityColors[this.cards[j].Info.Quality];
                 }
                 this.NameList.Add(gameObject);
             }
@@ -1694,10 +1694,10 @@ public class BCModelLoad : MonoBehaviour
                 gameObject.transform.parent = this.teamtransform;
                 gameObject.transform.localPosition = Vector3.zero;
                 gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-                UILabel component = gameObject.GetComponentInChildren<UILabel>();
-                component.effectStyle = UILabel.Effect.Outline;
-                component.effectColor = Color.black;
-                Color[] array = new Color[]
+                UILabel nameLabel = gameObject.GetComponentInChildren<UILabel>();
+                nameLabel.effectStyle = UILabel.Effect.Outline;
+                nameLabel.effectColor = Color.black;
+                Color[] qualityColors = new Color[]
                 {
                     new Color(1f,1f,1f),
                     new Color(0f, 0.9019608f, 0f),
@@ -1708,20 +1708,20 @@ public class BCModelLoad : MonoBehaviour
                 };
                 if (i == 0)
                 {
-                    component.text = this.cards[this.CardSlot(i)].Info.Name;
-                    component.color = array[this.cards[this.CardSlot(i)].Info.Quality];
+                    nameLabel.text = this.cards[this.CardSlot(i)].Info.Name;
+                    nameLabel.color = qualityColors[this.cards[this.CardSlot(i)].Info.Quality];
                 }
                 else if (i == 1 && this.cards[1] != null)
                 {
-                    component.text = this.cards[this.CardSlot(i)].Info.Name;
-                    component.color = array[this.cards[this.CardSlot(i)].Info.Quality];
-                    component.effectColor = Color.black;
+                    nameLabel.text = this.cards[this.CardSlot(i)].Info.Name;
+                    nameLabel.color = qualityColors[this.cards[this.CardSlot(i)].Info.Quality];
+                    nameLabel.effectColor = Color.black;
                 }
                 else if (i == 2 || this.cards[1] == null)
                 {
                     int j = (i == 1) ? (i + 1) : i;
-                    component.text = this.cards[j].Info.Name;
-                    component.color = array[this.cards[j].Info.Quality];
+                    nameLabel.text = this.cards[j].Info.Name;
+                    nameLabel.color = qualityColors[this.cards[j].Info.Quality];
                 }
                 this.NameList.Add(gameObject);
             }
