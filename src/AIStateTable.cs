@@ -136,54 +136,54 @@ public class AIStateEntry : GUtEntry
             m_iParam = param;
             if (cmd == "ATKSPEED")
             {
-                m_iAttr = 0;
+                m_iAttr = (int)eAttrType.eAttrType_Atk;
                 return;
             }
             if (cmd == "MOVESPEED")
             {
-                m_iAttr = 1;
+                m_iAttr = (int)eAttrType.eAttrType_Mov;
                 return;
             }
             if (cmd == "ATK")
             {
-                m_iAttr = 2;
+                m_iAttr = (int)eAttrType.eAttrType_Power;
                 return;
             }
             if (cmd == "INT")
             {
-                m_iAttr = 3;
+                m_iAttr = (int)eAttrType.eAttrType_Int;
                 return;
             }
             if (cmd == "AI")
             {
-                m_iAttr = 4;
+                m_iAttr = (int)eAttrType.eAttrType_ChangeAI;
                 return;
             }
             if (cmd == "SUMMON")
             {
-                m_iAttr = 5;
+                m_iAttr = (int)eAttrType.eAttrType_SpawnEnemy;
                 return;
             }
             if (cmd == "DEF")
             {
-                m_iAttr = 6;
+                m_iAttr = (int)eAttrType.eAttrType_Def;
                 return;
             }
             if (cmd == "INVI")
             {
-                m_iAttr = 7;
+                m_iAttr = (int)eAttrType.eAttrType_Invincible;
                 return;
             }
             if (cmd == "DAMAGE")
             {
-                m_iAttr = 8;
+                m_iAttr = (int)eAttrType.eAttrType_DamageRate;
                 return;
             }
             return;
     }
     public bool IsSummon()
     {
-        return m_iAttr == 5;
+        return m_iAttr == (int)eAttrType.eAttrType_SpawnEnemy;
     }
 }
 
