@@ -915,9 +915,9 @@ public class Main : MonoBehaviour
         // parse is added as 0.
         for (int i = 1; i < words.Length; i++)
         {
-            int temp = 0;
-            int.TryParse(words[i], out  temp);
-            QuestID.Add(temp);
+            int questId = 0;
+            int.TryParse(words[i], out  questId);
+            QuestID.Add(questId);
         }
     }
 
@@ -2764,13 +2764,13 @@ public class Main : MonoBehaviour
     /// <param name="InfoCard">Info card.</param>
     public void CheckRankUpCard(Card InfoCard)
     {
-        int temp = 0;
+        int rankUpUsage = 0;
         // Type 0 cards use material usage 900004, and others use 900005. 900007 is accepted for
         // both.
-        if (InfoCard.Info.Type == 0)
-            temp = 900004;
+        if (InfoCard.Info.Type == CardType.General)
+            rankUpUsage = UsageType.Materials;
         else
-            temp = 900005;
+            rankUpUsage = UsageType.BookForRank;
 
         leastRankUpCard = new List<int>();
         leastRankUpTearCard = new List<int>();
@@ -2778,7 +2778,7 @@ public class Main : MonoBehaviour
 
         foreach (Card sc in MainUIGeneral.GetCardAlbumList())
         {
-            if (sc.Info.Usage == temp || sc.Info.Usage == 900007)//900007可強化可進化用
+            if (sc.Info.Usage == rankUpUsage || sc.Info.Usage == UsageType.RankUpCost)//900007可強化可進化用
             {
                 // Owned materials are bucketed in the same way as ShowPoint buckets needs.
                 // m_Dismantle 0 goes to dismantle, other table entries go to tear, and IDs not in
