@@ -151,7 +151,7 @@ public class UISurpassCardPage : UIPageManager.UIPage
     {
         foreach (Card card in MainUIGeneral.GetCardAlbumList())
         {
-            if(card.Info.Usage == 900005)
+            if(card.Info.Usage == UsageType.BookForRank)
             {
                 if (CommonData.Instance.ExtraMaterialTable.Data.ContainsKey(card.InfoID) == true)
                 {
