@@ -1090,7 +1090,7 @@ public class Main : MonoBehaviour
         // Story and other non-PvP battles outside group type 6 always get a helper, and the
         // training friend card is used when none was chosen. PvP and type 6 keep HelperCard, which
         // may be null.
-        if (pvpType == Pvp.PvpType.None && CurrentLevelGroup.Info.Type != 6)
+        if (pvpType == Pvp.PvpType.None && CurrentLevelGroup.Info.Type != LevelGroupType.King)
         {
             int helpCardInfoID = CommonData.Instance.GameSettings.GetTrainingFriendCardData(GameApp.Instance.PlayerTrainingDataKey)[0];
             helpCard = HelperCard == null ? MainUIGeneral.GenerateDefaultCard(helpCardInfoID, false) : HelperCard;
