@@ -512,7 +512,7 @@ public class TimeShopPage : UIPageManager.UIPage {
 		List<Card> card_img = new List<Card>();
 		foreach (var card in GameApp.Instance.SelfData.CardAlbum.Values)
 		{
-			if (card.Info.Type == 0)
+			if (card.Info.Type == CardType.General)
 			{
 				card_img.Add(card);
 			}
