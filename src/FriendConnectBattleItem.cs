@@ -106,8 +106,8 @@ public class FriendConnectBattleItem : MonoBehaviour
 	{
 		friendsPage.FakeHiding();
 		UnityEngine.Object.Destroy(friendsPage.anitop);
-		UIPageManager.UIPage uIPage = Main.Instance.PageManager.PushPage("UICardInfoPage");
-		uIPage.GetComponent<UICardInfoPage>().FriendCardInfo(Data.ID, Data.CardInfo);
+		UIPageManager.UIPage cardInfoPage = Main.Instance.PageManager.PushPage("UICardInfoPage");
+		cardInfoPage.GetComponent<UICardInfoPage>().FriendCardInfo(Data.ID, Data.CardInfo);
 	}
 
 	private void OnCBtnClick()
