@@ -220,14 +220,14 @@ public class BCModelLoad : MonoBehaviour
                 }
                 if (cardInfo.ID != 199300)
                 {
-                    GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/Rank")) as GameObject;
-                    gameObject.name = "pvpRank";
-                    gameObject.transform.parent = this.teamtransform;
-                    gameObject.transform.localPosition = Vector3.zero;
-                    gameObject.transform.localScale = Vector3.one;
+                    GameObject rankBar = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/Rank")) as GameObject;
+                    rankBar.name = "pvpRank";
+                    rankBar.transform.parent = this.teamtransform;
+                    rankBar.transform.localPosition = Vector3.zero;
+                    rankBar.transform.localScale = Vector3.one;
                     // The rank bar shows star out of 10.
-                    gameObject.GetComponent<RankBar>().ShowRankBar(star, 10);
-                    this.pvpRankList.Add(gameObject);
+                    rankBar.GetComponent<RankBar>().ShowRankBar(star, 10);
+                    this.pvpRankList.Add(rankBar);
                 }
                 else if (cardInfo.ID == 199300)
                 {
@@ -358,12 +358,12 @@ public class BCModelLoad : MonoBehaviour
                 }
                 if (cardInfo.ID != 199300)
                 {
-                    GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/Rank")) as GameObject;
-                    gameObject.transform.parent = this.teamtransform;
-                    gameObject.transform.localPosition = Vector3.zero;
-                    gameObject.transform.localScale = Vector3.one;
-                    gameObject.GetComponent<RankBar>().ShowRankBar(star, 10);
-                    this.RankList.Add(gameObject);
+                    GameObject rankBar = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/Rank")) as GameObject;
+                    rankBar.transform.parent = this.teamtransform;
+                    rankBar.transform.localPosition = Vector3.zero;
+                    rankBar.transform.localScale = Vector3.one;
+                    rankBar.GetComponent<RankBar>().ShowRankBar(star, 10);
+                    this.RankList.Add(rankBar);
                 }
                 else if (cardInfo.ID == 199300)
                 {
@@ -1318,77 +1318,77 @@ public class BCModelLoad : MonoBehaviour
         {
             if (i == 0)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/GroupPCName")) as GameObject;
-                MainUIGeneral.AddCourseButton(gameObject, "Model", "Name" + i);
-                gameObject.transform.parent = this.teamtransform;
-                gameObject.transform.localPosition = Vector3.zero;
-                gameObject.transform.localScale = Vector3.one;
+                GameObject groupPCName = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/GroupPCName")) as GameObject;
+                MainUIGeneral.AddCourseButton(groupPCName, "Model", "Name" + i);
+                groupPCName.transform.parent = this.teamtransform;
+                groupPCName.transform.localPosition = Vector3.zero;
+                groupPCName.transform.localScale = Vector3.one;
                 // Slot 0 has no delete button. Only slots 1 and 2 get DeleteCards and appear in
                 // DeleteBtns.
-                gameObject.GetComponent<GroupPCName>().DeleteModel.SetActive(false);
+                groupPCName.GetComponent<GroupPCName>().DeleteModel.SetActive(false);
                 if (this.modelList[i] != null)
                 {
-                    gameObject.GetComponent<GroupPCName>().ShowPCNameInfo(this.cards[i]);
-                    gameObject.SetActive(true);
+                    groupPCName.GetComponent<GroupPCName>().ShowPCNameInfo(this.cards[i]);
+                    groupPCName.SetActive(true);
                 }
                 else
                 {
-                    gameObject.SetActive(false);
+                    groupPCName.SetActive(false);
                 }
-                gameObject.transform.localScale = Vector3.one * 0.9f;
+                groupPCName.transform.localScale = Vector3.one * 0.9f;
                 // Labels sit 180 units above the bottom edge of the UI root. For example, with an
                 // active height of 640 and a 1280-pixel screen, the height is 640, so y = -320 +
                 // 180 = -140.
-                gameObject.transform.localPosition = new Vector3(0f, -(this.GetGameeScreenSize().y / 2f) + 180f, 0f);
-                this.NameList.Add(gameObject);
+                groupPCName.transform.localPosition = new Vector3(0f, -(this.GetGameeScreenSize().y / 2f) + 180f, 0f);
+                this.NameList.Add(groupPCName);
             }
             else if (i == 1)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/GroupPCName")) as GameObject;
-                MainUIGeneral.AddCourseButton(gameObject, "Model", "Name" + i);
-                gameObject.transform.parent = this.teamtransform;
-                gameObject.transform.localPosition = Vector3.zero;
-                gameObject.transform.localScale = Vector3.one;
+                GameObject groupPCName = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/GroupPCName")) as GameObject;
+                MainUIGeneral.AddCourseButton(groupPCName, "Model", "Name" + i);
+                groupPCName.transform.parent = this.teamtransform;
+                groupPCName.transform.localPosition = Vector3.zero;
+                groupPCName.transform.localScale = Vector3.one;
                 this.DeleteModel = new EventDelegate.Callback(this.DeleteCards);
                 // The delete button reports slot 1. DeleteCards reads the slot from
                 // GroupPCName.Number.
-                gameObject.GetComponent<GroupPCName>().Delete(1, this.DeleteModel);
-                this.DeleteBtns.Add(gameObject.GetComponent<GroupPCName>().DeleteModel);
+                groupPCName.GetComponent<GroupPCName>().Delete(1, this.DeleteModel);
+                this.DeleteBtns.Add(groupPCName.GetComponent<GroupPCName>().DeleteModel);
                 if (this.modelList[i] != null)
                 {
-                    gameObject.GetComponent<GroupPCName>().ShowPCNameInfo(this.cards[i]);
-                    gameObject.SetActive(true);
+                    groupPCName.GetComponent<GroupPCName>().ShowPCNameInfo(this.cards[i]);
+                    groupPCName.SetActive(true);
                 }
                 else
                 {
-                    gameObject.SetActive(false);
+                    groupPCName.SetActive(false);
                 }
-                gameObject.transform.localScale = Vector3.one * 0.9f;
-                gameObject.transform.localPosition = new Vector3(-230f, -(this.GetGameeScreenSize().y / 2f) + 180f, 0f);
-                this.NameList.Add(gameObject);
+                groupPCName.transform.localScale = Vector3.one * 0.9f;
+                groupPCName.transform.localPosition = new Vector3(-230f, -(this.GetGameeScreenSize().y / 2f) + 180f, 0f);
+                this.NameList.Add(groupPCName);
             }
             else if (i == 2)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/GroupPCName")) as GameObject;
-                MainUIGeneral.AddCourseButton(gameObject, "Model", "Name" + i);
-                gameObject.transform.parent = this.teamtransform;
-                gameObject.transform.localPosition = Vector3.zero;
-                gameObject.transform.localScale = Vector3.one;
+                GameObject groupPCName = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/GroupPCName")) as GameObject;
+                MainUIGeneral.AddCourseButton(groupPCName, "Model", "Name" + i);
+                groupPCName.transform.parent = this.teamtransform;
+                groupPCName.transform.localPosition = Vector3.zero;
+                groupPCName.transform.localScale = Vector3.one;
                 this.DeleteModel = new EventDelegate.Callback(this.DeleteCards);
-                gameObject.GetComponent<GroupPCName>().Delete(2, this.DeleteModel);
-                this.DeleteBtns.Add(gameObject.GetComponent<GroupPCName>().DeleteModel);
+                groupPCName.GetComponent<GroupPCName>().Delete(2, this.DeleteModel);
+                this.DeleteBtns.Add(groupPCName.GetComponent<GroupPCName>().DeleteModel);
                 if (this.modelList[i] != null)
                 {
-                    gameObject.GetComponent<GroupPCName>().ShowPCNameInfo(this.cards[i]);
-                    gameObject.SetActive(true);
+                    groupPCName.GetComponent<GroupPCName>().ShowPCNameInfo(this.cards[i]);
+                    groupPCName.SetActive(true);
                 }
                 else
                 {
-                    gameObject.SetActive(false);
+                    groupPCName.SetActive(false);
                 }
-                gameObject.transform.localScale = Vector3.one * 0.9f;
-                gameObject.transform.localPosition = new Vector3(230f, -(this.GetGameeScreenSize().y / 2f) + 180f, 0f);
-                this.NameList.Add(gameObject);
+                groupPCName.transform.localScale = Vector3.one * 0.9f;
+                groupPCName.transform.localPosition = new Vector3(230f, -(this.GetGameeScreenSize().y / 2f) + 180f, 0f);
+                this.NameList.Add(groupPCName);
             }
 
             // The collider is centred 190 units above the label and is 130 by 305, so it covers
@@ -1505,12 +1505,12 @@ public class BCModelLoad : MonoBehaviour
         {
             if (this.changeLv_Name)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/PCNameLabel")) as GameObject;
-                MainUIGeneral.AddCourseButton(gameObject, "Model", "Name" + i);
-                gameObject.transform.parent = this.teamtransform;
-                gameObject.transform.localPosition = Vector3.zero;
-                gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-                UILabel nameLabel = gameObject.GetComponentInChildren<UILabel>();
+                GameObject nameObject = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/PCNameLabel")) as GameObject;
+                MainUIGeneral.AddCourseButton(nameObject, "Model", "Name" + i);
+                nameObject.transform.parent = this.teamtransform;
+                nameObject.transform.localPosition = Vector3.zero;
+                nameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                UILabel nameLabel = nameObject.GetComponentInChildren<UILabel>();
                 nameLabel.effectStyle = UILabel.Effect.Outline;
                 nameLabel.effectColor = Color.black;
                 Color[] qualityColors = new Color[]
@@ -1552,16 +1552,16 @@ public class BCModelLoad : MonoBehaviour
                         nameLabel.color = qualityColors[this.pvpCards[j].Info.Quality];
                     }
                 }
-                pvpNameList.Add(gameObject);
+                pvpNameList.Add(nameObject);
             }
             else if (this.changeLv_Name == false)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/PCNameLabel")) as GameObject;
-                MainUIGeneral.AddCourseButton(gameObject, "Model", "Name");
-                gameObject.transform.parent = this.teamtransform;
-                gameObject.transform.localPosition = Vector3.zero;
-                gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-                UILabel nameLabel = gameObject.GetComponentInChildren<UILabel>();
+                GameObject nameObject = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/PCNameLabel")) as GameObject;
+                MainUIGeneral.AddCourseButton(nameObject, "Model", "Name");
+                nameObject.transform.parent = this.teamtransform;
+                nameObject.transform.localPosition = Vector3.zero;
+                nameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                UILabel nameLabel = nameObject.GetComponentInChildren<UILabel>();
                 nameLabel.effectStyle = UILabel.Effect.Outline;
                 nameLabel.effectColor = Color.black;
                 Color[] qualityColors = new Color[]
@@ -1600,7 +1600,7 @@ public class BCModelLoad : MonoBehaviour
                     }
 
                 }
-                pvpNameList.Add(gameObject);
+                pvpNameList.Add(nameObject);
             }
             // These are the starting label positions. SetPvpNameListPos uses a different set and
             // replaces them when it is called.
@@ -1644,12 +1644,12 @@ public class BCModelLoad : MonoBehaviour
         {
             if (this.changeLv_Name)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/PCNameLabel")) as GameObject;
-                MainUIGeneral.AddCourseButton(gameObject, "Model", "Name" + i);
-                gameObject.transform.parent = this.teamtransform;
-                gameObject.transform.localPosition = Vector3.zero;
-                gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-                UILabel nameLabel = gameObject.GetComponentInChildren<UILabel>();
+                GameObject nameObject = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/PCNameLabel")) as GameObject;
+                MainUIGeneral.AddCourseButton(nameObject, "Model", "Name" + i);
+                nameObject.transform.parent = this.teamtransform;
+                nameObject.transform.localPosition = Vector3.zero;
+                nameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                UILabel nameLabel = nameObject.GetComponentInChildren<UILabel>();
                 nameLabel.effectStyle = UILabel.Effect.Outline;
                 nameLabel.effectColor = Color.black;
                 Color[] qualityColors = new Color[]
@@ -1685,16 +1685,16 @@ public class BCModelLoad : MonoBehaviour
                         + this.cards[j].Level;
                     nameLabel.color = qualityColors[this.cards[j].Info.Quality];
                 }
-                this.NameList.Add(gameObject);
+                this.NameList.Add(nameObject);
             }
             else if (this.changeLv_Name == false)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/PCNameLabel")) as GameObject;
-                MainUIGeneral.AddCourseButton(gameObject, "Model", "Name");
-                gameObject.transform.parent = this.teamtransform;
-                gameObject.transform.localPosition = Vector3.zero;
-                gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-                UILabel nameLabel = gameObject.GetComponentInChildren<UILabel>();
+                GameObject nameObject = UnityEngine.Object.Instantiate(Resources.Load("UILocal/Prefabs/PCNameLabel")) as GameObject;
+                MainUIGeneral.AddCourseButton(nameObject, "Model", "Name");
+                nameObject.transform.parent = this.teamtransform;
+                nameObject.transform.localPosition = Vector3.zero;
+                nameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                UILabel nameLabel = nameObject.GetComponentInChildren<UILabel>();
                 nameLabel.effectStyle = UILabel.Effect.Outline;
                 nameLabel.effectColor = Color.black;
                 Color[] qualityColors = new Color[]
@@ -1723,7 +1723,7 @@ public class BCModelLoad : MonoBehaviour
                     nameLabel.text = this.cards[j].Info.Name;
                     nameLabel.color = qualityColors[this.cards[j].Info.Quality];
                 }
-                this.NameList.Add(gameObject);
+                this.NameList.Add(nameObject);
             }
             if (i == 0)
             {
