@@ -729,7 +729,7 @@ public class VIPShopPage : UIPageManager.UIPage
     /// </summary>
     void VipShopCheck(GameObject obj, int ID, int Money)
     {
-        UILabel temp = obj.transform.parent.GetComponent<StoreIntegrateItemV2>().titleLabel;
+        UILabel titleLabel = obj.transform.parent.GetComponent<StoreIntegrateItemV2>().titleLabel;
         UILabel price = obj.transform.parent.GetComponent<StoreIntegrateItemV2>().price;
         int tempInt = 0;
         if (Money == 1)
@@ -755,11 +755,11 @@ public class VIPShopPage : UIPageManager.UIPage
 
         UIMessageBoxInfo box = new UIMessageBoxInfo();
         box.title = CommonData.Instance.TranslatedString(5110021);
-        box.infomation = temp.text;
+        box.infomation = titleLabel.text;
         string tempstring = string.Format(price.text, new object[0]);
-        Card card2 = MainUIGeneral.GenerateDefaultCard(VipShopdata.ItemID, false);
+        Card itemCard = MainUIGeneral.GenerateDefaultCard(VipShopdata.ItemID, false);
         string desc = null;
-        desc = CommonData.Instance.TranslatedString(CommonData.Instance.CardAppearanceTable.Data[card2.InfoID].Introduction);
+        desc = CommonData.Instance.TranslatedString(CommonData.Instance.CardAppearanceTable.Data[itemCard.InfoID].Introduction);
         
         box.okString = CommonData.Instance.TranslatedString(5040288);
         
