@@ -488,9 +488,9 @@ public class ExpeditionContingentPage : UIPageManager.UIPage
     {
         if (anitop == null)
         {
-            UIGeneralTopTitle title1 = UIGeneralTopTitle.ShowTop(this.panel, CommonData.Instance.TranslatedString(5000141), OnBackClicked, GotoMainPage);
+            UIGeneralTopTitle topTitle = UIGeneralTopTitle.ShowTop(this.panel, CommonData.Instance.TranslatedString(5000141), OnBackClicked, GotoMainPage);
 
-            anitop = title1.gameObject;
+            anitop = topTitle.gameObject;
 
         }
     }
