@@ -2077,23 +2077,20 @@ public class FightingRecordController : MonoBehaviour
         /// </summary>
         public static string LZMACompress(String Text)
         {
-            Byte[] temp = System.Text.Encoding.ASCII.GetBytes(Text);
+            Byte[] textBytes = System.Text.Encoding.ASCII.GetBytes(Text);
             //Input procesing:
-            Byte[] returnByteArray = LZMAtools.CompressByteArrayToLZMAByteArray(temp);
+            Byte[] returnByteArray = LZMAtools.CompressByteArrayToLZMAByteArray(textBytes);
 
-            string s = System.Convert.ToBase64String(returnByteArray);
-            return s;
+            return System.Convert.ToBase64String(returnByteArray);
         }
 
         public static string LZMADecompress(String Text)
         {
-            byte[] temp = System.Convert.FromBase64String(Text);
+            byte[] compressedBytes = System.Convert.FromBase64String(Text);
             //Input procesing:
-            Byte[] returnByteArray = LZMAtools.DecompressLZMAByteArrayToByteArray(temp);
+            Byte[] returnByteArray = LZMAtools.DecompressLZMAByteArrayToByteArray(compressedBytes);
 
-            string returnText = System.Text.Encoding.ASCII.GetString(returnByteArray);
-
-            return returnText;
+            return System.Text.Encoding.ASCII.GetString(returnByteArray);
         }
         #endregion CAll&Save_Record_Function
 
@@ -2710,8 +2707,7 @@ public class FightingRecordController : MonoBehaviour
                 targetPos.x, targetPos.y, targetPos.z, targetAPpos.x, targetAPpos.y, targetAPpos.z
             };
 
-            string json = Json.Serialize(targetPosition);
-            return json;
+            return Json.Serialize(targetPosition);
         }
 
         /// <summary>
@@ -2720,17 +2716,17 @@ public class FightingRecordController : MonoBehaviour
         private static void JsonLoad(string json, ref Vector3 pos, ref Vector3 APpos)
         {
             CJsonValue root = CJsonValue.Parse(json);
-            int g = -1;
+            int index = -1;
 
             pos = new Vector3();
-            pos.x = root.Get<float>(++g);
-            pos.y = root.Get<float>(++g);
-            pos.z = root.Get<float>(++g);
+            pos.x = root.Get<float>(++index);
+            pos.y = root.Get<float>(++index);
+            pos.z = root.Get<float>(++index);
 
             APpos = new Vector3();
-            APpos.x = root.Get<float>(++g);
-            APpos.y = root.Get<float>(++g);
-            APpos.z = root.Get<float>(++g);
+            APpos.x = root.Get<float>(++index);
+            APpos.y = root.Get<float>(++index);
+            APpos.z = root.Get<float>(++index);
         }
     }
 }
