@@ -2370,8 +2370,8 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
             Main.Instance.BtnClickCD();
             // A zero count for this stage means the legend reward box can still be bought. Any
             // other value shows the already-bought tip.
-            bool num = GameApp.Instance.SelfData.dailyMiscCount[levelid] == 0;
-            if (num)
+            bool canBuy = GameApp.Instance.SelfData.dailyMiscCount[levelid] == 0;
+            if (canBuy)
             {
                 LegendRewardBox legendCeremonyBox = NGUITools.AddChild(panel, Resources.Load("UILocal/Prefabs/LegendRewardBox") as GameObject).GetComponent<LegendRewardBox>();
                 legendCeremonyBox.OnClickBuyButton = (int LeveluID) =>
