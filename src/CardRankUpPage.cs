@@ -892,7 +892,7 @@ public class CardRankUpPage : UIPageControl
                         };
                         _level = level;
                         _levelGroup = levelgroup;
-                        int num = 0;
+                        int passesLeft = 0;
                         // Group type 0 counts as always open. Type 3 is open only while the daily
                         // pass limit minus today's passes is above zero. Other types are never
                         // chosen.
@@ -900,9 +900,9 @@ public class CardRankUpPage : UIPageControl
                         {
                             if (levelgroup.Info.Type == 3)
                             {
-                                num = PlayerData.Instance.GetLevelMaxPassCount(level.Info.m_ID) - PlayerData.Instance.dailyLevelPassCount[level.Info.m_ID];
+                                passesLeft = PlayerData.Instance.GetLevelMaxPassCount(level.Info.m_ID) - PlayerData.Instance.dailyLevelPassCount[level.Info.m_ID];
                             }
-                            if (levelgroup.Info.Type == 0 || num > 0)
+                            if (levelgroup.Info.Type == 0 || passesLeft > 0)
                             {
                                 CheckOpenLevel.Add(temp[j]);
                                 break;
@@ -1092,19 +1092,19 @@ public class CardRankUpPage : UIPageControl
             _obj.againBtnCollider.enabled = true;
             return;
         }
-        // For stages outside group type 3, num is fixed at 1, so they are never treated as
+        // For stages outside group type 3, passesLeft is fixed at 1, so they are never treated as
         // exhausted.
-        int num = 0;
+        int passesLeft = 0;
         if (levelgroup.Info.Type == 3)
         {
-            num = PlayerData.Instance.GetLevelMaxPassCount(level.Info.m_ID) - PlayerData.Instance.dailyLevelPassCount[level.Info.m_ID];
+            passesLeft = PlayerData.Instance.GetLevelMaxPassCount(level.Info.m_ID) - PlayerData.Instance.dailyLevelPassCount[level.Info.m_ID];
         }
         else
         {
-            num = 1;
+            passesLeft = 1;
         }
         // Still short but this stage's daily passes are spent, so search again for another stage.
-        if (LimitMaterial[KeyValueDate.Key] > 0 && num < 1)
+        if (LimitMaterial[KeyValueDate.Key] > 0 && passesLeft < 1)
         {
             //检查下一个
             OneTimeWipeOut_CheckLevelOpen();
