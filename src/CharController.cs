@@ -753,11 +753,11 @@ public class CharController : MonoBehaviour, ICharController
            
             vMoveDirection *= Time.deltaTime * _fSlowAnimation;
 
-            CollisionFlags flag = _pCharacterController.Move( vMoveDirection );
+            CollisionFlags collisionFlags = _pCharacterController.Move( vMoveDirection );
 
             // The grounded flag is updated only by moves that actually happen here or in
             // UpdateHit.
-            _bGrounded = !( ( flag & CollisionFlags.CollidedBelow ) == 0 );
+            _bGrounded = !( ( collisionFlags & CollisionFlags.CollidedBelow ) == 0 );
         }
 
         if (_bFace)
@@ -844,10 +844,10 @@ public class CharController : MonoBehaviour, ICharController
             // works while it is off. Afterwards its previous state is restored.
             bool beforeEnable = _pCharacterController.enabled;
             _pCharacterController.enabled = true;
-            CollisionFlags flag = _pCharacterController.Move( vMoveDirection );
+            CollisionFlags collisionFlags = _pCharacterController.Move( vMoveDirection );
             _pCharacterController.enabled = beforeEnable;
 	
-            _bGrounded = !( ( flag & CollisionFlags.CollidedBelow ) == 0 );
+            _bGrounded = !( ( collisionFlags & CollisionFlags.CollidedBelow ) == 0 );
             
             if( _vHitBackFace != Vector3.zero )
             {
