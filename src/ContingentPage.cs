@@ -1449,7 +1449,7 @@ public class ContingentPage : UIPageManager.UIPage
 
         foreach (var item in CardList)
         {
-            bool flag = true;
+            bool canRankUp = true;
 
             RankupData rankupData = CommonData.Instance.RankupDataTable.GetFirstRankupData(item.InfoID);
 
@@ -1484,17 +1484,17 @@ public class ContingentPage : UIPageManager.UIPage
                     }
                     if (count < rankupData.Amount[i])
                     {
-                        flag = false;
+                        canRankUp = false;
                         break;
                     }
                 }
             }
             else
             {
-                flag = false;
+                canRankUp = false;
             }
 
-            if (flag)
+            if (canRankUp)
             {
                 if (AllGeneralList.Contains(item))
                 {
