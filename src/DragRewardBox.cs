@@ -32,78 +32,78 @@ public class DragRewardBox : MonoBehaviour
 		}
 		// Icon names line up by index with the amounts in the next array; indexes 3 and 4 are
 		// loaded as textures, the rest are sprite names.
-		string[] array = new string[7] { "kf_n1_p037_2", "kf_n1_p037", "kf_n1_p057", "Quest14", "Quest13", "kf_n1_p095", "kf_n1_p071" };
+		string[] iconNames = new string[7] { "kf_n1_p037_2", "kf_n1_p037", "kf_n1_p057", "Quest14", "Quest13", "kf_n1_p095", "kf_n1_p071" };
 		string path = "Texture/Icon/";
-		int[] array2 = new int[7] { info.OneByOneCoin, info.ExpeditionCoin, info.MoneyMoneyCoin, info.Coin, info.Gold, info.RealTimeCoin, info.GuildCoin };
-		for (int i = 0; i < array2.Length; i++)
+		int[] currencyAmounts = new int[7] { info.OneByOneCoin, info.ExpeditionCoin, info.MoneyMoneyCoin, info.Coin, info.Gold, info.RealTimeCoin, info.GuildCoin };
+		for (int i = 0; i < currencyAmounts.Length; i++)
 		{
-			if (array2[i] > 0)
+			if (currencyAmounts[i] > 0)
 			{
-				DragRewardItem component = NGUITools.AddChild(ScrollObj, Resources.Load("UILocal/Prefabs/DragRewardItem") as GameObject).GetComponent<DragRewardItem>();
+				DragRewardItem currencyItem = NGUITools.AddChild(ScrollObj, Resources.Load("UILocal/Prefabs/DragRewardItem") as GameObject).GetComponent<DragRewardItem>();
 				if (i == 3 || i == 4)
 				{
-					component.coinSprite.enabled = false;
-					component.CoinTexture.mainTexture = Resources.Load(path + array[i]) as Texture;
+					currencyItem.coinSprite.enabled = false;
+					currencyItem.CoinTexture.mainTexture = Resources.Load(path + iconNames[i]) as Texture;
 				}
 				else
 				{
-					component.coinSprite.spriteName = array[i];
-					component.CoinTexture.enabled = false;
+					currencyItem.coinSprite.spriteName = iconNames[i];
+					currencyItem.CoinTexture.enabled = false;
 				}
-				component.InfoLabel.text = "x" + array2[i];
+				currencyItem.InfoLabel.text = "x" + currencyAmounts[i];
 			}
 		}
 		if (info.Exp > 0)
 		{
-			DragRewardItem component2 = NGUITools.AddChild(ScrollObj, Resources.Load("UILocal/Prefabs/DragRewardItem") as GameObject).GetComponent<DragRewardItem>();
-			component2.coinSprite.enabled = false;
-			component2.CoinTexture.mainTexture = Resources.Load(path + "Quest18") as Texture;
-			component2.InfoLabel.text = "x" + info.Exp;
+			DragRewardItem expItem = NGUITools.AddChild(ScrollObj, Resources.Load("UILocal/Prefabs/DragRewardItem") as GameObject).GetComponent<DragRewardItem>();
+			expItem.coinSprite.enabled = false;
+			expItem.CoinTexture.mainTexture = Resources.Load(path + "Quest18") as Texture;
+			expItem.InfoLabel.text = "x" + info.Exp;
 		}
 		if (info.Ticket > 0)
 		{
-			DragRewardItem component3 = NGUITools.AddChild(ScrollObj, Resources.Load("UILocal/Prefabs/DragRewardItem") as GameObject).GetComponent<DragRewardItem>();
-			component3.coinSprite.enabled = false;
-			component3.CoinTexture.mainTexture = Resources.Load(path + "ticket") as Texture;
-			component3.InfoLabel.text = "x" + info.Ticket;
+			DragRewardItem ticketItem = NGUITools.AddChild(ScrollObj, Resources.Load("UILocal/Prefabs/DragRewardItem") as GameObject).GetComponent<DragRewardItem>();
+			ticketItem.coinSprite.enabled = false;
+			ticketItem.CoinTexture.mainTexture = Resources.Load(path + "ticket") as Texture;
+			ticketItem.InfoLabel.text = "x" + info.Ticket;
 		}
 		// The count starts at 1 and grows only with items and cards, not currencies, exp or
 		// tickets; over 3 keeps dragging on, otherwise the drag bar is hidden.
-		int num = 1;
+		int rewardCount = 1;
 		// Exactly five item slots are read, so ItemID and ItemCount need at least five entries; an
 		// ID of 0 marks an empty slot.
 		for (int j = 0; j < 5; j++)
 		{
 			if (info.ItemID[j] != 0)
 			{
-				DragRewardItem component4 = NGUITools.AddChild(ScrollObj, Resources.Load("UILocal/Prefabs/DragRewardItem") as GameObject).GetComponent<DragRewardItem>();
-				CardButton component5 = NGUITools.AddChild(component4.IconPos, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
-				component5.ShowCardButton(MainUIGeneral.GenerateDefaultCard(info.ItemID[j]));
-				component5.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
-				component5.parent = panel;
-				component4.InfoLabel.text = "x" + info.ItemCount[j];
-				component4.CoinObj.SetActive(value: false);
-				num++;
+				DragRewardItem itemEntry = NGUITools.AddChild(ScrollObj, Resources.Load("UILocal/Prefabs/DragRewardItem") as GameObject).GetComponent<DragRewardItem>();
+				CardButton itemButton = NGUITools.AddChild(itemEntry.IconPos, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
+				itemButton.ShowCardButton(MainUIGeneral.GenerateDefaultCard(info.ItemID[j]));
+				itemButton.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
+				itemButton.parent = panel;
+				itemEntry.InfoLabel.text = "x" + info.ItemCount[j];
+				itemEntry.CoinObj.SetActive(value: false);
+				rewardCount++;
 			}
 		}
 		if (info.CardList != null && info.CardList.Count > 0)
 		{
 			for (int k = 0; k < info.CardList.Count; k++)
 			{
-				DragRewardItem component6 = NGUITools.AddChild(ScrollObj, Resources.Load("UILocal/Prefabs/DragRewardItem") as GameObject).GetComponent<DragRewardItem>();
-				CardButton component7 = NGUITools.AddChild(component6.IconPos, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
-				component7.ShowCardButton(MainUIGeneral.GenerateDefaultCard(info.CardList[k].Info.ID));
-				component7.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
-				component7.parent = panel;
+				DragRewardItem cardEntry = NGUITools.AddChild(ScrollObj, Resources.Load("UILocal/Prefabs/DragRewardItem") as GameObject).GetComponent<DragRewardItem>();
+				CardButton cardButton = NGUITools.AddChild(cardEntry.IconPos, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
+				cardButton.ShowCardButton(MainUIGeneral.GenerateDefaultCard(info.CardList[k].Info.ID));
+				cardButton.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
+				cardButton.parent = panel;
 				// Fragment rewards show the fragment count instead of Amount.
-				component6.InfoLabel.text = ((!info.CardList[k].IsFragment) ? (info.CardList[k].Info.Name + " x" + info.CardList[k].Amount) : (info.CardList[k].Info.Name + " x" + info.CardList[k].fragment));
-				component6.CoinObj.SetActive(value: false);
-				num++;
+				cardEntry.InfoLabel.text = ((!info.CardList[k].IsFragment) ? (info.CardList[k].Info.Name + " x" + info.CardList[k].Amount) : (info.CardList[k].Info.Name + " x" + info.CardList[k].fragment));
+				cardEntry.CoinObj.SetActive(value: false);
+				rewardCount++;
 			}
 		}
 		// The grid is enabled only after all children are added so it lays them out in one pass.
 		ScrollObj.GetComponent<UIGrid>().enabled = true;
-		if (num > 3)
+		if (rewardCount > 3)
 		{
 			ScrollObj.GetComponent<UIScrollView>().disableDragIfFits = false;
 		}
