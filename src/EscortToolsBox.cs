@@ -93,21 +93,21 @@ public class EscortToolsBox : MonoBehaviour
 
 	private void OnGetDefCardUseList(WebMsg msg)
 	{
-		List<int> list = new List<int>();
+		List<int> useCounts = new List<int>();
 		for (int i = 0; i < scrollPanel.ScrollObjChild.Count; i++)
 		{
-			list.Add(scrollPanel.ScrollObjChild[i].GetComponent<EscortTool>().UseValue);
+			useCounts.Add(scrollPanel.ScrollObjChild[i].GetComponent<EscortTool>().UseValue);
 		}
-		List<string> list2 = new List<string>();
+		List<string> usedCards = new List<string>();
 		get_escort_def_card_state cardStateMsg = msg as get_escort_def_card_state;
 		// On a failed result nothing happens and the box stays open.
 		if (cardStateMsg._result)
 		{
 			for (int j = 0; j < cardStateMsg._cardstate.list.Count; j++)
 			{
-				list2.Add(cardStateMsg._cardstate.list[j].str);
+				usedCards.Add(cardStateMsg._cardstate.list[j].str);
 			}
-			pageScr.ShowSelectCharPage(list, 0, list2);
+			pageScr.ShowSelectCharPage(useCounts, 0, usedCards);
 		}
 	}
 
