@@ -74,18 +74,18 @@ public class FirstBuyGold : MonoBehaviour
 		ShowRole();
 		RoleTalkLabel.text = CommonData.Instance.TranslatedString(5066216);
 		Item[0].CoinObj.SetActive(false);
-		CardButton component = NGUITools.AddChild(Item[0].IconPos, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
-		component.ShowCardButton(MainUIGeneral.GenerateDefaultCard(GameSettings.Instance.FirstNightPresent("RewardID1")));
+		CardButton firstRewardButton = NGUITools.AddChild(Item[0].IconPos, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
+		firstRewardButton.ShowCardButton(MainUIGeneral.GenerateDefaultCard(GameSettings.Instance.FirstNightPresent("RewardID1")));
 		Item[0].InfoLabel.text = "X" + GameSettings.Instance.FirstNightPresent("RewardCount1");
 		// This is set after ShowCardButton, so it takes effect only for whatever reads it later,
 		// not during that call.
-		component.dontAddCardButtonEvent = true;
+		firstRewardButton.dontAddCardButtonEvent = true;
 		if (GameSettings.Instance.FirstNightPresent("RewardType2") == 1)
 		{
 			Item[1].CoinObj.SetActive(false);
-			CardButton component2 = NGUITools.AddChild(Item[1].IconPos, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
-			component2.ShowCardButton(MainUIGeneral.GenerateDefaultCard(GameSettings.Instance.FirstNightPresent("RewardID2")));
-			component2.dontAddCardButtonEvent = true;
+			CardButton secondRewardButton = NGUITools.AddChild(Item[1].IconPos, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
+			secondRewardButton.ShowCardButton(MainUIGeneral.GenerateDefaultCard(GameSettings.Instance.FirstNightPresent("RewardID2")));
+			secondRewardButton.dontAddCardButtonEvent = true;
 		}
 		else if (GameSettings.Instance.FirstNightPresent("RewardType2") == 4)
 		{
@@ -167,12 +167,12 @@ public class FirstBuyGold : MonoBehaviour
 			uiCharacter.Pose(true, false, false);
 			model = uiCharacter.gameObject;
 			btnMsg.target = model;
-			Vector3 vector = Main.Instance.topFrame.GUI_Camera.WorldToScreenPoint(RoleObj.transform.position);
+			Vector3 anchorScreenPos = Main.Instance.topFrame.GUI_Camera.WorldToScreenPoint(RoleObj.transform.position);
 			// Converts the anchor's GUI-camera screen position into model-camera world space,
 			// using the absolute depth so the point lands in front of that camera.
-			Vector3 vector2 = Main.Instance.topFrame.modelCamera.ScreenToWorldPoint(new Vector3(vector.x, vector.y, Mathf.Abs(vector.z)));
+			Vector3 modelWorldPos = Main.Instance.topFrame.modelCamera.ScreenToWorldPoint(new Vector3(anchorScreenPos.x, anchorScreenPos.y, Mathf.Abs(anchorScreenPos.z)));
 			// Only x follows the anchor; y and z are fixed values.
-			model.transform.localPosition = new Vector3(vector2.x, -0.47f, -0.6f);
+			model.transform.localPosition = new Vector3(modelWorldPos.x, -0.47f, -0.6f);
 			model.transform.localEulerAngles = new Vector3(0f, CommonData.Instance.GameSettings.GiftHeroOriented);
 			model.AddComponent<ModelUse>();
 		});
