@@ -26,11 +26,11 @@ namespace Game
         /// Positions past the end clamp to the last value. With 3 values, this[7] returns
         /// m_data[2]. An empty list throws.
         /// </summary>
-        public int this[int num]
+        public int this[int index]
 		{
 			get
             {
-                return m_data[Math.Min(num, m_data.Count - 1)];
+                return m_data[Math.Min(index, m_data.Count - 1)];
             }
 		}
 
