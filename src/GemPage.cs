@@ -151,15 +151,15 @@ public class GemPage : UIPageManager.UIPage
     /// </summary>
     private void CheckCanResonance()
     {
-        bool flag = true;
+        bool allSlotsFilled = true;
         for (int i = 0; i < 4; i++)
         {
             if (_infoCard.TotemList[i] == "0" || _infoCard.TotemList[i] == String.Empty)
             {
-                flag = false;
+                allSlotsFilled = false;
             }
         }
-        if (flag)
+        if (allSlotsFilled)
             gemwindow.Resonance.SetActive(true);
         else
             gemwindow.Resonance.SetActive(false);
