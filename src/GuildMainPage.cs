@@ -503,11 +503,11 @@ public class GuildMainPage : UIPageManager.UIPage
 		temppn = jread.ReadString("playername",string.Empty);
 		string playerName = GLib.GUtJsSerializeRead.HexUTF8Decode (temppn);
 		string guildName = GName;
-		int num = int.Parse (jobj.GetField ("job").n.ToString ());
+		int jobCode = int.Parse (jobj.GetField ("job").n.ToString ());
 		GuildJob job = GuildJob.NormalMember;
 		// Server job codes: 0 = None, 1 = Master, 2 = VicePresident, 3 = NormalMember. Any other
 		// code is treated as NormalMember.
-		switch (num) {
+		switch (jobCode) {
 		case 0:
 			job = GuildJob.None;
 			break;
