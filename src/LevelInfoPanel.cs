@@ -447,8 +447,8 @@ public class LevelInfoPanel : MonoBehaviour {
 		
 		// The price of the next purchase is entry cost+1, e.g. after 2 buys the price is entry 3,
 		// shown with "2/limit".
-		string str1 = string.Format(MainUIGeneral.FormatString (5000369), CommonData.Instance.MoreNumTable.GetMoreNumData(100013)[cost +1], cost+ "/" + CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].ActPlaymore);
-		UIMessageBox.Show (gameObject.GetComponent<UIPanel>(), CommonData.Instance.TranslatedString(5000031), str1,
+		string buyPrompt = string.Format(MainUIGeneral.FormatString (5000369), CommonData.Instance.MoreNumTable.GetMoreNumData(100013)[cost +1], cost+ "/" + CommonData.Instance.VipTable[Game.GameApp.Instance.SelfData.vipLevel].ActPlaymore);
+		UIMessageBox.Show (gameObject.GetComponent<UIPanel>(), CommonData.Instance.TranslatedString(5000031), buyPrompt,
 		                                                    CommonData.Instance.TranslatedString(5000660), delegate
 		                                                    {
 			//购买活动副本上限
