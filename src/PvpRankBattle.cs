@@ -682,13 +682,13 @@ public class PvpRankBattle : Pvp
 				bool result2 = false;
 				string message2 = "unknown";
 				CJsonValue data2 = new CJsonValue(json2);
-				IList list2 = data2["state"] as IList;
+				IList stateList = data2["state"] as IList;
 
-				if (list2 != null)
+				if (stateList != null)
 				{
 					// Per-card hit points, death flags and skill cooldowns for the expedition,
 					// keyed by card id.
-					ReadStates(list2, ref _cardState);
+					ReadStates(stateList, ref _cardState);
 				}
 			}, true);
 		}, true);
@@ -826,11 +826,11 @@ public class PvpRankBattle : Pvp
 				bool result2 = false;
 				string message2 = "unknown";
 				CJsonValue data2 = new CJsonValue(json2);
-				IList list2 = data2["state"] as IList;
+				IList stateList = data2["state"] as IList;
 
-				if (list2 != null)
+				if (stateList != null)
 				{
-					ReadStates(list2, ref _cardState);
+					ReadStates(stateList, ref _cardState);
 				}
 			}, true);
 		}, true);
@@ -1386,17 +1386,17 @@ public class PvpRankBattle : Pvp
 			DicBCMember.Clear();
 			foreach (var member in BCMemberList)
 			{
-				List<BCMemberCardData> list1 = new List<BCMemberCardData>();
+				List<BCMemberCardData> memberCards = new List<BCMemberCardData>();
 				foreach (var card in BCMemberCardList)
 				{
 					if (member.AccountID == card.AccountID)
 					{
-						list1.Add(card);
+						memberCards.Add(card);
 					}
 				}
 				// Each account keeps its first card group. Its cards are matched by AccountID.
 				if (!DicBCMember.ContainsKey(member.AccountID))
-					DicBCMember.Add(member.AccountID, list1);
+					DicBCMember.Add(member.AccountID, memberCards);
 			}
 			// Remembers which stage this list belongs to. It is reset to 0 after a challenge
 			// reply.
@@ -1437,56 +1437,56 @@ public class PvpRankBattle : Pvp
 					act();
 					Dictionary<string, Card> cardAlbums = new Dictionary<string, Card>();
 
-					List<BCMemberCardData> list1 = new List<BCMemberCardData>();
-					List<Card> list3 = new List<Card>();
-					// When the target has no cached cards, list3 stays empty and the player build
-					// below will fail on list3[0].
-					if (DicBCMember.TryGetValue(trargetId, out list1))
-						foreach (var card in list1)
+					List<BCMemberCardData> targetCardData = new List<BCMemberCardData>();
+					List<Card> targetCards = new List<Card>();
+					// When the target has no cached cards, targetCards stays empty and the player build
+					// below will fail on targetCards[0].
+					if (DicBCMember.TryGetValue(trargetId, out targetCardData))
+						foreach (var card in targetCardData)
 						{
 							CreateCardInfo info = new CreateCardInfo();
 							info.CardID = card.CardID;
 							info.InfoID = card.InfoID;
 							info.Level = card.Level;
-							Card card1 = CommonData.Instance.CardInfoTable.CreateCard(info);
-							if (card1 != null)
+							Card createdCard = CommonData.Instance.CardInfoTable.CreateCard(info);
+							if (createdCard != null)
 							{
-								card1.Exp = card.Exp;
-								card1.Valuable = card.Valuable;
-								card1.NewGot = card.NewGot;
-								card1.SkillLevelList[0] = card.SkillLevel1;
-								card1.SkillLevelList[1] = card.SkillLevel2;
-								card1.SkillLevelList[2] = card.SkillLevel3;
-								card1.SkillLevelList[3] = card.SkillLevel4;
-								card1.SkillLevelList[4] = card.SkillLevel5;
-								card1.SkillLevelList[5] = card.SkillLevel6;
-								card1.SkillLevelList[6] = card.SkillLevel7;
-								card1.SkillLevelList[7] = card.SkillLevel8;
-								card1.SkillLevelList[8] = card.SkillLevel9;
-								card1.SkillLevelList[9] = card.SkillLevel10;
-								card1.SkillExpList[0] = card.SkillExp1;
-								card1.SkillExpList[1] = card.SkillExp2;
-								card1.SurpassTimes = card.SurpassTimes;
-								card1.EquipmentList[0] = card.Equipment1;
-								card1.EquipmentList[1] = card.Equipment2;
-								card1.EquipmentList[2] = card.Equipment3;
-								card1.TotemList[0] = card.Totem1;
-								card1.TotemList[1] = card.Totem2;
-								card1.TotemList[2] = card.Totem3;
+								createdCard.Exp = card.Exp;
+								createdCard.Valuable = card.Valuable;
+								createdCard.NewGot = card.NewGot;
+								createdCard.SkillLevelList[0] = card.SkillLevel1;
+								createdCard.SkillLevelList[1] = card.SkillLevel2;
+								createdCard.SkillLevelList[2] = card.SkillLevel3;
+								createdCard.SkillLevelList[3] = card.SkillLevel4;
+								createdCard.SkillLevelList[4] = card.SkillLevel5;
+								createdCard.SkillLevelList[5] = card.SkillLevel6;
+								createdCard.SkillLevelList[6] = card.SkillLevel7;
+								createdCard.SkillLevelList[7] = card.SkillLevel8;
+								createdCard.SkillLevelList[8] = card.SkillLevel9;
+								createdCard.SkillLevelList[9] = card.SkillLevel10;
+								createdCard.SkillExpList[0] = card.SkillExp1;
+								createdCard.SkillExpList[1] = card.SkillExp2;
+								createdCard.SurpassTimes = card.SurpassTimes;
+								createdCard.EquipmentList[0] = card.Equipment1;
+								createdCard.EquipmentList[1] = card.Equipment2;
+								createdCard.EquipmentList[2] = card.Equipment3;
+								createdCard.TotemList[0] = card.Totem1;
+								createdCard.TotemList[1] = card.Totem2;
+								createdCard.TotemList[2] = card.Totem3;
 
-								card1.TotemList[3] = card.Totem4;
-								card1.TotemList[4] = card.Totem5;
-								card1.TotemList[5] = card.Totem6;
-								card1.TotemSkillID = card.TotemSkillID;
-								card1.TotemSkillLv = card.TotemSkillLv;
-								card1.EquipEnchantValue = card.EquipEnchantValue;
-								card1.FriendSkill = card.FriendSkill;
-								card1.OwnerID = card.Owner;
-								cardAlbums[info.CardID] = card1;
-								list3.Add(card1);
+								createdCard.TotemList[3] = card.Totem4;
+								createdCard.TotemList[4] = card.Totem5;
+								createdCard.TotemList[5] = card.Totem6;
+								createdCard.TotemSkillID = card.TotemSkillID;
+								createdCard.TotemSkillLv = card.TotemSkillLv;
+								createdCard.EquipEnchantValue = card.EquipEnchantValue;
+								createdCard.FriendSkill = card.FriendSkill;
+								createdCard.OwnerID = card.Owner;
+								cardAlbums[info.CardID] = createdCard;
+								targetCards.Add(createdCard);
 							}
 							else
-								list3.Add(null);
+								targetCards.Add(null);
 
 						}
 					foreach (var member in BCMemberList)
@@ -1501,9 +1501,9 @@ public class PvpRankBattle : Pvp
 
 							// Only the first three cards fill the team. A member needs at least
 							// three card entries here.
-							player.cards[0] = list3[0];
-							player.cards[1] = list3[1];
-							player.cards[2] = list3[2];
+							player.cards[0] = targetCards[0];
+							player.cards[1] = targetCards[1];
+							player.cards[2] = targetCards[2];
 
 							_opponents[player.accountId] = player;
 							PvpRankBattle.opponent = player;
