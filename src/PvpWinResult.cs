@@ -72,12 +72,12 @@ public class PvpWinResult : MonoBehaviour {
         while (OldNum > 0 || Draw < 0) 
         {
             GameObject GoldNum = NGUITools.AddChild(OneByOneOldNum, Resources.Load("UILocal/Prefabs/MainNum") as GameObject);
-            int num = 0;
-            num = OldNum % 10;
-            UnityEngine.Debug.Log("checkOnum:" + num);
-            GoldNum.GetComponent<UISprite>().spriteName = num.ToString();
+            int digit = 0;
+            digit = OldNum % 10;
+            UnityEngine.Debug.Log("checkOnum:" + digit);
+            GoldNum.GetComponent<UISprite>().spriteName = digit.ToString();
             GoldNum.transform.localPosition = new Vector3(67.5f - orderNun * 45, 0, 0);
-            GoldNum.name = num.ToString();
+            GoldNum.name = digit.ToString();
             Draw = Draw - 1;
             orderNun = orderNun + 1;
             OldNum = OldNum / 10;
@@ -87,12 +87,12 @@ public class PvpWinResult : MonoBehaviour {
         while (NewNum > 0 || Draw < 0)
         {
             GameObject GoldNum = NGUITools.AddChild(OneByOneNewNum, Resources.Load("UILocal/Prefabs/MainNum") as GameObject);
-            int num = 0;
-            num = NewNum % 10;
-            UnityEngine.Debug.Log("checkNnum:" + num);
-            GoldNum.GetComponent<UISprite>().spriteName = num.ToString();
+            int digit = 0;
+            digit = NewNum % 10;
+            UnityEngine.Debug.Log("checkNnum:" + digit);
+            GoldNum.GetComponent<UISprite>().spriteName = digit.ToString();
             GoldNum.transform.localPosition = new Vector3(67.5f - orderNun * 45, 0, 0);
-            GoldNum.name = num.ToString();
+            GoldNum.name = digit.ToString();
             Draw = Draw - 1;
             orderNun = orderNun + 1;
             NewNum = NewNum / 10;
