@@ -529,7 +529,7 @@ public class RewardComplexPage : UIPageManager.UIPage
 
         CDaemon.CallAfterOneFrame(delegate
         {
-            bool flag = true;
+            bool needsPush = true;
 
             if (null != focusPage)
             {
@@ -540,10 +540,10 @@ public class RewardComplexPage : UIPageManager.UIPage
                 }
                 else
                 {
-                    flag = false;
+                    needsPush = false;
                 }
             }
-            focusPage = flag ? manager.PushPage("DailyRewardPage") : focusPage;
+            focusPage = needsPush ? manager.PushPage("DailyRewardPage") : focusPage;
 
             m_iCamp = 3;
 
@@ -571,7 +571,7 @@ public class RewardComplexPage : UIPageManager.UIPage
 
         CDaemon.CallAfterOneFrame(delegate
         {
-            bool flag = true;
+            bool needsPush = true;
 
             if (null != focusPage)
             {
@@ -584,10 +584,10 @@ public class RewardComplexPage : UIPageManager.UIPage
                 }
                 else
                 {
-                    flag = false;
+                    needsPush = false;
                 }
             }
-            focusPage = flag ? manager.PushPage("LevelRewardPage") : focusPage;
+            focusPage = needsPush ? manager.PushPage("LevelRewardPage") : focusPage;
             // Keeps the highlighted tab and the saved index in step with the page shown.
             m_iCamp = 0;
 
@@ -611,7 +611,7 @@ public class RewardComplexPage : UIPageManager.UIPage
 
         CDaemon.CallAfterOneFrame(delegate
         {
-            bool flag = true;
+            bool needsPush = true;
 
             if (null != focusPage)
             {
@@ -622,10 +622,10 @@ public class RewardComplexPage : UIPageManager.UIPage
                 }
                 else
                 {
-                    flag = false;
+                    needsPush = false;
                 }
             }
-            focusPage = flag ? manager.PushPage("StartRewardPage") : focusPage;
+            focusPage = needsPush ? manager.PushPage("StartRewardPage") : focusPage;
 
             m_iCamp = 1;
 
@@ -648,7 +648,7 @@ public class RewardComplexPage : UIPageManager.UIPage
 
         CDaemon.CallAfterOneFrame(delegate
         {
-            bool flag = true;
+            bool needsPush = true;
 
             if (null != focusPage)
             {
@@ -659,10 +659,10 @@ public class RewardComplexPage : UIPageManager.UIPage
                 }
                 else
                 {
-                    flag = false;
+                    needsPush = false;
                 }
             }
-            focusPage = flag ? manager.PushPage("OnlineTimesRewardPage") : focusPage;
+            focusPage = needsPush ? manager.PushPage("OnlineTimesRewardPage") : focusPage;
 
             m_iCamp = 2;
 			
@@ -682,7 +682,7 @@ public class RewardComplexPage : UIPageManager.UIPage
 
         CDaemon.CallAfterOneFrame(delegate
         {
-            bool flag = true;
+            bool needsPush = true;
 
             if (null != focusPage)
             {
@@ -693,10 +693,10 @@ public class RewardComplexPage : UIPageManager.UIPage
                 }
                 else
                 {
-                    flag = false;
+                    needsPush = false;
                 }
             }
-            focusPage = flag ? manager.PushPage("ShareToFBRewardPage") : focusPage;
+            focusPage = needsPush ? manager.PushPage("ShareToFBRewardPage") : focusPage;
 
             m_iCamp = 3;
 
@@ -716,7 +716,7 @@ public class RewardComplexPage : UIPageManager.UIPage
 
         CDaemon.CallAfterOneFrame(delegate
         {
-            bool flag = true;
+            bool needsPush = true;
 
             if (null != focusPage)
             {
@@ -727,10 +727,10 @@ public class RewardComplexPage : UIPageManager.UIPage
                 }
                 else
                 {
-                    flag = false;
+                    needsPush = false;
                 }
             }
-            focusPage = flag ? manager.PushPage("FBInvitePage") : focusPage;
+            focusPage = needsPush ? manager.PushPage("FBInvitePage") : focusPage;
 
             m_iCamp = GameApp.Instance.SelfData.Flags.Contains("FBShareOff") ? 3 : 4;
 
