@@ -937,11 +937,11 @@ public class STBContingentPage : UIPageManager.UIPage
                     for (int i = 0; i < CourseNeedCardList.Count; i++)
                     {
                         isContainsCard = false;
-                        foreach (int num in CardsRankUp)
+                        foreach (int materialId in CardsRankUp)
                         {
-                            if (num == CourseNeedCardList[i])
+                            if (materialId == CourseNeedCardList[i])
                             {
-                                CardsRankUp.Remove(num);
+                                CardsRankUp.Remove(materialId);
                                 isContainsCard = true;
                                 break;
                             }
@@ -962,11 +962,11 @@ public class STBContingentPage : UIPageManager.UIPage
                         for (int i = 0; i < CourseNeedCardTearList.Count; i++)
                         {
                             isContainsCard = false;
-                            foreach (int num in CardsRankUpTear)
+                            foreach (int materialId in CardsRankUpTear)
                             {
-                                if (num == CourseNeedCardTearList[i])
+                                if (materialId == CourseNeedCardTearList[i])
                                 {
-                                    CardsRankUpTear.Remove(num);
+                                    CardsRankUpTear.Remove(materialId);
                                     isContainsCard = true;
                                     break;
                                 }
@@ -987,11 +987,11 @@ public class STBContingentPage : UIPageManager.UIPage
                             for (int i = 0; i < CourseNeedDismantleList.Count; i++)
                             {
                                 isContainsCard = false;
-                                foreach (int num in CardsRankUpDismantle)
+                                foreach (int materialId in CardsRankUpDismantle)
                                 {
-                                    if (num == CourseNeedDismantleList[i])
+                                    if (materialId == CourseNeedDismantleList[i])
                                     {
-                                        CardsRankUpDismantle.Remove(num);
+                                        CardsRankUpDismantle.Remove(materialId);
                                         isContainsCard = true;
                                         break;
                                     }
