@@ -76,18 +76,18 @@ public class StartPage : UIPageManager.UIPage
             {
                 Debug.Log("Game.GameApp.Instance.AreaURL:" + GameApp.Instance.AreaURL);
                 string text = Encoding.Unicode.GetString(resp.respBytes);
-                int num = text.IndexOf("Table");
-                if (num != -1)
+                int tableStart = text.IndexOf("Table");
+                if (tableStart != -1)
                 {
-                    text = text.Substring(num, text.Length - num);
+                    text = text.Substring(tableStart, text.Length - tableStart);
                 }
                 AreaTable areaTable = new AreaTable(string.Empty);
                 areaTable.ParseText(text);
                 AreaEntry _select = null;
-                string @string = PlayerPrefs.GetString("lastArea");
-                if (!string.IsNullOrEmpty(@string))
+                string lastArea = PlayerPrefs.GetString("lastArea");
+                if (!string.IsNullOrEmpty(lastArea))
                 {
-                    _select = areaTable.getFirstAreaInfo(ServerInterface.Version(), GameApp.Instance.Operator.ToString(), @string);
+                    _select = areaTable.getFirstAreaInfo(ServerInterface.Version(), GameApp.Instance.Operator.ToString(), lastArea);
                     this.setAreaInfo(_select);
                     this.setAreaName();
                 }
@@ -121,16 +121,16 @@ public class StartPage : UIPageManager.UIPage
             {
                 while (enumerator.MoveNext())
                 {
-                    KeyValuePair<string, Dictionary<string, AreaEntry>> current = enumerator.Current;
-                    Dictionary<string, AreaEntry> value = current.Value;
-                    using (Dictionary<string, AreaEntry>.Enumerator enumerator2 = value.GetEnumerator())
+                    KeyValuePair<string, Dictionary<string, AreaEntry>> areaGroup = enumerator.Current;
+                    Dictionary<string, AreaEntry> areaEntries = areaGroup.Value;
+                    using (Dictionary<string, AreaEntry>.Enumerator entryEnumerator = areaEntries.GetEnumerator())
                     {
-                        while (enumerator2.MoveNext())
+                        while (entryEnumerator.MoveNext())
                         {
-                            KeyValuePair<string, AreaEntry> current2 = enumerator2.Current;
-                            if (definition == current2.Value.version && current2.Value.areaList != null && current2.Value.areaList.Contains(text))
+                            KeyValuePair<string, AreaEntry> entry = entryEnumerator.Current;
+                            if (definition == entry.Value.version && entry.Value.areaList != null && entry.Value.areaList.Contains(text))
                             {
-                                areaEntry = current2.Value;
+                                areaEntry = entry.Value;
                                 break;
                             }
                         }
@@ -144,16 +144,16 @@ public class StartPage : UIPageManager.UIPage
                 {
                     while (enumerator.MoveNext())
                     {
-                        KeyValuePair<string, Dictionary<string, AreaEntry>> current3 = enumerator.Current;
-                        Dictionary<string, AreaEntry> value2 = current3.Value;
-                        using (Dictionary<string, AreaEntry>.Enumerator enumerator2 = value2.GetEnumerator())
+                        KeyValuePair<string, Dictionary<string, AreaEntry>> areaGroup = enumerator.Current;
+                        Dictionary<string, AreaEntry> areaEntries = areaGroup.Value;
+                        using (Dictionary<string, AreaEntry>.Enumerator entryEnumerator = areaEntries.GetEnumerator())
                         {
-                            while (enumerator2.MoveNext())
+                            while (entryEnumerator.MoveNext())
                             {
-                                KeyValuePair<string, AreaEntry> current4 = enumerator2.Current;
-                                if (definition == current4.Value.version && current4.Value.areaList != null && current4.Value.areaList.Contains(text))
+                                KeyValuePair<string, AreaEntry> entry = entryEnumerator.Current;
+                                if (definition == entry.Value.version && entry.Value.areaList != null && entry.Value.areaList.Contains(text))
                                 {
-                                    areaEntry = current4.Value;
+                                    areaEntry = entry.Value;
                                     break;
                                 }
                             }
@@ -169,16 +169,16 @@ public class StartPage : UIPageManager.UIPage
             {
                 while (enumerator.MoveNext())
                 {
-                    KeyValuePair<string, Dictionary<string, AreaEntry>> current5 = enumerator.Current;
-                    Dictionary<string, AreaEntry> value3 = current5.Value;
-                    using (Dictionary<string, AreaEntry>.Enumerator enumerator2 = value3.GetEnumerator())
+                    KeyValuePair<string, Dictionary<string, AreaEntry>> areaGroup = enumerator.Current;
+                    Dictionary<string, AreaEntry> areaEntries = areaGroup.Value;
+                    using (Dictionary<string, AreaEntry>.Enumerator entryEnumerator = areaEntries.GetEnumerator())
                     {
-                        while (enumerator2.MoveNext())
+                        while (entryEnumerator.MoveNext())
                         {
-                            KeyValuePair<string, AreaEntry> current6 = enumerator2.Current;
-                            if (definition == current6.Value.version && current6.Value.areaList != null && current6.Value.areaList.Contains(text))
+                            KeyValuePair<string, AreaEntry> entry = entryEnumerator.Current;
+                            if (definition == entry.Value.version && entry.Value.areaList != null && entry.Value.areaList.Contains(text))
                             {
-                                areaEntry = current6.Value;
+                                areaEntry = entry.Value;
                                 break;
                             }
                         }
@@ -187,24 +187,24 @@ public class StartPage : UIPageManager.UIPage
             }
         }
         Debug.Log("checkArea:" + text);
-        AreaEntry areaEntry2 = null;
+        AreaEntry chosenArea = null;
         if (areaEntry != null)
         {
-            areaEntry2 = areaEntry;
+            chosenArea = areaEntry;
         }
         else
         {
-            string string2 = PlayerPrefs.GetString("lastArea");
-            if (!string.IsNullOrEmpty(string2))
+            string lastArea = PlayerPrefs.GetString("lastArea");
+            if (!string.IsNullOrEmpty(lastArea))
             {
-                areaEntry2 = AreaListTable.getAreaInfo(ServerInterface.Version(), GameApp.Instance.Operator.ToString(), string2);
+                chosenArea = AreaListTable.getAreaInfo(ServerInterface.Version(), GameApp.Instance.Operator.ToString(), lastArea);
             }
             else
             {
-                areaEntry2 = AreaListTable.getFirstAreaInfo(ServerInterface.Version(), GameApp.Instance.Operator.ToString());
+                chosenArea = AreaListTable.getFirstAreaInfo(ServerInterface.Version(), GameApp.Instance.Operator.ToString());
             }
         }
-        this.setAreaInfo(areaEntry2);
+        this.setAreaInfo(chosenArea);
         this.setAreaName();
     }
 
@@ -212,15 +212,15 @@ public class StartPage : UIPageManager.UIPage
     {
         if (!string.IsNullOrEmpty(zone))
         {
-            int num = zone.IndexOf('/');
-            if (num != -1)
+            int slashIndex = zone.IndexOf('/');
+            if (slashIndex != -1)
             {
-                string[] array = zone.Split(new char[]
+                string[] parts = zone.Split(new char[]
                 {
                     '/'
                 });
-                GlobalData.BigArea = array[0];
-                GlobalData.SmallArea = array[1];
+                GlobalData.BigArea = parts[0];
+                GlobalData.SmallArea = parts[1];
             }
             else
             {
