@@ -390,11 +390,11 @@ public class StoreSimplePage : UIPageManager.UIPage
 	private void SetupMain_Friend()
 	{
 		int price = CommonData.Instance.GetExtendingFriendNumPrice();
-		int num = CommonData.Instance.GetFriendExtendingNum();
+		int extendStep = CommonData.Instance.GetFriendExtendingNum();
 		// The check uses the limit after the purchase: with a current limit of 50, a step of 5 and
 		// a cap of 50, the total is 55 and the purchase is refused. A total equal to the cap is
 		// still allowed.
-		int total = SelfData.MaxFriendNum + num;
+		int total = SelfData.MaxFriendNum + extendStep;
 
 		if(total > CommonData.Instance.GetFriendNumMax())
 		{
@@ -413,7 +413,7 @@ public class StoreSimplePage : UIPageManager.UIPage
 		else
 		{
 			// Extend your maximum friend number +{0}.\nCost {1} Gold Coin.\nYou currently have {2} friends.\nProceed?
-			string contents = string.Format(MainUIGeneral.FormatString(5000642), num, price, SelfData.MaxFriendNum);
+			string contents = string.Format(MainUIGeneral.FormatString(5000642), extendStep, price, SelfData.MaxFriendNum);
 			
 			ShowAnsDialog(contents,
 			              5000014 /* OK */,
