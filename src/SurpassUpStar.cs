@@ -296,21 +296,21 @@ public class SurpassUpStar : MonoBehaviour
             if (CardSkillData.m_SkillsID[i] != 0)
             {
                 SkillLvInfo info = CommonData.Instance.SkillLvTable.GetLvInfo(CardSkillData.m_SkillsID[i], 1);
-                string str1 = string.Empty;
-                string str2 = string.Empty;
+                string colorOpen = string.Empty;
+                string colorClose = string.Empty;
                 if (DataCard.Star < i + 1)
                 {
-                    str1 = "[909090]";
-                    str2 = "[-]";
-                     SkillInfo+= str1+ string.Format( MainUIGeneral.FormatString(5063109), i + 1) 
-                         + " : \n" + CommonData.Instance.TranslatedSkillTip(info) + str2 + "\n";
+                    colorOpen = "[909090]";
+                    colorClose = "[-]";
+                     SkillInfo+= colorOpen+ string.Format( MainUIGeneral.FormatString(5063109), i + 1) 
+                         + " : \n" + CommonData.Instance.TranslatedSkillTip(info) + colorClose + "\n";
                 }
                 else
                 {
-                    str1 = "[3CFF40]";
-                    str2 = "[-]";
+                    colorOpen = "[3CFF40]";
+                    colorClose = "[-]";
                     SkillInfo += string.Format( MainUIGeneral.FormatString(5063109), i + 1) 
-                        + " : \n" + str1 + CommonData.Instance.TranslatedSkillTip(info) + str2 + "\n";
+                        + " : \n" + colorOpen + CommonData.Instance.TranslatedSkillTip(info) + colorClose + "\n";
                 }
             }
         }
