@@ -83,11 +83,11 @@ public class UICountLabel : MonoBehaviour
         ShowNum(Mathf.Lerp(_startNum, _endNum, _elapsed / _duration));
     }
 
-    private void ShowNum(float num)
+    private void ShowNum(float value)
     {
         if (TargetLabel != null)
         {
-            TargetLabel.text = ((int)num).ToString();
+            TargetLabel.text = ((int)value).ToString();
         }
     }
 }
