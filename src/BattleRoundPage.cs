@@ -783,7 +783,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
         TweenScale.Begin(QAInfoPage, 0.2f, Vector3.one);
         // The help text is picked in priority order: group Type 2 first, then guild mode, then
         // legend mode, then the default text.
-        if (levelGroupSelected.Info.Type == 2)
+        if (levelGroupSelected.Info.Type == LevelGroupType.Activity)
         { QAInfoPage.GetComponent<PageQAInfo>().ShowInfo(507015, false); }
         else if (pageType == Type.GuildPage)
         { QAInfoPage.GetComponent<PageQAInfo>().ShowInfo(5061135, false); }
@@ -2158,7 +2158,7 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
 
         // Type 4 groups and event mode have no star chests, so the chest labels and progress bar
         // are left unset.
-        if (Main.Instance.CurrentLevelGroup.Info.Type != 4 && pageType != Type.ActivityPage)
+        if (Main.Instance.CurrentLevelGroup.Info.Type != LevelGroupType.Guild && pageType != Type.ActivityPage)
         {
             Number_1.text = CommonData.Instance.StarsRewadrTable.Data[StarsGiftID[Main.Instance.CurrentLevelGroup.Info.m_ID][0]].StarNumber.ToString();
             Number_2.text = CommonData.Instance.StarsRewadrTable.Data[StarsGiftID[Main.Instance.CurrentLevelGroup.Info.m_ID][1]].StarNumber.ToString();
@@ -2282,11 +2282,11 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
                             {
                                 if (RankData[j].StartCount == 0)
                                 {
-                                    if (levelGroupSelected.Info.Type == 0)
+                                    if (levelGroupSelected.Info.Type == LevelGroupType.Main)
                                     {
                                         AFBattleCount = i;
                                     }
-                                    if (levelGroupSelected.Info.Type == 3)
+                                    if (levelGroupSelected.Info.Type == LevelGroupType.Spirit)
                                     {
                                         AFEliteCount = i;
                                     }
@@ -2310,11 +2310,11 @@ public class BattleRoundPage : UIPageManager.UIPage, FriendSelectPage.FriendSele
                             // The first unclear reachable stage gets the arrow marker, and its
                             // index is stored for the story or elite count.
                             bestPos = i;
-                            if (levelGroupSelected.Info.Type == 0)
+                            if (levelGroupSelected.Info.Type == LevelGroupType.Main)
                             {
                                 AFBattleCount = i;
                             }
-                            if (levelGroupSelected.Info.Type == 3)
+                            if (levelGroupSelected.Info.Type == LevelGroupType.Spirit)
                             {
                                 AFEliteCount = i;
                             }
