@@ -896,13 +896,13 @@ public class CardRankUpPage : UIPageControl
                         // Group type 0 counts as always open. Type 3 is open only while the daily
                         // pass limit minus today's passes is above zero. Other types are never
                         // chosen.
-                        if (levelgroup.Info.Type == 0 || levelgroup.Info.Type == 3)
+                        if (levelgroup.Info.Type == LevelGroupType.Main || levelgroup.Info.Type == LevelGroupType.Spirit)
                         {
-                            if (levelgroup.Info.Type == 3)
+                            if (levelgroup.Info.Type == LevelGroupType.Spirit)
                             {
                                 passesLeft = PlayerData.Instance.GetLevelMaxPassCount(level.Info.m_ID) - PlayerData.Instance.dailyLevelPassCount[level.Info.m_ID];
                             }
-                            if (levelgroup.Info.Type == 0 || passesLeft > 0)
+                            if (levelgroup.Info.Type == LevelGroupType.Main || passesLeft > 0)
                             {
                                 CheckOpenLevel.Add(temp[j]);
                                 break;
@@ -1095,7 +1095,7 @@ public class CardRankUpPage : UIPageControl
         // For stages outside group type 3, passesLeft is fixed at 1, so they are never treated as
         // exhausted.
         int passesLeft = 0;
-        if (levelgroup.Info.Type == 3)
+        if (levelgroup.Info.Type == LevelGroupType.Spirit)
         {
             passesLeft = PlayerData.Instance.GetLevelMaxPassCount(level.Info.m_ID) - PlayerData.Instance.dailyLevelPassCount[level.Info.m_ID];
         }
