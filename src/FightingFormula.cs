@@ -453,7 +453,7 @@ public class FightingFormula
         // The level group id is LevelID / 100, so LevelID 60312 belongs to group 603. Only group
         // Type 6 applies the king-level damage modifiers.
         var levelGroup = new LevelGroup { Info = CommonData.Instance.LevelGroupTable.GetInfo(TELRIRELMainController.Instance.BattleData.LevelID / 100), Status = LevelStatus.Enabled };
-        if (levelGroup.Info.Type == 6)
+        if (levelGroup.Info.Type == LevelGroupType.King)
         {
             // Target-side multipliers scale the value after defence has been taken off. Because a
             // negative pre-defence result stays negative through them, the floor check below must
