@@ -1047,7 +1047,7 @@ public class MaterialGuide : MonoBehaviour
         if (src == LevelBtn1)
         {
             levelGroup = new LevelGroup { Info = CommonData.Instance.LevelGroupTable.GetInfo(DropList[0].LevelGroupID), Status = LevelStatus.Enabled };
-            if (levelGroup.Info.Type == 0)
+            if (levelGroup.Info.Type == LevelGroupType.Main)
             {
                 // The camp is stored as 0 and read straight back, so the Normal list is always
                 // requested for camp 0. The stored value is also left behind for the battle page.
@@ -1064,7 +1064,7 @@ public class MaterialGuide : MonoBehaviour
                     }
                 }
             }
-            else if (levelGroup.Info.Type == 3)
+            else if (levelGroup.Info.Type == LevelGroupType.Spirit)
             {
                 // Type 3 groups store camp 1 but request the CoppermineOre list with argument 0.
                 PlayerPrefs.SetInt(prefix + "BattlePage_Camp", 1);
@@ -1108,7 +1108,7 @@ public class MaterialGuide : MonoBehaviour
         else if (src == LevelBtn2)
         {
             levelGroup = new LevelGroup { Info = CommonData.Instance.LevelGroupTable.GetInfo(DropList[1].LevelGroupID), Status = LevelStatus.Enabled };
-            if (levelGroup.Info.Type == 0)
+            if (levelGroup.Info.Type == LevelGroupType.Main)
             {
                 PlayerPrefs.SetInt(prefix + "BattlePage_Camp", 0);
                 object[] args =
@@ -1123,7 +1123,7 @@ public class MaterialGuide : MonoBehaviour
                     }
                 }
             }
-            else if (levelGroup.Info.Type == 3)
+            else if (levelGroup.Info.Type == LevelGroupType.Spirit)
             {
                 PlayerPrefs.SetInt(prefix + "BattlePage_Camp", 1);
                 object[] args =
@@ -1166,7 +1166,7 @@ public class MaterialGuide : MonoBehaviour
         else if (src == LevelBtn3)
         {
             levelGroup = new LevelGroup { Info = CommonData.Instance.LevelGroupTable.GetInfo(DropList[2].LevelGroupID), Status = LevelStatus.Enabled };
-            if (levelGroup.Info.Type == 0)
+            if (levelGroup.Info.Type == LevelGroupType.Main)
             {
                 PlayerPrefs.SetInt(prefix + "BattlePage_Camp", 0);
                 object[] args =
@@ -1181,7 +1181,7 @@ public class MaterialGuide : MonoBehaviour
                     }
                 }
             }
-            else if (levelGroup.Info.Type == 3)
+            else if (levelGroup.Info.Type == LevelGroupType.Spirit)
             {
                 PlayerPrefs.SetInt(prefix + "BattlePage_Camp", 1);
                 object[] args =
