@@ -1465,10 +1465,10 @@ public class STBContingentPage : UIPageManager.UIPage
                         {
                             // NGUI color markup: the bonus appears in green after each base stat.
                             string fpnum = " [00FA03]+{0}[-]";
-                            string s1 = string.Empty;
-                            string s2 = string.Empty;
-                            string s3 = string.Empty;
-                            string s4 = string.Empty;
+                            string hpBonus = string.Empty;
+                            string skillBonus = string.Empty;
+                            string attackBonus = string.Empty;
+                            string intBonus = string.Empty;
                             int groupID = 0;
                             int currentGroup = 0;
 		                    string friendSkillTips = string.Empty;
@@ -1496,17 +1496,17 @@ public class STBContingentPage : UIPageManager.UIPage
 
                             // Each bonus is the full team-aware power minus the card's base value.
                             // Example: a power HP of 1200 with base HP 1000 shows " +200".
-                            s1 = string.Format(fpnum, FightingFormula.GetCardPower(GameApp.Instance.SelfData.CardGroupDataList[currentGroup][i], GameApp.Instance.SelfData.CardGroupDataList[currentGroup], GameApp.Instance.SelfData.MilitarySaintLevel, true).Hp - modelload.CardsData[i].HealthPoint);
-                            s2 = string.Format(fpnum, FightingFormula.GetCardPower(GameApp.Instance.SelfData.CardGroupDataList[currentGroup][i], GameApp.Instance.SelfData.CardGroupDataList[currentGroup], GameApp.Instance.SelfData.MilitarySaintLevel, true).Pow - modelload.CardsData[i].SKillPoint);
-                            s3 = string.Format(fpnum, FightingFormula.GetCardPower(GameApp.Instance.SelfData.CardGroupDataList[currentGroup][i], GameApp.Instance.SelfData.CardGroupDataList[currentGroup], GameApp.Instance.SelfData.MilitarySaintLevel, true).Str - modelload.CardsData[i].AttackValue);
-                            s4 = string.Format(fpnum, FightingFormula.GetCardPower(GameApp.Instance.SelfData.CardGroupDataList[currentGroup][i], GameApp.Instance.SelfData.CardGroupDataList[currentGroup], GameApp.Instance.SelfData.MilitarySaintLevel, true).Int - modelload.CardsData[i].IntPoint);
+                            hpBonus = string.Format(fpnum, FightingFormula.GetCardPower(GameApp.Instance.SelfData.CardGroupDataList[currentGroup][i], GameApp.Instance.SelfData.CardGroupDataList[currentGroup], GameApp.Instance.SelfData.MilitarySaintLevel, true).Hp - modelload.CardsData[i].HealthPoint);
+                            skillBonus = string.Format(fpnum, FightingFormula.GetCardPower(GameApp.Instance.SelfData.CardGroupDataList[currentGroup][i], GameApp.Instance.SelfData.CardGroupDataList[currentGroup], GameApp.Instance.SelfData.MilitarySaintLevel, true).Pow - modelload.CardsData[i].SKillPoint);
+                            attackBonus = string.Format(fpnum, FightingFormula.GetCardPower(GameApp.Instance.SelfData.CardGroupDataList[currentGroup][i], GameApp.Instance.SelfData.CardGroupDataList[currentGroup], GameApp.Instance.SelfData.MilitarySaintLevel, true).Str - modelload.CardsData[i].AttackValue);
+                            intBonus = string.Format(fpnum, FightingFormula.GetCardPower(GameApp.Instance.SelfData.CardGroupDataList[currentGroup][i], GameApp.Instance.SelfData.CardGroupDataList[currentGroup], GameApp.Instance.SelfData.MilitarySaintLevel, true).Int - modelload.CardsData[i].IntPoint);
                             InfoObj[i].transform.localScale = Vector3.zero;
                             InfoObj[i].transform.localPosition = new Vector3(InfoObj[i].transform.localPosition.x, 40f, InfoObj[i].transform.localPosition.z);
                             TweenScale.Begin(InfoObj[i], 0.2f, Vector3.one);
-                            LabelObj[i].text = "\n" + string.Format(MainUIGeneral.FormatString(5000122), modelload.CardsData[i].HealthPoint) + s1 + "\n" + 
-                                               string.Format(MainUIGeneral.FormatString(5000123), modelload.CardsData[i].SKillPoint) + s2 + "\n" + 
-                                               string.Format(MainUIGeneral.FormatString(5000124), modelload.CardsData[i].AttackValue) + s3 + "\n" + 
-                                               string.Format(MainUIGeneral.FormatString(5000125), modelload.CardsData[i].IntPoint) + s4 + "\n\n" + CommonData.Instance.TranslatedString(5066064) + "：" + friendSkillTips;
+                            LabelObj[i].text = "\n" + string.Format(MainUIGeneral.FormatString(5000122), modelload.CardsData[i].HealthPoint) + hpBonus + "\n" + 
+                                               string.Format(MainUIGeneral.FormatString(5000123), modelload.CardsData[i].SKillPoint) + skillBonus + "\n" + 
+                                               string.Format(MainUIGeneral.FormatString(5000124), modelload.CardsData[i].AttackValue) + attackBonus + "\n" + 
+                                               string.Format(MainUIGeneral.FormatString(5000125), modelload.CardsData[i].IntPoint) + intBonus + "\n\n" + CommonData.Instance.TranslatedString(5066064) + "：" + friendSkillTips;
                             TweenScale ts = InfoObj[i].GetComponent<TweenScale>();
                             ts.onFinished.Clear();
                             InfoObj[i].GetComponentInChildren<UIScrollBar>().value = 0f;
