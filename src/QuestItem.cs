@@ -100,7 +100,7 @@ public class QuestItem : MonoBehaviour
     /// </summary>
     private void SpriteChange()
     {
-        UIButton b = CheckBtn.GetComponent<UIButton>();
+        UIButton checkButton = CheckBtn.GetComponent<UIButton>();
 
         switch (CommonData.Instance.QuestTable[questID].type)
         {
@@ -111,11 +111,11 @@ public class QuestItem : MonoBehaviour
                     // NGUI's UIButton swaps to these state sprites on its own. All four states are
                     // set to the same name so hovering or pressing does not change the button's
                     // look.
-                    b.normalSprite = b.hoverSprite = b.disabledSprite = "kf_n1_p013";
+                    checkButton.normalSprite = checkButton.hoverSprite = checkButton.disabledSprite = "kf_n1_p013";
                     // Dims the row's top background to half alpha so a claimable quest stands out
                     // from the rest.
                     TopBackGround.color = new Color(0, 0, 0, (float)0.5);
-                    b.pressedSprite = "kf_n1_p013";
+                    checkButton.pressedSprite = "kf_n1_p013";
                     BtnSprite.spriteName = "kf_n1_p013";
                     BtnLabel.text = CommonData.Instance.TranslatedString(5040121);
                     BtnLabel.effectColor = new Color(0, (float)0.39607844, (float)0.13333334, 1);
@@ -123,8 +123,8 @@ public class QuestItem : MonoBehaviour
                 }
                 else if (CommonData.Instance.QuestTable[questID].status == Quest.Status.Progress)
                 {
-                    b.normalSprite = b.hoverSprite = b.disabledSprite = "kf_n1_p014";
-                    b.pressedSprite = "kf_n1_p014";
+                    checkButton.normalSprite = checkButton.hoverSprite = checkButton.disabledSprite = "kf_n1_p014";
+                    checkButton.pressedSprite = "kf_n1_p014";
                     BtnSprite.spriteName = "kf_n1_p014";
                     BtnLabel.text = CommonData.Instance.TranslatedString(5040122);
                     BtnLabel.effectColor = new Color((float)0.5058824, (float)0.24313726, 0, 1);
@@ -143,8 +143,8 @@ public class QuestItem : MonoBehaviour
                 if (CommonData.Instance.QuestTable[questID].status == Quest.Status.Complete)
                 {
                     TopBackGround.color = new Color(0, 0, 0, (float)0.5);
-                    b.normalSprite = b.hoverSprite = b.disabledSprite = "kf_n1_p013";
-                    b.pressedSprite = "kf_n1_p013";
+                    checkButton.normalSprite = checkButton.hoverSprite = checkButton.disabledSprite = "kf_n1_p013";
+                    checkButton.pressedSprite = "kf_n1_p013";
                      BtnSprite.spriteName = "kf_n1_p013";
                      BtnLabel.text = CommonData.Instance.TranslatedString(5040121);
                      BtnLabel.effectColor = new Color(0, (float)0.39607844, (float)0.13333334, 1);
@@ -716,7 +716,7 @@ public class QuestItem : MonoBehaviour
     /// </summary>
     void CrossPvpSpriteChange()
     {
-        UIButton b = CheckBtn.GetComponent<UIButton>();
+        UIButton checkButton = CheckBtn.GetComponent<UIButton>();
 
         if (dailyActiveReward[questID - 1] == 1)
         {
