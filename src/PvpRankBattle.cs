@@ -677,12 +677,12 @@ public class PvpRankBattle : Pvp
 			}
 
 			// 額外取得武將血量及CD資訊
-			GameApp.Instance.MsgHandler.Send("pvp/get_expedition_battle_state", null, (string json2) =>
+			GameApp.Instance.MsgHandler.Send("pvp/get_expedition_battle_state", null, (string stateJson) =>
 			{
 				bool result2 = false;
 				string message2 = "unknown";
-				CJsonValue data2 = new CJsonValue(json2);
-				IList stateList = data2["state"] as IList;
+				CJsonValue stateData = new CJsonValue(stateJson);
+				IList stateList = stateData["state"] as IList;
 
 				if (stateList != null)
 				{
@@ -821,12 +821,12 @@ public class PvpRankBattle : Pvp
 			}
 
 			// 額外取得武將血量及CD資訊
-			GameApp.Instance.MsgHandler.Send("pvp/get_expedition_battle_state", null, (string json2) =>
+			GameApp.Instance.MsgHandler.Send("pvp/get_expedition_battle_state", null, (string stateJson) =>
 			{
 				bool result2 = false;
 				string message2 = "unknown";
-				CJsonValue data2 = new CJsonValue(json2);
-				IList stateList = data2["state"] as IList;
+				CJsonValue stateData = new CJsonValue(stateJson);
+				IList stateList = stateData["state"] as IList;
 
 				if (stateList != null)
 				{
