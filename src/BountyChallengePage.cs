@@ -1896,9 +1896,9 @@ public class BountyChallengePage : UIPageManager.UIPage , PvpMessagePage.Caller,
         editGroupBtn.gameObject.layer = LayerMask.NameToLayer("PCName");
     }
 
-    public void SetIntegralStatus(bool flag)
+    public void SetIntegralStatus(bool show)
     {
-        if (flag)
+        if (show)
         {
             Integral.SetActive(true);
         }
@@ -2341,9 +2341,9 @@ public class BountyChallengePage : UIPageManager.UIPage , PvpMessagePage.Caller,
     /// Takes the stake from the local coin balance and plays the coin effect. The battle request is
     /// sent 3 s later, once the effect has played.
     /// </summary>
-    void RunBattle(bool flag)
+    void RunBattle(bool spend)
     {
-        spendMoney = flag;
+        spendMoney = spend;
         sfxObj = NGUITools.AddChild(targetBtn.transform.parent.gameObject, Resources.Load("UILocal/SFX/coin_gamble") as GameObject);
         AppStoreManager.Instance.ShowConnectingDialog(true, MsgId);
         GameAudioManager.PlaySound("Sound/UI/UI_Cash_3");

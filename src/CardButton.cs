@@ -722,20 +722,20 @@ public class CardButton : MonoBehaviour
     /// The redirect waits 5 frames so that Start, which may add its own handler, runs first. The
     /// redirect then updates that handler instead of sitting beside a second one.
     /// </summary>
-    public void ShowGuildMemberCardButton(Game.Card card, GameObject parent, string funName, bool flag)
+    public void ShowGuildMemberCardButton(Game.Card card, GameObject parent, string funName, bool enable)
     {
-        ShowGuildMemberCardButton(card, flag);
+        ShowGuildMemberCardButton(card, enable);
         CDaemon.CallAfterFrames(5, () =>
         {
             ChangeCardButtonMessage(parent, funName);
         });
     }
 
-    public void ShowGuildMemberCardButton(Game.Card card, bool flag = true)
+    public void ShowGuildMemberCardButton(Game.Card card, bool enable = true)
     {
         this.ButtonCard = card;
         EnableState = CardEnable.Disable;
-        if(flag){
+        if(enable){
             EnableState = CardEnable.Normal;
         }
         this.IsUsing = false;
@@ -758,11 +758,11 @@ public class CardButton : MonoBehaviour
         ButtonCard = card;
     }
 
-    public void ShowGuildRewardCardButton(Game.Card card, bool flag)
+    public void ShowGuildRewardCardButton(Game.Card card, bool enable)
     {
         this.ButtonCard = card;
         EnableState = CardEnable.Disable;
-        if (flag)
+        if (enable)
         {
             EnableState = CardEnable.Normal;
         }
@@ -801,9 +801,9 @@ public class CardButton : MonoBehaviour
         _cardAmount.gameObject.SetActive(true);
     }
 
-    public void ShowAtlasCardButton(Game.Card card, bool flag, bool showLv)
+    public void ShowAtlasCardButton(Game.Card card, bool enable, bool showLv)
     {
-        ShowAtlasCardButton(card, flag);
+        ShowAtlasCardButton(card, enable);
         if (showLv)
         {
             cardLV.enabled = true;
@@ -816,11 +816,11 @@ public class CardButton : MonoBehaviour
         }
     }
 
-    public void ShowAtlasCardButton(Game.Card card, bool flag)
+    public void ShowAtlasCardButton(Game.Card card, bool enable)
     {
         this.ButtonCard = card;
         EnableState = CardEnable.Disable;
-        if (flag)
+        if (enable)
         {
             EnableState = CardEnable.Normal;
         }
