@@ -1547,19 +1547,19 @@ public class CommonData
 		filestr[1] = filestr[1].Replace(">", string.Empty);
 		
 		
-		string[] num = filestr[1].Split(';');
+		string[] numbers = filestr[1].Split(';');
 		
-		if (num.Length % 3 != 0)
+		if (numbers.Length % 3 != 0)
 			return	transStr;
 		
-		for (int i = 0; i < num.Length; i = i + 3)
+		for (int i = 0; i < numbers.Length; i = i + 3)
 		{
 			// DesIndex encodes a function and a parameter as tens and units, both counted from 1.
 			// Example: 23 reads m_Function[1].parameter[2]. The value used is |parameter +
 			// increase| * rate, rounded to 2 places.
-			int DesIndex = int.Parse(num[i]);
-			int increase = int.Parse(num[i + 1]);
-			float incrRate = float.Parse(num[i + 2]);
+			int DesIndex = int.Parse(numbers[i]);
+			int increase = int.Parse(numbers[i + 1]);
+			float incrRate = float.Parse(numbers[i + 2]);
 			float FunCount = Mathf.Abs(lvInfo.m_Function[(int)(DesIndex / 10f) - 1].parameter[(DesIndex) % 10 - 1] + increase);
 			FunCount = FunCount * incrRate;
 			FunCount = (float)System.Math.Round(FunCount, 2);
