@@ -29,10 +29,10 @@ public class ContinueFunItem : MonoBehaviour {
     }
 
 
-    public void SetLock(bool flag)
+    public void SetLock(bool locked)
     { 
-        Lock.SetActive(flag);
-        LockBG.SetActive(flag);
+        Lock.SetActive(locked);
+        LockBG.SetActive(locked);
     }
 
 

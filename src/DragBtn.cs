@@ -77,20 +77,20 @@ public class DragBtn : MonoBehaviour
 	/// Clamps each axis into the range between startPos and EndPos, so a drag cannot overshoot
 	/// either end.
 	/// </summary>
-	Vector2 SetPosBetweenBound(Vector2 vector2)
+	Vector2 SetPosBetweenBound(Vector2 pos)
 	{
-		Vector2 outV2 = vector2;
+		Vector2 outV2 = pos;
         
 
 		if(bTurnRight)
-			outV2.x = vector2.x > EndPos.x ? EndPos.x : vector2.x < startPos.x ? startPos.x : vector2.x;
+			outV2.x = pos.x > EndPos.x ? EndPos.x : pos.x < startPos.x ? startPos.x : pos.x;
 		else
-			outV2.x = vector2.x > startPos.x ? startPos.x : vector2.x < EndPos.x ? EndPos.x : vector2.x;
+			outV2.x = pos.x > startPos.x ? startPos.x : pos.x < EndPos.x ? EndPos.x : pos.x;
 
 		if(bTurnUp)
-			outV2.y = vector2.y > EndPos.y ? EndPos.y : vector2.y < startPos.y ? startPos.y : vector2.y;
+			outV2.y = pos.y > EndPos.y ? EndPos.y : pos.y < startPos.y ? startPos.y : pos.y;
 		else
-			outV2.y = vector2.y > startPos.y ? startPos.y : vector2.y < EndPos.y ? EndPos.y : vector2.y;
+			outV2.y = pos.y > startPos.y ? startPos.y : pos.y < EndPos.y ? EndPos.y : pos.y;
 
 		return outV2;
 	}
