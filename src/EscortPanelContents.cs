@@ -187,7 +187,7 @@ public class EscortPanelContents : MonoBehaviour
 			StopCoroutine(nextStateCountdownCor);
 		}
 		nextStateCountdownCor = StartCoroutine(NextStateTimeCountdown(countDownTime));
-		bool flag = false;
+		bool runFinished = false;
 
         string[] _time;
         string[] _timeEdit;
@@ -199,8 +199,8 @@ public class EscortPanelContents : MonoBehaviour
 		{
 			// The run has finished once server time reaches EndTime. The cart is then drawn at the
 			// end of the route by setting NowTime equal to NeedTime.
-			flag = (ServerTime.Now.DateTime - endDateTime).TotalSeconds >= 0.0;
-			if (flag)
+			runFinished = (ServerTime.Now.DateTime - endDateTime).TotalSeconds >= 0.0;
+			if (runFinished)
 			{
 				ProtectionSelectBtnLabel.text = CommonData.Instance.TranslatedString(5067091);
 				StateLabel.text = CommonData.Instance.TranslatedString(5067086);
@@ -258,8 +258,8 @@ public class EscortPanelContents : MonoBehaviour
 		}
 		// The button is active only for claiming a finished run or for signing up when no run is
 		// in progress.
-		ProtectionSelectBtn.isEnabled = (hasEndTime && flag) || (!hasEndTime && isSignUpTime);
-		if (hasEndTime && flag)
+		ProtectionSelectBtn.isEnabled = (hasEndTime && runFinished) || (!hasEndTime && isSignUpTime);
+		if (hasEndTime && runFinished)
 		{
 			ProtectionSelectBtn.tweenTarget.GetComponent<UISprite>().spriteName = "kf_n1_p014";
 			ProtectionSelectBtn.normalSprite = "kf_n1_p014";
@@ -278,7 +278,7 @@ public class EscortPanelContents : MonoBehaviour
 	/// </summary>
 	private int GetCountDownTime()
 	{
-		int num = 0;
+		int secondsToNextState = 0;
 		isSignUpTime = false;
 		isEscortTime = false;
 		for (int i = 0; i < GameSettings.Instance.CarApplyPeriodCount(); i++)
@@ -293,7 +293,7 @@ public class EscortPanelContents : MonoBehaviour
 			{
 				timeIdx = i;
 				isSignUpTime = true;
-				num = (int)(0.0 - timeSpan2.TotalSeconds);
+				secondsToNextState = (int)(0.0 - timeSpan2.TotalSeconds);
 				break;
 			}
 		}
@@ -315,14 +315,14 @@ public class EscortPanelContents : MonoBehaviour
 				{
 					timeIdx = i;
 					isEscortTime = true;
-					num = (int)(0.0 - timeSpan4.TotalSeconds);
+					secondsToNextState = (int)(0.0 - timeSpan4.TotalSeconds);
 					break;
 				}
 			}
 		}
 		if (NoActivity)
 		{
-			bool flag = false;
+			bool foundLaterStart = false;
 			for (int j = 0; j < GameSettings.Instance.CarApplyPeriodCount(); j++)
 			{
 				string[] _recTime = GameSettings.Instance.CarApplyPeriod(j)[0].Split(':');
@@ -331,23 +331,23 @@ public class EscortPanelContents : MonoBehaviour
 				if (timeSpan5.TotalSeconds >= 0.0)
 				{
 					timeIdx = j;
-					flag = true;
-					num = (int)timeSpan5.TotalSeconds;
+					foundLaterStart = true;
+					secondsToNextState = (int)timeSpan5.TotalSeconds;
 					break;
 				}
 			}
 			// If every sign-up start has already passed today, the count goes to the first window
 			// tomorrow: today's start minus now (a negative value) plus 86400.
-			if (!flag)
+			if (!foundLaterStart)
 			{
 				string[] _recTime = GameSettings.Instance.CarApplyPeriod(0)[0].Split(':');
                 DateTime _applyTime = new DateTime(ServerTime.Now.DateTime.Year, ServerTime.Now.DateTime.Month, ServerTime.Now.DateTime.Day, int.Parse(_recTime[0]), int.Parse(_recTime[1]), int.Parse(_recTime[2]));
 				timeIdx = 0;
                 TimeSpan timeSpan5 = _applyTime - ServerTime.Now.DateTime;
-				num = (int)timeSpan5.TotalSeconds + 86400;
+				secondsToNextState = (int)timeSpan5.TotalSeconds + 86400;
 			}
 		}
-		return num;
+		return secondsToNextState;
 	}
 
 	/// <summary>
@@ -364,9 +364,9 @@ public class EscortPanelContents : MonoBehaviour
 			{
 				// During sign-up the label shows hours and whole minutes left; seconds are
 				// dropped.
-				int num = time / 3600;
-				int num2 = (time - num * 3600) / 60;
-				StateLabel.text = string.Format(MainUIGeneral.FormatString(5067088), num, num2);
+				int hours = time / 3600;
+				int minutes = (time - hours * 3600) / 60;
+				StateLabel.text = string.Format(MainUIGeneral.FormatString(5067088), hours, minutes);
 			}
 		}
 		else
@@ -460,11 +460,11 @@ public class EscortPanelContents : MonoBehaviour
 				TotalPathLength += PathLengthList[i];
 			}
 		}
-		float num = 0f;
+		float pathFractionSoFar = 0f;
 		for (int j = 0; j < PathLengthList.Count; j++)
 		{
-			num += PathLengthList[j] / TotalPathLength;
-			PathPercentageList.Add(num);
+			pathFractionSoFar += PathLengthList[j] / TotalPathLength;
+			PathPercentageList.Add(pathFractionSoFar);
 		}
 		for (int k = 0; k < PathPercentageList.Count; k++)
 		{
