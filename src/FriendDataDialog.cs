@@ -167,7 +167,7 @@ public class FriendDataDialog : MonoBehaviour
 		playerName.text = info.Name;
 		cardName.text = info.CardInfo.Info.Name;
 		// Name colour by card quality; quality must be in 0 to 5, or the lookup throws.
-		Color[] array = new Color[6]
+		Color[] qualityColors = new Color[6]
 		{
 			new Color(1f, 1f, 1f),
 			new Color(0f, 230f / 255f, 0f),
@@ -176,7 +176,7 @@ public class FriendDataDialog : MonoBehaviour
 			new Color(250f / 255f, 1f, 0f),
 			new Color(1f, 180f / 255f, 0f)
 		};
-		cardName.color = array[info.CardInfo.Info.Quality];
+		cardName.color = qualityColors[info.CardInfo.Info.Quality];
 		cardName.effectColor = Color.black;
 		cardLV.text = CommonData.Instance.TranslatedString(5000214) + info.CardInfo.Level;
 		STA.text = string.Format(MainUIGeneral.FormatString(5000122), info.CardInfo.HealthPoint);
@@ -187,8 +187,8 @@ public class FriendDataDialog : MonoBehaviour
 
 	private void SetupCardButton()
 	{
-		CardButton component = NGUITools.AddChild(cardBtnParent, cardButtonPrefab).GetComponent<CardButton>();
-		component.transform.localPosition = new Vector3(-8.5f, 27f, -1f);
+		CardButton cardButton = NGUITools.AddChild(cardBtnParent, cardButtonPrefab).GetComponent<CardButton>();
+		cardButton.transform.localPosition = new Vector3(-8.5f, 27f, -1f);
 		CardButton.Property property = new CardButton.Property();
 		property.card = info.CardInfo;
 		property.enableState = CardEnable.Normal;
@@ -196,10 +196,10 @@ public class FriendDataDialog : MonoBehaviour
 		property.sortType = SortType.Rank;
 		property.isLockShow = false;
 		property.isBottomShow = false;
-		component.ShowCardButton(property, false);
-		RankBar component2 = NGUITools.AddChild(starParent, starPrefab).GetComponent<RankBar>();
-		component2.transform.localPosition = new Vector3(0f, 0f, 1f);
-		component2.ShowRankBar(info.CardInfo.Info.Rank, 20);
+		cardButton.ShowCardButton(property, false);
+		RankBar rankBar = NGUITools.AddChild(starParent, starPrefab).GetComponent<RankBar>();
+		rankBar.transform.localPosition = new Vector3(0f, 0f, 1f);
+		rankBar.ShowRankBar(info.CardInfo.Info.Rank, 20);
 	}
 
 	private void OnDestroy()
