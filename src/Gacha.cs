@@ -67,14 +67,13 @@ public class Gacha
                     out soulBoxExpiredTime);
 
                 List<object> soulBox = json2.Get("soulBox") as List<object>;
-                bool empty = false;
-                bool flag;
+                bool hasSoulBox = false;
 
                 // The callback gets true only when the server returned a non-empty list. Otherwise
                 // the list stays cleared.
-                if (flag = (null != soulBox && soulBox.Count > 0))
+                if (null != soulBox && soulBox.Count > 0)
                 {
-                    empty = true;
+                    hasSoulBox = true;
                     _soulBox = soulBox.Select(delegate(object i)
                     {
                         return Convert.ToInt32(i);
@@ -83,7 +82,7 @@ public class Gacha
 
                 if (callback != null)
                 {
-                    callback(empty);
+                    callback(hasSoulBox);
                 }
             }, true);
         }
