@@ -87,7 +87,7 @@ public class MaterialSynthetic:GUtEntry
     }
     int ReadInt32(string text, int defVal)
     {
-        int num;
-        return int.TryParse(text, out num) ? num : defVal;
+        int parsed;
+        return int.TryParse(text, out parsed) ? parsed : defVal;
     }
 }

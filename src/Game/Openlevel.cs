@@ -70,8 +70,8 @@ namespace Game
         }
         int ReadInt32(string text, int defVal)
         {
-			int num;
-            return int.TryParse(text, out num) ? num : defVal;
+			int parsed;
+            return int.TryParse(text, out parsed) ? parsed : defVal;
         }
     }
         
