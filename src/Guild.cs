@@ -176,7 +176,7 @@ public class Guild
     {
         get
         {
-            bool flag = false;
+            bool found = false;
             // This reads the vice-president list of the player's own guild from GameApp, not this
             // instance's VicePresidentList, so on any Guild object it answers for the local
             // player's own guild.
@@ -186,13 +186,13 @@ public class Guild
                 {
                     if (GameApp.Instance.SelfData.AccountID == itemId)
                     {
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }                
             }
 
-            if (flag)
+            if (found)
             {
                 return true;
             }
