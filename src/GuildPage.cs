@@ -183,29 +183,29 @@ public class GuildPage : UIPageManager.UIPage {
     /// </summary>
     void SetFlagStr()
     {
-        List<string> list1 = new List<string>();
-        List<string> list2 = new List<string>();
-        List<string> list3 = new List<string>();
+        List<string> frameNames = new List<string>();
+        List<string> flagNames = new List<string>();
+        List<string> bgNames = new List<string>();
         foreach (KeyValuePair<int, GuildBannerEntry> iter in CommonData.Instance.GuildBannerTable.Data)
         {
-            if (iter.Value.m_ID / 100 == 1) list2.Add(iter.Value.m_TextureName);
-            else if (iter.Value.m_ID / 100 == 2) list3.Add(iter.Value.m_TextureName);
-            else if (iter.Value.m_ID / 100 == 3) list1.Add(iter.Value.m_TextureName);
+            if (iter.Value.m_ID / 100 == 1) flagNames.Add(iter.Value.m_TextureName);
+            else if (iter.Value.m_ID / 100 == 2) bgNames.Add(iter.Value.m_TextureName);
+            else if (iter.Value.m_ID / 100 == 3) frameNames.Add(iter.Value.m_TextureName);
         }
-        flagString = new string[list2.Count];
-        BgString = new string[list3.Count];
-        FrameString = new string[list1.Count];
-        for (int i = 0; i < list1.Count; i++)
+        flagString = new string[flagNames.Count];
+        BgString = new string[bgNames.Count];
+        FrameString = new string[frameNames.Count];
+        for (int i = 0; i < frameNames.Count; i++)
         {
-            FrameString[i] = list1[i];
+            FrameString[i] = frameNames[i];
         }
-        for (int i = 0; i < list2.Count; i++)
+        for (int i = 0; i < flagNames.Count; i++)
         {
-            flagString[i] = list2[i];
+            flagString[i] = flagNames[i];
         }
-        for (int i = 0; i < list3.Count; i++)
+        for (int i = 0; i < bgNames.Count; i++)
         {
-            BgString[i] = list3[i];
+            BgString[i] = bgNames[i];
         }
     }
 
