@@ -916,21 +916,21 @@ public class GuildShopPage : UIPageManager.UIPage
 	{
 		// Motion and face strings are semicolon lists: entry 0 is the looping idle clip and entry
 		// 1 the one-shot reaction, so each needs at least two entries.
-		string[] array = CommonData.Instance.ShopTalkTable.Data[groupID].Motion.Split(';');
-		CheckClipExist(array);
-		waitMotion = array[0];
+		string[] motions = CommonData.Instance.ShopTalkTable.Data[groupID].Motion.Split(';');
+		CheckClipExist(motions);
+		waitMotion = motions[0];
 		// The reaction plays only if its clip could be loaded; a missing clip leaves the current
 		// animation running.
-		if (GirlAnimation.GetClip(array[1]) != null)
+		if (GirlAnimation.GetClip(motions[1]) != null)
 		{
-			GirlAnimation.Play(array[1]);
+			GirlAnimation.Play(motions[1]);
 		}
-		string[] array2 = CommonData.Instance.ShopTalkTable.Data[groupID].Face.Split(';');
-		CheckClipExist(array2);
-		waitFace = array2[0];
-		if (GirlAnimation.GetClip(array2[1]) != null)
+		string[] faces = CommonData.Instance.ShopTalkTable.Data[groupID].Face.Split(';');
+		CheckClipExist(faces);
+		waitFace = faces[0];
+		if (GirlAnimation.GetClip(faces[1]) != null)
 		{
-			GirlAnimation.Blend(array2[1]);
+			GirlAnimation.Blend(faces[1]);
 		}
 	}
 	
