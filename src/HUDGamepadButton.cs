@@ -299,11 +299,11 @@ public class HUDGamepadButton : MonoBehaviour {
         _bChangeEnabled = enable;
     }
 
-    public void SetFriendFight(int num)
+    public void SetFriendFight(int count)
     {
         if (_pFriendLabel != null)
         {
-            _pFriendLabel.text = num.ToString();
+            _pFriendLabel.text = count.ToString();
         }
     }
 
