@@ -398,7 +398,7 @@ public class ItemBackpackPage : UIPageManager.UIPage
 
             Card backPackfragment = MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(OnSelectCard.Info.ID));
             int playerStar = 0;
-            bool flag = false;
+            bool ownsCharacter = false;
 
 
             List<Card> ListPlayCard = GetPlayerList();
@@ -410,11 +410,11 @@ public class ItemBackpackPage : UIPageManager.UIPage
                 if (ListPlayCard[i].InfoID / 100 == backPackfragment.InfoID / 100)
                 {
                     playerStar = ListPlayCard[i].Star;
-                    flag = true;
+                    ownsCharacter = true;
                     playerCard = ListPlayCard[i];
                 }
             }
-            if (flag)
+            if (ownsCharacter)
             {
                 int demandFragment = 0;
                 // Below StarLimit the cost is the surpass fragments for the next star. At or above
@@ -552,7 +552,7 @@ public class ItemBackpackPage : UIPageManager.UIPage
                 // Fragment costs here use the first list item, not OnSelectCard.
                 Card backPackfragment = MainUIGeneral.GenerateDefaultCard(CommonData.Instance.SurpassDataTable.FragmentToCard(GetDataList()[0].Info.ID));
                 int playerStar = 0;
-                bool flag = false;
+                bool ownsCharacter = false;
 
                 List<Card> ListPlayCard = GetPlayerList();
                 Card playerCard = null;
@@ -561,11 +561,11 @@ public class ItemBackpackPage : UIPageManager.UIPage
                     if (ListPlayCard[i].InfoID / 100 == backPackfragment.InfoID / 100)
                     {
                         playerStar = ListPlayCard[i].Star;
-                        flag = true;
+                        ownsCharacter = true;
                         playerCard = ListPlayCard[i];
                     }
                 }
-                if (flag)
+                if (ownsCharacter)
                 {
                     int demandFragment = CommonData.Instance.GameSettings.SurpassFragment(playerStar + 1);
                     if (playerStar < CommonData.Instance.GameSettings.StarLimit)
