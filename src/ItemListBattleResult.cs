@@ -49,12 +49,12 @@ public class ItemListBattleResult : MonoBehaviour
         float X = ((float)damageValue / CrossSceneDataModel.Instance.intTable["EscortCarMaxHp"]) * 100;
         // A floor of 0.1 percent keeps zero damage from earning nothing but the constant term.
         X = X > 0.1f ? X : 0.1f;
-        // Quadratic in percent damage: with HP 1, RHP 2, DHP 3 and X 10, num is 100 + 20 + 3 =
+        // Quadratic in percent damage: with HP 1, RHP 2, DHP 3 and X 10, baseReward is 100 + 20 + 3 =
         // 123.
-        int num = (int)(HP * X * X + RHP * X + DHP);
+        int baseReward = (int)(HP * X * X + RHP * X + DHP);
 
         pItemNameLabel[0].text = CommonData.Instance.TranslatedString(5067102);
-        pItemCountLabel[0].text = num.ToString();
+        pItemCountLabel[0].text = baseReward.ToString();
             // 1 
         float[] CarRewardType = System.Linq.Enumerable.ToArray(
                 System.Linq.Enumerable.Select(GameSettings.Instance.Get("CarRewardType").list.ToArray(),
@@ -101,7 +101,7 @@ public class ItemListBattleResult : MonoBehaviour
 
         pTotalItemLabel.text = CommonData.Instance.TranslatedString(5067106);
         // The total is the base times all three multipliers, whether or not their rows are shown.
-        pTotalCount.text = (num * T * LV * Buffer).ToString("0");
+        pTotalCount.text = (baseReward * T * LV * Buffer).ToString("0");
         for (int i = 0; i < cardList.Count; i++)
         {
             CardButton new_item = NGUITools.AddChild(pBonusGrid.gameObject, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
