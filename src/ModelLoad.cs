@@ -564,9 +564,9 @@ public class ModelLoad : MonoBehaviour
         Combat.name = "Combat";
         UILabel combatLabel = Combat.GetComponentInChildren<UILabel>();
 
-        UISprite num = Combat.transform.FindChild("Sprite").GetComponent<UISprite>();
+        UISprite numberSprite = Combat.transform.FindChild("Sprite").GetComponent<UISprite>();
         // The number sprite is hidden; the label text carries the group number and the power.
-        num.enabled = false;
+        numberSprite.enabled = false;
 
         // The group number is shown 1-based: CurrentGroupID 0 displays as 1.
         combatLabel.text = CommonData.Instance.TranslatedString(5000113) + (GameApp.Instance.SelfData.CurrentGroupID + 1) + "\n" + string.Format(MainUIGeneral.FormatString(5000263), FightingFormula.CardGroupPower(GameApp.Instance.SelfData.CurrentGroupID));//小隊戰力
