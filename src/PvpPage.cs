@@ -478,8 +478,8 @@ public class PvpPage : UIPageManager.UIPage, PvpMessagePage.Caller, PvpSelectPag
 	/// </summary>
 	private void UpdatePvpInfo()
 	{
-		int[] num = new int[]{ Pvp.rank, PvpArena.score, PvpArena.winCombo, PvpArena.dailyRound};
-		int[] str = new int[]{ 5000239, 5000240, 5000241, 5000242 };
+		int[] values = new int[]{ Pvp.rank, PvpArena.score, PvpArena.winCombo, PvpArena.dailyRound};
+		int[] formatIds = new int[]{ 5000239, 5000240, 5000241, 5000242 };
 		string[] subStr = new string[]{ string.Empty, string.Empty, "/6", "/10"};
 		for(int i=0; i<groupData.Count; i++)
 		{
@@ -487,7 +487,7 @@ public class PvpPage : UIPageManager.UIPage, PvpMessagePage.Caller, PvpSelectPag
 			{
 				if(groupData[i].GetComponent<UILabel>() != null)
 				{
-					groupData[i].text = string.Format(MainUIGeneral.FormatString(str[i]), string.Format("{0}{1}",num[i],subStr[i]));
+					groupData[i].text = string.Format(MainUIGeneral.FormatString(formatIds[i]), string.Format("{0}{1}",values[i],subStr[i]));
 				}
 			}
 		}
