@@ -121,12 +121,12 @@ public class SObjAnimation : AnimationHandler
 		UnityEngine.Color color = default(UnityEngine.Color);
 		BscFrameData bscFrameData = new BscFrameData();
 		bscFrameData.Deserialize(evt.stringParameter);
-		string[] array = bscFrameData.SP5.Split(';');
-		if (array.Length == 3)
+		string[] rgbParts = bscFrameData.SP5.Split(';');
+		if (rgbParts.Length == 3)
 		{
 			// SP5 holds "r;g;b" in 0–255, e.g. "255;128;0" gives (1, 0.50, 0); a non-numeric part
 			// makes int.Parse throw.
-			color = new UnityEngine.Color(int.Parse(array[0]) / 255f, int.Parse(array[1]) / 255f, int.Parse(array[2]) / 255f);
+			color = new UnityEngine.Color(int.Parse(rgbParts[0]) / 255f, int.Parse(rgbParts[1]) / 255f, int.Parse(rgbParts[2]) / 255f);
 		}
 		// Without three SP5 parts the colour stays default with alpha 0, which falls back to
 		// white; a parsed colour always has alpha 1.
@@ -168,19 +168,19 @@ public class SObjAnimation : AnimationHandler
 			Debug.Log("Food:" + battleItem.m_sModelName + " doesn't esixt.");
 			return;
 		}
-		SmoothFollow component = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<SmoothFollow>();
+		SmoothFollow cameraFollow = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<SmoothFollow>();
 		FoodController foodController = gameObject.AddComponent<FoodController>();
-		foodController.m_PlayerTrans = ((component == null) ? null : component.Target);
+		foodController.m_PlayerTrans = ((cameraFollow == null) ? null : cameraFollow.Target);
 		foodController.m_MainController = mainController;
 		foodController.m_BattleItem = battleItem;
 		Vector3 position = base.transform.position;
 		position.y += 0.2f;
 		gameObject.transform.position = position;
-		Rigidbody component2 = gameObject.GetComponent<Rigidbody>();
-		Vector3 vector = new Vector3(position.x, 0f, position.z);
+		Rigidbody body = gameObject.GetComponent<Rigidbody>();
+		Vector3 flatPosition = new Vector3(position.x, 0f, position.z);
 		// The horizontal push is at most 0.15 against an upward 150, so the item mostly pops
 		// straight up; its direction comes from the world position, not from the killer.
-		component2.AddForce(vector.normalized * Random.Range(0f, 0.15f) + Vector3.up * 150f);
+		body.AddForce(flatPosition.normalized * Random.Range(0f, 0.15f) + Vector3.up * 150f);
 	}
 
 	public void ShowDropMoney(TELRIRELMainController mainController, int iMoney, Vector2 vPos)
@@ -291,8 +291,8 @@ public class SObjAnimation : AnimationHandler
 			}
 			// Fragments are pushed away from the killer; if the killer stands on the object's
 			// position this vector is zero.
-			Vector3 vector = base.transform.position - damageInfo.killerPosition;
-			GetComponent<PhysicObject>().Destruct(vector);
+			Vector3 awayFromKiller = base.transform.position - damageInfo.killerPosition;
+			GetComponent<PhysicObject>().Destruct(awayFromKiller);
 			PhysicFragment[] componentsInChildren2 = GetComponentsInChildren<PhysicFragment>();
 			for (int j = 0; j < componentsInChildren2.Length; j++)
 			{
@@ -351,10 +351,9 @@ public class SObjAnimation : AnimationHandler
 			collider2.enabled = false;
 		}
 		// A fDeadTime of 1000 or more keeps the object in the scene instead of destroying it.
-		float num = fDeadTime;
-		if (num < 1000f)
+		if (fDeadTime < 1000f)
 		{
-			Object.Destroy(base.gameObject, num);
+			Object.Destroy(base.gameObject, fDeadTime);
 		}
 	}
 
