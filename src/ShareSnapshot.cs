@@ -409,20 +409,20 @@ public class ShareSnapshot : MonoBehaviour {
 		
 		powerparant = new System.Collections.Generic.List<GameObject>();
 		
-		int num = FightingFormula.CardGroupPower(Game.GameApp.Instance.SelfData.CurrentGroupID);
+		int powerLeft = FightingFormula.CardGroupPower(Game.GameApp.Instance.SelfData.CurrentGroupID);
 		int len = 1;
 		// len grows while digits remain, so the loop runs once per decimal digit; 0 still yields
 		// one "0" digit. Digits are added least significant first, e.g. 345 adds 5, 4, 3.
 		for (int i = 0; i < len; ++i) {
-			int value = num % 10; //取得﹝最右邊的數X
+			int value = powerLeft % 10; //取得﹝最右邊的數X
 			
 			GameObject Pow = NGUITools.AddChild(PowerParantObj, Resources.Load("UILocal/Prefabs/PowerLabel") as GameObject);
 			Pow.GetComponent<UISprite>().spriteName = NumberID[value];
 			powerparant.Add(Pow);
 			
-			if(num/10 >=1)
+			if(powerLeft/10 >=1)
 			{
-				num /= 10;  //把最右邊的數給去掉 (AB/10=A, 傳回來的整數就會把 B 砍掉)
+				powerLeft /= 10;  //把最右邊的數給去掉 (AB/10=A, 傳回來的整數就會把 B 砍掉)
 				len++;
 			}
 		}
