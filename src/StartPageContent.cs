@@ -128,15 +128,15 @@ public class StartPageContent : MonoBehaviour
         // second.
         if (LoginIcon.height > 75)
         {
-            float num = 75f / LoginIcon.height;
-            LoginIcon.height = (int)(LoginIcon.height * num);
-            LoginIcon.width = (int)(LoginIcon.width * num);
+            float scale = 75f / LoginIcon.height;
+            LoginIcon.height = (int)(LoginIcon.height * scale);
+            LoginIcon.width = (int)(LoginIcon.width * scale);
         }
         if (LoginIcon.width > 75)
         {
-            float num = 75f / LoginIcon.width;
-            LoginIcon.height = (int)(LoginIcon.height * num);
-            LoginIcon.width = (int)(LoginIcon.width * num);
+            float scale = 75f / LoginIcon.width;
+            LoginIcon.height = (int)(LoginIcon.height * scale);
+            LoginIcon.width = (int)(LoginIcon.width * scale);
         }
     }
 
