@@ -172,7 +172,7 @@ public class TELRIRELFightingState : MonoBehaviour, IHUDControllerActor
 		return !bLockButtons && _flow == Flow.Playing && m_pMainController.IsMainPCAlive;
 	}
 
-	void _ChangePlayer(int num)
+	void _ChangePlayer(int steps)
 	{
 		if (!_CanAct() || !m_pMainController.CanChangePlayer())
 			return;
@@ -180,7 +180,7 @@ public class TELRIRELFightingState : MonoBehaviour, IHUDControllerActor
 		CharController pc = m_pMainController.MainPC.GetComponent<CharController>();
 		if (pc.DoOutStage())
 		{
-			m_pMainController.ChangePlayer(false, num);
+			m_pMainController.ChangePlayer(false, steps);
 		}
 	}
 	#endregion
