@@ -237,8 +237,8 @@ public class SObjAnimation : AnimationHandler
 
 	private void Recovery()
 	{
-		Collider[] componentsInChildren = base.transform.GetComponentsInChildren<Collider>();
-		foreach (Collider collider in componentsInChildren)
+		Collider[] colliders = base.transform.GetComponentsInChildren<Collider>();
+		foreach (Collider collider in colliders)
 		{
 			collider.enabled = true;
 		}
@@ -270,11 +270,11 @@ public class SObjAnimation : AnimationHandler
 
 		// With a PhysicObject (Start always adds one) the object breaks into fragments; the
 		// animated death path below runs only if that component is gone.
-		PhysicObject component = GetComponent<PhysicObject>();
-		if ((bool)component)
+		PhysicObject physicObject = GetComponent<PhysicObject>();
+		if ((bool)physicObject)
 		{
-			Collider[] componentsInChildren = GetComponentsInChildren<Collider>();
-			foreach (Collider collider in componentsInChildren)
+			Collider[] colliders = GetComponentsInChildren<Collider>();
+			foreach (Collider collider in colliders)
 			{
 				if (!collider.enabled)
 				{
@@ -293,21 +293,21 @@ public class SObjAnimation : AnimationHandler
 			// position this vector is zero.
 			Vector3 awayFromKiller = base.transform.position - damageInfo.killerPosition;
 			GetComponent<PhysicObject>().Destruct(awayFromKiller);
-			PhysicFragment[] componentsInChildren2 = GetComponentsInChildren<PhysicFragment>();
-			for (int j = 0; j < componentsInChildren2.Length; j++)
+			PhysicFragment[] fragments = GetComponentsInChildren<PhysicFragment>();
+			for (int j = 0; j < fragments.Length; j++)
 			{
 				// Only large fragments go back to the Default layer and become path obstacles, so
 				// small debris never blocks movement.
-				if (!componentsInChildren2[j].m_IsLargeFragment)
+				if (!fragments[j].m_IsLargeFragment)
 				{
 					continue;
 				}
-				componentsInChildren2[j].gameObject.layer = LayerMask.NameToLayer("Default");
+				fragments[j].gameObject.layer = LayerMask.NameToLayer("Default");
 				if ((bool)_pPathFinder)
 				{
-					for (int k = 0; k < componentsInChildren2[j].Colliders.Length; k++)
+					for (int k = 0; k < fragments[j].Colliders.Length; k++)
 					{
-						_pPathFinder.AddObstacle(componentsInChildren2[j].Colliders[k].gameObject);
+						_pPathFinder.AddObstacle(fragments[j].Colliders[k].gameObject);
 					}
 				}
 			}
@@ -334,8 +334,8 @@ public class SObjAnimation : AnimationHandler
 		Transform transform = base.transform.FindChild("box_loop_07");
 		if (transform != null)
 		{
-			ParticleSystem[] componentsInChildren3 = transform.gameObject.GetComponentsInChildren<ParticleSystem>();
-			foreach (ParticleSystem particleSystem in componentsInChildren3)
+			ParticleSystem[] particleSystems = transform.gameObject.GetComponentsInChildren<ParticleSystem>();
+			foreach (ParticleSystem particleSystem in particleSystems)
 			{
 				particleSystem.Stop();
 				particleSystem.Clear();
@@ -345,10 +345,10 @@ public class SObjAnimation : AnimationHandler
 		{
 			_pPathFinder.RemoveObstacle(base.gameObject);
 		}
-		Collider[] componentsInChildren4 = base.transform.GetComponentsInChildren<Collider>();
-		foreach (Collider collider2 in componentsInChildren4)
+		Collider[] childColliders = base.transform.GetComponentsInChildren<Collider>();
+		foreach (Collider collider in childColliders)
 		{
-			collider2.enabled = false;
+			collider.enabled = false;
 		}
 		// A fDeadTime of 1000 or more keeps the object in the scene instead of destroying it.
 		if (fDeadTime < 1000f)
@@ -377,16 +377,16 @@ public class SObjAnimation : AnimationHandler
 		{
 			return;
 		}
-		CDamageInfo cDamageInfo2 = new CDamageInfo();
+		CDamageInfo damageInfo = new CDamageInfo();
 		// A heavy ragdoll touching the object deals int.MaxValue damage, so it always breaks; only
 		// the first matching contact counts.
-		cDamageInfo2.m_iValue = int.MaxValue;
-		cDamageInfo2.m_DamageLevel = CDamageInfo.DamageLevel.NONE;
-		foreach (ContactPoint contact2 in collision)
+		damageInfo.m_iValue = int.MaxValue;
+		damageInfo.m_DamageLevel = CDamageInfo.DamageLevel.NONE;
+		foreach (ContactPoint contact in collision)
 		{
-			if (contact2.otherCollider.gameObject.layer == LayerMask.NameToLayer("Ragdoll") && contact2.otherCollider.rigidbody.mass > 1f)
+			if (contact.otherCollider.gameObject.layer == LayerMask.NameToLayer("Ragdoll") && contact.otherCollider.rigidbody.mass > 1f)
 			{
-				base.gameObject.SendMessage("OnApplyDamage", cDamageInfo2, SendMessageOptions.DontRequireReceiver);
+				base.gameObject.SendMessage("OnApplyDamage", damageInfo, SendMessageOptions.DontRequireReceiver);
 				break;
 			}
 		}
