@@ -87,14 +87,14 @@ public class FriendDataDialog : MonoBehaviour
 
 	public static FriendDataDialog Show(GameObject parent, ContactInfo info, RemoveFriend removeFriendClicked)
 	{
-		FriendDataDialog component = NGUITools.AddChild(parent, Resources.Load("UILocal/Prefabs/FriendDataPanel") as GameObject).GetComponent<FriendDataDialog>();
-		component.transform.localPosition = new Vector3(0f, 0f, -25f);
+		FriendDataDialog dialog = NGUITools.AddChild(parent, Resources.Load("UILocal/Prefabs/FriendDataPanel") as GameObject).GetComponent<FriendDataDialog>();
+		dialog.transform.localPosition = new Vector3(0f, 0f, -25f);
 		// Starts at 1% scale so Start can tween it up to full size.
-		component.AllObject.transform.localScale = Vector3.one * 0.01f;
-		component.Info = info;
+		dialog.AllObject.transform.localScale = Vector3.one * 0.01f;
+		dialog.Info = info;
 		// Assigned after Info; the setter does not use it.
-		component.rfCallback = removeFriendClicked;
-		return component;
+		dialog.rfCallback = removeFriendClicked;
+		return dialog;
 	}
 
 	private void Start()
