@@ -345,14 +345,14 @@ public class GuildShopPage : UIPageManager.UIPage
 
 	private void MakeItem(GameObject aniItem, object data, string callbackAdapter)
 	{
-		StoreIntegrateItemV2 component = aniItem.GetComponent<StoreIntegrateItemV2>();
-		component.GuildShop = (data as RankBattleShop);
-		if (component.Button.GetComponent<UIButtonMessage>() == null)
+		StoreIntegrateItemV2 shopItem = aniItem.GetComponent<StoreIntegrateItemV2>();
+		shopItem.GuildShop = (data as RankBattleShop);
+		if (shopItem.Button.GetComponent<UIButtonMessage>() == null)
 		{
-			MainUIGeneral.AddUIButtonMessage(component.Button.gameObject, base.gameObject, callbackAdapter, UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddUIButtonMessage(component.cardbuttonobj.gameObject, base.gameObject, callbackAdapter, UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddUIButtonSoundPlayer(component.Button.gameObject, MainUIGeneral.SoundAgree);
-			MainUIGeneral.AddDoubleClickPreventer(component.Button.gameObject);
+			MainUIGeneral.AddUIButtonMessage(shopItem.Button.gameObject, base.gameObject, callbackAdapter, UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddUIButtonMessage(shopItem.cardbuttonobj.gameObject, base.gameObject, callbackAdapter, UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddUIButtonSoundPlayer(shopItem.Button.gameObject, MainUIGeneral.SoundAgree);
+			MainUIGeneral.AddDoubleClickPreventer(shopItem.Button.gameObject);
 		}
 	}
 
@@ -422,14 +422,14 @@ public class GuildShopPage : UIPageManager.UIPage
 	
 	public void OnBtnClicked()
 	{
-		GameObject gameObject = UIButton.current.gameObject;
+		GameObject button = UIButton.current.gameObject;
 		if (!GameApp.Instance.SelfData.IsClickBtn)
 		{
 			GameApp.Instance.SelfData.IsClickBtn = true;
 			Main.Instance.BtnClickCD();
 			// The reset button and the item buttons share this handler, so the sender decides
 			// which path runs.
-			if (gameObject == pvpStoreTop.GetComponent<PvpStoreTop>().resetBtn)
+			if (button == pvpStoreTop.GetComponent<PvpStoreTop>().resetBtn)
 			{
 				UIButtonRecordTable.Instance.sendRecord(UIButtonRecordTable.pageName.GuildShopPage, UIButtonRecordTable.buttonName.resetShopItems, false);
 				OnBtnPush(false);
@@ -438,10 +438,10 @@ public class GuildShopPage : UIPageManager.UIPage
 			{
 				// Item buttons sit one level below the StoreIntegrateItemV2, so the parent holds
 				// the offer data.
-				RankBattleShop rankBattleShop = gameObject.transform.parent.GetComponent<StoreIntegrateItemV2>().GuildShop;
+				RankBattleShop rankBattleShop = button.transform.parent.GetComponent<StoreIntegrateItemV2>().GuildShop;
 				if (rankBattleShop != null)
 				{
-					RankBattleShopCheck(gameObject, rankBattleShop.ID);
+					RankBattleShopCheck(button, rankBattleShop.ID);
 				}
 			}
 		}
