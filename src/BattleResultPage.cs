@@ -1277,15 +1277,15 @@ public class BattleResultPage : UIPageControl {
 			// below it, so the loop never goes under level 1.
 			if( (oldLV - 1 > 0) && (oldLV -1 < CommonData.Instance.PlayerLevelDataTable.m_PlayerLevelData.Count) && (CommonData.Instance.PlayerLevelDataTable.m_PlayerLevelData [oldLV -1] != null)) {
 				int LVExpRange = CommonData.Instance.PlayerLevelDataTable.m_PlayerLevelData [oldLV - 1].m_RequiredExp;
-				float temp = expReward;
+				float rewardBefore = expReward;
 				// The reward is reduced by the exp held at the current level. Example: exp 30 at
 				// level 5, reward 100: 30 is taken here, level 4 is entered full, and the
 				// remaining 70 is taken from that level on the next pass.
 				expReward = expReward - rest;
 				// The whole remaining reward fits inside this level, so the start value is inside
 				// the same level and the loop ends because expReward is now at or below zero.
-				if ((rest - temp) >= 0) {
-					rest = rest - temp;
+				if ((rest - rewardBefore) >= 0) {
+					rest = rest - rewardBefore;
 				} else {
 					oldLV--;
 					// The reward spans the previous level, so the walk restarts at the top of that
