@@ -78,7 +78,6 @@ public class CommonData
 	/// language. Any language outside TW, CN and EN gets no folder prefix.
 	/// </summary>
 	static public Texture ResLanLoadTexture(string path, string fileAttr = "png"){
-		Texture tmp ;
 		StringBuilder b = new StringBuilder ();
 		string findPath = string.Empty;
 
@@ -97,9 +96,7 @@ public class CommonData
 		b.Append (path).Append (".").Append (fileAttr);
 		// Resources.LoadAssetAtPath only works in the editor, and the cast throws if the asset
 		// found is not a Texture.
-		tmp = (Texture)Resources.LoadAssetAtPath<UnityEngine.Object>(b.ToString ());
-
-		return tmp;
+		return (Texture)Resources.LoadAssetAtPath<UnityEngine.Object>(b.ToString ());
 	}
 	/// <summary>
 	/// Reading this property writes the default 0 into PlayerPrefs when the key is missing, so a
