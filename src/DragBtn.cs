@@ -35,9 +35,9 @@ public class DragBtn : MonoBehaviour
 		if(bDrag && !bPress)
 		{
 			bDrag = false;
-			float tmp = Mathf.Abs(TweenObj.transform.localPosition.x - startPos.x);
+			float offset = Mathf.Abs(TweenObj.transform.localPosition.x - startPos.x);
 			float fMaxOff = Mathf.Abs(EndPos.x - startPos.x);
-			TweenTarget(fMaxOff > tmp * 2 ? startPos : EndPos);
+			TweenTarget(fMaxOff > offset * 2 ? startPos : EndPos);
 		}
 	}
 
@@ -66,11 +66,11 @@ public class DragBtn : MonoBehaviour
 
 	void OnClick ()
 	{
-		float tmp = Mathf.Abs(TweenObj.transform.localPosition.x - startPos.x);
+		float offset = Mathf.Abs(TweenObj.transform.localPosition.x - startPos.x);
 		float fMaxOff = Mathf.Abs(EndPos.x - startPos.x);
 		// A click flips side: past half the span it returns to start, otherwise it goes to end;
 		// the halfway point itself goes to end.
-		TweenTarget(fMaxOff < tmp * 2 ? startPos : EndPos);
+		TweenTarget(fMaxOff < offset * 2 ? startPos : EndPos);
 	}
     
 	/// <summary>
