@@ -970,11 +970,11 @@ public class BountyChallengePage : UIPageManager.UIPage , PvpMessagePage.Caller,
     Game.Card FindSelfCardInCardAlbum(List<Game.Card> cList)
     {
         Game.Card selfCard = null;
-        foreach (var temp in cList)
+        foreach (var card in cList)
         {
-            if (temp.InfoID == TargetInfoId)
+            if (card.InfoID == TargetInfoId)
             {
-                selfCard = temp;
+                selfCard = card;
                 break;
             }
         }
