@@ -2206,17 +2206,17 @@ public class CardButton : MonoBehaviour
         {
             GameObject obj = NGUITools.AddChild(gameObject);
 
-            UILabel la1 = obj.AddComponent<UILabel>();
-            la1.fontSize = 30;
-            la1.transform.localPosition = new Vector3(-30, 30, 0);
-            la1.transform.localRotation = Quaternion.Euler(0, 0, 30);
-            la1.depth = 50;
-            la1.font = Resources.Load("Font/NormalFont", typeof(UIFont)) as UIFont;
-            la1.color = Color.yellow;
-            la1.effectStyle = UILabel.Effect.Outline8;
-            la1.effectDistance = new Vector2(2, 2);
-            la1.overflowMethod = UILabel.Overflow.ResizeFreely;
-            la1.text = text;
+            UILabel tipLabel = obj.AddComponent<UILabel>();
+            tipLabel.fontSize = 30;
+            tipLabel.transform.localPosition = new Vector3(-30, 30, 0);
+            tipLabel.transform.localRotation = Quaternion.Euler(0, 0, 30);
+            tipLabel.depth = 50;
+            tipLabel.font = Resources.Load("Font/NormalFont", typeof(UIFont)) as UIFont;
+            tipLabel.color = Color.yellow;
+            tipLabel.effectStyle = UILabel.Effect.Outline8;
+            tipLabel.effectDistance = new Vector2(2, 2);
+            tipLabel.overflowMethod = UILabel.Overflow.ResizeFreely;
+            tipLabel.text = text;
         }
     }
 
