@@ -438,15 +438,15 @@ public class TELRIRELLoadingState : MonoBehaviour
         MateCardName_1.text = string.Format("[FF0000]{0}[-]", _pMainController.pvpBattleData.playerName);
         continuLabel.text = string.Empty;
 
-        GameObject[,] temp = uiCharacters;
-        int length = temp.GetLength(0);
-        int length1 = temp.GetLength(1);
+        GameObject[,] characterObjs = uiCharacters;
+        int rowCount = characterObjs.GetLength(0);
+        int columnCount = characterObjs.GetLength(1);
 
-        for (int i = 0; i < length; i++)
+        for (int i = 0; i < rowCount; i++)
         {
-            for (int j = 0; j < length1; j++)
+            for (int j = 0; j < columnCount; j++)
             {
-                GameObject uiCharacterObj = temp[i, j];
+                GameObject uiCharacterObj = characterObjs[i, j];
                 if (uiCharacterObj)
                 {
                     UICharacter uiCharacter = uiCharacterObj.GetComponent<UICharacter>();
@@ -2332,8 +2332,8 @@ public class TELRIRELLoadingState : MonoBehaviour
             foreach (var mat in item.sharedMaterials)
             {
                 // A procedural material still generating its textures holds back the battle start.
-                ProceduralMaterial tmp = mat as ProceduralMaterial;
-                if (tmp != null && tmp.isProcessing)
+                ProceduralMaterial procedural = mat as ProceduralMaterial;
+                if (procedural != null && procedural.isProcessing)
                 {
                     return false;
                 }
