@@ -2561,13 +2561,13 @@ public class ItemBackpackPage : UIPageManager.UIPage
 
     private void BreakInitObj(Card card)
     {
-        CardButton temp = NGUITools.AddChild(SelectCardButtonList.gameObject, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
-        temp.gameObject.transform.localScale = temp.gameObject.transform.localScale * 0.7f;
-        UIButton btn = temp.gameObject.GetComponent<UIButton>();
-        InputData(temp.gameObject, card);
-        LeftInitObject.Add(temp);
-        temp._cardAmount.text = card.Amount.ToString();
-        temp._cardAmount.gameObject.SetActive(true);
+        CardButton cardButton = NGUITools.AddChild(SelectCardButtonList.gameObject, Resources.Load("UILocal/Prefabs/CardButton") as GameObject).GetComponent<CardButton>();
+        cardButton.gameObject.transform.localScale = cardButton.gameObject.transform.localScale * 0.7f;
+        UIButton btn = cardButton.gameObject.GetComponent<UIButton>();
+        InputData(cardButton.gameObject, card);
+        LeftInitObject.Add(cardButton);
+        cardButton._cardAmount.text = card.Amount.ToString();
+        cardButton._cardAmount.gameObject.SetActive(true);
         EnableBtn(btn, ShowCardDetail);
     }
 
@@ -3223,8 +3223,8 @@ public class ItemBackpackPage : UIPageManager.UIPage
 
     private void DestoryObj(IList data)
     {
-        foreach (var temp in data)
-            Destroy(temp as GameObject);
+        foreach (var obj in data)
+            Destroy(obj as GameObject);
         data.Clear();
     }
 
