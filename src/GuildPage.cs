@@ -92,12 +92,12 @@ public class GuildPage : UIPageManager.UIPage {
 			// frame.
 			UnityEngine.Object.DestroyImmediate(anitop);
 		}
-        string[] str = new string[]{CommonData.Instance.TranslatedString(5060007), CommonData.Instance.TranslatedString(5060004)};
+        string[] tabNames = new string[]{CommonData.Instance.TranslatedString(5060007), CommonData.Instance.TranslatedString(5060004)};
         string[] page = new string[]{"SearchGuild","CreateNewGuild"};
         List<EventDelegate.Callback> list = new List<EventDelegate.Callback>() { ShowRecommendPage, OnBuildBtnClick };
         // Tab 0 opens the recommend list and tab 1 the found-guild flow, matching the order of
-        // str, page and list.
-        UIGeneralTopTitle title = UIGeneralTopTitle.ShowTop(panel, CommonData.Instance.TranslatedString(5060001), OnBackClicked, GotoMainPage, str, page, list, 2, 0, false);
+        // tabNames, page and list.
+        UIGeneralTopTitle title = UIGeneralTopTitle.ShowTop(panel, CommonData.Instance.TranslatedString(5060001), OnBackClicked, GotoMainPage, tabNames, page, list, 2, 0, false);
 		anitop = title.gameObject;
 		(anitop.GetComponent( typeof(UIGeneralTopTitle)) as UIGeneralTopTitle).OnTopBtnClick(0);
 		
