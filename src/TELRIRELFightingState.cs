@@ -210,7 +210,7 @@ public class TELRIRELFightingState : MonoBehaviour, IHUDControllerActor
 	void OnEnable()
 	{
 		// Only the main controller's fighting state (2) hands over to this one.
-		if (m_pMainController.GameState != 2)
+		if (m_pMainController.GameState != (int)TELRIRELMainController.eGameState.eGameState_Playing)
 		{
 			enabled = false;
 			return;
