@@ -1037,7 +1037,7 @@ public class TELRIRELLoadingState : MonoBehaviour
             _liPreload.Add("Sound/bgm/bgm_win");
 
             _liPreload.Add("UILocal/SFX/buff_board");
-            _liPreload.Add("UILocal/SFX/Skill_text_" + (CommonData.lang == 0 ? "TW" : "CN"));
+            _liPreload.Add("UILocal/SFX/Skill_text_" + (CommonData.lang == CommonData.Lang.TW ? "TW" : "CN"));
 
             _liPreload.Add("Treasure/mcoin01");
 
