@@ -540,10 +540,10 @@ public class ChatPage : UIPageManager.UIPage
 	{
 		if (null != ChatContent)
 		{
-			var case1 = (UILabel)null;
-			if (null != (case1 = ChatContent.GetComponentInChildren<UILabel>()))
+			var chatLabel = (UILabel)null;
+			if (null != (chatLabel = ChatContent.GetComponentInChildren<UILabel>()))
 			{
-				var urlAtPos = case1.GetUrlAtPosition(UICamera.lastWorldPosition);
+				var urlAtPos = chatLabel.GetUrlAtPosition(UICamera.lastWorldPosition);
 				
 				if (urlAtPos != null)
 				{				
