@@ -158,15 +158,15 @@ public class StoreCoinSelectItem : MonoBehaviour
 						activityFrame.enabled = true;
 						// The event bonus is the amount times the event ratio, truncated and never
 						// below 1: 120 at ratio 0.25 gives 30, and 2 at ratio 0.25 gives 1.
-						int pid2 = (int)(ProductInfo.Num * se2.ratio);
-						pid2=pid2 <=0?1:pid2; 
+						int bonusAmount = (int)(ProductInfo.Num * se2.ratio);
+						bonusAmount=bonusAmount <=0?1:bonusAmount; 
 						int[] activityName = { 5010003, 5010009, 5010011 };
 						// Indexes by the event kind's numeric value, so only kinds 0 to 2 have a
 						// label here; a larger kind throws.
 						activityInfo.text = CommonData.Instance.TranslatedString(activityName[(int)se2.kind]);
 						priceGoldSprite.gameObject.transform.localPosition = new Vector3(-60.0f,-63.0f,0.0f);
-						GoldlabelTitle.text =string.Format( MainUIGeneral.FormatString (5010014), productInfo.Num ,pid2 );
-						SpecialBonusLabel.text = string.Format (MainUIGeneral.FormatString (5010016), pid2);
+						GoldlabelTitle.text =string.Format( MainUIGeneral.FormatString (5010014), productInfo.Num ,bonusAmount );
+						SpecialBonusLabel.text = string.Format (MainUIGeneral.FormatString (5010016), bonusAmount);
 						if (ProductInfo.IsPayable) {
 							activityInfo.text = CommonData.Instance.TranslatedString(5010012);
 						}
@@ -185,13 +185,13 @@ public class StoreCoinSelectItem : MonoBehaviour
 						activityInfo.enabled = true;
 						activityLogo.SetActive (true);
 						activityFrame.enabled = true;
-						int pid2 = (int)(ProductInfo.Num * se2.ratio);
-						pid2=pid2 <=0?1:pid2; 
+						int bonusAmount = (int)(ProductInfo.Num * se2.ratio);
+						bonusAmount=bonusAmount <=0?1:bonusAmount; 
 						int[] activityName = { 5010003, 5010009, 5010011 };
 						activityInfo.text = CommonData.Instance.TranslatedString(activityName[(int)se2.kind]);
 						priceGoldSprite.gameObject.transform.localPosition = new Vector3(-60.0f,-63.0f,0.0f);
-						GoldlabelTitle.text =string.Format( MainUIGeneral.FormatString (5010014), productInfo.Num ,pid2 );
-						SpecialBonusLabel.text = string.Format (MainUIGeneral.FormatString (5010016), pid2);
+						GoldlabelTitle.text =string.Format( MainUIGeneral.FormatString (5010014), productInfo.Num ,bonusAmount );
+						SpecialBonusLabel.text = string.Format (MainUIGeneral.FormatString (5010016), bonusAmount);
 						if (ProductInfo.IsPayable) {
 							activityInfo.text = CommonData.Instance.TranslatedString(5010012);
 						}
@@ -200,13 +200,13 @@ public class StoreCoinSelectItem : MonoBehaviour
 					activityInfo.enabled = true;
 					activityLogo.SetActive (true);
 					activityFrame.enabled = true;
-					int pid3 = (int)(ProductInfo.Num * se2.ratio);
-					pid3=pid3 <=0?1:pid3; 
+					int bonusAmount = (int)(ProductInfo.Num * se2.ratio);
+					bonusAmount=bonusAmount <=0?1:bonusAmount; 
 					int[] activityName = { 5010003, 5010009, 5010011 };
 					activityInfo.text = CommonData.Instance.TranslatedString(activityName[(int)se2.kind]);
 					priceGoldSprite.gameObject.transform.localPosition = new Vector3(-60.0f,-63.0f,0.0f);
-					GoldlabelTitle.text = string.Format (MainUIGeneral.FormatString (5010014), productInfo.Num, pid3);
-					SpecialBonusLabel.text = string.Format (MainUIGeneral.FormatString (5010016), pid3);
+					GoldlabelTitle.text = string.Format (MainUIGeneral.FormatString (5010014), productInfo.Num, bonusAmount);
+					SpecialBonusLabel.text = string.Format (MainUIGeneral.FormatString (5010016), bonusAmount);
 					if (ProductInfo.IsPayable) {
 						activityInfo.text = CommonData.Instance.TranslatedString(5010012);
 					}
