@@ -471,15 +471,15 @@ public class TELRIRELLoadingState : MonoBehaviour
         pvpReady = true;
 
         Destroy(pvpUICharacterCamera);
-        GameObject[,] delTemp = uiCharacters;
-        int delLength = delTemp.GetLength(0);
-        int delLength1 = delTemp.GetLength(1);
+        GameObject[,] charactersToDestroy = uiCharacters;
+        int delRowCount = charactersToDestroy.GetLength(0);
+        int delColumnCount = charactersToDestroy.GetLength(1);
 
-        for (int i = 0; i < delLength; i++)
+        for (int i = 0; i < delRowCount; i++)
         {
-            for (int j = 0; j < delLength1; j++)
+            for (int j = 0; j < delColumnCount; j++)
             {
-                GameObject uiCharacter = delTemp[i, j];
+                GameObject uiCharacter = charactersToDestroy[i, j];
                 Destroy(uiCharacter);
             }
         }
