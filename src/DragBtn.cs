@@ -41,27 +41,27 @@ public class DragBtn : MonoBehaviour
 		}
 	}
 
-	void OnDrag (Vector2 v2)
+	void OnDrag (Vector2 delta)
 	{
 		Vector2 targetPos = TweenObj.transform.localPosition;
 		bDrag = true;
 
 		if(TweenXOnly)
-			targetPos.x += v2.x;
+			targetPos.x += delta.x;
 		else if(TweenYOnly)
-			targetPos.y += v2.y;
+			targetPos.y += delta.y;
 		else
 		{
-			targetPos.x += v2.x;
-			targetPos.y += v2.y;
+			targetPos.x += delta.x;
+			targetPos.y += delta.y;
 		}
 
 		TweenObj.transform.localPosition = SetPosBetweenBound(targetPos);
 	}
 
-	void OnPress (bool b)
+	void OnPress (bool pressed)
 	{
-		bPress = b;
+		bPress = pressed;
 	}
 
 	void OnClick ()
