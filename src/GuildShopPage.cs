@@ -289,9 +289,9 @@ public class GuildShopPage : UIPageManager.UIPage
 			GameApp.Instance.SelfData.IsClickBtn = true;
 			Main.Instance.BtnClickCD();
 			GameAudioManager.PlaySound(MainUIGeneral.SoundAgree);
-			GameObject gameObject = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/PageQAInfo") as GameObject);
-			gameObject.GetComponent<PageQAInfo>().ShowInfo(507019, false);
-			gameObject.transform.localPosition = Vector3.back * 600f;
+			GameObject qaInfo = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/PageQAInfo") as GameObject);
+			qaInfo.GetComponent<PageQAInfo>().ShowInfo(507019, false);
+			qaInfo.transform.localPosition = Vector3.back * 600f;
 		}
 	}
 
@@ -836,22 +836,22 @@ public class GuildShopPage : UIPageManager.UIPage
 	{
 		int TalkId = 400101;
 		Model = CommonData.Instance.ShopTalkTable.Data[TalkId].Model;
-		GameObject gameObject = NGUITools.AddChild(contents, Resources.Load("Model/" + Model) as GameObject);
+		GameObject girlModel = NGUITools.AddChild(contents, Resources.Load("Model/" + Model) as GameObject);
 		// The model is a 3D object under an NGUI parent, so it needs a large scale to show at a
 		// visible size.
-		gameObject.transform.localScale = new Vector3(950, 950, 950);
-		gameObject.transform.position = new Vector3(-0.78f, -0.94f, 0.7f);
-		gameObject.transform.localPosition = new Vector3(-235, gameObject.transform.localPosition.y, gameObject.transform.localPosition.z);
-		gameObject.transform.localEulerAngles = new Vector3(0, 145, 0);
+		girlModel.transform.localScale = new Vector3(950, 950, 950);
+		girlModel.transform.position = new Vector3(-0.78f, -0.94f, 0.7f);
+		girlModel.transform.localPosition = new Vector3(-235, girlModel.transform.localPosition.y, girlModel.transform.localPosition.z);
+		girlModel.transform.localEulerAngles = new Vector3(0, 145, 0);
 		// Every child is moved to the Character layer so the model camera enabled in Show renders
 		// the whole model.
-		gameObject.layer = LayerMask.NameToLayer("Character");
-		Transform[] childList = gameObject.GetComponentsInChildren<Transform>();
+		girlModel.layer = LayerMask.NameToLayer("Character");
+		Transform[] childList = girlModel.GetComponentsInChildren<Transform>();
 		for (int i = 0; i < childList.Length; i++)
 		{
 			childList[i].gameObject.layer = LayerMask.NameToLayer("Character");
 		}
-		GirlAnimation = gameObject.AddComponent<Animation>();
+		GirlAnimation = girlModel.AddComponent<Animation>();
 		string[] motionList = CommonData.Instance.ShopTalkTable.Data[TalkId].Motion.Split(';');
 		AddAnimationClip(motionList[0], WrapMode.Loop);
 		string[] faceList = CommonData.Instance.ShopTalkTable.Data[TalkId].Face.Split(';');
@@ -1003,16 +1003,16 @@ public class GuildShopPage : UIPageManager.UIPage
 	
 	private void OnShopManagerClick()
 	{
-		GameObject gameObject = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/ShopList") as GameObject);
-		gameObject.transform.localPosition = Vector3.back * 50f;
+		GameObject shopList = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/ShopList") as GameObject);
+		shopList.transform.localPosition = Vector3.back * 50f;
 		// The shop list and all children are set to the Default layer so the UI camera draws them.
-		gameObject.layer = LayerMask.NameToLayer("Default");
-		Transform[] childList = gameObject.GetComponentsInChildren<Transform>();
+		shopList.layer = LayerMask.NameToLayer("Default");
+		Transform[] childList = shopList.GetComponentsInChildren<Transform>();
 		for (int i = 0; i < childList.Length; i++)
 		{
 			childList[i].gameObject.layer = LayerMask.NameToLayer("Default");
 		}
-		gameObject.GetComponent<ShopList>().init();
+		shopList.GetComponent<ShopList>().init();
 	}
 	
 	private void OnShopToLeftClick ()
