@@ -283,8 +283,8 @@ public class BattleResultPage : UIPageControl {
 		bottomTexture.GetComponent<UITexture> ().color = new Color (1, 1, 1, 1.0f / 255.0f);
 		
 		if ((bottomTexture)) {
-			GameObject transform = GameObject.Find ("UI Root (2D)/Camera/Anchor/Background");
-			GyroController controller = transform == null ? null : transform.GetComponent<GyroController> ();
+			GameObject background = GameObject.Find ("UI Root (2D)/Camera/Anchor/Background");
+			GyroController controller = background == null ? null : background.GetComponent<GyroController> ();
 			// Falls back to a fixed offset when the gyro-driven background is not in the scene.
 			Vector3 pos = controller == null ? new Vector3(0,-60,0) : new Vector3(controller.thisOriginLocPos.x, controller.thisOriginLocPos.y, 10);
 			bottomTexture.transform.localPosition = pos;
