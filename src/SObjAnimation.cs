@@ -162,21 +162,21 @@ public class SObjAnimation : AnimationHandler
 		Object asset = assetModel.GetAsset("Treasure/" + battleItem.m_sModelName);
 		// Instantiation is skipped when the asset is missing, and the method returns before using
 		// the null object.
-		GameObject gameObject = ((!(asset == null)) ? ((GameObject)Object.Instantiate(asset)) : null);
+		GameObject drop = ((!(asset == null)) ? ((GameObject)Object.Instantiate(asset)) : null);
 		if (asset == null)
 		{
 			Debug.Log("Food:" + battleItem.m_sModelName + " doesn't esixt.");
 			return;
 		}
 		SmoothFollow cameraFollow = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<SmoothFollow>();
-		FoodController foodController = gameObject.AddComponent<FoodController>();
+		FoodController foodController = drop.AddComponent<FoodController>();
 		foodController.m_PlayerTrans = ((cameraFollow == null) ? null : cameraFollow.Target);
 		foodController.m_MainController = mainController;
 		foodController.m_BattleItem = battleItem;
 		Vector3 position = base.transform.position;
 		position.y += 0.2f;
-		gameObject.transform.position = position;
-		Rigidbody body = gameObject.GetComponent<Rigidbody>();
+		drop.transform.position = position;
+		Rigidbody body = drop.GetComponent<Rigidbody>();
 		Vector3 flatPosition = new Vector3(position.x, 0f, position.z);
 		// The horizontal push is at most 0.15 against an upward 150, so the item mostly pops
 		// straight up; its direction comes from the world position, not from the killer.
@@ -331,10 +331,10 @@ public class SObjAnimation : AnimationHandler
 			PlayAnimationEvent(5);
 			_sAction = anim_dead;
 		}
-		Transform transform = base.transform.FindChild("box_loop_07");
-		if (transform != null)
+		Transform loopEffect = base.transform.FindChild("box_loop_07");
+		if (loopEffect != null)
 		{
-			ParticleSystem[] particleSystems = transform.gameObject.GetComponentsInChildren<ParticleSystem>();
+			ParticleSystem[] particleSystems = loopEffect.gameObject.GetComponentsInChildren<ParticleSystem>();
 			foreach (ParticleSystem particleSystem in particleSystems)
 			{
 				particleSystem.Stop();
