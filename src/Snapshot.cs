@@ -374,54 +374,52 @@ public class Snapshot : MonoBehaviour {
 
 
         // Only the hundred-thousands digit goes to the sixth sprite; higher places are not shown.
-        int passion55 = MoldPowerValue / 100000 % 10;
-        int passion6 = MoldPowerValue / 10000 % 10;
-        int passion7 = MoldPowerValue / 1000 % 10;
-        int passion8 = MoldPowerValue / 100 % 10;
-        int passion9 = MoldPowerValue / 10 % 10;
-        // Equal to passion9, since both give the tens digit.
-        int passion10 = MoldPowerValue % 100 / 10;
-        int passion11 = MoldPowerValue % 10;
+        int hundredThousandsDigit = MoldPowerValue / 100000 % 10;
+        int tenThousandsDigit = MoldPowerValue / 10000 % 10;
+        int thousandsDigit = MoldPowerValue / 1000 % 10;
+        int hundredsDigit = MoldPowerValue / 100 % 10;
+        int tensDigit = MoldPowerValue % 100 / 10;
+        int onesDigit = MoldPowerValue % 10;
 
-        if (passion11 >= 0 && Length >= 1)
+        if (onesDigit >= 0 && Length >= 1)
         {
             pow_1.enabled = true;
-            pow_1.spriteName = NumberID[passion11];
+            pow_1.spriteName = NumberID[onesDigit];
             count = 1;
         }
 
-        if (passion10 >= 0 && Length >= 2)
+        if (tensDigit >= 0 && Length >= 2)
         {
             pow_2.enabled = true;
-            pow_2.spriteName = NumberID[passion10];
+            pow_2.spriteName = NumberID[tensDigit];
             count = 2;
         }
 
-        if (passion8 >= 0 && Length >= 3)
+        if (hundredsDigit >= 0 && Length >= 3)
         {
             pow_3.enabled = true;
-            pow_3.spriteName = NumberID[passion8];
+            pow_3.spriteName = NumberID[hundredsDigit];
             count = 3;
         }
 
-        if (passion7 >= 0 && Length >= 4)
+        if (thousandsDigit >= 0 && Length >= 4)
         {
             pow_4.enabled = true;
-            pow_4.spriteName = NumberID[passion7];
+            pow_4.spriteName = NumberID[thousandsDigit];
             count = 4;
         }
 
-        if (passion6 >= 0 && Length >= 5)
+        if (tenThousandsDigit >= 0 && Length >= 5)
         {
             pow_5.enabled = true;
-            pow_5.spriteName = NumberID[passion6];
+            pow_5.spriteName = NumberID[tenThousandsDigit];
             count = 5;
         }
 
-        if (passion55 >= 0 && Length >= 6)
+        if (hundredThousandsDigit >= 0 && Length >= 6)
         {
             pow_6.enabled = true;
-            pow_6.spriteName = NumberID[passion55];
+            pow_6.spriteName = NumberID[hundredThousandsDigit];
             count = 6;
         }
     }
