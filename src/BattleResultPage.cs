@@ -283,8 +283,8 @@ public class BattleResultPage : UIPageControl {
 		bottomTexture.GetComponent<UITexture> ().color = new Color (1, 1, 1, 1.0f / 255.0f);
 		
 		if ((bottomTexture)) {
-			GameObject transform = GameObject.Find ("UI Root (2D)/Camera/Anchor/Background");
-			GyroController controller = transform == null ? null : transform.GetComponent<GyroController> ();
+			GameObject background = GameObject.Find ("UI Root (2D)/Camera/Anchor/Background");
+			GyroController controller = background == null ? null : background.GetComponent<GyroController> ();
 			// Falls back to a fixed offset when the gyro-driven background is not in the scene.
 			Vector3 pos = controller == null ? new Vector3(0,-60,0) : new Vector3(controller.thisOriginLocPos.x, controller.thisOriginLocPos.y, 10);
 			bottomTexture.transform.localPosition = pos;
@@ -1277,15 +1277,15 @@ public class BattleResultPage : UIPageControl {
 			// below it, so the loop never goes under level 1.
 			if( (oldLV - 1 > 0) && (oldLV -1 < CommonData.Instance.PlayerLevelDataTable.m_PlayerLevelData.Count) && (CommonData.Instance.PlayerLevelDataTable.m_PlayerLevelData [oldLV -1] != null)) {
 				int LVExpRange = CommonData.Instance.PlayerLevelDataTable.m_PlayerLevelData [oldLV - 1].m_RequiredExp;
-				float temp = expReward;
+				float rewardBefore = expReward;
 				// The reward is reduced by the exp held at the current level. Example: exp 30 at
 				// level 5, reward 100: 30 is taken here, level 4 is entered full, and the
 				// remaining 70 is taken from that level on the next pass.
 				expReward = expReward - rest;
 				// The whole remaining reward fits inside this level, so the start value is inside
 				// the same level and the loop ends because expReward is now at or below zero.
-				if ((rest - temp) >= 0) {
-					rest = rest - temp;
+				if ((rest - rewardBefore) >= 0) {
+					rest = rest - rewardBefore;
 				} else {
 					oldLV--;
 					// The reward spans the previous level, so the walk restarts at the top of that

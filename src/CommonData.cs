@@ -78,7 +78,6 @@ public class CommonData
 	/// language. Any language outside TW, CN and EN gets no folder prefix.
 	/// </summary>
 	static public Texture ResLanLoadTexture(string path, string fileAttr = "png"){
-		Texture tmp ;
 		StringBuilder b = new StringBuilder ();
 		string findPath = string.Empty;
 
@@ -97,9 +96,7 @@ public class CommonData
 		b.Append (path).Append (".").Append (fileAttr);
 		// Resources.LoadAssetAtPath only works in the editor, and the cast throws if the asset
 		// found is not a Texture.
-		tmp = (Texture)Resources.LoadAssetAtPath<UnityEngine.Object>(b.ToString ());
-
-		return tmp;
+		return (Texture)Resources.LoadAssetAtPath<UnityEngine.Object>(b.ToString ());
 	}
 	/// <summary>
 	/// Reading this property writes the default 0 into PlayerPrefs when the key is missing, so a
@@ -1547,19 +1544,19 @@ public class CommonData
 		filestr[1] = filestr[1].Replace(">", string.Empty);
 		
 		
-		string[] num = filestr[1].Split(';');
+		string[] numbers = filestr[1].Split(';');
 		
-		if (num.Length % 3 != 0)
+		if (numbers.Length % 3 != 0)
 			return	transStr;
 		
-		for (int i = 0; i < num.Length; i = i + 3)
+		for (int i = 0; i < numbers.Length; i = i + 3)
 		{
 			// DesIndex encodes a function and a parameter as tens and units, both counted from 1.
 			// Example: 23 reads m_Function[1].parameter[2]. The value used is |parameter +
 			// increase| * rate, rounded to 2 places.
-			int DesIndex = int.Parse(num[i]);
-			int increase = int.Parse(num[i + 1]);
-			float incrRate = float.Parse(num[i + 2]);
+			int DesIndex = int.Parse(numbers[i]);
+			int increase = int.Parse(numbers[i + 1]);
+			float incrRate = float.Parse(numbers[i + 2]);
 			float FunCount = Mathf.Abs(lvInfo.m_Function[(int)(DesIndex / 10f) - 1].parameter[(DesIndex) % 10 - 1] + increase);
 			FunCount = FunCount * incrRate;
 			FunCount = (float)System.Math.Round(FunCount, 2);
