@@ -1464,8 +1464,8 @@ public class BCModelLoad : MonoBehaviour
         MainUIGeneral.AddUIButtonMessage(this.Combat, base.gameObject, "OnBtnClicked", UIButtonMessage.Trigger.OnClick);
         MainUIGeneral.AddDoubleClickPreventer(this.Combat);
         this.Combat.name = "Combat";
-        UILabel componentInChildren = this.Combat.GetComponentInChildren<UILabel>();
-        componentInChildren.text = CommonData.Instance.TranslatedString(5000113) + (Pvp.MoneyGroupId + 1) + (string.Format(MainUIGeneral.FormatString(5000263), FightingFormula.CardGroupPower(Pvp.MoneyGroupId)));
+        UILabel combatLabel = this.Combat.GetComponentInChildren<UILabel>();
+        combatLabel.text = CommonData.Instance.TranslatedString(5000113) + (Pvp.MoneyGroupId + 1) + (string.Format(MainUIGeneral.FormatString(5000263), FightingFormula.CardGroupPower(Pvp.MoneyGroupId)));
         this.Combat.transform.parent = this.teamtransform;
         this.Combat.transform.localPosition = Vector3.zero;
         this.Combat.transform.localScale = new Vector3(1f, 1f, 1f);

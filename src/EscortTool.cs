@@ -89,8 +89,8 @@ public class EscortTool : MonoBehaviour
 					tip.gameObject.transform.localScale = Vector3.one;
 				}
 				tip.gameObject.layer = LayerMask.NameToLayer("Default");
-				Transform[] componentsInChildren = tip.gameObject.GetComponentsInChildren<Transform>();
-				foreach (Transform transform in componentsInChildren)
+				Transform[] tipTransforms = tip.gameObject.GetComponentsInChildren<Transform>();
+				foreach (Transform transform in tipTransforms)
 				{
 					transform.gameObject.layer = tip.gameObject.layer;
 				}
