@@ -341,13 +341,13 @@ public class HUDPlayerState : MonoBehaviour
 		}
 	}
 
-	public void ChangePlayer(bool IsPlayer, int num = 1, bool sendRemoteMessage = true)
+	public void ChangePlayer(bool IsPlayer, int steps = 1, bool sendRemoteMessage = true)
 	{
 		if (IsPlayer && sendRemoteMessage && TELRIRELMainController.pvp && PvpController.Instance)
 		{
 			// Sent buffered, unlike the bar updates, so that a client joining later still replays
 			// the swap and its portrait order matches.
-			PvpController.Instance.SendRemoteMessage(string.Format("{{\"ChangePlayer\":{0}}}", num), RPCMode.OthersBuffered);
+			PvpController.Instance.SendRemoteMessage(string.Format("{{\"ChangePlayer\":{0}}}", steps), RPCMode.OthersBuffered);
 		}
 		int mainIdx = 0;
 		int memberOffset = 0;
@@ -359,11 +359,11 @@ public class HUDPlayerState : MonoBehaviour
 			memberOffset = 3;
 		}
 		// With both members present, each step rotates main -> member1 -> member2 -> main. Running
-		// num steps lets one call advance the lineup by more than one position, for example num 2
+		// steps lets one call advance the lineup by more than one position, for example steps 2
 		// brings member 2 to the front.
 		if (this._goStateObj[1 + memberOffset].activeSelf && this._goStateObj[2 + memberOffset].activeSelf)
 		{
-			while (num > 0)
+			while (steps > 0)
 			{
 				Texture mainTexture = this._spMainHead[0 + mainIdx].mainTexture;
 				this._spMainHead[0 + mainIdx].mainTexture = this._Member[1 + memberOffset]._spHead.mainTexture;
@@ -401,7 +401,7 @@ public class HUDPlayerState : MonoBehaviour
 					this._pState[1 + memberOffset].pStates[i].SetProperty(this._pState[2 + memberOffset].pStates[i]);
 					this._pState[2 + memberOffset].pStates[i].SetProperty(state);
 				}
-				num--;
+				steps--;
 			}
 		}
 		else if (this._goStateObj[1 + memberOffset].activeSelf)
@@ -522,19 +522,19 @@ public class HUDPlayerState : MonoBehaviour
 		}
 	}
 
-	public void AddPvpWin(bool pc, int num)
+	public void AddPvpWin(bool pc, int winIndex)
 	{
 		// Win markers 0-2 belong to the player and 3-5 to the opponent. An index outside that
 		// range is dropped.
-		num += ((!pc) ? 3 : 0);
-		if (num < 0 || num >= 6)
+		winIndex += ((!pc) ? 3 : 0);
+		if (winIndex < 0 || winIndex >= 6)
 		{
 			return;
 		}
 		// Win markers are not shown in cross-server matches, even though the index is valid.
 		if (!Pvp.IsCrossPvp)
 		{
-			this._spPvpWin[num].enabled = true;
+			this._spPvpWin[winIndex].enabled = true;
 		}
 	}
 

@@ -1322,9 +1322,9 @@ public class PvpRankBattlePage : UIPageManager.UIPage, PvpMessagePage.Caller, Pv
         manager.PushPage ("MainPage");
     }
 
-    public void SetIntegralStatus(bool flag)
+    public void SetIntegralStatus(bool show)
     {
-        if (flag)
+        if (show)
         {
             Integral.SetActive(true);
         }
@@ -1389,9 +1389,9 @@ public class PvpRankBattlePage : UIPageManager.UIPage, PvpMessagePage.Caller, Pv
         manager.PushPage ("FightingPage");
     }
 
-    public void SetModelObjsStatus(bool flag)
+    public void SetModelObjsStatus(bool show)
     {
-        if (flag)
+        if (show)
         {   
             Main.Instance.topFrame.modelCamera.enabled = true;
             // Each label slot is touched only if it exists. A team with fewer than three cards has

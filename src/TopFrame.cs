@@ -938,11 +938,11 @@ public class TopFrame : UIPageManager.UIPage, GachaProcessPage.GachaCaller
 		manager.PushPage("MainPage");
 	}
 
-	public void SetMailButtonEnable(bool flag)
+	public void SetMailButtonEnable(bool enable)
 	{
 	}
 
-	public void SetConfigButtonEnable(bool flag)
+	public void SetConfigButtonEnable(bool enable)
 	{
 	}
 
