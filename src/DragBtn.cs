@@ -35,62 +35,62 @@ public class DragBtn : MonoBehaviour
 		if(bDrag && !bPress)
 		{
 			bDrag = false;
-			float tmp = Mathf.Abs(TweenObj.transform.localPosition.x - startPos.x);
+			float offset = Mathf.Abs(TweenObj.transform.localPosition.x - startPos.x);
 			float fMaxOff = Mathf.Abs(EndPos.x - startPos.x);
-			TweenTarget(fMaxOff > tmp * 2 ? startPos : EndPos);
+			TweenTarget(fMaxOff > offset * 2 ? startPos : EndPos);
 		}
 	}
 
-	void OnDrag (Vector2 v2)
+	void OnDrag (Vector2 delta)
 	{
 		Vector2 targetPos = TweenObj.transform.localPosition;
 		bDrag = true;
 
 		if(TweenXOnly)
-			targetPos.x += v2.x;
+			targetPos.x += delta.x;
 		else if(TweenYOnly)
-			targetPos.y += v2.y;
+			targetPos.y += delta.y;
 		else
 		{
-			targetPos.x += v2.x;
-			targetPos.y += v2.y;
+			targetPos.x += delta.x;
+			targetPos.y += delta.y;
 		}
 
 		TweenObj.transform.localPosition = SetPosBetweenBound(targetPos);
 	}
 
-	void OnPress (bool b)
+	void OnPress (bool pressed)
 	{
-		bPress = b;
+		bPress = pressed;
 	}
 
 	void OnClick ()
 	{
-		float tmp = Mathf.Abs(TweenObj.transform.localPosition.x - startPos.x);
+		float offset = Mathf.Abs(TweenObj.transform.localPosition.x - startPos.x);
 		float fMaxOff = Mathf.Abs(EndPos.x - startPos.x);
 		// A click flips side: past half the span it returns to start, otherwise it goes to end;
 		// the halfway point itself goes to end.
-		TweenTarget(fMaxOff < tmp * 2 ? startPos : EndPos);
+		TweenTarget(fMaxOff < offset * 2 ? startPos : EndPos);
 	}
     
 	/// <summary>
 	/// Clamps each axis into the range between startPos and EndPos, so a drag cannot overshoot
 	/// either end.
 	/// </summary>
-	Vector2 SetPosBetweenBound(Vector2 vector2)
+	Vector2 SetPosBetweenBound(Vector2 pos)
 	{
-		Vector2 outV2 = vector2;
+		Vector2 outV2 = pos;
         
 
 		if(bTurnRight)
-			outV2.x = vector2.x > EndPos.x ? EndPos.x : vector2.x < startPos.x ? startPos.x : vector2.x;
+			outV2.x = pos.x > EndPos.x ? EndPos.x : pos.x < startPos.x ? startPos.x : pos.x;
 		else
-			outV2.x = vector2.x > startPos.x ? startPos.x : vector2.x < EndPos.x ? EndPos.x : vector2.x;
+			outV2.x = pos.x > startPos.x ? startPos.x : pos.x < EndPos.x ? EndPos.x : pos.x;
 
 		if(bTurnUp)
-			outV2.y = vector2.y > EndPos.y ? EndPos.y : vector2.y < startPos.y ? startPos.y : vector2.y;
+			outV2.y = pos.y > EndPos.y ? EndPos.y : pos.y < startPos.y ? startPos.y : pos.y;
 		else
-			outV2.y = vector2.y > startPos.y ? startPos.y : vector2.y < EndPos.y ? EndPos.y : vector2.y;
+			outV2.y = pos.y > startPos.y ? startPos.y : pos.y < EndPos.y ? EndPos.y : pos.y;
 
 		return outV2;
 	}

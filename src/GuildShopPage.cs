@@ -289,9 +289,9 @@ public class GuildShopPage : UIPageManager.UIPage
 			GameApp.Instance.SelfData.IsClickBtn = true;
 			Main.Instance.BtnClickCD();
 			GameAudioManager.PlaySound(MainUIGeneral.SoundAgree);
-			GameObject gameObject = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/PageQAInfo") as GameObject);
-			gameObject.GetComponent<PageQAInfo>().ShowInfo(507019, false);
-			gameObject.transform.localPosition = Vector3.back * 600f;
+			GameObject qaInfo = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/PageQAInfo") as GameObject);
+			qaInfo.GetComponent<PageQAInfo>().ShowInfo(507019, false);
+			qaInfo.transform.localPosition = Vector3.back * 600f;
 		}
 	}
 
@@ -345,14 +345,14 @@ public class GuildShopPage : UIPageManager.UIPage
 
 	private void MakeItem(GameObject aniItem, object data, string callbackAdapter)
 	{
-		StoreIntegrateItemV2 component = aniItem.GetComponent<StoreIntegrateItemV2>();
-		component.GuildShop = (data as RankBattleShop);
-		if (component.Button.GetComponent<UIButtonMessage>() == null)
+		StoreIntegrateItemV2 shopItem = aniItem.GetComponent<StoreIntegrateItemV2>();
+		shopItem.GuildShop = (data as RankBattleShop);
+		if (shopItem.Button.GetComponent<UIButtonMessage>() == null)
 		{
-			MainUIGeneral.AddUIButtonMessage(component.Button.gameObject, base.gameObject, callbackAdapter, UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddUIButtonMessage(component.cardbuttonobj.gameObject, base.gameObject, callbackAdapter, UIButtonMessage.Trigger.OnClick);
-			MainUIGeneral.AddUIButtonSoundPlayer(component.Button.gameObject, MainUIGeneral.SoundAgree);
-			MainUIGeneral.AddDoubleClickPreventer(component.Button.gameObject);
+			MainUIGeneral.AddUIButtonMessage(shopItem.Button.gameObject, base.gameObject, callbackAdapter, UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddUIButtonMessage(shopItem.cardbuttonobj.gameObject, base.gameObject, callbackAdapter, UIButtonMessage.Trigger.OnClick);
+			MainUIGeneral.AddUIButtonSoundPlayer(shopItem.Button.gameObject, MainUIGeneral.SoundAgree);
+			MainUIGeneral.AddDoubleClickPreventer(shopItem.Button.gameObject);
 		}
 	}
 
@@ -422,14 +422,14 @@ public class GuildShopPage : UIPageManager.UIPage
 	
 	public void OnBtnClicked()
 	{
-		GameObject gameObject = UIButton.current.gameObject;
+		GameObject button = UIButton.current.gameObject;
 		if (!GameApp.Instance.SelfData.IsClickBtn)
 		{
 			GameApp.Instance.SelfData.IsClickBtn = true;
 			Main.Instance.BtnClickCD();
 			// The reset button and the item buttons share this handler, so the sender decides
 			// which path runs.
-			if (gameObject == pvpStoreTop.GetComponent<PvpStoreTop>().resetBtn)
+			if (button == pvpStoreTop.GetComponent<PvpStoreTop>().resetBtn)
 			{
 				UIButtonRecordTable.Instance.sendRecord(UIButtonRecordTable.pageName.GuildShopPage, UIButtonRecordTable.buttonName.resetShopItems, false);
 				OnBtnPush(false);
@@ -438,10 +438,10 @@ public class GuildShopPage : UIPageManager.UIPage
 			{
 				// Item buttons sit one level below the StoreIntegrateItemV2, so the parent holds
 				// the offer data.
-				RankBattleShop rankBattleShop = gameObject.transform.parent.GetComponent<StoreIntegrateItemV2>().GuildShop;
+				RankBattleShop rankBattleShop = button.transform.parent.GetComponent<StoreIntegrateItemV2>().GuildShop;
 				if (rankBattleShop != null)
 				{
-					RankBattleShopCheck(gameObject, rankBattleShop.ID);
+					RankBattleShopCheck(button, rankBattleShop.ID);
 				}
 			}
 		}
@@ -836,22 +836,22 @@ public class GuildShopPage : UIPageManager.UIPage
 	{
 		int TalkId = 400101;
 		Model = CommonData.Instance.ShopTalkTable.Data[TalkId].Model;
-		GameObject gameObject = NGUITools.AddChild(contents, Resources.Load("Model/" + Model) as GameObject);
+		GameObject girlModel = NGUITools.AddChild(contents, Resources.Load("Model/" + Model) as GameObject);
 		// The model is a 3D object under an NGUI parent, so it needs a large scale to show at a
 		// visible size.
-		gameObject.transform.localScale = new Vector3(950, 950, 950);
-		gameObject.transform.position = new Vector3(-0.78f, -0.94f, 0.7f);
-		gameObject.transform.localPosition = new Vector3(-235, gameObject.transform.localPosition.y, gameObject.transform.localPosition.z);
-		gameObject.transform.localEulerAngles = new Vector3(0, 145, 0);
+		girlModel.transform.localScale = new Vector3(950, 950, 950);
+		girlModel.transform.position = new Vector3(-0.78f, -0.94f, 0.7f);
+		girlModel.transform.localPosition = new Vector3(-235, girlModel.transform.localPosition.y, girlModel.transform.localPosition.z);
+		girlModel.transform.localEulerAngles = new Vector3(0, 145, 0);
 		// Every child is moved to the Character layer so the model camera enabled in Show renders
 		// the whole model.
-		gameObject.layer = LayerMask.NameToLayer("Character");
-		Transform[] childList = gameObject.GetComponentsInChildren<Transform>();
+		girlModel.layer = LayerMask.NameToLayer("Character");
+		Transform[] childList = girlModel.GetComponentsInChildren<Transform>();
 		for (int i = 0; i < childList.Length; i++)
 		{
 			childList[i].gameObject.layer = LayerMask.NameToLayer("Character");
 		}
-		GirlAnimation = gameObject.AddComponent<Animation>();
+		GirlAnimation = girlModel.AddComponent<Animation>();
 		string[] motionList = CommonData.Instance.ShopTalkTable.Data[TalkId].Motion.Split(';');
 		AddAnimationClip(motionList[0], WrapMode.Loop);
 		string[] faceList = CommonData.Instance.ShopTalkTable.Data[TalkId].Face.Split(';');
@@ -916,21 +916,21 @@ public class GuildShopPage : UIPageManager.UIPage
 	{
 		// Motion and face strings are semicolon lists: entry 0 is the looping idle clip and entry
 		// 1 the one-shot reaction, so each needs at least two entries.
-		string[] array = CommonData.Instance.ShopTalkTable.Data[groupID].Motion.Split(';');
-		CheckClipExist(array);
-		waitMotion = array[0];
+		string[] motions = CommonData.Instance.ShopTalkTable.Data[groupID].Motion.Split(';');
+		CheckClipExist(motions);
+		waitMotion = motions[0];
 		// The reaction plays only if its clip could be loaded; a missing clip leaves the current
 		// animation running.
-		if (GirlAnimation.GetClip(array[1]) != null)
+		if (GirlAnimation.GetClip(motions[1]) != null)
 		{
-			GirlAnimation.Play(array[1]);
+			GirlAnimation.Play(motions[1]);
 		}
-		string[] array2 = CommonData.Instance.ShopTalkTable.Data[groupID].Face.Split(';');
-		CheckClipExist(array2);
-		waitFace = array2[0];
-		if (GirlAnimation.GetClip(array2[1]) != null)
+		string[] faces = CommonData.Instance.ShopTalkTable.Data[groupID].Face.Split(';');
+		CheckClipExist(faces);
+		waitFace = faces[0];
+		if (GirlAnimation.GetClip(faces[1]) != null)
 		{
-			GirlAnimation.Blend(array2[1]);
+			GirlAnimation.Blend(faces[1]);
 		}
 	}
 	
@@ -1003,16 +1003,16 @@ public class GuildShopPage : UIPageManager.UIPage
 	
 	private void OnShopManagerClick()
 	{
-		GameObject gameObject = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/ShopList") as GameObject);
-		gameObject.transform.localPosition = Vector3.back * 50f;
+		GameObject shopList = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/ShopList") as GameObject);
+		shopList.transform.localPosition = Vector3.back * 50f;
 		// The shop list and all children are set to the Default layer so the UI camera draws them.
-		gameObject.layer = LayerMask.NameToLayer("Default");
-		Transform[] childList = gameObject.GetComponentsInChildren<Transform>();
+		shopList.layer = LayerMask.NameToLayer("Default");
+		Transform[] childList = shopList.GetComponentsInChildren<Transform>();
 		for (int i = 0; i < childList.Length; i++)
 		{
 			childList[i].gameObject.layer = LayerMask.NameToLayer("Default");
 		}
-		gameObject.GetComponent<ShopList>().init();
+		shopList.GetComponent<ShopList>().init();
 	}
 	
 	private void OnShopToLeftClick ()

@@ -23,15 +23,15 @@ public class ISGPlugin : MonoBehaviour
 			{
 				// Reuses an existing "#Daemon" object so a second lookup after a scene load
 				// doesn't create a duplicate holder.
-				GameObject gameObject = GameObject.Find("#Daemon");
-				if (gameObject == null)
+				GameObject holder = GameObject.Find("#Daemon");
+				if (holder == null)
 				{
-					gameObject = new GameObject("#Daemon");
+					holder = new GameObject("#Daemon");
 				}
-				_inst = gameObject.AddComponent<ISGPlugin>();
+				_inst = holder.AddComponent<ISGPlugin>();
 				// Keeps the holder across scene loads; without it the instance and its Java object
 				// would be lost on every scene change.
-				UnityEngine.Object.DontDestroyOnLoad(gameObject);
+				UnityEngine.Object.DontDestroyOnLoad(holder);
 			}
 			return _inst;
 		}
@@ -246,17 +246,17 @@ public class ISGPlugin : MonoBehaviour
 	public void ShowServiceReport(string url, string note)
 	{
 		Log("ISGPlugin: ShowServiceReport: " + url);
-		bool flag = true;
+		bool allFieldsSet = true;
 		// Uses &= rather than && so every check runs and each missing field gets its own log line.
-		flag &= _CheckGameVersion();
-		flag &= _CheckClientId();
-		flag &= _CheckGameUid();
-		flag &= _CheckNickname();
-		flag &= _CheckAreaId();
-		flag &= _CheckAreaName();
-		flag &= _CheckServerId();
-		flag &= _CheckServerName();
-		if (!flag)
+		allFieldsSet &= _CheckGameVersion();
+		allFieldsSet &= _CheckClientId();
+		allFieldsSet &= _CheckGameUid();
+		allFieldsSet &= _CheckNickname();
+		allFieldsSet &= _CheckAreaId();
+		allFieldsSet &= _CheckAreaName();
+		allFieldsSet &= _CheckServerId();
+		allFieldsSet &= _CheckServerName();
+		if (!allFieldsSet)
 		{
 			return;
 		}

@@ -121,12 +121,12 @@ public class SObjAnimation : AnimationHandler
 		UnityEngine.Color color = default(UnityEngine.Color);
 		BscFrameData bscFrameData = new BscFrameData();
 		bscFrameData.Deserialize(evt.stringParameter);
-		string[] array = bscFrameData.SP5.Split(';');
-		if (array.Length == 3)
+		string[] rgbParts = bscFrameData.SP5.Split(';');
+		if (rgbParts.Length == 3)
 		{
 			// SP5 holds "r;g;b" in 0–255, e.g. "255;128;0" gives (1, 0.50, 0); a non-numeric part
 			// makes int.Parse throw.
-			color = new UnityEngine.Color(int.Parse(array[0]) / 255f, int.Parse(array[1]) / 255f, int.Parse(array[2]) / 255f);
+			color = new UnityEngine.Color(int.Parse(rgbParts[0]) / 255f, int.Parse(rgbParts[1]) / 255f, int.Parse(rgbParts[2]) / 255f);
 		}
 		// Without three SP5 parts the colour stays default with alpha 0, which falls back to
 		// white; a parsed colour always has alpha 1.
@@ -162,25 +162,25 @@ public class SObjAnimation : AnimationHandler
 		Object asset = assetModel.GetAsset("Treasure/" + battleItem.m_sModelName);
 		// Instantiation is skipped when the asset is missing, and the method returns before using
 		// the null object.
-		GameObject gameObject = ((!(asset == null)) ? ((GameObject)Object.Instantiate(asset)) : null);
+		GameObject drop = ((!(asset == null)) ? ((GameObject)Object.Instantiate(asset)) : null);
 		if (asset == null)
 		{
 			Debug.Log("Food:" + battleItem.m_sModelName + " doesn't esixt.");
 			return;
 		}
-		SmoothFollow component = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<SmoothFollow>();
-		FoodController foodController = gameObject.AddComponent<FoodController>();
-		foodController.m_PlayerTrans = ((component == null) ? null : component.Target);
+		SmoothFollow cameraFollow = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<SmoothFollow>();
+		FoodController foodController = drop.AddComponent<FoodController>();
+		foodController.m_PlayerTrans = ((cameraFollow == null) ? null : cameraFollow.Target);
 		foodController.m_MainController = mainController;
 		foodController.m_BattleItem = battleItem;
 		Vector3 position = base.transform.position;
 		position.y += 0.2f;
-		gameObject.transform.position = position;
-		Rigidbody component2 = gameObject.GetComponent<Rigidbody>();
-		Vector3 vector = new Vector3(position.x, 0f, position.z);
+		drop.transform.position = position;
+		Rigidbody body = drop.GetComponent<Rigidbody>();
+		Vector3 flatPosition = new Vector3(position.x, 0f, position.z);
 		// The horizontal push is at most 0.15 against an upward 150, so the item mostly pops
 		// straight up; its direction comes from the world position, not from the killer.
-		component2.AddForce(vector.normalized * Random.Range(0f, 0.15f) + Vector3.up * 150f);
+		body.AddForce(flatPosition.normalized * Random.Range(0f, 0.15f) + Vector3.up * 150f);
 	}
 
 	public void ShowDropMoney(TELRIRELMainController mainController, int iMoney, Vector2 vPos)
@@ -237,8 +237,8 @@ public class SObjAnimation : AnimationHandler
 
 	private void Recovery()
 	{
-		Collider[] componentsInChildren = base.transform.GetComponentsInChildren<Collider>();
-		foreach (Collider collider in componentsInChildren)
+		Collider[] colliders = base.transform.GetComponentsInChildren<Collider>();
+		foreach (Collider collider in colliders)
 		{
 			collider.enabled = true;
 		}
@@ -270,11 +270,11 @@ public class SObjAnimation : AnimationHandler
 
 		// With a PhysicObject (Start always adds one) the object breaks into fragments; the
 		// animated death path below runs only if that component is gone.
-		PhysicObject component = GetComponent<PhysicObject>();
-		if ((bool)component)
+		PhysicObject physicObject = GetComponent<PhysicObject>();
+		if ((bool)physicObject)
 		{
-			Collider[] componentsInChildren = GetComponentsInChildren<Collider>();
-			foreach (Collider collider in componentsInChildren)
+			Collider[] colliders = GetComponentsInChildren<Collider>();
+			foreach (Collider collider in colliders)
 			{
 				if (!collider.enabled)
 				{
@@ -291,23 +291,23 @@ public class SObjAnimation : AnimationHandler
 			}
 			// Fragments are pushed away from the killer; if the killer stands on the object's
 			// position this vector is zero.
-			Vector3 vector = base.transform.position - damageInfo.killerPosition;
-			GetComponent<PhysicObject>().Destruct(vector);
-			PhysicFragment[] componentsInChildren2 = GetComponentsInChildren<PhysicFragment>();
-			for (int j = 0; j < componentsInChildren2.Length; j++)
+			Vector3 awayFromKiller = base.transform.position - damageInfo.killerPosition;
+			GetComponent<PhysicObject>().Destruct(awayFromKiller);
+			PhysicFragment[] fragments = GetComponentsInChildren<PhysicFragment>();
+			for (int j = 0; j < fragments.Length; j++)
 			{
 				// Only large fragments go back to the Default layer and become path obstacles, so
 				// small debris never blocks movement.
-				if (!componentsInChildren2[j].m_IsLargeFragment)
+				if (!fragments[j].m_IsLargeFragment)
 				{
 					continue;
 				}
-				componentsInChildren2[j].gameObject.layer = LayerMask.NameToLayer("Default");
+				fragments[j].gameObject.layer = LayerMask.NameToLayer("Default");
 				if ((bool)_pPathFinder)
 				{
-					for (int k = 0; k < componentsInChildren2[j].Colliders.Length; k++)
+					for (int k = 0; k < fragments[j].Colliders.Length; k++)
 					{
-						_pPathFinder.AddObstacle(componentsInChildren2[j].Colliders[k].gameObject);
+						_pPathFinder.AddObstacle(fragments[j].Colliders[k].gameObject);
 					}
 				}
 			}
@@ -331,11 +331,11 @@ public class SObjAnimation : AnimationHandler
 			PlayAnimationEvent(5);
 			_sAction = anim_dead;
 		}
-		Transform transform = base.transform.FindChild("box_loop_07");
-		if (transform != null)
+		Transform loopEffect = base.transform.FindChild("box_loop_07");
+		if (loopEffect != null)
 		{
-			ParticleSystem[] componentsInChildren3 = transform.gameObject.GetComponentsInChildren<ParticleSystem>();
-			foreach (ParticleSystem particleSystem in componentsInChildren3)
+			ParticleSystem[] particleSystems = loopEffect.gameObject.GetComponentsInChildren<ParticleSystem>();
+			foreach (ParticleSystem particleSystem in particleSystems)
 			{
 				particleSystem.Stop();
 				particleSystem.Clear();
@@ -345,16 +345,15 @@ public class SObjAnimation : AnimationHandler
 		{
 			_pPathFinder.RemoveObstacle(base.gameObject);
 		}
-		Collider[] componentsInChildren4 = base.transform.GetComponentsInChildren<Collider>();
-		foreach (Collider collider2 in componentsInChildren4)
+		Collider[] childColliders = base.transform.GetComponentsInChildren<Collider>();
+		foreach (Collider collider in childColliders)
 		{
-			collider2.enabled = false;
+			collider.enabled = false;
 		}
 		// A fDeadTime of 1000 or more keeps the object in the scene instead of destroying it.
-		float num = fDeadTime;
-		if (num < 1000f)
+		if (fDeadTime < 1000f)
 		{
-			Object.Destroy(base.gameObject, num);
+			Object.Destroy(base.gameObject, fDeadTime);
 		}
 	}
 
@@ -378,16 +377,16 @@ public class SObjAnimation : AnimationHandler
 		{
 			return;
 		}
-		CDamageInfo cDamageInfo2 = new CDamageInfo();
+		CDamageInfo damageInfo = new CDamageInfo();
 		// A heavy ragdoll touching the object deals int.MaxValue damage, so it always breaks; only
 		// the first matching contact counts.
-		cDamageInfo2.m_iValue = int.MaxValue;
-		cDamageInfo2.m_DamageLevel = CDamageInfo.DamageLevel.NONE;
-		foreach (ContactPoint contact2 in collision)
+		damageInfo.m_iValue = int.MaxValue;
+		damageInfo.m_DamageLevel = CDamageInfo.DamageLevel.NONE;
+		foreach (ContactPoint contact in collision)
 		{
-			if (contact2.otherCollider.gameObject.layer == LayerMask.NameToLayer("Ragdoll") && contact2.otherCollider.rigidbody.mass > 1f)
+			if (contact.otherCollider.gameObject.layer == LayerMask.NameToLayer("Ragdoll") && contact.otherCollider.rigidbody.mass > 1f)
 			{
-				base.gameObject.SendMessage("OnApplyDamage", cDamageInfo2, SendMessageOptions.DontRequireReceiver);
+				base.gameObject.SendMessage("OnApplyDamage", damageInfo, SendMessageOptions.DontRequireReceiver);
 				break;
 			}
 		}

@@ -1898,8 +1898,7 @@ public class UIMessageBox : UIPageControl
         info.warningInfo = warining;
         info.okString = okBtn;
 
-        UIMessageBox msgBox_ret = Show(info, parentPanel, ok);
-        return msgBox_ret;
+        return Show(info, parentPanel, ok);
     }
 
     public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string okBtn, System.Action ok = null)
@@ -1909,8 +1908,7 @@ public class UIMessageBox : UIPageControl
         info.infomation = information;
         info.okString = okBtn;
 
-        UIMessageBox msgBox_ret = Show(info, parentPanel, ok);
-        return msgBox_ret;
+        return Show(info, parentPanel, ok);
     }
 
     /// <summary>
@@ -1951,8 +1949,7 @@ public class UIMessageBox : UIPageControl
         info.okString = okBtn;
         info.cancelBtnstring = cancellBtn;
 
-        UIMessageBox msgBox_ret = ShowWipeMessage(info, parentPanel,new System.Action[] {ok, cancel,qanda });
-        return msgBox_ret;
+        return ShowWipeMessage(info, parentPanel,new System.Action[] {ok, cancel,qanda });
     }
 
     public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string okBtn, System.Action ok, string cancellBtn, System.Action cancel = null)
@@ -1963,8 +1960,7 @@ public class UIMessageBox : UIPageControl
         info.okString = okBtn;
         info.cancelBtnstring = cancellBtn;
 
-        UIMessageBox msgBox_ret = Show(info, parentPanel, new System.Action[] { ok, cancel });
-        return msgBox_ret;
+        return Show(info, parentPanel, new System.Action[] { ok, cancel });
     }
 
     public static UIMessageBox Show(UIPanel parentPanel, ETitle title, EMessage information, ESelection okBtn, System.Action ok)
@@ -1996,8 +1992,7 @@ public class UIMessageBox : UIPageControl
         info.title = title;
         info.infomation = information;
 
-        UIMessageBox msgBox_ret = Show(info, parentPanel);
-        return msgBox_ret;
+        return Show(info, parentPanel);
     }
 
     public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string warning, string okBtn, System.Action ok, string cancellBtn, System.Action cancel, GameObject CheckRec, string FucName)
@@ -3359,18 +3354,18 @@ public class UIMessageBox : UIPageControl
     {
         UISprite contentSprite = MsgBoxObj.contentBG.GetComponent<UISprite>();
         // Integer division; 380 / 7 gives 54.
-        int temp1 = y / 7;
+        int frameShift = y / 7;
         // This is read before the height is overwritten below, so it holds the change in height
         // rather than zero.
-        int temp2 = y - contentSprite.height;
+        int heightGrowth = y - contentSprite.height;
         contentSprite.width = x;
         contentSprite.height = y;
-        MsgBoxObj.tweenObject.transform.localPosition += new Vector3(0, temp1, 0);
-        MsgBoxObj.warningInfoLabel.transform.localPosition += new Vector3(0, -temp2, 0);
-        MsgBoxObj.okButton.transform.localPosition += new Vector3(0, -temp2, 0);
-        MsgBoxObj.cancelButton.transform.localPosition += new Vector3(0, -temp2, 0);
-        MsgBoxObj.dBtnOKPoint.transform.localPosition += new Vector3(0, -temp2, 0);
-        MsgBoxObj.dBtnCancelPoint.transform.localPosition += new Vector3(0, -temp2, 0);
+        MsgBoxObj.tweenObject.transform.localPosition += new Vector3(0, frameShift, 0);
+        MsgBoxObj.warningInfoLabel.transform.localPosition += new Vector3(0, -heightGrowth, 0);
+        MsgBoxObj.okButton.transform.localPosition += new Vector3(0, -heightGrowth, 0);
+        MsgBoxObj.cancelButton.transform.localPosition += new Vector3(0, -heightGrowth, 0);
+        MsgBoxObj.dBtnOKPoint.transform.localPosition += new Vector3(0, -heightGrowth, 0);
+        MsgBoxObj.dBtnCancelPoint.transform.localPosition += new Vector3(0, -heightGrowth, 0);
 
     }
 
