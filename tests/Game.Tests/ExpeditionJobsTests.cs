@@ -58,8 +58,8 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 		string lead = PlayerData.Instance.CardGroupList[Pvp.ExpeditionID][0];
 		Assert.All(PlayerData.Instance.CardGroupList[Pvp.ExpeditionID].Take(3), id => Assert.True(me.PvpExpeditionStates[id][1] > 0));
 		// the won floor's result leads back to the tower, whose next floor is fought with the health each hero kept, to its
-		// end; on floor 3 (the whole team's copy) the lead falls while a hero still stands, who takes the lead
-		bool passed = false;
+		// end; on floor 3 (the whole team's copy) a lead that falls while a hero still stands passes the lead to that hero
+		bool passed = false, fell = false;
 		for (int floor = 2; floor <= 3; floor++)
 		{
 			m_World.Click("MapIcon");
@@ -78,14 +78,16 @@ public sealed class ExpeditionJobsTests : PvpBattleWorldTests
 			Assert.Equal(team.Select(id => me.PvpExpeditionStates[id][1]), fighters.Select(h => h.HP));
 			Assert.Contains(fighters, h => h.HP < h.MaxHP);
 			GameObject first = battle.MainPC;
-			passed = false;
+			passed = fell = false;
 			Assert.True(m_World.RunUntil(() =>
 			{
+				fell |= fighters[0].HP <= 0 && fighters.Skip(1).Any(h => h.HP > 0);
 				passed |= battle.MainPC != first;
 				return m_World.Requests.Count(r => r == "pvp/set_expedition_battle_state") == floor;
 			}, 240f), "the floor's end was not sent");
 		}
-		Assert.True(passed, "the fallen lead did not pass to a hero still standing");
+		// the battle's chance decides whether the lead falls at all (about one floor 3 in five is won with it standing)
+		Assert.True(!fell || passed, "the fallen lead did not pass to a hero still standing");
 	}
 
 	// from the tower home (its back, then the hub's): a potion given by the server, the team's lead's details, its feeding
