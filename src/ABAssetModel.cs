@@ -80,6 +80,7 @@ public class ABAssetModel
 		public Listener listener;
 		public int index;
 		public ABAssetModel.Counter counter;
+		public string assetName;
 	}
 	
     #region property
@@ -349,6 +350,9 @@ public class ABAssetModel
                             // mainAsset instead of being loaded by name.
                             UnityEngine.Object asset = (key == bundleLoader.BundleName) ? bundleLoader.AssetBundle.mainAsset : bundleLoader.AssetBundle.Load(key);
                             _CachedAssetMap[key] = asset;
+                            foreach (Meta meta in m_WorkingData[bundleLoader.BundleName]) {
+                                _CachedAssetMap[meta.assetName] = (meta.assetName == bundleLoader.BundleName) ? bundleLoader.AssetBundle.mainAsset : bundleLoader.AssetBundle.Load(meta.assetName);
+                            }
                             
                             // unload bundle but reserve the loaded content.
                             bundleLoader.AssetBundle.Unload(false);
@@ -381,6 +385,7 @@ public class ABAssetModel
                 meta.counter = counter;
                 meta.index = index;
                 meta.listener = listener;
+                meta.assetName = assetName;
                 m_WorkingData[bundleName].Add(meta);
             }
         }

@@ -128,4 +128,32 @@ public class WebServiceTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => answered != null, 600));
 		Assert.Equal(ErrorCode.Network, answered.ErrorCode);
 	}
+
+	// asset bundles: two assets of one bundle asked in one batch come with one download of it, and both are cached
+	[Fact]
+	public void AssetsOfOneBundleAskedTogetherAreAllCached()
+	{
+		string baseUrl = ABAssetModel.DefaultBaseURL;
+		try
+		{
+			ABAssetModel.Initialize(new Dictionary<string, string> { { "icon_a", "icons" }, { "icon_b", "icons" } }, new Dictionary<string, int> { { "icons", 1 } });
+			ABAssetModel.DefaultBaseURL = m_Url;
+			ABAssetModel model = new ABAssetModel();
+			int total = -1;
+
+			model.InceptTask(new List<string> { "icon_a", "icon_b" }, new ABAssetModel.Listener { onLoadComplete = n => total = n });
+
+			Assert.True(EngineLoop.RunUntil(() => total >= 0, 600));
+			Assert.Equal(2, total);
+			Assert.Single(m_Received);
+			Assert.True(model.CachedAssetMap.ContainsKey("icon_a"));
+			Assert.True(model.CachedAssetMap.ContainsKey("icon_b"), "the queued asset was not cached");
+		}
+		finally
+		{
+			ABAssetModel.Initialize(new Dictionary<string, string>(), new Dictionary<string, int>());
+			typeof(ABAssetModel).GetProperty("Initialized").GetSetMethod(true).Invoke(null, new object[] { false });
+			ABAssetModel.DefaultBaseURL = baseUrl;
+		}
+	}
 }
