@@ -67,7 +67,7 @@ public class CBoneMesh
 		if(fi.Exists){
 			fi.Delete();	
 		}
-		if ((fi.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly) {
+		if (fi.Exists && (fi.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly) {
 			fi.Attributes = (FileAttributes)(Convert.ToInt32(fi.Attributes)-Convert.ToInt32(FileAttributes.ReadOnly));
 		}
 		write = fi.CreateText();

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -33,5 +35,33 @@ public class TableTests
 		Assert.Equal("one, two", table.GetString(1));
 		Assert.Equal("three", table.GetString(2));
 		Assert.Null(CommonData.Instance.PlayerLevelDataTable.Get(1000));
+	}
+
+	// PartMeshData: a bone's vertex file, written where none was yet (the export's folder,
+	// Assets/Resources), reads back from Resources as it was written
+	[Fact]
+	public void BoneVertexFileWrittenAnewReadsBack()
+	{
+		string cwd = Environment.CurrentDirectory;
+		string folder = Path.Combine(Path.GetTempPath(), "partmesh-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		try
+		{
+			Environment.CurrentDirectory = folder;
+			EngineLoop.Reset();
+			EngineLoop.ResourcesPath = Path.Combine(folder, "Assets", "Resources");
+			CBoneMesh bone = new CBoneMesh { m_sBoneName = "Hips" };
+			bone.AddIndices(new[] { 7, 3, 9 });
+
+			bone.WriteVerticesFile("Body", "hero");
+
+			Assert.Equal(new[] { 7, 3, 9 }, SkinnedMeshTool.LoadVerticesFile("hero", "Body", "Hips"));
+		}
+		finally
+		{
+			Environment.CurrentDirectory = cwd;
+			EngineLoop.Reset();
+			Directory.Delete(folder, true);
+		}
 	}
 }
