@@ -193,7 +193,7 @@ public class Inspector : CDaemon<Inspector> {
     // hierarchy therefore is not in a scene.
     if (gameObject.activeSelf) return false;
     // An inactive root is briefly activated to test this, and it is deactivated again before
-    // returning.
+    // returning. A root already listed is not tested again (see _RefreshRoots).
     gameObject.SetActive(true);
     var isInHierarchy = gameObject.activeInHierarchy;
     gameObject.SetActive(false);
@@ -203,7 +203,7 @@ public class Inspector : CDaemon<Inspector> {
   void _RefreshRoots() {
     var topmostTransform = new List<Transform>();
     foreach (var o in Resources.FindObjectsOfTypeAll<Transform>()) {
-      if (o.parent == null && (o.hideFlags & HideFlags.HideInHierarchy) == 0 && _IsInScene(o)) {
+      if (o.parent == null && (o.hideFlags & HideFlags.HideInHierarchy) == 0 && (roots.ContainsKey(o.gameObject) || _IsInScene(o))) {
         topmostTransform.Add(o);
       }
     }

@@ -409,4 +409,39 @@ public class StartupTests
 			}
 		}
 	}
+
+	// a script that counts its OnEnable calls
+	public class EnableCounter : MonoBehaviour
+	{
+		public int enables;
+
+		void OnEnable()
+		{
+			enables++;
+		}
+	}
+
+	// console (job 88): the inspector, open for seconds, leaves an inactive root of the scene off; its scripts are not
+	// switched on and off each time the inspector's tree is refreshed
+	[Fact]
+	public void InspectorLeavesAnInactiveRootOff()
+	{
+		using (GameWorld w = GameWorld.Start())
+		{
+			GameObject root = new GameObject("InactiveRoot");
+			root.SetActive(false);
+			EnableCounter counter = root.AddComponent<EnableCounter>();
+			Assert.True(w.Type("inspector"));
+			try
+			{
+				w.RunFor(3.5f);
+				Assert.False(root.activeSelf);
+				Assert.True(counter.enables <= 1, "OnEnable ran " + counter.enables + " times");
+			}
+			finally
+			{
+				w.Type("inspector");
+			}
+		}
+	}
 }
