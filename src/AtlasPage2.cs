@@ -1025,9 +1025,9 @@ public class AtlasPage2 : UIPageManager.UIPage
         SetupBasicWidget();
         ResetTabStatus();
         speedTab.normalSprite = "kf_n1_p031";
+        scrollBarValue = 0.02f;
         scrollBar.GetComponent<UIScrollBar>().value = 0.02f;
         SetupTypePanelItemUseGrid(DicSpeed);
-        scrollBarValue = 0.02f;
     }
 
     //---------------
@@ -1076,6 +1076,7 @@ public class AtlasPage2 : UIPageManager.UIPage
         SetupBasicWidget();
         ResetTabStatus();
         attackTab.normalSprite = "kf_n1_p031";
+        scrollBarValue = 0f;
         scrollBar.GetComponent<UIScrollBar>().value = 0f;
         SetupTypePanelItemUseGrid(DicNew);
 

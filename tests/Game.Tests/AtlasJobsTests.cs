@@ -50,6 +50,14 @@ public class AtlasJobsTests : CardSteps
 		World.RunUntil(() => !Self.IsClickBtn, 2f);
 		World.Click("CardInfoPageGeneral_1(Clone)/BackBtn");
 		Assert.True(World.RunUntil(() => World.TopPage is AtlasPage2 && GameObject.Find("AtlasPanel/Ani_Top/LeftBtn") != null && Counted().EndsWith("/4")), "the atlas did not come back");
+		// another tab opens its list at its own top, not where the tab before was left (the attack tab's 0.002)
+		World.RunUntil(() => !Self.IsClickBtn, 2f);
+		World.Click("SpeedTab");
+		World.RunFor(1f);
+		Assert.Equal(0.02f, GameObject.Find("AtlasPanelContents/ScrollBar").GetComponent<UIScrollBar>().value);
+		GameObject.Find("AtlasPanel/Ani_Top/AllBtns").transform.GetChild(0).SendMessage("OnClick");
+		World.RunFor(1f);
+		Assert.Equal(0f, GameObject.Find("AtlasPanelContents/ScrollBar").GetComponent<UIScrollBar>().value);
 		World.RunUntil(() => !Self.IsClickBtn, 2f);
 		World.Click("AtlasPanel/Ani_Top/LeftBtn");
 		Assert.True(World.RunUntil(() => World.TopPage is ContingentPage), "the team page did not come back");
