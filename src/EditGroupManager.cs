@@ -422,11 +422,11 @@ public class EditGroupManager : MonoBehaviour
 			{
 				noBlank = false;
 			}
-			if (false == oneAttackTeam)
-			{
-				ShowNoMainGereralChoose();
-				return;
-			}
+		}
+		if (false == oneAttackTeam)
+		{
+			ShowNoMainGereralChoose();
+			return;
 		}
 
 		for (int i = 0; i < cards.Count; ++i)
