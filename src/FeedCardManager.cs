@@ -1022,11 +1022,16 @@ public class FeedCardManager : MonoBehaviour
     /// <param name="msg">Message.</param>
     private void OnFeedCardMsgRecive(WebMsg msg)
     {
-        // Only a successful reply advances the course step, but the page closes and the result is
-        // read either way.
+        // Only a successful reply advances the course step, closes the page and reads the result;
+        // an error reply gives the page back with the cards as they were chosen.
         if (msg.ErrorCode == ErrorCode.None)
         {
             CourseManager.Instance.NextStepForSendMessage();
+        }
+        else
+        {
+            _FeedCardPage.ShowFeedCardPage(IncreaseCard, FeedCard);
+            return;
         }
 
         _FeedCardPage.GetComponent<UIPageControl>().LeaveFunction(FeedFinishWork);

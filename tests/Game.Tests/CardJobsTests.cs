@@ -198,6 +198,26 @@ public class CardJobsTests : CardSteps
 		Card before = Self.CardAlbum[target].Clone();
 		int exp = Card.CalculateFeedExp(before, eaten), fee = Card.CalculateFeedFee(before, eaten);
 		long silver = Self.SilverCoin;
+		// a refusal handed to the page (the handler set to pass errors on): the server, short of silver, refuses the
+		// feed; the page stays with the cards as chosen, and starts again
+		int serverSilver = World.Server.PlayerNamed("Carder").Silver;
+		World.Server.PlayerNamed("Carder").Silver = 0;
+		GameApp.Instance.MsgHandler.HandleErrorByCallback = true;
+		int feeds = World.Requests.Count(r => r == "card/feedCard");
+		try
+		{
+			World.Click("FeedStartBtn");
+			Assert.True(World.RunUntil(() => World.Requests.Count(r => r == "card/feedCard") > feeds), "the feed was not sent");
+			World.RunFor(1f);
+		}
+		finally
+		{
+			GameApp.Instance.MsgHandler.HandleErrorByCallback = false;
+			World.Server.PlayerNamed("Carder").Silver = serverSilver;
+		}
+		Assert.Null(GameObject.Find("FeedCaculatePage_1(Clone)"));
+		Assert.Equal(eaten.Count, page.FeedCards.Count(c => c != null));
+		Assert.Equal(silver, Self.SilverCoin);
 		World.Click("FeedStartBtn");
 		Assert.True(World.RunUntil(() => eaten.All(c => !Self.CardAlbum.ContainsKey(c.ID) || Self.CardAlbum[c.ID].Amount < c.Amount)), "the eaten cards stayed");
 		Assert.Contains("card/feedCard", World.Requests);
