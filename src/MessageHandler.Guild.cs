@@ -424,6 +424,7 @@ public partial class MessageHandler
 		public void AddMember (long AccountID)
 		{
 				AddMember msg = new AddMember ();		
+				msg._AccountID = AccountID;
 				_SendMsg (msg, _OnAddMember);
 		}
 		

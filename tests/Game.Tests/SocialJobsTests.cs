@@ -376,6 +376,11 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Click("removeMember");
 		Assert.True(m_World.RunUntil(() => !home.Members.Contains(m_S.Ken.Id)), "Ken was not removed");
 		Assert.Equal(0, m_S.Ken.GuildId);
+		// adding a member by account (no page offers it) names the account
+		GameApp.Instance.MsgHandler.AddMember(m_S.Ken.AccountId);
+		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("guild/addmember")), "the member was not asked for");
+		lock (m_World.Server.Received)
+			Assert.Equal(m_S.Ken.AccountId.ToString(), m_World.Server.Received.Last(r => r.Key == "guild/addmember").Value["target"].ToString());
 
 		// the guild's help, the members' notice (the pencil), then the flag tab of the manager page
 		ClickTab(0);
