@@ -156,10 +156,10 @@ public class FriendsPageRequestItem : MonoBehaviour {
 	void OnReplyInvitation(WebMsg msg)
 	{
 		ReplyInvitationMsg rirm = msg as ReplyInvitationMsg;
-		// Find and Remove work on a ToList copy, so SelfData.Inviters is not changed here.
+		// The replied inviter leaves SelfData.Inviters whatever the result, as the reply ends the invitation.
 		ContactInfo ci = GameApp.Instance.SelfData.Inviters.ToList ().Find (x => x.ID == rirm.InviterID);
 		if (ci != null) {
-			GameApp.Instance.SelfData.Inviters.ToList ().Remove (ci);
+			GameApp.Instance.SelfData.Inviters.Remove (ci.ID);
 		}
 		// Badge state is updated whatever the result; success updates it a second time.
 		StaterManager.Instance.SetTypeStaterValue (StaterManager.Type.Friend);
@@ -196,7 +196,7 @@ public class FriendsPageRequestItem : MonoBehaviour {
 		ReplyInvitationMsg rirm = msg as ReplyInvitationMsg;
 		ContactInfo ci = GameApp.Instance.SelfData.Inviters.ToList ().Find (x => x.ID == rirm.InviterID);
 		if (ci != null) {
-			GameApp.Instance.SelfData.Inviters.ToList ().Remove (ci);
+			GameApp.Instance.SelfData.Inviters.Remove (ci.ID);
 		}
 		StaterManager.Instance.SetTypeStaterValue (StaterManager.Type.Friend);
 		switch(rirm.Result) {

@@ -164,13 +164,24 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		Assert.True(m_World.RunUntil(() => Rows<FriendsPageAddItem>().Any(r => r.titleName.text == "Ken")), "the search did not show Ken");
 		Click("FriendAddBtn");
 		Assert.True(m_World.RunUntil(() => m_S.Ken.Inviters.Contains(m_S.Me.Id)), "Ken was not asked");
+		// a player whose friends are full asks Ken too: accepting him is refused, and his request goes all the same
+		GameServer.Player full = m_World.Server.AddPlayer("Full71");
+		full.Friends.AddRange(Enumerable.Range(900000, 30).Select(i => (long)i));
+		m_S.Ken.Inviters.Add(full.Id);
 
 		m_S.LogInAs(m_S.KenGuest);
 		OpenFriendsPage();
 		ClickTab(3);
-		Assert.True(m_World.RunUntil(() => Rows<FriendsPageRequestItem>().Any(r => r.titleName.text == "Hana")), "Ken's requests did not show Hana");
-		Click("FriendAgreeBtn");
+		Assert.True(m_World.RunUntil(() => Rows<FriendsPageRequestItem>().Any(r => r.titleName.text == "Hana") && Rows<FriendsPageRequestItem>().Any(r => r.titleName.text == "Full71")), "Ken's requests did not show Hana and Full71");
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		Rows<FriendsPageRequestItem>().Single(r => r.titleName.text == "Full71").AgreeBtn.SendMessage("OnClick");
+		Assert.True(m_World.RunUntil(() => Shows(CommonData.Instance.TranslatedString(5000937))), "accepting Full71 was not refused");
+		Assert.Null(Self.Inviters.Find(full.Id.ToString()));
+		Click("MsgOkButton");
+		m_World.RunUntil(() => !Self.IsClickBtn, 2f);
+		Rows<FriendsPageRequestItem>().Single(r => r.titleName.text == "Hana").AgreeBtn.SendMessage("OnClick");
 		Assert.True(m_World.RunUntil(() => m_S.Ken.Friends.Contains(m_S.Me.Id) && m_S.Me.Friends.Contains(m_S.Ken.Id)), "the request was not accepted");
+		Assert.True(m_World.RunUntil(() => !Rows<FriendsPageRequestItem>().Any()), "a request answered came back");
 
 		m_S.LogInAs(m_S.HanaGuest);
 		OpenFriendsPage();
