@@ -324,13 +324,16 @@ public class FacebookMediator : CDaemon<FacebookMediator>
 	}
 	
 	/// <summary>
-	/// There is no error check here, unlike the friend list callback.
+	/// A failed request leaves UserName as it was; listeners are told either way.
 	/// </summary>
 	void OnGetUserFBInfo (FBResult result) 
 	{		
-		JSONObject jsonData = new JSONObject(result.Text);
+		if (result.Error == null)
+		{
+			JSONObject jsonData = new JSONObject(result.Text);
 				
-		UserName = UnicodeNameToString(jsonData.GetField("name").str);
+			UserName = UnicodeNameToString(jsonData.GetField("name").str);
+		}
 		
 		if (OnGetUserInfo != null)
 			OnGetUserInfo();

@@ -639,6 +639,14 @@ public class SocialJobsTests : IClassFixture<SocialWorld>
 		m_World.RunFor(0.5f);
 		Assert.False(CDaemon<FacebookMediator>.Instance.IsFBLogin);
 		Assert.DoesNotContain("player/getFBInviter", m_World.Requests);
+
+		// the user's own picture and name, asked for without the sign-in: the request fails, and the listener is told
+		bool told = false;
+		CDaemon<FacebookMediator>.Instance.UserIcon = null;
+		CDaemon<FacebookMediator>.Instance.OnGetUserInfo = () => told = true;
+		CDaemon<FacebookMediator>.Instance.GetUserInfo();
+		Assert.True(m_World.RunUntil(() => told), "the user's info was not answered");
+		CDaemon<FacebookMediator>.Instance.OnGetUserInfo = null;
 	}
 	// ---- job 78: share for rewards ----
 
