@@ -284,12 +284,12 @@ public class FacebookMediator : CDaemon<FacebookMediator>
 		string fullname = string.Empty;
 		for (int j = 0; j < orgname.Length; j++)
 		{
-			if (j > 0 && orgname[j].Length == 4)
+			if (j > 0 && orgname[j].Length >= 4)
 			{
 				// 1. 轉雞制
 				// 2. 對應ASCII
 				// 3. 轉回字母
-				fullname += ((char)System.Convert.ToInt32(orgname[j],16)).ToString();
+				fullname += ((char)System.Convert.ToInt32(orgname[j].Substring(0, 4),16)).ToString() + orgname[j].Substring(4);
 			}
 			else
 			{
