@@ -2657,7 +2657,7 @@ public class RaidsPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPage
                 int LevelPassCount = 0;
                 if (Main.Instance.CurrentLevel.LevelGroupInfo.Type == 2)
                 {
-                    LevelPassCount = PlayerData.Instance.GetLevelMaxPassCount(Main.Instance.CurrentLevel.Info.m_ID) - PlayerData.Instance.dailyActivityPassCount[Main.Instance.CurrentLevel.Info.m_ID];
+                    LevelPassCount = PlayerData.Instance.GetLevelMaxPassCount(Main.Instance.CurrentLevel.Info.m_ID) - PlayerData.Instance.dailyActivityPassCount[Main.Instance.CurrentLevel.Info.LevelGroupID];
                 }
                 else
                 {

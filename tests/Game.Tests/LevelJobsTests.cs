@@ -263,6 +263,48 @@ public class LevelJobsTests : IClassFixture<LevelWorld>
 		Assert.Equal(80, player.Stamina);
 	}
 
+	// The event stage 600101 (the stage map's event tab, Table/Activity 6001) cleared with three stars and swept for
+	// gold, once and then ten times: the ten runs are cut to the day's challenges its group has left.
+	[Fact]
+	public void AGoldMultiSweepOfAnEventStageRunsOnlyTheChallengesItsGroupHasLeft()
+	{
+		const int EventGroup = 6001;
+		GameServer.Player player = m_Fixture.Player;
+		player.Gold = 100;
+		player.Stamina = 60;
+		player.Ticket = 0;
+		player.LevelRecords[EventGroup * 100 + 1] = new[] { 1, 3 };
+		player.LevelPasses.Clear();
+		Relogin();
+		World.Click("OnBattleRoundPage");
+		Assert.True(World.RunUntil(() => World.TopPage is BattleRoundPage && GameObject.Find("AllBtns") != null && GameObject.Find("AllBtns").transform.childCount > 3), "the stage map did not show");
+		World.RunFor(0.5f);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		GameObject.Find("AllBtns").transform.GetChild(2).gameObject.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BattlePageItem>().Any(i => i.LevelGroup != null && i.LevelGroup.Info.m_ID == EventGroup)), "the event did not show");
+		World.RunFor(0.5f);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		World.Click("EventButton");
+		Assert.True(World.RunUntil(() => World.TopPage is LevelInfoPage), "the event's stages did not show");
+		World.Click("LevelInfoStage0");
+		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage), "the stage page did not show");
+		World.RunFor(0.5f);
+		int sweeps = Count("level/wipe_out");
+		World.Click("Button_1");
+		PressOk();
+		WipeOutObj result = null;
+		Assert.True(World.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<WipeOutObj>()) != null && result.backBtnCollider.enabled), "the sweep result did not show");
+		Assert.Equal(1, PlayerData.Instance.dailyActivityPassCount[EventGroup]);
+		World.RunUntil(() => !PlayerData.Instance.IsClickBtn, 2f);
+		result.backBtn.SendMessage("OnClick");
+		Assert.True(World.RunUntil(() => World.TopPage is RaidsPage), "the stage page did not come back");
+		World.Click("Button_10");
+		PressOk();
+		Assert.True(World.RunUntil(() => Count("level/wipe_out") == sweeps + 2), "the ten runs were not sent");
+		// the VIP row's challenges of an event group a day, one of them swept already
+		Assert.Equal((CommonData.Instance.VipTable[PlayerData.Instance.vipLevel].maxActivityRound - 1).ToString(), Sent("level/wipe_out")["Times"].ToString());
+	}
+
 	// The guild page's raid tab (tab 3 of its title bar), with the player the master of a guild with activity points.
 	GameServer.Guild OpenRaidTab(long activityPoints, Action<GameServer.Guild> prepare = null)
 	{
