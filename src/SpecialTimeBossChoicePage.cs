@@ -478,6 +478,8 @@ public class SpecialTimeBossChoicePage : UIPageManager.UIPage
 
 			if(src == challengeBtn)
 			{
+				// Resets to the group's first level through the getter's 0 fallback.
+				choiceLevel = 0;
 				GoToSpecialTimeBossMainPage();
 			}
 			else
@@ -572,8 +574,6 @@ public class SpecialTimeBossChoicePage : UIPageManager.UIPage
 		// The group must be saved before the next page is pushed, as that page reads the static
 		// values.
 		ShowLevelGroup = OpenTimeLevelGroupList[ShowIndex];
-		// Resets to the group's first level through the getter's 0 fallback.
-		choiceLevel = 0;
 
         StartCoroutine(GoToSTBMainPage(0.25f));
     }
