@@ -354,7 +354,7 @@ public class IntegratePVPPage : UIPageManager.UIPage
 	private void OnLeaveCompleted_Elite()
 	{
 		FakeHiding();
-		manager.PushPage("PvpRankBattlePage");
+		manager.PushPage("ActivityPage");
 	}
 
 	private void SetupPrepaidGiftButton(GameObject parent)
