@@ -2196,9 +2196,9 @@ public class CharController : MonoBehaviour, ICharController
 		List<SkillLvInfo.Function> skillList = skillType == SkillType.Skill0 ? source_attr._pSkills : skillType == SkillType.Skill1 ? source_attr._pSkills1 : null;
 		if (source_attr._iPoisonID != 0 && skillList == null)
 		{
-			// This AddRange appends the Skill1 list onto the Skill0 list in place, so the stored
-			// skill list grows on every non-skill poison hit.
-			skillList = source_attr._pSkills;
+			// A poison-bearing normal attack searches both skill lists, copied so the stored
+			// skill lists are not modified.
+			skillList = new List<SkillLvInfo.Function>(source_attr._pSkills);
 			skillList.AddRange(source_attr._pSkills1);
 		}
 		if (skillList == null || target_attr.IsSceneObj) return;

@@ -153,12 +153,16 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 	{
 		UIButton auto = null;
 		Assert.False(PlayerData.Instance.IsLevelClear(OneEnemy));
-		EnterLevel(OneEnemy);
+		TELRIRELMainController battle = EnterLevel(OneEnemy);
 		auto = GameObject.Find("autofight").GetComponent<UIButton>();
 		World.Click("autofight");
 		World.RunFor(0.5f);
 		Assert.NotEqual("KF_HUD_p7n", auto.normalSprite);
+		// the hero poisoned (the poison id a POISON buff of value 109 sets): its normal attacks leave its skill lists as they are
+		int skills = battle.MainPCAttr._pSkills.Count;
+		battle.MainPCAttr._iPoisonID = 109;
 		BeatTheMonsters();
+		Assert.Equal(skills, battle.MainPCAttr._pSkills.Count);
 		// the notice that auto-fight is open, then the way home
 		Assert.True(World.RunUntil(() => GameObject.Find("Tween") != null, 40f), "no notice");
 		// it takes a press after half a second (FightingFinish.lvUpEnableClickTime)
