@@ -110,6 +110,7 @@ public class DamageBoardManager : MonoBehaviour {
         else if(_DBUse.Count > 30)
         {
             newDBController = _DBUse[0];
+            newDBController.CancelInvoke();
             _DBUse.RemoveAt(0);
         }
         else
@@ -149,6 +150,7 @@ public class DamageBoardManager : MonoBehaviour {
         else if(_DBUse.Count > 30)
         {
             newDBController = _DBUse[0];
+            newDBController.CancelInvoke();
             _DBUse.RemoveAt(0);
         }
         else
