@@ -174,5 +174,13 @@ public sealed class PvpReplayTests : PvpBattleWorldTests
 		Assert.True(m_World.RunUntil(() => Time.timeScale == 2f && speed.text == "2x", 20f), "the replay did not go twice as fast");
 		m_World.Click("ReplaySpeed");
 		Assert.True(m_World.RunUntil(() => Time.timeScale == 1f && speed.text == "1x", 20f), "the replay did not go back to 1x");
+
+		// a round's record made by InitRecordData is still found once the next round's key is set
+		long me = PlayerData.Instance.Account;
+		FightingRecordController.Instance.SetCurrentRecordKey(1, 0, 1, me, 6001, "12:00");
+		FightingRecordController.Instance.InitRecordData();
+		FightingRecordController.Instance.SetCurrentRecordKey(1, 0, 2, me, 6001, "12:00");
+		Assert.True(FightingRecordController.Instance.SetCurrentRecordRound(new RoundKey(1, 0, 1, me, 6001, "12:00")));
+		FightingRecordController.Instance.ResetCurrentRecordRound();
 	}
 }

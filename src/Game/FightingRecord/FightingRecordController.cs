@@ -826,11 +826,12 @@ public class FightingRecordController : MonoBehaviour
 
         public void InitRecordData()
         {
-            // Unlike the record paths, this stores _currentRecordKey itself as the key.
+            // Like the record paths, this stores a copy of _currentRecordKey as the key.
             if(!_recordRoundData.ContainsKey(_currentRecordKey))
             {
                 FightingRecordRound f = new FightingRecordRound(_currentRecordKey);
-                _recordRoundData.Add(_currentRecordKey, f);
+                _recordRoundData.Add(new RoundKey(_currentRecordKey.roundNumber, _currentRecordKey.roundType, _currentRecordKey.pvpRoundNumber,
+                    _currentRecordKey.playerID, _currentRecordKey.opponentID, _currentRecordKey.lockTime), f);
             }
             else
             {
