@@ -85,6 +85,12 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		Assert.True(battle.MainPCCard.Info.IsFeverCard);
 		Assert.Null(GameObject.Find("Btn5_Fever/Fever_Lock"));
 		Assert.False(battle.CanUseFeverSkill());
+		// more than thirty boards on screen: the oldest are shown again, and each goes back to its pool once
+		for (int i = 0; i < 40; i++)
+			DamageBoardManager.Instance.CreateDamageBoard(new CDamageInfo { m_iValue = 1 }, battle.MainPC.transform);
+		World.RunFor(1.2f);
+		var boards = (System.Collections.Generic.List<DamageBoardController>)typeof(DamageBoardManager).GetField("_DBPool", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(DamageBoardManager.Instance);
+		Assert.Equal(boards.Count, boards.Distinct().Count());
 
 		World.Click("Btn2_Dodge");
 		Assert.True(World.RunUntil(() => hero.IsDodge(), 2f), "no dodge");
@@ -153,12 +159,16 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 	{
 		UIButton auto = null;
 		Assert.False(PlayerData.Instance.IsLevelClear(OneEnemy));
-		EnterLevel(OneEnemy);
+		TELRIRELMainController battle = EnterLevel(OneEnemy);
 		auto = GameObject.Find("autofight").GetComponent<UIButton>();
 		World.Click("autofight");
 		World.RunFor(0.5f);
 		Assert.NotEqual("KF_HUD_p7n", auto.normalSprite);
+		// the hero poisoned (the poison id a POISON buff of value 109 sets): its normal attacks leave its skill lists as they are
+		int skills = battle.MainPCAttr._pSkills.Count;
+		battle.MainPCAttr._iPoisonID = 109;
 		BeatTheMonsters();
+		Assert.Equal(skills, battle.MainPCAttr._pSkills.Count);
 		// the notice that auto-fight is open, then the way home
 		Assert.True(World.RunUntil(() => GameObject.Find("Tween") != null, 40f), "no notice");
 		// it takes a press after half a second (FightingFinish.lvUpEnableClickTime)
