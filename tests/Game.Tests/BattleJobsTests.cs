@@ -85,18 +85,17 @@ public class BattleJobsTests : IClassFixture<LevelWorld>
 		Assert.True(battle.MainPCCard.Info.IsFeverCard);
 		Assert.Null(GameObject.Find("Btn5_Fever/Fever_Lock"));
 		Assert.False(battle.CanUseFeverSkill());
+		World.Click("Btn2_Dodge");
+		Assert.True(World.RunUntil(() => hero.IsDodge(), 2f), "no dodge");
+		World.RunUntil(() => !hero.IsDodge(), 2f);
+		World.Click("Btn3_MainSkill");
+		Assert.True(World.RunUntil(() => hero.IsUsingAttackSkill(), 2f), "no skill");
 		// more than thirty boards on screen: the oldest are shown again, and each goes back to its pool once
 		for (int i = 0; i < 40; i++)
 			DamageBoardManager.Instance.CreateDamageBoard(new CDamageInfo { m_iValue = 1 }, battle.MainPC.transform);
 		World.RunFor(1.2f);
 		var boards = (System.Collections.Generic.List<DamageBoardController>)typeof(DamageBoardManager).GetField("_DBPool", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(DamageBoardManager.Instance);
 		Assert.Equal(boards.Count, boards.Distinct().Count());
-
-		World.Click("Btn2_Dodge");
-		Assert.True(World.RunUntil(() => hero.IsDodge(), 2f), "no dodge");
-		World.RunUntil(() => !hero.IsDodge(), 2f);
-		World.Click("Btn3_MainSkill");
-		Assert.True(World.RunUntil(() => hero.IsUsingAttackSkill(), 2f), "no skill");
 		// the monsters come at the hero; its attacks (BSC Hit frames) take their HP until both are dead
 		BeatTheMonsters();
 		Assert.All(Enemies(), e => Assert.Equal(0, e.HP));
