@@ -212,8 +212,8 @@ public class ABAssetModel
             listener = new Listener();
         }
         string assetName, bundleName;
-        // The total counts every name, but names with no bundle never call AddCount, so
-        // onLoadComplete fires only if every name maps to a bundle.
+        // The total counts every name; a name with no bundle has nothing to cache and counts as
+        // done at once.
         Counter cnt = new Counter(assetList.Count);
         
         for (int i = 0; i < assetList.Count; i++) {
@@ -222,7 +222,7 @@ public class ABAssetModel
                 GUtAssetBundleLoader loader = new GUtAssetBundleLoader() {
                     WorkingDirectory = DefaultBaseURL,
                     Version          = VersionMap[bundleName],
-                    UserData         = new object[] {assetName, cnt},
+                    UserData         = new object[] {assetList[i], cnt},
                     WorkerCount      = WorkerCount,
                     ThreadPriority   = ThreadPriority.High
                 };
@@ -234,8 +234,8 @@ public class ABAssetModel
                         string key                   = data[0] as string;
                         Counter counter              = data[1] as Counter;
                         
-                        // The index is recovered by name, so a duplicate name reports the position
-                        // of its first occurrence.
+                        // The index is recovered by the entry as given, so a duplicate entry reports
+                        // the position of its first occurrence.
                         int index = assetList.IndexOf(key);
 
                         // error
@@ -258,6 +258,9 @@ public class ABAssetModel
                         }
                     }
                 );
+            }
+            else if (cnt.AddCount()) {
+                listener.onLoadComplete(cnt.total);
             }
         }
     }
@@ -333,9 +336,8 @@ public class ABAssetModel
                         string key            = data[0] as string;
                         Counter loadCounter   = data[1] as Counter;
 
-                        // This is an index into the caller's list, so it is -1 if the name appears
-                        // there only in another form.
-                        int keyIndex = fileList.IndexOf(key);
+                        // This is the requesting entry's index into the caller's list.
+                        int keyIndex = index;
 
                         // error
                         if (!string.IsNullOrEmpty(error)) {
@@ -595,10 +597,9 @@ public class ABAssetModel
             );
         }
         else {
-            // Resources.LoadAll returns an empty array rather than null when nothing matches, so
-            // the streaming fallback below is reached only for a null result.
+            // Resources.LoadAll returns an empty array rather than null when nothing matches.
             UnityEngine.Object[] assets = Resources.LoadAll(fileName);
-            if (assets == null) {
+            if (assets == null || assets.Length == 0) {
                 UnityEngine.AssetBundle bundle = ReadAssetFile.GetRawFromStreamingAssets(assetName);
                 if (bundle != null) {
                     assets = bundle.LoadAll();

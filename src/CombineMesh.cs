@@ -146,6 +146,9 @@ public class CombineMesh : MonoBehaviour
             // BakeMesh captures the current deformed pose. The bind poses below are taken from
             // that same pose, so the merged mesh renders unchanged until the bones move.
             smr.BakeMesh(mesh);
+            // An instance takes only the submesh at subMeshIndex, so all the submeshes'
+            // triangles are put in one.
+            mesh.triangles = mesh.triangles;
             ci.mesh = mesh;
 
             // The vertex count per source mesh is later used to decide which packed rectangle each
@@ -382,6 +385,13 @@ public class CombineMesh : MonoBehaviour
 
             CombineInstance ci = new CombineInstance();
             ci.mesh = mf.sharedMesh;
+            if (ci.mesh.subMeshCount > 1)
+            {
+                // An instance takes only the submesh at subMeshIndex, so a copy holds all the
+                // submeshes' triangles as one.
+                ci.mesh = Instantiate(ci.mesh) as Mesh;
+                ci.mesh.triangles = ci.mesh.triangles;
+            }
             arrayRes[i-missTextureNumber] = ci.mesh.vertexCount;
             ci.transform = mf.transform.localToWorldMatrix;
             combineInstanceList.Add(ci);

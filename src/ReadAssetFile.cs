@@ -13,7 +13,7 @@ public class ReadAssetFile {
 	/// <summary>
 	/// Bundles are stored under the MD5 of assetName plus ".bytes". It tries the app's assets
 	/// first. When dataPath is an .obb expansion file, the obb lookup runs as well, and its result
-	/// is what gets returned.
+	/// is what gets returned when it has one.
 	/// </summary>
 	public static AssetBundle GetRawFromStreamingAssets(string assetName) {
 		AssetBundle ret = null;
@@ -55,10 +55,6 @@ public class ReadAssetFile {
 		}
 
 		if (Application.dataPath.Contains (".obb") == true) {
-			if (ret != null) {
-				ret.Unload (false);
-				ret = null;
-			}
 			if (Debug.isDebugBuild) {
 				Debug.Log ("LoadFromObb -> " + assetName + " hash " + hash);
 			}
@@ -74,10 +70,13 @@ public class ReadAssetFile {
 
 				if(string.IsNullOrEmpty(downloadFile.error)) {
 					Debug.Log("Download Asset Successfully");
+					if (ret != null) {
+						ret.Unload (false);
+					}
 					return AssetBundle.CreateFromMemoryImmediate(downloadFile.bytes);
 				} else {
 					Debug.LogError("Unable to open the asset bundle : " + downloadFile.error);
-					return null;
+					return ret;
 				}
 			}
 
@@ -89,9 +88,12 @@ public class ReadAssetFile {
 				if (Debug.isDebugBuild) {
 					Debug.LogWarning ("Failed to load streaming asset => " + assetName + " hash " + hash);
 				}
-				return null;
+				return ret;
 			}
 
+			if (ret != null) {
+				ret.Unload (false);
+			}
 			ret = AssetBundle.CreateFromMemoryImmediate (data);
 		}
 

@@ -129,7 +129,8 @@ public class WebServiceTests : IDisposable
 		Assert.Equal(ErrorCode.Network, answered.ErrorCode);
 	}
 
-	// asset bundles: two assets of one bundle asked in one batch come with one download of it, and both are cached
+	// asset bundles: two assets of one bundle asked in one batch (as resource paths) come with one download of it, and both are cached;
+	// caching a list with a name that has no bundle still completes
 	[Fact]
 	public void AssetsOfOneBundleAskedTogetherAreAllCached()
 	{
@@ -140,14 +141,24 @@ public class WebServiceTests : IDisposable
 			ABAssetModel.DefaultBaseURL = m_Url;
 			ABAssetModel model = new ABAssetModel();
 			int total = -1;
+			List<int> done = new List<int>();
 
-			model.InceptTask(new List<string> { "icon_a", "icon_b" }, new ABAssetModel.Listener { onLoadComplete = n => total = n });
+			model.InceptTask(new List<string> { "Texture/icon_a", "Texture/icon_b" }, new ABAssetModel.Listener { onLoadProgress = (i, p) => done.Add(i), onLoadComplete = n => total = n });
 
 			Assert.True(EngineLoop.RunUntil(() => total >= 0, 600));
 			Assert.Equal(2, total);
 			Assert.Single(m_Received);
 			Assert.True(model.CachedAssetMap.ContainsKey("icon_a"));
 			Assert.True(model.CachedAssetMap.ContainsKey("icon_b"), "the queued asset was not cached");
+			Assert.Equal(new[] { 0, 1 }, done);
+
+			int cached = -1;
+			done.Clear();
+			model.StartCaching(new List<string> { "Texture/icon_a", "Texture/unbundled" }, new ABAssetModel.Listener { onLoadProgress = (i, p) => done.Add(i), onLoadComplete = n => cached = n });
+
+			Assert.True(EngineLoop.RunUntil(() => cached >= 0, 600), "caching never completed");
+			Assert.Equal(2, cached);
+			Assert.Equal(new[] { 0 }, done);
 		}
 		finally
 		{
