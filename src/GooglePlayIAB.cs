@@ -111,14 +111,14 @@ public class GooglePlayIAB : CDaemon<GooglePlayIAB>
 			// earlier session be reported and consumed before new buying.
 			mIABHelperObj.Call("queryInventory");
 
+			// Set before onEventSetupFinished runs, so a queryProduct call made from inside that
+			// handler finds the helper ready.
+			_Initiailized = true;
+
 			if (onEventSetupFinished != null)
 			{
 				onEventSetupFinished();
 			}
-
-			// Set after onEventSetupFinished runs, so a queryProduct call made from inside that
-			// handler still sees the helper as not ready and gets the failure callback.
-			_Initiailized = true;
 		}
 	}
 

@@ -4,7 +4,7 @@ using System.Collections;
 using Game;
 
 /// <summary>
-/// Milk reward icon: two units at most, with one unit regained every 120 seconds.
+/// Milk reward icon: two units at most, with one unit regained every NewMilkTime hours.
 /// </summary>
 public class MilkItem : MonoBehaviour
 {
@@ -60,16 +60,16 @@ public class MilkItem : MonoBehaviour
 		//判断 牛奶领取数量
 		int surpasstimes = Convert.ToInt32 (GetCoolDownTime);
 		if(surpasstimes<=0){
-			// One unit plus one more for each extra 120 s past the deadline. Example: 250 s late
-			// adds 1+2=3, which is capped to 2.
-			int coefficient = -surpasstimes/120; 
+			// One unit plus one more for each whole NewMilkTime hours past the deadline. Example:
+			// with NewMilkTime 1, 7200 s late adds 1+2=3, which is capped to 2.
+			int coefficient = (-surpasstimes / (60 * 60)) / CommonData.Instance.GameSettings.NewMilkTime; 
 			milkAmount +=1+coefficient;
 			if(milkAmount>=2){
 				milkAmount = 2;
 			}else{
-				// Below the cap, the next unit is due 120 s after the deadline. Example: 30 s late
-				// leaves 90 s to wait.
-				GetCoolDownTime =  ((int)timeSpan.TotalSeconds + 120).ToString();
+				// Below the cap, the next unit is due NewMilkTime hours after the deadline. Example:
+				// with NewMilkTime 1, 30 s late leaves 3570 s to wait.
+				GetCoolDownTime =  ((int)timeSpan.TotalSeconds + (60 * 60 * CommonData.Instance.GameSettings.NewMilkTime)).ToString();
 			}
 
 		}
@@ -120,8 +120,8 @@ public class MilkItem : MonoBehaviour
 			if (CoolTime <= 0) {
 				milkAmount += 1;
 				if(milkAmount >= 1 && milkAmount < 2 ){
-					// Still below the cap, so the 120 s countdown restarts for the next unit.
-					GetCoolDownTime = 120.ToString();
+					// Still below the cap, so the NewMilkTime countdown restarts for the next unit.
+					GetCoolDownTime = (60 * 60 * CommonData.Instance.GameSettings.NewMilkTime).ToString();
 					point.enabled = true;
 					icon_1.color = Color.white;
 					returnTimes();

@@ -33,6 +33,7 @@ public class StoreIntegrateItem_Rare : MonoBehaviour
     private AppStore.Product productInfo;
     private VIPMoneyBuy.ExpandItemData expandItemData;
     RareShop rareShop;
+    List<EventDelegate> soldOutClicks = new List<EventDelegate>();
     public UIButton Button
     {
         set
@@ -147,8 +148,10 @@ public class StoreIntegrateItem_Rare : MonoBehaviour
             }
 
             DisplayStoreActivity(false);
+            button.onClick.AddRange(soldOutClicks);
+            soldOutClicks.Clear();
             // Stock at or below zero disables the entry and clears its click handlers. The
-            // handlers are not restored when the widget is reused.
+            // handlers are kept aside and given back when the widget is reused for a record in stock.
             if (rareShop.CurrentNum <= 0)
             {
                 DisplayStoreActivity(true);
@@ -156,6 +159,7 @@ public class StoreIntegrateItem_Rare : MonoBehaviour
                 button.disabledSprite = "kf_n1_p035";
                 cardbuttonobj.ShowEnableCardState(CardEnable.Disable);
 
+                soldOutClicks.AddRange(button.onClick);
                 button.onClick.Clear();
                 cardbuttonobj.GetComponent<BoxCollider>().enabled = false;
             }

@@ -173,6 +173,13 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.World>
 		Me.MilkDeadline = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 4000;
 		PlayerData.Instance.SetAttrValue(PlayerData.PlayerAttr.Kind.Milk, 10, 0);
 		PlayerData.Instance.setMilk.SetDeadline(10, DateTimeOffset.UtcNow.AddSeconds(-4000));
+		// the home button, shown again, counts the same one drink
+		WaitForClickLock();
+		w.Click("OnFightingPage");
+		Assert.True(w.RunUntil(() => w.TopPage is FightingPage), "the fighting page did not open");
+		BackHome();
+		Assert.True(w.RunUntil(() => GameObject.Find("MilkItem") != null && GameObject.Find("MilkItem").GetComponent<MilkItem>().icon_1.color.r == 1f), "the home button shows no drink");
+		Assert.True(GameObject.Find("MilkItem").GetComponent<MilkItem>().icon_2.color.r < 1f, "the home button does not show one drink");
 		WaitForClickLock();
 		w.Click("MilkItem");
 		Assert.True(w.RunUntil(() => GameObject.Find("MilkGetBtn") != null), "the milk window did not show again");
