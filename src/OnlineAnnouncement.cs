@@ -195,11 +195,12 @@ public class OnlineAnnouncement : UIPageManager.UIPage
 				Invoke("OnLeaveCompleted", 0.3f);
 				GameApp.Instance.ShowPopBulletin = false;
 				GameApp.Instance.ShowBulletin = true;
-			}
 
-			if(lastBull != null && string.IsNullOrEmpty(lastBull.m_HyperLink) == false && lastBull.m_HyperLink.Contains("http://"))
-			{
-                Application.OpenURL(lastBull.m_HyperLink);
+				// The link is the last bulletin's, so it opens with the OK of the last pop-up only.
+				if(lastBull != null && string.IsNullOrEmpty(lastBull.m_HyperLink) == false && lastBull.m_HyperLink.Contains("http://"))
+				{
+					Application.OpenURL(lastBull.m_HyperLink);
+				}
 			}
 		}
 	}

@@ -150,13 +150,13 @@ namespace GameServer
 		// ---- bulletins: per language; the client shows those whose time has come and not passed ----
 
 		// Puts up a bulletin in a language (the client's CommonData lang: TW, CN, EN); kind is the client's
-		// Bulletin.Kind, start and end unix seconds.
-		public void AddBulletin(string language, int kind, string message, long start, long end)
+		// Bulletin.Kind, start and end unix seconds; url its link (none by default).
+		public void AddBulletin(string language, int kind, string message, long start, long end, string url = "")
 		{
 			lock (m_Bulletins)
 				m_Bulletins.Add(new KeyValuePair<string, JsonObject>(language, new JsonObject
 				{
-					["message"] = message, ["url"] = "", ["pic"] = "", ["button_text"] = "", ["kind"] = kind,
+					["message"] = message, ["url"] = url, ["pic"] = "", ["button_text"] = "", ["kind"] = kind,
 					["StartTime"] = start, ["EndTime"] = end,
 				}));
 		}

@@ -331,6 +331,8 @@ public class StartupTests
 			w.Server.AddBulletin(lang, (int)Bulletin.Kind.Common, "old news", now - 7200, now - 3600);
 			w.Server.AddBulletin(lang == "EN" ? "TW" : "EN", (int)Bulletin.Kind.Common, "elsewhere", now - 60, now + 3600);
 			w.Server.AddBulletin(lang, (int)Bulletin.Kind.Marquee, "double drops today", now - 60, now + 3600);
+			w.Server.AddBulletin(lang, (int)Bulletin.Kind.Pop, "pop news", now - 60, now + 3600);
+			w.Server.AddBulletin(lang, (int)Bulletin.Kind.Pop, "pop with a link", now - 60, now + 3600, "http://127.0.0.1/pop");
 			w.Type("sendmsg StartPagePanelContents OnBtnClicked");
 			Assert.True(w.RunUntil(() => w.TopPage is ServerEnterPage && GameObject.Find("EnterBtn") != null, 20f), "no server choice");
 			w.Click("EnterBtn");
@@ -339,7 +341,15 @@ public class StartupTests
 			Assert.True(w.RunUntil(() => Application.loadedLevelName == "MainPage" && w.TopPage is OnlineAnnouncement && GameObject.Find("BackBtn") != null, 30f), "the bulletins did not show on entering");
 			Assert.Equal(new[] { "new cards" }, BulletinTexts());
 			w.Click("BackBtn");
+			// then the pop-ups, one an OK; the last one's link opens with its own OK only
+			int opened = EngineLoop.OpenedUrls.Count;
+			Assert.True(w.RunUntil(() => w.TopPage is OnlineAnnouncement && GameObject.Find("OKBtn") != null), "the pop-ups did not show");
+			w.Click("OKBtn");
+			w.RunFor(0.5f);
+			Assert.Equal(opened, EngineLoop.OpenedUrls.Count);
+			w.Click("OKBtn");
 			Assert.True(w.RunUntil(() => w.TopPage is MainPage && GameObject.Find("BackBtn") == null), "back did not return home");
+			Assert.Equal(new[] { "http://127.0.0.1/pop" }, EngineLoop.OpenedUrls.Skip(opened));
 			// the marquee bulletin runs along the top bar
 			UILabel marquee = GameObject.Find("MostTopInfoBar/Marquee/Info").GetComponent<UILabel>();
 			Assert.True(w.RunUntil(() => marquee.text == "double drops today"), "the marquee did not run");
