@@ -157,6 +157,11 @@ public sealed class PvpReplayTests : PvpBattleWorldTests
 		m_World.Click("HomeIcon");
 		Assert.True(m_World.RunUntil(() => m_World.Requests.Contains("pvp/rank_battle_result"), 60f), "the battle reported no result");
 		Assert.NotEqual("", m_World.Server.Received.Last(r => r.Key == "pvp/rank_battle_result").Value["frame_all"].ToString());
+		// a second battle saved in the same session uploads its own record alone, not the first one's fields again
+		FightingRecordController.Instance.CallSaveRecord(0, 1, 0, 0, 1, null);
+		Assert.True(m_World.RunUntil(() => m_World.Requests.Count(r => r == "pvp/rank_battle_result") == 2, 30f), "the second battle reported no result");
+		string saved = FightingRecordController.LZMADecompress(m_World.Server.Received.Last(r => r.Key == "pvp/rank_battle_result").Value["frame_all"].ToString());
+		Assert.Equal(saved.IndexOf("\"f_rate\""), saved.LastIndexOf("\"f_rate\""));
 
 		Assert.True(m_World.RunUntil(() => Application.loadedLevelName == "MainPage" && m_World.TopPage is MainPage && !PlayerData.Instance.IsClickBtn, 30f), "not back at the MainPage");
 		PvpBattleEntryTests.PressMode(m_World, 0);
@@ -174,6 +179,13 @@ public sealed class PvpReplayTests : PvpBattleWorldTests
 		Assert.True(m_World.RunUntil(() => Time.timeScale == 2f && speed.text == "2x", 20f), "the replay did not go twice as fast");
 		m_World.Click("ReplaySpeed");
 		Assert.True(m_World.RunUntil(() => Time.timeScale == 1f && speed.text == "1x", 20f), "the replay did not go back to 1x");
+		// the opponent's recorded shield break breaks the opponent's shield
+		FightingRecordController rc = FightingRecordController.Instance;
+		GameObject opp = TELRIRELMainController.Instance.MainPVPOpponent;
+		CharacterAttribute oppAttr = opp.GetComponent<CharacterAttribute>();
+		for (int f = Time.frameCount - rc.playStartFrame + rc.frameOffset, i = 1; i <= 5; i++)
+			rc.currentPlayRound.opponentRecordAction[f + i] = new RecordAction(f + i, opp.transform.position, opp.transform.forward, GamePadAction.OnBreakShield, oppAttr.HP, oppAttr.SP, oppAttr.DS, "[]");
+		Assert.True(m_World.RunUntil(() => opp.GetComponent<CharAnimation>().ShieldState, 5f), "the opponent's shield did not break");
 
 		// a round's record made by InitRecordData is still found once the next round's key is set
 		long me = PlayerData.Instance.Account;

@@ -1275,13 +1275,12 @@ public class FightingRecordController : MonoBehaviour
                         case GamePadAction.OnFeverSkill:
                             oppNPCCC.SendMessage("DidFeverSkill", SendMessageOptions.DontRequireReceiver);
                             break;
-                        // This branch sets the player-side shield flags, not the replayOpp ones.
                         case GamePadAction.OnBreakShield:
-                            _replayBreakShield = true;
+                            _replayOppBreakShield = true;
                             oppNPCCC.SendMessage("OnBreakShield", SendMessageOptions.DontRequireReceiver);//opp
                             break;
                         case GamePadAction.OnResumeShield:
-                            _replayResumeShield = true;
+                            _replayOppResumeShield = true;
                             oppNPCCC.SendMessage("OnResumeShield", SendMessageOptions.DontRequireReceiver);
                             break;
                         case GamePadAction.OnHurtEvent:
@@ -2045,12 +2044,12 @@ public class FightingRecordController : MonoBehaviour
         {
             byte[] temp = Encoding.UTF8.GetBytes(Text);
             byte[] returnByteArray = CLZF2.Compress(temp);
-            return Encoding.UTF8.GetString(returnByteArray);
+            return Convert.ToBase64String(returnByteArray);
         }
 
         public static string CLZFDecompression(string CompressedText)
         {
-            byte[] temp = System.Text.Encoding.UTF8.GetBytes(CompressedText);
+            byte[] temp = Convert.FromBase64String(CompressedText);
             byte[] returnByteArray = CLZF2.Decompress(temp);
             string returnText = System.Text.Encoding.UTF8.GetString(returnByteArray);
 
@@ -2572,6 +2571,8 @@ public class FightingRecordController : MonoBehaviour
 
                 yield return null;
 
+                // The battle saved before in the same session is dropped, so only this round goes up.
+                Instance._jsObjectSaved.Clear();
                 Instance._jsObjectSaved.AddField("f_rate", js_frame_rate);
                 Instance._jsObjectSaved.AddField("f_last", js_last_frame);
                 Instance._jsObjectSaved.AddField("f_dead", js_player_dead);
